@@ -1,0 +1,13 @@
+namespace RentaRel.BusinessPlatform.Web.Actions.FormActions
+{
+    using Forms.ActionData;
+
+    /// <summary>
+    /// Declares no behaviour of its own; everything comes from the base action.
+    /// </summary>
+    public class RefreshAction : FormAction<RefreshActionData>
+    {
+
+    }
+
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Configuration;
+
+namespace RentaRel.Framework.Web.Core.Configuration.WebControlSections
+{
+	/// <summary>
+	/// Element naming the data provider for the encode manager.
+	/// </summary>
+	public class WebSectionEncodeManagerConfig : ConfigurationElement
+	{
+		[ConfigurationProperty("DataProvider", IsRequired = true)]
+		public String DataProvider
+		{
+			get { return this["DataProvider"] as String; }
+		}
+	}
+}

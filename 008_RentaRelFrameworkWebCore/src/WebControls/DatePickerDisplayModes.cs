@@ -1,0 +1,14 @@
+using System.Web;
+
+namespace RentaRel.Framework.Web.Core.WebControls
+{
+    /// <summary>
+    /// Whether the calendar opens from the text box, from a button, or stays shown on the page.
+    /// </summary>
+    public enum DatePickerDisplayModes
+    {
+        Popup,
+        Button,
+        Inline
+    }
+}

@@ -1,0 +1,27 @@
+namespace RentaRel.Framework.Web.Core.WebControls
+{
+	/// <summary>
+	/// Typ wykorzystywany przez <see cref="VDialog"/>.
+	/// </summary>
+	public enum eDialogType
+	{
+		/// <summary>
+		/// Okno zawierające zestaw przycisków do potwierdzenia lub odrzucenia
+		/// informacji.
+		/// </summary>
+		Confirm,
+		/// <summary>
+		/// Okno zawierające zestaw przycisków do potwierdzenia informacji.
+		/// </summary>
+		Information,
+		/// <summary>
+		/// Okno zawierające ostrzeżenie wymagające potwierdzenia lub odrzucenia wiadomości.
+		/// </summary>
+		Alert,
+		/// <summary>
+		/// Okno pozwalające na wprowadzenie informacji tekstowej i potwierdzenie 
+		/// jej lub odrzucenie.
+		/// </summary>
+		Prompt
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Account.Services.Contracts.AuthenticateService
+{
+    [DataContract]
+    public class ChangePasswordRequest
+    {
+        [DataMember]
+        public string NewPassword { get; set; }
+
+        [DataMember]
+        public string Login { get; set; }
+
+        [DataMember]
+        public string OldPassword { get; set; }
+
+        [DataMember]
+        public DateTime? ExpirationDate { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Account.Services.Contracts.AuthenticateService
+{
+    public class ResetPasswordResponse : ChangePasswordResponse
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Attribute.Services.UpdateAttributesLayout
+{
+    public class UpdateAttributesLayoutResponse
+    {
+    }
+}

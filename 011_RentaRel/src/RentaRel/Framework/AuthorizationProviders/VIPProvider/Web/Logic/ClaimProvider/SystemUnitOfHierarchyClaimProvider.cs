@@ -1,0 +1,8 @@
+namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.Logic.ClaimProvider
+{
+    using System.Configuration.Provider;
+
+    public partial class SystemUnitOfHierarchyClaimProvider : ProviderBase, ISystemClaimProvider
+    {
+    }
+}

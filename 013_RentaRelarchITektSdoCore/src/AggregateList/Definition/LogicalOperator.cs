@@ -1,0 +1,7 @@
+namespace RentaRel.archITekt.Sdo.Core.AggregateList.Definition;
+
+public enum LogicalOperator
+{
+  And,
+  Or
+}

@@ -1,0 +1,11 @@
+namespace RentaRel.archITekt.Sdo.Core.AggregateList.ViewModels;
+
+/// <summary>
+/// Ordered by rising severity.
+/// </summary>
+public enum ValidationStatus
+{
+  Info,
+  Warning,
+  Error
+}

@@ -1,0 +1,6 @@
+namespace RentaRel.archITekt.Sdo.Core.Analysis;
+
+public interface IAnalyzer
+{
+  AnalysisResult Analyze(AnalysisInput input);
+}

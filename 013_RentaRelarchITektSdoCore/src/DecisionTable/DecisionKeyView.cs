@@ -1,0 +1,3 @@
+namespace RentaRel.archITekt.Sdo.Core.DecisionTable
+{
+}

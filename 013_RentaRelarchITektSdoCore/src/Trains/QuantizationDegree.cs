@@ -1,0 +1,11 @@
+namespace RentaRel.archITekt.Sdo.Core.Trains;
+
+/// <summary>
+/// Time bucket size for grouping.
+/// </summary>
+public enum QuantizationDegree
+{
+  Day,
+  Week,
+  Month
+}

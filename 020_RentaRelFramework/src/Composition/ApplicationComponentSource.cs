@@ -1,0 +1,27 @@
+namespace RentaRel.Framework.Composition {
+	/// <summary>
+	/// Definiuje źródło pochodzenia danego komponentu aplikacji.
+	/// </summary>
+	public enum ApplicationComponentSource {
+		/// <summary>
+		/// Komponenty odpowiedzialne za infrastrukturę - np. baza danych, połączenie do usługi centralnej etc.
+		/// </summary>
+		Infrastructure = 0,
+
+		/// <summary>
+		/// Komponenty odpowiedzialne za implementację podstawowej funkcjonalności.
+		/// </summary>
+		Core = 1,
+
+		/// <summary>
+		/// Komponenty odpowiedzialne za moduły uruchomione na żądanie klienta (tzw. plug-ins).
+		/// </summary>
+		Plugin = 2,
+
+		/// <summary>
+		/// Stored by number in exported catalog JSON; keep existing values fixed when adding
+		/// members.
+		/// </summary>
+		Custom = 3
+	}
+}

@@ -1,0 +1,5 @@
+using System.Reflection;
+
+namespace RentaRel.Framework.ReflectionUtilities {
+    public delegate Assembly AssemblyRetriverMethod( string a_assemblyName );
+}

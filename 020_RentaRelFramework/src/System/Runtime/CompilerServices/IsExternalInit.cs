@@ -1,0 +1,17 @@
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Diagnostics.CodeAnalysis;
+#nullable enable
+namespace System.Runtime.CompilerServices
+{
+	/// <summary>
+	/// Reserved to be used by the compiler for tracking metadata.
+	/// This class should not be used by developers in source code.
+	/// </summary>
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	[DebuggerNonUserCode]
+	[ExcludeFromCodeCoverage]
+	internal static class IsExternalInit
+	{
+	}
+}

@@ -1,0 +1,41 @@
+using System.IO;
+
+namespace RentaRel.Framework.Menu
+{
+    /// <summary>
+    /// Wczytuje dane Menu do serializacji
+    /// </summary>
+    class FileLoader : IMenuLoader<string>
+    {
+        /// <summary>
+        /// Jako argument przyjmuje ścieżkę do pliku z danymi serializowanymi
+        /// </summary>        
+        /// <returns>Menu</returns>
+        public Menu LoadMenu(string a_param)
+        {
+            // The key must be a file path; a key that is not a string reaches here as null through
+            // the object overload.
+            string strSerializedData = File.OpenText(a_param).ReadToEnd();
+            Menu oResult = Serializer.Deserialize(strSerializedData);
+
+            // The return value of FilterData is discarded, so a filter only takes effect if it
+            // edits the collection it is given.
+            if (RenderConstraint != null)
+                RenderConstraint.FilterData(oResult.Items);
+
+            return oResult;
+        }
+
+        /// <summary>
+        /// Routes the untyped call from the cache to the string overload.
+        /// </summary>
+        public Menu LoadMenu(object a_param)
+        {
+            return LoadMenu(a_param as string);
+        }
+
+        public IMenuSerializer Serializer { get; set; }
+
+        public IMenuRenderConstraint RenderConstraint { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.ObjectModel;
+
+namespace RentaRel.Framework.Menu
+{
+    [Obsolete("Porzucony")]
+    public interface IMenuControl
+    {
+        Collection<IMenuItem> Items { get; }
+    }
+}

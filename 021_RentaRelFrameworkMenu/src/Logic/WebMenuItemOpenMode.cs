@@ -1,0 +1,7 @@
+namespace RentaRel.Framework.Menu.Logic
+{
+    public class WebMenuItemOpenMode : IWebMenuItemOpenMode
+    {
+        public RentaRel.Framework.Menu.WebMenuItemOpenMode OpenMode { get; set; }
+    }
+}

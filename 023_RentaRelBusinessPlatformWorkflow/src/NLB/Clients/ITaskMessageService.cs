@@ -1,0 +1,9 @@
+namespace RentaRel.BusinessPlatform.Workflow.Services.NLB.Clients
+{
+  public interface ITaskMessageService
+  {
+    void SendMessage(TaskMessage a_message);
+
+    void SendAsyncMessage(TaskMessage a_message);
+  }
+}

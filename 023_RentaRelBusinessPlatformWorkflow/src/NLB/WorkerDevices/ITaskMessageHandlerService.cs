@@ -1,0 +1,9 @@
+using RentaRel.BusinessPlatform.Workflow.Services.NLB.Clients;
+
+namespace RentaRel.BusinessPlatform.Workflow.Services.NLB.WorkerDevices
+{
+  internal interface ITaskMessageHandlerService
+  {
+    void HandleMessage(TaskMessage a_message);
+  }
+}

@@ -1,0 +1,14 @@
+using System;
+using RentaRel.BusinessPlatform.Workflow.Services.Operations.MessageProcessor;
+using RentaRel.BusinessPlatform.Workflow.Services.Operations.MessageProcessor.Handlers;
+
+namespace RentaRel.BusinessPlatform.Workflow.Services.Operations.Messages
+{
+    /// <summary>
+    /// Message that instructs the service to Remove all instance data
+    /// </summary>
+    [Serializable]
+    public class DestroyWorkflowInstanceMessage : WorkflowInstanceOperationsMessageBase
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using RentaRel.BusinessPlatform.Workflow.Services.Operations.MessageProcessor;
+using RentaRel.BusinessPlatform.Workflow.Services.Operations.MessageProcessor.Handlers;
+
+namespace RentaRel.BusinessPlatform.Workflow.Services.Operations.Messages
+{
+    /// <summary>
+    /// Message that indicates a request to Resume an instance (by moving to the resume('{staName}') state)
+    /// </summary>
+    [Serializable]
+    public class ResumeWorkflowInstanceMessage : WorkflowInstanceOperationsMessageBase
+    {
+    }
+}

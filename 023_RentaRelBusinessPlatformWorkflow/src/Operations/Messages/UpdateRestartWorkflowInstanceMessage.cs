@@ -1,0 +1,14 @@
+using System;
+using RentaRel.BusinessPlatform.Workflow.Services.Operations.MessageProcessor;
+using RentaRel.BusinessPlatform.Workflow.Services.Operations.MessageProcessor.Handlers;
+
+namespace RentaRel.BusinessPlatform.Workflow.Services.Operations.Messages
+{
+    /// <summary>
+    /// Message that indicates a request to Restart an instance to the latest version available
+    /// </summary>
+    [Serializable]
+    public class UpdateRestartWorkflowInstanceMessage : RestartWorkflowInstanceMessage
+    {
+    }
+}

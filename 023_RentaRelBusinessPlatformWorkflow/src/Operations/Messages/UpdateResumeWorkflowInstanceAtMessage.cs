@@ -1,0 +1,15 @@
+using System;
+using System.Linq;
+using RentaRel.BusinessPlatform.Workflow.Services.Operations.MessageProcessor;
+using RentaRel.BusinessPlatform.Workflow.Services.Operations.MessageProcessor.Handlers;
+
+namespace RentaRel.BusinessPlatform.Workflow.Services.Operations.Messages
+{
+    /// <summary>
+    /// Message to resume a specific instance from a specific state
+    /// </summary>
+    [Serializable]
+    public class UpdateResumeWorkflowInstanceAtMessage : ResumeWorkflowInstanceAtMessage
+    {
+    }
+}

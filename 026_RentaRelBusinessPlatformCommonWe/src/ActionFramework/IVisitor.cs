@@ -1,0 +1,13 @@
+using RentaRel.BusinessPlatform.Common.ActionFramework;
+using RentaRel.BusinessPlatform.Common.Web.Extensions;
+
+namespace RentaRel.BusinessPlatform.Common.Web.ActionFramework
+{
+	/// <summary>
+	/// Lets callers adjust action buttons without changing the button type.
+	/// </summary>
+	public interface IVisitor
+	{
+		void Visit(ActionDataButton a_button);
+	}
+}

@@ -1,0 +1,12 @@
+using RentaRel.BusinessPlatform.Common.Web.Controls.Navigation.PageNavigation;
+
+namespace RentaRel.BusinessPlatform.Common.Web.Interfaces
+{
+    public interface IPageNavigator
+    {
+        /// <summary>
+        /// Navigator used by the page.
+        /// </summary>
+        INavigator Navigator { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using Attribute.DomainModel.IRepositories;
+
+namespace Attribute.DomainModel.Versions.Repositories
+{
+    public partial class AttributeConfigurationMockRepository : IAttributeConfigurationRepository
+    {
+    }
+}

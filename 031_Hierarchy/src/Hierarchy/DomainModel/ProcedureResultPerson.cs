@@ -1,0 +1,9 @@
+namespace Hierarchy.DomainModel
+{
+    /// <summary>
+    /// Result carrying a report for persons.
+    /// </summary>
+    public class ProcedureResultPerson : ProcedureResult<Person>
+    {
+    }
+}

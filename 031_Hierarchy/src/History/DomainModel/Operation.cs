@@ -1,0 +1,17 @@
+namespace History.DomainModel
+{
+    /// <summary>
+    /// Kind of change recorded in history.
+    /// </summary>
+    public enum Operation
+    {
+        /// <summary>
+        /// Undefined is -1 because default(Operation) is 0, which is Add; an uninitialised field
+        /// therefore reads as Add, not Undefined.
+        /// </summary>
+        Undefined = -1,
+        Add = 0,
+        Changed = 1,
+        Deleted = 2
+    }
+}

@@ -1,0 +1,10 @@
+namespace Vip.DomainModel.ProfileToUnit
+{
+    public class UnitHierarchy
+    {
+        public virtual int? Id { get; protected set; }
+
+        public UnitHierarchy()
+        { }
+    }
+}
