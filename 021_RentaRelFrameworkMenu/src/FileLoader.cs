@@ -15,7 +15,7 @@ namespace RentaRel.Framework.Menu
         {
             // The key must be a file path; a key that is not a string reaches here as null through
             // the object overload.
-            string strSerializedData = File.OpenText(a_param).ReadToEnd();
+            string strSerializedData = File.ReadAllText(a_param);
             Menu oResult = Serializer.Deserialize(strSerializedData);
 
             // The return value of FilterData is discarded, so a filter only takes effect if it

@@ -31,7 +31,7 @@ namespace RentaRel.Framework.Menu.Integration
             // GetSection returns null when the section is not configured, so this throws, and
             // MakeAppInfoProvider wraps the error in MenuLoadingException.
             var section = ((MenuSection)ConfigurationManager.GetSection(MENU_SECTION));
-            if (section.AppInfoProvider == null)
+            if (!section.AppInfoProvider.ElementInformation.IsPresent)
                 return DEFAULT_APP_INFO_PROVIDER;
 
             return section.AppInfoProvider.Impl;
