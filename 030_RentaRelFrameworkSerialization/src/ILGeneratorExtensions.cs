@@ -376,7 +376,7 @@ namespace RentaRel.Framework.Serialization
         /// The test must leave one value for brfalse; both branches must leave the stack in the
         /// same shape at the finish label.
         /// </summary>
-        public static FluentILGenerator EmitIf(this FluentILGenerator a_gen, Action a_test, Action a_success, Action a_failure)
+        public static FluentILGenerator EmitIf(this FluentILGenerator a_gen, Action a_test, Action a_success, Action a_failure = null)
         {
             // emit condition (IL puts the result on the stack)
             var finish = a_gen.DefineLabel();

@@ -64,7 +64,7 @@ namespace RentaRel.Framework.Serialization
 		/// <param name="a_inherit">czy uwzględniać atrybuty dziedziczone</param>
 		/// <returns>Zwraca sekwencję obiektów atrybutów danego typu 
 		/// dla podanego provadera</returns>
-		public static IEnumerable<T> GetCustomAttributes<T>(this System.Reflection.ICustomAttributeProvider a_attributeProvider, bool a_inherit)
+		public static IEnumerable<T> GetCustomAttributes<T>(this System.Reflection.ICustomAttributeProvider a_attributeProvider, bool a_inherit = false)
 		{
 			// A null provider yields an empty sequence instead of throwing.
 			if (a_attributeProvider == null)

@@ -30,7 +30,7 @@ namespace RentaRel.Framework.Serialization
 		/// <summary>Sprawdza czy podana informacja o membrze wskazuje na to że serializowana kolekcja. Jest dozwolone że dany typ implementuje <see cref="ICollection{T}"/> oraz <see cref="IList"/></summary>
 		/// <param name="a_memberInfoWrapper"> informacja o membrze danego typu </param> 
 		/// <returns> true jeżeli podany element jest kolekcją </returns> 
-		public static Boolean IsCollection(MemberInfoWrapper a_memberInfoWrapper)
+		public static Boolean IsCollection(this MemberInfoWrapper a_memberInfoWrapper)
 		{
 			// Arrays, IList and ICollection<T> count as collections; any other ICollection is
 			// rejected with an exception instead of returning false.
@@ -82,7 +82,7 @@ namespace RentaRel.Framework.Serialization
 		/// <summary> informuje czy podana informacja o membrze opisuje właściwość, pole lub funkcję </summary> 
 		/// <param name="a_memberInfoWrapper"> informacja o membrze danego typu </param> 
 		/// <returns> true jeżeli podany element jest polem lub funkcją </returns> 
-		public static Boolean IsMember(MemberInfoWrapper a_memberInfoWrapper)
+		public static Boolean IsMember(this MemberInfoWrapper a_memberInfoWrapper)
 		{
 			switch (a_memberInfoWrapper.MemberType)
 			{

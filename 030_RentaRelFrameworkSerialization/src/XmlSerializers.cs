@@ -5,7 +5,7 @@ using RentaRel.Framework.Serialization.Deserialization;
 using RentaRel.Framework.Serialization.PlugIns;
 using RentaRel.Framework.Serialization.PlugIns.Common;
 using RentaRel.Framework.Serialization.PlugIns.Repository;
-using RentaRel.Framework.Serialization.PlugIns.SimpleExtensionContainer;
+using static RentaRel.Framework.Serialization.PlugIns.SimpleExtensionContainer;
 using RentaRel.Framework.Serialization.PlugIns.Xml;
 using RentaRel.Framework.Serialization.Serialization;
 
@@ -239,6 +239,35 @@ namespace RentaRel.Framework.Serialization
 			public Object Deserialize(System.Xml.XmlReader a_reader, Type a_type)
 			{
 				return m_deserializer.Deserialize(a_type, a_reader);
+			}
+
+			/// <summary>
+			/// Serializuje obiekt do elementu nazwanego od typu, z nazwą typu w atrybucie "type".
+			/// </summary>
+			/// <param name="a_obj">obiekt, który ma być przeserializowany.</param>
+			/// <param name="a_writer">miejsce docelowe.</param>
+			public void SerializeWithType(Object a_obj, System.Xml.XmlWriter a_writer)
+			{
+				Type l_type = a_obj.GetType();
+				a_writer.WriteStartElement(System.Xml.XmlConvert.EncodeLocalName(l_type.Name));
+				XmlSerializersConfiguration.WriteAttributeStringBuildInSerializer(a_writer, Utility.TYPE_ATTRIBUTE_NAME, XmlSerializersConfiguration.GetTypeName(l_type));
+				m_serializer.Serialize(a_obj, a_writer);
+				a_writer.WriteEndElement();
+			}
+
+			/// <summary>
+			/// Przywraca obiekt z bieżącego elementu; typ wskazuje jego atrybut "type".
+			/// </summary>
+			/// <param name="a_reader">źródło danych do wykorzystania.</param>
+			/// <returns>obiekt.</returns>
+			public Object DeserializeWithType(System.Xml.XmlReader a_reader)
+			{
+				XmlBufferedReader l_reader = new XmlBufferedReader(a_reader);
+				l_reader.MoveToContent();
+				string l_typeName = XmlSerializersConfiguration.GetAttributeBuildInSerializer(l_reader, Utility.TYPE_ATTRIBUTE_NAME);
+				if (l_typeName == null)
+					throw new System.Xml.XmlException("Element '" + l_reader.Name + "' nie ma atrybutu z typem obiektu.");
+				return m_deserializer.Deserialize(XmlSerializersConfiguration.GetType(l_typeName), l_reader);
 			}
 
 			/// <summary>

@@ -186,6 +186,29 @@ namespace RentaRel.Framework.Serialization {
 			m_buffer.Remove(0, m_buffer.Length);
 		}
 
+		/// <summary>
+		/// Zwraca bieżący element (znacznik otwierający, atrybuty i zawartość) jako tekst xml z domkniętym
+		/// znacznikiem; reader zostaje na znaczniku zamykającym elementu, którego nie konsumuje.
+		/// </summary>
+		public string ReadToEndElement() {
+			MoveToContent();
+			var result = new StringBuilder();
+			using (XmlWriter writer = XmlWriter.Create(result, new XmlWriterSettings { OmitXmlDeclaration = true, ConformanceLevel = ConformanceLevel.Fragment })) {
+				int depth = Depth;
+				bool isEmpty = IsEmptyElement;
+				writer.WriteStartElement(Prefix, LocalName, NamespaceURI);
+				writer.WriteAttributes(this, true);
+				if (!isEmpty) {
+					Read();
+					while (!(NodeType == XmlNodeType.EndElement && Depth == depth) && !EOF) {
+						writer.WriteNode(this, true);
+					}
+				}
+				writer.WriteFullEndElement();
+			}
+			return result.ToString();
+		}
+
 		internal XmlReaderSettings CopySettings() {
 			return CopySettings(m_mainReader.Settings);
 		}

@@ -5,7 +5,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using RentaRel.Framework.Serialization.Deserialization;
 using RentaRel.Framework.Serialization.Serialization;
-using RentaRel.Framework.Serialization.Utils;
 using IDeserializationMethod = RentaRel.Framework.Serialization.Deserialization.IDeserializationMethod;
 
 namespace RentaRel.Framework.Serialization.Common

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Reflection.Emit;
 using RentaRel.Framework.Serialization.Common;
+using RentaRel.Framework.Serialization.PlugIns;
 using RentaRel.Framework.Serialization.PlugIns.API;
 using RentaRel.Framework.Serialization.PlugIns.Repository;
 using System.Reflection;

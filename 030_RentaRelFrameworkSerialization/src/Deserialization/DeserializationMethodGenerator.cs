@@ -109,7 +109,7 @@ namespace RentaRel.Framework.Serialization.Deserialization
                 if (methodGenerated)
                 {
                     //tworzenie instancji serializowanej klasy
-                    a_ctx.SetSerializedType(a_typeWrapper);
+                    a_ctx.SetSerializedType((Type)a_typeWrapper);
                     EmitCreateInstance(a_ctx);
 
                     //przypisanie wartości właściwości
@@ -167,7 +167,7 @@ namespace RentaRel.Framework.Serialization.Deserialization
                 }
 
                 //Tworzenie instancji serializowanej klasy
-                a_ctx.SetSerializedType(a_typeWrapper);
+                a_ctx.SetSerializedType((Type)a_typeWrapper);
                 EmitCreateInstance(a_ctx);
 
                 //Przypisanie wartości właściwościom

@@ -122,7 +122,7 @@ namespace RentaRel.Framework.Serialization.PlugIns
         }
 
         /// <summary>
-        /// With SingleInstance the factory runs once, here at registration, and every lookup gets
+        /// With Singleton the factory runs once, here at registration, and every lookup gets
         /// that same object.
         /// </summary>
         public void Register(Func<ISerializationProviderRT> a_plugInCreationMethod, RunTimePlugInInstantiationMode a_instantationMode, ActivityKind a_activity, Func<MemberInfoWrapper, Type, System.Reflection.ICustomAttributeProvider, bool> a_memberFilterCallback)
@@ -264,9 +264,9 @@ namespace RentaRel.Framework.Serialization.PlugIns
 
       public RunTimePlugInDef(Func<T> a_plugInCreationMethod, RunTimePlugInInstantiationMode a_instantationMode, ActivityKind a_activity, Func<MemberInfoWrapper, Type, System.Reflection.ICustomAttributeProvider, bool> a_memberFilterCallback)
       {
-        // Every mode other than SingleInstance creates a new object on each call to
+        // Every mode other than Singleton creates a new object on each call to
         // CreationMethod.
-        if (a_instantationMode != RunTimePlugInInstantiationMode.SingleInstance)
+        if (a_instantationMode != RunTimePlugInInstantiationMode.Singleton)
         {
           CreationMethod = a_plugInCreationMethod;
         }

@@ -97,7 +97,7 @@ namespace RentaRel.Framework.Serialization.Serialization
   /// generated method: argument 0 is the subject, argument 1 is the SerializationContext, and local
   /// 0 is the attribute provider.
   /// </summary>
-  public sealed class SerializationGenerationContext : GenerationContext, IEmitSerializeContext
+  public sealed class SerializationGenerationContext : GenerationContext, IEmitSerializeContext, IEmitGetDataContext
   {
     private Int32 m_serializedValueVariableIndex;
     private readonly SerializationContextFactory.Builder m_serializationContextFactoryBuilder;

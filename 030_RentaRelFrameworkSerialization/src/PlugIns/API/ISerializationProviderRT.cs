@@ -1,5 +1,4 @@
 using RentaRel.Framework.Serialization;
-using RentaRel.Framework.Serialization.Utils;
 
 namespace RentaRel.Framework.Serialization.PlugIns.API
 {

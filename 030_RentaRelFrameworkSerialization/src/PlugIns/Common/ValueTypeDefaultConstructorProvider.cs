@@ -2,7 +2,6 @@ using System;
 using System.Reflection.Emit;
 using RentaRel.Framework.Serialization.Common;
 using RentaRel.Framework.Serialization.PlugIns.API;
-using RentaRel.Framework.Serialization.Utilities;
 
 namespace RentaRel.Framework.Serialization.PlugIns.Common
 {

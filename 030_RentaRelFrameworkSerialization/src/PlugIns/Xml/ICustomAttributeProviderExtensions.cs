@@ -3,8 +3,6 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
 
-using RentaRel.Framework.Serialization.Extensions;
-
 namespace RentaRel.Framework.Serialization.PlugIns.Xml
 {
 	internal static class ICustomAttributeProviderExtensions

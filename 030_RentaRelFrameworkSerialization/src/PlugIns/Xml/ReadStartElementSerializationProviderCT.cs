@@ -24,7 +24,7 @@ namespace RentaRel.Framework.Serialization.PlugIns.Xml
 			a_ctx.ILGenerator.Emit(OpCodes.Callvirt, CommonMethods.XmlReader_ReadStartElement);
 		}
 
-		public bool CanHandle(Common.MemberInfoWrapper a_serializedMember, Type a_serializedType,
+		public bool CanHandle(RentaRel.Framework.Serialization.Common.MemberInfoWrapper a_serializedMember, Type a_serializedType,
 		ICustomAttributeProvider a_attributeProvider)
 		{
 			// Handles only the marker member, whatever the type or attributes.

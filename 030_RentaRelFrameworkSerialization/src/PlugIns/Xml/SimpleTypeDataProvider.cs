@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Reflection.Emit;
 using RentaRel.Framework.Serialization.Common;
-using RentaRel.Framework.Serialization.Extensions;
 using RentaRel.Framework.Serialization.PlugIns.API;
 using RentaRel.Framework.Serialization.Serialization;
 
@@ -52,7 +51,7 @@ namespace RentaRel.Framework.Serialization.PlugIns.Xml
 	    return true;
     }
 
-		public Type CompileTimeGetSerializedType(Common.MemberInfoWrapper a_serializedMember)
+		public Type CompileTimeGetSerializedType(MemberInfoWrapper a_serializedMember)
 		{
 			return a_serializedMember.GetSerializedType;
 		}

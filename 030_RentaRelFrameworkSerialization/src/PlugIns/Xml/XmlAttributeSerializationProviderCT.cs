@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Reflection.Emit;
 using System.Xml.Serialization;
 
-using RentaRel.Framework.Serialization.Extensions;
 using RentaRel.Framework.Serialization.PlugIns.API;
 using RentaRel.Framework.Serialization.Serialization;
 
@@ -42,7 +41,7 @@ namespace RentaRel.Framework.Serialization.PlugIns.Xml
 				a_ctx.ILGenerator.Emit(OpCodes.Call, convert);
 			}
 			// Stack order must match the parameters: writer, name, namespace, value text.
-			a_ctx.ILGenerator.Emit(OpCodes.Call, typeof(RentaRel.Framework.Serialization.PlugIns.Xml.XmlSerializersConfiguration).GetStaticMethod("WriteAttributeString", new Type[] { typeof(System.Xml.XmlWriter), typeof(string), typeof(string), typeof(string) }));
+			a_ctx.ILGenerator.Emit(OpCodes.Call, typeof(RentaRel.Framework.Serialization.XmlSerializersConfiguration).GetStaticMethod("WriteAttributeString", new Type[] { typeof(System.Xml.XmlWriter), typeof(string), typeof(string), typeof(string) }));
 		}
 
 		public override void EmitDeserialize(IEmitDeserializeContext a_ctx)

@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Xml;
 using System.Xml.Serialization;
 
-using RentaRel.Framework.Serialization.Extensions;
 using RentaRel.Framework.Serialization.PlugIns.API;
 using RentaRel.Framework.Serialization.Serialization;
 
@@ -40,7 +39,7 @@ namespace RentaRel.Framework.Serialization.PlugIns.Xml
 			throw new NotImplementedException();
 		}
 
-		public static bool CanHandle(Common.MemberInfoWrapper a_serializedMember, Type a_serializedType,
+		public static bool CanHandle(RentaRel.Framework.Serialization.Common.MemberInfoWrapper a_serializedMember, Type a_serializedType,
 		ICustomAttributeProvider a_attributeProvider)
 		{
 			// Checks only that the attribute is present; convertibility is not tested here.

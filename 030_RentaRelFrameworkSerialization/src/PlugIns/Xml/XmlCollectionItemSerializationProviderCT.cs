@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Reflection.Emit;
 using System.Xml.Serialization;
 using RentaRel.Framework.Serialization.Common;
-using RentaRel.Framework.Serialization.Extensions;
 using RentaRel.Framework.Serialization.PlugIns.API;
 using RentaRel.Framework.Serialization.Serialization;
 

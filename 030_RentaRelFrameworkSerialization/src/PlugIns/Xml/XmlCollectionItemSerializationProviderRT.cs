@@ -23,7 +23,7 @@ namespace RentaRel.Framework.Serialization.PlugIns.Xml
 			var type = a_ctx.SerializedValue?.GetType();
 			// The factory runs only on a cache miss, so exceptions from a missing ElementName are
 			// thrown once per key until an entry is stored.
-			var info = NamesCache.GetOrAdd(type, a_ctx.SerializedMember, a_ctx.AttributeProvider,
+			var info = NamesCache.GetOrAdd(type, (MemberInfo)a_ctx.SerializedMember, a_ctx.AttributeProvider,
 				() =>
 				{
 					string a_type;

@@ -9,7 +9,6 @@ namespace RentaRel.Framework.Serialization.PlugIns.Xml {
   using RentaRel.Framework.Serialization.Common;
   using RentaRel.Framework.Serialization.PlugIns.API;
   using RentaRel.Framework.Serialization.Serialization;
-  using RentaRel.Framework.Serialization.UserTypes.API;
 
   /// <summary>
   /// Provider do serializacji i deserializacji elementów XML
@@ -40,7 +39,7 @@ namespace RentaRel.Framework.Serialization.PlugIns.Xml {
       // The member name is appended so every member of the same method stores its tester under a
       // distinct key.
       var uniqueTesterId = EXPECTATION_TESTER_ID + a_ctx.SerializedMember.Name;
-      var deserializeType = this.GetElementTypeCT(a_ctx);
+      var deserializeType = GetElementTypeCT(a_ctx);
       var containingClassType = a_ctx.TypeDescriptor.ClassType;
       var tester = DeserializationNamesCache.GetTesterFor(containingClassType, a_ctx.SerializedMember, a_ctx.TypeDescriptor);
       // The tester is created at emit time and read back at run time through the context, so the
