@@ -386,5 +386,46 @@ public sealed class HtmlAttributeValueAttribute : Attribute
 /// </summary>
 [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter, Inherited = true)]
 public sealed class RazorSectionAttribute : Attribute { }
+
+/// <summary>
+/// Indicates that the value of the marked element could never be <c>null</c>
+/// </summary>
+[AttributeUsage(
+  AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property |
+  AttributeTargets.Delegate | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
+public sealed class NotNullAttribute : Attribute { }
+
+/// <summary>
+/// Indicates that the value of the marked element could be <c>null</c> sometimes,
+/// so the check for <c>null</c> is necessary before its usage
+/// </summary>
+[AttributeUsage(
+  AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property |
+  AttributeTargets.Delegate | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
+public sealed class CanBeNullAttribute : Attribute { }
+
+/// <summary>
+/// Should be used on attributes and causes ReSharper to not mark symbols marked with such attributes
+/// as unused (as well as by other usage inspections)
+/// </summary>
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = true)]
+public sealed class MeansImplicitUseAttribute : Attribute { }
+
+/// <summary>
+/// Indicates that a parameter is a path to a file or a folder within a web project.
+/// Path can be relative or absolute, starting from web root (~)
+/// </summary>
+[AttributeUsage(AttributeTargets.Parameter)]
+public class PathReferenceAttribute : Attribute
+{
+  public PathReferenceAttribute() { }
+
+  public PathReferenceAttribute([PathReference] string basePath)
+  {
+    BasePath = basePath;
+  }
+
+  public string BasePath { get; private set; }
+}
 #endregion
 }

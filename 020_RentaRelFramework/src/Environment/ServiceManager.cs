@@ -6,7 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.ServiceProcess;
-using IService=RentaRel.Framework.IService;
+using IService=RentaRel.Framework.Environment.IService;
 
 namespace RentaRel.Framework.Environment
 {

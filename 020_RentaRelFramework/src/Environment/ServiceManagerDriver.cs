@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.ServiceProcess;
-using IService=RentaRel.Framework.IService;
+using IService=RentaRel.Framework.Environment.IService;
 
 namespace RentaRel.Framework.Environment
 {

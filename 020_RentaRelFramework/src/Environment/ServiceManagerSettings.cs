@@ -30,7 +30,7 @@ namespace RentaRel.Framework.Environment
     {
       // The configuration is opened for the entry assembly's own file, so when the entry assembly
       // cannot be resolved this line fails before any of the checks below.
-      Configuration cfg = ConfigurationManager.OpenExeConfiguration(Assembly.GetEntryAssembly().Location);
+      System.Configuration.Configuration cfg = ConfigurationManager.OpenExeConfiguration(Assembly.GetEntryAssembly().Location);
 
       if (cfg == null)
         throw new ConfigurationErrorsException("No można otworzyć pliku konfiguracyjnego.");

@@ -187,8 +187,11 @@ namespace RentaRel.Framework.IO
 
 		static MazoviaEncoding () {
 			char[] arrAllCharacters = new char[65536];
+			// Surrogates have no code page byte and are encoded as '?'. Passed as they are, the pair
+			// 0xDBFF 0xDC00 would collapse to one byte and shift every later index (and Mono's
+			// fallback rejects the lone ones).
 			for (int i = 0; i < 65536; ++i)
-				arrAllCharacters[i] = (char)i;
+				arrAllCharacters[i] = char.IsSurrogate((char)i) ? '?' : (char)i;
 			
 			Sm_arrBytes = CP437.GetBytes (arrAllCharacters);
 			Sm_arrBytes[0x0105] = 0x86; // ą

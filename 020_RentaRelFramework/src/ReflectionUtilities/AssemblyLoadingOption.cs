@@ -1,7 +1,5 @@
 using System;
 
-using RentaRel.Framework.UtilityTypes;
-
 namespace RentaRel.Framework.ReflectionUtilities {
 	/// <summary>
 	/// No member is 0. Values combine, e.g. DynamicLoadingEnabled | IncludeSubdirectories = 6.

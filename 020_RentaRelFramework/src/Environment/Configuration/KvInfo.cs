@@ -4,12 +4,12 @@ using System;
 
 [Serializable]
 public class KvInfo {
-    public KvInfo(string a_key, string a_description, string a_srcName, string a_value, bool a_isSecuritySensitive) {
+    public KvInfo(string a_key, string a_description, string a_srcName, string a_value, bool a_secSensitve = false) {
         Key = a_key;
         Description = a_description;
         Value = a_value;
         SrcName = a_srcName;
-        IsSecuritySensitive = a_isSecuritySensitive;
+        IsSecuritySensitive = a_secSensitve;
     }
     
     public string Key { get; private set; }

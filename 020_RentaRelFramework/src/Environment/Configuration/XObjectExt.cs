@@ -58,7 +58,7 @@ namespace RentaRel.Framework.Environment.Configuration
 		/// Returns null when the trees match, otherwise the first difference found. Attribute order
 		/// is ignored, but child order matters.
 		/// </summary>
-		public static XmlComparisonResult AreEqual(XElement a_expected, XElement a_actual)
+		public static XmlComparisonResult AreEqual(this XElement a_expected, XElement a_actual)
 		{
 			var expAttribs = a_expected.Attributes().ToDictionary(a => a.Name);
 			var extraAttribs = new List<XAttribute>();

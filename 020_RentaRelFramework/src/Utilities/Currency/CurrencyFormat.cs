@@ -19,7 +19,7 @@ namespace RentaRel.Framework.Utilities.Currency
 
 		private static string[] Sm_arrText11 = new string[] {"dziesięć ", "jedenaście ", "dwanaście ", "trzynaście ", "czternaście ", "piętnaście ", "szesnaście ", "siedemnaście ", "osiemnaście ", "dziewiętnaście "};
 
-		private static string[] Sm_arrText20 = new string[] {"dwadzieścia ", "trzydzieści ", "czterdzieści ", "pięćdziesiąt ", "sześćdziesiąt ", "siedemdziesiąt ", "osiemdziesiąt ", "dziewiećdziesiąt "};
+		private static string[] Sm_arrText20 = new string[] {"dwadzieścia ", "trzydzieści ", "czterdzieści ", "pięćdziesiąt ", "sześćdziesiąt ", "siedemdziesiąt ", "osiemdziesiąt ", "dziewięćdziesiąt "};
 
 		private static string[] Sm_arrText100 = new string[] {"sto ", "dwieście ", "trzysta ", "czterysta ", "pięćset ", "sześćset ", "siedemset ", "osiemset ", "dziewięćset "};
 

@@ -20,7 +20,7 @@ namespace RentaRel.Framework.Validation.Format
 		/// <param name="a_input"></param>
 		/// <param name="a_pattern"></param>
 		/// <returns></returns>
-		public static bool CheckRegex(string a_input, string a_pattern)
+		public static bool CheckRegex(this string a_input, string a_pattern)
 		{
 			return (!string.IsNullOrEmpty(a_input) && a_pattern != null && Regex.IsMatch(a_input, a_pattern));
 		}
@@ -866,13 +866,13 @@ namespace RentaRel.Framework.Validation.Format
 		}
 
 		/// <summary> Metoda sprawdza, czy ciąg jest liczbą naturalną (wliczając zero). </summary>
-		public static bool IsNatural(string a_number)
+		public static bool IsNatural(this string a_number)
 		{
 			return a_number.ContainsOnlyDigits();
 		}
 
 		/// <summary> Metoda sprawdza, czy ciąg jest liczbą naturalną dodatnią (nie wliczając zera). </summary>
-		public static bool IsNaturalPositiveNumber(string a_number)
+		public static bool IsNaturalPositiveNumber(this string a_number)
 		{
 			// Leading zeros are allowed as long as at least one non-zero digit follows: "007"
 			// passes, "000" fails.
@@ -883,7 +883,7 @@ namespace RentaRel.Framework.Validation.Format
 		/// Metoda sprawdza, czy podany ciąg znaków zawiera pełną cenę (złotówki oskładają z co najmniej jednej cyfry,
 		/// po której może ale nie musi wystąpić separator dziesiętny, za każdym razem po jego wystąpieniu musi występować co najmniej jedna cyfra)
 		/// </summary>
-		public static bool CheckFullPrice(string a_price)
+		public static bool CheckFullPrice(this string a_price)
 		{
 			return CheckRegex(a_price, @"^\d+([,.]\d+)?$");
 		}
@@ -893,7 +893,7 @@ namespace RentaRel.Framework.Validation.Format
 		/// </summary>
 		/// <param name="a_price">Cena.</param>
 		/// <returns></returns>
-		public static bool CheckPrice(string a_price)
+		public static bool CheckPrice(this string a_price)
 		{
 			// Every part is optional, so a lone "," or "." also passes; the empty string is
 			// rejected by CheckRegex.

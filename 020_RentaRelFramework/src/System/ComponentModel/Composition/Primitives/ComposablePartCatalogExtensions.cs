@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
@@ -76,7 +77,7 @@ namespace System.ComponentModel.Composition.Primitives
 		/// assembly key, within one JSON or across calls, throws ArgumentException from
 		/// Dictionary.Add.
 		/// </summary>
-		internal static void LoadJson( string a_exportJson )
+		internal static void LoadJson( this string a_exportJson )
 		{
 			JsonSerializerOptions options = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 			foreach ( AssemblyParts ap in JsonSerializer.Deserialize<AssemblyParts[]>( a_exportJson, options )! )
