@@ -286,7 +286,8 @@ namespace RentaRel.ServiceHost {
     /// <param name="a_context">The host control context.</param>
     private static void SetConsoleCtrlHandler(HostControl a_context)
     {
-      if (a_context is Topshelf.Hosts.ConsoleRunHost) {
+      // Kernel32 exists on Windows only; elsewhere (Mono) the console close handler is not set.
+      if (a_context is Topshelf.Hosts.ConsoleRunHost && Environment.OSVersion.Platform == PlatformID.Win32NT) {
         // The delegate is kept in a static field so it stays reachable while native code holds the
         // callback.
         Sm_handler += new EventHandler(Handler);

@@ -403,6 +403,20 @@ namespace RentaRel.Framework.Environment.Configuration
             }
         }
 
+        /// <summary>
+        /// Sets an appSettings value in memory. Mono hands out a new read-only copy of AppSettings on
+        /// every read, so there the value goes into the loaded configuration's section instead.
+        /// </summary>
+        private static void SetAppSetting(string a_key, string a_value)
+        {
+            var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic)?.GetValue(null);
+            var configurationPI = configSystem?.GetType().GetProperty("Configuration", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (configurationPI == null)
+                ConfigurationManager.AppSettings[a_key] = a_value;
+            else
+                ((System.Configuration.Configuration)configurationPI.GetValue(configSystem)).AppSettings.Settings[a_key].Value = a_value;
+        }
+
         internal void ReplaceAppSettingsInMem(ReplacementSourceSet a_rs, bool a_setEmptyIfNullConditionalNotReplaced = false)
         {
             var addElements = OrgInlinedConfig.Root.Element("appSettings");
@@ -417,16 +431,16 @@ namespace RentaRel.Framework.Environment.Configuration
                 if (configAdd != null)
                 {
                     var kvInstructions = ParseProcessingInstructionComments(configAdd);
-                    ConfigurationManager.AppSettings[appSettingKey] = GetMapped(a_rs, configAdd, ConfigurationManager.AppSettings[appSettingKey], false, null,
-                        a_setEmptyIfNullConditionalNotReplaced);
+                    SetAppSetting(appSettingKey, GetMapped(a_rs, configAdd, ConfigurationManager.AppSettings[appSettingKey], false, null,
+                        a_setEmptyIfNullConditionalNotReplaced));
 
                     string newMappedValue;
                     // A "VCONFIG value=..." comment inside the element overrides the attribute,
                     // and it is mapped as a processing-instruction replacement.
                     if (kvInstructions.TryGetValue("value", out newMappedValue))
                     {
-                        ConfigurationManager.AppSettings[appSettingKey] = GetMapped(a_rs, configAdd, newMappedValue, true, null,
-                            a_setEmptyIfNullConditionalNotReplaced);
+                        SetAppSetting(appSettingKey, GetMapped(a_rs, configAdd, newMappedValue, true, null,
+                            a_setEmptyIfNullConditionalNotReplaced));
                     }
                 }
             }
@@ -441,7 +455,7 @@ namespace RentaRel.Framework.Environment.Configuration
             // cleared to allow assignment and set back afterwards. If a mapping throws, the flag
             // stays cleared.
             var readonlyFI = typeof(ConfigurationElementCollection).GetField("bReadOnly", BindingFlags.Instance | BindingFlags.NonPublic);
-            readonlyFI.SetValue(ConfigurationManager.ConnectionStrings, false);
+            readonlyFI?.SetValue(ConfigurationManager.ConnectionStrings, false);
 
             for (int i=0; i<ConfigurationManager.ConnectionStrings.Count; ++i)
             {
@@ -465,11 +479,15 @@ namespace RentaRel.Framework.Environment.Configuration
 
                     // The entry is replaced rather than mutated, because ConnectionStringSettings
                     // from the loaded collection is also read-only.
+                    // Mono's entries are not read-only (and its indexer setter does not work), so
+                    // there they are changed in place.
+                    if (!connStrMem.IsReadOnly()) { connStrMem.ConnectionString = connectionString; connStrMem.ProviderName = providerName; }
+                    else
                     ConfigurationManager.ConnectionStrings[i] =
                         new ConnectionStringSettings(connStrMem.Name, connectionString, providerName);
                 }
             }
-            readonlyFI.SetValue(ConfigurationManager.ConnectionStrings, true);
+            readonlyFI?.SetValue(ConfigurationManager.ConnectionStrings, true);
         }
 
         public bool Load(string a_appConfigPath = null)
