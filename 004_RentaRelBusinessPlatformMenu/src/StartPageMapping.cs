@@ -3,7 +3,7 @@ using RentaRel.Framework;
 using RentaRel.VersionServer;
 using RentaRel.VersionServer.Exceptions;
 using RentaRel.BusinessPlatform.Menu.Contracts;
-using RentaRel.BusinessPlatform.Menu.Resources;
+using Lang = RentaRel.BusinessPlatform.Menu.Resources.Lang;
 
 
 namespace RentaRel.BusinessPlatform.Menu

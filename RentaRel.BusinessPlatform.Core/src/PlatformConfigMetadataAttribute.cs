@@ -21,6 +21,6 @@ namespace RentaRel.BusinessPlatform.Core {
     /// <param name="a_configurationTypes">Configuration interface types the configuration is
     /// registered under. If omitted, it is registered under its own type.</param>
     public PlatformConfigMetadataAttribute(PlatformElementType a_target, params Type[] a_configurationTypes) :
-      base(a_target, a_configurationTypes) { }
+      base(a_target.ToTargets(), a_configurationTypes) { }
   }
 }

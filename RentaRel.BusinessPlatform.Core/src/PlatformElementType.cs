@@ -13,5 +13,58 @@ namespace RentaRel.BusinessPlatform.Core {
     /// The services hosting service (RentaRel.ServiceHost).
     /// </summary>
     Server = 0x1,
+
+    /// <summary>
+    /// The workflow hosting service (RentaRel.BusinessPlatform.Workflow.Host).
+    /// </summary>
+    Service = 0x2,
+
+    /// <summary>
+    /// A web application of the platform.
+    /// </summary>
+    Web = 0x4,
+
+    /// <summary>
+    /// A console tool of the platform.
+    /// </summary>
+    Console = 0x8,
+
+    /// <summary>
+    /// The workflow worker inside a workflow hosting service.
+    /// </summary>
+    Worker = 0x10,
+
+    /// <summary>
+    /// The modules' own diagnostics.
+    /// </summary>
+    Module = 0x20,
+
+    /// <summary>
+    /// The services layer of the business platform, hosted by the services host (its own bit, 0x40, names no
+    /// element).
+    /// </summary>
+    ServicesLayer = Server | 0x40,
+
+    /// <summary>
+    /// The services host as the hub of the workflow load-balanced network (its own bit, 0x80, names no
+    /// element).
+    /// </summary>
+    WorkflowServicesHostBusinessPlatform = Server | 0x80,
+
+    /// <summary>
+    /// The workflow hosting service as a worker of the workflow load-balanced network.
+    /// </summary>
+    WorkflowServicesHostWorkflow = Service | Worker,
+
+    /// <summary>
+    /// The clients of the workflow load-balanced network.
+    /// </summary>
+    WorkflowClient = Web | Console,
+
+    /// <summary>
+    /// Every element of the platform.
+    /// </summary>
+    Platform = Server | Service | Web | Console | Worker | Module,
+
   }
 }

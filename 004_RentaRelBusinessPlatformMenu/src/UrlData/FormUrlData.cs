@@ -3,14 +3,10 @@ using System.Xml.Serialization;
 using RentaRel.BusinessPlatform.Common.Formula.Validation;
 using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Common.Navigation.Data;
-using RentaRel.BusinessPlatform.Common.Navigation.Extensions;
-using RentaRel.BusinessPlatform.Forms.Contracts.Configuration.Interfaces;
-using RentaRel.BusinessPlatform.Forms.Contracts.Configuration.Interfaces.Properties;
 using RentaRel.BusinessPlatform.Menu.Contracts;
 using RentaRel.BusinessPlatform.Menu.Resources.Lang;
 using RentaRel.Framework;
 using RentaRel.Framework.Formula;
-using RentaRel.Framework.Repository;
 using RentaRel.VersionServer;
 
 namespace RentaRel.BusinessPlatform.Menu.UrlData

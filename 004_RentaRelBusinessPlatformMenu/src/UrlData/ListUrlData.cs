@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Common.Navigation.Data;
-using RentaRel.BusinessPlatform.Common.Navigation.Extensions;
 using RentaRel.BusinessPlatform.Menu.Contracts;
 using RentaRel.BusinessPlatform.Menu.Resources.Lang;
 using RentaRel.VersionServer;

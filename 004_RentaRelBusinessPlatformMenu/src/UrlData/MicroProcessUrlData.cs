@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Common.Navigation.Data;
-using RentaRel.BusinessPlatform.Common.Navigation.Extensions;
 using RentaRel.BusinessPlatform.Menu.Resources.Lang;
 
 namespace RentaRel.BusinessPlatform.Menu.UrlData

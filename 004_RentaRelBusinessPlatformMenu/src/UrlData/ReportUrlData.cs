@@ -2,12 +2,10 @@ using System;
 using System.Xml.Serialization;
 using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Common.Navigation.Data;
-using RentaRel.BusinessPlatform.Common.Navigation.Extensions;
 using RentaRel.BusinessPlatform.Menu.Contracts;
 using RentaRel.BusinessPlatform.Menu.Resources.Lang;
 using RentaRel.BusinessPlatform.Rights.Contracts;
 using RentaRel.Framework;
-using RentaRel.Framework.Repository;
 using RentaRel.VersionServer;
 
 namespace RentaRel.BusinessPlatform.Menu.UrlData

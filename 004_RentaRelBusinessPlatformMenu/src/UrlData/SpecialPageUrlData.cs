@@ -6,7 +6,6 @@ using RentaRel.BusinessPlatform.Menu.Contracts;
 using RentaRel.BusinessPlatform.Menu.Resources.Lang;
 using RentaRel.BusinessPlatform.Rights.Contracts;
 using RentaRel.Framework;
-using RentaRel.Framework.Repository;
 using RentaRel.VersionServer;
 
 namespace RentaRel.BusinessPlatform.Menu.UrlData

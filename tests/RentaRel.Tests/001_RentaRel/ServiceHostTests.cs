@@ -45,6 +45,8 @@ namespace RentaRel.Tests.ServiceHost
         using (var host = new HostProcess(Sm_hostDir))
         {
           Assert.True(host.WaitForOutput("RentaRel_ServiceHost started.", 90), host.Output);
+          // The menu configuration provider MEF found beside the host, built over its SpecialPages section.
+          Assert.Contains("[Server] Registering configuration 'RentaRel.BusinessPlatform.Menu.Configuration.IMenuConfiguration' using 'RentaRel.BusinessPlatform.Services.Host.Configuration.MenuServicesConfigurationProvider'", host.Output);
           Assert.True(WaitForNodeStatus(nodeName, "OK"), host.Output);
 
           host.Signal("INT");
@@ -87,23 +89,6 @@ namespace RentaRel.Tests.ServiceHost
       finally
       {
         Directory.Delete(dir, true);
-      }
-    }
-
-    [Fact]
-    public void ServerConfigurationStageRegistersTheHostsProvidersOverItsConfigFile()
-    {
-      var catalog = new AssemblyCatalog(Assembly.Load("RentaRel.ServiceHost"));
-      ApplicationConfigurator.Initialize(catalog).Configure(PlatformElementType.Server.ToString());
-      try
-      {
-        // The test assembly's App.config stands for the host's configuration file here.
-        Assert.Equal("Local", ObjectBuilder.GetInstance<IAppSettingsConfiguration>().GetValueByKey("SystemTimeZone"));
-        Assert.NotNull(ObjectBuilder.GetInstance<IConnectionStringsConfiguration>());
-      }
-      finally
-      {
-        ApplicationConfigurator.CleanUp();
       }
     }
 

@@ -1,0 +1,11 @@
+namespace RentaRel.BusinessPlatform.Common.Navigation.Data {
+  /// <summary>
+  /// Navigation to a report of the report server.
+  /// </summary>
+  public class ReportNavigationData {
+    /// <summary>
+    /// Gets or sets the report's path on the report server.
+    /// </summary>
+    public string ReportPath { get; set; }
+  }
+}

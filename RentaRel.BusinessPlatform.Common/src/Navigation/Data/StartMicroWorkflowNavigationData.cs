@@ -1,0 +1,13 @@
+using RentaRel.VersionServer;
+
+namespace RentaRel.BusinessPlatform.Common.Navigation.Data {
+  /// <summary>
+  /// Navigation that starts a micro workflow.
+  /// </summary>
+  public class StartMicroWorkflowNavigationData {
+    /// <summary>
+    /// Gets or sets the micro workflow to start.
+    /// </summary>
+    public VersionId MicroWorkflowId { get; set; }
+  }
+}

@@ -1,0 +1,13 @@
+using RentaRel.VersionServer;
+
+namespace RentaRel.BusinessPlatform.Common.Navigation.Data {
+  /// <summary>
+  /// Navigation that starts a workflow.
+  /// </summary>
+  public class StartNewWorkflowNavigationData {
+    /// <summary>
+    /// Gets or sets the workflow to start.
+    /// </summary>
+    public VersionId WorkflowId { get; set; }
+  }
+}

@@ -1,0 +1,11 @@
+namespace RentaRel.BusinessPlatform.Common.Navigation.Interfaces {
+  /// <summary>
+  /// Builds the addresses of one kind of navigation data.
+  /// </summary>
+  public interface IAddressBuilder<in T> {
+    /// <summary>
+    /// Builds the link for the navigation data.
+    /// </summary>
+    string GenerateLink(T a_navigationData);
+  }
+}

@@ -1,0 +1,28 @@
+namespace RentaRel.BusinessPlatform.Core.Modules {
+  /// <summary>
+  /// The modules of the business platform; a module's name is the name of its application component, which other
+  /// components name as their dependency.
+  /// </summary>
+  public enum PlatformModule {
+    /// <summary>The platform kernel: infrastructure (messaging) of every element.</summary>
+    Core,
+
+    /// <summary>The workflow runtime and its load-balanced network.</summary>
+    Workflow,
+
+    /// <summary>The server side services of the workflow module.</summary>
+    WorkflowServices,
+
+    /// <summary>The platform's shared business services (users, security).</summary>
+    Guts,
+
+    /// <summary>The business services of the applications.</summary>
+    BusinessServices,
+
+    /// <summary>The core of a hosted application.</summary>
+    ApplicationCore,
+
+    /// <summary>The applications hosted on the platform.</summary>
+    Applications
+  }
+}

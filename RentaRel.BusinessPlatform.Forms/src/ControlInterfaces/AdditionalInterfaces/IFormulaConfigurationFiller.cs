@@ -1,0 +1,13 @@
+using RentaRel.Framework.Formula;
+
+namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces.AdditionalInterfaces {
+  /// <summary>
+  /// Fills formula configurations with the values of a form.
+  /// </summary>
+  public interface IFormulaConfigurationFiller {
+    /// <summary>
+    /// Stores the form's common values (e.g. the form itself) in the configuration.
+    /// </summary>
+    void FillFormulaConfigurationWithCommonValues(IMainForm a_form, FormulaConfiguration a_formulaConfiguration);
+  }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace RentaRel.BusinessPlatform.Guts.Security.User {
+  /// <summary>
+  /// What the platform knows of a signed-in user.
+  /// </summary>
+  public interface IUserInfo {
+    /// <summary>
+    /// Gets the names of the user's roles.
+    /// </summary>
+    IEnumerable<string> Roles { get; }
+  }
+}

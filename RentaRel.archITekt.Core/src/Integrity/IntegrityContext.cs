@@ -1,0 +1,7 @@
+namespace RentaRel.archITekt.Core.Integrity {
+  /// <summary>
+  /// The context an integrity check runs in.
+  /// </summary>
+  public class IntegrityContext {
+  }
+}

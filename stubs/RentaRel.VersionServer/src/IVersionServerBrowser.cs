@@ -1,0 +1,15 @@
+// Stands in for RentaRel.VersionServer.IVersionServerBrowser, the version server's query service.
+using System.Collections.Generic;
+using RentaRel.VersionServer.Query.Filtering;
+
+namespace RentaRel.VersionServer {
+  /// <summary>
+  /// Finds stored versions.
+  /// </summary>
+  public interface IVersionServerBrowser {
+    /// <summary>
+    /// Gets the versions the filter matches.
+    /// </summary>
+    IEnumerable<VersionInfo> GetVersions(Filter a_filter);
+  }
+}
