@@ -35,9 +35,10 @@ namespace RentaRel.Framework.AuthorizationProviders.VipImpl.Web
 
         internal static void RedirectToVIP(Dictionary<string, string> a_dataToSend, HttpContext a_context)
         {
-            if (((AuthorizationProviderFactory.CurrentUser as ITokenHandler) ?? (a_context.User as ITokenHandler)) != null)
+            var tokenHandler = (AuthorizationProviderFactory.CurrentUser as ITokenHandler) ?? (a_context.User as ITokenHandler);
+            if (tokenHandler != null)
             {
-                a_dataToSend.Add("TokenContent", ((ITokenHandler)AuthorizationProviderFactory.CurrentUser).TokenContent);
+                a_dataToSend.Add("TokenContent", tokenHandler.TokenContent);
             }
             a_dataToSend.Add("RelayState", System.Web.VirtualPathUtility.ToAbsolute("~/"));
 			PostBindingBuilder.Send(IPConfiguration.SoleInstance["IdentityProvider"], a_dataToSend, a_context);

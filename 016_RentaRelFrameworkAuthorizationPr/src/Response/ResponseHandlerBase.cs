@@ -7,6 +7,7 @@ using RentaRel.Framework.AuthorizationProviders.VipCommunication.Web.TokenParser
 using RentaRel.Framework.AuthorizationProviders.VipCommunication.Web.Validation.Certificate;
 using RentaRel.Framework.AuthorizationProviders.VipConfiguration.Web;
 using RentaRel.Framework.AuthorizationProviders.VipConfiguration.Web.Consts;
+using NotAuthorize = RentaRel.Framework.AuthorizationProviders.VipConfiguration.Web.Consts.NotAuthorize;
 using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.Binding.Post;
 using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.UserCollector;
 using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.UserCollector.Utils;

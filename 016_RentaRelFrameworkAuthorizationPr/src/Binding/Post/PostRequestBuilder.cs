@@ -6,6 +6,8 @@ using HttpContext = System.Web.HttpContext;
 
 namespace RentaRel.Framework.AuthorizationProviders.VipImpl.Web.Binding.Post
 {
+    using Environment = System.Environment;
+
     /// <summary>
     /// Klient używający logowania POST, uzyskuje KeyValuePair'y do przesłania i daje je w konstruktorze.
     /// Buduje formatkę i wysyła do docelowego adresu. 

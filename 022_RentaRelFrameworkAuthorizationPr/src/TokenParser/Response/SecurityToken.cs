@@ -4,6 +4,7 @@ using System.Xml.Linq;
 using System.Collections.Specialized;
 using System.Linq;
 using RentaRel.Framework.AuthorizationProviders.VipConfiguration.Web;
+using Consts = RentaRel.Framework.AuthorizationProviders.VipConfiguration.Web.Consts;
 
 namespace RentaRel.Framework.AuthorizationProviders.VipCommunication.Web.TokenParser.Response
 {

@@ -18,6 +18,8 @@ namespace RentaRel.Framework.AuthorizationProviders.VipCommunication.Web.Validat
         public static Boolean ValidateToken(String a_responseTokenContent, String a_certPath)
         {
             XmlDocument l_xDoc = new XmlDocument();
+            // Must be set before Load, or the whitespace the signature covers is already gone.
+            l_xDoc.PreserveWhitespace = true;
             l_xDoc.Load(new StringReader(a_responseTokenContent));
 
             return ValidateTokenSignature(l_xDoc, GetCertificateFromFile(a_certPath));
@@ -33,6 +35,8 @@ namespace RentaRel.Framework.AuthorizationProviders.VipCommunication.Web.Validat
         public static Boolean ValidateToken(String a_responseTokenContent, String a_certPath, String a_certPwd)
         {
             XmlDocument l_xDoc = new XmlDocument();
+            // Must be set before Load, or the whitespace the signature covers is already gone.
+            l_xDoc.PreserveWhitespace = true;
             l_xDoc.Load(new StringReader(a_responseTokenContent));
 
             return ValidateTokenSignature(l_xDoc, GetCertificateFromFile(a_certPath,a_certPwd));
@@ -40,8 +44,6 @@ namespace RentaRel.Framework.AuthorizationProviders.VipCommunication.Web.Validat
 
         static Boolean ValidateTokenSignature(XmlDocument a_doc, X509Certificate2 a_cert)
         {
-            a_doc.PreserveWhitespace = true;
-
             // Create a new SignedXml object and pass it the S4UResponse XML document.
             SignedXMLForSAML l_signedXml = new SignedXMLForSAML(a_doc);
             // Find the "Signature" node and create a new XmlNodeList object.

@@ -291,6 +291,24 @@ namespace RentaRel.Framework.AuthorizationProviders.VipConfiguration.Web
 		    }
 	    }
 
+        /// <summary>
+        /// The "redirect" attribute (FORCE or IF-DEFINED) that goes with logoutPage; looked up with
+        /// LOGOFF_REDIRECT_MODE.
+        /// </summary>
+        [ConfigurationProperty(Consts.LogOff.Section.REDIRECT_MODE_ATTRIBUTE)]
+        public string LogoutRedirectMode
+	    {
+		    get
+		    {
+			    return base[Consts.LogOff.Section.REDIRECT_MODE_ATTRIBUTE] as string;
+		    }
+		    set
+		    {
+			    base[Consts.LogOff.Section.REDIRECT_MODE_ATTRIBUTE] = value;
+			    configData[LOGOFF_REDIRECT_MODE] = value;
+		    }
+	    }
+
         [ConfigurationProperty(NOT_AUTHORIZE_ACTION)]
         public string UnauthorizedAccessLandingPage
 	    {
@@ -382,6 +400,7 @@ namespace RentaRel.Framework.AuthorizationProviders.VipConfiguration.Web
 			configData[USER_COLLECTOR_CONTAINER] = a_configuration.UserCollector.Container;
 			configData[USER_COLLECTOR_MODE] = a_configuration.UserCollector.Mode;
 			configData[LOGOFF_PAGE] =  a_configuration.LogoutPage;
+			configData[LOGOFF_REDIRECT_MODE] = a_configuration.LogoutRedirectMode;
 			configData[ROLE_READER] = a_configuration.Readers.RoleReader.Type;
 			configData[USER_ACCOUNT_READER] = a_configuration.Readers.UserAccountReader.Type;
 			configData[HIERARCHY_READER] = a_configuration.Readers.HierarchyReader.Type;

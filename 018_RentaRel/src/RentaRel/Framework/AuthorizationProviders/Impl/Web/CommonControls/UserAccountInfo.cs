@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using VExceptionHandler.UserInfo;
-using RentaRel.Framework.Web.Accessors;
 
 namespace RentaRel.Framework.AuthorizationProviders.Impl.Web.CommonControls
 {

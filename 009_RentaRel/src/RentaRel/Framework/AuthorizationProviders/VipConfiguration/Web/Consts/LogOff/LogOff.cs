@@ -2,7 +2,7 @@ namespace RentaRel.Framework.AuthorizationProviders.VipConfiguration.Web.Consts.
 {
 
 	/// <summary>
-	/// Name of the logout element and its redirect attribute.
+	/// Name of the logout page attribute and of the redirect-mode attribute read beside it.
 	/// </summary>
 	internal class Section
 	{
