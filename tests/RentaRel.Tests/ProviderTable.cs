@@ -1,5 +1,8 @@
+using System.Configuration;
 using System.Data.Common;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Web;
 
 namespace System.Runtime.CompilerServices {
   [AttributeUsage(AttributeTargets.Method, Inherited = false)]
@@ -8,12 +11,19 @@ namespace System.Runtime.CompilerServices {
 
 namespace RentaRel.Tests {
   /// <summary>
-  /// Reads the ADO.NET provider table (Npgsql, from App.config) once, as the test assembly loads. Mono's System.Web
-  /// puts its own configuration system in place the first time a test touches HttpRuntime, and the App.config entries
-  /// are not seen after that; the table, once read, stays.
+  /// Keeps the test assembly's App.config in force. Mono's System.Web puts its own configuration system in place the
+  /// first time anything touches HttpRuntime, and App.config is not seen after that: here that happens once, as the
+  /// assembly loads, and the client configuration system is put back.
   /// </summary>
   internal static class ProviderTable {
     [ModuleInitializer]
-    internal static void Read() => DbProviderFactories.GetFactoryClasses();
+    internal static void Read() {
+      var configSystemFI = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+      DbProviderFactories.GetFactoryClasses();
+      var clientConfigSystem = configSystemFI?.GetValue(null);
+      RuntimeHelpers.RunClassConstructor(typeof(HttpRuntime).TypeHandle);
+      if (clientConfigSystem != null)
+        configSystemFI.SetValue(null, clientConfigSystem);
+    }
   }
 }

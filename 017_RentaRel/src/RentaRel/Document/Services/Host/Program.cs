@@ -69,7 +69,7 @@ namespace RentaRel.Document.Services.Host
                 {
                     // Logging after Shutdown has no target, so only the first fatal entry is
                     // persisted.
-                    _logger.Fatal(ex.ToString(), "The service terminated abnormally");
+                    _logger.Fatal(ex, "The service terminated abnormally");
                     LogManager.Flush();
                     LogManager.Shutdown();
                     _logger.Error(ex.ToString());
