@@ -133,7 +133,7 @@ namespace RentaRel.Framework.Mvc
                     {
                         this.Response.Cookies[num].Path = HostingEnvironment.ApplicationVirtualPath;
                         this.Response.Cookies[num].HttpOnly = true;
-                        this.Response.Cookies[num].SameSite = AdfsHelper.IsEnabled ? SameSiteMode.Lax : SameSiteMode.Strict;
+                        SetSameSite(this.Response.Cookies[num], AdfsHelper.IsEnabled ? "Lax" : "Strict");
                         // Always gives Secure. SameAsRequest gives Secure only for https requests.
                         // Any other option leaves the cookie non-secure.
                         this.Response.Cookies[num].Secure = SecurityMvcWebConfigurationSection.Current.CookieSecureOption == CookieSecureOption.Always ||
@@ -288,6 +288,16 @@ namespace RentaRel.Framework.Mvc
         public virtual void Application_AcquireRequestState(object sender, EventArgs e)
         {
             this.m_projectSpecifiedHttpApplication.Application_AcquireRequestState(sender, e);
+        }
+
+        /// <summary>
+        /// HttpCookie.SameSite (.NET 4.7.2) is missing from Mono's System.Web, where naming it fails
+        /// the whole method, so it is set through reflection wherever the runtime has it.
+        /// </summary>
+        private static void SetSameSite(HttpCookie a_cookie, string a_mode)
+        {
+            var property = typeof(HttpCookie).GetProperty("SameSite");
+            property?.SetValue(a_cookie, Enum.Parse(property.PropertyType, a_mode));
         }
 
         /// <summary>

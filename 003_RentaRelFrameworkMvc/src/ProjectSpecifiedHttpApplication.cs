@@ -4,7 +4,6 @@ using System.Web;
 using System.Web.Hosting;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
-using RentaRel.Framework.Common;
 using RentaRel.Framework.Log;
 using RentaRel.Framework.Mvc.Common.Log;
 using RentaRel.Framework.Mvc.Common.Utils;

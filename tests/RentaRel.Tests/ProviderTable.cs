@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Web;
 
+[assembly: RentaRel.Tests.ClearAmbientTransaction]
+
 namespace System.Runtime.CompilerServices {
   [AttributeUsage(AttributeTargets.Method, Inherited = false)]
   internal sealed class ModuleInitializerAttribute : Attribute { }
@@ -24,6 +26,20 @@ namespace RentaRel.Tests {
       RuntimeHelpers.RunClassConstructor(typeof(HttpRuntime).TypeHandle);
       if (clientConfigSystem != null)
         configSystemFI.SetValue(null, clientConfigSystem);
+    }
+  }
+}
+
+namespace RentaRel.Tests {
+  /// <summary>
+  /// Clears the ambient transaction Mono's WCF client leaves on the calling thread, so that the next test on that
+  /// thread can open a database connection.
+  /// </summary>
+  [System.AttributeUsage(System.AttributeTargets.Assembly)]
+  internal sealed class ClearAmbientTransactionAttribute : Xunit.Sdk.BeforeAfterTestAttribute {
+    public override void After(System.Reflection.MethodInfo a_methodUnderTest) {
+      foreach (var name in new[] { "ambient", "currentScope" })
+        typeof(System.Transactions.Transaction).GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)?.SetValue(null, null);
     }
   }
 }

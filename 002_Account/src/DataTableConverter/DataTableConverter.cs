@@ -11,13 +11,13 @@ namespace DataTableConverter
     /// Flattens objects into a DataTable with one column per public property; all columns are
     /// untyped and named by property.
     /// </summary>
-    public sealed class DataTableConverter
+    public static class DataTableConverter
     {
         /// <summary>
         /// Properties listed in a_recursiveProperties are expanded into their own properties, e.g.
         /// Account becomes columns "Account.Id" and "Account.Name".
         /// </summary>
-        public static DataTable ConvertToDataTable<T>(IEnumerable<T> a_coll, params string[] a_recursiveProperties)
+        public static DataTable ConvertToDataTable<T>(this IEnumerable<T> a_coll, params string[] a_recursiveProperties)
         {
             DataTable dt = new DataTable();
             var propsInfo = typeof(T).GetProperties();

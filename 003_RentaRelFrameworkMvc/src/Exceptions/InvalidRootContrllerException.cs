@@ -10,9 +10,9 @@ namespace RentaRel.Framework.Mvc.Exceptions
     public class InvalidRootContrllerException : Exception {
         public InvalidRootContrllerException(Type controllerType)
             : base(string.Format("Unable to find correct root controller for namespace {0}.{1}Registered namespaces: {1} - {2}.",
-                string.Join(".", controllerType.Namespace.Split('.').Reverse().Skip(1).Reverse()),
-                Environment.NewLine,
-                string.Join("," + Environment.NewLine + " - ", MvcNamespaces.RootNamespaces))) { }
+                string.Join(".", Enumerable.Reverse(controllerType.Namespace.Split('.')).Skip(1).Reverse()),
+                System.Environment.NewLine,
+                string.Join("," + System.Environment.NewLine + " - ", MvcNamespaces.RootNamespaces))) { }
 
         public InvalidRootContrllerException(string fileName, int lineNumber)
             :base(String.Format("Invalid controller used in file \"{0}\" line {1}.", fileName, lineNumber)) { }

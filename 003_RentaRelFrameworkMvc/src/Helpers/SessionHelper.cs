@@ -18,12 +18,23 @@ namespace RentaRel.Framework.Mvc.Helpers
         /// This is null when the section is absent, and DeleteExpiredSessions then does nothing.
         /// </summary>
         private static readonly SessionStateSection Sm_sessionStateSection = WebConfigurationManager.GetSection("system.web/sessionState") as SessionStateSection;
-        private static readonly ISessionIDManager Sm_sessionIDManager = new SessionIDManager();
+        private static readonly ISessionIDManager Sm_sessionIDManager = CreateSessionIDManager();
 		/// <summary>
 		/// Keyed by session ID, the value holds the user name and the last activity in UTC. It
 		/// lives only in this process's memory.
 		/// </summary>
 		private static readonly ConcurrentDictionary<string, Tuple<string, DateTime>> Sm_sessions = new ConcurrentDictionary<string, Tuple<string, DateTime>>();
+
+        /// <summary>
+        /// Mono keeps the sessionState settings per manager instance, read by Initialize, so this
+        /// manager reads them itself rather than relying on the session module's manager.
+        /// </summary>
+        private static ISessionIDManager CreateSessionIDManager()
+        {
+            var manager = new SessionIDManager();
+            manager.Initialize();
+            return manager;
+        }
 
         #endregion
 

@@ -15,8 +15,8 @@ namespace RentaRel.Framework.Mvc.Localization
                 .DataTextField("Name")
                 .DataValueField("Culture")
                 .BindTo(LocalizationHelper.SupportedLanguages)
-                .Template("<div class='flag'><div class='flag-img #: data.Country #'/><div/>")
-                .ValueTemplate("<div class='flag'><div class='flag-img #: data.Country #'/><div/>")
+                .Template("<div class='flag'><div class='flag-img #: data.FlagCode #'/><div/>")
+                .ValueTemplate("<div class='flag'><div class='flag-img #: data.FlagCode #'/><div/>")
                 .Value(System.Threading.Thread.CurrentThread.CurrentUICulture.Name)
                 .Events(events => events
                     .Change("Mvc.Localization.onLanguageDropDownChange"));

@@ -58,7 +58,7 @@ namespace RentaRel.Framework.Mvc.Modules
             {
                 // The summary line goes in front of the collected logs so the warning opens with
                 // the URL and times.
-                LoggerHelper.RequestLogs.Insert(0, string.Format(Lang.RequestTimeExceeded0MsUrl1Time2Ms, requestMaxExecutionTime, app.Context.Request.Url.AbsoluteUri, stopwatch.ElapsedMilliseconds) + Environment.NewLine);
+                LoggerHelper.RequestLogs.Insert(0, string.Format(Lang.RequestTimeExceeded0MsUrl1Time2Ms, requestMaxExecutionTime, app.Context.Request.Url.AbsoluteUri, stopwatch.ElapsedMilliseconds) + System.Environment.NewLine);
 
                 Logger.LogWarning("RequestTime", LoggerHelper.RequestLogs.ToString());
             }

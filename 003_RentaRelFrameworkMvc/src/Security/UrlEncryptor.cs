@@ -5,6 +5,7 @@ using System.Text;
 using System.Web;
 using RentaRel.Framework.Mvc.ConfigurationSections;
 using RentaRel.Framework.Mvc.Resources;
+using JalreBex.Framework.Mvc.Security;
 
 namespace RentaRel.Framework.Mvc.Security
 {

@@ -40,9 +40,9 @@ namespace RentaRel.BusinessPlatform.Menu.UrlData
                 return string.Empty;
             }
             // App-relative addresses are rooted at the application's virtual path, e.g. "~/x.aspx"
-            // under "/app" becomes "/app/x.aspx".
+            // under "/app" becomes "/app/x.aspx", and under "/" becomes "/x.aspx".
             if (strSpecialPageAddress.StartsWith("~/"))
-                return System.Web.HttpRuntime.AppDomainAppVirtualPath + strSpecialPageAddress.TrimStart('~');
+                return System.Web.HttpRuntime.AppDomainAppVirtualPath?.TrimEnd('/') + strSpecialPageAddress.TrimStart('~');
             return strSpecialPageAddress;
         }
 

@@ -1,5 +1,4 @@
 using RentaRel.BusinessPlatform.Common.ActionFramework;
-using RentaRel.BusinessPlatform.Common.Web.Extensions;
 
 namespace RentaRel.BusinessPlatform.Common.Web.ActionFramework
 {

@@ -1,6 +1,4 @@
-using RentaRel.BusinessPlatform.Common.Web.Constants;
 using RentaRel.BusinessPlatform.Common.ControlInterfaces;
-using RentaRel.Framework.Mvc.Navigation;
 using System.Web.UI.WebControls;
 using System;
 using System.Web.UI;

@@ -4,7 +4,6 @@ using System.Web;
 using System.Web.SessionState;
 using RentaRel.BusinessPlatform.Common.Web.Utility;
 using RentaRel.Framework;
-using RentaRel.Framework.Dictionaries.Web;
 using RentaRel.Framework.Validation.Format;
 using RentaRel.VersionServer;
 

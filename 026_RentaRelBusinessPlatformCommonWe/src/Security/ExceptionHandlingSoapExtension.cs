@@ -4,7 +4,6 @@ using System.Text;
 using System.Web.Services.Protocols;
 using System.Xml;
 using RentaRel.BusinessPlatform.Common.Web.Resources.Lang;
-using RentaRel.BusinessPlatform.Common.Web.WebService;
 using RentaRel.Framework.Log;
 using JetBrains.Annotations;
 using RentaRel.Framework.Mvc.ConfigurationSections;
@@ -94,7 +93,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Security
                                 HttpContext.Current.Session.Abandon();
                             }
                         }
-                        else if(sm_secutityConfig.SessionAbandonAfterException == ContextBoolean.Yes)
+                        else if(sm_secutityConfig.SessionAbandonAfterException == ContextBoolean.True)
                         {
                             HttpContext.Current.Session.Abandon();
                         }

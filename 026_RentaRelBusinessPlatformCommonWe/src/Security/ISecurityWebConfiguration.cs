@@ -1,10 +1,6 @@
 using Microsoft.Owin.Security.Cookies;
 
-using RentaRel.BusinessPlatform.Common.Banners;
-using RentaRel.BusinessPlatform.Common.Banners.Configuration;
-using RentaRel.BusinessPlatform.Common.Composition.Configuration;
 using RentaRel.Framework.Composition.Configuration;
-using RentaRel.Framework.Mvc.Bundles;
 using RentaRel.Framework.Mvc.ConfigurationSections;
 using RentaRel.Framework.Mvc.Security;
 

@@ -44,7 +44,7 @@ namespace Account.ServiceLayer
                                                                out Int32 a_total)
         {
 
-            IEnumerable<Application> apps = m_applicationRepository.FindApplications(null, a_userId, null, null, a_filterByApps,
+            IEnumerable<Vip.DomainModel.Application.Application> apps = m_applicationRepository.FindApplications(null, a_userId, null, null, a_filterByApps,
                                                     a_start, a_records, a_strSortBy, a_bAscending, out a_total);
             return apps.Select(x => new ApplicationDT(x));
         }
@@ -69,7 +69,7 @@ namespace Account.ServiceLayer
         public Boolean IsUserInApplication(String a_userName, Int32 a_applicationID)
         {
             Int32 total;
-            List<Application> apps = m_applicationRepository.FindApplications(a_applicationID, null, a_userName, null, null, null, null, null, null, out total);
+            IList<Vip.DomainModel.Application.Application> apps = m_applicationRepository.FindApplications(a_applicationID, null, a_userName, null, null, null, null, null, null, out total);
             return apps.Count > 0 && total > 0;
         }
 
@@ -92,7 +92,7 @@ namespace Account.ServiceLayer
                 if (account != null)
                     NHibernate.NHibernateUtil.Initialize(account.Applications);
 
-                var application = DataContext.Current().GetById<Application>(a_applicationID);
+                var application = DataContext.Current().GetById<Vip.DomainModel.Application.Application>(a_applicationID);
 
                 if (account != null && application != null)
                 {
@@ -118,7 +118,7 @@ namespace Account.ServiceLayer
                 if (account != null)
                     NHibernate.NHibernateUtil.Initialize(account.Applications);
 
-                Application application = DataContext.Current().GetById<Application>(a_applicationID);
+                Vip.DomainModel.Application.Application application = DataContext.Current().GetById<Vip.DomainModel.Application.Application>(a_applicationID);
 
                 if (account != null && application != null)
                 {

@@ -13,7 +13,7 @@ namespace Role.ServiceLayer
         /// A null account gives an object with default values instead of throwing, as ProfileDT
         /// relies on for profiles without an account.
         /// </summary>
-        public AccountDT(Account a_account)
+        public AccountDT(Vip.DomainModel.Account.Account a_account)
         {
             if (a_account == null)
             {

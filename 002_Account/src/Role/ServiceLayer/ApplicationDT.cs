@@ -12,7 +12,7 @@ namespace Role.ServiceLayer
         /// <summary>
         /// a_app must not be null.
         /// </summary>
-        public ApplicationDT(Application a_app)
+        public ApplicationDT(Vip.DomainModel.Application.Application a_app)
         {
             Id = a_app.Id;
             Name = a_app.Name;

@@ -13,7 +13,7 @@ namespace ServiceExceptionHandler.Common
     /// <summary>
     /// Applied as an attribute on a service; FaultType defaults to NoFault.
     /// </summary>
-    public class ErrorServiceBehavior : Attribute, IServiceBehavior
+    public class ErrorServiceBehavior : System.Attribute, IServiceBehavior
     {
         private const string METADATA_EXCHANGE_HTTP_BINDING = "MetadataExchangeHttpBinding";
         private const string IMETADATA_EXCHANGE = "IMetadataExchange";

@@ -23,7 +23,7 @@ namespace Attribute.DomainModel
         /// Validation failures are appended to a_result and leave Data unchanged; with no template
         /// or type nothing happens and nothing is reported.
         /// </summary>
-        public virtual void SetValue(object a_value, IList<DomainEvent> a_result)
+        public virtual void SetValue(object a_value, IList<DomainEvent> a_result = null)
         {
             if (Template != null && Template.Type != null)
                 Template.Type.SetValue(a_value, Data, a_result, Template.Required);

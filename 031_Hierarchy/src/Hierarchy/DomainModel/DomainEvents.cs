@@ -1,5 +1,5 @@
 using Hierarchy.DomainModel;
-using Hierarchy.DomainModel.DomainModelEvents;
+using DomainModelEvents;
 
 namespace Hierarchy.DomainModel
 {

@@ -132,7 +132,7 @@ namespace Hierarchy.DomainModel
         /// <summary>
         /// The nullable a_withSubhierarchy lets callers leave subhierarchy handling unspecified.
         /// </summary>
-        T FindByParameters<T>(int a_hierarchyId, int a_slaveUnitId, bool? a_withSubhierarchy);
+        T FindByParameters<T>(int a_hierarchyId, int a_slaveUnitId, bool? a_withSubhierarchy = null);
 
         /// <summary>
         /// a_master is nullable, so a relation whose slave has no master can be requested with

@@ -57,7 +57,7 @@ namespace Hierarchy.DomainModel
         /// A slave filter applies only together with a hierarchy id; with no hierarchy id, every
         /// workplace is returned.
         /// </summary>
-        public virtual IEnumerable<UnitRelation> GetWorkplaces(int? a_hierarchyId, int? a_slaveId)
+        public virtual IEnumerable<UnitRelation> GetWorkplaces(int? a_hierarchyId, int? a_slaveId = null)
         {
             if (a_hierarchyId != null)
             {

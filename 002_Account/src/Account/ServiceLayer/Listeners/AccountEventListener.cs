@@ -7,6 +7,7 @@ using Vip.DomainModel.Account;
 using History;
 using RentaRel.Framework.AuthorizationProviders;
 using RentaRel.Framework.AuthorizationProviders.VipImpl.Web;
+using UserCollector = RentaRel.Framework.AuthorizationProviders.VipImpl.Web.UserCollector;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using System.Threading;

@@ -8,6 +8,7 @@ using Account.ServiceLayer.Impl;
 using Vip.DataAccess.Repositores;
 using Vip.DomainModel.IRepositores;
 using History.ServiceLayer.Interface;
+using History.ServiceLayer.Impl;
 using Account.ServiceLayer.Interfaces;
 using System.ServiceModel.Syndication;
 using History.DataAccess.Repositories;

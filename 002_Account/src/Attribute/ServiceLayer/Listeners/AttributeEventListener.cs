@@ -9,6 +9,7 @@ namespace Attribute.ServiceLayer.Listeners
     using RentaRel.Framework;
     using RentaRel.Framework.AuthorizationProviders;
     using RentaRel.Framework.AuthorizationProviders.VipImpl.Web;
+    using UserCollector = RentaRel.Framework.AuthorizationProviders.VipImpl.Web.UserCollector;
 
     /// <summary>
     /// Listener dla atrybutów.

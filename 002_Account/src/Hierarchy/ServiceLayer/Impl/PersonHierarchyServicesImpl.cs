@@ -114,6 +114,11 @@ namespace Hierarchy.ServiceLayer.Impl
             throw new NotSupportedException("Operacja nie jest suportowana dla hierarchi personalej.");
         }
 
+        public override IEnumerable<HierarchyRelationDT> GetAllSubhierarachyForHierarchy(int a_hierarchyId)
+        {
+            throw new NotSupportedException("Operacja nie jest suportowana dla hierarchi personalnej.");
+        }
+
         #region Syndication
 
         /// <summary>

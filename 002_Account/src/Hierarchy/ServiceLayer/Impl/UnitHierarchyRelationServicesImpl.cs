@@ -7,7 +7,6 @@ using Hierarchy.DomainModel.Versions;
 using Hierarchy.ServiceLayer.Interfaces;
 using Hierarchy.ServiceLayer.Utils;
 using History.DomainModel;
-using History.ServiceLayer.AttributesHelpers;
 using History.ServiceLayer.Versions;
 using RentaRel.Framework;
 using RentaRel.Framework.Data;

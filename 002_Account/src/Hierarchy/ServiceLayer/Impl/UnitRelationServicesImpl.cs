@@ -11,7 +11,6 @@ using RentaRel.Framework;
 using History.ServiceLayer.Versions;
 using History.DomainModel;
 using Hierarchy.DomainModel.Versions;
-using Constraint.DomainModel;
 using System.ServiceModel.Syndication;
 using System;
 using System.Security.Permissions;

@@ -13,7 +13,7 @@ namespace Hierarchy.ServiceLayer.Impl
     using Hierarchy.DomainModel;
     using Hierarchy.DomainModel.IRepositories;
     using Hierarchy.DomainModel.Versions;
-    using Hierarchy.ServiceLayer.DataTableConverter;
+    using DataTableConverter;
     using RentaRel.Framework;
     using RentaRel.Framework.AuthorizationProviders;
     using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.UserCollector;
@@ -998,7 +998,7 @@ namespace Hierarchy.ServiceLayer.Impl
                             }
                             foreach (var subordinate in unit.Subordinates)
                             {
-                                returnValue.Add(GetSyndicationItem(History.DomainModel.Operation.Deleted, typeof(UnitRelation), new UnitRelationDT(subordinate)));
+                                returnValue.Add(GetSyndicationItem(History.DomainModel.Operation.Deleted, typeof(UnitRelation), new UnitRelationDT((UnitRelation)subordinate)));
                             }
                         }
 

@@ -2,7 +2,6 @@ namespace Hierarchy.ServiceLayer.Listeners
 {
   using History;
   using History.ServiceLayer.Interface;
-  using Hierarchy.ServiceLayer.Exceptions;
   using System;
   using System.Collections.Generic;
   using System.Data;

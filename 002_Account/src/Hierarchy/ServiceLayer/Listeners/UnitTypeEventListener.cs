@@ -2,7 +2,6 @@ namespace Hierarchy.ServiceLayer.Listeners
 {
   using History;
   using History.ServiceLayer.Interface;
-  using Hierarchy.ServiceLayer.Exceptions;
   using System;
   using System.Collections.Generic;
   using System.Data;
@@ -11,7 +10,6 @@ namespace Hierarchy.ServiceLayer.Listeners
   using System.Reflection;
   using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.UserCollector;
   using NHibernate.Event;
-  using RentaRel.Identity.Provider.DataAccess.Repositories;
   using RentaRel.Framework.Data.Entities;
   using RentaRel.Framework.Data.Entities.NHibernate5;
   using RentaRel.Framework.Data;

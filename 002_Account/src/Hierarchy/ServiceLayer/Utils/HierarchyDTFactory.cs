@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Hierarchy.DomainModel;
-using Hierarchy.ServiceLayer.DTDefinitions_;
 
 namespace Hierarchy.ServiceLayer.Utils
 {

@@ -2,10 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Hierarchy.DomainModel;
-using Hierarchy.ServiceLayer.DTDefinitions_;
 
 
-using DT = Hierarchy.ServiceLayer.DTDefinitions_;
+using DT = Hierarchy.ServiceLayer;
 
 namespace Hierarchy.ServiceLayer.Utils
 {

@@ -1,8 +1,7 @@
-using Hierarchy.ServiceLayer.DTDefinitions_;
 
 using Hierarchy.DomainModel;
 
-using DT = Hierarchy.ServiceLayer.DTDefinitions_;
+using DT = Hierarchy.ServiceLayer;
 
 namespace Hierarchy.ServiceLayer.Utils
 {

@@ -21,14 +21,14 @@ namespace HierarchyToApplicationIntegration.ServiceLayer.DataTransfer
         {
         }
 
-        public ApplicationDT(Application a_application)
+        public ApplicationDT(HierarchyToApplicationIntegration.DomainModel.Application a_application)
         {
             this.Id = a_application.Id;
             this.Name = a_application.Name;
             this.Active = a_application.Active;
         }
 
-        public ApplicationDT(Application a_application, Hierarchy<Person> a_personHierarchy, Hierarchy<Unit> a_unitHierarchy) : this(a_application)
+        public ApplicationDT(HierarchyToApplicationIntegration.DomainModel.Application a_application, Hierarchy<Person> a_personHierarchy, Hierarchy<Unit> a_unitHierarchy) : this(a_application)
         {
             if (a_unitHierarchy != null)
             {

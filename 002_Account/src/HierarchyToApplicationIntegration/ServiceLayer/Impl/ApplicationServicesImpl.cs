@@ -76,7 +76,7 @@ namespace HierarchyToApplicationIntegration.ServiceLayer.Impl
         {
             using (ITransaction tx = DataContext.Current().BeginTransaction())
             {
-                Application hierarchy = DataContext.Current().GetById<Application>(a_applicationID);
+                HierarchyToApplicationIntegration.DomainModel.Application hierarchy = DataContext.Current().GetById<HierarchyToApplicationIntegration.DomainModel.Application>(a_applicationID);
                 if (hierarchy != null)
                 {
                     if (a_personHierarchyID.HasValue)
@@ -114,7 +114,7 @@ namespace HierarchyToApplicationIntegration.ServiceLayer.Impl
 
         private static ApplicationDT GetById_INT(int a_id)
         {
-            Application app = DataContext.Current().GetById<Application>(a_id);
+            HierarchyToApplicationIntegration.DomainModel.Application app = DataContext.Current().GetById<HierarchyToApplicationIntegration.DomainModel.Application>(a_id);
             if (app == null)
             {
                 return null;

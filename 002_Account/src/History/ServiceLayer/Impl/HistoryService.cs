@@ -54,8 +54,8 @@ namespace History.ServiceLayer.Impl
 		public IEnumerable<HistoryItem> GetHistoryItemsByParameters(int a_objectId, string a_objectType)
 		{
 			ICriteria criteria = DataContext.Current().Session().CreateCriteria(typeof(HistoryItem));
-			criteria.Add(Restrictions.Eq("HistoryItem.HI_OBJECT_ID", a_objectId));
-			criteria.Add(Restrictions.Eq("HistoryItem.HI_OBJECT_TYPE", a_objectType));
+			criteria.Add(Restrictions.Eq("ObjectId", a_objectId));
+			criteria.Add(Restrictions.Eq("ObjectType", a_objectType));
 
 			return criteria.List<HistoryItem>();
 		}

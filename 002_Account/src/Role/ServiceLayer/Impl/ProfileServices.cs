@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Security.Permissions;
-using Role.ServiceLayer.DataTableConverter;
+using DataTableConverter;
 using Role.ServiceLayer.Interfaces;
 using Role.ServiceLayer.Utils;
 using Vip.DomainModel.Events;

@@ -4,17 +4,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using NHibernate;
-using RentaRel.Framework.Data.Entities.NHibernate;
-using RentaRel.Identity.Provider.DomainModel;
 using System.ServiceModel;
 using ServiceExceptionHandler;
 using Role.ServiceLayer;
 using RentaRel.Framework.Data.Entities;
 using RentaRel.Framework.Base;
-using RentaRel.Identity.Provider.DataAccess.Role;
 using Role;
-using User;
-using Profile.DomainModel;
 
 namespace Role.ServiceLayer.Interfaces
 {

@@ -17,8 +17,8 @@ namespace RentaRel.Framework.Mvc.Features.Account.ChangePassword
     using RentaRel.Framework.Mvc.Features.Home;
     using RentaRel.Framework.Mvc.Filters.Attributes;
     using RentaRel.Framework.Mvc.Helpers;
+    using OperationsSummary = RentaRel.Framework.Mvc.Helpers.OperationsSummary;
     using MvcCodeRouting.Web.Mvc;
-    using RentaRel.Framework.Mvc.Controllers;
 
     public class ChangePasswordController : MvcController
     {
@@ -119,9 +119,9 @@ namespace RentaRel.Framework.Mvc.Features.Account.ChangePassword
 
             if (result.Succeeded)
             {
-                // A successful change is written to the audit log as a successful login with the
+                // A successful change is written to the audit log as a password change with the
                 // current session and roles.
-                UserAuthenticationLog.OnSuccessfullLogin(user.UserName, OwinContext.Request.RemoteIpAddress, HttpContext.Session.SessionID, User.UserProvider, User.RolesWithProvider);
+                UserAuthenticationLog.OnSuccessfullChangePassword(user.UserName, OwinContext.Request.RemoteIpAddress, HttpContext.Session.SessionID, User.UserProvider, User.RolesWithProvider);
             }
             else
             {

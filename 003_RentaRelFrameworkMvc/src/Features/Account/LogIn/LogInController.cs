@@ -20,10 +20,10 @@ namespace RentaRel.Framework.Mvc.Features.Account.LogIn
     using RentaRel.Framework.Mvc.Features.SpecialPages.Forbidden.Models;
     using RentaRel.Framework.Mvc.Filters.Attributes;
     using RentaRel.Framework.Mvc.Helpers;
+    using OperationsSummary = RentaRel.Framework.Mvc.Helpers.OperationsSummary;
     using RentaRel.Framework.Mvc.Localization;
     using MvcCodeRouting.Web.Mvc;
     using RentaRel.Framework.Log;
-    using RentaRel.Framework.Mvc.Controllers;
     using RentaRel.Framework.Mvc.HttpHandlers;
     using RentaRel.Framework.Mvc.Security;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Web.UI.WebControls;
 using Newtonsoft.Json.Linq;
-using RentaRel.BusinessPlatform.Common.Web.Controls.WebForms;
 using RentaRel.BusinessPlatform.Common.Web.Utility;
 
 namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrappers

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.TextBoxes;
 
 namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrappers
 {

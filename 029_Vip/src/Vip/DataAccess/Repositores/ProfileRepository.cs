@@ -520,7 +520,7 @@ namespace Vip.DataAccess.Repositores
                 a_accountLogin,
                 a_application,
                 null,
-                ProfileType.PRIMARY,
+                ProfileType.Primary,
                 DateTimeApp.Now,
                 DateTimeApp.Now,
                 null,

@@ -9,8 +9,8 @@ namespace Attribute.DomainModel.IRepositories
         /// <summary>
         /// Filters are nullable, so null presumably means no filter on that field.
         /// </summary>
-        IList<AttributeItem> GetAttributesItem(Guid a_objectType, string a_objectId, bool? a_active, string a_name,
-            object a_value, string a_order, bool? a_orderBy);
+        IList<AttributeItem> GetAttributesItem(Guid a_objectType, string a_objectId, bool? a_active = null, string a_name = null,
+            object a_value = null, string a_order = null, bool? a_orderBy = null);
 
         void Store(AttributeItem a_newObject);
     }

@@ -1,5 +1,3 @@
-using DomainValidations;
-using DomainValidations.Functions;
 using DomainModelEvents;
 
 namespace History.DomainModel.Events

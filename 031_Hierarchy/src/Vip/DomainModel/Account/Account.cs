@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using AuditListener;
 using History;
-using Vip.DomainModel.Exceptions;
 using Vip.DomainModel.Role;
 
 namespace Vip.DomainModel.Account

@@ -1,6 +1,4 @@
-using DomainValidations;
 using DomainModelEvents;
-using DomainValidations.Functions;
 
 namespace Vip.DomainModel.Account
 {

@@ -1,6 +1,4 @@
 using System;
-using DomainValidations;
-using DomainValidations.Functions;
 using DomainModelEvents;
 
 namespace Vip.DomainModel.Account

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using AuditListener;
-using Vip.DomainModel.Exceptions;
 using Vip.DomainModel.ProfileToUnit;
 using Vip.DomainModel.Role;
 

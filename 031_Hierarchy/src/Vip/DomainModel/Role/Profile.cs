@@ -6,7 +6,6 @@ using Vip.DomainModel.Hierarchy;
 using Vip.DomainModel.ProfileToUnit;
 using Vip.DomainModel.Account;
 using Application = Vip.DomainModel.Application.Application;
-using Vip.DomainModel.Exceptions;
 using System.Linq;
 using AuditListener;
 

@@ -24,7 +24,7 @@ namespace Vip.DomainModel.Role
         public virtual int Modifier { get; set; }
         public virtual DateTime? Modified { get; set; }
 
-        public virtual void Update(string a_name, string a_symbol, string a_description, char? a_type)
+        public virtual void Update(string a_name, string a_symbol, string a_description, char? a_type = null)
         {
             Name = a_name;
             Symbol = a_symbol;

@@ -1,0 +1,17 @@
+namespace RentaRel.BusinessPlatform.Common.ControlInterfaces {
+  /// <summary>
+  /// The kind of a dialog box, which decides its icon and buttons.
+  /// </summary>
+  public enum DialogType {
+    Standard,
+    Info,
+    Warning,
+    Question,
+    Confirmation,
+
+    /// <summary>
+    /// A confirmation without the cancel button.
+    /// </summary>
+    ConfirmationHiddenCancel
+  }
+}

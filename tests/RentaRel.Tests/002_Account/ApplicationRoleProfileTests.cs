@@ -1,0 +1,77 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Account.ServiceLayer;
+using RentaRel.Framework;
+using RentaRel.Framework.Data;
+using Role.ServiceLayer.Interfaces;
+using Vip.DomainModel.Role;
+using Xunit;
+
+namespace RentaRel.Tests.Account
+{
+  /// <summary>
+  /// An application with roles, a role group and a profile, and their assignment to an account, through the
+  /// service layer on PostgreSQL.
+  /// </summary>
+  public class ApplicationRoleProfileTests : IDisposable
+  {
+    private readonly string m_name = "app-" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+    public ApplicationRoleProfileTests()
+    {
+      VipBackEnd.EnsureReady();
+    }
+
+    public void Dispose()
+    {
+      VipBackEnd.Execute("DELETE FROM HistoryItem WHERE HI_OBJECT_ID IN (SELECT ACC_ID FROM Account WHERE ACC_NAME = @p0)", m_name);
+      VipBackEnd.Execute("DELETE FROM AccountVersion WHERE VER_PARENT_ID IN (SELECT ACC_ID FROM Account WHERE ACC_NAME = @p0)", m_name);
+      VipBackEnd.Execute("DELETE FROM Account WHERE ACC_NAME = @p0", m_name);
+      VipBackEnd.Execute("DELETE FROM RoleModuleRole WHERE ROL_SYMBOL LIKE @p0", m_name + "%");
+      VipBackEnd.Execute("DELETE FROM RoleModuleApplication WHERE APP_NAME = @p0", m_name);
+    }
+
+    [Fact]
+    public void ApplicationWithRolesAndProfileIsAssignedToAnAccount()
+    {
+      int appId, accountId, profileId, roleId, groupId;
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var apps = ObjectBuilder.GetInstance<global::Application.ServiceLayer.IApplicationServices>();
+        appId = apps.CreateNewApplication(m_name, "Aplikacja testowa").Id;
+        apps.ActivateApplication(appId);
+        apps.PublishApplication(appId);
+
+        var roles = ObjectBuilder.GetInstance<IRoleServices>();
+        roleId = roles.CreateNew("Czytelnik", m_name + "-R", "Odczyt", 'R').Id;
+        groupId = roles.CreateNew("Kadry", m_name + "-G", "Grupa", 'G').Id;
+        accountId = ObjectBuilder.GetInstance<IUserAccountServiceLayer>()
+          .CreateNewAccount(m_name, "Nowak", "Jan", "P" + m_name, "S" + m_name, "Kraków", "30-001", "Długa", "1", "123", "jan@example.com").Id;
+      }
+
+      // Assigned in another request, as the identity provider's pages do.
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var roles = ObjectBuilder.GetInstance<IRoleServices>();
+        roles.ActivateInApplication(roleId, appId);
+        roles.AddToGroup(new Collection<int> { roleId }, groupId);
+        ObjectBuilder.GetInstance<IApplicationServiceLayer>().ActivateAccountInApplication(accountId, appId);
+
+        var profiles = ObjectBuilder.GetInstance<IProfileServices>();
+        profileId = profiles.CreateNew("Profil", "Opis", ProfileType.Primary, DateTime.Today.AddDays(-1), null, appId, accountId).Id;
+        profiles.AddRole(profileId, roleId);
+      }
+
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        Assert.True(ObjectBuilder.GetInstance<IApplicationServiceLayer>().IsUserInApplication(m_name, appId));
+        var roles = ObjectBuilder.GetInstance<IRoleServices>();
+        Assert.Equal(new[] { roleId }, roles.GetActivedInApplication_WCF(appId).Select(a_role => a_role.Id));
+        Assert.Equal(new[] { roleId }, roles.GetActivedInGroup(groupId, null, null, null, null, out _).Select(a_role => a_role.Id));
+        Assert.Equal(new[] { roleId }, roles.GetActivedInProfile_WCF(profileId, null, null, null, null).Select(a_role => a_role.Id));
+        Assert.Equal(profileId, ObjectBuilder.GetInstance<IProfileServices>().FindPrimaryProfile_WCF(m_name, appId).Id);
+      }
+    }
+  }
+}

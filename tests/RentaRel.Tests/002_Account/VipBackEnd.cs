@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Security.Principal;
+using System.Threading;
+using Account.ServiceLayer;
+using Account.ServiceLayer.Interfaces;
+using Account.ServiceLayer.Utils.CredentialsValidation;
+using AuditListener;
+using History.DataAccess.Repositories;
+using History.DomainModel.IRepositories;
+using History.ServiceLayer.Impl;
+using History.ServiceLayer.Interface;
+using History.ServiceLayer.Listeners;
+using History.ServiceLayer.Versions;
+using NHibernate.Cfg;
+using NHibernate.Event;
+using Npgsql;
+using RentaRel.Framework;
+using RentaRel.Framework.AuthorizationProviders;
+using RentaRel.Framework.Data;
+using RentaRel.Framework.Data.Entities.NHibernate5;
+using Role.ServiceLayer.Impl;
+using Role.ServiceLayer.Interfaces;
+
+namespace RentaRel.Tests.Account
+{
+  /// <summary>
+  /// The VIP back end on PostgreSQL, joined as the identity provider's Global.asax joins it: one NHibernate
+  /// configuration with the mappings of Vip.DataAccess and the listeners of the domain and service layers, the
+  /// "Default" data contexts, and the repositories and services in <see cref="ObjectBuilder"/>.
+  /// </summary>
+  public static class VipBackEnd
+  {
+    public const string CONNECTION_STRING = "Host=127.0.0.1;Port=5432;Database=rentarel;Username=rentarel;Password=rentarel";
+
+    private static readonly object Sm_lock = new object();
+    private static bool Sm_ready;
+
+    public static void EnsureReady()
+    {
+      // The editor roles the services demand ([PrincipalPermission]).
+      Thread.CurrentPrincipal = new GenericPrincipal(new GenericIdentity("vip-tests"),
+        new[] { "VIP_USER_EDT", "VIP_HUNT_EDT", "VIP_HUNT_LCL_EDT", "VIP_ATTR_EDT", "VIP_HPER_EDT", "VIP_HPER__LCL_EDT" });
+
+      lock (Sm_lock)
+      {
+        if (Sm_ready)
+          return;
+
+        Execute(File.ReadAllText(SchemaPath()));
+
+        var config = new Configuration();
+        config.SetProperty(NHibernate.Cfg.Environment.Dialect, typeof(NHibernate.Dialect.PostgreSQL83Dialect).AssemblyQualifiedName);
+        config.SetProperty(NHibernate.Cfg.Environment.ConnectionDriver, typeof(NHibernate.Driver.NpgsqlDriver).AssemblyQualifiedName);
+        config.SetProperty(NHibernate.Cfg.Environment.ConnectionString, CONNECTION_STRING);
+        config.AddAssembly("Vip.DataAccess");
+        var audit = new AuditEventListener();
+        var version = new VersionEventListener();
+        var account = new global::Account.ServiceLayer.Listeners.AccountEventListener();
+        var passwordHistory = new global::Account.ServiceLayer.Listeners.PasswordHistoryEventListener();
+        var profile = new global::Role.ServiceLayer.Listeners.ProfileEventListener();
+        config.SetListeners(ListenerType.PreInsert, new IPreInsertEventListener[] { audit });
+        config.SetListeners(ListenerType.PreUpdate, new IPreUpdateEventListener[] { audit, account, passwordHistory, profile });
+        config.SetListeners(ListenerType.PostInsert, new IPostInsertEventListener[] { version, account, passwordHistory, profile });
+        config.SetListeners(ListenerType.PostUpdate, new IPostUpdateEventListener[] { version });
+        config.SetListeners(ListenerType.PostDelete, new IPostDeleteEventListener[] { version });
+        config.SetListeners(ListenerType.PostCollectionUpdate, new IPostCollectionUpdateEventListener[] { profile });
+
+        ObjectBuilder.RegisterInstance(config.BuildSessionFactory());
+        ObjectBuilder.RegisterType<IDataContextFactoryCache, StaticDataContextFactoryCache>();
+        ObjectBuilder.RegisterType<IDataContextManager, SimpleDataContextManager>(DataContext.DefaultName, Scope.Singleton);
+        ObjectBuilder.RegisterType<IDataContextFactory, NHibernateDataContextFactory>(DataContext.DefaultName, Scope.Singleton);
+
+        ObjectBuilder.RegisterType<IAuthorizationProvider, TestAuthorizationProvider>();
+        ObjectBuilder.RegisterType<CredentialsValidationFactory, CredentialsValidationFactory>();
+        ObjectBuilder.RegisterType<IPasswordAuthenticationServiceLayer, PasswordAuthenticationServiceLayer>();
+        ObjectBuilder.RegisterType<IUserAccountServiceLayer, global::Account.ServiceLayer.Impl.UserAccountServiceLayer>();
+        ObjectBuilder.RegisterType<Vip.DomainModel.IRepositores.IUserAccountRepository, Vip.DataAccess.Repositores.UserAccountRepository>();
+        ObjectBuilder.RegisterType<Vip.DomainModel.IRepositores.ILoggingRepository, Vip.DataAccess.Repositores.LoggingRepository>();
+        ObjectBuilder.RegisterType<ILoggingServiceLayer, global::Account.ServiceLayer.Impl.LoggingServiceLayer>();
+        ObjectBuilder.RegisterType<Vip.DomainModel.IRepositores.IApplicationRepository, Vip.DataAccess.Repositores.ApplicationRepository>();
+        ObjectBuilder.RegisterType<IApplicationServiceLayer, ApplicationServiceLayer>();
+        ObjectBuilder.RegisterType<IPasswordHistoryServiceLayer, global::Account.ServiceLayer.Impl.PasswordHistoryServiceLayer>();
+        ObjectBuilder.RegisterType<Vip.DomainModel.IRepositores.IPasswordHistoryRepository, Vip.DataAccess.Repositores.PasswordHistoryRepository>();
+        ObjectBuilder.RegisterType<Vip.DomainModel.IRepositores.IAccountRepository, Vip.DataAccess.Repositores.AccountRepository>();
+        ObjectBuilder.RegisterType<ISystemAccountServiceLayer, global::Account.ServiceLayer.Impl.SystemAccountServiceLayer>();
+        ObjectBuilder.RegisterType<Vip.DomainModel.IRepositores.ISystemAccountRepository, Vip.DataAccess.Repositores.SystemAccountRepository>();
+        ObjectBuilder.RegisterType<IHistoryService, HistoryService>();
+        ObjectBuilder.RegisterType<IVersionService, VersionServiceImpl>();
+        ObjectBuilder.RegisterType<IHistoryItemRepository, HistoryItemRepository>();
+        ObjectBuilder.RegisterType<IVersionRepository, VersionRepository>();
+        ObjectBuilder.RegisterType<IRoleServices, RoleServices>();
+        ObjectBuilder.RegisterType<Vip.DomainModel.IRepositores.IRoleRepository, Vip.DataAccess.Repositores.RoleRepository>();
+        ObjectBuilder.RegisterType<global::Role.ServiceLayer.Interfaces.IProfileServices, ProfileServices>();
+        ObjectBuilder.RegisterType<Vip.DomainModel.IRepositores.IProfileRepository, Vip.DataAccess.Repositores.ProfileRepository>();
+        ObjectBuilder.RegisterType<IAppServices, AppServices>();
+        ObjectBuilder.RegisterType<global::Role.ServiceLayer.Interfaces.IAccountServices, AccountServices>();
+        ObjectBuilder.RegisterType<global::Application.ServiceLayer.IApplicationServices, global::Application.ServiceLayer.ApplicationServicesImpl>();
+        ObjectBuilder.RegisterType<IModuleMapper, global::Account.ServiceLayer.Versions.AccountMapper>("Account");
+
+        Sm_ready = true;
+      }
+    }
+
+    public static object Scalar(string a_sql, params object[] a_params)
+    {
+      using (var connection = new NpgsqlConnection(CONNECTION_STRING))
+      using (var command = new NpgsqlCommand(a_sql, connection))
+      {
+        for (var i = 0; i < a_params.Length; i++)
+          command.Parameters.AddWithValue("p" + i, a_params[i]);
+        connection.Open();
+        return command.ExecuteScalar();
+      }
+    }
+
+    public static void Execute(string a_sql, params object[] a_params) => Scalar(a_sql, a_params);
+
+    private static string SchemaPath([CallerFilePath] string a_thisFile = null) =>
+      Path.Combine(Path.GetDirectoryName(a_thisFile), "..", "..", "..", "029_Vip", "sql", "vip.sql");
+  }
+}
