@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
-using RentaRel.archITekt.Sdo.Core.Aggregates;
 using RentaRel.archITekt.Sdo.Core.Data;
 using RentaRel.Framework.Serialization;
 

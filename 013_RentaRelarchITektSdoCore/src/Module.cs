@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using RentaRel.archITekt.Sdo.Api;
-using RentaRel.archITekt.Sdo.Core.Aggregates;
 using RentaRel.archITekt.Sdo.Core.DataSpaces;
 using System.Diagnostics;
 using RentaRel.archITekt.Sdo.Core.Blocks;
@@ -39,8 +38,8 @@ namespace RentaRel.archITekt.Sdo.Core
             }
 
             var withSourceCode = ConfigurationManager.AppSettings["SDO.CSharp.EmitSource"] == "true"
-                ? CSharpOptions.SourceCodeInformation
-                : CSharpOptions.None;
+                ? CSharpOptions.EmitSource
+                : CSharpOptions.Default;
             var builtInSdos = new ISdoTypeDefinition[]
             {
                 new CSharpSdo(withSourceCode),

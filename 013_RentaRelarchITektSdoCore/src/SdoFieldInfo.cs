@@ -3,7 +3,6 @@ using RentaRel.archITekt.Sdo.Api.Aggregates;
 using RentaRel.archITekt.Sdo.Core;
 using RentaRel.archITekt.Sdo.Core.DataSpaces;
 using VTS2.Base.Data;
-using VTS2.Core.Documents;
 
 namespace RentaRel.archITekt.Sdo.Core
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
 using RentaRel.archITekt.Sdo.Core.Analysis;
+using RentaRel.archITekt.Sdo.Core.Data;
 using RentaRel.archITekt.Sdo.Core.Blocks;
 using RentaRel.archITekt.Sdo.Core.DataSpaces;
 using RentaRel.archITekt.Sdo.Core.DecisionTable;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using RentaRel.archITekt.Sdo.Api;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
-using RentaRel.archITekt.Sdo.Core.AggregateGroups.Old;
 using RentaRel.archITekt.Sdo.Core.DataSpaces;
 using RentaRel.archITekt.Sdo.Core.Utils;
 

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QuickGraph;
-using QuickGraph.Algorithms;
+using QuikGraph;
+using QuikGraph.Algorithms;
 using RentaRel.archITekt.Sdo.Core.Utils;
 
 namespace RentaRel.archITekt.Sdo.Core.Analysis

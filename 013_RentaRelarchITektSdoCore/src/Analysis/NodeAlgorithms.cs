@@ -42,6 +42,68 @@ namespace RentaRel.archITekt.Sdo.Core.Analysis
 
       return layers.Select(i => new NodeLayer<T>{Nodes = i});
     }
+
+    /// <summary>
+    /// Folds every node on the child side of a relation into the node on the parent side that
+    /// has the same name (e.g. a data reference into the computation producing it), so the
+    /// parent node takes over its links. Names without a parent-side node are left as they are.
+    /// </summary>
+    public static IEnumerable<INode<T>> MergeDependantNodes<T>(IEnumerable<INode<T>> nodes, Func<T, NodeRelationType> relationSelector, Func<T, string> nameSelector)
+    {
+      var all = nodes.ToList();
+      var representative = new Dictionary<INode<T>, MergedNode<T>>();
+      foreach (var group in all.GroupBy(i => nameSelector(i.Value)))
+      {
+        var owner = group.FirstOrDefault(i => relationSelector(i.Value) == NodeRelationType.Parent);
+        if (owner == null)
+        {
+          foreach (var node in group)
+            representative[node] = new MergedNode<T>(node.Value, node.Id);
+          continue;
+        }
+        var merged = new MergedNode<T>(owner.Value, owner.Id);
+        foreach (var node in group)
+        {
+          if (ReferenceEquals(node, owner) || relationSelector(node.Value) == NodeRelationType.Child)
+            representative[node] = merged;
+          else
+            representative[node] = new MergedNode<T>(node.Value, node.Id);
+        }
+      }
+
+      foreach (var node in all)
+      {
+        var from = representative[node];
+        foreach (var child in node.Children.Where(representative.ContainsKey))
+        {
+          var to = representative[child];
+          if (ReferenceEquals(from, to)) continue;
+          if (!from.ChildList.Contains(to)) from.ChildList.Add(to);
+          if (!to.ParentList.Contains(from)) to.ParentList.Add(from);
+        }
+      }
+
+      return all.Select(i => representative[i]).Distinct().Cast<INode<T>>().ToList();
+    }
+
+    private class MergedNode<T> : INode<T>
+    {
+      public MergedNode(T value, string id)
+      {
+        Value = value;
+        Id = id;
+      }
+
+      public T Value { get; }
+      public string Id { get; }
+      public List<MergedNode<T>> ParentList { get; } = new List<MergedNode<T>>();
+      public List<MergedNode<T>> ChildList { get; } = new List<MergedNode<T>>();
+
+      IReadOnlyCollection<INode<T>> INode<T>.Parents => ParentList;
+      IReadOnlyCollection<INode<T>> INode<T>.Children => ChildList;
+      IReadOnlyCollection<INode> INode.Parents => ParentList;
+      IReadOnlyCollection<INode> INode.Children => ChildList;
+    }
   }
 
   class NodeLayer<T>

@@ -35,7 +35,7 @@ namespace RentaRel.archITekt.Sdo.Core.Analysis
       return allItems.Values;
     }
 
-    public static IReadOnlyCollection<INode<TData>> FromParentRelationWithManyOutputs<TData>(IReadOnlyCollection<TData> data, Func<TData, string> idSelector, Func<TData, IEnumerable<string>> outputIdSelector, Func<TData, IEnumerable<string>> parentIdSelector)
+    public static IReadOnlyCollection<INode<TData>> FromParentRelationWithManyOutputs<TData>(this IReadOnlyCollection<TData> data, Func<TData, string> idSelector, Func<TData, IEnumerable<string>> outputIdSelector, Func<TData, IEnumerable<string>> parentIdSelector)
     {
       var nodes  = data.Select(i => new WrappingNode<TData>(i, idSelector)).ToList();
       // ToDictionary throws if two nodes declare the same output path.

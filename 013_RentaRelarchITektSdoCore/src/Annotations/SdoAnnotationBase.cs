@@ -29,7 +29,7 @@ namespace RentaRel.archITekt.Sdo.Core.Annotations
 
     public class SdoOutputAnnotation : SdoAnnotationBase
     {
-        public override string Describe(SchemaRT.BaseSchemaObjectF parentSchemaObj)
+        public override string Describe(VTS2.Base.Data.SchemaRT.BaseSchemaObjectF parentSchemaObj)
         {
             return Lang.SdoAnnotationOutput + WhereCalc;
         }
@@ -48,7 +48,7 @@ namespace RentaRel.archITekt.Sdo.Core.Annotations
         [XmlIgnore]
 		public string[] RequiredFor;
 
-        public override string Describe(SchemaRT.BaseSchemaObjectF parentSchemaObj)
+        public override string Describe(VTS2.Base.Data.SchemaRT.BaseSchemaObjectF parentSchemaObj)
         {
             return Lang.SdoAnnotationInput;
         }
@@ -56,7 +56,7 @@ namespace RentaRel.archITekt.Sdo.Core.Annotations
 
     public class SdoIndirectOutputAnnotation : SdoAnnotationBase
     {
-        public override string Describe(SchemaRT.BaseSchemaObjectF parentSchemaObj)
+        public override string Describe(VTS2.Base.Data.SchemaRT.BaseSchemaObjectF parentSchemaObj)
         {
             return Lang.SdoAnnotationIndirectOutput + WhereCalc;
         }
@@ -64,7 +64,7 @@ namespace RentaRel.archITekt.Sdo.Core.Annotations
 
 	public class SdoFileAnnotation : SdoAnnotationBase
 	{
-		public override string Describe(SchemaRT.BaseSchemaObjectF parentSchemaObj)
+		public override string Describe(VTS2.Base.Data.SchemaRT.BaseSchemaObjectF parentSchemaObj)
 		{
 			return Lang.SdoAnnotationElement + WhereCalc;
 		}

@@ -24,8 +24,8 @@ namespace RentaRel.archITekt.Sdo.Core.Blocks
             List<INode<AggregateDescription>> nodes = AggregateDescriptionAnalysis.ToNodesFromParentRelation(flatAggregates)
                                                                                    .ToList();
 
-            // Fails unless at least one aggregate has the Empty class.
-            if (nodes.All(i => i.Value.Class != AggregateDescription.AggregateClass.Empty))
+            // An aggregate with the Empty class stands for one that was not found, so its presence fails the plan.
+            if (nodes.Any(i => i.Value.Class == AggregateClass.Empty))
             {
                 error = Lang.GroupAnalysisAggregateMissing;
                 return null;

@@ -8,7 +8,6 @@ using RentaRel.archITekt.Sdo.Core.Annotations;
 using RentaRel.archITekt.Sdo.Core.DataSpaces;
 using RentaRel.archITekt.Sdo.Core.Utils;
 using VTS2.Base.Data;
-using VTS2.Base.Data.Annotations;
 using VTS2.Base.Data.Types;
 
 namespace RentaRel.archITekt.Sdo.Core.Blocks

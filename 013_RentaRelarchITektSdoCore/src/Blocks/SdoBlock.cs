@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using RentaRel.Framework.ComponentModel.Attachables;
-using RentaRel.Framework.ComponentModel.Grid;
 
 using VTS2.Base.Data;
-using VTS2.Base.Data.Process;
 using VTS2.Base.Data.Map;
 using VTS2.Base.Data.Query;
-using VTS2.Base.Data.Package;
-using VTS2.Base.Data.Validation;
 
 using VTS2.Core.Blocks;
 using VTS2.Core.Links;

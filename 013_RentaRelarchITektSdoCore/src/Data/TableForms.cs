@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Elreno.archITect.Sdo.Localization;
 
 namespace RentaRel.archITekt.Sdo.Core.Data
 {

@@ -22,7 +22,7 @@ namespace RentaRel.archITekt.Sdo.Core.Data
 			return !string.IsNullOrEmpty(content) && XmlRegex.IsMatch(content);
 		}
 
-		public static T Deserialize<T>(string content) where T : class
+		public static T Deserialize<T>(this string content) where T : class
 		{
 			// Empty or null text yields null rather than throwing.
 			if (string.IsNullOrEmpty(content))

@@ -41,7 +41,7 @@ namespace RentaRel.archITekt.Sdo.Core.DataSpaces
                 [typeof(Vts2Guid)] = AggregateDataType.Guid
             };
 
-        public static Vts2TypeInfo? FromAggregateDataTypeOrNull(AggregateDataTypeInfo type)
+        public static Vts2TypeInfo? FromAggregateDataTypeOrNull(this AggregateDataTypeInfo type)
         {
             // Unsupported types give null instead of throwing; the caller's Mandatory flag is
             // carried over unchanged.
@@ -49,7 +49,7 @@ namespace RentaRel.archITekt.Sdo.Core.DataSpaces
             return vtsType is null ? null : new Vts2TypeInfo(vtsType, type.Mandatory);
         }
 
-        public static Vts2TypeInfo FromAggregateDataType(AggregateDataTypeInfo type) =>
+        public static Vts2TypeInfo FromAggregateDataType(this AggregateDataTypeInfo type) =>
             FromAggregateDataTypeOrNull(type) ?? throw new ArgumentException($"Type {type} is not supported.");
 
         /// <summary>
@@ -63,13 +63,13 @@ namespace RentaRel.archITekt.Sdo.Core.DataSpaces
             return TypeMapping.GetIfPresent(name)?.Invoke();
         }
 
-        public static Vts2Type FromAggregateDataType(AggregateDataType name)
+        public static Vts2Type FromAggregateDataType(this AggregateDataType name)
         {
             var result = TypeMapping.GetIfPresent(name)?.Invoke();
             return result ?? throw new ArgumentException($"Type {name} is not supported.");
         }
 
-        public static Vts2Type FromAggregateDataTypeOrString(AggregateDataType name) =>
+        public static Vts2Type FromAggregateDataTypeOrString(this AggregateDataType name) =>
             FromAggregateDataTypeOrNull(name) ?? new Vts2String();
 
         [Pure]

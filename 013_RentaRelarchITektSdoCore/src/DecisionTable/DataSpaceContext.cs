@@ -1,5 +1,4 @@
 using VTS2.Base.Data;
-using RentaRel.archITekt.Sdo.Core.ExpressionGroups;
 
 namespace RentaRel.archITekt.Sdo.Core.DecisionTable
 {

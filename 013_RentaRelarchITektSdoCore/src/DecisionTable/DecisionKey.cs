@@ -5,7 +5,6 @@ using System.Collections.Immutable;
 using System.Linq;
 using PropertyChanged;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
-using RentaRel.archITekt.Sdo.Core.ExpressionGroups;
 
 namespace RentaRel.archITekt.Sdo.Core.DecisionTable
 {

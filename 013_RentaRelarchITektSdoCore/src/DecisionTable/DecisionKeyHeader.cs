@@ -1,7 +1,6 @@
 using PropertyChanged;
  using RentaRel.archITekt.Sdo.Api.Aggregates;
  using RentaRel.archITekt.Sdo.Core.Analysis;
-using RentaRel.archITekt.Sdo.Core.ExpressionGroups;
 
 namespace RentaRel.archITekt.Sdo.Core.DecisionTable
 {

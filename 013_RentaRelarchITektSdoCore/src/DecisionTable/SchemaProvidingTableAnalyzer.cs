@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
-using RentaRel.archITekt.Sdo.Core.Aggregates;
 using RentaRel.archITekt.Sdo.Core.Annotations;
 using RentaRel.archITekt.Sdo.Core.DataSpaces;
 using VTS2.Base.Data;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using CoreResources;
 
 using RentaRel.archITekt.Core.DependencyAnalysis;
 using RentaRel.archITekt.Sdo.Api.Aggregates;

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using RentaRel.archITekt.Sdo.Api;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
-using RentaRel.archITekt.Sdo.Api.SdoRoot;
-using RentaRel.archITekt.Sdo.Core.Internal;
 
 namespace RentaRel.archITekt.Sdo.Core.Groups
 {

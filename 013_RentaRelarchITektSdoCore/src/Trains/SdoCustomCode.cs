@@ -1,4 +1,3 @@
-using RentaRel.archITekt.Core.Metaschema.Quantization;
 using System;
 
 namespace RentaRel.archITekt.Sdo.Core.Trains

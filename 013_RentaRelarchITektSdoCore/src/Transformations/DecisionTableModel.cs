@@ -11,7 +11,6 @@ using System.Windows.Input;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
 using RentaRel.archITekt.Sdo.Core.Analysis;
 using RentaRel.archITekt.Sdo.Core.Annotations;
-using RentaRel.archITekt.Sdo.Core.Common;
 using RentaRel.archITekt.Sdo.Core.Data;
 using RentaRel.archITekt.Sdo.Core.Dependencies;
 using RentaRel.archITekt.Sdo.Core.DecisionTable;
@@ -20,7 +19,6 @@ using RentaRel.archITekt.Sdo.Core.Services;
 using RentaRel.archITekt.Sdo.Core.Utils;
 using RentaRel.Framework.ComponentModel.LocalizedAttributes;
 using VTS2.Base.Data;
-using VTS2.Base.Exceptions;
 using FormulaEditContex = RentaRel.archITekt.Sdo.Core.Services.IEditFormulaContext;
 
 namespace RentaRel.archITekt.Sdo.Core.Transformations
@@ -746,7 +744,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations
 
         private bool RememberState()
         {
-            var newState = Xml.Serialize(this.ToDto());
+            var newState = Xml.Serialize(DecisionTableSdo.ToDto(this));
             var lastState = _historyStack.Count > 0 ? _historyStack.Peek() : null;
             if (newState == lastState)
                 return false;

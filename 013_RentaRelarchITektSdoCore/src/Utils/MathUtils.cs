@@ -14,7 +14,7 @@ namespace RentaRel.archITekt.Sdo.Core.Utils
 		/// <summary>
 		/// Casting to int? makes Max return null on an empty sequence instead of throwing.
 		/// </summary>
-		public static int? MaxOrNull(IEnumerable<int> values) =>
+		public static int? MaxOrNull(this IEnumerable<int> values) =>
 			values.Cast<int?>().Max();
 	}
 }

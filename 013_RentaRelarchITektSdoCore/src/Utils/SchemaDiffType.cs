@@ -1,6 +1,5 @@
 using System;
 using VTS2.Base.Data;
-using VTS2.Base.Data.Extensions;
 
 namespace RentaRel.archITekt.Sdo.Core.Utils
 {

@@ -6,7 +6,6 @@ using RentaRel.archITekt.Sdo.Core.Annotations;
 using VTS2.Base.Data;
 using VTS2.Base.Data.CalcLang;
 using VTS2.Base.Data.RecordDefFormat;
-using VTS2.Base.Util;
 
 namespace RentaRel.archITekt.Sdo.Core.Utils
 {

@@ -26,7 +26,7 @@ namespace RentaRel.archITekt.Sdo.Core.Utils
     /// Builds formula text, for example "a" and "b" give "Sdo.Quantize(a, b)". The inputs are
     /// inserted without escaping.
     /// </summary>
-    public static string GetQuantizationFormula(string valueFormula, string quantizationFormula)
+    public static string GetQuantizationFormula(this string valueFormula, string quantizationFormula)
     {
       return "Sdo.Quantize(" + valueFormula + ", " + quantizationFormula + ")";
     }

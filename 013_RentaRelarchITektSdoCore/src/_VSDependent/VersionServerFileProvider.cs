@@ -68,7 +68,7 @@ namespace RentaRel.archITekt.Sdo.Core._VSDependent
         }
 
         /// <summary>
-        /// The content is read before the undo runs so that a path is still at hand if the version
+        /// The full name is kept before the undo runs so that a path is still at hand if the version
         /// no longer exists once the undo is done.
         /// </summary>
         private void OnUndoing(object sender, VersionServerEventArgsCollection<VersionIdEventArgs> e)
@@ -78,9 +78,8 @@ namespace RentaRel.archITekt.Sdo.Core._VSDependent
                 var versions = e.Select(i => _browser.GetVersion(i.VersionId)).Where(IsMatching);
                 foreach (var version in versions)
                 {
-                    var content = _content.GetValidContent(version.Id);
                     // Keyed by id; a second undo of the same version overwrites the earlier entry.
-                    _undoInProgress[(Guid)version.Id] = (string)content;
+                    _undoInProgress[(Guid)version.Id] = version.FullName;
                 }
             }
         }
@@ -105,8 +104,7 @@ namespace RentaRel.archITekt.Sdo.Core._VSDependent
                     }
                     else if (version == null && _undoInProgress.ContainsKey((Guid)versionIdEventArgs.VersionId))
                     {
-                        // The stored value is the content read before the undo, and it is passed
-                        // as the deleted file's name.
+                        // The full name stored before the undo names the deleted file.
                         FileDeleted?.Invoke(this, new EventArgs<string>(_undoInProgress[(Guid)versionIdEventArgs.VersionId]));
                     }
                 }

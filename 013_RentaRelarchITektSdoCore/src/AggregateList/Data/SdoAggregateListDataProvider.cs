@@ -4,26 +4,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using System.IO;
-using RentaRel.archITekt.Core.PathLib;
 using RentaRel.archITekt.Sdo.Core.Analysis;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
-using RentaRel.archITekt.Sdo.Api.Imports;
-using RentaRel.archITekt.Sdo.Api.InstanceData;
 using RentaRel.archITekt.Sdo.Core.AggregateList.Definition;
 using RentaRel.archITekt.Sdo.Core.AggregateList.ViewModels;
-using RentaRel.archITekt.Sdo.Core.AggregateList.ViewModels.Items;
 using RentaRel.archITekt.Sdo.Core.AggregateGroups;
-using RentaRel.archITekt.Sdo.Core.ExcelImport;
-using RentaRel.archITekt.Sdo.Core.Imports.Text;
-using RentaRel.archITekt.Sdo.Core.Metadata;
-using RentaRel.archITekt.Sdo.Core.Metadata.Columns;
-using RentaRel.archITekt.Sdo.Core.Partners;
-using RentaRel.archITekt.Sdo.Core.Properties;
-using RentaRel.archITekt.Sdo.Core.SdoManifests;
-using RentaRel.archITekt.Sdo.Core.SdoManifests.Transforms;
 using RentaRel.archITekt.Sdo.Core.Utils;
 using RentaRel.Framework.Data;
-using VST.Base.MetaData;
 
 namespace RentaRel.archITekt.Sdo.Core.AggregateList.Data
 {

@@ -3,11 +3,9 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
-using RentaRel.archITekt.Core.Api.Algorithms;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
 using RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode.Generators;
 using RentaRel.archITekt.Sdo.Core.Utils;
-using RentaRel.VersionServer.BusinessLogic.Factories;
 using VTS2.Base.Data;
 
 namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode

@@ -148,7 +148,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode {
     } }
 
     private readonly CompositeDisposable _subscribers = new CompositeDisposable();
-    private readonly SignalingSource<bool> _analysisSignal = new SignalingSource<bool>(initialValue: true);
+    private readonly SignalingSource<bool> _analysisSignal = new SignalingSource<bool>(signalValue: true);
 
     private readonly IDataInteraction _interaction;
     private readonly ISdoSpaceCatalog _sdoSpaces;
@@ -158,8 +158,8 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode {
 
     public CSharpCodeModel(string code, ISdoSpaceCatalog sdoSpaces, IDataInteraction interaction) {
       _dataSpace = new EventProxy<IDataSpace>(
-        add: i => i.SchemaChanged += OnDataSpaceChanged,
-        remove: i => i.SchemaChanged -= OnDataSpaceChanged
+        binder: i => i.SchemaChanged += OnDataSpaceChanged,
+        unbinder: i => i.SchemaChanged -= OnDataSpaceChanged
       );
       // A null code means a brand-new model: the default template is applied once the description
       // is known. Non-null code, even empty, counts as already initialized and is never

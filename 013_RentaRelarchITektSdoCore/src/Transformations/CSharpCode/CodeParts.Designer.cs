@@ -84,9 +84,9 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode {
         ///using System.ComponentModel.DataAnnotations;
         ///using RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode.Internals;
         ///
-        ///namespace __DefaultNameSpace
+        ///namespace $NS$
         ///{
-        ///    public partial class __DefaultClassName
+        ///    public partial class $CLASS$
         ///    {
         ///
         ///    }

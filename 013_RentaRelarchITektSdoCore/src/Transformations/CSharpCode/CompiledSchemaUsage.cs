@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
-using RentaRel.archITekt.Sdo.Core.Api;
 using RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode.Generators;
 
 namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode
@@ -12,5 +11,6 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode
 	{
 		Analysis,
 		RuntimeExecution,
+		DesignTime,
 	}
 }

@@ -16,6 +16,18 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode
     }
 
     /// <summary>
+    /// The closest ancestor of type T, or null when there is none.
+    /// </summary>
+    public static T NearestParentOrDefault<T>(this Microsoft.CodeAnalysis.SyntaxNode syntax) where T : Microsoft.CodeAnalysis.SyntaxNode
+    {
+      for (var node = syntax.Parent; node != null; node = node.Parent)
+      {
+        if (node is T match) return match;
+      }
+      return null;
+    }
+
+    /// <summary>
     /// Walks Parent links up to the root of the tree; a node with no parent returns itself.
     /// </summary>
     public static Microsoft.CodeAnalysis.SyntaxNode TopParentOrSelf(this Microsoft.CodeAnalysis.SyntaxNode syntax)

@@ -1,5 +1,4 @@
 using System;
-using RentaRel.archITekt.Sdo.Core.Api;
 using VTS2.Base.Data;
 
 namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode

@@ -1,11 +1,11 @@
 using System;
 using RentaRel.archITekt.Sdo.Api.Runtime;
 using VTS2.Base.Data;
-using ISdoRunner = RentaRel.archITekt.Sdo.Core.Transformations.Local.ISdoRunner;
+using ISdoRunner = RentaRel.archITekt.Sdo.Core.ISdoRunner;
 
 namespace RentaRel.archITekt.Sdo.Core.Transformations.External
 {
-	public class ExternalSdoRunnerAdapter : ISdoRunner, IDisposable, Local.ISdoRunnerThread
+	public class ExternalSdoRunnerAdapter : ISdoRunner, IDisposable, ISdoRunnerThread
 	{
 		private readonly IExternalSdoRunner _runner;
 
@@ -37,11 +37,11 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.External
 		/// <summary>
 		/// Each thread gets this same instance, so the external runner is shared across threads.
 		/// </summary>
-		public Local.ISdoRunnerThread CreateRunnerThread()
+		public ISdoRunnerThread CreateRunnerThread()
 		{
 			return this;
 		}
 
-		public Local.ISdoRunner Parent => this;
+		public ISdoRunner Parent => this;
 	}
 }

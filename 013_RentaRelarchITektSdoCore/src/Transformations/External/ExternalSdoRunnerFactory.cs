@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using RentaRel.archITekt.Sdo.Api;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
 using RentaRel.archITekt.Sdo.Api.Runtime;
-using RentaRel.VTS.Configuration;
-using VTS2.Base.Data.Serialization;
 
 namespace RentaRel.archITekt.Sdo.Core.Transformations.External
 {
-	public class ExternalSdoRunnerFactory : Local.ISdoRtFactory
+	public class ExternalSdoRunnerFactory : ISdoRtFactory
 	{
 		private readonly IExternalSdoRunnerFactory _factory;
 
@@ -31,7 +29,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.External
 			return _factory.LoadValid(dto, meta, new SdoSchemaRecord(context.Schema), context.FileName);
 		}
 
-		public Local.ISdoRunner CreateRunner(SdoRunnerContext runnerContext)
+		public ISdoRunner CreateRunner(SdoRunnerContext runnerContext)
 		{
 			// Input and output schemas are each wrapped as a whole tree, built eagerly by the
 			// SdoSchemaRecord constructor.

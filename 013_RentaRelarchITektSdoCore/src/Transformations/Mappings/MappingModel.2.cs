@@ -5,11 +5,10 @@ using RentaRel.archITekt.Sdo.Api.Aggregates;
 using RentaRel.archITekt.Sdo.Api.Runtime;
 using RentaRel.archITekt.Sdo.Core.Annotations;
 using RentaRel.archITekt.Sdo.Core.DataSpaces;
-using RentaRel.archITekt.Sdo.Core.Transformations.Expressions.TypeResolve;
 using RentaRel.archITekt.Sdo.Core.Utils;
-using DALSAFEN2.Base;
-using DALSAFEN2.Base.Data;
-using DALSAFEN2.Base.Data.Map.Operations;
+using VTS2.Base;
+using VTS2.Base.Data;
+using VTS2.Base.Data.Map.Operations;
 
 namespace RentaRel.archITekt.Sdo.Core.Transformations.Mappings
 {

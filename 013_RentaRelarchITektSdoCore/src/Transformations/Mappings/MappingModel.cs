@@ -12,7 +12,6 @@ using RentaRel.archITekt.Sdo.Core.Data;
 using RentaRel.archITekt.Sdo.Core.DataSpaces;
 using RentaRel.archITekt.Sdo.Core.Reactive;
 using RentaRel.archITekt.Sdo.Core.Services;
-using RentaRel.archITekt.Sdo.Core.Transformations.Mappings.Operations;
 using RentaRel.archITekt.Sdo.Core.Utils;
 using RentaRel.Framework.ComponentModel.LocalizedAttributes;
 using VTS2.Base.Data;

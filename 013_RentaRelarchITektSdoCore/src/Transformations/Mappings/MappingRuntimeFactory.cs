@@ -12,7 +12,6 @@ using RentaRel.archITekt.Sdo.Core.Analysis;
 using RentaRel.archITekt.Sdo.Core.Utils;
 using VTS2.Base.Data;
 using VTS2.Base.Data.Map.Operations;
-using VTS2.Base.Data.Operations;
 
 namespace RentaRel.archITekt.Sdo.Core.Transformations.Mappings;
 
@@ -151,7 +150,7 @@ public class MappingRuntimeFactory : ISdoRtFactory
 			meta.OutputPath,
 			null
 		);
-		return innerLoad.WithValue(new [] { data }, allErrorStrings);
+		return innerLoad.WithValue<IEnumerable<IAggregateData>>(new [] { data }, allErrorStrings);
 	}
 
 	private static IEnumerable<string> FindSchemaDiffs(IEnumerable<AggregateDependency> requiredPaths, BaseSchemaObject outerRoot, string innerRootPath)

@@ -7,8 +7,8 @@ using RentaRel.archITekt.Sdo.Core.Annotations;
 using RentaRel.archITekt.Sdo.Core.Data;
 using RentaRel.archITekt.Sdo.Core.DataSpaces;
 using RentaRel.archITekt.Sdo.Core.Utils;
-using DALSAFEN2.Base.Data;
-using DALSAFEN2.Base.Data.Map.Operations;
+using VTS2.Base.Data;
+using VTS2.Base.Data.Map.Operations;
 
 namespace RentaRel.archITekt.Sdo.Core.Transformations.Mappings
 {

@@ -1,11 +1,8 @@
-using VTS2.Base.Attributes.Parsing;
 using Microsoft.CodeAnalysis;
 using VTS2.Base.Data;
-using RentaRel.archITekt.Core.Attributes.RegularFile;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RentaRel.VersionServer.Logging;
 using Microsoft.CodeAnalysis.CSharp.Syntax;
 using Microsoft.CodeAnalysis.CSharp;
 
@@ -42,7 +39,7 @@ static class SemanticAggregateAnalyzer
     {
         // Expression-bodied properties are scanned as a whole; otherwise only the get accessor is
         // scanned, and a property with no getter throws here.
-        var body = syntax.ExpressionBody ?? syntax.AccessorList.Accessors.First(i => i.IsKind(Microsoft.CodeAnalysis.CSharp.SyntaxKind.GetAccessorDeclaration));
+        var body = (SyntaxNode)syntax.ExpressionBody ?? syntax.AccessorList.Accessors.First(i => i.IsKind(Microsoft.CodeAnalysis.CSharp.SyntaxKind.GetAccessorDeclaration));
         HashSet<string> directRefs = new();
         // The property's own getter is seeded as visited so a helper that reads the property back
         // does not recurse into it.

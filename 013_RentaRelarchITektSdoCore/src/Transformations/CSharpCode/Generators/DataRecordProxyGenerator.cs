@@ -14,7 +14,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode.Generators
     public static string CreateSource(RecordGeneratorOptions options)
     {
       var sb = new StringBuilder();
-      var w = new CsWriter(sb, suffix: "\t")
+      var w = new CsWriter(sb, tab: "\t")
           .Using("System")
           .Using("System.Collections.Generic")
           .Using("VTS2.Base.Data")
@@ -143,7 +143,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode.Generators
         // A field is public only when the user schema has it and the result mode is FullResult or
         // the field is listed as accessed.
         accessType = userField == null ||
-          (accessors.Mode != PathAccessContext.ResultSetMode.FullResult && !accessibleFields.Contains(field.Name))
+          (accessors.Mode != PathAccessContext.AccessMode.AccessAll && !accessibleFields.Contains(field.Name))
             ? ProxyFieldAccessType.Private
             : ProxyFieldAccessType.Public;
 
@@ -177,7 +177,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode.Generators
     public static string CreateDesignTimeSource(DesignTimeRecordGeneratorOptions options)
     {
       var sb = new StringBuilder();
-      var w = new CsWriter(sb, suffix: "\t")
+      var w = new CsWriter(sb, tab: "\t")
           .Using("System")
           .Using("RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode.Internals")
           .NewLine()

@@ -6,7 +6,10 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode.Generators
 	internal enum ProxyFieldAccessType
 	{
 		Default,
-		NotAccessible
+		NotAccessible,
+		ReadOnly = Default,
+		Public = Default,
+		Private = NotAccessible
 	}
 
 	internal interface IProxyWriter

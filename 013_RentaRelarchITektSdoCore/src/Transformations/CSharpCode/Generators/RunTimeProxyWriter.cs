@@ -92,8 +92,8 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode.Generators
 
 			context.Writer.WriteTernaryGetProperty(name, "Parent",
 				condition: "__parentProxy.IsSet",
-				satisfied: "__parentProxy.Value",
-				defautlt: $"__parentProxy.SetAndGet(__map.GetOrAdd(__record.Parent, i => new {name}(i, __map, __scope)))"
+				trueStatement: "__parentProxy.Value",
+				falseStatement: $"__parentProxy.SetAndGet(__map.GetOrAdd(__record.Parent, i => new {name}(i, __map, __scope)))"
 			);
 		}
 
@@ -128,8 +128,8 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode.Generators
 			if (accessType == ProxyFieldAccessType.ReadOnly)
 				context.Writer.WriteTernaryGetProperty(typeName, propName,
 					condition: $"!{incomplete} || {accessField}.Contains({current})",
-					satisfied: $"({typeName}){RecordField}[{field.Idx}]",
-					defautlt: $"throw SdoExceptions.AccessDenied(__scope)"
+					trueStatement: $"({typeName}){RecordField}[{field.Idx}]",
+					falseStatement: $"throw SdoExceptions.AccessDenied(__scope)"
 					);
 			else
 				context.Writer.WriteGetOnlyProperty(typeName, propName, "throw SdoExceptions.OutputMissing()", TypeFlags.Public);

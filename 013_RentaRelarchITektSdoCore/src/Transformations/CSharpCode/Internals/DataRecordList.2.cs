@@ -1,4 +1,3 @@
-using RentaRel.archITekt.Sdo.Core.Api;
 
 namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode.Internals
 {

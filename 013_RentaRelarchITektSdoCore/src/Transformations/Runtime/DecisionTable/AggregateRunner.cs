@@ -4,11 +4,9 @@ using System.Linq;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
 using RentaRel.archITekt.Sdo.Core.DataSpaces;
 using RentaRel.archITekt.Sdo.Core.DecisionTable;
-using RentaRel.archITekt.Sdo.Core.Formulas;
 using RentaRel.archITekt.Sdo.Core.Utils;
 using VTS2.Base.Data;
 using VTS2.Base.Data.SchemaRT;
-using VTS2.Core.ActiveData.Definitions;
 
 namespace RentaRel.archITekt.Sdo.Core.Transformations.Runtime.DecisionTable
 {

@@ -87,7 +87,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.Runtime.DecisionTable
             AggregateId = i.Data.Aggregate.AggregateId,
             Similarity = i.Distance == 0
               ? SimilarityLevel.Same
-              : SimilarityLevel.VerySimilar
+              : SimilarityLevel.Similar
           })
           .ToList();
 

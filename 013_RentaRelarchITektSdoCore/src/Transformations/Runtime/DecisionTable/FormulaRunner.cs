@@ -1,12 +1,9 @@
 using RentaRel.archITekt.Sdo.Api.Aggregates;
 using RentaRel.archITekt.Sdo.Api.Runtime;
 using RentaRel.archITekt.Sdo.Core.Annotations;
-using RentaRel.archITekt.Sdo.Core.Annotations.Internal;
 using RentaRel.archITekt.Sdo.Core.DataSpaces;
 using RentaRel.archITekt.Sdo.Core.DecisionTable;
 using VTS2.Base.Data;
-using VTS2.Base.Data.DataStores;
-using VTS2.Base.Data.DataStores.Internal;
 using VTS2.Base.Data.SchemaRT;
 using VTS2.Base.Data.Types;
 using VTS2.Base.Expression;
@@ -175,7 +172,7 @@ internal static class FormulaRunner
 internal class AggregateFormulaRuntime
 {
     public FormulaRunner.ThreadFactory Factory { get; set; } = null!;
-    public AggregateDataTypeInfo ResultType { get; set; } = null!;
+    public AggregateDataTypeInfo ResultType { get; set; }
 }
 
 internal class FormulaRunnerParameters

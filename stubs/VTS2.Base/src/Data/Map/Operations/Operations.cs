@@ -1,4 +1,4 @@
-// Stands in for VTS2.Base.Data.Map.Operations, the schema operations a VTS2 "map in place" applies to a record schema.
+// Stands in for VTS2.Base.Data.Map.Operations, the schema operations a VTS2 "map in place" applies to a record schema, and the VTS2.Base.Data.Map mapping annotations (constant, copy, expression) they set.
 using System;
 using System.Collections.Generic;
 using System.Linq;

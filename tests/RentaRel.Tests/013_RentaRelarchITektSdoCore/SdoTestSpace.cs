@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using RentaRel.archITekt.Sdo.Core;
+using RentaRel.archITekt.Sdo.Core.Blocks;
+using RentaRel.archITekt.Sdo.Core.Standalone;
+using RentaRel.archITekt.Sdo.Core.Transformations;
+using RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode;
+using RentaRel.archITekt.Sdo.Core.Transformations.Mappings;
+using VTS2.Base.Data;
+using VTS2.Core.Blocks;
+using VTS2.Core.Blocks.Input;
+
+namespace RentaRel.Tests.ArchitektSdoCore
+{
+  /// <summary>
+  /// A folder of SDO files written for the tests: the "Demo" data space (Customer, Segment,
+  /// Amount), a decision table "Discount" (10% for segment A, 5% for B), user C# code "NetPrice"
+  /// (Net = Amount - Discount) and the group "Pricing" of both.
+  /// </summary>
+  internal static class SdoTestSpace
+  {
+    public const string DataSpace = @"<Dataspace><PackageContext Name=""Demo"">
+  <Block Type=""VTS2.Core.Blocks.OutputPortBlock, VTS2.Core"" Name=""Output"">
+    <Record Name=""Demo"">
+      <Field Name=""Customer"" Type=""String"" Mandatory=""true"" />
+      <Field Name=""Segment"" Type=""String"" Mandatory=""true"" />
+      <Field Name=""Amount"" Type=""Decimal"" Mandatory=""true"" />
+    </Record>
+  </Block>
+</PackageContext></Dataspace>";
+
+    public const string DecisionTable = @"<TransformationDescription type=""RentaRel.archITekt.Sdo.Core:RentaRel.archITekt.Sdo.Core.Data.TransformationDescription"">
+  <Meta Type=""TableFormData"" DataSpace=""Demo""><Aggregate Name=""Discount"" Type=""Decimal"" Input=""\Amount, \Segment"" /></Meta>
+  <Value type=""RentaRel.archITekt.Sdo.Core:RentaRel.archITekt.Sdo.Core.Data.TableFormData"">
+    <HorizontalKeys><KeyBinding Name=""Segment"" Direction=""Input"" /></HorizontalKeys>
+    <VerticalKeys><KeyBinding Name=""Output"" Direction=""Output"" /></VerticalKeys>
+    <Keys>
+      <KeyValue Id=""1""><Value type=""String"">A</Value></KeyValue>
+      <KeyValue Id=""2""><Value type=""String"">B</Value></KeyValue>
+      <KeyValue Id=""3"" DataType=""Decimal""><Value type=""String"">Discount</Value></KeyValue>
+    </Keys>
+    <Elements>
+      <ElementData VerticalKey=""3"" HorizontalKey=""1""><Value>Amount * 0.1</Value></ElementData>
+      <ElementData VerticalKey=""3"" HorizontalKey=""2""><Value>Amount * 0.05</Value></ElementData>
+    </Elements>
+    <VerticalTree>[{""id"":3}]</VerticalTree>
+    <HorizontalTree>[{""id"":1},{""id"":2}]</HorizontalTree>
+  </Value>
+</TransformationDescription>";
+
+    public const string NetPriceCode = @"namespace Demo.Agregaty
+{
+    public partial class NetPrice
+    {
+        public virtual decimal Net => Input.Amount - Discount;
+    }
+}";
+
+    public static string CSharpFile(string a_code, string a_declared) =>
+      @"<TransformationDescription type=""RentaRel.archITekt.Sdo.Core:RentaRel.archITekt.Sdo.Core.Data.TransformationDescription"">
+  <Meta Type=""CSharpCodeData"" DataSpace=""Demo"">" + a_declared + @"</Meta>
+  <Value type=""RentaRel.archITekt.Sdo.Core:RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode.CSharpCodeData""><Code><![CDATA[" + a_code + @"]]></Code></Value>
+</TransformationDescription>";
+
+    public const string NetDeclared = @"<Aggregate Name=""Net"" Type=""Decimal"" Input=""\Agregaty\Discount, \Amount"" />";
+
+    public const string Group = @"<SdoGroupDefinition type=""RentaRel.archITekt.Sdo.Core:RentaRel.archITekt.Sdo.Core.Data.SdoGroupDefinition"" DataSpace=""Demo"">
+  <Aggregates><String>\Agregaty\Discount</String><String>\Agregaty\Net</String></Aggregates>
+</SdoGroupDefinition>";
+
+    private static readonly Lazy<SdoSystemData> Sm_shared = new Lazy<SdoSystemData>(() => {
+      var system = Create(new Dictionary<string, string> {
+        ["Demo.dataspace"] = DataSpace,
+        ["Discount.sdo"] = DecisionTable,
+        ["NetPrice.sdo"] = CSharpFile(NetPriceCode, NetDeclared),
+        ["Pricing.sdogroup"] = Group
+      }, out _);
+      // The SDO block finds its builder through this process-wide holder, set up once.
+      VtsBlockRuntimeDependencies.Setup(system.RuntimeBuilder, system.AllAggregates);
+      return system;
+    });
+
+    /// <summary>
+    /// The shared system over the standard files; SDO blocks of any package run with it.
+    /// </summary>
+    public static SdoSystemData Shared => Sm_shared.Value;
+
+    /// <summary>
+    /// A system over <paramref name="a_files"/> (name, content) written to a new folder.
+    /// </summary>
+    public static SdoSystemData Create(IDictionary<string, string> a_files, out string a_folder)
+    {
+      var folder = Path.Combine(Path.GetTempPath(), "sdo-tests-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      foreach (var file in a_files)
+      {
+        File.WriteAllText(Path.Combine(folder, file.Key), file.Value);
+      }
+      a_folder = folder;
+      var system = SdoSystem.Create(new SdoSystemOptions(
+        (a_extension, a_subPath) => StandaloneFileProvider.Factory(folder, a_extension, a_subPath),
+        new ISdoTypeDefinition[] { new CSharpSdo(CSharpOptions.Default), new MappingSdo(), new DecisionTableSdo() }));
+      system.AllAggregates.ReadAllAsync().Wait();
+      return system;
+    }
+
+    /// <summary>
+    /// Runs the aggregate <paramref name="a_aggregate"/> of the shared system on orders
+    /// (customer, segment, amount) in a package: input block, SDO block, package output.
+    /// </summary>
+    public static IReadOnlyList<DataRecord> Run(string a_aggregate, params Tuple<string, string, decimal>[] a_orders)
+    {
+      var schema = Shared.Resolver.SpaceCatalog.Get("Demo").LoadSchema().Clone();
+      var package = new PackageContext { Name = "Test" };
+      var input = package.AddBlock(new MemoryInput { Schema = schema.RootRecord });
+      foreach (var order in a_orders)
+      {
+        var record = new DataRecord(schema.RootRecord);
+        record["Customer"] = order.Item1;
+        record["Segment"] = order.Item2;
+        record["Amount"] = order.Item3;
+        input.Records.Add(record);
+      }
+      var sdo = package.AddBlock(new SdoBlock { DataSpace = "Demo", Aggregate = a_aggregate, RootPath = SchemaPath.Root });
+      var output = package.AddBlock(new OutputPortBlock());
+      package.Link(input.Output, sdo.Input);
+      package.Link(sdo.Output, output.Input);
+      package.Run();
+      return output.Records;
+    }
+  }
+}
