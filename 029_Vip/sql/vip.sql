@@ -151,3 +151,124 @@ CREATE TABLE IF NOT EXISTS HistoryItem (
   HI_CREATOR int NOT NULL DEFAULT -1,
   HI_CREATED timestamp NOT NULL
 );
+
+-- Organisational hierarchy (Hierarchy.DomainModel; mappings/Hierarchy.hbm.xml).
+CREATE TABLE IF NOT EXISTS HierarchyUnitType (
+  HUT_ID uuid PRIMARY KEY,
+  HUT_NAME varchar(255),
+  HUT_DESCRIPTION varchar(1000),
+  HUT_SYMBOL varchar(50),
+  HUT_PUBLISHED boolean NOT NULL DEFAULT false,
+  HUT_CREATOR int NOT NULL DEFAULT -1,
+  HUT_CREATED timestamp,
+  HUT_MODIFIER int NOT NULL DEFAULT -1,
+  HUT_MODIFIED timestamp
+);
+
+CREATE TABLE IF NOT EXISTS HierarchyUnit (
+  HU_ID serial PRIMARY KEY,
+  HU_NAME varchar(255),
+  HU_DESCRIPTION varchar(1000),
+  HU_PRIMARY_ID varchar(255),
+  HU_SECONDARY_ID varchar(255),
+  HU_UNIQUE_ID uuid NOT NULL,
+  HU_ACTIVE boolean,
+  HU_PUBLISHED boolean,
+  HU_MASTER_UNIT_AFTER_MERGE int NOT NULL DEFAULT 0,
+  HU_CITY varchar(255),
+  HU_STREET varchar(255),
+  HU_STREET_NO varchar(50),
+  HU_ZIP_CODE varchar(20),
+  HU_TYPE_ID uuid REFERENCES HierarchyUnitType (HUT_ID),
+  HU_CREATOR int NOT NULL DEFAULT -1,
+  HU_CREATED timestamp,
+  HU_MODIFIER int NOT NULL DEFAULT -1,
+  HU_MODIFIED timestamp
+);
+
+CREATE TABLE IF NOT EXISTS HierarchyUnitHierarchy (
+  HUH_ID serial PRIMARY KEY,
+  HUH_NAME varchar(255),
+  HUH_ACTIVATED boolean,
+  HUH_PUBLISHED boolean,
+  HUH_UNIQUE_ID uuid,
+  HUH_CREATOR int NOT NULL DEFAULT -1,
+  HUH_CREATED timestamp,
+  HUH_MODIFIER int NOT NULL DEFAULT -1,
+  HUH_MODIFIED timestamp
+);
+
+CREATE TABLE IF NOT EXISTS HierarchyUnitRelation (
+  HUR_ID serial PRIMARY KEY,
+  HUR_HIERARCHY_ID int NOT NULL REFERENCES HierarchyUnitHierarchy (HUH_ID),
+  HUR_MASTER int REFERENCES HierarchyUnit (HU_ID),
+  HUR_SLAVE int NOT NULL REFERENCES HierarchyUnit (HU_ID),
+  HUR_PATH varchar(4000),
+  HUR_CREATOR int NOT NULL DEFAULT -1,
+  HUR_CREATED timestamp,
+  HUR_MODIFIER int NOT NULL DEFAULT -1,
+  HUR_MODIFIED timestamp
+);
+
+CREATE TABLE IF NOT EXISTS HierarchyUnitHierarchyRelation (
+  HUHR_ID serial PRIMARY KEY,
+  HUHR_HIERARCHY_ID int NOT NULL REFERENCES HierarchyUnitHierarchy (HUH_ID),
+  HUHR_MASTER int REFERENCES HierarchyUnit (HU_ID),
+  HUHR_SLAVE int NOT NULL REFERENCES HierarchyUnitHierarchy (HUH_ID),
+  HUHR_CREATOR int NOT NULL DEFAULT -1,
+  HUHR_CREATED timestamp,
+  HUHR_MODIFIER int NOT NULL DEFAULT -1,
+  HUHR_MODIFIED timestamp
+);
+
+-- Persons of the hierarchy are the user accounts.
+CREATE OR REPLACE VIEW AccountView AS
+  SELECT a.ACC_ID AS ACCV_ID, a.ACC_NAME AS ACCV_LOGIN, u.ACCUSR_FIRST_NAME AS ACCV_FIRST_NAME, u.ACCUSR_SURNAME AS ACCV_LAST_NAME,
+         u.ACCUSR_PRIMARY_ID AS ACCV_PRIMARY_ID, a.ACC_IS_REMOVED AS ACCV_IS_REMOVED, a.ACC_SYNCHRONIZATION_ID AS ACCV_SYNCHRONIZATION_ID
+    FROM Account a JOIN AccountUser u ON u.ACCUSR_ID = a.ACC_ID;
+
+CREATE TABLE IF NOT EXISTS HierarchyPersonHierarchy (
+  HPH_ID serial PRIMARY KEY,
+  HPH_NAME varchar(255),
+  HPH_ACTIVATED boolean,
+  HPH_PUBLISHED boolean,
+  HPH_CREATOR int NOT NULL DEFAULT -1,
+  HPH_CREATED timestamp,
+  HPH_MODIFIER int NOT NULL DEFAULT -1,
+  HPH_MODIFIED timestamp
+);
+
+CREATE TABLE IF NOT EXISTS HierarchyPersonRelation (
+  HPR_ID serial PRIMARY KEY,
+  HPR_HIERARCHY_ID int NOT NULL REFERENCES HierarchyPersonHierarchy (HPH_ID),
+  HPR_MASTER int REFERENCES Account (ACC_ID),
+  HPR_SLAVE int NOT NULL REFERENCES Account (ACC_ID),
+  HPR_PATH varchar(4000),
+  HPR_CREATOR int NOT NULL DEFAULT -1,
+  HPR_CREATED timestamp,
+  HPR_MODIFIER int NOT NULL DEFAULT -1,
+  HPR_MODIFIED timestamp
+);
+
+CREATE TABLE IF NOT EXISTS HierarchyPersonHierarchyRelation (
+  HPHR_ID serial PRIMARY KEY,
+  HPHR_HIERARCHY_ID int NOT NULL REFERENCES HierarchyPersonHierarchy (HPH_ID),
+  HPHR_MASTER int REFERENCES Account (ACC_ID),
+  HPHR_SLAVE int NOT NULL REFERENCES HierarchyPersonHierarchy (HPH_ID),
+  HPHR_CREATOR int NOT NULL DEFAULT -1,
+  HPHR_CREATED timestamp,
+  HPHR_MODIFIER int NOT NULL DEFAULT -1,
+  HPHR_MODIFIED timestamp
+);
+
+CREATE TABLE IF NOT EXISTS HierarchyPersonWorkPlace (
+  HPW_PERSON_ID int NOT NULL REFERENCES Account (ACC_ID) ON DELETE CASCADE,
+  HPW_UNIT_RELATION_ID int NOT NULL REFERENCES HierarchyUnitRelation (HUR_ID) ON DELETE CASCADE
+);
+
+CREATE TABLE IF NOT EXISTS Profile2UnitProfile2Unit (
+  P2U_ID serial PRIMARY KEY,
+  P2U_PV_ID int REFERENCES RoleModuleProfile (PROF_ID) ON DELETE CASCADE,
+  P2U_UV_ID int REFERENCES HierarchyUnit (HU_ID),
+  P2U_UHV_ID int REFERENCES HierarchyUnitHierarchy (HUH_ID)
+);

@@ -60,11 +60,12 @@ namespace RentaRel.Tests.Account
         var account = new global::Account.ServiceLayer.Listeners.AccountEventListener();
         var passwordHistory = new global::Account.ServiceLayer.Listeners.PasswordHistoryEventListener();
         var profile = new global::Role.ServiceLayer.Listeners.ProfileEventListener();
+        var relation = new global::Hierarchy.ServiceLayer.Listeners.RelationEventListener();
         config.SetListeners(ListenerType.PreInsert, new IPreInsertEventListener[] { audit });
         config.SetListeners(ListenerType.PreUpdate, new IPreUpdateEventListener[] { audit, account, passwordHistory, profile });
-        config.SetListeners(ListenerType.PostInsert, new IPostInsertEventListener[] { version, account, passwordHistory, profile });
-        config.SetListeners(ListenerType.PostUpdate, new IPostUpdateEventListener[] { version });
-        config.SetListeners(ListenerType.PostDelete, new IPostDeleteEventListener[] { version });
+        config.SetListeners(ListenerType.PostInsert, new IPostInsertEventListener[] { version, account, passwordHistory, profile, relation });
+        config.SetListeners(ListenerType.PostUpdate, new IPostUpdateEventListener[] { version, relation });
+        config.SetListeners(ListenerType.PostDelete, new IPostDeleteEventListener[] { version, relation });
         config.SetListeners(ListenerType.PostCollectionUpdate, new IPostCollectionUpdateEventListener[] { profile });
 
         ObjectBuilder.RegisterInstance(config.BuildSessionFactory());
@@ -98,6 +99,19 @@ namespace RentaRel.Tests.Account
         ObjectBuilder.RegisterType<global::Role.ServiceLayer.Interfaces.IAccountServices, AccountServices>();
         ObjectBuilder.RegisterType<global::Application.ServiceLayer.IApplicationServices, global::Application.ServiceLayer.ApplicationServicesImpl>();
         ObjectBuilder.RegisterType<IModuleMapper, global::Account.ServiceLayer.Versions.AccountMapper>("Account");
+        ObjectBuilder.RegisterType<global::Hierarchy.DomainModel.IUnitRepository, global::Hierarchy.DataAccess.UnitRepository>();
+        ObjectBuilder.RegisterType<Vip.DomainModel.IRepositores.IUnitRepository, Vip.DataAccess.Repositores.UnitRepository>();
+        ObjectBuilder.RegisterType<global::Hierarchy.DomainModel.IUnitTypeRepository, global::Hierarchy.DataAccess.UnitTypeRepository>();
+        ObjectBuilder.RegisterType<global::Hierarchy.DomainModel.IRepositories.IUnitHierarchyRepository, global::Hierarchy.DataAccess.Repositories.UnitHierarchyRepository>();
+        ObjectBuilder.RegisterType<global::Hierarchy.DomainModel.IPersonRepository, global::Hierarchy.DataAccess.PersonRepository>();
+        ObjectBuilder.RegisterType<global::Hierarchy.DomainModel.IRepositories.IProfile2UnitRepository, global::Hierarchy.DataAccess.Profile2UnitRepository>();
+        ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IUnitServices, global::Hierarchy.ServiceLayer.Impl.UnitServicesImpl>();
+        ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IUnitTypeServices, global::Hierarchy.ServiceLayer.UnitTypeServicesImpl>();
+        ObjectBuilder.RegisterType<global::Hierarchy.DomainModel.IRelationRepository, global::Hierarchy.DataAccess.RelationRepository>();
+        ObjectBuilder.RegisterType<global::Hierarchy.DomainModel.IHierarchyRepository, global::Hierarchy.DataAccess.Repositories.PersonHierarchyRepository>();
+        ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IHierarchyServices<global::Hierarchy.DomainModel.Unit>, global::Hierarchy.ServiceLayer.Impl.UnitHierarchyServicesImpl>();
+        ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IUnitRelationServices, global::Hierarchy.ServiceLayer.Impl.UnitRelationServicesImpl>();
+        ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IImportExportServices, global::Hierarchy.ServiceLayer.Impl.ImportExportServices>();
 
         Sm_ready = true;
       }
