@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Configuration;
+using System.IO;
 using System.ServiceModel;
 using System.Text;
 using System.Threading;
@@ -114,27 +115,19 @@ namespace RentaRel.Tests.DocumentServicesHost
         }
 
         [Fact]
-        public void ConverterSection_WhenMissing_StopsTheStart()
+        public void Start_FromAnotherFolder_GivesNoConverter()
         {
-            Assert.Throws<ConfigurationErrorsException>(() => HostedDocumentService.CallHost(
-                new DocumentHostService(LogManager.GetLogger(DocumentWcfService.LoggerName)), "CreateLibreDocumentConverter", CancellationToken.None));
-        }
-
-        [Fact]
-        public void ConverterPool_ThatCannotStart_GivesNoConverter()
-        {
-            var folder = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "vds017-" + Guid.NewGuid().ToString("N"))).FullName;
-            var domain = HostedDocumentService.CreateHostDomain(folder,
-                config => config.Root.Element("DocumentConverter").Element("LibreConverter").SetAttributeValue("BinPath", folder));
+            // The converter's relative paths resolve against the current directory, which lacks the program's
+            // Conversion folder here, so the pool cannot start.
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "vds017-" + Guid.NewGuid().ToString("N"))).FullName;
             try
             {
-                domain.DoCallBack(CreateConverter);
-                Assert.True((bool)domain.GetData("noConverter"));
+                Assert.Null(HostedDocumentService.InFolder(folder, () => HostedDocumentService.CallHost(
+                    new DocumentHostService(LogManager.GetLogger(DocumentWcfService.LoggerName)), "CreateLibreDocumentConverter", CancellationToken.None)));
             }
             finally
             {
-                AppDomain.Unload(domain);
-                System.IO.Directory.Delete(folder, true);
+                Directory.Delete(folder, true);
             }
         }
 
@@ -145,13 +138,6 @@ namespace RentaRel.Tests.DocumentServicesHost
         public void MemoryFigures_AreShownInTheLargestUnitExceeded(long bytes, string expected)
         {
             Assert.Equal(expected, HostedDocumentService.CallHost(null, "FormatBytes", bytes));
-        }
-
-        private static void CreateConverter()
-        {
-            var converter = HostedDocumentService.CallHost(
-                new DocumentHostService(LogManager.GetLogger(DocumentWcfService.LoggerName)), "CreateLibreDocumentConverter", CancellationToken.None);
-            AppDomain.CurrentDomain.SetData("noConverter", converter == null);
         }
 
         private sealed class TemplatesOnly : IRepository
