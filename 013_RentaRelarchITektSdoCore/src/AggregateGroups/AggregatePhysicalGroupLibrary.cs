@@ -39,8 +39,9 @@ namespace RentaRel.archITekt.Sdo.Core.AggregateGroups
             _source.FileRemoved += OnSdoFileRemoved;
             watch.FileTreeRefreshed += OnFileTreeRefreshed;
             watch.FilesImported += OnFileTreeRefreshed;
-            // Created but not started. StartProcessing runs it, and ReadAllAsync waits for it.
-            _initTask = new Task(() => RefreshGroups()); 
+            // Created but not started. StartProcessing runs it, and ReadAllAsync waits for it. It
+            // waits for the source's first load, or the groups would be built from an empty source.
+            _initTask = new Task(() => { _source.ReadAllAsync().Wait(); RefreshGroups(); }); 
         }
 
         public void StartProcessing()

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
 using RentaRel.archITekt.Sdo.Core;
 using RentaRel.archITekt.Sdo.Core.Transformations;
@@ -56,18 +57,37 @@ namespace RentaRel.Tests.ArchitektSdoCore
     public void SavesALoadedTransformationSoThatItLoadsAgain()
     {
       var system = SdoTestSpace.Shared;
-      // The model observes its changes until disposed.
-      using (var model = SdoLoader.Load(Path.Combine(Path.GetTempPath(), "Discount.sdo"), "Demo", SdoTestSpace.DecisionTable, system.Materializer.Materialize, system.Resolver.SpaceCatalog.Get))
+      // The model is a designer's: what it posts to its synchronization context runs on its UI
+      // thread, here the test thread, which stays busy until the model is disposed.
+      var previous = SynchronizationContext.Current;
+      SynchronizationContext.SetSynchronizationContext(new BusyUiThread());
+      try
       {
-        var saved = SdoLoader.LoadFromDescription(system.Resolver.Saver.Save(model));
+        // The model observes its changes until disposed.
+        using (var model = SdoLoader.Load(Path.Combine(Path.GetTempPath(), "Discount.sdo"), "Demo", SdoTestSpace.DecisionTable, system.Materializer.Materialize, system.Resolver.SpaceCatalog.Get))
+        {
+          var saved = SdoLoader.LoadFromDescription(system.Resolver.Saver.Save(model));
 
-        Assert.IsType<DecisionTableModel>(model.Data);
-        Assert.Equal("Demo", saved.Meta.DataSpace);
-        var aggregate = saved.Meta.Aggregates.Single();
-        Assert.Equal("Discount", aggregate.Name);
-        Assert.Equal(@"\Amount, \Segment", aggregate.InputXml);
-        Assert.Equal("Decimal", aggregate.TypeXml);
+          Assert.IsType<DecisionTableModel>(model.Data);
+          Assert.Equal("Demo", saved.Meta.DataSpace);
+          var aggregate = saved.Meta.Aggregates.Single();
+          Assert.Equal("Discount", aggregate.Name);
+          Assert.Equal(@"\Amount, \Segment", aggregate.InputXml);
+          Assert.Equal("Decimal", aggregate.TypeXml);
+        }
       }
+      finally
+      {
+        SynchronizationContext.SetSynchronizationContext(previous);
+      }
+    }
+
+    /// <summary>
+    /// A UI thread that never gets idle while the test runs: posted work is not run.
+    /// </summary>
+    private sealed class BusyUiThread : SynchronizationContext
+    {
+      public override void Post(SendOrPostCallback a_callback, object a_state) { }
     }
   }
 }
