@@ -94,6 +94,16 @@ namespace RentaRel.Framework
     }
 
     /// <summary>
+    /// Registers a factory that builds the default <typeparamref name="T"/> from an object of a type that implements it (known
+    /// only when the factory runs). Without a scope the factory runs on every resolve.
+    /// </summary>
+    public static void RegisterFactory<T>(Func<IUnityContainer, object> a_factory, Scope? a_scope = null)
+    {
+      Sm_container.RegisterFactory(typeof(T), null, (c, t, n) => a_factory(c),
+        (IFactoryLifetimeManager)CreateLifetimeManager(a_scope ?? Scope.Prototype));
+    }
+
+    /// <summary>
     /// Registers a factory that builds <typeparamref name="T"/> under <paramref name="a_name"/>. Without a scope the factory runs
     /// on every resolve.
     /// </summary>

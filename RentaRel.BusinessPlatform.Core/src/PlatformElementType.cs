@@ -5,7 +5,8 @@ namespace RentaRel.BusinessPlatform.Core {
   /// Elements of the business platform that configurations, services and components are meant
   /// for. The name of a member is the target string the composition stages of
   /// <c>RentaRel.Framework.Composition</c> match on (e.g. <c>PlatformElementType.Server.ToString()</c>);
-  /// each member is one bit, so that a metadata attribute can name several elements at once.
+  /// each element is one bit, so that a metadata attribute can name several elements at once, and a composite
+  /// member stands for the elements whose bits it contains.
   /// </summary>
   [Flags]
   public enum PlatformElementType {
@@ -25,14 +26,16 @@ namespace RentaRel.BusinessPlatform.Core {
     Web = 0x4,
 
     /// <summary>
-    /// A console tool of the platform.
+    /// The console-run process whose load-balanced network client settings are the workflow's: the workflow
+    /// hosting service (its own bit, 0x8, names no element).
     /// </summary>
-    Console = 0x8,
+    Console = Service | 0x8,
 
     /// <summary>
-    /// The workflow worker inside a workflow hosting service.
+    /// Every member of the workflow load-balanced network, each known by the worker name of its NLBHost section: the
+    /// services host, the workflow hosting service and the web applications (its own bit, 0x10, names no element).
     /// </summary>
-    Worker = 0x10,
+    Worker = Server | Service | Web | 0x10,
 
     /// <summary>
     /// The modules' own diagnostics.
@@ -52,14 +55,15 @@ namespace RentaRel.BusinessPlatform.Core {
     WorkflowServicesHostBusinessPlatform = Server | 0x80,
 
     /// <summary>
-    /// The workflow hosting service as a worker of the workflow load-balanced network.
+    /// The workflow hosting service as a worker of the workflow load-balanced network (its own bit, 0x100, names no
+    /// element).
     /// </summary>
-    WorkflowServicesHostWorkflow = Service | Worker,
+    WorkflowServicesHostWorkflow = Service | 0x100,
 
     /// <summary>
-    /// The clients of the workflow load-balanced network.
+    /// The web applications as clients of the workflow load-balanced network (its own bit, 0x200, names no element).
     /// </summary>
-    WorkflowClient = Web | Console,
+    WorkflowClient = Web | 0x200,
 
     /// <summary>
     /// Every element of the platform.

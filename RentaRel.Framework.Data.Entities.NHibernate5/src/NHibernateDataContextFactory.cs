@@ -24,7 +24,7 @@ namespace RentaRel.Framework.Data.Entities.NHibernate5
     /// Creates the factory of the contexts named <paramref name="a_name"/>; the session factory is built from
     /// <paramref name="a_configuration"/> once per name and kept by the <see cref="IDataContextFactoryCache"/>.
     /// </summary>
-    public NHibernateDataContextFactory(string a_name, Configuration a_configuration)
+    public NHibernateDataContextFactory(string a_name, global::NHibernate.Cfg.Configuration a_configuration)
     {
       m_name = a_name;
       m_sessionFactory = ObjectBuilder.GetInstance<IDataContextFactoryCache>()

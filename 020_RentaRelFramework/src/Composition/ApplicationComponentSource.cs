@@ -22,6 +22,21 @@ namespace RentaRel.Framework.Composition {
 		/// Stored by number in exported catalog JSON; keep existing values fixed when adding
 		/// members.
 		/// </summary>
-		Custom = 3
+		Custom = 3,
+
+		/// <summary>
+		/// Komponenty jądra platformy (komunikacja między procesami), inicjowane przed komponentami modułów.
+		/// </summary>
+		Kernel = 4,
+
+		/// <summary>
+		/// Komponenty szkieletu aplikacji hostowanej przez platformę.
+		/// </summary>
+		CoreFramework = 5,
+
+		/// <summary>
+		/// Komponenty aplikacji (warstwa usług).
+		/// </summary>
+		Application = 6
 	}
 }

@@ -70,7 +70,8 @@ namespace RentaRel.Framework.Data
         IDataContext context;
         if (!m_contexts.TryGetValue(a_name, out context))
         {
-          context = ObjectBuilder.GetInstance<IDataContextFactory>(a_name).CreateDataContext();
+          var factory = ObjectBuilder.GetInstance<IDataContextFactory>(a_name);
+          context = factory is INamedDataContextFactory named ? named.CreateDataContext(a_name) : factory.CreateDataContext();
           m_contexts.Add(a_name, context);
         }
 

@@ -4,7 +4,6 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activation
   using System.Collections;
   using System.Collections.Generic;
   using RentaRel.BusinessPlatform.DataModule;
-  using RentaRel.BusinessPlatform.Guts.Data;
   using RentaRel.BusinessPlatform.Workflow.Activation;
   using RentaRel.Framework.Serialization;
 

@@ -75,19 +75,15 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activation
 			{
 				var node = _queue.Find(a_value);
 
-				if (_lastHigh == node)
-					_lastHigh = _lastHigh.Next;
-
+				// A removed section end hands its role to the node before it, if that node is in the
+				// same section; otherwise the section is now empty.
 				if (_lastNormal == node)
-					_lastNormal = _lastNormal.Next;
+					_lastNormal = node.Previous != _lastHigh ? node.Previous : null;
+
+				if (_lastHigh == node)
+					_lastHigh = node.Previous;
 
 				_queue.Remove(node);
-
-				if (_lastNormal != null)
-					_lastNormal = _lastNormal.Next;
-
-				if (_lastHigh != null)
-					_lastHigh = _lastHigh.Next;
 			}
 		}
 	}
@@ -105,11 +101,12 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activation
 			{
 				if (_queue.First != null)
 				{
-					if (_lastNormal != null)
-						_lastNormal = _lastNormal.Next;
+					// Only a section whose single node is the first one becomes empty.
+					if (_lastNormal == _queue.First)
+						_lastNormal = null;
 
-					if (_lastHigh != null)
-						_lastHigh = _lastHigh.Next;
+					if (_lastHigh == _queue.First)
+						_lastHigh = null;
 
 					a_item = _queue.First.Value;
 					_queue.RemoveFirst();

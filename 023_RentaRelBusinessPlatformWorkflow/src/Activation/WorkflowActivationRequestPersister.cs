@@ -4,9 +4,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activation
   using System.Collections;
   using System.Collections.Generic;
   using RentaRel.BusinessPlatform.DataModule;
-  using RentaRel.BusinessPlatform.Guts.Data;
   using RentaRel.BusinessPlatform.Workflow.Activation;
-  using RentaRel.BusinessPlatform.Workflow.Data;
   using RentaRel.BusinessPlatform.Workflow.Services.Resources.Lang;
   using RentaRel.Framework.Log;
   using RentaRel.Framework.Serialization;

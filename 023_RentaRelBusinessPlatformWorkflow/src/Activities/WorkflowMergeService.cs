@@ -3,11 +3,9 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using MappingsMechanismBLL.Mappings;
-using RentaRel.BusinessPlatform.Common.Telemetry;
 using RentaRel.BusinessPlatform.Workflow.Activities;
 using RentaRel.BusinessPlatform.Workflow.Activities.Services;
 using RentaRel.VersionServer;
-using RentaRel.VersionServer.Contract;
 using RentaRel.WorkflowStateMachine.Definition;
 
 namespace RentaRel.BusinessPlatform.Workflow.Services.Activities

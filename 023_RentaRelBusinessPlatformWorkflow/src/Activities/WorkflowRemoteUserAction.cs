@@ -3,7 +3,6 @@ using RentaRel.BusinessPlatform.Workflow.Activation;
 using RentaRel.BusinessPlatform.Workflow.Activities.Services;
 using RentaRel.BusinessPlatform.Workflow.Services.Activities.Messages;
 using RentaRel.BusinessPlatform.Workflow.Services.Configuration;
-using RentaRel.BusinessPlatform.Workflow.Services.Extensions;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.Clients;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.Exceptions;
 using RentaRel.BusinessPlatform.Workflow.Services.Resources.Lang;

@@ -9,8 +9,6 @@ using RentaRel.Framework;
 using RentaRel.Framework.Composition.Configuration;
 using RentaRel.Framework.Composition.ServiceLocation;
 using RentaRel.Framework.Data.ServiceModel;
-using RentaRel.Framework.Security;
-using RentaRel.Framework.Security.Impl;
 using RentaRel.BusinessPlatform.Workflow.Navigation;
 using RentaRel.BusinessPlatform.Workflow.Services.StateMachine;
 using RentaRel.WorkflowStateMachine;
@@ -42,7 +40,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Configuration
         /// </summary>
         public CompressionParameters TrackingCompressionParameters { get; } = new CompressionParameters
         {
-            Mode = CompressionMode.Deflate | CompressionMode.Local
+            Mode = WorkflowStateMachine.Impl.Tracking.Compression.CompressionMode.Deflate | WorkflowStateMachine.Impl.Tracking.Compression.CompressionMode.Local
         };
 
         /// <summary>

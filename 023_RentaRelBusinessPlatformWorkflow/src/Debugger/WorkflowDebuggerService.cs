@@ -11,7 +11,6 @@ using RentaRel.WorkflowStateMachine.Runtime.Variables;
 using RentaRel.VersionServer;
 using RentaRel.WorkflowStateMachine;
 using RentaRel.WorkflowStateMachine.Definition;
-using RentaRel.WorkflowStateMachine.Events;
 using RentaRel.BusinessPlatform.DataModule.Utils;
 using RentaRel.BusinessPlatform.Workflow.Variables;
 using RentaRel.BusinessPlatform.Workflow.Services.Resources.Lang;

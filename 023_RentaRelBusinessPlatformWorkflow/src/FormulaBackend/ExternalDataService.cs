@@ -1,7 +1,6 @@
 namespace RentaRel.BusinessPlatform.Workflow.Services.FormulaBackend
 {
 	using System;
-    using Store;
     using RentaRel.Framework.Formula;
 
 	using System.Collections.Generic;

@@ -1,9 +1,7 @@
-using VUOW = RentaRel.Framework.UnitOfWork;
 using System;
 using System.Data;
 using RentaRel.Framework.Data;
 using RentaRel.Framework.Data.ADO;
-using RentaRel.Framework.Data.Entities.ADO;
 using RentaRel.Framework.Log;
 using RentaRel.WorkflowStateMachine;
 using RentaRel.WorkflowStateMachine.Impl.Lock;

@@ -6,7 +6,6 @@ using RentaRel.BusinessPlatform.DataModule;
 using RentaRel.BusinessPlatform.Workflow.Variables;
 using RentaRel.Framework.Data;
 using RentaRel.Framework.Data.ADO;
-using RentaRel.Framework.Data.Entities;
 using RentaRel.VersionServer;
 using RentaRel.WorkflowStateMachine;
 using RentaRel.WorkflowStateMachine.Impl.Database;

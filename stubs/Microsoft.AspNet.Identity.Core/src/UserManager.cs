@@ -251,6 +251,9 @@ namespace Microsoft.AspNet.Identity {
     public virtual Task<TRole> FindByNameAsync(string a_roleName) =>
       Store.FindByNameAsync(a_roleName ?? throw new ArgumentNullException(nameof(a_roleName)));
 
+    public virtual async Task<bool> RoleExistsAsync(string a_roleName) =>
+      await FindByNameAsync(a_roleName).ConfigureAwait(false) != null;
+
     public virtual async Task<IdentityResult> CreateAsync(TRole a_role) {
       await Store.CreateAsync(a_role ?? throw new ArgumentNullException(nameof(a_role))).ConfigureAwait(false);
       return IdentityResult.Success;

@@ -12,12 +12,15 @@ namespace MvcCodeRouting {
     /// Adds one route per controller: the root controller's at the base URL and, unless RootOnly, one for each
     /// public controller of its assembly whose namespace is the root's or below it.
     /// </summary>
-    public static void MapCodeRoutes(this RouteCollection a_routes, Type a_rootController, CodeRoutingSettings a_settings) {
+    public static void MapCodeRoutes(this RouteCollection a_routes, Type rootController, CodeRoutingSettings settings) {
+      // The parameter names are those callers pass by name.
+      var a_rootController = rootController;
+      var a_settings = settings;
       if (a_routes == null)
         throw new ArgumentNullException(nameof(a_routes));
       if (a_rootController == null)
         throw new ArgumentNullException(nameof(a_rootController));
-      var settings = a_settings ?? new CodeRoutingSettings();
+      settings = a_settings ?? new CodeRoutingSettings();
       var rootNamespace = a_rootController.Namespace ?? string.Empty;
 
       a_routes.Add(new CodeRoute(a_rootController, new string[0], true, settings.RouteFormatter));

@@ -10,7 +10,7 @@ namespace RentaRel.VersionServer {
   /// <summary>
   /// Keeps the valid content and the description of each version in memory.
   /// </summary>
-  public class InMemoryVersionServer : IVersionServerService, IVersionServerBrowser {
+  public class InMemoryVersionServer : IVersionServerService, IVersionServerBrowser, IVersionServerContent {
     private readonly ConcurrentDictionary<Guid, Tuple<VersionInfo, object>> m_versions = new ConcurrentDictionary<Guid, Tuple<VersionInfo, object>>();
 
     /// <summary>
@@ -22,7 +22,18 @@ namespace RentaRel.VersionServer {
 
     /// <inheritdoc />
     public T GetValidContent<T>(VersionId a_versionId) {
-      return (T)Get(a_versionId.Id).Item2;
+      var content = Get(a_versionId.Id).Item2;
+      object read;
+      // Content stored as text is read through the format registered for the type asked for.
+      if (content is string && typeof(T) != typeof(string) && Impl.Config.VersionServerContentDeserialization.TryDeserialize(typeof(T), (string)content, a_versionId, out read)) {
+        return (T)read;
+      }
+      return (T)content;
+    }
+
+    /// <inheritdoc />
+    public T GetValidContent<T>(Guid a_versionId) {
+      return GetValidContent<T>(new VersionId(a_versionId));
     }
 
     /// <inheritdoc />

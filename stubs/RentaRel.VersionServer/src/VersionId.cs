@@ -33,6 +33,13 @@ namespace RentaRel.VersionServer {
     }
 
     /// <summary>
+    /// Gives the version's guid.
+    /// </summary>
+    public static explicit operator Guid(VersionId a_versionId) {
+      return a_versionId.Id;
+    }
+
+    /// <summary>
     /// Returns the version's guid as text.
     /// </summary>
     public override string ToString() {

@@ -148,9 +148,14 @@ namespace ZeroMQ
     /// <summary>
     /// Sends all frames of <paramref name="a_message"/> as one message.
     /// </summary>
+    /// <exception cref="ZmqSocketException">The socket's only peers are in-process endpoints that nobody bound within
+    /// the wait (ZeroMQ 3 refuses such a connection).</exception>
     public void SendMessage(ZmqMessage a_message)
     {
       WaitForPeer();
+      if (!m_connected && m_pendingConnects.Count > 0)
+        throw new ZmqSocketException("Connection refused: nothing is bound to " + string.Join(", ", m_pendingConnects) + ".");
+
       var message = new NetMQMessage(a_message.Select(a_frame => a_frame.Buffer));
       m_socket.SendMultipartMessage(message);
     }

@@ -53,6 +53,8 @@ namespace RentaRel.Tests.BusinessPlatformMenu {
     public bool CheckRights(Guid a_right) => Granted.Contains(a_right);
     public IUserInfo GetCurrentUserInfo() => SignedIn ? this : null;
     public IEnumerable<string> Roles => UserRoles;
+    public object ID => "u1";
+    public void EstablishUserInfo(IUserInfo a_userInfo) { }
     public CatalogElement[] Reports => new CatalogElement[0];
     public SpecialPage[] SpecialPages => Pages;
     public string GenerateLink(ListNavigationData a_data) => "/list?ListId=" + a_data.ListId;

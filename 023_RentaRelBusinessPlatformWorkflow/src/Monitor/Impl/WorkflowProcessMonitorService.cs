@@ -314,7 +314,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Monitor.Impl
       public bool AreAllInstancesReactivatable(Guid[] a_instanceIds)
       {
          // Reactivation is judged by activation status, and only Failed requests qualify.
-         return ExecuteCountQueryAndCheck(Sm_activationStatusCheckQuery, a_instanceIds, WorkflowActivationStatus.Failed);
+         return ExecuteCountQueryAndCheck(Sm_activationStatusCheckQuery, a_instanceIds, WorkflowActivationStatus.Error);
       }
 
       /// <summary>

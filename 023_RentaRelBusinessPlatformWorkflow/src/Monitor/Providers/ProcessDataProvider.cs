@@ -43,7 +43,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Monitor.Providers
 		/// <typeparam name="T">Provider type.</typeparam>
 		/// <param name="a_dataProvider">Data provider.</param>
 		/// <returns>Data provider.</returns>
-		public ProcessDataProvider AddProvider<T>(IDataProvider<IProcessDataItem> a_dataProvider) where T : IDataProvider<IProcessDataItem>
+		public ProcessDataProvider AddProvider<T>(T a_dataProvider) where T : IDataProvider<IProcessDataItem>
 		{
 			// Registering the same T twice throws ArgumentException from Dictionary.Add.
 			m_availableProviders.Add(typeof(T), a_dataProvider);

@@ -14,7 +14,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB.Clients
             // reports under that shared name.
             ComponentInfo = new ComponentInfo
             {
-                Name = StateMachine.WorkerSignature,
+                Name = WorkflowStateMachine.Impl.StateMachine.WorkerSignature,
                 ComponentType = ComponentType.Devices
             };
 

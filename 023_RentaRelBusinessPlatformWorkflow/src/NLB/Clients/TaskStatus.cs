@@ -11,6 +11,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB.Clients
     New = 0,
     Executing = 1,
     Completed = 2,
+    Locked = 3,
     Error = 4
   }
 }

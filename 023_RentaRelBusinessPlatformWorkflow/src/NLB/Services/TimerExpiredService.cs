@@ -179,7 +179,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB.Services
 							WorkflowInstanceId = item.Key.WorkflowInstanceId,
 							UserId = item.Key.UserId,
 							TaskType = TaskType.TimerExpired,
-							Priority = Activation.Priority.Default
+							Priority = Workflow.Activation.Priority.Default
 						}
 					};
 

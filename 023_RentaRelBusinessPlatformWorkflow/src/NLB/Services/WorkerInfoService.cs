@@ -21,7 +21,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB.Services
 		{
 			ComponentInfo = new ComponentInfo()
 			{
-				Name = StateMachine.WorkerSignature,
+				Name = WorkflowStateMachine.Impl.StateMachine.WorkerSignature,
 				ComponentType = ComponentType.Worker,
 				OwnerId = workflowRuntime.Id
 			};

@@ -9,7 +9,6 @@ using RentaRel.Framework.Data.ADO;
 using RentaRel.Framework.Log;
 using RentaRel.WorkflowStateMachine;
 using RentaRel.WorkflowStateMachine.Impl.Persistence;
-using RentaRel.WorkflowStateMachine.Impl.Persistence.Date;
 using RentaRel.WorkflowStateMachine.Runtime;
 using RentaRel.WorkflowStateMachine.Runtime.Variables.Collections;
 

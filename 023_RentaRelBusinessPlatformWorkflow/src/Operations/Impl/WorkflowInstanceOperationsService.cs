@@ -3,7 +3,6 @@ using System.Security;
 using RentaRel.BusinessPlatform.Guts.Security.User;
 using RentaRel.BusinessPlatform.Workflow.Activation;
 using RentaRel.BusinessPlatform.Workflow.Activities;
-using RentaRel.BusinessPlatform.Workflow.Activities.Models.Diagram.Template;
 using RentaRel.BusinessPlatform.Workflow.Activities.Models.Diagram.Time;
 using RentaRel.BusinessPlatform.Workflow.Operations;
 using RentaRel.BusinessPlatform.Workflow.Services.Activation;
@@ -12,7 +11,6 @@ using RentaRel.BusinessPlatform.Workflow.Services.Operations.Messages;
 using RentaRel.Framework.Data.ServiceModel;
 using RentaRel.Framework;
 using RentaRel.VersionServer;
-using RentaRel.VersionServer.Common.VersionItem.Catalog;
 
 namespace RentaRel.BusinessPlatform.Workflow.Services.Operations.Impl
 {

@@ -1,6 +1,4 @@
 using System;
-using RentaRel.BusinessPlatform.Workflow.Services.Operations.MessageProcessor;
-using RentaRel.BusinessPlatform.Workflow.Services.Operations.MessageProcessor.Handlers;
 
 namespace RentaRel.BusinessPlatform.Workflow.Services.Operations.Messages
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using RentaRel.BusinessPlatform.Workflow.Services.Operations.MessageProcessor;
-using RentaRel.BusinessPlatform.Workflow.Services.Operations.MessageProcessor.Handlers;
 using RentaRel.VersionServer;
 
 namespace RentaRel.BusinessPlatform.Workflow.Services.Operations.Messages

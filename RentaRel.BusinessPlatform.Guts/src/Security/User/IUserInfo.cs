@@ -6,6 +6,11 @@ namespace RentaRel.BusinessPlatform.Guts.Security.User {
   /// </summary>
   public interface IUserInfo {
     /// <summary>
+    /// Gets the user's id.
+    /// </summary>
+    object ID { get; }
+
+    /// <summary>
     /// Gets the names of the user's roles.
     /// </summary>
     IEnumerable<string> Roles { get; }

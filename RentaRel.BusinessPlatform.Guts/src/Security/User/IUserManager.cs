@@ -7,5 +7,10 @@ namespace RentaRel.BusinessPlatform.Guts.Security.User {
     /// Gets the current user, or <see langword="null"/> when nobody is signed in.
     /// </summary>
     IUserInfo GetCurrentUserInfo();
+
+    /// <summary>
+    /// Sets the user the current work runs as; <see langword="null"/> clears it.
+    /// </summary>
+    void EstablishUserInfo(IUserInfo a_userInfo);
   }
 }

@@ -24,11 +24,12 @@ namespace RentaRel.Framework.Authorization.Providers.Base
     private readonly IPrincipal m_principal;
 
     /// <summary>
-    /// Wraps a principal; null stands for an anonymous user.
+    /// Wraps a principal; null stands for an anonymous user, and a wrapper is unwrapped (controllers expose
+    /// their user already wrapped).
     /// </summary>
     public BaseIdentityPrincipal(IPrincipal a_principal)
     {
-      m_principal = a_principal ?? new GenericPrincipal(new GenericIdentity(string.Empty), new string[0]);
+      m_principal = (a_principal as BaseIdentityPrincipal)?.m_principal ?? a_principal ?? new GenericPrincipal(new GenericIdentity(string.Empty), new string[0]);
     }
 
     /// <summary>
@@ -43,6 +44,18 @@ namespace RentaRel.Framework.Authorization.Providers.Base
     #endregion
 
     public string Name => Identity?.Name;
+
+    /// <summary>
+    /// The name the user is shown by: the user name.
+    /// </summary>
+    public string DisplayName => Name;
+
+    /// <summary>
+    /// Whether the user can change the password here: only identities made from a password store account (by
+    /// <see cref="BaseIdentityClaimsFactory"/>), not Windows or federated sign-ins.
+    /// </summary>
+    public bool ChangePasswordIsSupported =>
+      FindFirst(BaseIdentityClaimsFactory.IDENTITY_FACTORY_THUMBPRINT_CLAIM_TYPE)?.Value == BaseIdentityClaimsFactory.IdentityFactoryThumbprint;
 
     /// <summary>
     /// The provider the user's account comes from, or null.

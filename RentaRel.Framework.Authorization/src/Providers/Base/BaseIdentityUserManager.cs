@@ -1,5 +1,8 @@
 using System;
 using Microsoft.AspNet.Identity;
+using Microsoft.AspNet.Identity.Owin;
+using Microsoft.Owin;
+using RentaRel.Framework.Authorization.Interfaces;
 
 namespace RentaRel.Framework.Authorization.Providers.Base
 {
@@ -7,7 +10,7 @@ namespace RentaRel.Framework.Authorization.Providers.Base
   /// The user manager of the framework's users: lockout on by default, with the configured number of attempts and
   /// duration, and identities made by <see cref="BaseIdentityClaimsFactory"/>.
   /// </summary>
-  public class BaseIdentityUserManager : UserManager<BaseIdentityUser>
+  public class BaseIdentityUserManager : UserManager<BaseIdentityUser>, IUserManager<BaseIdentityUser>
   {
     /// <summary>
     /// Failed password checks after which an account is locked out.
@@ -25,6 +28,14 @@ namespace RentaRel.Framework.Authorization.Providers.Base
       MaxFailedAccessAttemptsBeforeLockout = FailedAccessAttempts;
       DefaultAccountLockoutTimeSpan = LockoutTimeSpan;
       ClaimsIdentityFactory = new BaseIdentityClaimsFactory();
+    }
+
+    /// <summary>
+    /// The manager of a request, over the user store that the identity providers register.
+    /// </summary>
+    public static UserManager<BaseIdentityUser> Create(IdentityFactoryOptions<UserManager<BaseIdentityUser>> a_options, IOwinContext a_context)
+    {
+      return new BaseIdentityUserManager(ObjectBuilder.GetInstance<IUserStore<BaseIdentityUser>>());
     }
   }
 }

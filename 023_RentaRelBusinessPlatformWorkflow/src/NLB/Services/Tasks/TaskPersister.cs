@@ -155,7 +155,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB.Services.Tasks
                     {
                         Id = (int) reader["WWT_ID"],
                         Object = XmlSerializerExtensions.Deserialize<object>(XmlSerializers.Default, (string) reader["WWT_OBJECT"]),
-                        Priority = (Activation.Priority) reader["WWT_PRIORITY"],
+                        Priority = (Workflow.Activation.Priority) reader["WWT_PRIORITY"],
                         TaskStatus = TaskStatus.New,
                         UserId = reader.GetString("WWT_USER_ID"),
                         ClientAddress = reader.GetString("WWT_CLIENT_ADDRESS"),

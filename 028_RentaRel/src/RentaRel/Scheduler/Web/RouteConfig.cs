@@ -7,7 +7,6 @@ using RentaRel.Framework;
 using RentaRel.Framework.Mvc.Configs;
 using RentaRel.Framework.Mvc.Configs.Attributes;
 using RentaRel.Framework.Mvc.Configs.Interfaces;
-using RentaRel.Framework.Mvc.Dependencies;
 using RentaRel.Scheduler.Web.Features.Scheduler;
 
 namespace RentaRel.Scheduler.Web

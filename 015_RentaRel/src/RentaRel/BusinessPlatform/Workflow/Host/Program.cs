@@ -4,7 +4,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 using RentaRel.BusinessPlatform.Core;
-using RentaRel.BusinessPlatform.Core.Metadata;
 using RentaRel.BusinessPlatform.DataModule.DataAccess;
 using RentaRel.BusinessPlatform.Workflow.Host.Resources.Lang;
 using RentaRel.BusinessPlatform.Workflow.Services;

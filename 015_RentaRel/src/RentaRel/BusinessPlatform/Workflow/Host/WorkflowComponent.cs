@@ -1,6 +1,5 @@
 using System;
 using RentaRel.BusinessPlatform.Core;
-using RentaRel.BusinessPlatform.Core.Metadata;
 using RentaRel.BusinessPlatform.Core.Modules;
 using RentaRel.BusinessPlatform.DataModule.DataAccess;
 using RentaRel.BusinessPlatform.Workflow.Activities.Services;

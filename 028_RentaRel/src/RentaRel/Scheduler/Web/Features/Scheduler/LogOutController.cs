@@ -19,12 +19,11 @@ namespace RentaRel.Scheduler.Web.Features.Scheduler
       };
       legacyController.LogOut();
 
-      this.Response.Cookies.Add(new HttpCookie(SchedulerController.TokenCookie)
+      this.Response.Cookies.Add(SchedulerController.StrictCookie(new HttpCookie(SchedulerController.TokenCookie)
       {
         HttpOnly = true,
-        SameSite = SameSiteMode.Strict,
         Expires = DateTime.UtcNow.AddMonths(-1)
-      });
+      }));
 
       return this.JsonApi(true);
     }

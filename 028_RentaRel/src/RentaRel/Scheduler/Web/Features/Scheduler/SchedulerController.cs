@@ -124,12 +124,22 @@ namespace RentaRel.Scheduler.Web.Features.Scheduler
 
     private void SetCookies(string token)
     {
-      this.Response.Cookies.Add(new HttpCookie(TokenCookie, token)
+      this.Response.Cookies.Add(StrictCookie(new HttpCookie(TokenCookie, token)
       {
-        HttpOnly = true,
-        SameSite = SameSiteMode.Strict
-      });
+        HttpOnly = true
+      }));
       this.Response.Headers.Add("sch-token-data", JwtTokenHelpers.GetPayload(token));
+    }
+
+    /// <summary>
+    /// HttpCookie.SameSite (.NET 4.7.2) is missing from Mono's System.Web, where naming it fails the whole
+    /// method, so SameSite=Strict is set through reflection wherever the runtime has it.
+    /// </summary>
+    internal static HttpCookie StrictCookie(HttpCookie a_cookie)
+    {
+      var property = typeof(HttpCookie).GetProperty("SameSite");
+      property?.SetValue(a_cookie, Enum.Parse(property.PropertyType, "Strict"));
+      return a_cookie;
     }
 
     private static void SetCertificateValidation()

@@ -1,6 +1,6 @@
 using RentaRel.Framework.Mvc.Features.Account.ChangePassword;
 
-namespace RentaRel.archITekt.Scheduler.Web.Features.Scheduler
+namespace RentaRel.Scheduler.Web.Features.Scheduler
 {
     /// <summary>
     /// Empty subclass exposes the shared change-password page under the scheduler feature.

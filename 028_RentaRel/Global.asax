@@ -1,0 +1,1 @@
+<%@ Application Inherits="RentaRel.Scheduler.Web.MvcApplication" Language="C#" %>

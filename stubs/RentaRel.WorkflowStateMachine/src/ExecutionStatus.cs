@@ -1,0 +1,29 @@
+// Stand-in for the workflow state machine engine (RentaRel.WorkflowStateMachine, not in the tree).
+using System;
+
+namespace RentaRel.WorkflowStateMachine
+{
+  /// <summary>
+  /// The status of a workflow instance; stored by number, combinable as flags (an exception that was handled is
+  /// <see cref="Exception"/> with <see cref="Completed"/> added).
+  /// </summary>
+  [Flags]
+  public enum ExecutionStatus
+  {
+    None = 0,
+    /// <summary>Waiting for a trigger (a user's action).</summary>
+    Idle = 1,
+    StepIn = 2,
+    Fork = 4,
+    /// <summary>The last operation ran.</summary>
+    Finished = 8,
+    /// <summary>Ended; nothing more runs.</summary>
+    Completed = 16,
+    Error = 32,
+    /// <summary>Stopped by an error not handled.</summary>
+    Exception = 64,
+    /// <summary>Stopped by an operator.</summary>
+    ManuallyTerminated = 128,
+    ExceptionHandled = Exception | Completed
+  }
+}

@@ -1,0 +1,274 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Configuration;
+using System.Linq;
+using System.Reflection;
+using RentaRel.BusinessPlatform.Workflow.Activation;
+using RentaRel.BusinessPlatform.Workflow.Host.Runtime;
+using RentaRel.BusinessPlatform.Workflow.Services.Activation.Messages;
+using RentaRel.BusinessPlatform.Workflow.Services.Activities.Messages;
+using RentaRel.BusinessPlatform.Workflow.Services.Configuration;
+using RentaRel.BusinessPlatform.Workflow.Services.NLB.Clients;
+using RentaRel.BusinessPlatform.Workflow.Services.NLB.Messages;
+using RentaRel.BusinessPlatform.Workflow.Services.NLB.Services;
+using RentaRel.BusinessPlatform.Workflow.Services.NLB.Services.Tasks;
+using RentaRel.BusinessPlatform.Workflow.Services.NLB.WorkerDevices;
+using RentaRel.Framework;
+using RentaRel.Framework.Data;
+using RentaRel.Tests.RentaRelBusinessPlatformWorkflow;
+using Topshelf;
+using Xunit;
+
+namespace RentaRel.Tests.WorkflowHost
+{
+  /// <summary>
+  /// The workflow host (015): its start stops at the licence check; behind the check, the task message handlers it
+  /// registers run the worker's tasks on the workflow runtime, and its runtime limits follow the per-core rule.
+  /// </summary>
+  [Collection("ObjectBuilder")]
+  public class WorkflowHostTests
+  {
+    private const string HostAssembly = "RentaRel.BusinessPlatform.Workflow.Host";
+
+    [Fact]
+    public void StartStopsAtLicenceCheck()
+    {
+      var program = Type.GetType("RentaRel.BusinessPlatform.Workflow.Host.Program, " + HostAssembly, true);
+      var beforeStarting = program.GetMethod("BeforeStarting", BindingFlags.NonPublic | BindingFlags.Static);
+      var context = new StartContext();
+
+      var e = Assert.Throws<TargetInvocationException>(() => beforeStarting.Invoke(null, new object[] { context }));
+
+      var refusal = Assert.IsType<LicenseException>(e.InnerException);
+      Assert.Contains("'ServiceHost'", refusal.Message);
+      // The host asked for its extra start time first; the start did not get as far as the configuration check.
+      Assert.Equal(TimeSpan.FromSeconds(60), context.AdditionalTime);
+      Assert.False(context.Cancelled);
+    }
+
+    [Fact]
+    public void ActivationAndUserActionTasksRunOnTheRuntime() => IsolatedDomain.Run(ActivationAndUserActionTasksRunOnTheRuntimeIn);
+
+    private static void ActivationAndUserActionTasksRunOnTheRuntimeIn()
+    {
+      using (var host = new WorkflowTestHost())
+      {
+        var tasks = TaskRecorder.Register();
+        PrepareActivityServices();
+        var handlers = CreateHandlerService(host);
+        var instanceId = Guid.NewGuid();
+        try
+        {
+          var parameters = new WorkflowActivationParameters(instanceId, host.VersionId, "u1", WorkflowInvokeType.Remote, Priority.Normal,
+            new Dictionary<string, object> { ["Amount"] = 7 });
+          var activation = new TaskMessage { Object = new WorkflowActivationRequestMessage { Parameters = parameters }, UserId = "u1", WorkflowInstanceId = instanceId };
+          using (SimpleDataContextManager.CreateScoped())
+            handlers.HandleMessage(activation);
+
+          Assert.Equal(TaskStatus.Completed, tasks.StatusOf(activation));
+          WaitForState(instanceId, "Waiting");
+
+          var userAction = ObjectBuilder.GetInstance<IWorkflowUserAction>();
+          TaskMessage approve;
+          using (SimpleDataContextManager.CreateScoped())
+          {
+            approve = new TaskMessage
+            {
+              Object = new WorkflowUserActionRequestMessage { Ticket = userAction.GetActionTicket(instanceId), ActionCode = "approve" },
+              UserId = "u1",
+              WorkflowInstanceId = instanceId,
+              Priority = Priority.Immediate
+            };
+            handlers.HandleMessage(approve);
+          }
+
+          Assert.Equal(TaskStatus.Completed, tasks.StatusOf(approve));
+          Assert.Equal("Approved", WorkflowDatabase.Scalar("SELECT WI_CURRENT_STATE FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", instanceId));
+          Assert.Equal(2L, WorkflowDatabase.Scalar("SELECT COUNT(*) FROM WORKFLOW_TRACKING WHERE WT_INSTANCE_ID=@p0", instanceId));
+
+          // Both tasks were reported done to the component broker.
+          Assert.Equal(2, host.ReportsOf<TaskDoneMessage>(r => r.TaskMessage.WorkflowInstanceId == instanceId).Length);
+        }
+        finally
+        {
+          host.Clean(instanceId);
+        }
+      }
+    }
+
+    [Fact]
+    public void FaultyTasksAreClosedAsErrors() => IsolatedDomain.Run(FaultyTasksAreClosedAsErrorsIn);
+
+    private static void FaultyTasksAreClosedAsErrorsIn()
+    {
+      using (var host = new WorkflowTestHost())
+      {
+        var tasks = TaskRecorder.Register();
+        PrepareActivityServices();
+        var handlers = CreateHandlerService(host);
+        var instanceId = Guid.NewGuid();
+        try
+        {
+          // An activation without an instance.
+          var noInstance = new TaskMessage
+          {
+            Object = new WorkflowActivationRequestMessage
+            {
+              Parameters = new WorkflowActivationParameters(Guid.Empty, host.VersionId, "u1", WorkflowInvokeType.Remote, Priority.Normal, null)
+            }
+          };
+          handlers.HandleMessage(noInstance);
+          Assert.Equal(TaskStatus.Error, tasks.StatusOf(noInstance));
+
+          // An action the state does not have.
+          using (SimpleDataContextManager.CreateScoped())
+            ObjectBuilder.GetInstance<IWorkflowActivator>().Activate(new WorkflowActivationParameters(instanceId, host.VersionId, "u1",
+              WorkflowInvokeType.InProc, Priority.Normal, null));
+          WaitForState(instanceId, "Waiting");
+
+          TaskMessage archive;
+          using (SimpleDataContextManager.CreateScoped())
+          {
+            archive = new TaskMessage
+            {
+              Object = new WorkflowUserActionRequestMessage { Ticket = ObjectBuilder.GetInstance<IWorkflowUserAction>().GetActionTicket(instanceId), ActionCode = "archive" },
+              UserId = "u1",
+              WorkflowInstanceId = instanceId,
+              Priority = Priority.Immediate
+            };
+            handlers.HandleMessage(archive);
+          }
+
+          Assert.Equal(TaskStatus.Error, tasks.StatusOf(archive));
+          Assert.Equal("Waiting", WorkflowDatabase.Scalar("SELECT WI_CURRENT_STATE FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", instanceId));
+
+          // Both failures were reported with their reasons.
+          Assert.Single(host.ReportsOf<InvalidTaskMessage>(r => r.TaskMessage.WorkflowInstanceId == Guid.Empty));
+          Assert.Contains("archive", host.ReportsOf<InvalidTaskMessage>(r => r.TaskMessage.WorkflowInstanceId == instanceId).Single().ErrorMessage);
+        }
+        finally
+        {
+          host.Clean(instanceId);
+        }
+      }
+    }
+
+    [Fact]
+    public void RuntimeLimitsNeedTheirSection()
+    {
+      var provider = Type.GetType("RentaRel.BusinessPlatform.Workflow.Host.Configuration.WorkflowRuntimeConfigurationProvider, " + HostAssembly, true);
+
+      var e = Assert.Throws<TargetInvocationException>(() => Activator.CreateInstance(provider, true));
+      Assert.IsType<ConfigurationErrorsException>(e.InnerException);
+    }
+
+    [Theory]
+    [InlineData("3", "4", 3, 4)]
+    [InlineData("many", null, 5, 5)]
+    [InlineData("99999999999", "", 5, 5)]
+    public void RuntimeLimitsArePerCore(string a_maxWorkflows, string a_maxLoaded, int a_workflowsPerCore, int a_loadedPerCore)
+    {
+      var providerType = Type.GetType("RentaRel.BusinessPlatform.Workflow.Host.Configuration.WorkflowRuntimeConfigurationProvider, " + HostAssembly, true);
+      var sectionType = Type.GetType("RentaRel.BusinessPlatform.Workflow.Host.Configuration.WorkflowRuntimeConfigurationSection, " + HostAssembly, true);
+      var section = Activator.CreateInstance(sectionType, true);
+      var parameters = (NameValueConfigurationCollection)sectionType.GetProperty("CommonParameters", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(section);
+      parameters.Add(new NameValueConfigurationElement("maxWorkflowsPerCore", a_maxWorkflows));
+      if (a_maxLoaded != null)
+        parameters.Add(new NameValueConfigurationElement("maxLoadedWorkflowsPerCore", a_maxLoaded));
+
+      // The provider as the host builds it, over a section given here instead of the host's configuration file.
+      var provider = (IWorkflowRuntimeConfiguration)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(providerType);
+      providerType.GetField("m_workflowRuntimeSection", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(provider, section);
+
+      Assert.Equal(Environment.ProcessorCount * a_workflowsPerCore, provider.MaxWorkflows);
+      Assert.Equal(Environment.ProcessorCount * a_loadedPerCore, provider.MaxLoadedWorkflows);
+    }
+
+    /// <summary>
+    /// Registers the task message handlers as the host's runtime environment does when it starts.
+    /// </summary>
+    private static void PrepareActivityServices()
+    {
+      typeof(WorkflowRuntimeEnvironment).GetMethod("PrepareActivityServices", BindingFlags.NonPublic | BindingFlags.Instance)
+        .Invoke(new WorkflowRuntimeEnvironment(), null);
+    }
+
+    /// <summary>
+    /// The worker's dispatcher of the tasks it takes from the queue.
+    /// </summary>
+    private static TaskMessageHandlerService CreateHandlerService(WorkflowTestHost a_host)
+    {
+      return new TaskMessageHandlerService(new WorkerInfoService(a_host.Runtime, new TestWorkerConfiguration()),
+        ObjectBuilder.GetInstance<ITaskLockService>(), ObjectBuilder.GetInstance<ITaskCloseService>(), ObjectBuilder.GetInstance<ITaskCollectionService>());
+    }
+
+    private static void WaitForState(Guid a_instanceId, string a_state)
+    {
+      for (var i = 0; i < 100; i++)
+      {
+        if (Equals(a_state, WorkflowDatabase.Scalar("SELECT WI_CURRENT_STATE FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", a_instanceId)))
+          return;
+        System.Threading.Thread.Sleep(100);
+      }
+
+      throw new TimeoutException("The instance did not reach " + a_state + ".");
+    }
+
+    /// <summary>
+    /// Keeps the status each task was closed with (the task table's own statements are SQL Server's).
+    /// </summary>
+    private sealed class TaskRecorder : ITaskManager
+    {
+      private readonly List<TaskMessage> m_closed = new List<TaskMessage>();
+
+      public static TaskRecorder Register()
+      {
+        var recorder = new TaskRecorder();
+        ObjectBuilder.RegisterInstance<ITaskManager>(recorder);
+        return recorder;
+      }
+
+      public TaskStatus? StatusOf(TaskMessage a_task)
+      {
+        lock (m_closed)
+          return m_closed.Where(t => ReferenceEquals(t, a_task)).Select(t => (TaskStatus?)t.TaskStatus).LastOrDefault();
+      }
+
+      public void SaveTask(TaskMessage a_task)
+      {
+      }
+
+      public void CancelTask(TaskMessage a_task)
+      {
+      }
+
+      public void CloseTask(TaskMessage a_task)
+      {
+        lock (m_closed)
+          m_closed.Add(a_task);
+      }
+    }
+
+    private sealed class StartContext : HostStartContext
+    {
+      public TimeSpan AdditionalTime { get; private set; }
+
+      public bool Cancelled { get; private set; }
+
+      public void RequestAdditionalTime(TimeSpan a_timeRemaining)
+      {
+        AdditionalTime += a_timeRemaining;
+      }
+
+      public void Stop()
+      {
+      }
+
+      public void CancelStart()
+      {
+        Cancelled = true;
+      }
+    }
+  }
+}

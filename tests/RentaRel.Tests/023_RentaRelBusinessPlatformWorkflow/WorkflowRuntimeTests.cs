@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using RentaRel.BusinessPlatform.Workflow.Activation;
+using RentaRel.Framework;
+using RentaRel.Framework.Data;
+using RentaRel.WorkflowStateMachine;
+using RentaRel.WorkflowStateMachine.Exceptions;
+using Xunit;
+
+namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
+{
+  /// <summary>
+  /// Instances started and continued through the workflow services (activator and user action), their state kept
+  /// in the workflow tables on PostgreSQL.
+  /// </summary>
+  [Collection("ObjectBuilder")]
+  public class WorkflowRuntimeTests
+  {
+    [Fact]
+    public void InstanceStartsWaitsAndEndsOnUserAction() => IsolatedDomain.Run(InstanceStartsWaitsAndEndsOnUserActionIn);
+
+    private static void InstanceStartsWaitsAndEndsOnUserActionIn()
+    {
+      using (var host = new WorkflowTestHost())
+      {
+        var instanceId = Guid.NewGuid();
+        try
+        {
+          var activator = ObjectBuilder.GetInstance<IWorkflowActivator>();
+          activator.Activate(new WorkflowActivationParameters(instanceId, host.VersionId, "u1", WorkflowInvokeType.InProc, Priority.Normal,
+            new Dictionary<string, object> { ["Amount"] = 120 }));
+          WaitForState(instanceId, "Waiting", host);
+          Assert.Equal((int)ExecutionStatus.Idle, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", instanceId));
+
+          var userAction = ObjectBuilder.GetInstance<IWorkflowUserAction>();
+          IStateRepresentation state;
+          using (SimpleDataContextManager.CreateScoped())
+          {
+            var ticket = userAction.GetActionTicket(instanceId);
+            state = userAction.SendUserAction(instanceId, WorkflowInvokeType.InProc, ticket, "approve", "u1").Value;
+          }
+
+          Assert.Equal("Approved", state.CurrentOperation);
+          Assert.Equal("Approved", WorkflowDatabase.Scalar("SELECT WI_CURRENT_STATE FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", instanceId));
+          Assert.Equal((int)ExecutionStatus.Completed, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", instanceId));
+          Assert.Equal(2L, WorkflowDatabase.Scalar("SELECT COUNT(*) FROM WORKFLOW_TRACKING WHERE WT_INSTANCE_ID=@p0", instanceId));
+          Assert.Equal(1L, WorkflowDatabase.Scalar("SELECT COUNT(*) FROM WORKFLOW_DEFINITION_SNAPSHOT WHERE WDS_VERSION_ID=@p0", host.VersionId));
+        }
+        finally
+        {
+          host.Clean(instanceId);
+        }
+      }
+    }
+
+    [Fact]
+    public void StaleTicketAndUnknownActionAreRefused() => IsolatedDomain.Run(StaleTicketAndUnknownActionAreRefusedIn);
+
+    private static void StaleTicketAndUnknownActionAreRefusedIn()
+    {
+      using (var host = new WorkflowTestHost())
+      {
+        var instanceId = Guid.NewGuid();
+        try
+        {
+          ObjectBuilder.GetInstance<IWorkflowActivator>().Activate(new WorkflowActivationParameters(instanceId, host.VersionId, "u1",
+            WorkflowInvokeType.InProc, Priority.Normal, null));
+          WaitForState(instanceId, "Waiting", host);
+
+          var userAction = ObjectBuilder.GetInstance<IWorkflowUserAction>();
+          using (SimpleDataContextManager.CreateScoped())
+          {
+            var ticket = userAction.GetActionTicket(instanceId);
+            Assert.Throws<InvalidTriggerException>(() => userAction.SendUserAction(instanceId, WorkflowInvokeType.InProc, ticket, "archive", "u1").Value);
+            userAction.SendUserAction(instanceId, WorkflowInvokeType.InProc, ticket, "reject", "u1");
+
+            // The ticket of the state left behind no longer moves the instance.
+            Assert.Throws<WorkflowOperationException>(() => userAction.SendUserAction(instanceId, WorkflowInvokeType.InProc, ticket, "approve", "u1").Value);
+          }
+
+          Assert.Equal("Review", WorkflowDatabase.Scalar("SELECT WI_CURRENT_STATE FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", instanceId));
+        }
+        finally
+        {
+          host.Clean(instanceId);
+        }
+      }
+    }
+
+    private static void WaitForState(Guid a_instanceId, string a_state, WorkflowTestHost a_host)
+    {
+      for (var i = 0; i < 100; i++)
+      {
+        if (a_host.Errors.Count > 0)
+          throw new Exception("The instance failed.", a_host.Errors[0]);
+        if (Equals(a_state, WorkflowDatabase.Scalar("SELECT WI_CURRENT_STATE FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", a_instanceId)))
+          return;
+        Thread.Sleep(100);
+      }
+
+      throw new TimeoutException("The instance did not reach " + a_state + ".");
+    }
+  }
+}
