@@ -56,10 +56,13 @@ namespace RentaRel.Framework.AuthorizationProviders.Users {
     }
 
     /// <summary>
-    /// Registers the store of the site's App_Data/users.xml.
+    /// Registers the store of the site's App_Data/users.xml; a site without that file is left as it is.
     /// </summary>
     public static void Register() {
-      var store = new FileIdentityStore(XDocument.Load(Path.Combine(HostingEnvironment.MapPath("~/App_Data"), "users.xml")));
+      var file = Path.Combine(HostingEnvironment.MapPath("~/App_Data"), "users.xml");
+      if (!File.Exists(file))
+        return;
+      var store = new FileIdentityStore(XDocument.Load(file));
       ObjectBuilder.RegisterInstance<IUserStore<BaseIdentityUser>>(store);
       ObjectBuilder.RegisterInstance<IRoleStore<BaseIdentityRole, string>>(store);
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -9,31 +8,13 @@ namespace RentaRel.Tests.RentaRelScheduler
 {
   /// <summary>
   /// The Scheduler REST service as the tests see it: answers POST /api/token with the configured status and
-  /// token, and keeps the last request. The site's settings naming it are put in place first.
+  /// token, and keeps the last request. The test run's App.config names it as a site's Web.config does.
   /// </summary>
   internal sealed class FakeSchedulerService
   {
     public const string Url = "http://127.0.0.1:18091";
     public const string SecretKey = "test-secret-key";
     public static readonly FakeSchedulerService Instance = new FakeSchedulerService();
-
-    static FakeSchedulerService()
-    {
-      // The settings go into the test run's configuration file (in the output folder), as a site's Web.config has them.
-      var configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-      var settings = configuration.AppSettings.Settings;
-      foreach (var pair in new[]
-      {
-        new[] { "schedulerServiceRestApiUrl", Url + "/" }, new[] { "schedulerServiceName", "scheduler" }, new[] { "schedulerRestApiSecretKey", SecretKey },
-        new[] { "schedulerPermissionsFull", "SchedulerAdmins; Operators" }, new[] { "schedulerPermissionsReadOnly", "SchedulerViewers" }
-      })
-      {
-        settings.Remove(pair[0]);
-        settings.Add(pair[0], pair[1]);
-      }
-      configuration.Save(ConfigurationSaveMode.Modified);
-      ConfigurationManager.RefreshSection("appSettings");
-    }
 
     private FakeSchedulerService()
     {
