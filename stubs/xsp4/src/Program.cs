@@ -170,7 +170,12 @@ namespace Xsp4 {
 
 
     public void Process(RequestData a_request) {
-      HttpRuntime.ProcessRequest(new WorkerRequest(a_request));
+      try {
+        HttpRuntime.ProcessRequest(new WorkerRequest(a_request));
+      }
+      finally {
+        SynchronizationContext.SetSynchronizationContext(null);
+      }
     }
 
     private static string[] Sm_handlerPaths;
@@ -287,9 +292,48 @@ namespace Xsp4 {
 
     public override void FlushResponse(bool a_finalFlush) => SendHeaders();
 
+    /// <summary>
+    /// ASP.NET calls this on the request's thread with the request's context, before the pipeline runs.
+    /// </summary>
+    public override void SetEndOfSendNotification(EndOfSendNotification a_callback, object a_extraData) {
+      if (a_extraData is HttpContext context)
+        SynchronizationContext.SetSynchronizationContext(new RequestSynchronizationContext(context));
+    }
+
     public override void EndOfRequest() {
       SendHeaders();
       m_request.End();
+    }
+  }
+
+  /// <summary>
+  /// The request's synchronization context, as ASP.NET on .NET gives one: code resumed after an await, and the
+  /// pipeline resumed after an asynchronous handler, run with the request's HttpContext.Current (Mono's
+  /// HttpApplication resumes on a pool thread without it).
+  /// </summary>
+  internal sealed class RequestSynchronizationContext : SynchronizationContext {
+    private readonly HttpContext m_context;
+
+    public RequestSynchronizationContext(HttpContext a_context) {
+      m_context = a_context;
+    }
+
+    public override SynchronizationContext CreateCopy() => new RequestSynchronizationContext(m_context);
+
+    public override void Post(SendOrPostCallback a_callback, object a_state) => base.Post(a_s => Send(a_callback, a_s), a_state);
+
+    public override void Send(SendOrPostCallback a_callback, object a_state) {
+      var previous = Current;
+      var previousContext = HttpContext.Current;
+      SetSynchronizationContext(this);
+      HttpContext.Current = m_context;
+      try {
+        a_callback(a_state);
+      }
+      finally {
+        HttpContext.Current = previousContext;
+        SetSynchronizationContext(previous);
+      }
     }
   }
 }
