@@ -7,8 +7,8 @@ using System.Threading;
 namespace RentaRel.Tests.RentaRelScheduler
 {
   /// <summary>
-  /// The Scheduler REST service as the tests see it: answers POST /api/token with the configured status and
-  /// token, and keeps the last request. The test run's App.config names it as a site's Web.config does.
+  /// The Scheduler REST service as the tests see it: answers with the configured status and answer (401 for a
+  /// token asked with another secret key), and keeps the last request. The test run's App.config names it as a site's Web.config does.
   /// </summary>
   internal sealed class FakeSchedulerService
   {
@@ -28,10 +28,13 @@ namespace RentaRel.Tests.RentaRelScheduler
           var context = listener.GetContext();
           using (var reader = new StreamReader(context.Request.InputStream))
             LastBody = reader.ReadToEnd();
+          LastCookie = context.Request.Headers["Cookie"];
           LastPath = context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath;
           var bytes = Encoding.UTF8.GetBytes(Answer);
-          context.Response.StatusCode = Status;
+          // As the service does, a token asked for with another secret key is refused.
+          context.Response.StatusCode = LastPath == "POST /api/token" && !LastBody.Contains("\"SecretKey\":\"" + SecretKey + "\"") ? 401 : Status;
           context.Response.ContentType = "application/json";
+          context.Response.ContentLength64 = bytes.Length;
           context.Response.OutputStream.Write(bytes, 0, bytes.Length);
           context.Response.Close();
         }
@@ -42,6 +45,7 @@ namespace RentaRel.Tests.RentaRelScheduler
     public string Answer = "\"token\"";
     public string LastBody;
     public string LastPath;
+    public string LastCookie;
 
     /// <summary>
     /// Answers with a JWT whose payload is the given JSON.

@@ -1,4 +1,8 @@
+using System.IO;
 using System.Threading.Tasks;
+using System.Web;
+using System.Web.Hosting;
+using RentaRel.Tests.RentaRelFrameworkMvc;
 using RentaRel.Scheduler.Client;
 using RentaRel.Scheduler.Contracts;
 using Xunit;
@@ -10,9 +14,9 @@ namespace RentaRel.Tests.RentaRelScheduler
   {
     private readonly FakeSchedulerService m_service = FakeSchedulerService.Instance;
 
-    private static TokenBody Body() => new TokenBody
+    private static TokenBody Body(string a_secretKey = FakeSchedulerService.SecretKey) => new TokenBody
     {
-      SecretKey = "key",
+      SecretKey = a_secretKey,
       TokenData = new TokenData { UserName = "anna", Permissions = new[] { Permission.Read, Permission.Write } }
     };
 
@@ -26,20 +30,37 @@ namespace RentaRel.Tests.RentaRelScheduler
 
       Assert.Equal("a.b.c", token);
       Assert.Equal("POST /api/token", m_service.LastPath);
-      Assert.Equal("{\"SecretKey\":\"key\",\"TokenData\":{\"UserName\":\"anna\",\"Permissions\":[0,1]}}", m_service.LastBody);
+      Assert.Equal("{\"SecretKey\":\"test-secret-key\",\"TokenData\":{\"UserName\":\"anna\",\"Permissions\":[0,1]}}", m_service.LastBody);
+    }
+
+    [Fact]
+    public void GetToken_ATokenRefusedForAWrongSecretIsServiceUnavailable()
+    {
+      m_service.Status = 200;
+
+      var exception = Assert.Throws<ServiceUnavailableException>(() => new SchedulerClientApi(FakeSchedulerService.Url).GetToken(Body("wrong-key")));
+
+      Assert.Equal("Usługa Scheduler jest niedostępna.", exception.Message);
     }
 
     [Theory]
-    [InlineData(401)]
-    [InlineData(503)]
-    public void GetToken_ARefusalIsServiceUnavailable(int a_status)
+    [InlineData(403, "{\"error\":\"Write permission required\"}")]
+    [InlineData(200, "[{\"Name\":\"nightly\"}]")]
+    public void ReverseProxy_PassesTheServicesStatusAndAnswerWithTheTokenCookie(int a_status, string a_answer)
     {
       m_service.Status = a_status;
-      m_service.Answer = "{}";
+      m_service.Answer = a_answer;
+      var output = new StringWriter();
+      var context = TestWeb.NewRequest("http://localhost/");
+      context = new HttpContext(new SimpleWorkerRequest("scheduler-rest-proxy", "page=2", output));
+      context.Request.Cookies.Add(new HttpCookie("scheduler.token", "a.b.c"));
 
-      var exception = Assert.Throws<ServiceUnavailableException>(() => new SchedulerClientApi(FakeSchedulerService.Url).GetToken(Body()));
+      new SchedulerReverseProxy().ProcessRequest(context);
+      context.Response.Flush();
 
-      Assert.Equal("Usługa Scheduler jest niedostępna.", exception.Message);
+      Assert.Equal(a_status, context.Response.StatusCode);
+      Assert.Equal(a_answer, output.ToString());
+      Assert.Equal("scheduler.token=a.b.c", m_service.LastCookie);
     }
 
     [Fact]

@@ -103,6 +103,19 @@ namespace RentaRel.Tests.SchedulerWeb
     }
 
     [Fact]
+    public void LogOut_SignsOutAndExpiresTheTokenCookie()
+    {
+      TestWeb.Security();
+      var context = TestWeb.NewRequest("http://localhost/log-out", SignedIn("anna", "SchedulerAdmins"));
+      context.Request.Cookies.Add(new HttpCookie("ASP.NET_SessionId", "abcdefghijklmnopqrstuvwx"));
+
+      TestWeb.Attach(new LogOutController(), context).LogOut();
+
+      Assert.True(context.Response.Cookies["scheduler.token"].Expires < DateTime.UtcNow);
+      Assert.Contains("ApplicationCookie", context.GetOwinContext().Authentication.AuthenticationResponseRevoke.AuthenticationTypes);
+    }
+
+    [Fact]
     public void Diagnostics_TheSitesControllersPassTheStartUpSecuritySelfTest()
     {
       Assert.True(ControlerActionsDiagnostics.AllControllerActionsHaveRequestMethodAttribute(out var methods), methods);

@@ -144,7 +144,7 @@ namespace RentaRel.Scheduler.Web.Features.Scheduler
 
     private static void SetCertificateValidation()
     {
-      if (Convert.ToBoolean(System.Configuration.ConfigurationManager.AppSettings["schedulerRestApiCertValidation"]))
+      if (!Convert.ToBoolean(System.Configuration.ConfigurationManager.AppSettings["schedulerRestApiCertValidation"]))
       {
         ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) =>
           sslPolicyErrors == SslPolicyErrors.None || IsSchedulerServiceRequest(sender);
