@@ -59,9 +59,8 @@ namespace RentaRel.archITekt.Sdo.Core
         {
             var space = dataSpaceLoader.Invoke(dataSpace);
             var schemaRoot = space.LoadSchema().RootRecord;
-            // Both checks test the same path, so ok1 and ok2 are always equal.
             var ok1 = schemaRoot.TryResolveElement(new SchemaPath(@"\Agregaty")) != null;
-            var ok2 = schemaRoot.TryResolveElement(new SchemaPath(@"\Agregaty")) != null;
+            var ok2 = schemaRoot.TryResolveElement(new SchemaPath(@"\")) != null;
             var desc = new SdoDescription(dataSpace)
             {
                 FullFilePath = fullName,

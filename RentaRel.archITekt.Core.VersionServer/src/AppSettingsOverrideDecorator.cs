@@ -3,7 +3,7 @@ using RentaRel.VersionServer.Integration;
 namespace RentaRel.archITekt.Core.VersionServer {
   /// <summary>
   /// A version server context manager over <typeparamref name="T"/> whose context the application settings
-  /// can override. No member of it is called yet.
+  /// can override. It gives the decorated manager's context: no setting for the override is known.
   /// </summary>
   public class AppSettingsOverrideDecorator<T> : IVersionServerContextManager where T : IVersionServerContextManager {
     private readonly T m_decorated;
@@ -13,6 +13,11 @@ namespace RentaRel.archITekt.Core.VersionServer {
     /// </summary>
     public AppSettingsOverrideDecorator(T a_decorated) {
       m_decorated = a_decorated;
+    }
+
+    /// <inheritdoc />
+    public VersionServerContext GetCurrent() {
+      return m_decorated.GetCurrent();
     }
   }
 }

@@ -27,7 +27,7 @@ public class VersionServerFileInfo : IFileInfo
 
     public string Type => _versionInfo.Type;
 
-    public object StorageId => _versionInfo.Id;
+    public object StorageId => (Guid)_versionInfo.Id;
 
     public string CreatorId => _versionInfo.CreatorId;
 

@@ -251,7 +251,8 @@ namespace RentaRel.archITekt.Sdo.Core._VSDependent
                 Extension = version.Type,
                 FileNameWithoutExt = version.Name,
                 Content = content,
-                StorageId = version.Id,
+                // Files are keyed by the version's guid, as the saver and the designer read them.
+                StorageId = (Guid)version.Id,
                 VersionStorageInfo = new SdoVersionStorageInfo(String.Empty, version.FullName) { ContentHash = Md5StringContent(content), ModifyDate = version.ModificationDate }
             };
         }
@@ -284,7 +285,7 @@ namespace RentaRel.archITekt.Sdo.Core._VSDependent
         {
             using (SimpleDataContextManager.ContinueScoped())
             {
-                return (string)_content.GetValidContent((VersionId)storageId);
+                return (string)_content.GetValidContent((VersionId)(Guid)storageId);
             }
         }
 
@@ -293,8 +294,8 @@ namespace RentaRel.archITekt.Sdo.Core._VSDependent
             if (storageId == null) throw new ArgumentNullException(nameof(storageId));
             using (SimpleDataContextManager.ContinueScoped())
             {
-                var info = _browser.GetVersion((VersionId)storageId);
-                var content = _content.GetValidContent((VersionId)storageId);
+                var info = _browser.GetVersion((VersionId)(Guid)storageId);
+                var content = _content.GetValidContent((VersionId)(Guid)storageId);
                 return ReadContent(info, (string)content);
             }
         }
@@ -303,7 +304,7 @@ namespace RentaRel.archITekt.Sdo.Core._VSDependent
         {
             using (SimpleDataContextManager.ContinueScoped())
             {
-                return new VersionServerFileInfo(_browser.GetVersion((VersionId)storageId));
+                return new VersionServerFileInfo(_browser.GetVersion((VersionId)(Guid)storageId));
             }
         }
         /// <summary>

@@ -85,9 +85,10 @@ namespace RentaRel.archITekt.Sdo.Core._VSDependent
                 created = true;
             }
             string error = null;
-            bool canEdit = CanEdit(version.Id);
+            // Both take the storage id: the version's guid.
+            bool canEdit = CanEdit((Guid)version.Id);
             bool checkedOutNow = false;
-            if (!canEdit && TryBeginEdit(version.Id, out error))
+            if (!canEdit && TryBeginEdit((Guid)version.Id, out error))
             {
                 canEdit = true;
                 checkedOutNow = true;

@@ -10,7 +10,7 @@ namespace RentaRel.VersionServer.Impl {
   /// <summary>
   /// Caches the versions and contents of a <see cref="FileSystemVersionServer"/>.
   /// </summary>
-  public class CachedVersionServer : IVersionServerService, IVersionServerBrowser {
+  public partial class CachedVersionServer : IVersionServerService, IVersionServerBrowser {
     private readonly FileSystemVersionServer m_versionServer;
     private readonly ConcurrentDictionary<Tuple<Guid, Type>, object> m_contents = new ConcurrentDictionary<Tuple<Guid, Type>, object>();
     private volatile List<VersionInfo> m_versions;

@@ -14,7 +14,7 @@ namespace RentaRel.VersionServer.Impl {
   /// <summary>
   /// Reads versions from the files of a working folder.
   /// </summary>
-  public class FileSystemVersionServer : IVersionServerService, IVersionServerBrowser {
+  public partial class FileSystemVersionServer : IVersionServerService, IVersionServerBrowser {
     private readonly string m_root;
     private FileSystemWatcher m_watcher;
 

@@ -6,7 +6,7 @@ namespace RentaRel.VersionServer {
   /// <summary>
   /// Finds stored versions.
   /// </summary>
-  public interface IVersionServerBrowser {
+  public partial interface IVersionServerBrowser {
     /// <summary>
     /// Gets the versions the filter matches.
     /// </summary>

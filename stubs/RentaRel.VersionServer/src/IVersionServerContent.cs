@@ -2,7 +2,7 @@
 using System;
 
 namespace RentaRel.VersionServer {
-  public interface IVersionServerContent {
+  public partial interface IVersionServerContent {
     T GetValidContent<T>(VersionId a_versionId);
 
     T GetValidContent<T>(Guid a_versionId);

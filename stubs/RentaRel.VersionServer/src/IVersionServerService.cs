@@ -5,7 +5,7 @@ namespace RentaRel.VersionServer {
   /// <summary>
   /// Reads the valid content of stored versions.
   /// </summary>
-  public interface IVersionServerService {
+  public partial interface IVersionServerService {
     /// <summary>
     /// Gets the valid content of a version.
     /// </summary>

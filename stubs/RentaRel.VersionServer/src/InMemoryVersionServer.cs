@@ -10,7 +10,7 @@ namespace RentaRel.VersionServer {
   /// <summary>
   /// Keeps the valid content and the description of each version in memory.
   /// </summary>
-  public class InMemoryVersionServer : IVersionServerService, IVersionServerBrowser, IVersionServerContent {
+  public partial class InMemoryVersionServer : IVersionServerService, IVersionServerBrowser, IVersionServerContent {
     private readonly ConcurrentDictionary<Guid, Tuple<VersionInfo, object>> m_versions = new ConcurrentDictionary<Guid, Tuple<VersionInfo, object>>();
 
     /// <summary>

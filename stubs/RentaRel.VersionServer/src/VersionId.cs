@@ -6,7 +6,7 @@ namespace RentaRel.VersionServer {
   /// Identifies one version (definition) stored in the version server.
   /// </summary>
   [Serializable]
-  public class VersionId {
+  public partial class VersionId {
     /// <summary>
     /// Initializes a new instance of the <see cref="VersionId"/> class (used by serializers).
     /// </summary>

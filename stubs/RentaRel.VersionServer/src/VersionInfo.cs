@@ -6,7 +6,7 @@ namespace RentaRel.VersionServer {
   /// <summary>
   /// Describes one stored version: its id, place in the tree, type and attributes.
   /// </summary>
-  public class VersionInfo {
+  public partial class VersionInfo {
     /// <summary>
     /// Gets or sets the version id.
     /// </summary>

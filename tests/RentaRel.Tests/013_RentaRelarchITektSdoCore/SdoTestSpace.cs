@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using RentaRel.Framework;
+using RentaRel.VersionServer;
+using RentaRel.VersionServer.Events;
+using RentaRel.VersionServer.Integration;
 using RentaRel.archITekt.Sdo.Core;
 using RentaRel.archITekt.Sdo.Core.Blocks;
 using RentaRel.archITekt.Sdo.Core.Standalone;
@@ -71,15 +75,28 @@ namespace RentaRel.Tests.ArchitektSdoCore
   <Aggregates><String>\Agregaty\Discount</String><String>\Agregaty\Net</String></Aggregates>
 </SdoGroupDefinition>";
 
+    private static readonly Dictionary<string, string> Sm_files = new Dictionary<string, string> {
+      ["Demo.dataspace"] = DataSpace,
+      ["Discount.sdo"] = DecisionTable,
+      ["NetPrice.sdo"] = CSharpFile(NetPriceCode, NetDeclared),
+      ["Pricing.sdogroup"] = Group
+    };
+
     private static readonly Lazy<SdoSystemData> Sm_shared = new Lazy<SdoSystemData>(() => {
-      var system = Create(new Dictionary<string, string> {
-        ["Demo.dataspace"] = DataSpace,
-        ["Discount.sdo"] = DecisionTable,
-        ["NetPrice.sdo"] = CSharpFile(NetPriceCode, NetDeclared),
-        ["Pricing.sdogroup"] = Group
-      }, out _);
-      // The SDO block finds its builder through this process-wide holder, set up once.
-      VtsBlockRuntimeDependencies.Setup(system.RuntimeBuilder, system.AllAggregates);
+      var system = Create(Sm_files, out _);
+      // SDO blocks find their builder through a process-wide holder, set up once by the engine
+      // started as a host starts it: over the version server, which holds the same files.
+      var server = new InMemoryVersionServer(new TestUser { Name = "designer" });
+      foreach (var file in Sm_files)
+      {
+        server.Save(new VersionInfo(new VersionId(Guid.NewGuid()), Path.GetExtension(file.Key).TrimStart('.'), "/", Path.GetFileNameWithoutExtension(file.Key)), file.Value);
+      }
+      ObjectBuilder.RegisterInstance<IVersionServerBrowser>(server);
+      ObjectBuilder.RegisterInstance<IVersionServerContent>(server);
+      ObjectBuilder.RegisterInstance<IVersionServerEvents>(server);
+      ObjectBuilder.RegisterInstance<IVersionServerContextManager>(new TestUser { Name = "designer" });
+      Module.Init();
+      VtsBlockRuntimeDependencies.AggregateDescriptionSource.ReadAllAsync().Wait();
       return system;
     });
 
@@ -131,5 +148,15 @@ namespace RentaRel.Tests.ArchitektSdoCore
       package.Run();
       return output.Records;
     }
+  }
+
+  /// <summary>
+  /// The version server context of a designer user.
+  /// </summary>
+  internal sealed class TestUser : IVersionServerContextManager
+  {
+    public string Name { get; set; }
+
+    public VersionServerContext GetCurrent() => new VersionServerContext(Name);
   }
 }

@@ -1,5 +1,6 @@
 // Stands in for RentaRel.VersionServer.Impl.Integration.WindowsIdentityVersionServerContextManager, the
-// version server context of the process's Windows identity; no member of it is called yet.
+// version server context of the process's Windows identity.
+using System.Security.Principal;
 using RentaRel.VersionServer.Integration;
 
 namespace RentaRel.VersionServer.Impl.Integration {
@@ -7,5 +8,9 @@ namespace RentaRel.VersionServer.Impl.Integration {
   /// The version server context of the identity the process runs as.
   /// </summary>
   public class WindowsIdentityVersionServerContextManager : IVersionServerContextManager {
+    /// <inheritdoc />
+    public VersionServerContext GetCurrent() {
+      return new VersionServerContext(WindowsIdentity.GetCurrent().Name);
+    }
   }
 }

@@ -4,6 +4,6 @@ namespace RentaRel.VersionServer.Integration {
   /// <summary>
   /// Gives the version server context of the current caller.
   /// </summary>
-  public interface IVersionServerContextManager {
+  public partial interface IVersionServerContextManager {
   }
 }

@@ -3,6 +3,6 @@ namespace RentaRel.VersionServer.Integration {
   /// <summary>
   /// Gives the roles of the current user.
   /// </summary>
-  public interface IVersionServerUserRoleProvider {
+  public partial interface IVersionServerUserRoleProvider {
   }
 }

@@ -3,7 +3,7 @@ namespace RentaRel.VersionServer.Query.Filtering {
   /// <summary>
   /// A condition a version must meet to be returned by a query.
   /// </summary>
-  public abstract class Filter {
+  public abstract partial class Filter {
     /// <summary>
     /// Tells whether the version meets the condition.
     /// </summary>

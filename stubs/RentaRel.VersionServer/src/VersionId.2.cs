@@ -1,0 +1,13 @@
+// Stands in for RentaRel.VersionServer.VersionId: the version id made from a guid.
+using System;
+
+namespace RentaRel.VersionServer {
+  public partial class VersionId {
+    /// <summary>
+    /// Gives the id of the version with the guid <paramref name="a_id"/>.
+    /// </summary>
+    public static explicit operator VersionId(Guid a_id) {
+      return new VersionId(a_id);
+    }
+  }
+}
