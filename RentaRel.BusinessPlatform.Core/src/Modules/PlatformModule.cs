@@ -16,6 +16,15 @@ namespace RentaRel.BusinessPlatform.Core.Modules {
     /// <summary>The platform's shared business services (users, security).</summary>
     Guts,
 
+    /// <summary>The menu of the business platform web site.</summary>
+    MenuWeb,
+
+    /// <summary>The VTS2 transformation engine in the business platform web site.</summary>
+    Vts,
+
+    /// <summary>The transformation services plug-in.</summary>
+    TransformationServices,
+
     /// <summary>The business services of the applications.</summary>
     BusinessServices,
 

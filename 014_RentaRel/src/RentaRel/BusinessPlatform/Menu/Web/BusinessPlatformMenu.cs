@@ -179,34 +179,34 @@ namespace RentaRel.BusinessPlatform.Menu.Web
 
 			var styleStr = menuItemDefinition.Width > 0 ? $"style='width:{menuItemDefinition.Width}px'" : string.Empty;
 			var title = HttpUtility.HtmlEncode(DynamicValue.GetValueOrDefault(menuItemDefinition.Text, formulaValueContext, string.Empty));
-			// An Action item with no UrlData, or any non-Script item, gets "javascript:" as its
+			// A Url item with no UrlData, or any non-JavaScript item, gets "javascript:" as its
 			// URL; GetUrl may also return null for an empty URL.
-			var dataUriStr = menuItemDefinition.Mode == MenuItemMode.Action && menuItemDefinition.UrlData != null
+			var dataUriStr = menuItemDefinition.Mode == MenuItemMode.Url && menuItemDefinition.UrlData != null
 								 ? GetUrl(menuItemDefinition.UrlData)
-								 : (menuItemDefinition.Mode == MenuItemMode.Script ? "javascript:" + menuItemDefinition.JavascriptCommand : "javascript:");
+								 : (menuItemDefinition.Mode == MenuItemMode.JavaScript ? "javascript:" + menuItemDefinition.JavascriptCommand : "javascript:");
 
 			var iconImageStr = menuItemDefinition.LeftImageId.HasValue ? "<img class=\"a-menu-icon\" src=\"" + WebUtility.GetVirtualPathForImageId(menuItemDefinition.LeftImageId.Value) + "\" alt=\"" + title + "\"/>" : string.Empty;
 			switch (menuItemDefinition.UrlOpenMode)
 			{
-				case MenuOpenMode.SameWindow:
+				case MenuOpenMode.OpenInIFrame:
 					sbUrl.Append(
-						menuItemDefinition.Mode == MenuItemMode.Action
+						menuItemDefinition.Mode == MenuItemMode.Url
 							? "<a href='" + dataUriStr + "'" + tooltipValue + " onclick='MainMenu.ClearBreadcrumbs()' class='k-link' " + styleStr + ">" + iconImageStr + title + "</a>"
 							: "<a href='javascript:'" + tooltipValue + " onclick='" + HttpUtility.HtmlEncode(menuItemDefinition.JavascriptCommand) + "' class='k-link' " + styleStr + ">" + iconImageStr + title + "</a>");
 					break;
-				case MenuOpenMode.PopUp:
+				case MenuOpenMode.JQueryDialog:
 					{
 						var urlEncoded = PopupHelper.GetShowIframeScript(menuItemDefinition, dataUriStr, null, formulaValueContext, true);
 						sbUrl.Append($"<a href='javascript:'{tooltipValue} onclick='javascript:{urlEncoded}' class='k-link' {styleStr}>{iconImageStr}{title}</a>");
 					}
 					break;
-				case MenuOpenMode.ReloadSamePage:
+				case MenuOpenMode.ReloadPage:
 					sbUrl.Append($"<a href='javascript:'{tooltipValue} onclick='javascript:MainMenu.ReloadPage();' class='k-link' {styleStr}>{iconImageStr}{title}</a>");
 					break;
 				case MenuOpenMode.NewTab:
 					sbUrl.Append($"<a target='_blank' href='{dataUriStr}'{tooltipValue} class='k-link' {styleStr}>{iconImageStr}{title}</a>");
 					break;
-				case MenuOpenMode.BetterWindow:
+				case MenuOpenMode.NewWindow:
 					// The whole window.open script is HTML-encoded as it sits inside a
 					// single-quoted attribute.
 					sbUrl.Append($"<a href='javascript:'{tooltipValue} class='k-link' onclick='{HttpUtility.HtmlEncode("javascript:window.open('" + dataUriStr + "', 'newwindow', 'width=500,height=500'); return false;")}' {styleStr}>{iconImageStr}{title}</a>");
@@ -216,7 +216,7 @@ namespace RentaRel.BusinessPlatform.Menu.Web
 					break;
 			}
 
-			var menuItemVm = new MenuItemViewModel(sbUrl.ToString()).Items(subMenuItems).RequiredRoles(roles);
+			var menuItemVm = new MenuItemViewModel(sbUrl.ToString()).Items(subMenuItems).RequiredRoles<MenuItemViewModel>(roles);
 			return menuItemVm;
 		}
 

@@ -1,4 +1,6 @@
 using RentaRel.BusinessPlatform.Common.Web.Interfaces;
+using RentaRel.BusinessPlatform.Core;
+using RentaRel.BusinessPlatform.Core.Modules;
 using RentaRel.BusinessPlatform.Menu.Definitions;
 using RentaRel.BusinessPlatform.Menu.Services;
 using RentaRel.BusinessPlatform.Rights.Contracts;
@@ -13,6 +15,7 @@ namespace RentaRel.BusinessPlatform.Menu.Web
 	/// <summary>
 	/// Registers menu web components
 	/// </summary>
+	[PlatformComponentMetadata(PlatformModule.MenuWeb, PlatformElementType.Web, ApplicationComponentSource.Core)]
 	public sealed class MenuWebComponent : IApplicationComponent
 	{
 		#region IApplicationComponent

@@ -16,7 +16,7 @@ namespace RentaRel.BusinessPlatform.Menu.Web
 		{
 			var engine = new PrecompiledMvcEngine(typeof(RazorGeneratorMvcStart).Assembly)
 			{
-				UsePhysicalViewsIfNewer = HttpContext.Current.Request.IsLocal 
+				UsePhysicalViewsIfNewer = HttpContext.Current != null && HttpContext.Current.Request.IsLocal 
 			};
 			// Inserted at index zero so precompiled views are found before any other registered
 			// engine; physical views win only for local requests when they are newer.
