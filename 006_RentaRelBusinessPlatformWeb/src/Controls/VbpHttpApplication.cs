@@ -90,9 +90,9 @@ namespace RentaRel.BusinessPlatform.Web.Controls
 			// Strips the leading "~/" so the path can be compared with the relative entries in
 			// CustomCacheControl.
 			var requestPath = CurrentHttpApplication.Request.AppRelativeCurrentExecutionFilePath.Substring("~/".Length);
-			// Matching is prefix-of-entry: a request path of "resources" also matches
-			// "resources/language", so those responses keep their own caching headers.
-			if (CustomCacheControl.Any(path => path.StartsWith(requestPath)))
+			// Matching is by entry prefix: a request under "resources/language" keeps its own
+			// caching headers.
+			if (CustomCacheControl.Any(path => requestPath.StartsWith(path)))
 			{
 				return;
 			}
@@ -188,9 +188,9 @@ namespace RentaRel.BusinessPlatform.Web.Controls
 					ExceptionContextManager.StoreExceptionId(unHandledExceptionId);
 					var securityConfiguration = ObjectBuilder.GetInstance<RentaRel.BusinessPlatform.Common.Web.Security.ISecurityWebConfiguration>();
 					// Analyze abandons the session only outside design mode; a missing DESIGN_MODE
-					// entry makes the unboxing cast throw.
+					// entry means outside design mode.
 					if (securityConfiguration.SessionAbandonAfterException == RentaRel.BusinessPlatform.Common.Web.Security.ContextBoolean.True
-						|| securityConfiguration.SessionAbandonAfterException == BusinessPlatform.Common.Web.Security.ContextBoolean.Analyze && !(bool)CurrentHttpApplication.Session["DESIGN_MODE"])
+						|| securityConfiguration.SessionAbandonAfterException == BusinessPlatform.Common.Web.Security.ContextBoolean.Analyze && !(bool)(CurrentHttpApplication.Session["DESIGN_MODE"] ?? false))
 					{
 						CurrentHttpApplication.Session.Abandon();
 					}

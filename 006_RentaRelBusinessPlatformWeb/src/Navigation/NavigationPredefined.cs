@@ -9,7 +9,7 @@ namespace RentaRel.BusinessPlatform.Web.Navigation
         public const string PAGE_START_NEW_WORKFLOW = "/Pages/StartNewWorkflow.aspx";
         public const string PAGE_START_MICROWORKFLOW = "/Pages/StartMicroWorkflow.aspx";
         public const string PAGE_ERROR = "/Pages/ErrorPage.aspx";
-        public const string PAGE_RIGHT_UNAVAILABLE = "/Pages/RightUnavaliable.aspx";
+        public const string PAGE_RIGHT_UNAVAILABLE = "/Pages/RightUnavailable.aspx";
         public const string PAGE_APP_MAINTANANCE = "/Pages/MaintenanceInfo.aspx";
         public const string PAGE_CHANGE_RELATION = "/Pages/RelationElement.aspx";
         public const string PAGE_REPORT = "/Pages/RenderReport.aspx";

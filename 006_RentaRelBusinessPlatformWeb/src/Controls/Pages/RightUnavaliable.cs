@@ -19,7 +19,7 @@ namespace RentaRel.BusinessPlatform.Web.Controls.Pages
 	public class RightUnavaliable : PageHandlers.Handler<PageHandlers.RightUnavaliableHandler>
 	{
 
-		public override string RelativeVirtualPath { get { return "~/Pages/RightUnavaliable.aspx";} }
+		public override string RelativeVirtualPath { get { return "~/Pages/RightUnavailable.aspx";} }
 
 		/// <summary>
 		/// An empty list still clears the master form, so the page shows only the message.

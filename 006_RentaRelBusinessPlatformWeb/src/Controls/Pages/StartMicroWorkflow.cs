@@ -27,7 +27,7 @@ namespace RentaRel.BusinessPlatform.Web.Controls.Pages
 		/// <summary>
 		/// Zwraca względną adresację strony.
 		/// </summary>
-		public override string RelativeVirtualPath { get { return "/Pages/StartMicroWorkflow.aspx";} }
+		public override string RelativeVirtualPath { get { return "~/Pages/StartMicroWorkflow.aspx";} }
 
 		#endregion
 

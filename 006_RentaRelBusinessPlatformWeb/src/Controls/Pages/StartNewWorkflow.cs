@@ -30,7 +30,7 @@ namespace RentaRel.BusinessPlatform.Web.Controls.Pages
         /// <summary>
         /// Zwraca względną adresację strony.
         /// </summary>
-        public override string RelativeVirtualPath { get { return "/Pages/StartNewWorkflow.aspx"; } }
+        public override string RelativeVirtualPath { get { return "~/Pages/StartNewWorkflow.aspx"; } }
 
         #endregion
 

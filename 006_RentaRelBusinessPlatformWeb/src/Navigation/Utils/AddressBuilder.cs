@@ -562,7 +562,7 @@ namespace RentaRel.BusinessPlatform.Web.Navigation.Utils
 
         public string GenerateLink(RightUnavailableNavigationData a_navigationData)
         {
-            return PrepareLink("/Pages/RightUnavaliable.aspx");
+            return PrepareLink("/Pages/RightUnavailable.aspx");
         }
 
         public bool TryParseFromQueryString(out RightUnavailableNavigationData a_navigationData)
