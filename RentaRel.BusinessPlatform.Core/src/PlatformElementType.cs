@@ -66,6 +66,11 @@ namespace RentaRel.BusinessPlatform.Core {
     WorkflowClient = Web | 0x200,
 
     /// <summary>
+    /// The components of the web applications (its own bit, 0x400, names no element).
+    /// </summary>
+    WebComponent = Web | 0x400,
+
+    /// <summary>
     /// Every element of the platform.
     /// </summary>
     Platform = Server | Service | Web | Console | Worker | Module,

@@ -19,6 +19,11 @@ namespace RentaRel.Framework.Composition {
 		Plugin = 2,
 
 		/// <summary>
+		/// Komponenty modułów (plug-ins) dostarczanych w repozytorium (blob).
+		/// </summary>
+		Blob = 8,
+
+		/// <summary>
 		/// Stored by number in exported catalog JSON; keep existing values fixed when adding
 		/// members.
 		/// </summary>

@@ -1,4 +1,4 @@
-// Stands in for BaseLib, a small utility library used with the VTS2 engine: reflection and sequence helpers.
+// Stands in for BaseLib, a small utility library used with the VTS2 engine: reflection, sequence and list helpers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +38,20 @@ namespace BaseLib {
     public static IEnumerable<T> NonDefault<T>(this IEnumerable<T> a_items) {
       var comparer = EqualityComparer<T>.Default;
       return a_items.Where(i => !comparer.Equals(i, default(T)));
+    }
+  }
+
+  /// <summary>
+  /// List helpers.
+  /// </summary>
+  public static class ArrayUtils {
+    /// <summary>
+    /// Adds <paramref name="a_item"/> unless the list holds an item of its type already.
+    /// </summary>
+    public static void AddIfTypeNotExists<T>(IList<T> a_list, T a_item) {
+      if (!a_list.Any(i => i != null && i.GetType() == a_item.GetType())) {
+        a_list.Add(a_item);
+      }
     }
   }
 }

@@ -7,7 +7,7 @@ namespace VTS2.Base {
   /// <summary>
   /// The VTS2 application of this process.
   /// </summary>
-  public class App {
+  public partial class App {
     /// <summary>
     /// The application.
     /// </summary>

@@ -57,7 +57,7 @@ namespace VTS2.Base.Data.Map {
   /// A list of schema operations applied, in order, to a record schema and to its data.
   /// </summary>
   [Serializable]
-  public class SchemaMapInPlace {
+  public partial class SchemaMapInPlace {
     private ObservableCollection<SimpleSchemaOperation> m_operations = new ObservableCollection<SimpleSchemaOperation>();
 
     public SchemaMapInPlace() {
