@@ -57,7 +57,7 @@ namespace RentaRel.BusinessPlatform.Common.Web
             var httpContext = System.Web.HttpContext.Current;
             // This uses HttpContext.Handler, while the sibling overloads use CurrentHandler; the
             // two differ only when a request has been transferred or executed to another handler.
-            String queryString = (httpContext.Handler is ICustomQueryStringPage) ? ((ICustomQueryStringPage)httpContext.Handler).QueryString : UrlEncryptor.DecryptQueryString(httpContext.Request.Url.PathAndQuery);
+            System.Collections.Specialized.NameValueCollection queryString = (httpContext.Handler is ICustomQueryStringPage) ? ((ICustomQueryStringPage)httpContext.Handler).QueryString : UrlEncryptor.DecryptQueryString(httpContext.Request.Url.PathAndQuery);
             return GetVersionIdFromQueryString(queryString, a_queryStringKey);
         }
 

@@ -40,6 +40,13 @@ namespace RentaRel.BusinessPlatform.Common {
       return chosen.Groups["text"].Value;
     }
 
+    /// <summary>
+    /// The current culture's pattern for a text format.
+    /// </summary>
+    public static string GetCorrectDateTimeFormat(Controls.WebControls.WebControlCore.TextFormat a_format) {
+      return CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
+    }
+
     #endregion
   }
 }

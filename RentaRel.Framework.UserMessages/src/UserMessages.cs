@@ -18,6 +18,7 @@ namespace RentaRel.Framework.UserMessages
   public enum UserMessageResult
   {
     Ok,
+    OK = Ok,
     Cancel
   }
 

@@ -15,7 +15,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls
 			this.InvalidItemMessage = parentControl.InvalidItemMessage;
 		}
 
-		protected override void AddCustomAttributes(ListItem listItem, string itemValue, string itemText)
+		protected virtual void AddCustomAttributes(ListItem listItem, string itemValue, string itemText)
 		{
 			listItem.Attributes.Add("title", itemText);
 		}

@@ -69,7 +69,6 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebServiceProxy
 				// pobierz dane z requestu
 				oRequest = JsonWsRequest.FromJson(a_jsonCall);
 				// sprawdź, czy przypisane do webkontrolki pole Classpath wskazuje na wywoływany serwis
-				Classpath.IndexOf(",", StringComparison.CurrentCulture);
 				if (oRequest.Service == oServerInstance.JsonNamespace + "." + oServerInstance.JsonName)
 				{
 					oResponse.RequestId = oRequest.RequestId;

@@ -11,6 +11,11 @@ namespace RentaRel.BusinessPlatform.Guts.Security.User {
     object ID { get; }
 
     /// <summary>
+    /// Gets the user's log-in name.
+    /// </summary>
+    string Login { get; }
+
+    /// <summary>
     /// Gets the names of the user's roles.
     /// </summary>
     IEnumerable<string> Roles { get; }

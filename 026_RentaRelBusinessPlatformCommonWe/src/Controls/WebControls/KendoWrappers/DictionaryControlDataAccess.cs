@@ -36,13 +36,13 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
 			// this is reported as a configuration error.
 			if (m_dpDictionaryProvider == null)
 			{
-				var strMessage = string.Format(Lang.CommonWeb.BladTechnicznyNieMoznaZainicjowacObiektu0, M_DPDICTIONARYPROVIDER);
+				var strMessage = string.Format(CommonWeb.BladTechnicznyNieMoznaZainicjowacObiektu0, M_DPDICTIONARYPROVIDER);
 				throw new ConfigurationErrorsException(strMessage);
 			}
 			m_dsDicStructure = GetDictionaryStructure(a_gDicStructure);
 			if (m_dsDicStructure == null)
 			{
-				var strMessage = string.Format(Lang.CommonWeb.NieMoznaZaladowacStrukturySlownikowejOIdentyfikatorze0, a_gDicStructure);
+				var strMessage = string.Format(CommonWeb.NieMoznaZaladowacStrukturySlownikowejOIdentyfikatorze0, a_gDicStructure);
 				throw new InvalidOperationException(strMessage);
 			}
 

@@ -213,8 +213,8 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
                 config.Add(mappedAttribute.Key, mappedAttribute.Value);
             }
 
-            // Any mode other than Row becomes multi-row selection on the client.
-            config.Add("selectionMode", Options.SelectionMode == SelectionMode.Row ? "row" : "multiple, row");
+            // Any mode other than Single becomes multi-row selection on the client.
+            config.Add("selectionMode", Options.SelectionMode == SelectionMode.Single ? "row" : "multiple, row");
             config.Add("dataField", _selectedElementsField.ClientID);
             config.Add("currentField", _currentElementField.ClientID);
             config.Add("pageField", _pageIndexField.ClientID);

@@ -56,7 +56,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
         }
 
         public virtual void RegisterCustomEvents(List<Guts.CustomEventsFramework.CustomEvent> customEvents) {
-            Guts.CustomEventsFramework.CustomEventsUtility.RegisterCustomEvents(this, customEvents);
+            CustomEventsUtility.RegisterCustomEvents(this, customEvents);
         }
 
         protected virtual Dictionary<string, object> CreateControlArguments() {
@@ -110,8 +110,8 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
             // A ContainerOnPage reload sends kind CAC only when a container name is given;
             // TemporarilyCache sends NUP; anything else sends no kind.
             AddDoPostBackEvent(@event, actionDynamicHandler != null
-                    ? actionDynamicHandler.ReloadKind == ActionFramework.ReloadKinds.ContainerOnPage && !string.IsNullOrEmpty(actionDynamicHandler.NameOfContainerToRefresh) ? "{k: 'CAC'}"
-                        : actionDynamicHandler.ReloadKind == ActionFramework.ReloadKinds.TemporarilyCache ? "{k: 'NUP'}"
+                    ? actionDynamicHandler.ReloadKind == Common.ActionFramework.ReloadKinds.ContainerOnPage && !string.IsNullOrEmpty(actionDynamicHandler.NameOfContainerToRefresh) ? "{k: 'CAC'}"
+                        : actionDynamicHandler.ReloadKind == Common.ActionFramework.ReloadKinds.TemporarilyCache ? "{k: 'NUP'}"
                         : string.Empty
                     : string.Empty);
         }
