@@ -7,7 +7,7 @@ using RentaRel.Framework.Dictionaries;
 using RentaRel.Framework.Dictionaries.Enums;
 using Xunit;
 
-namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWeb
+namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
 {
   /// <summary>
   /// A dictionary held in memory, as a host's loader would give it.
