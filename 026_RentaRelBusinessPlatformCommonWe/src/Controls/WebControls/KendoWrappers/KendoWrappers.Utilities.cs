@@ -106,7 +106,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
                 base.Render(writer);
             }
         }
-        public void AddDoPostBackEvent(Enums.ClientSideEvents @event, ActionFramework.ActionDynamicHandler actionDynamicHandler) {
+        public void AddDoPostBackEvent(Enums.ClientSideEvents @event, Common.ActionFramework.ActionDynamicHandler actionDynamicHandler) {
             // A ContainerOnPage reload sends kind CAC only when a container name is given;
             // TemporarilyCache sends NUP; anything else sends no kind.
             AddDoPostBackEvent(@event, actionDynamicHandler != null

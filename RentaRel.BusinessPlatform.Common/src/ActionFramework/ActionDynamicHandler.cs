@@ -1,7 +1,6 @@
-using RentaRel.BusinessPlatform.Common.ActionFramework;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 
-namespace RentaRel.BusinessPlatform.Common.Web.ActionFramework
+namespace RentaRel.BusinessPlatform.Common.ActionFramework
 {
   /// <summary>
   /// A handler that runs an action, and what the page refreshes after it.
