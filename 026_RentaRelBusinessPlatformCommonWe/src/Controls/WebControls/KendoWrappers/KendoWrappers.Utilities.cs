@@ -56,7 +56,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
         }
 
         public virtual void RegisterCustomEvents(List<Guts.CustomEventsFramework.CustomEvent> customEvents) {
-            Guts.CustomEventsFramework.CustomEventsUtility.RegisterCustomEvents(this, customEvents);
+            CustomEventsUtility.RegisterCustomEvents(this, customEvents);
         }
 
         protected virtual Dictionary<string, object> CreateControlArguments() {
@@ -106,12 +106,12 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
                 base.Render(writer);
             }
         }
-        public void AddDoPostBackEvent(Enums.ClientSideEvents @event, ActionFramework.ActionDynamicHandler actionDynamicHandler) {
+        public void AddDoPostBackEvent(Enums.ClientSideEvents @event, Common.ActionFramework.ActionDynamicHandler actionDynamicHandler) {
             // A ContainerOnPage reload sends kind CAC only when a container name is given;
             // TemporarilyCache sends NUP; anything else sends no kind.
             AddDoPostBackEvent(@event, actionDynamicHandler != null
-                    ? actionDynamicHandler.ReloadKind == ActionFramework.ReloadKinds.ContainerOnPage && !string.IsNullOrEmpty(actionDynamicHandler.NameOfContainerToRefresh) ? "{k: 'CAC'}"
-                        : actionDynamicHandler.ReloadKind == ActionFramework.ReloadKinds.TemporarilyCache ? "{k: 'NUP'}"
+                    ? actionDynamicHandler.ReloadKind == Common.ActionFramework.ReloadKinds.ContainerOnPage && !string.IsNullOrEmpty(actionDynamicHandler.NameOfContainerToRefresh) ? "{k: 'CAC'}"
+                        : actionDynamicHandler.ReloadKind == Common.ActionFramework.ReloadKinds.TemporarilyCache ? "{k: 'NUP'}"
                         : string.Empty
                     : string.Empty);
         }
