@@ -127,7 +127,7 @@ namespace RentaRel.Framework.Web.Core.Navigation
                                  StringSerialization.Serialize(ControlIndex),
                                  CommandName,
                                  RowIndex,
-                                 StringSerialization.Serialize(Data)};
+                                 Convert.ToString(Data, System.Globalization.CultureInfo.InvariantCulture)};
 
             // Extra fields from derived types go after the eight base fields, so they start at
             // index 8.
@@ -151,7 +151,8 @@ namespace RentaRel.Framework.Web.Core.Navigation
             // extra fields and shift the positions of everything after it.
             result.CommandName = serializedData[5];                                      
             result.RowIndex = serializedData[6]; 
-            result.Data = StringSerialization.Deserialize<object>(serializedData[7]);      
+            // Data comes back in its invariant string form; null when nothing was set.
+            result.Data = serializedData[7] == string.Empty ? null : serializedData[7];
 
             return result;
         }

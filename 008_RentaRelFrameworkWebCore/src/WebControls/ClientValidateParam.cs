@@ -316,7 +316,7 @@ namespace RentaRel.Framework.Web.Core.WebControls
         {
             switch (a_eValidType)
             {
-                case eClientValidType.isRequired: return "Pole nie moze byc puste";
+                case eClientValidType.isNotNull: return "Pole nie moze byc puste";
                 case eClientValidType.isInteger: return "Prosze podac prawidlowa liczba calkowita";
                 case eClientValidType.isDecimal: return "Prosze podac prawidlowa liczba";
                 case eClientValidType.rangeValue: return "wartosc nie miesci sie w dozwolonym zakresie";
