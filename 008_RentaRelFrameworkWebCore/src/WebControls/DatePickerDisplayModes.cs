@@ -9,6 +9,9 @@ namespace RentaRel.Framework.Web.Core.WebControls
     {
         Popup,
         Button,
-        Inline
+        Inline,
+        // Names callers use for the two popup forms: date only, and date with the picker's buttons.
+        DateOnly = Popup,
+        Controls = Button
     }
 }

@@ -22,6 +22,11 @@ namespace RentaRel.Framework.Web.Core.WebControls
 		/// Okno pozwalające na wprowadzenie informacji tekstowej i potwierdzenie 
 		/// jej lub odrzucenie.
 		/// </summary>
-		Prompt
+		Prompt,
+		// Names callers use for the confirmation dialog.
+		CONFIRM = Confirm,
+		CONFIRMATION = Confirm,
+		ConfirmationDialog = Confirm,
+		YesNoCancel = Confirm
 	}
 }
