@@ -14,7 +14,7 @@ namespace RentaRel.Framework.Web.WebControls
   /// Rows are chosen with check boxes (radio buttons unless <see cref="Multiselect"/>) whose values are the
   /// rows' <see cref="DataKeyField"/>; a header click sorts, a pager click changes the page (post backs).
   /// </summary>
-  public class GridControl : WebControl, IPostBackEventHandler
+  public class GridControl : WebControl, IPostBackEventHandler, IGrid
   {
     private readonly Collection<string> m_selectedValues = new Collection<string>();
     private DataTable m_data;
@@ -39,6 +39,61 @@ namespace RentaRel.Framework.Web.WebControls
     public string OnDataEmpty { get; set; }
 
     public Collection<string> SelectedValues => m_selectedValues;
+
+    /// <summary>
+    /// Script run on the client after each refresh.
+    /// </summary>
+    public string JavaScriptAfterRefresh { get; set; }
+
+    #region Options of the client grid this server-rendered grid does not use
+    public bool Autoload { get; set; }
+    public bool GetDataOnStart { get; set; }
+    public double BlockOpacity { get; set; }
+    public List<IGridButton> Buttons { get; } = new List<IGridButton>();
+    public bool DisableRows { get; set; }
+    public string ErrorMsg { get; set; }
+    public bool HideOnSubmit { get; set; }
+    public int MinColToggle { get; set; }
+    public int MinHeight { get; set; }
+    public int MinWidth { get; set; }
+    public bool ComplexMultiselect { get; set; }
+    public bool NoWrap { get; set; }
+    public string OnChangeSort { get; set; }
+    public string OnSubmit { get; set; }
+    public string OnSuccess { get; set; }
+    public string OnRefreshException { get; set; }
+    public string OnToggleCol { get; set; }
+    public string OnClientSelectChange { get; set; }
+    public string OnClientDoubleClick { get; set; }
+    public string OnePageStat { get; set; }
+    public string ProcessingPage { get; set; }
+    public Control SearchPanel { get; set; }
+    public bool Striped { get; set; }
+    public bool TableToggleBtn { get; set; }
+    public string Title { get; set; }
+    public int Total { get; set; }
+    public bool UsePager { get; set; }
+    public bool UsePaging { get; set; }
+    public string ClientClik { get; set; }
+    public string ParentID { get; set; }
+    public string SearchButtonClientID { get; set; }
+    public bool SearchPanelAutoPostBack { get; set; }
+    public string EditControlPath { get; set; }
+    public eControlType EditControType { get; set; }
+    public GridCellSelectHandler CellSelected { get; set; }
+    public GridEditControlInit EditControlInit { get; set; }
+    public bool SelectOneRow { get; set; }
+    public bool RememberSelectedValues { get; set; }
+    public bool LoadGridOnRequest { get; set; }
+    public string ClientLoadMethod => ClientRefreshMethod;
+    public string ClientSelectedValueMethod => "document.querySelector('input[name=\"" + UniqueID + "$sel\"]:checked').value";
+
+    public void ProcessClientClick(string a_strMethod, string a_strParent)
+    {
+      ClientClik = a_strMethod;
+      ParentID = a_strParent;
+    }
+    #endregion
 
     public string SortName
     {
@@ -110,6 +165,10 @@ namespace RentaRel.Framework.Web.WebControls
       if (Visible && Refresh != null)
       {
         Refresh(out m_total, out m_data, PageSize, CurrentPage ?? 1, SortName, SortOrder, new Dictionary<string, string>());
+        if (!string.IsNullOrEmpty(JavaScriptAfterRefresh))
+        {
+          Page.ClientScript.RegisterStartupScript(typeof(GridControl), ClientID + "_after", JavaScriptAfterRefresh, true);
+        }
         if (m_total == 0 && !string.IsNullOrEmpty(OnDataEmpty))
         {
           Page.ClientScript.RegisterStartupScript(typeof(GridControl), ClientID, OnDataEmpty + "();", true);

@@ -7,7 +7,7 @@ namespace RentaRel.Framework.Web.WebControls
   /// Text box whose input follows a mask (9 a digit, a a letter, * either); the mask is rendered as the
   /// input's pattern so the browser checks it.
   /// </summary>
-  public class MaskedTextBoxControl : TextBox
+  public class MaskedTextBoxControl : TextBoxControl
   {
     public string Mask { get; set; }
 

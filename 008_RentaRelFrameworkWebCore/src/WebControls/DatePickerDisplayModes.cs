@@ -10,8 +10,11 @@ namespace RentaRel.Framework.Web.Core.WebControls
         Popup,
         Button,
         Inline,
-        // Names callers use for the two popup forms: date only, and date with the picker's buttons.
+        // Names callers use for the popup forms: date only (plain or as one end of a range), and date
+        // with the picker's buttons.
         DateOnly = Popup,
+        NormalDate = Popup,
+        Range = Popup,
         Controls = Button
     }
 }

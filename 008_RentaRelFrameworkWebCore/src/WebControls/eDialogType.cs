@@ -26,6 +26,10 @@ namespace RentaRel.Framework.Web.Core.WebControls
 		// Names callers use for the confirmation dialog.
 		CONFIRM = Confirm,
 		CONFIRMATION = Confirm,
+		Confirmation = Confirm,
+		ConfirmYesNo = Confirm,
+		DialogCommand = Confirm,
+		Question = Confirm,
 		ConfirmationDialog = Confirm,
 		YesNoCancel = Confirm
 	}

@@ -4,7 +4,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using RentaRel.Common.Constants;
 using RentaRel.Framework.Web.Core;
 using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Framework.Web.WebControls;

@@ -117,7 +117,6 @@ namespace RentaRel.Identity.Provider.WebControls.Account
                                       =
                                       "left"
                               },
-                              Width = new Unit(100, UnitType.Percentage),
                               CellSpacing = 2,
                               CellPadding = 2
                           };

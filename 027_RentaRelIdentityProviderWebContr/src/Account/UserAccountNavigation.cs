@@ -1,11 +1,8 @@
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using RentaRel.Framework.Web.Navigation.QueryNavigator;
-using RentaRel.Identity.Provider.DomainModel.Account;
-using RentaRel.Identity.Provider.CustomControls.Web;
 using RentaRel.Framework.Web.Core;
 using RentaRel.Framework.Web.Core.Navigation;
-using RentaRel.Framework.Web.Navigation.QueryNavigator.NavigationControls;
 using RentaRel.Identity.Provider.WebControls.Common;
 using RentaRel.Identity.Provider.WebControls.Account.Resources;
 

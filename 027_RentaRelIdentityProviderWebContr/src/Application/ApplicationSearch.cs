@@ -14,7 +14,7 @@ using RentaRel.Framework;
 using RentaRel.Framework.Web.WebControls;
 using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Framework.Web.Core.Navigation.QueryNavigator;
-using Resources = RentaRel.Identity.Provider.WebControls.Application.Resources.PolishResources;
+using RentaRel.Identity.Provider.WebControls.Application.Resources;
 
 #endregion
 
@@ -89,10 +89,10 @@ namespace RentaRel.Identity.Provider.WebControls.Application
         /// </summary>
         public ApplicationSearch()
         {
-            Error = () => AddMessage(Resources.ErrorOccured, VALIDATOR_TYPE.ERROR);
-            DeleteSuccess = () => AddMessage(Resources.DeleteApplication, VALIDATOR_TYPE.SUCCESS);
+            Error = () => AddMessage(PolishResources.ErrorOccured, VALIDATOR_TYPE.ERROR);
+            DeleteSuccess = () => AddMessage(PolishResources.DeleteApplication, VALIDATOR_TYPE.SUCCESS);
             CannotDelete =
-                () => AddMessage(Resources.CannotDeletePublishedApplication, VALIDATOR_TYPE.ERROR);
+                () => AddMessage(PolishResources.CannotDeletePublishedApplication, VALIDATOR_TYPE.ERROR);
         }
 
         #region Body
@@ -131,7 +131,7 @@ namespace RentaRel.Identity.Provider.WebControls.Application
                             Sortable = true,
                             Width = 470,
                             DataField = "Name",
-                            HeaderText = Resources.Name
+                            HeaderText = PolishResources.Name
                         };
                         t_ResultGrid.Columns.Add(t_GridColumn);
                         // Name is the only sortable column and the default sort, so the first
@@ -145,7 +145,7 @@ namespace RentaRel.Identity.Provider.WebControls.Application
                         Width = 180,
                         Sortable = false,
                         DataField = "ActiveText",
-                        HeaderText = Resources.Active
+                        HeaderText = PolishResources.Active
                     };
                     t_ResultGrid.Columns.Add(t_GridColumn);
                     t_GridColumn = new GridControlColumn()
@@ -153,7 +153,7 @@ namespace RentaRel.Identity.Provider.WebControls.Application
                         Width = 180,
                         Sortable = false,
                         DataField = "PublishText",
-                        HeaderText = Resources.Published
+                        HeaderText = PolishResources.Published
                     };
                     t_ResultGrid.Columns.Add(t_GridColumn);
                 }
@@ -283,9 +283,9 @@ namespace RentaRel.Identity.Provider.WebControls.Application
         /// </summary>
         private void BindData()
         {
-            this.m_Active.AddOptionDefault("-1", Resources.All);
-            this.m_Active.AddOption("0", Resources.Yes);
-            this.m_Active.AddOption("1", Resources.No);
+            this.m_Active.AddOptionDefault("-1", PolishResources.All);
+            this.m_Active.AddOption("0", PolishResources.Yes);
+            this.m_Active.AddOption("1", PolishResources.No);
             // m_Public's posted value is read here, before its own SelectedValue is set from
             // ControlState a few lines below.
             if (this.m_Public.SelectedValue == "1")
@@ -297,9 +297,9 @@ namespace RentaRel.Identity.Provider.WebControls.Application
             {
                 this.m_Active.SelectedValue = this.ControlState.ActiveSelectedValue;
             }
-            this.m_Public.AddOptionDefault("-1", Resources.All);
-            this.m_Public.AddOption("0", Resources.Yes);
-            this.m_Public.AddOption("1", Resources.No);
+            this.m_Public.AddOptionDefault("-1", PolishResources.All);
+            this.m_Public.AddOption("0", PolishResources.Yes);
+            this.m_Public.AddOption("1", PolishResources.No);
             this.m_Public.SelectedValue = this.ControlState.PublishedSelectedValue;
             // The confirmation dialog is tied to the Delete button's client ID, which is known
             // only after the templates have built the button.
@@ -420,8 +420,8 @@ namespace RentaRel.Identity.Provider.WebControls.Application
                     // flag false and shows No.
                     bool.TryParse(row["Active"] != null ? row["Active"].ToString() : "", out active);
                     bool.TryParse(row["Published"] != null ? row["Published"].ToString() : "", out publish);
-                    row["ActiveText"] = active ? Resources.Yes : Resources.No;
-                    row["PublishText"] = publish ? Resources.Yes : Resources.No;
+                    row["ActiveText"] = active ? PolishResources.Yes : PolishResources.No;
+                    row["PublishText"] = publish ? PolishResources.Yes : PolishResources.No;
                 }
             }
             return resultDt;
@@ -461,7 +461,7 @@ namespace RentaRel.Identity.Provider.WebControls.Application
                 var t_Cell = new TableCell();
                 t_Cell.Width = new Unit(15, UnitType.Percentage);
                 t_Cell.CssClass = "CSS_Label";
-                t_Cell.Text = Resources.Name + ":";
+                t_Cell.Text = PolishResources.Name + ":";
                 t_Row.Cells.Add(t_Cell);
                 t_Cell = new TableCell();
                 t_Cell.Width = new Unit(85, UnitType.Percentage);
@@ -476,7 +476,7 @@ namespace RentaRel.Identity.Provider.WebControls.Application
                 t_Cell = new TableCell();
                 t_Cell.Width = new Unit(15, UnitType.Percentage);
                 t_Cell.CssClass = "CSS_Label";
-                t_Cell.Text = Resources.Public + ":";
+                t_Cell.Text = PolishResources.Public + ":";
                 t_Row.Cells.Add(t_Cell);
                 t_Cell = new TableCell();
                 t_Cell.Width = new Unit(35, UnitType.Percentage);
@@ -490,7 +490,7 @@ namespace RentaRel.Identity.Provider.WebControls.Application
                 t_Cell = new TableCell();
                 t_Cell.Width = new Unit(15, UnitType.Percentage);
                 t_Cell.CssClass = "CSS_Label";
-                t_Cell.Text = Resources.Active + ":";
+                t_Cell.Text = PolishResources.Active + ":";
                 t_Row.Cells.Add(t_Cell);
                 t_Cell = new TableCell();
                 t_Cell.Width = new Unit(35, UnitType.Percentage);
@@ -512,7 +512,7 @@ namespace RentaRel.Identity.Provider.WebControls.Application
 
             public void InstantiateIn(Control container)
             {
-                Owner.m_New = new Button { ID = "m_New", Text = Resources.New, CssClass = "CSS_ButtonWide" };
+                Owner.m_New = new Button { ID = "m_New", Text = PolishResources.New, CssClass = "CSS_ButtonWide" };
                 Owner.m_New.Click += Owner.m_New_Click;
                 container.Controls.Add(Owner.m_New);
             }
@@ -528,27 +528,27 @@ namespace RentaRel.Identity.Provider.WebControls.Application
 
             public void InstantiateIn(Control container)
             {
-                Owner.m_Delete = new Button { ID = "m_Delete", Text = Resources.Delete, Visible = true, CssClass = "CSS_Button" };
+                Owner.m_Delete = new Button { ID = "m_Delete", Text = PolishResources.Delete, Visible = true, CssClass = "CSS_Button" };
                 Owner.m_Delete.Click += Owner.m_Delete_Click;
                 container.Controls.Add(Owner.m_Delete);
                 Owner.m_confirm = new DialogBoxControl {
                     UsePostBack = true,
                     ID = "m_confirm",
                     Visible = true,
-                    OKText = Resources.Yes,
-                    CancelText = Resources.Cancel,
-                    Title = Resources.Confirm,
-                    Text = Resources.DeleteApplicationConfirm,
+                    OKText = PolishResources.Yes,
+                    CancelText = PolishResources.Cancel,
+                    Title = PolishResources.Confirm,
+                    Text = PolishResources.DeleteApplicationConfirm,
                     Type = RentaRel.Framework.Web.Core.WebControls.eDialogType.Confirmation,
                     BoxHeight = 120,
                     Draggable = false,
                     Resizable = false
                 };
                 container.Controls.Add(Owner.m_confirm);
-                Owner.m_Show = new Button { ID = "m_Show", Text = Resources.Show, Visible = true, CssClass = "CSS_Button" };
+                Owner.m_Show = new Button { ID = "m_Show", Text = PolishResources.Show, Visible = true, CssClass = "CSS_Button" };
                 Owner.m_Show.Click += Owner.m_Show_Click;
                 container.Controls.Add(Owner.m_Show);
-                Owner.m_Edit = new Button { ID = "m_Edit", Text = Resources.Edit, Visible = true, CssClass = "CSS_Button" };
+                Owner.m_Edit = new Button { ID = "m_Edit", Text = PolishResources.Edit, Visible = true, CssClass = "CSS_Button" };
                 Owner.m_Edit.Click += Owner.m_Edit_Click;
                 container.Controls.Add(Owner.m_Edit);
             }

@@ -9,7 +9,7 @@ using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Framework.Web.Navigation.QueryNavigator;
 using RentaRel.Identity.Provider.WebControls.ClaimsConfiguration.UserInfoExtensions;
 using RentaRel.Identity.Provider.WebControls.Common;
-using Resources = RentaRel.Identity.Provider.WebControls.Application.Resources.PolishResources;
+using RentaRel.Identity.Provider.WebControls.Application.Resources;
 
 #endregion
 
@@ -92,12 +92,12 @@ namespace RentaRel.Identity.Provider.WebControls.Application
                 {
                     this._navigator.NavigateControls.Add(
                             new VipNavigateControl<ApplicationSearch>(
-                                    Resources.AppListNavigator));
+                                    PolishResources.AppListNavigator));
                 }
                 _navigator.RemoveDataFromPrevPages = true;
                 this._navigator.NavigateControls.Add(
                         new VipNavigateControl<ApplicationEdit>(
-                                Resources.AppDetailsNavigator));
+                                PolishResources.AppDetailsNavigator));
                 t_Row.Cells.Add(t_Cell);
                 t_Table.Rows.Add(t_Row);
                 Controls.Add(t_Table);

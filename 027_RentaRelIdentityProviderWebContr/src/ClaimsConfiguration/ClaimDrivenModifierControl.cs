@@ -37,9 +37,9 @@ public class ClaimDrivenModifierControl : Control
         {
             Properties.Add(a_controlClientId, new Pair(a_property, a_expression));
         }
-        // NoPolicy and ClaimValue are applied only at PreRender; other types are applied now and
+        // NotSet and ClaimValue are applied only at PreRender; other types are applied now and
         // again at PreRender.
-        if(a_expression.ClaimType != Expression.ExpressionType.NoPolicy &&
+        if(a_expression.ClaimType != Expression.ExpressionType.NotSet &&
             a_expression.ClaimType != Expression.ExpressionType.ClaimValue)
         {
             SetControlValue(a_controlClientId, a_property, a_expression);

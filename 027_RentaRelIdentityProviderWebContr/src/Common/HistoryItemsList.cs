@@ -177,7 +177,7 @@ namespace RentaRel.Identity.Provider.WebControls.Common
                     a_maxCount,
                     a_sortedProperty,
                     a_sortAscending,
-                    ref a_allItemCount
+                    out a_allItemCount
                 );
 
             return HistoryServices.GetDataTableHistory(dataContract);

@@ -41,7 +41,7 @@ namespace RentaRel.Identity.Provider.WebControls.Common
 		/// When the page is a BasePage the message goes to the page and no row is added here, so
 		/// the table stays hidden. Any other type value throws.
 		/// </summary>
-		protected internal void AddMessage(string a_message, Framework.Web.WebControls.VALIDATOR_TYPE a_type)
+		protected internal void AddMessage(string a_message, Framework.Web.WebControls.VALIDATOR_TYPE a_type = Framework.Web.WebControls.VALIDATOR_TYPE.ERROR)
 		{
 			var basePage = Page as BasePage;
 			if (basePage != null)

@@ -45,7 +45,7 @@ namespace RentaRel.Identity.Provider.WebControls.Common
 			}
 		}
 
-		public virtual void MovePrev(QueryArgNavigation e)
+		public virtual void MovePrev(QueryArgNavigation e = null)
 		{
 			if (OnMovePrev != null)
 			{

@@ -30,7 +30,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule
 			{
 				eventName = eventName.Substring(0, genericTypeStart); //Generics
 			}
-			var resourceManager = new ResourceManager("Hierarchy.WebControls.Resources.PolishResources", typeof(DefaultUIEventHandler).Assembly);
+			var resourceManager = new ResourceManager("RentaRel.Identity.Provider.WebControls.HierarchyModule.Resources.PolishResources", typeof(DefaultUIEventHandler).Assembly);
 			var message = resourceManager.GetString(eventName);
 			// Events with no resource entry are ignored without any message.
 			if (message != null)

@@ -8,8 +8,6 @@ using RentaRel.Framework;
 using RentaRel.Framework.Web.WebControls;
 using RentaRel.Framework.Web.Core.Navigation;
 
-using HierarchyToApplicationIntegration.DomainModel.Events.EventArgs;
-using HierarchyToApplicationIntegration.DomainModel.Interfaces;
 using HierarchyToApplicationIntegration.ServiceLayer;
 using HierarchyToApplicationIntegration.ServiceLayer.DataTransfer;
 using HierarchyToApplicationIntegration.ServiceLayer.Interfaces;

@@ -205,7 +205,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyTree
             {
                 // HierarchyId.Value throws when no hierarchy id is set, so callers need the id
                 // before building a path.
-                var item = UnitTreeServices.GetHierarchyItem(HierarchyId.Value, a_childId.Value);
+                var item = UnitTreeServices.GetHierarchyItem(HierarchyId.Value, a_childId.Value, null, null);
                 if (item != null && item.Superior != null)
                     return item.Superior.Id;
             }
@@ -304,7 +304,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyTree
                         // a_strCurentID must be a numeric unit id. If the service returns null for
                         // it, the Subordinates access throws.
                         foreach (var d in UnitTreeServices.GetHierarchyItem(HierarchyId.Value,
-                                                             Convert.ToInt32(a_strCurentID)).Subordinates)
+                                                             Convert.ToInt32(a_strCurentID), null, null).Subordinates)
                         {
                             var item = new TreeViewControlItem();
                             item.Id = d.Id.ToString();

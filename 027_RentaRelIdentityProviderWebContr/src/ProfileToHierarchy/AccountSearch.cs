@@ -1,9 +1,9 @@
+using RentaRel.Framework;
 using System;
 using System.Data;
 using System.Security.Cryptography;
 using System.Data.SqlTypes;
 using RentaRel.Identity.Provider.WebControls.ClaimsConfiguration;
-using RentaRel.Identity.Provider.DomainModel.AccountAggregate;
 using RentaRel.Framework.Web.WebControls;
 using RentaRel.Identity.Provider.WebControls.ProfileToHierarchy.Resources;
 using Vip.DomainModel.Events;
@@ -13,7 +13,6 @@ using System.Web.UI.WebControls;
 using ProfileToHierarchy.ServiceLayer.Interfaces;
 using ProfileToHierarchy.ServiceLayer.DataTransfer;
 using RentaRel.Identity.Provider.WebControls.ClaimsConfiguration.Expression;
-using RentaRel.Framework.ObjectBuilder;
 using RentaRel.Framework.Web.Core.Navigation.QueryNavigator;
 using RentaRel.Identity.Provider.WebControls.Common;
 

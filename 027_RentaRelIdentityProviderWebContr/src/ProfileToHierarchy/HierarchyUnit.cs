@@ -1,3 +1,4 @@
+using RentaRel.Framework;
 using System;
 using System.Security.Cryptography;
 using System.Web;
@@ -7,14 +8,11 @@ using System.Web.UI.WebControls;
 using RentaRel.Identity.Provider.WebControls.HierarchyTree;
 using RentaRel.Identity.Provider.WebControls.ProfileToHierarchy.Resources;
 using RentaRel.Framework.Web.WebControls;
-using RentaRel.Identity.Provider.DomainModel.AccountAggregate;
 using RentaRel.Identity.Provider.WebControls.Common;
 
-using RentaRel.Identity.Provider.DomainModel.ApplicationAggregate;
 using Vip.DomainModel.Events;
 using ProfileToHierarchy.ServiceLayer.DataTransfer;
 using ProfileToHierarchy.ServiceLayer.Interfaces;
-using RentaRel.Framework.ObjectBuilder;
 using RentaRel.Framework.Web.Core.Navigation.QueryNavigator;
 
 namespace RentaRel.Identity.Provider.WebControls.ProfileToHierarchy

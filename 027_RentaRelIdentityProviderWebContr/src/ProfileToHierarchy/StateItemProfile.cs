@@ -5,10 +5,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using RentaRel.Framework.Services.Impl;
-using RentaRel.Framework.AuthorizationProviders.DomainModel.Impl;
-using RentaRel.Identity.Provider.ServiceLayer.Impl;
-using RentaRel.Framework.AuthorizationProviders.ServiceLayer.DataTransfer;
 using RentaRel.Framework.Web.Core;
 using RentaRel.Framework.Web.Core.Navigation.QueryNavigator;
 

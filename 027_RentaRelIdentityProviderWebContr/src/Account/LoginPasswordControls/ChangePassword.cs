@@ -7,7 +7,6 @@ using RentaRel.Framework;
 using RentaRel.Framework.AuthorizationProviders;
 using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Framework.Web.WebControls;
-using RentaRel.Framework.Web.WebControls.EventArgs;
 using RentaRel.Identity.Provider.WebControls.Account.Resources;
 using RentaRel.Identity.Provider.WebControls.Account.Utils;
 using RentaRel.Identity.Provider.WebControls.Common;
@@ -19,7 +18,7 @@ using RentaRel.Identity.Provider.WebControls.Account.Utils;
 using Account.ServiceLayer.Interfaces;
 using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.UserCollector;
 
-[assembly: NavigateClass(typeof(RentaRel.Identity.Provider.WebControls.Account.LoginPasswordControls.ChangePassword))]
+[assembly: RentaRel.Framework.Web.Navigation.QueryNavigator.NavigateClass(typeof(RentaRel.Identity.Provider.WebControls.Account.LoginPasswordControls.ChangePassword))]
 namespace RentaRel.Identity.Provider.WebControls.Account.LoginPasswordControls
 {
 	/// <summary>

@@ -4,14 +4,9 @@ using System.Web.UI.WebControls;
 using RentaRel.Framework.Web.Utility;
 using RentaRel.Identity.Provider.WebControls.Attribute.AttributeConfiguration;
 using Account.ServiceLayer;
-using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.Provider;
-using RentaRel.Framework.ObjectBuilderHelper;
 using RentaRel.Framework.Web.WebControls;
-using RentaRel.Identity.DomainModel.Security;
 using RentaRel.Identity.Provider.WebControls.Account.Resources;
 using RentaRel.Identity.Provider.WebControls.Common;
-using RentaRel.Identity.Provider.WebControls.ContextHolder;
-using RentaRel.Identity.Provider.WebControls.IdentSchema;
 using RentaRel.Identity.Provider.WebControls.Utility;
 using Vip.DomainModel.Account;
 

@@ -549,11 +549,11 @@ namespace RentaRel.Identity.Provider.WebControls.Attribute.Attribute
             // request.
             var selected = m_type.SelectedValue;
 
-            m_type.AddOptionDefault(FromTypeEnum(AttributeTypeFactory.Type.BOOL), Resources.PolishResources.BooleanType);
-            m_type.AddOption(FromTypeEnum(AttributeTypeFactory.Type.INT), Resources.PolishResources.IntType);
-            m_type.AddOption(FromTypeEnum(AttributeTypeFactory.Type.DECIMAL), Resources.PolishResources.DecimalType);
-            m_type.AddOption(FromTypeEnum(AttributeTypeFactory.Type.STRING), Resources.PolishResources.StringType);
-            m_type.AddOption(FromTypeEnum(AttributeTypeFactory.Type.CHOICE), Resources.PolishResources.ChoiceType);
+            m_type.AddOptionDefault(FromTypeEnum(AttributeTypeFactory.Type.Bool), Resources.PolishResources.BooleanType);
+            m_type.AddOption(FromTypeEnum(AttributeTypeFactory.Type.Int), Resources.PolishResources.IntType);
+            m_type.AddOption(FromTypeEnum(AttributeTypeFactory.Type.Decimal), Resources.PolishResources.DecimalType);
+            m_type.AddOption(FromTypeEnum(AttributeTypeFactory.Type.String), Resources.PolishResources.StringType);
+            m_type.AddOption(FromTypeEnum(AttributeTypeFactory.Type.Choice), Resources.PolishResources.ChoiceType);
 
             m_type.SelectedValue = selected;
 
@@ -573,10 +573,10 @@ namespace RentaRel.Identity.Provider.WebControls.Attribute.Attribute
             // BOOL and CHOICE take no limits; STRING uses the min and max rows as lengths; INT and
             // DECIMAL use them as values; the pattern row is shared by STRING as a pattern and by
             // CHOICE as the list of choices.
-            m_rowMax.Visible = m_rowMin.Visible = type != AttributeTypeFactory.Type.BOOL && type != AttributeTypeFactory.Type.CHOICE;
-            m_rowPattern.Visible = type == AttributeTypeFactory.Type.STRING || type == AttributeTypeFactory.Type.CHOICE;
+            m_rowMax.Visible = m_rowMin.Visible = type != AttributeTypeFactory.Type.Bool && type != AttributeTypeFactory.Type.Choice;
+            m_rowPattern.Visible = type == AttributeTypeFactory.Type.String || type == AttributeTypeFactory.Type.Choice;
 
-            if (type == AttributeTypeFactory.Type.STRING)
+            if (type == AttributeTypeFactory.Type.String)
             {
                 m_minName.Text = GetDescriptionText(Resources.PolishResources.MinLength);
                 m_maxName.Text = GetDescriptionText(Resources.PolishResources.MaxLength);
@@ -584,7 +584,7 @@ namespace RentaRel.Identity.Provider.WebControls.Attribute.Attribute
             }
 
             // CHOICE hides the min and max rows, so their captions are left unchanged.
-            if (type == AttributeTypeFactory.Type.CHOICE)
+            if (type == AttributeTypeFactory.Type.Choice)
             {
                 return;
             }
@@ -655,7 +655,7 @@ namespace RentaRel.Identity.Provider.WebControls.Attribute.Attribute
             
             var attributeType = FromString(m_type.SelectedValue);
 
-            if (attributeType == AttributeTypeFactory.Type.CHOICE)
+            if (attributeType == AttributeTypeFactory.Type.Choice)
             {
                 m_pattern.Text = m_currentAttribute.Type.ChoiceValues;
             }
@@ -665,7 +665,7 @@ namespace RentaRel.Identity.Provider.WebControls.Attribute.Attribute
             }
 
             // A CHOICE attribute with a saved list of choices locks that list against editing.
-            if (attributeType == AttributeTypeFactory.Type.CHOICE && !string.IsNullOrEmpty(m_currentAttribute.Type.ChoiceValues))
+            if (attributeType == AttributeTypeFactory.Type.Choice && !string.IsNullOrEmpty(m_currentAttribute.Type.ChoiceValues))
             {
                 m_pattern.Enabled = false;
             }
@@ -687,7 +687,7 @@ namespace RentaRel.Identity.Provider.WebControls.Attribute.Attribute
             }
             // Only a new CHOICE attribute must have a list of choices; an existing one is not
             // checked because its list may be locked.
-            if (!AttributeId.HasValue && FromString(m_type.SelectedValue) == AttributeTypeFactory.Type.CHOICE && string.IsNullOrEmpty(m_pattern.Text))
+            if (!AttributeId.HasValue && FromString(m_type.SelectedValue) == AttributeTypeFactory.Type.Choice && string.IsNullOrEmpty(m_pattern.Text))
             {
                 ok = false;
                 AddMessage(Resources.PolishResources.IncorrectPattern, VALIDATOR_TYPE.ERROR);
@@ -742,23 +742,23 @@ namespace RentaRel.Identity.Provider.WebControls.Attribute.Attribute
         {
             if (type.IsBool)
             {
-                return AttributeTypeFactory.Type.BOOL;
+                return AttributeTypeFactory.Type.Bool;
             }
             if (type.IsInt)
             {
-                return AttributeTypeFactory.Type.INT;
+                return AttributeTypeFactory.Type.Int;
             }
             if (type.IsString)
             {
-                return AttributeTypeFactory.Type.STRING;
+                return AttributeTypeFactory.Type.String;
             }
             if (type.IsDecimal)
             {
-                return AttributeTypeFactory.Type.DECIMAL;
+                return AttributeTypeFactory.Type.Decimal;
             }
             if (type.IsChoice)
             {
-                return AttributeTypeFactory.Type.CHOICE;
+                return AttributeTypeFactory.Type.Choice;
             }
 
             throw new ArgumentException("Invalid type value. Cannot convert to enum.");

@@ -1,10 +1,10 @@
+using RentaRel.Framework;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using RentaRel.Framework.ObjectBuilder;
 using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Framework.Web.Core.WebControls;
 using RentaRel.Framework.Web.WebControls;
@@ -12,7 +12,6 @@ using RentaRel.Identity.Provider.WebControls.Attribute.Resources;
 using RentaRel.Identity.Provider.WebControls.Common;
 using Attribute.ServiceLayer.DataTransfer;
 using Attribute.ServiceLayer.Interfaces;
-using Attribute.ServiceLayer.Services;
 using System.Globalization;
 
 namespace RentaRel.Identity.Provider.WebControls.Attribute.Attribute

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Account.ServiceLayer;
 using ProfileToHierarchy.ServiceLayer.DataTransfer;
+using ApplicationDT = Account.ServiceLayer.ApplicationDT;
 using RentaRel.Framework;
 using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.UserCollector;
 
@@ -37,7 +38,7 @@ public static class UserInfoExtensions
 
     public static int? GetUserUnit(this UserInfo a_userInfo, int a_app)
     {
-        var UserProfile = ObjectBuilder.GetInstance<ProfileToHierarchy.ServiceLayer.Interfaces.IProfileServices>()
+        var UserProfile = ObjectBuilder.GetInstance<global::ProfileToHierarchy.ServiceLayer.Interfaces.IProfileServices>()
             .GetPrimaryAccountProfile(a_userInfo.AccountInfo.Name, a_app) as ProfileDT;
         // Null when there is no primary profile or it has no unit link or unit.
         if(UserProfile != null && UserProfile.Profile2Unit != null && UserProfile.Profile2Unit.Unit != null)

@@ -23,6 +23,8 @@ using Hierarchy.ServiceLayer.Utils;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase
 {
+    using Unit = System.Web.UI.WebControls.Unit;
+    using UnitType = System.Web.UI.WebControls.UnitType;
     /// <summary>
     /// Base for the hierarchy edit page control; T fixes which IHierarchyServices&lt;T&gt; is
     /// resolved for every service call. Derived controls supply the extra buttons, the search

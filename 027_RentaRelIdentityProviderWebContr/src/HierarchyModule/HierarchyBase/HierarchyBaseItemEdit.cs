@@ -1,17 +1,16 @@
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase
 {
+    using Unit = System.Web.UI.WebControls.Unit;
     using System;
     using System.Linq;
     using System.Web.UI;
     using System.Web.UI.WebControls;
     using RentaRel.Framework;
-    using HierarchyModule.WebControls;
     using Common;
     using RentaRel.Framework.Web.WebControls;
     using System.Collections.ObjectModel;
     using Hierarchy.ServiceLayer.Utils;
     using Hierarchy.ServiceLayer;
-    using RentaRel.Framework.Web.Core.Validation;
     using RentaRel.Framework.Web.Core.WebControls;
     using RentaRel.Framework.Web.Core.Navigation;
     using Hierarchy.DomainModel;

@@ -11,6 +11,7 @@ using Hierarchy.DomainModel;
 using Hierarchy.ServiceLayer;
 using RentaRel.Framework;
 using RentaRel.Framework.Web;
+using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Framework.Web.Core.Navigation.QueryNavigator;
 using RentaRel.Framework.Web.WebControls;
 using RentaRel.Identity.Provider.WebControls.ClaimsConfiguration;
@@ -20,6 +21,7 @@ using RentaRel.Identity.Provider.WebControls.HierarchyModule.Resources;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase
 {
+    using Unit = System.Web.UI.WebControls.Unit;
     public abstract class HierarchyBaseSearch<T> : ClaimDrivenControl, IControlState<StateItemHierarchy> where T : HierarchyElement<T>
     {
         private class CriteriaBoxTemplate : ITemplate

@@ -264,7 +264,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase
         void m_unitHierarchyExport_Click(object sender, EventArgs e)
         {
             string result = string.Empty;
-            if (!ImportExportService.ExportUnits(m_unitHierarchyImportFilePath.Text, ref result))
+            if (!ImportExportService.ExportUnits(m_unitHierarchyImportFilePath.Text, out result))
             {
                 ((BasePage)Page).AddErrorMessage(result);
                 return;
@@ -275,7 +275,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase
         void m_personalHierarchyExport_Click(object sender, EventArgs e)
         {
             string result = string.Empty;
-            if (!ImportExportService.ExportPersonalHierarchies(m_personalHierarchyImportFilePath.Text, ref result))
+            if (!ImportExportService.ExportPersonalHierarchies(m_personalHierarchyImportFilePath.Text, out result))
             {
                 ((BasePage)Page).AddErrorMessage(result);
                 return;
@@ -285,7 +285,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase
         void m_unitHierarchyImport_Click(object sender, EventArgs e)
         {
             string result = string.Empty;
-            if (!ImportExportService.ImportUnits(m_unitHierarchyImportFilePath.Text, ref result))
+            if (!ImportExportService.ImportUnits(m_unitHierarchyImportFilePath.Text, out result))
             {
                 ((BasePage)Page).AddErrorMessage(result);
                 return;
@@ -296,7 +296,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase
         void m_personalHierarchyImport_Click(object sender, EventArgs e)
         {
             string result = string.Empty;
-            if (!ImportExportService.ImportPersonalHierarchies(m_personalHierarchyImportFilePath.Text,ref result))
+            if (!ImportExportService.ImportPersonalHierarchies(m_personalHierarchyImportFilePath.Text,out result))
             {
                 ((BasePage)Page).AddErrorMessage(result);
                 return;

@@ -8,6 +8,8 @@ using RentaRel.Identity.Provider.WebControls.Common;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyImportExport
 {
+    using Unit = System.Web.UI.WebControls.Unit;
+    using UnitType = System.Web.UI.WebControls.UnitType;
     /// <summary>
     /// Navigation bar with a single entry that opens the hierarchy import/export panel.
     /// </summary>

@@ -6,17 +6,13 @@ using RentaRel.Framework.Web.Navigation.QueryNavigator;
 using RentaRel.Framework.Web.WebControls;
 using RentaRel.Framework.Web.Core;
 using RentaRel.Framework.Web.Core.Navigation;
-using RentaRel.Identity.Provider.WebControls.HierarchyModule.Person;
 using RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase;
 using RentaRel.Identity.Provider.WebControls.HierarchyModule.Resources;
 using Hierarchy.ServiceLayer;
-using TreeControl.WebControls;
 using RentaRel.Framework.Log;
-using Hierarchy.ServiceLayer.EventBroker;
 using Hierarchy.ServiceLayer.Utils;
 using Hierarchy.DomainModel;
-using Hierarchy.DomainModel.DomainEvents;
-using Hierarchy.DomainModel.Events.PersonHierarchyEvents;
+using static Hierarchy.DomainModel.DomainEvents;
 using Hierarchy.DomainModel.Events;
 using Hierarchy.DomainModel.Events.UnitHierarchyEvents;
 

@@ -9,6 +9,8 @@ using RentaRel.Identity.Provider.WebControls.HierarchyModule.Resources;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyPerson
 {
+    using Unit = System.Web.UI.WebControls.Unit;
+    using UnitType = System.Web.UI.WebControls.UnitType;
     /// <summary>
     /// Navigation control for person hierarchies
     /// </summary>

@@ -12,6 +12,8 @@ using RentaRel.Identity.Provider.WebControls.Common;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyPerson
 {
+    using Unit = System.Web.UI.WebControls.Unit;
+    using UnitType = System.Web.UI.WebControls.UnitType;
 	/// <summary>
 	/// Search page for people that works in two modes chosen by navigation parameters: adding the
 	/// selected people under a superior in a hierarchy, or assigning them to a workplace. Mode, ids

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Web.UI.WebControls;
 using Hierarchy.DomainModel;
-using Hierarchy.DomainModel.DomainEvents;
+using static Hierarchy.DomainModel.DomainEvents;
 using Hierarchy.ServiceLayer;
 using RentaRel.Framework.AuthorizationProviders;
 using RentaRel.Framework.Base;
@@ -14,14 +14,13 @@ using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Framework.Web.WebControls;
 using RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase;
 using RentaRel.Identity.Provider.WebControls.HierarchyModule.Resources;
-using ErrorEvent = Hierarchy.DomainModel.DomainEvents.Error;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyUnit
 {
     /// <summary>
     /// Control for searching a hierarchy represented by a Unit.
     /// </summary>
-    public class HierarchySubhierarchySearch : HierarchyBaseSearch<Unit>
+    public class HierarchySubhierarchySearch : HierarchyBaseSearch<global::Hierarchy.DomainModel.Unit>
     {
         /// <summary>
         /// Returns -1 when no hierarchy id arrived in the navigation parameters. Lookups then use
@@ -212,7 +211,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyUnit
                 // Both handlers stay registered only while the add runs, so a failure posts the
                 // generic error and a success posts the success message. Leaving the using blocks
                 // removes the handlers again.
-                using (ErrorEvent.Register(Error))
+                using (Hierarchy.DomainModel.DomainEvents.Error.Register(Error))
                 {
                     using (ActionSuccess.Register(AddSubhierarchySuccess))
                     {

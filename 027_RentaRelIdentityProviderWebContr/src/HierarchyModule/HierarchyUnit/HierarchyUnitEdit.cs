@@ -8,18 +8,14 @@ using RentaRel.Framework.Web.WebControls;
 using RentaRel.Framework.Web.Core;
 using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Identity.Provider.WebControls.ClaimsConfiguration.Expression;
-using RentaRel.Identity.Provider.WebControls.HierarchyModule.Person;
 using RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase;
 using RentaRel.Identity.Provider.WebControls.HierarchyModule.Resources;
 using RentaRel.Identity.Provider.WebControls.HierarchyModule.Unit;
 using Hierarchy.ServiceLayer;
-using TreeControl.WebControls;
 using RentaRel.Framework.Log;
-using Hierarchy.ServiceLayer.EventBroker;
 using Hierarchy.ServiceLayer.Utils;
 using Hierarchy.DomainModel;
-using Hierarchy.DomainModel.DomainEvents;
-using Hierarchy.DomainModel.Events.PersonHierarchyEvents;
+using static Hierarchy.DomainModel.DomainEvents;
 using Hierarchy.DomainModel.Events;
 using Hierarchy.DomainModel.Events.UnitHierarchyEvents;
 using System.Configuration;
@@ -28,6 +24,7 @@ using System.Configuration;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyUnit
 {
+    using UnitType = System.Web.UI.WebControls.UnitType;
 	/// <summary>
 	/// Edit page for a tree of units. Adds two extra buttons: add person, and attach a sub-tree.
 	/// Access to the tree root is driven by the local edit claim.

@@ -9,15 +9,12 @@ using RentaRel.Framework.Web.Core;
 using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase;
 using RentaRel.Identity.Provider.WebControls.HierarchyModule.Resources;
-using TreeControl.WebControls;
 using RentaRel.Framework.Log;
 using Hierarchy.ServiceLayer;
-using Hierarchy.ServiceLayer.EventBroker;
 using Hierarchy.ServiceLayer.Utils;
 using Hierarchy.DomainModel;
-using Hierarchy.DomainModel.DomainEvents;
+using static Hierarchy.DomainModel.DomainEvents;
 using Hierarchy.DomainModel.Events;
-using Hierarchy.DomainModel.Events.PersonHierarchyEvents;
 using Hierarchy.DomainModel.Events.UnitHierarchyEvents;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyUnit
@@ -164,7 +161,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyUnit
                         {
                             // The registrations are scoped to this call, so success or error
                             // messages come only from this SetWorkPlace.
-                            using (ActionSuccess.Register(this.ChangeWorkPlaceSuccess))
+                            using (Hierarchy.DomainModel.DomainEvents.ActionSuccess.Register(this.ChangeWorkPlaceSuccess))
                             {
                                 using (Hierarchy.DomainModel.DomainEvents.Error.Register(this.Error))
                                 {

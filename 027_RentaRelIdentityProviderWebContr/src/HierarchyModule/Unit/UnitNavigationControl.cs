@@ -5,13 +5,10 @@ using System.Web.UI.WebControls;
 using System.Web.UI;
 using RentaRel.Identity.Provider.WebControls.HierarchyModule.Resources;
 using RentaRel.Identity.Provider.WebControls.Common;
-using RentaRel.Framework.Web.UI;
-using RentaRel.Framework.Web.UI.WebControls;
-using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.Common;
-using RentaRel.Identity.Provider.DomainModel.Common;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.Unit
 {
+    using UnitType = System.Web.UI.WebControls.UnitType;
     public class UnitNavigationControl : WebControl, INamingContainer, IPageNavigator
     {
         protected ControlNavigator m_navigator;

@@ -246,7 +246,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.Unit
             AddUnitSuccess = () =>
             {
                 m_addUnitResult = true;
-                this.AddMessage( PolishResources.AddRelationSuccess, VALIDATOR_TYPE.Error );
+                this.AddMessage( PolishResources.AddRelationSuccess, VALIDATOR_TYPE.INFO );
             };
 
 
@@ -1048,7 +1048,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.Unit
         /// </summary>
         private void m_choose_Click( object sender, EventArgs e )
         {
-            var l_event = new DomainEvents.DomainEvent();
+            var l_event = new global::DomainModelEvents.DomainEvent();
             ValidateAndMerge( l_event );
             l_event.RaiseMessage();
         }
@@ -1056,20 +1056,20 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.Unit
         /// <summary>
         /// Both identifiers are validated before either result is checked, so both service calls
         /// always run. The unit chosen on the earlier screen (UnitToMergeID) is reported first if
-        /// both are invalid. mergedUnitId and mergedToId stay -1 unless validation fills them
-        /// through ref.
+        /// both are invalid. mergedUnitId and mergedToId are set by the validation
+        /// (out parameters).
         /// </summary>
-        private void ValidateAndMerge( DomainEvents.DomainEvent actionMessage )
+        private void ValidateAndMerge( global::DomainModelEvents.DomainEvent actionMessage )
         {
             int mergedUnitId = - 1;
             int mergedToId = - 1;
 
-            Tuple<bool, string> UnitIdAndMesage = UnitServices.ValidateUnitIDAndGetMessage( UnitToMergeID, ref mergedUnitId );
+            Tuple<bool, string> UnitIdAndMesage = UnitServices.ValidateUnitIDAndGetMessage( UnitToMergeID, out mergedUnitId );
 
             // SelectedValues[0] assumes a grid row is selected. m_choose_Click does not check
             // IsRowSelected first.
             Tuple<bool, string> UnitToMergeIdAndMesage = UnitServices.ValidateUnitIDAndGetMessage( m_searchPanel.ResultGrid.SelectedValues[0],
-                                                                                    ref mergedToId );
+                                                                                    out mergedToId );
 
             if( !UnitIdAndMesage.Item1 )
             {
@@ -1254,7 +1254,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.Unit
         /// Picks the message type only. The text always comes from the service, so an empty message
         /// still produces an entry.
         /// </summary>
-        private void SetMessageEvent( bool editionSuccess, DomainEvents.DomainEvent actionMessage, string message )
+        private void SetMessageEvent( bool editionSuccess, global::DomainModelEvents.DomainEvent actionMessage, string message )
         {
             if( !editionSuccess )
                 actionMessage.SetCallback( () =>

@@ -3,7 +3,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using RentaRel.Framework;
 using RentaRel.Framework.Web.Core.Navigation;
-using RentaRel.Framework.Web.Utils;
 using RentaRel.Framework.Web.WebControls;
 using RentaRel.Identity.Provider.WebControls;
 using RentaRel.Identity.Provider.WebControls.ClaimsConfiguration;
@@ -15,6 +14,7 @@ using Hierarchy.ServiceLayer;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.UnitType
 {
+    using Unit = System.Web.UI.WebControls.Unit;
     using UnitType = System.Web.UI.WebControls.UnitType;
 
     /// <summary>

@@ -9,6 +9,7 @@ using RentaRel.Identity.Provider.WebControls.Common;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.UnitType
 {
+    using Unit = System.Web.UI.WebControls.Unit;
     using UnitType = System.Web.UI.WebControls.UnitType;
 
     /// <summary>

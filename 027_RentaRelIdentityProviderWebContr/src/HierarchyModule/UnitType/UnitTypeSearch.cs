@@ -19,6 +19,7 @@ using RentaRel.Identity.Provider.WebControls.HierarchyModule.Resources;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.UnitType
 {
+    using Unit = System.Web.UI.WebControls.Unit;
 	/// <summary>
 	/// Search screen for unit types; filter and grid state live in a StateItemUnitDic so they
 	/// survive navigation away and back.

@@ -1,11 +1,12 @@
 using RentaRel.Framework.Web.Core.Navigation;
+using RentaRel.Framework.Web.Core.Navigation.QueryNavigator;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.WorkPlace
 {
     /// <summary>
     /// Informacje o stanie workplace wyszukiwania hierarchii.
     /// </summary>
-    public class StateItemWorkPlace : QueryNavigator.IPersistedState 
+    public class StateItemWorkPlace : IPersistedState 
     {
         /// <summary>
         /// Identyfikator edytowanej osoby

@@ -24,6 +24,8 @@ using RentaRel.Identity.Provider.WebControls.ClaimsConfiguration.Expression;
 
 namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.WorkPlace
 {
+    using Unit = System.Web.UI.WebControls.Unit;
+    using UnitType = System.Web.UI.WebControls.UnitType;
     /// <summary>
     /// Staff-structure editing panel: a unit tree on top and a paged grid of the people assigned to
     /// the selected unit below. Tree selection, sorting, paging and the grid selection are kept in
@@ -64,9 +66,9 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.WorkPlace
         /// <summary>
         /// Serwis do obługi hierarchii modułu hierarchii.
         /// </summary>
-        private static IHierarchyServices<Unit> HierarchyService
+        private static IHierarchyServices<global::Hierarchy.DomainModel.Unit> HierarchyService
         {
-            get { return ObjectBuilder.GetInstance<IHierarchyServices<Unit>>(); }
+            get { return ObjectBuilder.GetInstance<IHierarchyServices<global::Hierarchy.DomainModel.Unit>>(); }
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 namespace RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegration.Hierarchy
 {
+    using Unit = System.Web.UI.WebControls.Unit;
     using System;
     using System.Collections.ObjectModel;
     using System.Web;

@@ -2,6 +2,7 @@ using System;
 using System.Web.UI.WebControls;
 
 using HierarchyToApplicationIntegration.DomainModel;
+using Unit = HierarchyToApplicationIntegration.DomainModel.Unit;
 using RentaRel.Framework.Web;
 using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Framework.Web.WebControls;

@@ -71,10 +71,8 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Application
 			
 			m_searchPanel = new SearchPanel();
 			m_searchPanel.ID = "m_searchPanel";
-			m_searchPanel.CriteriaBoxTemplate = new CriteriaBoxTemplate();
-			m_searchPanel.CriteriaBoxTemplate.Owner = this;
-			m_searchPanel.SelectedItemToolbarTemplate = new SelectedItemToolbarTemplate();
-			m_searchPanel.SelectedItemToolbarTemplate.Owner = this;
+			m_searchPanel.CriteriaBoxTemplate = new CriteriaBoxTemplate { Owner = this };
+			m_searchPanel.SelectedItemToolbarTemplate = new SelectedItemToolbarTemplate { Owner = this };
 			
 			m_searchPanel.SearchErrorDomainEvent =      DomainEvents.SearchError;
 			m_searchPanel.FindItemsDelegate = new FindItemsDelegate(FindItems);

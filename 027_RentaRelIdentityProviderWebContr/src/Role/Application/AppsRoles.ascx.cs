@@ -389,7 +389,7 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Application
                     // The service returns the role type as a one-character code. Only the Group
                     // code becomes the Group label, and every other value, including empty, shows
                     // as Role.
-                    row["Type"] = row["Type"].ToString() == Convert.ToChar(ROLE_TYPE.Group).ToString() ? PolishResources.Group : PolishResources.Role;
+                    row["Type"] = row["Type"].ToString() == Convert.ToChar(ROLE_TYPE.GROUP).ToString() ? PolishResources.Group : PolishResources.Role;
                 }
                 AddTextColumnTranslatingBoolColumnValues(roles, "IsActive", "IsActiveText");
                 dataSource = roles;
@@ -439,7 +439,7 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Application
                     return;
                 foreach (DataRow row in roles.Rows)
                 {
-                    row["Type"] = row["Type"].ToString() == Convert.ToChar(ROLE_TYPE.Group).ToString() ? PolishResources.Group : PolishResources.Role;
+                    row["Type"] = row["Type"].ToString() == Convert.ToChar(ROLE_TYPE.GROUP).ToString() ? PolishResources.Group : PolishResources.Role;
                 }
                 AddTextColumnTranslatingBoolColumnValues(roles, "IsActive", "IsActiveText");
                 dataSource = roles;

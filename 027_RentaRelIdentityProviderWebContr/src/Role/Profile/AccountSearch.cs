@@ -14,7 +14,6 @@ using RentaRel.Framework;
 using RentaRel.Framework.Web.WebControls;
 using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Framework.Web.Core.Navigation.QueryNavigator;
-using RentaRel.Framework.Web.Navigation.UrlNavigation;
 using RentaRel.Identity.Provider.WebControls.Common;
 using Vip.DomainModel.Events;
 using Role.ServiceLayer;

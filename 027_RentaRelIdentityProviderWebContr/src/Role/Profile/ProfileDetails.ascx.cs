@@ -568,7 +568,7 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Profile
         /// no paging. Create mode uses it both to fill the dropdown and to check the posted choice.
         /// </summary>
         private IEnumerable<ApplicationDT> GetAvailableApplications(out int total)
-            => AppService.Find(null, accountId: AccountId, constraintApplications: this.ConstraintApplications, page: null, pageSize: null, seed: null, isGlobal: null, total: out total);
+            => AppService.Find(null, AccountId, this.ConstraintApplications, null, null, null, null, out total);
 
         /// <summary>
         /// Read data from db and fill labels, checkboxes, textboxes, etc.

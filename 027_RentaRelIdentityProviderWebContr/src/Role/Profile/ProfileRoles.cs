@@ -278,7 +278,7 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Profile
          {
             var result = RoleService.GetActivedInProfile(
                ProfileId, (a_nRowPosition - 1)*a_nPageSize, a_strSortBy,
-               a_strSortOrder.Equals("ASC"), a_nPageSize, ref a_nAllItemCount);
+               a_strSortOrder.Equals("ASC"), a_nPageSize, out a_nAllItemCount);
 
             var table = result.ConvertToDataTable();
             if (table != null)
@@ -308,7 +308,7 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Profile
                a_strSortBy,
                a_strSortOrder.Equals("ASC"),
                a_nPageSize,
-               ref a_nAllItemCount);
+               out a_nAllItemCount);
 
             var table = result.ConvertToDataTable();
             if (table != null)

@@ -369,9 +369,9 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Role
                 row[a_textColName] = isActive
                                      ? PolishResources.Yes
                                      : PolishResources.No;
-                // Type is compared against the character form of ROLE_TYPE.Group, and anything
+                // Type is compared against the character form of ROLE_TYPE.GROUP, and anything
                 // else is labelled Role. This assumes a Type column exists.
-                row["Type"] = row["Type"].ToString() == Convert.ToChar(ROLE_TYPE.Group).ToString() ? PolishResources.Group : PolishResources.Role;
+                row["Type"] = row["Type"].ToString() == Convert.ToChar(ROLE_TYPE.GROUP).ToString() ? PolishResources.Group : PolishResources.Role;
             }
         }
 

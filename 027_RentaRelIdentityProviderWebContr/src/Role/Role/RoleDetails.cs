@@ -412,8 +412,8 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Role
         {
             m_roleTypeInfo.Visible = false;
 
-            m_roleType.AddOptionDefault(Convert.ToChar(Vip.DomainModel.Role.ROLE_TYPE.Role).ToString(), PolishResources.Role);
-            m_roleType.AddOption(Convert.ToChar(Vip.DomainModel.Role.ROLE_TYPE.Group).ToString(), PolishResources.Group);  
+            m_roleType.AddOptionDefault(Convert.ToChar(Vip.DomainModel.Role.ROLE_TYPE.ROLE).ToString(), PolishResources.Role);
+            m_roleType.AddOption(Convert.ToChar(Vip.DomainModel.Role.ROLE_TYPE.GROUP).ToString(), PolishResources.Group);  
 
             if (RoleId < 0)
             {
@@ -436,7 +436,7 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Role
 
             m_roleType.Visible = false;
             m_roleTypeInfo.Visible = true;
-            m_roleTypeInfo.Text = role.Type == Convert.ToChar(Vip.DomainModel.Role.ROLE_TYPE.Group) ? PolishResources.Group : PolishResources.Role;
+            m_roleTypeInfo.Text = role.Type == Convert.ToChar(Vip.DomainModel.Role.ROLE_TYPE.GROUP) ? PolishResources.Group : PolishResources.Role;
             m_activateButton.Text = role.IsActive ? PolishResources.Deactive : PolishResources.Active;
             m_activateButton.Visible = Editable;
         }        

@@ -175,7 +175,7 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Role
         {
             base.OnPreRender(a_e);
             var role = RoleService.GetById(RoleId);
-            m_GroupRoleTab.Visible = m_GroupRole.Enabled = RoleId > 0 && role != null && role.Type == Convert.ToChar(Vip.DomainModel.Role.ROLE_TYPE.Group);
+            m_GroupRoleTab.Visible = m_GroupRole.Enabled = RoleId > 0 && role != null && role.Type == Convert.ToChar(Vip.DomainModel.Role.ROLE_TYPE.GROUP);
         }     
 
         private void ReturnButtonClick(object a_sender, EventArgs a_e)

@@ -9,7 +9,6 @@ using RentaRel.Framework.Web.Core.WebControls;
 using RentaRel.Framework;
 using RentaRel.Framework.Web.Core.Navigation;
 using Vip.DomainModel.Events;
-using RentaRel.Identity.Provider.DomainModel;
 using Role.ServiceLayer;
 using Role.ServiceLayer.Interfaces;
 

@@ -12,8 +12,8 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Utils
         /// </summary>
         internal static readonly IDictionary<string, string> ProfileTyp2PolishNames = new Dictionary<string, string>
         {
-            { ProfileType.primary.ToString(), PolishResources.Primary },
-            { ProfileType.secondary.ToString(), PolishResources.Secondary }
+            { ProfileType.Primary.ToString(), PolishResources.Primary },
+            { ProfileType.Secondary.ToString(), PolishResources.Secondary }
         };
     }
 }

@@ -3,15 +3,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI;
 using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Identity.Provider.WebControls.Common;
-using RentaRel.Framework.Web.WebControls.General;
-using RentaRel.Identity.Provider.ServiceLayer.Interfaces;
 using RentaRel.Identity.Provider.ServiceLayer;
-using RentaRel.Identity.Provider.ServiceLayer.Wsdl;
-using RentaRel.Identity.Provider.ServiceLayer.Exception;
-using RentaRel.Framework.Web.WebControls.WebConfirmation;
-using RentaRel.Identity.Provider.ServiceLayer.Wsdl.Function.ReferenceData;
-using RentaRel.Identity.Provider.ServiceLayer.Wsdl.Entities.ReferenceData;
-using RentaRel.Identity.Provider.DomainModel.ReferenceData;
 using System.Web;
 
 namespace RentaRel.Identity.Provider.WebControls.UserIntegrationModule.NewUser

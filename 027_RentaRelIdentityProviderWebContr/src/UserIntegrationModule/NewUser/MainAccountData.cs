@@ -2,7 +2,6 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using RentaRel.Framework.Web.Core.Navigation;
-using RentaRel.Identity.Provider.ServiceLayer.Interfaces;
 using RentaRel.Identity.Provider.WebControls.Common;
 using RentaRel.Identity.Provider.WebControls.UserIntegrationModule.Resources;
 using RentaRel.Framework.Web.Core.Navigation.QueryNavigator;

@@ -5,19 +5,7 @@ using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Identity.Provider.WebControls.Common;
 using RentaRel.Identity.Provider.WebControls.Role.Profile;
 using RentaRel.Identity.Provider.ServiceLayer;
-using RentaRel.Identity.Provider.ServiceLayer.Wsdl;
-using RentaRel.Identity.Provider.ServiceLayer.Interfaces;
-using RentaRel.Identity.Provider.DomainModel;
 
-using RentaRel.Framework.Web.WebControls.WebConfirmation;
-using RentaRel.Framework.Web.WebControls.General;
-using RentaRel.Identity.Provider.ServiceLayer.Exception;
-using RentaRel.Identity.Provider.DomainModel.ReferenceData;
-using RentaRel.Identity.Provider.ServiceLayer.Wsdl.Function.ReferenceData;
-using RentaRel.Identity.Provider.ServiceLayer.Wsdl.Function.Account;
-using RentaRel.Identity.Provider.ServiceLayer.Wsdl.Entities.ReferenceData;
-using RentaRel.Identity.Provider.ServiceLayer.Wsdl.Function.Profile;
-using RentaRel.Identity.Provider.ServiceLayer.Wsdl.Function.Enums;
 
 namespace RentaRel.Identity.Provider.WebControls.UserIntegrationModule.NewUser
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Account.ServiceLayer;
 using Role.ServiceLayer;
 using Role.ServiceLayer.Interfaces;
+using ApplicationDT = Account.ServiceLayer.ApplicationDT;
 using RentaRel.Identity.Provider.WebControls.UserIntegrationModule.Resources;
 
 
@@ -121,7 +122,7 @@ namespace RentaRel.Identity.Provider.WebControls.UserIntegrationModule.NewUser
                         //POdbranie list roli
                         int rolesCount = 0;
                         // Only the first 50 active roles of the profile are loaded.
-                        IEnumerable<RoleDT> roles = RoleService.GetActivedInProfile(profile.Id, 0, "", true, 50, ref rolesCount);
+                        IEnumerable<RoleDT> roles = RoleService.GetActivedInProfile(profile.Id, 0, "", true, 50, out rolesCount);
                         if (roles != null && rolesCount > 0)
                         {
                             // Roles stays null when the profile has no active roles, so readers

@@ -6,9 +6,7 @@ using RentaRel.Identity.Provider.WebControls.Account.LoginPasswordControls;
 using RentaRel.Identity.Provider.WebControls.Common;
 using RentaRel.Identity.Provider.WebControls.UserIntegrationModule.Resources;
 using RentaRel.Identity.Provider.WebControls.ClaimsConfiguration.UserInfoExtensions;
-using RentaRel.Framework.Web.WebControls.AjaxControls;
 using RentaRel.Framework.Web.Core.Navigation;
-using RentaRel.Identity.Provider.WebControls.Utils;
 using RentaRel.Framework;
 using RentaRel.Framework.Environment;
 using Account.ServiceLayer;
@@ -224,7 +222,7 @@ namespace RentaRel.Identity.Provider.WebControls.UserIntegrationModule.NewUser
                         appSL.ActivateAccountInApplication(AccountId, appId);
                         // Creates a primary profile named after the application and bound to the
                         // new account.
-                        ProfileDT newProfile = profilesSL.CreateNew(name, null, Vip.DomainModel.Role.ProfileType.primary, DateTimeApp.Now, null, appId, AccountId);
+                        ProfileDT newProfile = profilesSL.CreateNew(name, null, Vip.DomainModel.Role.ProfileType.Primary, DateTimeApp.Now, null, appId, AccountId);
                         if (newProfile != null)
                         {
                             ProfileId = newProfile.Id;

@@ -24,7 +24,7 @@ namespace RentaRel.Framework.Web.Navigation.QueryNavigator
 
     public delegate string MovePrevHandler(string a_strCurrentKey, ref QueryArgNavigation e);
 
-    public delegate QueryArgNavigation CreateArgumentHandler();
+    public delegate QueryArgNavigation CreateAgrument4FirstControlHandler();
 
     private readonly List<NavigateControl> m_navigateControls = new List<NavigateControl>();
     private Control m_current;
@@ -35,7 +35,7 @@ namespace RentaRel.Framework.Web.Navigation.QueryNavigator
     /// <summary>
     /// Gives the arguments of the first step when the page is opened without navigation arguments.
     /// </summary>
-    public event CreateArgumentHandler CreateAgrument4FirstControl;
+    public event CreateAgrument4FirstControlHandler CreateAgrument4FirstControl;
 
     /// <summary>
     /// Chooses the key of the step a forward move goes to.
@@ -138,8 +138,9 @@ namespace RentaRel.Framework.Web.Navigation.QueryNavigator
       CurrentArgument = arg;
 
       var step = m_navigateControls[ControlIndex];
-      var type = System.Type.GetType(step.TypeName + ", " + step.Assembly, true);
-      m_current = (Control)Activator.CreateInstance(type);
+      m_current = step.Path != null
+        ? Page.LoadControl(step.Path)
+        : (Control)Activator.CreateInstance(System.Type.GetType(step.TypeName + ", " + step.Assembly, true));
       m_current.ID = step.Key;
       if (m_current is ICBaseControl navigable)
       {

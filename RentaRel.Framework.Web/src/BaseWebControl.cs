@@ -1,7 +1,7 @@
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-namespace RentaRel.Framework.Web.WebControls
+namespace RentaRel.Framework.Web
 {
   /// <summary>
   /// Base of the kit's composite controls.

@@ -1,6 +1,6 @@
 using System.Web;
 
-namespace RentaRel.Framework.Web.Utility
+namespace RentaRel.Framework.Web.WebControls
 {
   /// <summary>
   /// Encodes text taken from users or the store for the place it is shown in.
