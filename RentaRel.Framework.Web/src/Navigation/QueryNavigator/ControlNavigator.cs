@@ -214,7 +214,9 @@ namespace RentaRel.Framework.Web.Navigation.QueryNavigator
       IndexOf(a_key);
       a_arg.Key = a_key;
       SaveState();
-      Context.Response.Redirect(GetNavigationUrl(a_arg), false);
+      // A plain 302 (not Response.Redirect, which ends the request): the page still saves its state.
+      Context.Response.StatusCode = 302;
+      Context.Response.RedirectLocation = GetNavigationUrl(a_arg);
       Context.ApplicationInstance?.CompleteRequest();
     }
 
