@@ -48,8 +48,7 @@ namespace RentaRel.Identity.Provider.WebControls.UserIntegrationModule.Report
             // The order of these entries sets the navigation sequence: the event list first, then
             // the details view opened from it.
             _navigator.NavigateControls.Add(new VipNavigateControl<EventsSearch>(PolishResources.EventsList));
-            // This is set between the two entries; when moving forward, data kept for earlier
-            // pages is discarded.
+            // When moving back, the data kept for the step that is left is discarded.
             _navigator.RemoveDataFromPrevPages = true;
             _navigator.NavigateControls.Add(new VipNavigateControl<EventsDetails>(PolishResources.EventDetails));
 

@@ -192,5 +192,47 @@ namespace RentaRel.Identity.Provider.WebControls.UserIntegrationModule.Resources
                 return ResourceManager.GetString("UserAppNoSelectError", resourceCulture);
             }
         }
+
+        internal static string WizardAccount {
+            get {
+                return ResourceManager.GetString("WizardAccount", resourceCulture);
+            }
+        }
+
+        internal static string WizardAttributes {
+            get {
+                return ResourceManager.GetString("WizardAttributes", resourceCulture);
+            }
+        }
+
+        internal static string WizardPassword {
+            get {
+                return ResourceManager.GetString("WizardPassword", resourceCulture);
+            }
+        }
+
+        internal static string WizardApplications {
+            get {
+                return ResourceManager.GetString("WizardApplications", resourceCulture);
+            }
+        }
+
+        internal static string WizardProfile {
+            get {
+                return ResourceManager.GetString("WizardProfile", resourceCulture);
+            }
+        }
+
+        internal static string WizardRoles {
+            get {
+                return ResourceManager.GetString("WizardRoles", resourceCulture);
+            }
+        }
+
+        internal static string WizardUnits {
+            get {
+                return ResourceManager.GetString("WizardUnits", resourceCulture);
+            }
+        }
     }
 }
