@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
+using Npgsql;
 using System.Web;
 using System.Web.UI;
 using RentaRel.Framework;
@@ -8,6 +10,7 @@ using RentaRel.Framework.Web.Core.Attributes;
 using RentaRel.Framework.Web.Core.Navigation;
 using RentaRel.Framework.Web.Core.Navigation.QueryNavigator;
 using RentaRel.Framework.Web.Navigation.QueryNavigator;
+using RentaRel.Framework.Web.Navigation.QueryNavigator.StateManager;
 using Xunit;
 using IStateManager = RentaRel.Framework.Web.Core.Navigation.QueryNavigator.IStateManager;
 
@@ -89,6 +92,31 @@ namespace RentaRel.Tests.RentaRelFrameworkWebCore
       Assert.Equal(1, read.ControlIndex);
       Assert.Equal("unit:42", read.Data);
     }
+
+    [Fact]
+    public void DatabaseStateManagerKeepsTheLastStateOfAStepUntilCleared()
+    {
+      using (var connection = new NpgsqlConnection(ConfigurationManagerConnection()))
+      using (var command = new NpgsqlCommand(File.ReadAllText(SchemaPath()), connection))
+      {
+        connection.Open();
+        command.ExecuteNonQuery();
+      }
+      var states = new DatabaseStateManager();
+      var page = new Uri("http://localhost/app/page.aspx");
+      states.SaveState(new SearchState { Name = "Nowak" }, "user008db", page, "SearchStep");
+      states.SaveState(new SearchState { Name = "Kowal" }, "user008db", page, "SearchStep");
+
+      Assert.Equal("Kowal", ((SearchState)states.LoadState(typeof(SearchState), "user008db", page, "SearchStep")).Name);
+      states.ClearAll("user008db");
+      Assert.Null(states.LoadState(typeof(SearchState), "user008db", page, "SearchStep"));
+    }
+
+    private static string ConfigurationManagerConnection() =>
+      System.Configuration.ConfigurationManager.ConnectionStrings["WebStateDb"].ConnectionString;
+
+    private static string SchemaPath([CallerFilePath] string a_thisFile = null) =>
+      Path.Combine(Path.GetDirectoryName(a_thisFile), "..", "..", "..", "RentaRel.Framework.Web", "sql", "navigation_state.sql");
 
     /// <summary>
     /// One request of the page: the navigator with a search and a details step, opened at the given query.
