@@ -120,6 +120,8 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegrati
             _navigator.NavigateControls.Add(new VipNavigateControl<HierarchyToApplicationEdit>(PolishResources.HierarchyToAppNavigator));
             _navigator.NavigateControls.Add(new VipNavigateControl<RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegration.Hierarchy.HierarchyUnitSearch>(PolishResources.HierarchyListNavigator));
             _navigator.NavigateControls.Add(new VipNavigateControl<RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegration.Hierarchy.HierarchyPersonSearch>(PolishResources.HierarchyListNavigator));
+            _navigator.NavigateControls.Add(new VipNavigateControl<RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegration.Hierarchy.HierarchyUnitView>(PolishResources.UnitHierarchy));
+            _navigator.NavigateControls.Add(new VipNavigateControl<RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegration.Hierarchy.HierarchyPersonView>(PolishResources.PersonHierarchy));
 
             // Clears the state left by previous pages when the navigator moves.
             _navigator.RemoveDataFromPrevPages = true;
