@@ -9,6 +9,12 @@ namespace RentaRel.Framework.Web.Core.WebControls
     {
         Popup,
         Button,
-        Inline
+        Inline,
+        // Names callers use for the popup forms: date only (plain or as one end of a range), and date
+        // with the picker's buttons.
+        DateOnly = Popup,
+        NormalDate = Popup,
+        Range = Popup,
+        Controls = Button
     }
 }
