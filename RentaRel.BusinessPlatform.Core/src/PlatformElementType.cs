@@ -71,6 +71,12 @@ namespace RentaRel.BusinessPlatform.Core {
     WebComponent = Web | 0x400,
 
     /// <summary>
+    /// The business platform web site as a portal: its portal-wide settings (web services, control behaviours) are
+    /// configured in the web application (its own bit, 0x800, names no element).
+    /// </summary>
+    Portal = Web | 0x800,
+
+    /// <summary>
     /// Every element of the platform.
     /// </summary>
     Platform = Server | Service | Web | Console | Worker | Module,
