@@ -79,20 +79,44 @@ namespace RentaRel.archITekt.Core.ServiceModel
     /// </summary>
     public ServiceHostAdapter Open()
     {
-      foreach (var host in m_hosts.Values)
-        host.Open();
+      OnOwnThread(() =>
+      {
+        foreach (var host in m_hosts.Values)
+          host.Open();
+      });
       return this;
     }
 
     public void Dispose()
     {
-      foreach (var host in m_hosts.Values)
+      OnOwnThread(() =>
       {
-        if (host.State == CommunicationState.Opened)
-          host.Close();
-        else
-          host.Abort();
-      }
+        foreach (var host in m_hosts.Values)
+        {
+          if (host.State == CommunicationState.Opened)
+            host.Close();
+          else
+            host.Abort();
+        }
+      });
+    }
+
+    /// <summary>
+    /// Mono's WCF leaves an ambient transaction scope on the thread that opens or closes a host, which the caller's
+    /// later database connections would join: the hosts are opened and closed on a thread of their own.
+    /// </summary>
+    private static void OnOwnThread(Action a_action)
+    {
+      Exception error = null;
+      var thread = new System.Threading.Thread(() =>
+      {
+        try { a_action(); }
+        catch (Exception e) { error = e; }
+      });
+      thread.Start();
+      thread.Join();
+      if (error != null)
+        System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
     }
   }
 }

@@ -10,7 +10,7 @@ namespace RentaRel.VersionServer.Impl {
   /// <summary>
   /// Caches the versions and contents of a <see cref="FileSystemVersionServer"/>.
   /// </summary>
-  public class CachedVersionServer : IVersionServerService, IVersionServerBrowser {
+  public class CachedVersionServer : IVersionServerService, IVersionServerBrowser, IVersionServerContent {
     private readonly FileSystemVersionServer m_versionServer;
     private readonly ConcurrentDictionary<Tuple<Guid, Type>, object> m_contents = new ConcurrentDictionary<Tuple<Guid, Type>, object>();
     private volatile List<VersionInfo> m_versions;
@@ -29,6 +29,11 @@ namespace RentaRel.VersionServer.Impl {
     /// <inheritdoc />
     public T GetValidContent<T>(VersionId a_versionId) {
       return (T)m_contents.GetOrAdd(Tuple.Create(a_versionId.Id, typeof(T)), a_key => m_versionServer.GetValidContent<T>(a_versionId));
+    }
+
+    /// <inheritdoc />
+    public T GetValidContent<T>(Guid a_versionId) {
+      return GetValidContent<T>(new VersionId(a_versionId));
     }
 
     /// <inheritdoc />

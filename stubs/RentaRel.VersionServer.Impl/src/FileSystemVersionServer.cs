@@ -32,7 +32,7 @@ namespace RentaRel.VersionServer.Impl {
     public event EventHandler Changed;
 
     /// <summary>
-    /// Gets the content of a version: its bytes (<c>byte[]</c>) or its UTF-8 text (<c>string</c>).
+    /// Gets the content of a version: its bytes (<c>byte[]</c>), its UTF-8 text (<c>string</c>) or what a registered format reads from the text.
     /// </summary>
     public T GetValidContent<T>(VersionId a_versionId) {
       var file = FindFile(a_versionId.Id);
@@ -40,6 +40,10 @@ namespace RentaRel.VersionServer.Impl {
         return (T)(object)File.ReadAllBytes(file);
       if (typeof(T) == typeof(string))
         return (T)(object)File.ReadAllText(file, Encoding.UTF8);
+      // Other types are read from the text through the format registered for them.
+      object read;
+      if (Config.VersionServerContentDeserialization.TryDeserialize(typeof(T), File.ReadAllText(file, Encoding.UTF8), a_versionId, out read))
+        return (T)read;
       throw new NotSupportedException("Version content is read as byte[] or string, not " + typeof(T) + ".");
     }
 

@@ -28,6 +28,7 @@ namespace ZeroMQ
     private readonly NetMQSocket m_socket;
     private readonly List<string> m_pendingConnects = new List<string>();
     private readonly List<string> m_boundEndpoints = new List<string>();
+    private readonly HashSet<string> m_connectedEndpoints = new HashSet<string>();
     private bool m_connected;
     private bool m_disposed;
 
@@ -88,6 +89,11 @@ namespace ZeroMQ
 
     public void Connect(string a_endpoint)
     {
+      // ZeroMQ lets a socket connect to one endpoint twice (a second pipe to the same peer); NetMQ refuses that for an
+      // in-process endpoint, so the second connection is left out.
+      if (!m_connectedEndpoints.Add(a_endpoint))
+        return;
+
       if (IsInproc(a_endpoint) && !Sm_boundInproc.ContainsKey(a_endpoint))
       {
         m_pendingConnects.Add(a_endpoint);
@@ -132,6 +138,7 @@ namespace ZeroMQ
 
     public void Disconnect(string a_endpoint)
     {
+      m_connectedEndpoints.Remove(a_endpoint);
       m_socket.Disconnect(a_endpoint);
     }
 

@@ -40,8 +40,11 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Monitor.ServiceModel
 		private static void ReplaceDataContractSerializerOperationBehavior(OperationDescription a_description)
 		{
 			var dataContractBehavior = a_description.Behaviors.Find<DataContractSerializerOperationBehavior>();
-			if (dataContractBehavior != null)
-				a_description.Behaviors.Remove(dataContractBehavior);
+			// Mono's WCF puts no serializer behaviour on the operation (and changes to the behaviours while it applies
+			// them throw there): there is nothing to replace.
+			if (dataContractBehavior == null)
+				return;
+			a_description.Behaviors.Remove(dataContractBehavior);
 
 			a_description.Behaviors.Add(new TrackingEventDataContractSerializerOperationBehavior(a_description));
 		}

@@ -5,7 +5,6 @@ using RentaRel.BusinessPlatform.Core.Configuration;
 using RentaRel.BusinessPlatform.Core.Infrastructure.Configuration;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.Configuration;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.Services;
-using RentaRel.BusinessPlatform.Workflow.Services.NLB.WCF;
 
 namespace RentaRel.BusinessPlatform.Services.Host.Configuration {
   /// <summary>
