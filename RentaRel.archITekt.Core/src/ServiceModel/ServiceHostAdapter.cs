@@ -20,6 +20,12 @@ namespace RentaRel.archITekt.Core.ServiceModel
     public ServiceHostAdapter(params Type[] a_serviceTypes)
     {
       m_hosts = a_serviceTypes.ToDictionary(a_type => a_type, a_type => new ServiceHost(a_type));
+
+      // Mono's ServiceHost leaves out the service behaviours a service type carries as attributes (.NET adds them).
+      foreach (var host in m_hosts)
+        foreach (var behavior in host.Key.GetCustomAttributes(true).OfType<System.ServiceModel.Description.IServiceBehavior>())
+          if (!host.Value.Description.Behaviors.Contains(behavior.GetType()))
+            host.Value.Description.Behaviors.Add(behavior);
     }
 
     /// <summary>

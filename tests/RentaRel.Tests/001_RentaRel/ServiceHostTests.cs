@@ -5,12 +5,15 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.ServiceModel;
 using System.Text;
 using System.Threading;
 using System.Xml.Linq;
 using Npgsql;
 using RentaRel.BusinessPlatform.Core;
 using RentaRel.BusinessPlatform.Core.Configuration;
+using RentaRel.BusinessPlatform.Workflow.Services.Monitor;
+using RentaRel.Tests.RentaRelBusinessPlatformWorkflow;
 using RentaRel.Framework;
 using RentaRel.Framework.Composition.Configuration;
 using Xunit;
@@ -48,6 +51,28 @@ namespace RentaRel.Tests.ServiceHost
           // The menu configuration provider MEF found beside the host, built over its SpecialPages section.
           Assert.Contains("[Server] Registering configuration 'RentaRel.BusinessPlatform.Menu.Configuration.IMenuConfiguration' using 'RentaRel.BusinessPlatform.Services.Host.Configuration.MenuServicesConfigurationProvider'", host.Output);
           Assert.True(WaitForNodeStatus(nodeName, "OK"), host.Output);
+
+          // 023 beside the host: its load-balancing broker listens on NLBHost's port, and its process monitor answers
+          // over WCF from the business database.
+          var config = XDocument.Load(Path.Combine(Sm_hostDir, "RentaRel.ServiceHost.exe.config")).Root;
+          using (var broker = new System.Net.Sockets.TcpClient())
+            broker.Connect("127.0.0.1", (int)config.Element("NLBHost").Attribute("Port"));
+          var idle = Guid.NewGuid();
+          WorkflowDatabase.EnsureSchema();
+          WorkflowDatabase.Execute("INSERT INTO WORKFLOW_INSTANCE (WI_INSTANCE_ID, WI_INSTANCE_CREATED, WI_STATE_CHANGED) VALUES (@p0, now(), now());" +
+            "INSERT INTO WORKFLOW_MONITOR (WM_INSTANCE_ID, WM_STATUS, WM_STATUS_CHANGED) VALUES (@p0, 1, now())", idle);
+          try
+          {
+            var address = config.Descendants("service").Single(e => ((string)e.Attribute("name")).EndsWith(".WorkflowProcessMonitorService"))
+              .Descendants("add").Single().Attribute("baseAddress").Value + nameof(IWorkflowProcessMonitorService);
+            var monitor = new ChannelFactory<IWorkflowProcessMonitorService>(new BasicHttpBinding(), address).CreateChannel();
+            Assert.True(monitor.AreAllInstancesStoppable(new[] { idle }));
+            Assert.False(monitor.AreAllInstancesStoppable(new[] { idle, Guid.NewGuid() }));
+          }
+          finally
+          {
+            WorkflowDatabase.Execute("DELETE FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", idle);
+          }
 
           host.Signal("INT");
 
