@@ -129,3 +129,17 @@ BEGIN
   END IF;
 END
 $$ LANGUAGE plpgsql;
+
+-- The steps of an instance with the run each belongs to (last column), of one run or of all, after a tracking id
+-- already read and within dates, in order (the tracking monitor's execution events).
+CREATE OR REPLACE FUNCTION GetWorkflowExecutionEvents("WorkflowInstanceId" uuid, "ExecutionIndex" bigint, "TrackingIdFrom" bigint, "DateFrom" timestamp, "DateTo" timestamp)
+RETURNS TABLE (WT_TRACKING_ID bigint, WT_OPERATION varchar, WT_STATUS int, WT_DATE timestamp, WT_DATA bytea, WT_EXECUTION int)
+AS $$
+  SELECT t.WT_TRACKING_ID, t.WT_OPERATION, t.WT_STATUS, t.WT_DATE, t.WT_DATA, t.WT_EXECUTION FROM WORKFLOW_TRACKING t
+   WHERE t.WT_INSTANCE_ID = "WorkflowInstanceId"
+     AND ("ExecutionIndex" IS NULL OR t.WT_EXECUTION = "ExecutionIndex")
+     AND ("TrackingIdFrom" IS NULL OR t.WT_TRACKING_ID > "TrackingIdFrom")
+     AND ("DateFrom" IS NULL OR t.WT_DATE >= "DateFrom")
+     AND ("DateTo" IS NULL OR t.WT_DATE <= "DateTo")
+   ORDER BY t.WT_TRACKING_ID
+$$ LANGUAGE sql STABLE;

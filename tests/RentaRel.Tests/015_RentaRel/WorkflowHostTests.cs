@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using RentaRel.BusinessPlatform.Workflow.Activation;
 using RentaRel.BusinessPlatform.Workflow.Host.Runtime;
+using RentaRel.BusinessPlatform.Workflow.Runtime;
 using RentaRel.BusinessPlatform.Workflow.Services.Activation.Messages;
 using RentaRel.BusinessPlatform.Workflow.Services.Activities.Messages;
 using RentaRel.BusinessPlatform.Workflow.Services.Configuration;
@@ -146,6 +147,44 @@ namespace RentaRel.Tests.WorkflowHost
           // Both failures were reported with their reasons.
           Assert.Single(host.ReportsOf<InvalidTaskMessage>(r => r.TaskMessage.WorkflowInstanceId == Guid.Empty));
           Assert.Contains("archive", host.ReportsOf<InvalidTaskMessage>(r => r.TaskMessage.WorkflowInstanceId == instanceId).Single().ErrorMessage);
+        }
+        finally
+        {
+          host.Clean(instanceId);
+        }
+      }
+    }
+
+    [Fact]
+    public void ExpiredTimerTakesTheTimeoutActionAndUnregistersTheTimer() => IsolatedDomain.Run(ExpiredTimerTakesTheTimeoutActionAndUnregistersTheTimerIn);
+
+    private static void ExpiredTimerTakesTheTimeoutActionAndUnregistersTheTimerIn()
+    {
+      using (var host = new WorkflowTestHost())
+      {
+        TaskRecorder.Register();
+        PrepareActivityServices();
+        var handlers = CreateHandlerService(host);
+        var instanceId = Guid.NewGuid();
+        try
+        {
+          using (SimpleDataContextManager.CreateScoped())
+            ObjectBuilder.GetInstance<IWorkflowActivator>().Activate(new WorkflowActivationParameters(instanceId, host.VersionId, "u1",
+              WorkflowInvokeType.InProc, Priority.Normal, null));
+          WaitForState(instanceId, "Waiting");
+          using (SimpleDataContextManager.CreateScoped())
+          {
+            var ticket = ObjectBuilder.GetInstance<IWorkflowUserAction>().GetActionTicket(instanceId);
+            handlers.HandleMessage(new TaskMessage
+            {
+              Object = new TimerExpiredMessage { Ticket = ticket, Source = TimeoutSource.Persisted, Expired = DateTime.UtcNow },
+              UserId = "u1",
+              WorkflowInstanceId = instanceId
+            });
+          }
+
+          WaitForState(instanceId, "Review");
+          Assert.Single(host.ReportsOf<ActivityTimeoutUnregisteredMessage>(m => m.InstanceId == instanceId));
         }
         finally
         {

@@ -72,7 +72,7 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
 
       // The worker's devices.
       var broker = new ComponentBroker(context, Configuration, WorkerInfo);
-      var workerHeartBeat = new HeartBeatDevice(context, broker, Configuration);
+      var workerHeartBeat = WorkerHeartBeat = new HeartBeatDevice(context, broker, Configuration);
       var worker = new WorkerDevice(broker, Configuration, ObjectBuilder.GetInstance<ITaskCollectionService>(),
         new TaskMessageHandlerService(WorkerInfo, ObjectBuilder.GetInstance<ITaskLockService>(), ObjectBuilder.GetInstance<ITaskCloseService>(),
           ObjectBuilder.GetInstance<ITaskCollectionService>()));
@@ -97,6 +97,8 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
     public ServicesHostBroker HostBroker { get; }
 
     public HeartBeatService HeartBeatService { get; }
+
+    public HeartBeatDevice WorkerHeartBeat { get; }
 
     public void Dispose()
     {

@@ -63,6 +63,25 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
       }
     }
 
+    [Fact]
+    public void WorkerWhoseHeartbeatStopsIsDroppedAsDead() => IsolatedDomain.Run(WorkerWhoseHeartbeatStopsIsDroppedAsDeadIn);
+
+    private static void WorkerWhoseHeartbeatStopsIsDroppedAsDeadIn()
+    {
+      using (var network = new NlbTestNetwork(19310))
+      {
+        var address = network.WorkerInfo.ComponentInfo.Address;
+        for (var i = 0; i < 50 && !network.HeartBeatService.UpdateComponentTimer(address); i++)
+          Thread.Sleep(100);
+
+        network.WorkerHeartBeat.Close();
+
+        // With a one-second interval and liveness 3 the silent worker is dropped within about four seconds.
+        Thread.Sleep(5000);
+        Assert.False(network.HeartBeatService.UpdateComponentTimer(address));
+      }
+    }
+
     /// <summary>
     /// Answers a "ping" task: reports it done to the services host.
     /// </summary>

@@ -88,7 +88,24 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
       }
     }
 
-    private static void WaitForState(Guid a_instanceId, string a_state, WorkflowTestHost a_host)
+    [Fact]
+    public void UserActionOnAnUnknownInstanceIsRefusedWithItsId() => IsolatedDomain.Run(UserActionOnAnUnknownInstanceIsRefusedWithItsIdIn);
+
+    private static void UserActionOnAnUnknownInstanceIsRefusedWithItsIdIn()
+    {
+      using (new WorkflowTestHost())
+      {
+        var unknown = Guid.NewGuid();
+        using (SimpleDataContextManager.CreateScoped())
+        {
+          var e = Assert.Throws<ArgumentException>(() =>
+            ObjectBuilder.GetInstance<IWorkflowUserAction>().SendUserAction(unknown, WorkflowInvokeType.InProc, null, "approve", "u1").Value);
+          Assert.Contains(unknown.ToString(), e.Message);
+        }
+      }
+    }
+
+    internal static void WaitForState(Guid a_instanceId, string a_state, WorkflowTestHost a_host)
     {
       for (var i = 0; i < 100; i++)
       {

@@ -34,12 +34,12 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
     private volatile bool m_disposed;
 
     /// <summary>
-    /// Waits for a decision; "approve" ends it as approved, "reject" goes back to review.
+    /// Waits for a decision; "approve" ends it as approved, "reject" (or its timer running out) goes back to review.
     /// </summary>
     public const string Definition =
       "<WorkflowDefinition Name='Approval' StartState='Waiting'>" +
       "<Variables><Variable Access='In' Name='Amount' Type='System.Int32' /></Variables>" +
-      "<States><State Name='Waiting'><Action Code='approve' Target='Approved' /><Action Code='reject' Target='Review' /></State>" +
+      "<States><State Name='Waiting'><Action Code='approve' Target='Approved' /><Action Code='reject' Target='Review' /><Action Code='Timeout' Target='Review' /></State>" +
       "<State Name='Review'><Action Code='approve' Target='Approved' /></State><State Name='Approved' /></States>" +
       "</WorkflowDefinition>";
 
