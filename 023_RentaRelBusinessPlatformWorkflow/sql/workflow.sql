@@ -143,3 +143,58 @@ AS $$
      AND ("DateTo" IS NULL OR t.WT_DATE <= "DateTo")
    ORDER BY t.WT_TRACKING_ID
 $$ LANGUAGE sql STABLE;
+
+-- The operators' operations on instances (023 Operations/Handlers). Statuses are ExecutionStatus values: 1 waiting,
+-- 2 stepping, 4 forked, 16 completed, 32 error, 64 exception, 128 ended by hand.
+
+-- Ends an instance that waits or runs (0); 2 when there is no such instance, nothing when it is past stopping.
+CREATE OR REPLACE FUNCTION StopWorkflowInstance("WorkflowInstanceId" uuid) RETURNS int AS $$
+  WITH found AS (SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID = "WorkflowInstanceId"),
+       stopped AS (UPDATE WORKFLOW_MONITOR SET WM_STATUS = 128, WM_STATUS_CHANGED = now() AT TIME ZONE 'utc'
+                    WHERE WM_INSTANCE_ID = "WorkflowInstanceId" AND WM_STATUS IN (1, 2, 4) RETURNING 0)
+  SELECT CASE WHEN NOT EXISTS (SELECT 1 FROM found) THEN 2 ELSE (SELECT 0 FROM stopped) END
+$$ LANGUAGE sql;
+
+-- Aborts an instance: one that waits or has failed is ended at once (0x200); a running one is ended and its worker
+-- told to abort it (0x20); nothing otherwise.
+CREATE OR REPLACE FUNCTION AbortWorkflowInstance("WorkflowInstanceId" uuid) RETURNS int AS $$
+  WITH before AS (SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID = "WorkflowInstanceId" AND WM_STATUS IN (1, 2, 4, 32, 64)),
+       aborted AS (UPDATE WORKFLOW_MONITOR SET WM_STATUS = 128, WM_STATUS_CHANGED = now() AT TIME ZONE 'utc'
+                    WHERE WM_INSTANCE_ID = "WorkflowInstanceId" AND WM_STATUS IN (1, 2, 4, 32, 64) RETURNING 1)
+  SELECT CASE WHEN (SELECT WM_STATUS FROM before) IN (2, 4) THEN 32 WHEN EXISTS (SELECT 1 FROM aborted) THEN 512 END
+$$ LANGUAGE sql;
+
+-- Removes an instance that is not running, with its steps, runs, activation request and tasks; the number of
+-- instances removed.
+CREATE OR REPLACE FUNCTION DestroyWorkflowInstance("WorkflowInstanceId" uuid) RETURNS int AS $$
+DECLARE
+  removed int;
+BEGIN
+  DELETE FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID = "WorkflowInstanceId"
+     AND NOT EXISTS (SELECT 1 FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID = "WorkflowInstanceId" AND WM_STATUS IN (2, 4));
+  GET DIAGNOSTICS removed = ROW_COUNT;
+  IF removed > 0 THEN
+    DELETE FROM WORKFLOW_TRACKING WHERE WT_INSTANCE_ID = "WorkflowInstanceId";
+    DELETE FROM WORKFLOW_EXECUTIONS WHERE WE_INSTANCE_ID = "WorkflowInstanceId";
+    DELETE FROM WORKFLOW_ACTIVATION_REQUEST WHERE WAR_INSTANCE_ID = "WorkflowInstanceId";
+    DELETE FROM WORKFLOW_WORKER_TASK WHERE WWT_WORKFLOW_INSTANCE_ID = "WorkflowInstanceId";
+  END IF;
+  RETURN removed;
+END
+$$ LANGUAGE plpgsql;
+
+-- Sets an instance that has ended (completed, failed or ended by hand) back to its start with the given data, waiting
+-- for its worker to run it again (1); nothing otherwise.
+CREATE OR REPLACE FUNCTION RestartWorkflowInstance("WorkflowInstanceId" uuid, "Data" text) RETURNS int AS $$
+  WITH restarted AS (UPDATE WORKFLOW_MONITOR SET WM_STATUS = 1, WM_STATUS_CHANGED = now() AT TIME ZONE 'utc', WM_EXCEPTION = NULL, WM_EXCEPTION_OPERATION = NULL
+                      WHERE WM_INSTANCE_ID = "WorkflowInstanceId" AND WM_STATUS IN (16, 32, 64, 128) RETURNING WM_INSTANCE_ID),
+       data AS (UPDATE WORKFLOW_INSTANCE SET WI_CURRENT_DATA = "Data", WI_STATE_CHANGED = now() AT TIME ZONE 'utc'
+                 WHERE WI_INSTANCE_ID IN (SELECT WM_INSTANCE_ID FROM restarted) RETURNING 1)
+  SELECT (SELECT 1 FROM data)
+$$ LANGUAGE sql;
+
+-- Moves an instance to another definition snapshot; the new snapshot's id, or nothing when it runs that one already.
+CREATE OR REPLACE FUNCTION UpdateWorkflowInstance("WorkflowInstanceId" uuid, "TypeId" uuid) RETURNS uuid AS $$
+  UPDATE WORKFLOW_INSTANCE SET WI_TYPE_ID = "TypeId"
+   WHERE WI_INSTANCE_ID = "WorkflowInstanceId" AND WI_TYPE_ID IS DISTINCT FROM "TypeId" RETURNING WI_TYPE_ID
+$$ LANGUAGE sql;

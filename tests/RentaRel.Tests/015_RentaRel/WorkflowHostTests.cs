@@ -15,6 +15,7 @@ using RentaRel.BusinessPlatform.Workflow.Services.NLB.Messages;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.Services;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.Services.Tasks;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.WorkerDevices;
+using RentaRel.BusinessPlatform.Workflow.Services.Operations.Messages;
 using RentaRel.Framework;
 using RentaRel.Framework.Data;
 using RentaRel.Tests.RentaRelBusinessPlatformWorkflow;
@@ -185,6 +186,81 @@ namespace RentaRel.Tests.WorkflowHost
 
           WaitForState(instanceId, "Review");
           Assert.Single(host.ReportsOf<ActivityTimeoutUnregisteredMessage>(m => m.InstanceId == instanceId));
+        }
+        finally
+        {
+          host.Clean(instanceId);
+        }
+      }
+    }
+
+    [Fact]
+    public void StopEndsAWaitingInstance() => IsolatedDomain.Run(StopEndsAWaitingInstanceIn);
+
+    private static void StopEndsAWaitingInstanceIn() => Operate(new StopWorkflowInstanceMessage(), false, (a_instanceId, a_host) =>
+      Assert.Equal(128, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", a_instanceId)));
+
+    [Fact]
+    public void AbortEndsAWaitingInstance() => IsolatedDomain.Run(AbortEndsAWaitingInstanceIn);
+
+    private static void AbortEndsAWaitingInstanceIn() => Operate(new AbortWorkflowInstanceMessage(), false, (a_instanceId, a_host) =>
+      Assert.Equal(128, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", a_instanceId)));
+
+    [Fact]
+    public void DestroyRemovesTheInstanceAndItsSteps() => IsolatedDomain.Run(DestroyRemovesTheInstanceAndItsStepsIn);
+
+    private static void DestroyRemovesTheInstanceAndItsStepsIn() => Operate(new DestroyWorkflowInstanceMessage(), false, (a_instanceId, a_host) =>
+    {
+      Assert.Equal(0L, WorkflowDatabase.Scalar("SELECT COUNT(*) FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", a_instanceId));
+      Assert.Equal(0L, WorkflowDatabase.Scalar("SELECT COUNT(*) FROM WORKFLOW_TRACKING WHERE WT_INSTANCE_ID=@p0", a_instanceId));
+    });
+
+    [Fact]
+    public void RestartRunsACompletedInstanceFromItsStart() => IsolatedDomain.Run(RestartRunsACompletedInstanceFromItsStartIn);
+
+    private static void RestartRunsACompletedInstanceFromItsStartIn() => Operate(new RestartWorkflowInstanceMessage(), true, (a_instanceId, a_host) =>
+    {
+      WaitForState(a_instanceId, "Waiting");
+      Assert.Equal(1, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", a_instanceId));
+    });
+
+    [Fact]
+    public void StopLeavesACompletedInstanceAsItIs() => IsolatedDomain.Run(StopLeavesACompletedInstanceAsItIsIn);
+
+    private static void StopLeavesACompletedInstanceAsItIsIn() => Operate(new StopWorkflowInstanceMessage(), true, (a_instanceId, a_host) =>
+      Assert.Equal(16, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", a_instanceId)));
+
+    /// <summary>
+    /// Starts an instance waiting for its decision (approved first, and so completed, when asked), hands the worker an
+    /// operator's task for it and checks what the task did; the task is closed as done.
+    /// </summary>
+    private static void Operate(object a_operation, bool a_approveFirst, Action<Guid, WorkflowTestHost> a_check)
+    {
+      using (var host = new WorkflowTestHost())
+      {
+        var tasks = TaskRecorder.Register();
+        PrepareActivityServices();
+        var handlers = CreateHandlerService(host);
+        var instanceId = Guid.NewGuid();
+        try
+        {
+          using (SimpleDataContextManager.CreateScoped())
+            ObjectBuilder.GetInstance<IWorkflowActivator>().Activate(new WorkflowActivationParameters(instanceId, host.VersionId, "u1",
+              WorkflowInvokeType.InProc, Priority.Normal, null));
+          WaitForState(instanceId, "Waiting");
+          if (a_approveFirst)
+            using (SimpleDataContextManager.CreateScoped())
+            {
+              var userAction = ObjectBuilder.GetInstance<IWorkflowUserAction>();
+              _ = userAction.SendUserAction(instanceId, WorkflowInvokeType.InProc, userAction.GetActionTicket(instanceId), "approve", "u1").Value;
+            }
+
+          var task = new TaskMessage { Object = a_operation, UserId = "operator", WorkflowInstanceId = instanceId };
+          using (SimpleDataContextManager.CreateScoped())
+            handlers.HandleMessage(task);
+
+          Assert.Equal(TaskStatus.Completed, tasks.StatusOf(task));
+          a_check(instanceId, host);
         }
         finally
         {

@@ -111,7 +111,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Operations.Handlers
 			// A DBNull scalar means the procedure returned no status, and the caller then treats
 			// it as no match.
 			if(queryResult != DBNull.Value)
-				return (ResumeWorkflowInstanceReturnValues?)queryResult;
+				return (ResumeWorkflowInstanceReturnValues?)(int?)queryResult; // Mono unboxes an int to a nullable enum only through the int
 
 			return null;
 		}

@@ -72,7 +72,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Operations.Handlers
 			a_workerStamp = workerStampParameter.Value == DBNull.Value ? null : workerStampParameter.Value?.ToString();
 
 			if(queryResult != DBNull.Value)
-				return (ResumeWorkflowInstanceReturnValues?) queryResult;
+				return (ResumeWorkflowInstanceReturnValues?)(int?)queryResult; // Mono unboxes an int to a nullable enum only through the int
 
 			return null;
 		}

@@ -40,7 +40,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Operations.Handlers
 
 			var queryResult = dataContext.ExecuteScalar(command, new ADOParameter("@WorkflowInstanceId", a_workflowInstanceId, DbType.Guid));
 			if(queryResult != DBNull.Value)
-				return (StopWorkflowInstanceReturnValues?)queryResult;
+				return (StopWorkflowInstanceReturnValues?)(int?)queryResult; // Mono unboxes an int to a nullable enum only through the int
 
 			return null;
 		}
