@@ -7,6 +7,7 @@ using System.Reflection;
 using RentaRel.BusinessPlatform.Workflow.Activation;
 using RentaRel.BusinessPlatform.Workflow.Host.Runtime;
 using RentaRel.BusinessPlatform.Workflow.Runtime;
+using RentaRel.BusinessPlatform.Workflow.Services.Activation;
 using RentaRel.BusinessPlatform.Workflow.Services.Activation.Messages;
 using RentaRel.BusinessPlatform.Workflow.Services.Activities.Messages;
 using RentaRel.BusinessPlatform.Workflow.Services.Configuration;
@@ -230,11 +231,30 @@ namespace RentaRel.Tests.WorkflowHost
     private static void StopLeavesACompletedInstanceAsItIsIn() => Operate(new StopWorkflowInstanceMessage(), true, (a_instanceId, a_host) =>
       Assert.Equal(16, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", a_instanceId)));
 
+    [Fact]
+    public void UpdateRestartMovesACompletedInstanceToItsVersionsSnapshotAndRunsItAgain() => IsolatedDomain.Run(UpdateRestartIn);
+
+    private static void UpdateRestartIn() => Operate(new UpdateRestartWorkflowInstanceMessage(), true, (a_instanceId, a_host) =>
+    {
+      WaitForState(a_instanceId, "Waiting");
+      Assert.Equal(WorkflowDatabase.Scalar("SELECT WDS_ID FROM WORKFLOW_DEFINITION_SNAPSHOT WHERE WDS_VERSION_ID=@p0", a_host.VersionId),
+        WorkflowDatabase.Scalar("SELECT WI_TYPE_ID FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", a_instanceId));
+    }, a_instanceId =>
+    {
+      // The instance runs a snapshot other than its version's own; its version comes from its activation request (the
+      // request table's reads are plain SQL, its writes SQL Server's: the row is made here).
+      var versionId = (Guid)WorkflowDatabase.Scalar("SELECT WDS_VERSION_ID FROM WORKFLOW_DEFINITION_SNAPSHOT s JOIN WORKFLOW_INSTANCE i ON i.WI_TYPE_ID=s.WDS_ID WHERE i.WI_INSTANCE_ID=@p0", a_instanceId);
+      WorkflowDatabase.Execute("INSERT INTO WORKFLOW_ACTIVATION_REQUEST (WAR_INSTANCE_ID, WAR_VERSION_ID, WAR_VERSION_NAME, WAR_INVOKE_TYPE) VALUES (@p0, @p1, 'Approval', 1)", a_instanceId, versionId);
+      WorkflowDatabase.Execute("UPDATE WORKFLOW_INSTANCE SET WI_TYPE_ID=@p1 WHERE WI_INSTANCE_ID=@p0", a_instanceId, Guid.NewGuid());
+      ObjectBuilder.RegisterInstance<IWorkflowActivationRequestPersister>(new ExtendedWorkflowActivationRequestPersister(null, null, null,
+        ObjectBuilder.GetInstance<RentaRel.WorkflowStateMachine.Impl.Persistence.IStateDataSerializer>(), null));
+    });
+
     /// <summary>
     /// Starts an instance waiting for its decision (approved first, and so completed, when asked), hands the worker an
     /// operator's task for it and checks what the task did; the task is closed as done.
     /// </summary>
-    private static void Operate(object a_operation, bool a_approveFirst, Action<Guid, WorkflowTestHost> a_check)
+    private static void Operate(object a_operation, bool a_approveFirst, Action<Guid, WorkflowTestHost> a_check, Action<Guid> a_prepare = null)
     {
       using (var host = new WorkflowTestHost())
       {
@@ -255,6 +275,7 @@ namespace RentaRel.Tests.WorkflowHost
               _ = userAction.SendUserAction(instanceId, WorkflowInvokeType.InProc, userAction.GetActionTicket(instanceId), "approve", "u1").Value;
             }
 
+          a_prepare?.Invoke(instanceId);
           var task = new TaskMessage { Object = a_operation, UserId = "operator", WorkflowInstanceId = instanceId };
           using (SimpleDataContextManager.CreateScoped())
             handlers.HandleMessage(task);

@@ -161,6 +161,7 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
     {
       WorkflowDatabase.Execute("DELETE FROM WORKFLOW_TRACKING WHERE WT_INSTANCE_ID=@p0", a_instanceId);
       WorkflowDatabase.Execute("DELETE FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", a_instanceId);
+      WorkflowDatabase.Execute("DELETE FROM WORKFLOW_ACTIVATION_REQUEST WHERE WAR_INSTANCE_ID=@p0", a_instanceId);
       WorkflowDatabase.Execute("DELETE FROM WORKFLOW_DEFINITION_SNAPSHOT WHERE WDS_VERSION_ID=@p0", VersionId);
     }
   }
