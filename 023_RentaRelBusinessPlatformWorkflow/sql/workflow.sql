@@ -198,3 +198,18 @@ CREATE OR REPLACE FUNCTION UpdateWorkflowInstance("WorkflowInstanceId" uuid, "Ty
   UPDATE WORKFLOW_INSTANCE SET WI_TYPE_ID = "TypeId"
    WHERE WI_INSTANCE_ID = "WorkflowInstanceId" AND WI_TYPE_ID IS DISTINCT FROM "TypeId" RETURNING WI_TYPE_ID
 $$ LANGUAGE sql;
+
+-- Resumes an instance ended by hand: one with a state waits there again (1, with the state and the stamp of its last
+-- worker), one that never reached a state goes back to its start (0); 2 when there is no such instance.
+CREATE OR REPLACE FUNCTION ResumeWorkflowInstance("WorkflowInstanceId" uuid, OUT "Result" int, OUT "State" varchar, OUT "WorkerStamp" varchar) AS $$
+BEGIN
+  SELECT CASE WHEN i.WI_CURRENT_STATE IS NULL THEN 0 ELSE 1 END, i.WI_CURRENT_STATE, m.WM_WORKER_STAMP INTO "Result", "State", "WorkerStamp"
+    FROM WORKFLOW_INSTANCE i JOIN WORKFLOW_MONITOR m ON m.WM_INSTANCE_ID = i.WI_INSTANCE_ID
+   WHERE i.WI_INSTANCE_ID = "WorkflowInstanceId" AND m.WM_STATUS = 128;
+  IF NOT FOUND THEN
+    "Result" := CASE WHEN EXISTS (SELECT 1 FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID = "WorkflowInstanceId") THEN NULL ELSE 2 END;
+    RETURN;
+  END IF;
+  UPDATE WORKFLOW_MONITOR SET WM_STATUS = 1, WM_STATUS_CHANGED = now() AT TIME ZONE 'utc' WHERE WM_INSTANCE_ID = "WorkflowInstanceId";
+END
+$$ LANGUAGE plpgsql;

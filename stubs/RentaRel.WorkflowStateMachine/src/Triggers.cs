@@ -19,20 +19,21 @@ namespace RentaRel.WorkflowStateMachine
   }
 
   /// <summary>
-  /// Moves an instance from the state it is at to another state, without an action.
+  /// Moves an instance to a state, without an action (the operators' resume): the state to go to, and the stamp of the
+  /// worker that ran the instance last.
   /// </summary>
   [Serializable]
   public class AutoTrigger : ITrigger
   {
-    public AutoTrigger(string a_currentState, string a_targetState)
+    public AutoTrigger(string a_targetState, string a_workerStamp)
     {
-      CurrentState = a_currentState;
       TargetState = a_targetState;
+      WorkerStamp = a_workerStamp;
     }
 
-    public string CurrentState { get; }
-
     public string TargetState { get; }
+
+    public string WorkerStamp { get; }
 
     public string Name => "Auto";
 
@@ -40,7 +41,7 @@ namespace RentaRel.WorkflowStateMachine
 
     public string UserId => null;
 
-    public override string ToString() => string.Format("{0}:{1}->{2}", Name, CurrentState, TargetState);
+    public override string ToString() => string.Format("{0}:{1}", Name, TargetState);
   }
 
   /// <summary>

@@ -232,6 +232,19 @@ namespace RentaRel.Tests.WorkflowHost
       Assert.Equal(16, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", a_instanceId)));
 
     [Fact]
+    public void ResumeLetsAStoppedInstanceWaitAtItsStateAgain() => IsolatedDomain.Run(ResumeLetsAStoppedInstanceWaitAtItsStateAgainIn);
+
+    private static void ResumeLetsAStoppedInstanceWaitAtItsStateAgainIn() => Operate(new ResumeWorkflowInstanceMessage(), false, (a_instanceId, a_host) =>
+    {
+      // The instance stepped into its state again: a second step is tracked.
+      for (var i = 0; i < 50 && !Equals(2L, WorkflowDatabase.Scalar("SELECT COUNT(*) FROM WORKFLOW_TRACKING WHERE WT_INSTANCE_ID=@p0", a_instanceId)); i++)
+        System.Threading.Thread.Sleep(100);
+      Assert.Equal(2L, WorkflowDatabase.Scalar("SELECT COUNT(*) FROM WORKFLOW_TRACKING WHERE WT_INSTANCE_ID=@p0", a_instanceId));
+      Assert.Equal(1, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", a_instanceId));
+      Assert.Equal("Waiting", WorkflowDatabase.Scalar("SELECT WI_CURRENT_STATE FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", a_instanceId));
+    }, a_instanceId => WorkflowDatabase.Execute("UPDATE WORKFLOW_MONITOR SET WM_STATUS=128 WHERE WM_INSTANCE_ID=@p0", a_instanceId));
+
+    [Fact]
     public void UpdateRestartMovesACompletedInstanceToItsVersionsSnapshotAndRunsItAgain() => IsolatedDomain.Run(UpdateRestartIn);
 
     private static void UpdateRestartIn() => Operate(new UpdateRestartWorkflowInstanceMessage(), true, (a_instanceId, a_host) =>
