@@ -9,6 +9,10 @@ namespace RentaRel.VersionServer.Impl {
       return m_versionServer.VersionExists(a_versionId);
     }
 
+    public object GetValidContent(VersionId a_versionId) {
+      return GetValidContent<string>(a_versionId);
+    }
+
     public VersionInfo GetVersion(VersionId a_versionId) {
       return m_versionServer.GetVersion(a_versionId);
     }

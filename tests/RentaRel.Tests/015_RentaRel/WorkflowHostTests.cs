@@ -6,6 +6,8 @@ using System.Linq;
 using System.Reflection;
 using RentaRel.BusinessPlatform.Workflow.Activation;
 using RentaRel.BusinessPlatform.Workflow.Host.Runtime;
+using RentaRel.BusinessPlatform.Workflow.Runtime;
+using RentaRel.BusinessPlatform.Workflow.Services.Activation;
 using RentaRel.BusinessPlatform.Workflow.Services.Activation.Messages;
 using RentaRel.BusinessPlatform.Workflow.Services.Activities.Messages;
 using RentaRel.BusinessPlatform.Workflow.Services.Configuration;
@@ -14,6 +16,7 @@ using RentaRel.BusinessPlatform.Workflow.Services.NLB.Messages;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.Services;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.Services.Tasks;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.WorkerDevices;
+using RentaRel.BusinessPlatform.Workflow.Services.Operations.Messages;
 using RentaRel.Framework;
 using RentaRel.Framework.Data;
 using RentaRel.Tests.RentaRelBusinessPlatformWorkflow;
@@ -146,6 +149,152 @@ namespace RentaRel.Tests.WorkflowHost
           // Both failures were reported with their reasons.
           Assert.Single(host.ReportsOf<InvalidTaskMessage>(r => r.TaskMessage.WorkflowInstanceId == Guid.Empty));
           Assert.Contains("archive", host.ReportsOf<InvalidTaskMessage>(r => r.TaskMessage.WorkflowInstanceId == instanceId).Single().ErrorMessage);
+        }
+        finally
+        {
+          host.Clean(instanceId);
+        }
+      }
+    }
+
+    [Fact]
+    public void ExpiredTimerTakesTheTimeoutActionAndUnregistersTheTimer() => IsolatedDomain.Run(ExpiredTimerTakesTheTimeoutActionAndUnregistersTheTimerIn);
+
+    private static void ExpiredTimerTakesTheTimeoutActionAndUnregistersTheTimerIn()
+    {
+      using (var host = new WorkflowTestHost())
+      {
+        TaskRecorder.Register();
+        PrepareActivityServices();
+        var handlers = CreateHandlerService(host);
+        var instanceId = Guid.NewGuid();
+        try
+        {
+          using (SimpleDataContextManager.CreateScoped())
+            ObjectBuilder.GetInstance<IWorkflowActivator>().Activate(new WorkflowActivationParameters(instanceId, host.VersionId, "u1",
+              WorkflowInvokeType.InProc, Priority.Normal, null));
+          WaitForState(instanceId, "Waiting");
+          using (SimpleDataContextManager.CreateScoped())
+          {
+            var ticket = ObjectBuilder.GetInstance<IWorkflowUserAction>().GetActionTicket(instanceId);
+            handlers.HandleMessage(new TaskMessage
+            {
+              Object = new TimerExpiredMessage { Ticket = ticket, Source = TimeoutSource.Persisted, Expired = DateTime.UtcNow },
+              UserId = "u1",
+              WorkflowInstanceId = instanceId
+            });
+          }
+
+          WaitForState(instanceId, "Review");
+          Assert.Single(host.ReportsOf<ActivityTimeoutUnregisteredMessage>(m => m.InstanceId == instanceId));
+        }
+        finally
+        {
+          host.Clean(instanceId);
+        }
+      }
+    }
+
+    [Fact]
+    public void StopEndsAWaitingInstance() => IsolatedDomain.Run(StopEndsAWaitingInstanceIn);
+
+    private static void StopEndsAWaitingInstanceIn() => Operate(new StopWorkflowInstanceMessage(), false, (a_instanceId, a_host) =>
+      Assert.Equal(128, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", a_instanceId)));
+
+    [Fact]
+    public void AbortEndsAWaitingInstance() => IsolatedDomain.Run(AbortEndsAWaitingInstanceIn);
+
+    private static void AbortEndsAWaitingInstanceIn() => Operate(new AbortWorkflowInstanceMessage(), false, (a_instanceId, a_host) =>
+      Assert.Equal(128, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", a_instanceId)));
+
+    [Fact]
+    public void DestroyRemovesTheInstanceAndItsSteps() => IsolatedDomain.Run(DestroyRemovesTheInstanceAndItsStepsIn);
+
+    private static void DestroyRemovesTheInstanceAndItsStepsIn() => Operate(new DestroyWorkflowInstanceMessage(), false, (a_instanceId, a_host) =>
+    {
+      Assert.Equal(0L, WorkflowDatabase.Scalar("SELECT COUNT(*) FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", a_instanceId));
+      Assert.Equal(0L, WorkflowDatabase.Scalar("SELECT COUNT(*) FROM WORKFLOW_TRACKING WHERE WT_INSTANCE_ID=@p0", a_instanceId));
+    });
+
+    [Fact]
+    public void RestartRunsACompletedInstanceFromItsStart() => IsolatedDomain.Run(RestartRunsACompletedInstanceFromItsStartIn);
+
+    private static void RestartRunsACompletedInstanceFromItsStartIn() => Operate(new RestartWorkflowInstanceMessage(), true, (a_instanceId, a_host) =>
+    {
+      WaitForState(a_instanceId, "Waiting");
+      Assert.Equal(1, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", a_instanceId));
+    });
+
+    [Fact]
+    public void StopLeavesACompletedInstanceAsItIs() => IsolatedDomain.Run(StopLeavesACompletedInstanceAsItIsIn);
+
+    private static void StopLeavesACompletedInstanceAsItIsIn() => Operate(new StopWorkflowInstanceMessage(), true, (a_instanceId, a_host) =>
+      Assert.Equal(16, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", a_instanceId)));
+
+    [Fact]
+    public void ResumeLetsAStoppedInstanceWaitAtItsStateAgain() => IsolatedDomain.Run(ResumeLetsAStoppedInstanceWaitAtItsStateAgainIn);
+
+    private static void ResumeLetsAStoppedInstanceWaitAtItsStateAgainIn() => Operate(new ResumeWorkflowInstanceMessage(), false, (a_instanceId, a_host) =>
+    {
+      // The instance stepped into its state again: a second step is tracked.
+      for (var i = 0; i < 50 && !Equals(2L, WorkflowDatabase.Scalar("SELECT COUNT(*) FROM WORKFLOW_TRACKING WHERE WT_INSTANCE_ID=@p0", a_instanceId)); i++)
+        System.Threading.Thread.Sleep(100);
+      Assert.Equal(2L, WorkflowDatabase.Scalar("SELECT COUNT(*) FROM WORKFLOW_TRACKING WHERE WT_INSTANCE_ID=@p0", a_instanceId));
+      Assert.Equal(1, WorkflowDatabase.Scalar("SELECT WM_STATUS FROM WORKFLOW_MONITOR WHERE WM_INSTANCE_ID=@p0", a_instanceId));
+      Assert.Equal("Waiting", WorkflowDatabase.Scalar("SELECT WI_CURRENT_STATE FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", a_instanceId));
+    }, a_instanceId => WorkflowDatabase.Execute("UPDATE WORKFLOW_MONITOR SET WM_STATUS=128 WHERE WM_INSTANCE_ID=@p0", a_instanceId));
+
+    [Fact]
+    public void UpdateRestartMovesACompletedInstanceToItsVersionsSnapshotAndRunsItAgain() => IsolatedDomain.Run(UpdateRestartIn);
+
+    private static void UpdateRestartIn() => Operate(new UpdateRestartWorkflowInstanceMessage(), true, (a_instanceId, a_host) =>
+    {
+      WaitForState(a_instanceId, "Waiting");
+      Assert.Equal(WorkflowDatabase.Scalar("SELECT WDS_ID FROM WORKFLOW_DEFINITION_SNAPSHOT WHERE WDS_VERSION_ID=@p0", a_host.VersionId),
+        WorkflowDatabase.Scalar("SELECT WI_TYPE_ID FROM WORKFLOW_INSTANCE WHERE WI_INSTANCE_ID=@p0", a_instanceId));
+    }, a_instanceId =>
+    {
+      // The instance runs a snapshot other than its version's own; its version comes from its activation request (the
+      // request table's reads are plain SQL, its writes SQL Server's: the row is made here).
+      var versionId = (Guid)WorkflowDatabase.Scalar("SELECT WDS_VERSION_ID FROM WORKFLOW_DEFINITION_SNAPSHOT s JOIN WORKFLOW_INSTANCE i ON i.WI_TYPE_ID=s.WDS_ID WHERE i.WI_INSTANCE_ID=@p0", a_instanceId);
+      WorkflowDatabase.Execute("INSERT INTO WORKFLOW_ACTIVATION_REQUEST (WAR_INSTANCE_ID, WAR_VERSION_ID, WAR_VERSION_NAME, WAR_INVOKE_TYPE) VALUES (@p0, @p1, 'Approval', 1)", a_instanceId, versionId);
+      WorkflowDatabase.Execute("UPDATE WORKFLOW_INSTANCE SET WI_TYPE_ID=@p1 WHERE WI_INSTANCE_ID=@p0", a_instanceId, Guid.NewGuid());
+      ObjectBuilder.RegisterInstance<IWorkflowActivationRequestPersister>(new ExtendedWorkflowActivationRequestPersister(null, null, null,
+        ObjectBuilder.GetInstance<RentaRel.WorkflowStateMachine.Impl.Persistence.IStateDataSerializer>(), null));
+    });
+
+    /// <summary>
+    /// Starts an instance waiting for its decision (approved first, and so completed, when asked), hands the worker an
+    /// operator's task for it and checks what the task did; the task is closed as done.
+    /// </summary>
+    private static void Operate(object a_operation, bool a_approveFirst, Action<Guid, WorkflowTestHost> a_check, Action<Guid> a_prepare = null)
+    {
+      using (var host = new WorkflowTestHost())
+      {
+        var tasks = TaskRecorder.Register();
+        PrepareActivityServices();
+        var handlers = CreateHandlerService(host);
+        var instanceId = Guid.NewGuid();
+        try
+        {
+          using (SimpleDataContextManager.CreateScoped())
+            ObjectBuilder.GetInstance<IWorkflowActivator>().Activate(new WorkflowActivationParameters(instanceId, host.VersionId, "u1",
+              WorkflowInvokeType.InProc, Priority.Normal, null));
+          WaitForState(instanceId, "Waiting");
+          if (a_approveFirst)
+            using (SimpleDataContextManager.CreateScoped())
+            {
+              var userAction = ObjectBuilder.GetInstance<IWorkflowUserAction>();
+              _ = userAction.SendUserAction(instanceId, WorkflowInvokeType.InProc, userAction.GetActionTicket(instanceId), "approve", "u1").Value;
+            }
+
+          a_prepare?.Invoke(instanceId);
+          var task = new TaskMessage { Object = a_operation, UserId = "operator", WorkflowInstanceId = instanceId };
+          using (SimpleDataContextManager.CreateScoped())
+            handlers.HandleMessage(task);
+
+          Assert.Equal(TaskStatus.Completed, tasks.StatusOf(task));
+          a_check(instanceId, host);
         }
         finally
         {
