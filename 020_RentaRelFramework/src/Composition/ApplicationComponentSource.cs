@@ -37,6 +37,11 @@ namespace RentaRel.Framework.Composition {
 		/// <summary>
 		/// Komponenty aplikacji (warstwa usług).
 		/// </summary>
-		Application = 6
+		Application = 6,
+
+		/// <summary>
+		/// Komponenty bez określonego źródła pochodzenia.
+		/// </summary>
+		Unknown = 7
 	}
 }

@@ -23,6 +23,27 @@ namespace RentaRel.BusinessPlatform.Core.Modules {
     ApplicationCore,
 
     /// <summary>The applications hosted on the platform.</summary>
-    Applications
+    Applications,
+
+    /// <summary>The business platform web site's lists.</summary>
+    BusinessPlatform,
+
+    /// <summary>The service contract of the lists.</summary>
+    ListsServiceContract,
+
+    /// <summary>The common web layer of the business platform web site.</summary>
+    CommonWeb,
+
+    /// <summary>The forms of the business platform web site.</summary>
+    FormsWeb,
+
+    /// <summary>The platform's controls.</summary>
+    Controls,
+
+    /// <summary>The business data access (data module).</summary>
+    DataAccess,
+
+    /// <summary>The dictionaries.</summary>
+    Dictionaries
   }
 }
