@@ -524,7 +524,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                      GetEncodedLocalizedString(Loc.File0IsTooLargeMaximumFileSizeIs1, "{file}", "{sizeLimit}"),
                      GetEncodedLocalizedString(Loc.File0IsTooSmallMinimumFileSizeIs1, "{file}", "{minSizeLimit}"),
                      GetEncodedLocalizedString(Loc.File0IsEmptyPleaseSelectDifferentFile, "{file}"),
-                     GetEncodedLocalizedString(Loc.ThePasswordExpiredYouHaveBeenGrantedAnEmergencyAccessItIsStronglyRecommendedToCh),
+                     GetEncodedLocalizedString(Loc.FilesAreBeingUploadedIfYouLeaveNowTheUploadWillBeCancelled),
                      GetEncodedLocalizedString(Loc.AddFile),
                      GetEncodedLocalizedString(Loc.ClickBeyondFrameToCloseThisPreview),
                      m_lp,

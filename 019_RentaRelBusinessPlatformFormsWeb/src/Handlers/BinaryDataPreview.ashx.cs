@@ -199,7 +199,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Handlers
         private static void ReturnUnsuportedFormatInfo(HttpContext a_context)
         {
             a_context.Response.Write("<body style=\"background:#ffffff\">");
-            a_context.Response.Write(string.Format("<table cellspacing=\"0\" cellpadding=\"0\"><tr><td class=\"CSS_Warning\">{0}</TD></TR><TABLE>", Localization.DocumentPreviewImpossibleFormatIsNotSupported));
+            a_context.Response.Write(string.Format("<table cellspacing=\"0\" cellpadding=\"0\"><tr><td class=\"CSS_Warning\">{0}</TD></TR></TABLE>", Localization.DocumentPreviewImpossibleFormatIsNotSupported));
             // Response.End aborts the request thread, so the caller's code after this call does
             // not run.
             a_context.Response.End();
@@ -217,7 +217,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Handlers
             message = string.IsNullOrEmpty(message) ? FormsWeb.BrakDokumentuDoPodgadu : HttpUtility.HtmlEncode(message);
 
             a_context.Response.Write("<body style=\"background:#ffffff\">");
-            a_context.Response.Write(string.Format("<table cellspacing=\"0\" cellpadding=\"0\"><tr><td class=\"CSS_Info\">{0}</TD></TR><TABLE>", message));
+            a_context.Response.Write(string.Format("<table cellspacing=\"0\" cellpadding=\"0\"><tr><td class=\"CSS_Info\">{0}</TD></TR></TABLE>", message));
             a_context.Response.End();
         }
 
@@ -228,7 +228,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Handlers
         private static void ReturnError(HttpContext a_context)
         {
             a_context.Response.Write("<body style=\"background:#ffffff\">");
-            a_context.Response.Write(string.Format("<table cellspacing=\"0\" cellpadding=\"0\"><tr><td class=\"CSS_Warning\">{0}</TD></TR><TABLE>", FormsWeb.BladPodczasGenerowaniaPodgladuPliku));
+            a_context.Response.Write(string.Format("<table cellspacing=\"0\" cellpadding=\"0\"><tr><td class=\"CSS_Warning\">{0}</TD></TR></TABLE>", FormsWeb.BladPodczasGenerowaniaPodgladuPliku));
             a_context.Response.End();
         }
         #endregion

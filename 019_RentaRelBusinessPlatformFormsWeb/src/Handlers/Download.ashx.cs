@@ -74,7 +74,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Handlers
             }
 
             var dataSourceFromUser = queryParams["DataSourceFromUser"];
-            var dataSource = queryParams["DataSource"].Replace('\\', '.');
+            var dataSource = queryParams["DataSource"]?.Replace('\\', '.');
             
             var elementId = queryParams["ElementId"];
             var unpackGZip = false;

@@ -76,6 +76,9 @@ namespace RentaRel.Framework.Data.ADO
     public static object ExecuteScalar(this IDataContext a_context, IDbCommand a_command, IEnumerable<ADOParameter> a_parameters) =>
       a_context.ExecuteScalar(a_command, a_parameters.ToArray());
 
+    public static T ExecuteScalar<T>(this IDataContext a_context, string a_commandText, IEnumerable<ADOParameter> a_parameters) =>
+      a_context.ExecuteScalar<T>(a_commandText, a_parameters.ToArray());
+
     /// <summary>
     /// Commits the context's open transaction, if any.
     /// </summary>

@@ -1338,7 +1338,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.CustomControls
                 }
 
                 m_CtlController.ShouldFillList = true;
-                LastLoadedData = AsyncListHelper.ExecuteList(ListId.Id, ClientID, out itemsCount);
+                LastLoadedData = AsyncListHelper.ExecuteList(ListId.Id, ClientID, page, out itemsCount);
 
                 if (m_CtlController.SearchButtonWasClicked)
                 {
@@ -1355,8 +1355,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.CustomControls
         public DataTable GetDataFromList()
         {
             int itemsCount;
-            // The grid page index is reduced by one before it is passed; the page argument is not
-            // used by the loader call.
+            // The grid page index is reduced by one before it is passed to the loader call.
             return GetDataFromList(out itemsCount, _kendoArchGrid.PageIndex - 1);
         }
 

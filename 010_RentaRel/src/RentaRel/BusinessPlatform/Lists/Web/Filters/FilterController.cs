@@ -174,6 +174,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters {
                     if ( ctrl == null )
                         throw new FilterException( ListsWeb.NieMoznaOdnalezcKontrolkiListyOID0, _list.ClientID );
 
+                    m_FilterList = ctrl as IFilterList;
 
                     if ( m_FilterList == null )
                         throw new FilterException( ListsWeb.NieMoznaOdnalezcAdapteraDlaKontrolkiTypu0, ctrl.GetType() );
