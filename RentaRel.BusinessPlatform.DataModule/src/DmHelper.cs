@@ -32,6 +32,14 @@ namespace RentaRel.BusinessPlatform.DataModule
     }
 
     /// <summary>
+    /// Makes a new, empty element of the data structure version, not yet stored.
+    /// </summary>
+    public static IDataElement CreateDataElement(Guid a_structureVersionId)
+    {
+      return new DataElement(new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase));
+    }
+
+    /// <summary>
     /// A data element read from its table: a field's path names its column, the dots of nested fields written as
     /// underscores.
     /// </summary>

@@ -26,6 +26,8 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
   [Collection("003 web")]
   public class FormsWebHandlerTests
   {
+    private readonly StringWriter m_output = new StringWriter();
+
     public FormsWebHandlerTests()
     {
       TestWeb.Security(a_encrypt: true);
@@ -41,46 +43,78 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     /// <summary>
     /// A request for the page (site-relative) and query, served by a worker request, with a session.
     /// </summary>
-    private static HttpContext NewRequest(string a_pathAndQuery)
+    private HttpContext NewRequest(string a_pathAndQuery)
     {
       var parts = a_pathAndQuery.TrimStart('/').Split(new[] { '?' }, 2);
-      var context = new HttpContext(new SimpleWorkerRequest("/", AppDomain.CurrentDomain.BaseDirectory, parts[0], parts.Length > 1 ? parts[1] : "", new StringWriter()));
+      var context = new HttpContext(new SimpleWorkerRequest("/", AppDomain.CurrentDomain.BaseDirectory, parts[0], parts.Length > 1 ? parts[1] : "", m_output));
       SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
         new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
       HttpContext.Current = context;
       return context;
     }
 
-    private static HttpContext Run(IHttpHandler a_handler, string a_url, HttpContext a_context = null)
+    private HttpContext Run(IHttpHandler a_handler, string a_url, HttpContext a_context = null)
     {
       var context = a_context ?? NewRequest(a_url);
       try { a_handler.ProcessRequest(context); }
       catch (ThreadAbortException) { Thread.ResetAbort(); }
+      // The host ends the request: what the handler wrote reaches the worker request's output.
+      context.Response.Flush();
       return context;
     }
 
-    [Fact]
-    public void Download_ServesTheBlobFieldOfARecord()
+    /// <summary>
+    /// Runs the test on a record (DOC_NAME, DOC_DATA) of a data structure's own table, made for the test.
+    /// </summary>
+    private void WithRecord(string a_name, byte[] a_data, Action<Guid, int> a_test)
     {
       var structure = Guid.NewGuid();
       var table = DataModuleTables.GetTableName(structure);
-      var pdf = Encoding.ASCII.GetBytes("%PDF-1.4 test");
       WorkflowDatabase.Execute($"CREATE TABLE {table} (ID SERIAL PRIMARY KEY, DOC_NAME TEXT, DOC_DATA BYTEA)");
       try
       {
-        var id = Convert.ToInt32(WorkflowDatabase.Scalar($"INSERT INTO {table} (DOC_NAME, DOC_DATA) VALUES (@p0, @p1) RETURNING ID", "umowa", pdf));
+        var id = Convert.ToInt32(WorkflowDatabase.Scalar($"INSERT INTO {table} (DOC_NAME, DOC_DATA) VALUES (@p0, @p1) RETURNING ID", a_name, a_data));
         using (SimpleDataContextManager.CreateScoped())
-        {
-          var context = Run(new Download(), UrlEncryptor.EncryptUrl($"/Download.ashx?StructureId={structure}&ElementId={id}&DataSource=DOC.NAME&BlobDataSource=DOC.DATA"));
-
-          Assert.Equal("application/pdf", context.Response.ContentType);
-          Assert.Equal("attachment; filename*=UTF-8''umowa.pdf", context.Response.Headers["content-disposition"]);
-        }
+          a_test(structure, id);
       }
       finally
       {
         WorkflowDatabase.Execute($"DROP TABLE {table}");
       }
+    }
+
+    [Fact]
+    public void Download_ServesTheBlobFieldOfARecord()
+    {
+      WithRecord("umowa", Encoding.ASCII.GetBytes("%PDF-1.4 test"), (structure, id) =>
+      {
+        var context = Run(new Download(), UrlEncryptor.EncryptUrl($"/Download.ashx?StructureId={structure}&ElementId={id}&DataSource=DOC.NAME&BlobDataSource=DOC.DATA"));
+
+        Assert.Equal("application/pdf", context.Response.ContentType);
+        Assert.Equal("attachment; filename*=UTF-8''umowa.pdf", context.Response.Headers["content-disposition"]);
+      });
+    }
+
+    [Fact]
+    public void BinaryDataPreview_ShowsTheBlobInline()
+    {
+      WithRecord("umowa.pdf", Encoding.ASCII.GetBytes("%PDF-1.4 test"), (structure, id) =>
+      {
+        var context = Run(new BinaryDataPreview(), UrlEncryptor.EncryptUrl($"/umowa.pdf?StructureId={structure}&ElementId={id}&BlobDataSource=DOC\\DATA"));
+
+        Assert.Equal("application/pdf", context.Response.ContentType);
+      });
+    }
+
+    [Fact]
+    public void BinaryDataPreview_AnUnsupportedFormatGetsAWellFormedWarning()
+    {
+      WithRecord("logo.svg", Encoding.ASCII.GetBytes("<svg/>"), (structure, id) =>
+      {
+        var context = Run(new BinaryDataPreview(), UrlEncryptor.EncryptUrl($"/logo.svg?StructureId={structure}&ElementId={id}&BlobDataSource=DOC.DATA"));
+
+        Assert.EndsWith("</TD></TR></TABLE>", m_output.ToString());
+      });
     }
 
     [Fact]

@@ -1,0 +1,90 @@
+namespace RentaRel.BusinessPlatform.Application.Contracts {
+  /// <summary>
+  ///   Teksty aplikacji (zasób Localization.resx).
+  /// </summary>
+  public class Localization {
+    private static global::System.Resources.ResourceManager resourceMan;
+
+    /// <summary>
+    ///   Menedżer zasobów tej klasy.
+    /// </summary>
+    public static global::System.Resources.ResourceManager ResourceManager {
+      get {
+        if (object.ReferenceEquals(resourceMan, null)) {
+          resourceMan = new global::System.Resources.ResourceManager("RentaRel.BusinessPlatform.Application.Contracts.Localization", typeof(Localization).Assembly);
+        }
+        return resourceMan;
+      }
+    }
+
+    /// <summary>
+    ///   Kultura wyszukiwania zasobów; null oznacza kulturę UI bieżącego wątku.
+    /// </summary>
+    public static global::System.Globalization.CultureInfo Culture { get; set; }
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Podgląd dokumentu jest niemożliwy, format nie jest obsługiwany.
+    /// </summary>
+    public static string DocumentPreviewImpossibleFormatIsNotSupported => ResourceManager.GetString("DocumentPreviewImpossibleFormatIsNotSupported", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Błąd.
+    /// </summary>
+    public static string Error => ResourceManager.GetString("Error", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Nie udało się pobrać informacji o źródle danych kontrolki.
+    /// </summary>
+    public static string FailedToGatherControlDatasourceInformation => ResourceManager.GetString("FailedToGatherControlDatasourceInformation", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Nie można wysłać pliku.
+    /// </summary>
+    public static string FileCannotBeSent => ResourceManager.GetString("FileCannotBeSent", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Zawartość pliku nie zgadza się z jego rozszerzeniem.
+    /// </summary>
+    public static string FileContentAndExtensionDoesNotMatch => ResourceManager.GetString("FileContentAndExtensionDoesNotMatch", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Rozszerzenie pliku jest niedozwolone.
+    /// </summary>
+    public static string FileExtensionIsNotAllowed => ResourceManager.GetString("FileExtensionIsNotAllowed", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Wymagany jest identyfikator pliku.
+    /// </summary>
+    public static string FileIdIsRequired => ResourceManager.GetString("FileIdIsRequired", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Plik jest uszkodzony.
+    /// </summary>
+    public static string FileIsCorrupted => ResourceManager.GetString("FileIsCorrupted", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Nie znaleziono pliku.
+    /// </summary>
+    public static string FileNotFound => ResourceManager.GetString("FileNotFound", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Rozmiar pliku przekracza limit {0}.
+    /// </summary>
+    public static string FileSizeExceedesTheLimit0 => ResourceManager.GetString("FileSizeExceedesTheLimit0", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Nieprawidłowe dane w zapytaniu.
+    /// </summary>
+    public static string InvalidDataInQuery => ResourceManager.GetString("InvalidDataInQuery", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Bez nazwy.
+    /// </summary>
+    public static string NoName => ResourceManager.GetString("NoName", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Nieznany typ pliku.
+    /// </summary>
+    public static string UnknownFileType => ResourceManager.GetString("UnknownFileType", Culture);
+  }
+}
