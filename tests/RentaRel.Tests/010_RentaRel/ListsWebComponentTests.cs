@@ -26,3 +26,35 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
     }
   }
 }
+
+namespace RentaRel.Tests.BusinessPlatformListsWeb
+{
+  using System.Collections.Generic;
+  using RentaRel.BusinessPlatform.Lists.Columns.Interfaces;
+  using RentaRel.BusinessPlatform.Lists.QueryAbstraction;
+  using RentaRel.BusinessPlatform.Lists.Web.Filters;
+
+  public class RestrictionsListTests
+  {
+    private sealed class Column : IColumn
+    {
+      public string Name { get; set; }
+      public string DataType => typeof(string).AssemblyQualifiedName;
+    }
+
+    [Fact]
+    public void SavedRestrictions_ComeBackOnTheListsColumns()
+    {
+      var pesel = new Column { Name = "PESEL" };
+      var list = new RestrictionsList { ["pesel"] = new List<Restrict> { new Restrict(pesel, "850101%", Restrict.OP.LIKE) } };
+      var listId = Guid.NewGuid();
+
+      var read = RestrictionsList.Deserialize((name, id) => name == "PESEL" && id == listId ? pesel : null, list.Serialize(), listId);
+
+      var restrict = read["pesel"].Single();
+      Assert.Same(pesel, restrict.Subject);
+      Assert.Equal("850101%", restrict.Value);
+      Assert.Equal(Restrict.OP.LIKE, restrict.Operator);
+    }
+  }
+}

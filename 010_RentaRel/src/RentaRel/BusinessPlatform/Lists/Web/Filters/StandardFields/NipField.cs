@@ -157,9 +157,8 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
         /// </returns>
         public override bool Validate(List<string> errors, List<string> warnings)
         {
-            // Only an empty field passes; any entered text adds the invalid-number error and
-            // returns false.
-            bool result = string.IsNullOrEmpty(this.Input.Text);
+            // An empty field passes; entered text must be a NIP with a valid check digit.
+            bool result = string.IsNullOrEmpty(this.Input.Text) || Framework.Validation.CheckIdentyficator.CheckNip(this.Input.Text);
             if (!result && errors != null)
             {
                 errors.Add(ListsWeb.WprowadzonoNieprawidlowyNumerNIP);

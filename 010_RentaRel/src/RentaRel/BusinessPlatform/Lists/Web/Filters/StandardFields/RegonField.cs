@@ -93,9 +93,8 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
         /// </returns>
         public override bool Validate(List<string> errors, List<string> warnings)
         {
-            // Only an empty field passes; any entered text adds the invalid-number error and
-            // returns false.
-            bool result = string.IsNullOrEmpty(Regon.Text);
+            // An empty field passes; entered text must be a REGON with a valid check digit.
+            bool result = string.IsNullOrEmpty(Regon.Text) || Framework.Validation.CheckIdentyficator.CheckRegon(Regon.Text);
             if (!result && errors != null)
             {
                 errors.Add(ListsWeb.WprowadzonoNieprawidlowyNumerREGON);
