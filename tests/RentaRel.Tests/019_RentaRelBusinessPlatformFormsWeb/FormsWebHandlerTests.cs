@@ -139,17 +139,23 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     }
 
     [Fact]
-    public void CacheFile_KeepsAnUploadOnceAndReadsItBack()
+    public void TempFiles_AnUploadKeptOnceIsSavedWithItsFormEntry()
     {
       var control = Guid.NewGuid();
-      TestWeb.NewRequest("http://localhost/MultipleFileUpload.ashx");
+      var formEntry = Guid.NewGuid();
+      var png = new byte[] { 0x89, 0x50, 0x4E, 0x47, 7 };
+      NewRequest("/MultipleFileUpload.ashx");
       using (SimpleDataContextManager.CreateScoped())
       {
-        var file = new CacheFile(control, "skan.png", new MemoryStream(new byte[] { 0x89, 0x50, 0x4E, 0x47, 7 }));
-        new CacheFile(control, "skan.png", new MemoryStream(new byte[] { 0x89, 0x50, 0x4E, 0x47, 7 }));
+        var file = new CacheFile(control, "C:\\skany\\skan.png", new MemoryStream(png));
+        new CacheFile(control, "skan.png", new MemoryStream(png));
+        Assert.Equal(png, file.GetFile());
+        var cache = new System.Collections.Generic.Dictionary<Guid, TempFileInfo>();
+        new TempFile().SetSessionForm(formEntry, new System.Collections.Generic.Dictionary<Guid, CacheFile> { [control] = file }, new System.Collections.Generic.List<Guid>(), cache);
+        new TempFile().GetSessionForm(formEntry, cache);
 
-        Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47, 7 }, file.GetFile());
         Assert.Equal(1L, WorkflowDatabase.Scalar("SELECT COUNT(*) FROM TEMP_FILE WHERE T_CONTROL_INSTANCE_ID=@p0", control));
+        Assert.Equal("skan.png", cache[control].FileName);
       }
     }
   }
