@@ -65,12 +65,14 @@ namespace RentaRel.BusinessPlatform.Lists.Filters.Interfaces {
   [Serializable]
   public class Size {
     public static readonly Size HalfRow = new Size(1);
-    public static readonly Size FullRow = new Size(2);
 
-    public Size(int a_columns) {
-      Columns = a_columns;
+    public Size(int a_value) {
+      Value = a_value;
     }
 
-    public int Columns { get; }
+    /// <summary>
+    /// Gets the number of columns.
+    /// </summary>
+    public int Value { get; }
   }
 }
