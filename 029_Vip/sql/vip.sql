@@ -224,7 +224,8 @@ CREATE TABLE IF NOT EXISTS HierarchyUnitHierarchyRelation (
 -- Persons of the hierarchy are the user accounts.
 CREATE OR REPLACE VIEW AccountView AS
   SELECT a.ACC_ID AS ACCV_ID, a.ACC_NAME AS ACCV_LOGIN, u.ACCUSR_FIRST_NAME AS ACCV_FIRST_NAME, u.ACCUSR_SURNAME AS ACCV_LAST_NAME,
-         u.ACCUSR_PRIMARY_ID AS ACCV_PRIMARY_ID, a.ACC_IS_REMOVED AS ACCV_IS_REMOVED, a.ACC_SYNCHRONIZATION_ID AS ACCV_SYNCHRONIZATION_ID
+         u.ACCUSR_PRIMARY_ID AS ACCV_PRIMARY_ID, a.ACC_IS_REMOVED AS ACCV_IS_REMOVED, a.ACC_SYNCHRONIZATION_ID AS ACCV_SYNCHRONIZATION_ID,
+         u.ACCUSR_SECONDARY_ID AS ACCV_SECONDARY_ID
     FROM Account a JOIN AccountUser u ON u.ACCUSR_ID = a.ACC_ID;
 
 CREATE TABLE IF NOT EXISTS HierarchyPersonHierarchy (
@@ -271,4 +272,75 @@ CREATE TABLE IF NOT EXISTS Profile2UnitProfile2Unit (
   P2U_PV_ID int REFERENCES RoleModuleProfile (PROF_ID) ON DELETE CASCADE,
   P2U_UV_ID int REFERENCES HierarchyUnit (HU_ID),
   P2U_UHV_ID int REFERENCES HierarchyUnitHierarchy (HUH_ID)
+);
+
+-- Custom attributes (Attribute.DomainModel; mappings/Attribute.hbm.xml).
+CREATE TABLE IF NOT EXISTS AttributeObjectType (
+  AOT_ID serial PRIMARY KEY,
+  AOT_OBJECT_TYPE uuid NOT NULL,
+  AOT_TYPE_NAME varchar(255),
+  AOT_DESCRIPTION varchar(1000)
+);
+
+CREATE TABLE IF NOT EXISTS AttributeType (
+  AT_ID serial PRIMARY KEY,
+  AT_KIND varchar(20) NOT NULL,
+  AT_TYPE_NAME varchar(255),
+  AT_DESCRIPTION varchar(1000),
+  AT_MIN_INT int,
+  AT_MAX_INT int,
+  AT_MIN_DECIMAL numeric(19, 5),
+  AT_MAX_DECIMAL numeric(19, 5),
+  AT_PATTERN varchar(4000)
+);
+
+CREATE TABLE IF NOT EXISTS AttributeTemplate (
+  ATPL_ID serial PRIMARY KEY,
+  ATPL_NAME varchar(255),
+  ATPL_DESCRIPTION varchar(1000),
+  ATPL_INDEX int NOT NULL DEFAULT 0,
+  ATPL_REQUIRED boolean NOT NULL DEFAULT false,
+  ATPL_VISIBLE boolean NOT NULL DEFAULT false,
+  ATPL_OBJECT_TYPE_ID int REFERENCES AttributeObjectType (AOT_ID) ON DELETE CASCADE,
+  ATPL_TYPE_ID int REFERENCES AttributeType (AT_ID)
+);
+
+CREATE TABLE IF NOT EXISTS AttributeItem (
+  AI_ID serial PRIMARY KEY,
+  AI_OBJECT_ID varchar(255),
+  AI_TEMPLATE_ID int REFERENCES AttributeTemplate (ATPL_ID) ON DELETE CASCADE,
+  AI_IS_EMPTY boolean NOT NULL DEFAULT true,
+  AI_BOOL_VALUE boolean,
+  AI_INT_VALUE int,
+  AI_DECIMAL_VALUE numeric(19, 5),
+  AI_STRING_VALUE varchar(4000),
+  AI_CHOICE_VALUE varchar(4000)
+);
+
+CREATE TABLE IF NOT EXISTS AttributesLayout (
+  AL_ID serial PRIMARY KEY,
+  AL_OBJECT_TYPE_ID int REFERENCES AttributeObjectType (AOT_ID) ON DELETE CASCADE,
+  AL_BODY text
+);
+
+-- Versions the replication feed reads (mappings/History.hbm.xml).
+CREATE TABLE IF NOT EXISTS ObjectVersion (
+  VER_ID serial PRIMARY KEY,
+  VER_TYPE varchar(50) NOT NULL,
+  VER_OPERATION int NOT NULL,
+  VER_PARENT_ID int,
+  VER_CREATOR int NOT NULL DEFAULT -1,
+  VER_CREATED timestamp,
+  VER_MODIFIER int NOT NULL DEFAULT -1,
+  VER_MODIFIED timestamp
+);
+
+CREATE TABLE IF NOT EXISTS HierarchyUnitTypeVersion (
+  VER_ID serial PRIMARY KEY,
+  VER_OPERATION int NOT NULL,
+  VER_PARENT_ID uuid,
+  VER_CREATOR int NOT NULL DEFAULT -1,
+  VER_CREATED timestamp,
+  VER_MODIFIER int NOT NULL DEFAULT -1,
+  VER_MODIFIED timestamp
 );

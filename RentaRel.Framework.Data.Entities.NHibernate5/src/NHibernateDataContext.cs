@@ -16,6 +16,7 @@ namespace RentaRel.Framework.Data.Entities.NHibernate5
     private readonly string m_name;
     private readonly ISession m_session;
     private Transaction m_transaction;
+    private int m_inserting;
 
     public NHibernateDataContext(string a_name, ISession a_session)
     {
@@ -75,9 +76,30 @@ namespace RentaRel.Framework.Data.Entities.NHibernate5
 
     public void Insert(object a_entity)
     {
+      // A listener writing while an insert of this context is under way (the history of an entity whose insert was
+      // queued, run by the identity insert that followed it) writes through a session on the same connection and
+      // transaction: a Save here would run the insert queue it is called from once more.
+      if (m_inserting > 0)
+      {
+        using (var session = m_session.SessionWithOptions().Connection().OpenSession())
+        {
+          session.Save(a_entity);
+          session.Flush();
+        }
+        return;
+      }
+
       // Identity keys make NHibernate write the row within Save; flushing here would also write an entity whose own
       // insert is still under way when this runs from an event listener.
-      m_session.Save(a_entity);
+      m_inserting++;
+      try
+      {
+        m_session.Save(a_entity);
+      }
+      finally
+      {
+        m_inserting--;
+      }
     }
 
     public void Delete(object a_entity)

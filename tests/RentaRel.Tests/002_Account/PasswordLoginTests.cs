@@ -56,6 +56,36 @@ namespace RentaRel.Tests.Account
       }
     }
 
+    /// <summary>A password change as the identity provider's AuthenticateService makes it: the history first.</summary>
+    private string Change(string a_old, string a_new)
+    {
+      var result = "none";
+      using (DomainEvents.ChangingPasswordSucces.Register(() => result = "changed"))
+      using (DomainEvents.AuthenticationFailed.Register(() => result = "wrong old password"))
+      using (DomainEvents.PasswordIsTooCommon.Register(() => result = "common"))
+      using (DomainEvents.PasswordDuplicate.Register(() => result = "in history"))
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var account = ObjectBuilder.GetInstance<IUserAccountServiceLayer>().GetAccountByName(m_login);
+        if (ObjectBuilder.GetInstance<IPasswordHistoryServiceLayer>().ValidatePassword(account.Id, a_new))
+          ObjectBuilder.GetInstance<IPasswordAuthenticationServiceLayer>().ChangePasswordByLogin_WCF(m_login, a_old, a_new, null);
+      }
+      return result;
+    }
+
+    [Fact]
+    public void PasswordChangeIsRefusedWhenCommonUsedBeforeOrTheOldOneIsWrong()
+    {
+      CreateUser(DateTimeApp.Now.AddDays(30));
+      const string NEW = "Niebieski-Pies-2025?";
+
+      Assert.Equal("wrong old password", Change("zle-haslo-123", NEW));
+      Assert.Equal("changed", Change(PASSWORD, NEW));
+      Assert.Equal("in history", Change(NEW, PASSWORD));
+      Assert.Equal("common", Change(NEW, "qwerty123456"));
+      Assert.Equal(AuthenticationResult.Success, LogIn(NEW));
+    }
+
     [Fact]
     public void LogInRightWrongLockedThenExpiredAndItsHistory()
     {

@@ -61,11 +61,14 @@ namespace RentaRel.Tests.Account
         var passwordHistory = new global::Account.ServiceLayer.Listeners.PasswordHistoryEventListener();
         var profile = new global::Role.ServiceLayer.Listeners.ProfileEventListener();
         var relation = new global::Hierarchy.ServiceLayer.Listeners.RelationEventListener();
+        var unit = new global::Hierarchy.ServiceLayer.Listeners.UnitEventListener();
+        var attribute = new global::Attribute.ServiceLayer.Listeners.AttributeEventListener();
         config.SetListeners(ListenerType.PreInsert, new IPreInsertEventListener[] { audit });
-        config.SetListeners(ListenerType.PreUpdate, new IPreUpdateEventListener[] { audit, account, passwordHistory, profile });
-        config.SetListeners(ListenerType.PostInsert, new IPostInsertEventListener[] { version, account, passwordHistory, profile, relation });
-        config.SetListeners(ListenerType.PostUpdate, new IPostUpdateEventListener[] { version, relation });
-        config.SetListeners(ListenerType.PostDelete, new IPostDeleteEventListener[] { version, relation });
+        config.SetListeners(ListenerType.PreUpdate, new IPreUpdateEventListener[] { audit, account, passwordHistory, profile, unit });
+        config.SetListeners(ListenerType.PostInsert, new IPostInsertEventListener[] { version, account, passwordHistory, profile, relation, unit,
+          new global::Hierarchy.ServiceLayer.Listeners.UnitTypeEventListener() });
+        config.SetListeners(ListenerType.PostUpdate, new IPostUpdateEventListener[] { version, relation, attribute });
+        config.SetListeners(ListenerType.PostDelete, new IPostDeleteEventListener[] { version, relation, unit });
         config.SetListeners(ListenerType.PostCollectionUpdate, new IPostCollectionUpdateEventListener[] { profile });
 
         ObjectBuilder.RegisterInstance(config.BuildSessionFactory());
@@ -112,6 +115,17 @@ namespace RentaRel.Tests.Account
         ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IHierarchyServices<global::Hierarchy.DomainModel.Unit>, global::Hierarchy.ServiceLayer.Impl.UnitHierarchyServicesImpl>();
         ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IUnitRelationServices, global::Hierarchy.ServiceLayer.Impl.UnitRelationServicesImpl>();
         ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IImportExportServices, global::Hierarchy.ServiceLayer.Impl.ImportExportServices>();
+        ObjectBuilder.RegisterType<IModuleMapper, global::Hierarchy.ServiceLayer.Versions.HierarchyMapper>("Hierarchy");
+        ObjectBuilder.RegisterType<IModuleMapper, global::Attribute.ServiceLayer.Versions.AttributeMapper>("Attribute");
+        ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IPersonServices, global::Hierarchy.ServiceLayer.Impl.PersonServicesImpl>();
+        ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IHierarchyServices<global::Hierarchy.DomainModel.Person>, global::Hierarchy.ServiceLayer.Impl.PersonHierarchyServicesImpl>();
+        ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.Interfaces.IPersonRelationServices, global::Hierarchy.ServiceLayer.Impl.PersonRelationServicesImpl>();
+        ObjectBuilder.RegisterType<global::Attribute.ServiceLayer.Interfaces.IAttributeServices, global::Attribute.ServiceLayer.Impl.AttributeServicesImpl>();
+        ObjectBuilder.RegisterType<global::Attribute.ServiceLayer.Interfaces.IAttributeConfigurationServices, global::Attribute.ServiceLayer.Impl.AttributeConfigurationServicesImpl>();
+        ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributeRepository, global::Attribute.DataAccess.Repositories.AttributeRepository>();
+        ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributeTemplateRepository, global::Attribute.DataAccess.Repositories.AttributeTemplateRepository>();
+        ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributesLayoutRepository, global::Attribute.DataAccess.Repositories.AttributesLayoutRepository>();
+        ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributeConfigurationRepository, global::Attribute.DataAccess.Repositories.AttributeConfigurationRepository>();
 
         Sm_ready = true;
       }

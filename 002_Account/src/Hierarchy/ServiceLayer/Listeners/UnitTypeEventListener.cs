@@ -44,16 +44,12 @@ namespace Hierarchy.ServiceLayer.Listeners
       m_propertyToDescriptionMapping.Add("MasterUnitAfterMerge", RentaRel.Identity.Provider.ServiceLayer.Hierarchy.Resources.PolishResources.UnitToMerge);
     }
 
-    /// <summary>
-    /// The logged message is a fixed text, so the non-empty check always passes and every UnitType
-    /// insert is recorded.
-    /// </summary>
     public void OnPostInsert(PostInsertEvent a_event)
     {
       var unitType = a_event.Entity as DomainModel.UnitType;
       if (unitType != null)
       {
-        string message = "Testowy komunikat o zmianie";
+        string message = this.CreateInsertLog(a_event.State, a_event.Persister.PropertyNames);
         if (!string.IsNullOrEmpty(message))
         {
           LogHistoryItem(unitType, message);

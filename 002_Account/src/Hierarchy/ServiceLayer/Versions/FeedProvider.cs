@@ -114,9 +114,6 @@ namespace Hierarchy.ServiceLayer.Versions
             m_hierarchyProviders.Add((IVersionProvider)ObjectBuilder.GetInstance<IUnitTypeServices>());
             m_hierarchyProviders.Add((IVersionProvider)ObjectBuilder.GetInstance<IPersonRelationServices>());
             m_hierarchyProviders.Add((IVersionProvider)ObjectBuilder.GetInstance<IHierarchyServices<Person>>());
-            // IPersonRelationServices is added a second time, so its items appear twice in
-            // GetItems. Calling Initialize again appends every provider once more.
-            m_hierarchyProviders.Add((IVersionProvider)ObjectBuilder.GetInstance<IPersonRelationServices>());
         }
         #endregion Visible members
 

@@ -88,9 +88,7 @@ namespace Vip.DomainModel.Account
             this.FirstName = a_firstName;
             this.Name = a_name;
             this.Surname = a_surname;
-            // Updates the existing Address in place, so Address must already be set before this
-            // call.
-            this.Address.Update(a_city, a_zipCode, a_street, a_streetNo, a_phoneNumber, a_email);
+            (this.Address ?? (this.Address = new Address())).Update(a_city, a_zipCode, a_street, a_streetNo, a_phoneNumber, a_email);
             this.IsActive = a_isActive;
             this.IsRemoved = a_isRemoved;
         }

@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Attribute.ServiceLayer.Interfaces;
+using Attribute.ServiceLayer.Utils;
+using History.ServiceLayer.Interface;
+using RentaRel.Framework;
+using RentaRel.Framework.Data;
+using Xunit;
+using AttributeEvents = Attribute.DomainModel.Events.DomainEvents;
+
+namespace RentaRel.Tests.Account
+{
+  /// <summary>
+  /// Custom attributes through 002's services on PostgreSQL: a definition for an object type, values of an
+  /// object, the history of a changed value, and the values the rules refuse.
+  /// </summary>
+  public class AttributeTests : IDisposable
+  {
+    private readonly Guid m_objectType = Guid.NewGuid();
+
+    public AttributeTests()
+    {
+      VipBackEnd.EnsureReady();
+      // Object types are set up in the database; the services define attributes on them.
+      VipBackEnd.Execute("INSERT INTO AttributeObjectType (AOT_OBJECT_TYPE, AOT_TYPE_NAME, AOT_DESCRIPTION) VALUES (@p0, 'Konto', 'Konto użytkownika')", m_objectType);
+    }
+
+    public void Dispose()
+    {
+      VipBackEnd.Execute("DELETE FROM HistoryItem WHERE HI_OBJECT_TYPE = 'Attribute.DomainModel.AttributeItem' AND HI_OBJECT_ID IN " +
+                         "(SELECT AI_ID FROM AttributeItem JOIN AttributeTemplate ON ATPL_ID = AI_TEMPLATE_ID JOIN AttributeObjectType ON AOT_ID = ATPL_OBJECT_TYPE_ID WHERE AOT_OBJECT_TYPE = @p0)", m_objectType);
+      VipBackEnd.Execute("DELETE FROM AttributeObjectType WHERE AOT_OBJECT_TYPE = @p0", m_objectType);
+    }
+
+    private Dictionary<string, DomainModelEvents.DomainEvent> Set(string a_name, string a_value)
+    {
+      using (SimpleDataContextManager.CreateScoped())
+        return ObjectBuilder.GetInstance<IAttributeServices>().UpdateAttributesItem(m_objectType, "7", new Dictionary<string, string> { { a_name, a_value } });
+    }
+
+    [Fact]
+    public void DefinedAttributeTakesAValueAndItsChangeIsRecorded()
+    {
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var configuration = ObjectBuilder.GetInstance<IAttributeConfigurationServices>();
+        Assert.NotNull(configuration.AddAttribute(m_objectType, "Pokój", "numer pokoju", true, true, AttributeTypeFactory.Type.Int, "liczba", "", 200, 100, null));
+        Assert.Equal(2, configuration.AddAttribute(m_objectType, "Piętro", "", true, false, AttributeTypeFactory.Type.Choice, "wybór", "", null, null, "parter|I").Index);
+      }
+
+      Assert.Empty(Set("Pokój", "101"));
+      Assert.Empty(Set("Pokój", "102"));
+      Assert.Empty(Set("Piętro", "I"));
+
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var attributes = ObjectBuilder.GetInstance<IAttributeServices>().GetAttributes(m_objectType, "7", true, null);
+        Assert.Equal(new[] { "Pokój=102", "Piętro=I" }, attributes.Select(a_template => a_template.Name + "=" + a_template.Item.Value));
+        var itemId = attributes[0].Item.Id;
+        var history = ObjectBuilder.GetInstance<IHistoryService>().GetHistoryItemsByParameters(itemId, "Attribute.DomainModel.AttributeItem").ToList();
+        Assert.Contains(history, a_item => a_item.Changes.Contains("Poprzednia wartość: 101, aktualnie: 102"));
+      }
+    }
+
+    [Fact]
+    public void ValuesOutsideTheDefinitionAreRefusedAndNothingIsStored()
+    {
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var configuration = ObjectBuilder.GetInstance<IAttributeConfigurationServices>();
+        configuration.AddAttribute(m_objectType, "Pokój", "", true, true, AttributeTypeFactory.Type.Int, "liczba", "", 200, 100, null);
+        configuration.AddAttribute(m_objectType, "Piętro", "", true, false, AttributeTypeFactory.Type.Choice, "wybór", "", null, null, "parter|I");
+        // A second attribute of the same name is refused.
+        Assert.Null(configuration.AddAttribute(m_objectType, "Pokój", "", true, false, AttributeTypeFactory.Type.Bool, "tak/nie", "", null, null, null));
+      }
+
+      Assert.Same(AttributeEvents.MaxValue, Set("Pokój", "201")["Pokój"]);
+      Assert.Same(AttributeEvents.IncorrectTypeValue, Set("Pokój", "sto")["Pokój"]);
+      Assert.Same(AttributeEvents.EmptyValue, Set("Pokój", "")["Pokój"]);
+      Assert.Same(AttributeEvents.AttributeChoiceDontExist, Set("Piętro", "II")["Piętro"]);
+      Assert.Equal(0L, VipBackEnd.Scalar("SELECT COUNT(*) FROM AttributeItem JOIN AttributeTemplate ON ATPL_ID = AI_TEMPLATE_ID " +
+                                         "JOIN AttributeObjectType ON AOT_ID = ATPL_OBJECT_TYPE_ID WHERE AOT_OBJECT_TYPE = @p0", m_objectType));
+    }
+  }
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Linq;
+using Account.ServiceLayer;
+using global::Hierarchy.DomainModel;
+using global::Hierarchy.ServiceLayer;
+using RentaRel.Framework;
+using RentaRel.Framework.Data;
+using Xunit;
+
+namespace RentaRel.Tests.Account
+{
+  /// <summary>
+  /// The person hierarchy and workplaces through 002's services on PostgreSQL: user accounts are the persons.
+  /// </summary>
+  [Collection("VipDatabase")]
+  public class PersonHierarchyTests : IDisposable
+  {
+    private readonly string m_name = "per-" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+    public PersonHierarchyTests()
+    {
+      VipBackEnd.EnsureReady();
+    }
+
+    public void Dispose()
+    {
+      VipBackEnd.Execute("DELETE FROM HierarchyPersonRelation WHERE HPR_HIERARCHY_ID IN (SELECT HPH_ID FROM HierarchyPersonHierarchy WHERE HPH_NAME = @p0)", m_name);
+      VipBackEnd.Execute("DELETE FROM HierarchyPersonHierarchy WHERE HPH_NAME = @p0", m_name);
+      VipBackEnd.Execute("DELETE FROM HierarchyUnitRelation WHERE HUR_HIERARCHY_ID IN (SELECT HUH_ID FROM HierarchyUnitHierarchy WHERE HUH_NAME = @p0)", "Biura " + m_name);
+      VipBackEnd.Execute("DELETE FROM HierarchyUnitHierarchy WHERE HUH_NAME = @p0", "Biura " + m_name);
+      VipBackEnd.Execute("DELETE FROM HierarchyUnit WHERE HU_NAME = @p0; DELETE FROM HierarchyUnitType WHERE HUT_NAME = @p0", "Biuro " + m_name);
+      VipBackEnd.Execute("DELETE FROM HistoryItem WHERE HI_OBJECT_ID IN (SELECT ACC_ID FROM Account WHERE ACC_NAME LIKE @p0)", m_name + "%");
+      VipBackEnd.Execute("DELETE FROM Account WHERE ACC_NAME LIKE @p0", m_name + "%");
+    }
+
+    [Fact]
+    public void PersonsFormAHierarchyAndHaveAWorkplace()
+    {
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var users = ObjectBuilder.GetInstance<IUserAccountServiceLayer>();
+        var boss = users.CreateNewAccount(m_name + "-b", "Nowak", "Jan", "P" + m_name, "S" + m_name, "Kraków", "30-001", "Długa", "1", "1", "jan@example.com").Id;
+        var worker = users.CreateNewAccount(m_name + "-w", "Lis", "Ewa", "Q" + m_name, "T" + m_name, "Kraków", "30-001", "Długa", "1", "1", "ewa@example.com").Id;
+
+        var persons = ObjectBuilder.GetInstance<IHierarchyServices<Person>>();
+        var hierarchy = persons.CreateNewHierarchy(m_name).Id;
+        persons.AddNewItemToHierarchy(hierarchy, null, boss);
+        persons.AddNewItemToHierarchy(hierarchy, boss, worker);
+        Assert.Equal(boss + "|" + worker, VipBackEnd.Scalar("SELECT HPR_PATH FROM HierarchyPersonRelation WHERE HPR_SLAVE = @p0", worker));
+        Assert.Equal(1, persons.GetHierarchyItem(hierarchy, boss).SubordinatesCount);
+
+        var type = ObjectBuilder.GetInstance<IUnitTypeServices>().CreateNewUnitType("Biuro " + m_name, "B" + m_name, "biuro");
+        var unit = ObjectBuilder.GetInstance<IUnitServices>().CreateNewUnit("Biuro " + m_name, null, "B" + m_name, null, "Kraków", "Rynek", "1", "31-000", type.Id);
+        var units = ObjectBuilder.GetInstance<IHierarchyServices<Unit>>();
+        var unitHierarchy = units.CreateNewHierarchy("Biura " + m_name).Id;
+        units.AddNewItemToHierarchy(unitHierarchy, null, unit.Id);
+        var workplaces = ObjectBuilder.GetInstance<IPersonServices>();
+        workplaces.SetWorkPlace(worker, unitHierarchy, unit.Id);
+        Assert.Equal(unit.Id, workplaces.GetWorkplace(m_name + "-w", unitHierarchy).Id);
+      }
+
+      var id = (int)VipBackEnd.Scalar("SELECT HPH_ID FROM HierarchyPersonHierarchy WHERE HPH_NAME = @p0", m_name);
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var persons = ObjectBuilder.GetInstance<IHierarchyServices<Person>>();
+        Assert.True(persons.RemoveHierarchy(id));
+        Assert.Null(persons.GetHierarchyById(id));
+      }
+    }
+  }
+}
