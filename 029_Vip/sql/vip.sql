@@ -344,3 +344,14 @@ CREATE TABLE IF NOT EXISTS HierarchyUnitTypeVersion (
   VER_MODIFIER int NOT NULL DEFAULT -1,
   VER_MODIFIED timestamp
 );
+
+-- The unit and person hierarchy of an application (mappings/HierarchyToApplicationIntegration.hbm.xml).
+CREATE TABLE IF NOT EXISTS HierarchyUnitHierarchyApplication (
+  HUHA_APP_ID int NOT NULL REFERENCES RoleModuleApplication (APP_ID) ON DELETE CASCADE,
+  HUHA_HIERARCHY_ID int REFERENCES HierarchyUnitHierarchy (HUH_ID) ON DELETE CASCADE
+);
+
+CREATE TABLE IF NOT EXISTS HierarchyPersonHierarchyApplication (
+  HPHA_APP_ID int NOT NULL REFERENCES RoleModuleApplication (APP_ID) ON DELETE CASCADE,
+  HPHA_HIERARCHY_ID int REFERENCES HierarchyPersonHierarchy (HPH_ID) ON DELETE CASCADE
+);

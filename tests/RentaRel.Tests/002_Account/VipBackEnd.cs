@@ -126,6 +126,15 @@ namespace RentaRel.Tests.Account
         ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributeTemplateRepository, global::Attribute.DataAccess.Repositories.AttributeTemplateRepository>();
         ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributesLayoutRepository, global::Attribute.DataAccess.Repositories.AttributesLayoutRepository>();
         ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributeConfigurationRepository, global::Attribute.DataAccess.Repositories.AttributeConfigurationRepository>();
+        ObjectBuilder.RegisterType<global::HierarchyTree.DomainModel.IRepositories.IUnitTreeRepository, global::HierarchyTree.DataAccess.Repositories.UnitTreeRepository>();
+        ObjectBuilder.RegisterType<global::HierarchyTree.ServiceLayer.Interfaces.IUnitTreeServices, global::HierarchyTree.ServiceLayer.Impl.UnitTreeServicesImpl>();
+        ObjectBuilder.RegisterType<global::HierarchyTree.ServiceLayer.Interfaces.IPersonTreeServices, global::HierarchyTree.ServiceLayer.Impl.PersonTreeServicesImpl>();
+        ObjectBuilder.RegisterType<global::HierarchyToApplicationIntegration.DomainModel.IRepositories.IApplicationRepository, global::HierarchyToApplicationIntegration.DataAccess.Repositories.ApplicationRepository>();
+        ObjectBuilder.RegisterType<global::HierarchyToApplicationIntegration.DomainModel.IRepositories.IHierarchyRepository, global::HierarchyToApplicationIntegration.DataAccess.Repositories.HierarchyRepository>();
+        ObjectBuilder.RegisterType<global::HierarchyToApplicationIntegration.DomainModel.IRepositories.IRelationRepository, global::HierarchyToApplicationIntegration.DataAccess.Repositories.RelationRepository>();
+        ObjectBuilder.RegisterType<global::HierarchyToApplicationIntegration.ServiceLayer.Interfaces.IApplicationServices, global::HierarchyToApplicationIntegration.ServiceLayer.Impl.ApplicationServicesImpl>();
+        ObjectBuilder.RegisterType<global::HierarchyToApplicationIntegration.ServiceLayer.Interfaces.IHierarchyServices<global::HierarchyToApplicationIntegration.DomainModel.Unit>,
+          global::HierarchyToApplicationIntegration.ServiceLayer.Impl.HierarchyServicesImpl<global::HierarchyToApplicationIntegration.DomainModel.Unit>>();
 
         Sm_ready = true;
       }
