@@ -355,3 +355,21 @@ CREATE TABLE IF NOT EXISTS HierarchyPersonHierarchyApplication (
   HPHA_APP_ID int NOT NULL REFERENCES RoleModuleApplication (APP_ID) ON DELETE CASCADE,
   HPHA_HIERARCHY_ID int REFERENCES HierarchyPersonHierarchy (HPH_ID) ON DELETE CASCADE
 );
+
+-- Integration event log and settings (mappings/UserIntegration.hbm.xml).
+CREATE TABLE IF NOT EXISTS IntegrationEvent (
+  IE_ID serial PRIMARY KEY,
+  IE_IDENTIFIER uuid NOT NULL,
+  IE_DATE timestamp NOT NULL,
+  IE_CLIENT_INFO varchar(1000),
+  IE_EXCEPTION text,
+  IE_ACCOUNT_NAME varchar(255),
+  IE_SOURCE varchar(255)
+);
+
+CREATE TABLE IF NOT EXISTS IntegrationSetting (
+  IS_ID serial PRIMARY KEY,
+  IS_NAME varchar(255),
+  IS_VALUE varchar(4000),
+  IS_DESCRIPTION varchar(1000)
+);

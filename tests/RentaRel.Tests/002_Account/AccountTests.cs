@@ -72,5 +72,21 @@ namespace RentaRel.Tests.Account
         Assert.Contains(feed, a_item => a_item.Title.Text == typeof(Vip.DomainModel.Account.SystemAccount).FullName);
       }
     }
+
+    [Fact]
+    public void AccountUnknownHereIsImportedFromTheFeedWithItsAddress()
+    {
+      UserAccountDT account;
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var users = ObjectBuilder.GetInstance<IUserAccountServiceLayer>();
+        account = users.GetAccountById(users.CreateNewAccount(m_name, "Nowak", "Jan", "P" + m_name, "S" + m_name, "Kraków", "30-001", "Długa", "1", "123", "jan@example.com").Id);
+      }
+      VipBackEnd.Execute("DELETE FROM HistoryItem WHERE HI_OBJECT_ID = @p0; DELETE FROM AccountVersion WHERE VER_PARENT_ID = @p0; DELETE FROM Account WHERE ACC_ID = @p0", account.Id);
+
+      using (SimpleDataContextManager.CreateScoped())
+        ObjectBuilder.GetInstance<IUserAccountServiceLayer>().ProcessVersion((XmlSyndicationContent)SyndicationContent.CreateXmlContent(account), History.DomainModel.Operation.Created);
+      Assert.Equal("Kraków", VipBackEnd.Scalar("SELECT ADR_CITY FROM Account JOIN AccountUser ON ACCUSR_ID = ACC_ID JOIN AccountAddress ON ADR_ID = ACCUSR_ADDRESS_ID WHERE ACC_NAME = @p0", m_name));
+    }
   }
 }

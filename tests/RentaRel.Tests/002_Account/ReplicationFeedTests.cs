@@ -14,7 +14,7 @@ using Xunit;
 namespace RentaRel.Tests.Account
 {
   /// <summary>
-  /// The replication feed between VIP instances: the versions the hierarchy services publish since a moment, sent
+  /// The user integration module. The replication feed between VIP instances: the versions the hierarchy services publish since a moment, sent
   /// as an Atom feed and applied by the receiving services as the feed consumers apply them.
   /// </summary>
   [Collection("VipDatabase")]
@@ -59,6 +59,27 @@ namespace RentaRel.Tests.Account
       using (SimpleDataContextManager.CreateScoped())
         Assert.Empty(((IVersionProvider)ObjectBuilder.GetInstance<IUnitServices>()).ProcessVersion((XmlSyndicationContent)unitItem.Content, Operation.Modified));
       Assert.Equal("Filia Gdańsk", VipBackEnd.Scalar("SELECT HU_NAME FROM HierarchyUnit WHERE HU_ID = @p0", unitId));
+    }
+
+    [Fact]
+    public void IntegrationEventsAreFoundByAccountAndPeriod()
+    {
+      VipBackEnd.Execute("INSERT INTO IntegrationEvent (IE_IDENTIFIER, IE_DATE, IE_ACCOUNT_NAME, IE_SOURCE, IE_EXCEPTION) VALUES " +
+                         "(@p0, now(), @p1, 'Kadry', 'błąd importu'), (@p0, now() - interval '3 days', @p1, 'Kadry', 'stary błąd')", Guid.NewGuid(), m_name);
+      try
+      {
+        using (SimpleDataContextManager.CreateScoped())
+        {
+          var events = ObjectBuilder.GetInstance<global::UserIntegration.ServiceLayer.IEventsServices>();
+          var found = events.Find(null, m_name.Substring(0, 8) + "*", DateTime.Now.AddDays(-1), null, 0, 10, "Date", false, out var total).ToList();
+          Assert.Equal(1, total);
+          Assert.Equal("błąd importu", events.Get(found[0].Id).Exception);
+        }
+      }
+      finally
+      {
+        VipBackEnd.Execute("DELETE FROM IntegrationEvent WHERE IE_ACCOUNT_NAME = @p0", m_name);
+      }
     }
   }
 }
