@@ -152,6 +152,11 @@ CREATE TABLE IF NOT EXISTS HistoryItem (
   HI_CREATED timestamp NOT NULL
 );
 
+-- History rows with their creator's account (-1 and no login when the change was made by no account).
+CREATE OR REPLACE VIEW HistoryItemView AS
+  SELECT h.*, COALESCE(a.ACC_ID, -1) AS HIV_ACCOUNT_ID, a.ACC_NAME AS HIV_ACCOUNT_LOGIN
+    FROM HistoryItem h LEFT JOIN Account a ON a.ACC_ID = h.HI_CREATOR;
+
 -- Organisational hierarchy (Hierarchy.DomainModel; mappings/Hierarchy.hbm.xml).
 CREATE TABLE IF NOT EXISTS HierarchyUnitType (
   HUT_ID uuid PRIMARY KEY,

@@ -30,6 +30,40 @@ namespace RentaRel.Tests.Account
       VipBackEnd.Execute("DELETE FROM Account WHERE ACC_NAME = @p0", m_name);
       VipBackEnd.Execute("DELETE FROM RoleModuleRole WHERE ROL_SYMBOL LIKE @p0", m_name + "%");
       VipBackEnd.Execute("DELETE FROM RoleModuleApplication WHERE APP_NAME = @p0", m_name);
+      VipBackEnd.Execute("DELETE FROM HierarchyUnitRelation WHERE HUR_HIERARCHY_ID IN (SELECT HUH_ID FROM HierarchyUnitHierarchy WHERE HUH_NAME = @p0)", m_name);
+      VipBackEnd.Execute("DELETE FROM HierarchyUnitHierarchy WHERE HUH_NAME = @p0", m_name);
+      VipBackEnd.Execute("DELETE FROM HierarchyUnit WHERE HU_PRIMARY_ID = @p0; DELETE FROM HierarchyUnitType WHERE HUT_SYMBOL = @p0", m_name);
+    }
+
+    [Fact]
+    public void ProfileIsBoundToAUnitOfItsApplicationsHierarchy()
+    {
+      int appId, accountId, profileId, unitId;
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        appId = ObjectBuilder.GetInstance<global::Application.ServiceLayer.IApplicationServices>().CreateNewApplication(m_name, "Aplikacja").Id;
+        accountId = ObjectBuilder.GetInstance<IUserAccountServiceLayer>()
+          .CreateNewAccount(m_name, "Nowak", "Jan", "P" + m_name, "S" + m_name, "Kraków", "30-001", "Długa", "1", "123", "jan@example.com").Id;
+        var type = ObjectBuilder.GetInstance<global::Hierarchy.ServiceLayer.IUnitTypeServices>().CreateNewUnitType("Dział", m_name, "dział");
+        unitId = ObjectBuilder.GetInstance<global::Hierarchy.ServiceLayer.IUnitServices>().CreateNewUnit("Kadry", null, m_name, null, "Kraków", "Rynek", "1", "31-000", type.Id).Id;
+        var hierarchies = ObjectBuilder.GetInstance<global::Hierarchy.ServiceLayer.IHierarchyServices<global::Hierarchy.DomainModel.Unit>>();
+        var hierarchyId = hierarchies.CreateNewHierarchy(m_name).Id;
+        hierarchies.AddNewItemToHierarchy(hierarchyId, null, unitId);
+        ObjectBuilder.GetInstance<HierarchyToApplicationIntegration.ServiceLayer.Interfaces.IApplicationServices>().SetHierarchy(appId, null, hierarchyId);
+        profileId = ObjectBuilder.GetInstance<IProfileServices>().CreateNew("Profil", "Opis", ProfileType.Primary, DateTime.Today.AddDays(-1), null, appId, accountId).Id;
+      }
+
+      var bindings = ObjectBuilder.GetInstance<global::ProfileToHierarchy.ServiceLayer.Interfaces.IProfileServices>();
+      using (SimpleDataContextManager.CreateScoped())
+        Assert.True(bindings.SaveProfile2Unit(profileId, unitId));
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        Assert.Equal(unitId, bindings.GetProfileById(profileId).Profile2Unit.Unit.Id);
+        Assert.Equal(new[] { accountId }, bindings.GetAccountsForUnitInApplication_WCF(unitId, appId).Select(a_account => a_account.Id));
+        Assert.True(bindings.UnbindProfile2Unit(profileId));
+      }
+      using (SimpleDataContextManager.CreateScoped())
+        Assert.Empty(bindings.GetAccountsForUnitInApplication_WCF(unitId, appId));
     }
 
     [Fact]

@@ -58,8 +58,9 @@ namespace RentaRel.Tests.Account
         var attributes = ObjectBuilder.GetInstance<IAttributeServices>().GetAttributes(m_objectType, "7", true, null);
         Assert.Equal(new[] { "Pokój=102", "Piętro=I" }, attributes.Select(a_template => a_template.Name + "=" + a_template.Item.Value));
         var itemId = attributes[0].Item.Id;
-        var history = ObjectBuilder.GetInstance<IHistoryService>().GetHistoryItemsByParameters(itemId, "Attribute.DomainModel.AttributeItem").ToList();
-        Assert.Contains(history, a_item => a_item.Changes.Contains("Poprzednia wartość: 101, aktualnie: 102"));
+        var history = ObjectBuilder.GetInstance<IHistoryService>().GetHistoryItems(itemId, "Attribute.DomainModel.AttributeItem", 0, 10, "Created", false, out var total).ToList();
+        Assert.Equal(2, total);
+        Assert.Contains("Poprzednia wartość: 101, aktualnie: 102", history[0].Changes);
       }
     }
 

@@ -126,6 +126,8 @@ namespace RentaRel.Tests.Account
         ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributeTemplateRepository, global::Attribute.DataAccess.Repositories.AttributeTemplateRepository>();
         ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributesLayoutRepository, global::Attribute.DataAccess.Repositories.AttributesLayoutRepository>();
         ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributeConfigurationRepository, global::Attribute.DataAccess.Repositories.AttributeConfigurationRepository>();
+        ObjectBuilder.RegisterType<global::ProfileToHierarchy.ServiceLayer.Interfaces.IProfileServices, global::ProfileToHierarchy.ServiceLayer.Impl.ProfileServicesImpl>();
+        ObjectBuilder.RegisterType<Vip.DomainModel.IRepositores.IProfile2UnitRepository, Vip.DataAccess.Repositores.Profile2UnitRepository>();
         ObjectBuilder.RegisterType<global::UserIntegration.ServiceLayer.IEventsServices, global::UserIntegration.ServiceLayer.EventsServicesImpl>();
         ObjectBuilder.RegisterType<global::UserIntegration.DomainModel.RepositoryInterfaces.IEventsRepository, global::UserIntegration.DataAccess.Repositiories.EventsRepository>();
         ObjectBuilder.RegisterType<global::HierarchyTree.DomainModel.IRepositories.IUnitTreeRepository, global::HierarchyTree.DataAccess.Repositories.UnitTreeRepository>();

@@ -103,6 +103,7 @@ namespace ProfileToHierarchy.ServiceLayer.Impl
                     if (profile.SetProfile2Unit(unit))
                     {
                         DomainEvents.ActionSuccess.Raise();
+                        transaction.Commit();
                         return true;
                     }
 
@@ -129,6 +130,7 @@ namespace ProfileToHierarchy.ServiceLayer.Impl
                     {
                         DataContext.Current().DeleteById<Vip.DomainModel.ProfileToUnit.Profile2Unit>(id);
                         DomainEvents.ActionSuccess.Raise();
+                        transaction.Commit();
                         return true;
                     }
 
