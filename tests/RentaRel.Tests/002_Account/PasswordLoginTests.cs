@@ -76,14 +76,21 @@ namespace RentaRel.Tests.Account
     [Fact]
     public void PasswordChangeIsRefusedWhenCommonUsedBeforeOrTheOldOneIsWrong()
     {
-      CreateUser(DateTimeApp.Now.AddDays(30));
-      const string NEW = "Niebieski-Pies-2025?";
+      var id = CreateUser(DateTimeApp.Now.AddDays(30));
+      const string NEW = "Niebieski-Pies-2025?", THIRD = "Czerwony-Lis-2026!";
 
       Assert.Equal("wrong old password", Change("zle-haslo-123", NEW));
       Assert.Equal("changed", Change(PASSWORD, NEW));
+      // A changed password lasts the days PasswordAuthenticationConfig gives (45 in the test configuration).
+      var expiration = (DateTime)VipBackEnd.Scalar("SELECT ACCPWD_EXPIRATION_DATE FROM AccountPasswordAuthentication WHERE ACCPWD_ACC_ID = @p0", id);
+      Assert.InRange((expiration - DateTimeApp.Now).TotalDays, 44, 46);
       Assert.Equal("in history", Change(NEW, PASSWORD));
       Assert.Equal("common", Change(NEW, "qwerty123456"));
       Assert.Equal(AuthenticationResult.Success, LogIn(NEW));
+
+      // PasswordHistoryConfig keeps two passwords, so after a third one the first may be taken again.
+      Assert.Equal("changed", Change(NEW, THIRD));
+      Assert.Equal("changed", Change(THIRD, PASSWORD));
     }
 
     [Fact]

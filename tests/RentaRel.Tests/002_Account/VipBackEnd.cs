@@ -6,15 +6,12 @@ using System.Threading;
 using Account.ServiceLayer;
 using Account.ServiceLayer.Interfaces;
 using Account.ServiceLayer.Utils.CredentialsValidation;
-using AuditListener;
 using History.DataAccess.Repositories;
 using History.DomainModel.IRepositories;
 using History.ServiceLayer.Impl;
 using History.ServiceLayer.Interface;
-using History.ServiceLayer.Listeners;
 using History.ServiceLayer.Versions;
 using NHibernate.Cfg;
-using NHibernate.Event;
 using Npgsql;
 using RentaRel.Framework;
 using RentaRel.Framework.AuthorizationProviders;
@@ -50,27 +47,8 @@ namespace RentaRel.Tests.Account
 
         Execute(File.ReadAllText(SchemaPath()));
 
-        var config = new Configuration();
-        config.SetProperty(NHibernate.Cfg.Environment.Dialect, typeof(NHibernate.Dialect.PostgreSQL83Dialect).AssemblyQualifiedName);
-        config.SetProperty(NHibernate.Cfg.Environment.ConnectionDriver, typeof(NHibernate.Driver.NpgsqlDriver).AssemblyQualifiedName);
-        config.SetProperty(NHibernate.Cfg.Environment.ConnectionString, CONNECTION_STRING);
-        config.AddAssembly("Vip.DataAccess");
-        var audit = new AuditEventListener();
-        var version = new VersionEventListener();
-        var account = new global::Account.ServiceLayer.Listeners.AccountEventListener();
-        var passwordHistory = new global::Account.ServiceLayer.Listeners.PasswordHistoryEventListener();
-        var profile = new global::Role.ServiceLayer.Listeners.ProfileEventListener();
-        var relation = new global::Hierarchy.ServiceLayer.Listeners.RelationEventListener();
-        var unit = new global::Hierarchy.ServiceLayer.Listeners.UnitEventListener();
-        var attribute = new global::Attribute.ServiceLayer.Listeners.AttributeEventListener();
-        config.SetListeners(ListenerType.PreInsert, new IPreInsertEventListener[] { audit });
-        config.SetListeners(ListenerType.PreUpdate, new IPreUpdateEventListener[] { audit, account, passwordHistory, profile, unit });
-        config.SetListeners(ListenerType.PostInsert, new IPostInsertEventListener[] { version, account, passwordHistory, profile, relation, unit,
-          new global::Hierarchy.ServiceLayer.Listeners.UnitTypeEventListener() });
-        config.SetListeners(ListenerType.PostUpdate, new IPostUpdateEventListener[] { version, relation, attribute });
-        config.SetListeners(ListenerType.PostDelete, new IPostDeleteEventListener[] { version, relation, unit });
-        config.SetListeners(ListenerType.PostCollectionUpdate, new IPostCollectionUpdateEventListener[] { profile });
-
+        // The configuration the identity provider reads (Configure()), shipped beside the mappings.
+        var config = new Configuration().Configure(Path.Combine(Path.GetDirectoryName(SchemaPath()), "..", "hibernate.cfg.xml"));
         ObjectBuilder.RegisterInstance(config.BuildSessionFactory());
         ObjectBuilder.RegisterType<IDataContextFactoryCache, StaticDataContextFactoryCache>();
         ObjectBuilder.RegisterType<IDataContextManager, SimpleDataContextManager>(DataContext.DefaultName, Scope.Singleton);
