@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Account.ServiceLayer;
 using global::Hierarchy.DomainModel;
@@ -33,20 +34,29 @@ namespace RentaRel.Tests.Account
       VipBackEnd.Execute("DELETE FROM Account WHERE ACC_NAME LIKE @p0", m_name + "%");
     }
 
+    /// <summary>Two user accounts, the second under the first in a person hierarchy.</summary>
+    private (int Boss, int Worker, int Hierarchy) CreateHierarchy()
+    {
+      var users = ObjectBuilder.GetInstance<IUserAccountServiceLayer>();
+      var boss = users.CreateNewAccount(m_name + "-b", "Nowak", "Jan", "P" + m_name, "S" + m_name, "Kraków", "30-001", "Długa", "1", "1", "jan@example.com").Id;
+      var worker = users.CreateNewAccount(m_name + "-w", "Lis", "Ewa", "Q" + m_name, "T" + m_name, "Kraków", "30-001", "Długa", "1", "1", "ewa@example.com").Id;
+      var persons = ObjectBuilder.GetInstance<IHierarchyServices<Person>>();
+      var hierarchy = persons.CreateNewHierarchy(m_name).Id;
+      persons.AddNewItemToHierarchy(hierarchy, null, boss);
+      persons.AddNewItemToHierarchy(hierarchy, boss, worker);
+      return (boss, worker, hierarchy);
+    }
+
+    private static object PathOf(int a_person) => VipBackEnd.Scalar("SELECT HPR_PATH FROM HierarchyPersonRelation WHERE HPR_SLAVE = @p0", a_person);
+
     [Fact]
     public void PersonsFormAHierarchyAndHaveAWorkplace()
     {
       using (SimpleDataContextManager.CreateScoped())
       {
-        var users = ObjectBuilder.GetInstance<IUserAccountServiceLayer>();
-        var boss = users.CreateNewAccount(m_name + "-b", "Nowak", "Jan", "P" + m_name, "S" + m_name, "Kraków", "30-001", "Długa", "1", "1", "jan@example.com").Id;
-        var worker = users.CreateNewAccount(m_name + "-w", "Lis", "Ewa", "Q" + m_name, "T" + m_name, "Kraków", "30-001", "Długa", "1", "1", "ewa@example.com").Id;
-
+        var (boss, worker, hierarchy) = CreateHierarchy();
         var persons = ObjectBuilder.GetInstance<IHierarchyServices<Person>>();
-        var hierarchy = persons.CreateNewHierarchy(m_name).Id;
-        persons.AddNewItemToHierarchy(hierarchy, null, boss);
-        persons.AddNewItemToHierarchy(hierarchy, boss, worker);
-        Assert.Equal(boss + "|" + worker, VipBackEnd.Scalar("SELECT HPR_PATH FROM HierarchyPersonRelation WHERE HPR_SLAVE = @p0", worker));
+        Assert.Equal(boss + "|" + worker, PathOf(worker));
         Assert.Equal(1, persons.GetHierarchyItem(hierarchy, boss).SubordinatesCount);
 
         var type = ObjectBuilder.GetInstance<IUnitTypeServices>().CreateNewUnitType("Biuro " + m_name, "B" + m_name, "biuro");
@@ -65,6 +75,31 @@ namespace RentaRel.Tests.Account
         var persons = ObjectBuilder.GetInstance<IHierarchyServices<Person>>();
         Assert.True(persons.RemoveHierarchy(id));
         Assert.Null(persons.GetHierarchyById(id));
+      }
+    }
+
+    [Fact]
+    public void ExportedPersonHierarchyIsImportedBack()
+    {
+      var file = Path.GetTempFileName();
+      int boss, worker;
+      try
+      {
+        using (SimpleDataContextManager.CreateScoped())
+        {
+          (boss, worker, _) = CreateHierarchy();
+          Assert.True(ObjectBuilder.GetInstance<IImportExportServices>().ExportPersonalHierarchies(file, out _));
+        }
+        VipBackEnd.Execute("DELETE FROM HierarchyPersonRelation WHERE HPR_HIERARCHY_ID IN (SELECT HPH_ID FROM HierarchyPersonHierarchy WHERE HPH_NAME = @p0); " +
+                           "DELETE FROM HierarchyPersonHierarchy WHERE HPH_NAME = @p0", m_name);
+
+        using (SimpleDataContextManager.CreateScoped())
+          Assert.True(ObjectBuilder.GetInstance<IImportExportServices>().ImportPersonalHierarchies(file, out var message), message);
+        Assert.Equal(boss + "|" + worker, PathOf(worker));
+      }
+      finally
+      {
+        File.Delete(file);
       }
     }
   }

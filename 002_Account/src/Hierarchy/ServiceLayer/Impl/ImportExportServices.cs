@@ -648,7 +648,7 @@ namespace Hierarchy.ServiceLayer.Impl {
 				foreach (ImportExportPersonRelation ieurPersonalRelation in lIeurPersonRelation) {
 
 					if (IsPersonRelationInDB(ieurPersonalRelation) == false) {
-						if (ieurPersonalRelation.Master == null) {
+						if (ieurPersonalRelation.Master.OldID == 0) {
 							PersonHierarchyService.AddNewItemToHierarchy(
 										FindHierarchyEntryForOldID(ieurPersonalRelation.HierarchyID, m_personHierarchiesDictionary).Value,
 										null,
