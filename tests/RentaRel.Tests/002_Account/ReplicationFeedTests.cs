@@ -30,6 +30,7 @@ namespace RentaRel.Tests.Account
     public void Dispose()
     {
       VipBackEnd.Execute("DELETE FROM HierarchyUnit WHERE HU_PRIMARY_ID = @p0; DELETE FROM HierarchyUnitType WHERE HUT_SYMBOL = @p0", m_name);
+      VipBackEnd.Execute("DELETE FROM HistoryItem WHERE HI_CHANGES LIKE @p0", "%" + m_name + "%");
     }
 
     [Fact]
@@ -40,13 +41,16 @@ namespace RentaRel.Tests.Account
       var feed = new StringBuilder();
       using (SimpleDataContextManager.CreateScoped())
       {
-        var type = ObjectBuilder.GetInstance<IUnitTypeServices>().CreateNewUnitType("Filia", m_name, "filia");
+        var type = ObjectBuilder.GetInstance<IUnitTypeServices>().CreateNewUnitType("Filia " + m_name, m_name, "filia");
         unitId = ObjectBuilder.GetInstance<IUnitServices>().CreateNewUnit("Filia Gdańsk", null, m_name, null, "Gdańsk", "Długa", "1", "80-000", type.Id).Id;
         var items = ((IVersionProvider)ObjectBuilder.GetInstance<IUnitTypeServices>()).GetModifiedObjects(start)
           .Concat(((IVersionProvider)ObjectBuilder.GetInstance<IUnitServices>()).GetModifiedObjects(start));
         using (var writer = XmlWriter.Create(feed))
           new SyndicationFeed(items).SaveAsAtom10(writer);
       }
+
+      // The unit type's insert is in the change history with what it was given.
+      Assert.Equal(1L, VipBackEnd.Scalar("SELECT COUNT(*) FROM HistoryItem WHERE HI_CHANGES LIKE @p0", "%Filia " + m_name + "%"));
 
       // The receiving side holds an older state of the unit.
       VipBackEnd.Execute("UPDATE HierarchyUnit SET HU_NAME = 'stara nazwa' WHERE HU_ID = @p0", unitId);
