@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Attribute.ServiceLayer.Interfaces;
 using Attribute.ServiceLayer.Utils;
+using Attribute.ServiceLayer.Utils.Designer;
 using History.ServiceLayer.Interface;
 using RentaRel.Framework;
 using RentaRel.Framework.Data;
@@ -82,6 +83,29 @@ namespace RentaRel.Tests.Account
       Assert.Same(AttributeEvents.AttributeChoiceDontExist, Set("Piętro", "II")["Piętro"]);
       Assert.Equal(0L, VipBackEnd.Scalar("SELECT COUNT(*) FROM AttributeItem JOIN AttributeTemplate ON ATPL_ID = AI_TEMPLATE_ID " +
                                          "JOIN AttributeObjectType ON AOT_ID = ATPL_OBJECT_TYPE_ID WHERE AOT_OBJECT_TYPE = @p0", m_objectType));
+    }
+
+    [Fact]
+    public void LayoutOfTheObjectTypeIsStoredThenReplaced()
+    {
+      var column = new Column();
+      column.Attributes.Add(new AttributeInfo("Pokój"));
+      var group = new GroupingElement("Biuro");
+      group.Columns.Add(column);
+      var layout = new Layout();
+      layout.Elements.Add(group);
+      using (SimpleDataContextManager.CreateScoped())
+        ObjectBuilder.GetInstance<IAttributeServices>().UpdateAttributesLayout(m_objectType, layout);
+      layout.Elements.Add(new NonGroupingElement());
+      using (SimpleDataContextManager.CreateScoped())
+        ObjectBuilder.GetInstance<IAttributeServices>().UpdateAttributesLayout(m_objectType, layout);
+
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var stored = Serializer.Deserialize<Layout>(ObjectBuilder.GetInstance<IAttributeServices>().GetAttributesLayout(m_objectType).Body);
+        Assert.Equal(2, stored.Elements.Count);
+        Assert.Equal("Pokój", ((GroupingElement)stored.Elements[0]).Columns[0].Attributes[0].Name);
+      }
     }
   }
 }
