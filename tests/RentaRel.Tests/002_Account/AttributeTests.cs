@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.ServiceModel.Syndication;
+using Attribute.DomainModel;
+using Attribute.ServiceLayer.DataTransfer;
 using Attribute.ServiceLayer.Interfaces;
 using Attribute.ServiceLayer.Utils;
 using Attribute.ServiceLayer.Utils.Designer;
 using History.ServiceLayer.Interface;
+using History.ServiceLayer.Versions;
 using RentaRel.Framework;
 using RentaRel.Framework.Data;
 using Xunit;
@@ -68,6 +72,7 @@ namespace RentaRel.Tests.Account
     [Fact]
     public void ValuesOutsideTheDefinitionAreRefusedAndNothingIsStored()
     {
+      var start = DateTime.UtcNow.AddMinutes(-1);
       using (SimpleDataContextManager.CreateScoped())
       {
         var configuration = ObjectBuilder.GetInstance<IAttributeConfigurationServices>();
@@ -83,6 +88,16 @@ namespace RentaRel.Tests.Account
       Assert.Same(AttributeEvents.AttributeChoiceDontExist, Set("Piętro", "II")["Piętro"]);
       Assert.Equal(0L, VipBackEnd.Scalar("SELECT COUNT(*) FROM AttributeItem JOIN AttributeTemplate ON ATPL_ID = AI_TEMPLATE_ID " +
                                          "JOIN AttributeObjectType ON AOT_ID = ATPL_OBJECT_TYPE_ID WHERE AOT_OBJECT_TYPE = @p0", m_objectType));
+
+      // The replication feed publishes the definitions made since the start (and no values: none was stored).
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var feed = ((IVersionProvider)ObjectBuilder.GetInstance<IAttributeServices>()).GetModifiedObjects(start)
+          .Where(a_item => a_item.Title.Text == typeof(AttributeTemplate).FullName)
+          .Select(a_item => ((XmlSyndicationContent)a_item.Content).ReadContent<AttributeTemplateDT>().Name).ToList();
+        Assert.Contains("Pokój", feed);
+        Assert.Contains("Piętro", feed);
+      }
     }
 
     [Fact]

@@ -327,7 +327,7 @@ namespace Attribute.ServiceLayer.Impl
           result.Add(syndicationItem);
         }
 
-        modifiedItems = GetModifiedIds(VersionService.GetModifiedObjects<AttributeItemVersion>(a_dateTime));
+        modifiedItems = GetModifiedIds(VersionService.GetModifiedObjects<AttributeTemplateVersion>(a_dateTime));
         // Szablony atrybutów
         List<AttributeTemplateDT> modifiedTemplateDt = DataContext.Current().GetByIds<AttributeTemplate>(modifiedItems.Keys).Select(a_template => new AttributeTemplateDT(a_template)).ToList();
 
