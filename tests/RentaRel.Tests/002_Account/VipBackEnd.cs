@@ -6,15 +6,12 @@ using System.Threading;
 using Account.ServiceLayer;
 using Account.ServiceLayer.Interfaces;
 using Account.ServiceLayer.Utils.CredentialsValidation;
-using AuditListener;
 using History.DataAccess.Repositories;
 using History.DomainModel.IRepositories;
 using History.ServiceLayer.Impl;
 using History.ServiceLayer.Interface;
-using History.ServiceLayer.Listeners;
 using History.ServiceLayer.Versions;
 using NHibernate.Cfg;
-using NHibernate.Event;
 using Npgsql;
 using RentaRel.Framework;
 using RentaRel.Framework.AuthorizationProviders;
@@ -50,24 +47,8 @@ namespace RentaRel.Tests.Account
 
         Execute(File.ReadAllText(SchemaPath()));
 
-        var config = new Configuration();
-        config.SetProperty(NHibernate.Cfg.Environment.Dialect, typeof(NHibernate.Dialect.PostgreSQL83Dialect).AssemblyQualifiedName);
-        config.SetProperty(NHibernate.Cfg.Environment.ConnectionDriver, typeof(NHibernate.Driver.NpgsqlDriver).AssemblyQualifiedName);
-        config.SetProperty(NHibernate.Cfg.Environment.ConnectionString, CONNECTION_STRING);
-        config.AddAssembly("Vip.DataAccess");
-        var audit = new AuditEventListener();
-        var version = new VersionEventListener();
-        var account = new global::Account.ServiceLayer.Listeners.AccountEventListener();
-        var passwordHistory = new global::Account.ServiceLayer.Listeners.PasswordHistoryEventListener();
-        var profile = new global::Role.ServiceLayer.Listeners.ProfileEventListener();
-        var relation = new global::Hierarchy.ServiceLayer.Listeners.RelationEventListener();
-        config.SetListeners(ListenerType.PreInsert, new IPreInsertEventListener[] { audit });
-        config.SetListeners(ListenerType.PreUpdate, new IPreUpdateEventListener[] { audit, account, passwordHistory, profile });
-        config.SetListeners(ListenerType.PostInsert, new IPostInsertEventListener[] { version, account, passwordHistory, profile, relation });
-        config.SetListeners(ListenerType.PostUpdate, new IPostUpdateEventListener[] { version, relation });
-        config.SetListeners(ListenerType.PostDelete, new IPostDeleteEventListener[] { version, relation });
-        config.SetListeners(ListenerType.PostCollectionUpdate, new IPostCollectionUpdateEventListener[] { profile });
-
+        // The configuration the identity provider reads (Configure()), shipped beside the mappings.
+        var config = new Configuration().Configure(Path.Combine(Path.GetDirectoryName(SchemaPath()), "..", "hibernate.cfg.xml"));
         ObjectBuilder.RegisterInstance(config.BuildSessionFactory());
         ObjectBuilder.RegisterType<IDataContextFactoryCache, StaticDataContextFactoryCache>();
         ObjectBuilder.RegisterType<IDataContextManager, SimpleDataContextManager>(DataContext.DefaultName, Scope.Singleton);
@@ -112,6 +93,30 @@ namespace RentaRel.Tests.Account
         ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IHierarchyServices<global::Hierarchy.DomainModel.Unit>, global::Hierarchy.ServiceLayer.Impl.UnitHierarchyServicesImpl>();
         ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IUnitRelationServices, global::Hierarchy.ServiceLayer.Impl.UnitRelationServicesImpl>();
         ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IImportExportServices, global::Hierarchy.ServiceLayer.Impl.ImportExportServices>();
+        ObjectBuilder.RegisterType<IModuleMapper, global::Hierarchy.ServiceLayer.Versions.HierarchyMapper>("Hierarchy");
+        ObjectBuilder.RegisterType<IModuleMapper, global::Attribute.ServiceLayer.Versions.AttributeMapper>("Attribute");
+        ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IPersonServices, global::Hierarchy.ServiceLayer.Impl.PersonServicesImpl>();
+        ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.IHierarchyServices<global::Hierarchy.DomainModel.Person>, global::Hierarchy.ServiceLayer.Impl.PersonHierarchyServicesImpl>();
+        ObjectBuilder.RegisterType<global::Hierarchy.ServiceLayer.Interfaces.IPersonRelationServices, global::Hierarchy.ServiceLayer.Impl.PersonRelationServicesImpl>();
+        ObjectBuilder.RegisterType<global::Attribute.ServiceLayer.Interfaces.IAttributeServices, global::Attribute.ServiceLayer.Impl.AttributeServicesImpl>();
+        ObjectBuilder.RegisterType<global::Attribute.ServiceLayer.Interfaces.IAttributeConfigurationServices, global::Attribute.ServiceLayer.Impl.AttributeConfigurationServicesImpl>();
+        ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributeRepository, global::Attribute.DataAccess.Repositories.AttributeRepository>();
+        ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributeTemplateRepository, global::Attribute.DataAccess.Repositories.AttributeTemplateRepository>();
+        ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributesLayoutRepository, global::Attribute.DataAccess.Repositories.AttributesLayoutRepository>();
+        ObjectBuilder.RegisterType<global::Attribute.DomainModel.IRepositories.IAttributeConfigurationRepository, global::Attribute.DataAccess.Repositories.AttributeConfigurationRepository>();
+        ObjectBuilder.RegisterType<global::ProfileToHierarchy.ServiceLayer.Interfaces.IProfileServices, global::ProfileToHierarchy.ServiceLayer.Impl.ProfileServicesImpl>();
+        ObjectBuilder.RegisterType<Vip.DomainModel.IRepositores.IProfile2UnitRepository, Vip.DataAccess.Repositores.Profile2UnitRepository>();
+        ObjectBuilder.RegisterType<global::UserIntegration.ServiceLayer.IEventsServices, global::UserIntegration.ServiceLayer.EventsServicesImpl>();
+        ObjectBuilder.RegisterType<global::UserIntegration.DomainModel.RepositoryInterfaces.IEventsRepository, global::UserIntegration.DataAccess.Repositiories.EventsRepository>();
+        ObjectBuilder.RegisterType<global::HierarchyTree.DomainModel.IRepositories.IUnitTreeRepository, global::HierarchyTree.DataAccess.Repositories.UnitTreeRepository>();
+        ObjectBuilder.RegisterType<global::HierarchyTree.ServiceLayer.Interfaces.IUnitTreeServices, global::HierarchyTree.ServiceLayer.Impl.UnitTreeServicesImpl>();
+        ObjectBuilder.RegisterType<global::HierarchyTree.ServiceLayer.Interfaces.IPersonTreeServices, global::HierarchyTree.ServiceLayer.Impl.PersonTreeServicesImpl>();
+        ObjectBuilder.RegisterType<global::HierarchyToApplicationIntegration.DomainModel.IRepositories.IApplicationRepository, global::HierarchyToApplicationIntegration.DataAccess.Repositories.ApplicationRepository>();
+        ObjectBuilder.RegisterType<global::HierarchyToApplicationIntegration.DomainModel.IRepositories.IHierarchyRepository, global::HierarchyToApplicationIntegration.DataAccess.Repositories.HierarchyRepository>();
+        ObjectBuilder.RegisterType<global::HierarchyToApplicationIntegration.DomainModel.IRepositories.IRelationRepository, global::HierarchyToApplicationIntegration.DataAccess.Repositories.RelationRepository>();
+        ObjectBuilder.RegisterType<global::HierarchyToApplicationIntegration.ServiceLayer.Interfaces.IApplicationServices, global::HierarchyToApplicationIntegration.ServiceLayer.Impl.ApplicationServicesImpl>();
+        ObjectBuilder.RegisterType<global::HierarchyToApplicationIntegration.ServiceLayer.Interfaces.IHierarchyServices<global::HierarchyToApplicationIntegration.DomainModel.Unit>,
+          global::HierarchyToApplicationIntegration.ServiceLayer.Impl.HierarchyServicesImpl<global::HierarchyToApplicationIntegration.DomainModel.Unit>>();
 
         Sm_ready = true;
       }
