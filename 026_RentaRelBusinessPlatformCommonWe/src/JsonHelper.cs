@@ -50,7 +50,7 @@ namespace RentaRel.BusinessPlatform.Common.Web
         /// <param name="value"> object to be serialized</param>
         /// <param name="serilizeNull"> true if nulls should be serialized</param>
         /// <returns>the object serialized as JSON</returns>
-        public static string ToJson(object value, bool serilizeNull)
+        public static string ToJson(this object value, bool serilizeNull)
         {
             // With true, A=1, B=null gives {"A":1,"B":null}.
             return JsonConvert.SerializeObject(value, serilizeNull ? WithNulls : Default);

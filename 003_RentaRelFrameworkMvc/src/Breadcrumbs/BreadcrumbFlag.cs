@@ -7,6 +7,7 @@ namespace RentaRel.Framework.Mvc.Breadcrumbs
 	{
 		BadUrl = 0,
 		Remove = 1,
-		Restore = 2
+		Restore = 2,
+		IntermediateLinkButton = 3
 	}
 }

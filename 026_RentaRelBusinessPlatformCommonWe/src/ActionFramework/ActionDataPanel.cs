@@ -13,7 +13,6 @@ namespace RentaRel.BusinessPlatform.Common.Web.ActionFramework
 
     using Framework;
 
-    using Framework.Formula.Enums;
 
     using DynamicValues;
 

@@ -2,11 +2,9 @@ using System.Collections.Generic;
 
 using RentaRel.BusinessPlatform.Common.ActionFramework;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
-using RentaRel.BusinessPlatform.Common.Extensions;
 using RentaRel.BusinessPlatform.Common.Web.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Web.ExecutionContext;
 using RentaRel.BusinessPlatform.Common.Web.Utility;
-using RentaRel.BusinessPlatform.Guts.AttributeRouting;
 using RentaRel.Framework.Dictionaries;
 
 namespace RentaRel.BusinessPlatform.Common.Web.ActionFramework

@@ -25,7 +25,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Breadcrumbs
         {
             // Popups get a no-op implementation, so breadcrumbs never change for pages shown in
             // popups.
-            if (page is IVbpBasePage vbpPage && vbpPage.PopupKind > VBPPopup.NoPopup)
+            if (page is IVbpBasePage vbpPage && vbpPage.PopupKind > Navigation.Interfaces.PopupKind.None)
             {
                 return new NeutralBreadcrumbs();
             }

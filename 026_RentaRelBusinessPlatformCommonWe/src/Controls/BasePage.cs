@@ -1,4 +1,5 @@
 using System;
+using StringSerialization = RentaRel.Framework.Web.Core.StringSerialization;
 using System.IO;
 using System.Web;
 using System.Web.UI;

@@ -2,7 +2,6 @@ using System;
 using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Common.Navigation.PageNavigation;
 using RentaRel.BusinessPlatform.Common.Web.Breadcrumbs;
-using RentaRel.BusinessPlatform.Common.Web.ControlStateStorage;
 using RentaRel.Framework.Mvc.Breadcrumbs;
 
 namespace RentaRel.BusinessPlatform.Common.Web.Controls

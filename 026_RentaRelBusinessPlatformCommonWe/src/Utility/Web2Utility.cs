@@ -11,7 +11,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Utility
         /// <summary>
         /// Returns the request URL with its path replaced by the current execution file path
         /// </summary>
-        public static System.Uri GetUrlPath(HttpRequest a_oRequest)
+        public static System.Uri GetUrlPath(this HttpRequest a_oRequest)
         {
             // Plain text replace: every place the Path text occurs in the URL is changed, not only
             // the path part.

@@ -13,5 +13,10 @@ namespace RentaRel.BusinessPlatform.Common.ActionFramework
     /// The container refreshed when <see cref="ReloadKind"/> is <see cref="ReloadKinds.ContainerOnPage"/>.
     /// </summary>
     public string NameOfContainerToRefresh { get; set; }
+
+    /// <summary>
+    /// The action the handler runs.
+    /// </summary>
+    public ButtonActionData ActionData { get; set; }
   }
 }

@@ -1,0 +1,14 @@
+namespace RentaRel.BusinessPlatform.Common.DynamicValues {
+  /// <summary>
+  /// Reading dynamic values that may be absent.
+  /// </summary>
+  public static class DynamicValue {
+    public static bool IsNullOrEmpty<T>(DynamicValue<T> a_value) {
+      return a_value == null || a_value.IsNullOrEmpty();
+    }
+
+    public static T GetValueOrDefault<T>(DynamicValue<T> a_value, IDynamicValueContext a_context, T a_default) {
+      return IsNullOrEmpty(a_value) ? a_default : a_value.GetValue(a_context);
+    }
+  }
+}

@@ -1,0 +1,8 @@
+namespace RentaRel.BusinessPlatform.Common.Navigation.Interfaces {
+  /// <summary>
+  /// An action that opens an element, possibly in a popup.
+  /// </summary>
+  public interface INavigationArgs {
+    IPopupArgs PopupArgs { get; }
+  }
+}

@@ -1,0 +1,7 @@
+namespace RentaRel.archITekt.Core.Data {
+  /// <summary>
+  /// The structure (record specification) of a data element.
+  /// </summary>
+  public interface IRecordSpec {
+  }
+}
