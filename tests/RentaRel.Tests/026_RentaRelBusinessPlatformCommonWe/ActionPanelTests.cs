@@ -1,0 +1,83 @@
+using System;
+using System.Web.UI;
+using RentaRel.BusinessPlatform.Common.ActionFramework;
+using RentaRel.BusinessPlatform.Common.Navigation;
+using RentaRel.BusinessPlatform.Common.Web.ActionFramework;
+using RentaRel.BusinessPlatform.Common.Web.ExecutionContext;
+using RentaRel.Framework.Formula;
+using Xunit;
+
+namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
+{
+  public class SaveActionData : ButtonActionData, IAccessibilityConfigurableActionData
+  {
+    public bool ReadOnlyEnabled { get; set; }
+  }
+
+  /// <summary>The panel as a page initialises it (OnInit builds its buttons).</summary>
+  public class InitedActionPanel : ActionDataPanel
+  {
+    public InitedActionPanel(ActionDataPanelDefinition a_definition, DisplayMode a_mode)
+      : base(a_definition, a_mode, new string[0], new FormulaConfiguration(), false) { OnInit(EventArgs.Empty); }
+  }
+
+  public class ActionPanelTests
+  {
+    private static ActionDataButtonDefinition Button(ButtonActionData a_action, bool a_readOnlyVisible = true) =>
+      new ActionDataButtonDefinition { Id = Guid.NewGuid(), ReadOnlyVisibility = a_readOnlyVisible, OnClick = new ActionDynamicHandler { ActionData = a_action, ReloadKind = ReloadKinds.Page } };
+
+    [Fact]
+    public void ClickedButtonHandsItsActionAndHandlerToThePanelAndDescribesItsContext()
+    {
+      var action = new SaveActionData();
+      var definition = new ActionDataPanelDefinition { PanelPosition = Positions.Top };
+      definition.Buttons.Add(Button(action));
+      var panel = new InitedActionPanel(definition, DisplayMode.Normal);
+      ActionDataEventArgs clicked = null;
+      panel.ActionClicked += (s, e) => clicked = e;
+
+      var button = Assert.Single(panel.Buttons);
+      button.CausesValidation = false;
+      ((IPostBackEventHandler)button).RaisePostBackEvent(string.Empty);
+
+      Assert.Same(action, clicked.Data);
+      Assert.Same(definition.Buttons[0].OnClick, clicked.Handler);
+      Assert.Same(button, clicked.Button);
+      Assert.Equal("ActionPanel above", panel.CssClass);
+      var context = Assert.IsType<ButtonExecutionContext>(button.DynamicContext);
+      Assert.Equal($"Akcja: {definition.Buttons[0].Id} -> Panel Akcji", context.GetContextDescription());
+    }
+
+    [Fact]
+    public void ReadOnlyModeShowsOnlyActionsEnabledForReadOnly()
+    {
+      var definition = new ActionDataPanelDefinition();
+      definition.Buttons.Add(Button(new SaveActionData { ReadOnlyEnabled = true }));
+      definition.Buttons.Add(Button(new SaveActionData { ReadOnlyEnabled = false }));
+      definition.Buttons.Add(Button(new SaveActionData { ReadOnlyEnabled = true }, a_readOnlyVisible: false));
+      var panel = new InitedActionPanel(definition, DisplayMode.ReadOnly);
+
+      foreach (var b in panel.Buttons)
+        b.SetAccessibility();
+
+      Assert.Equal(new[] { true, false, false }, panel.Buttons.ConvertAll(b => b.Visible));
+      Assert.True(panel.Buttons[0].Enabled);
+      Assert.False(panel.Buttons[1].Enabled);
+    }
+
+    [Fact]
+    public void ContextOffersThePageBeforeTheServiceProvider()
+    {
+      var page = new Page();
+      var context = new WebExecutionContext(new FixedProvider()) { CurrentPage = page };
+
+      Assert.Same(page, context.GetService(typeof(Page)));
+      Assert.Equal("provided", context.GetService(typeof(string)));
+    }
+
+    private class FixedProvider : IServiceProvider
+    {
+      public object GetService(Type a_type) => a_type == typeof(string) ? "provided" : null;
+    }
+  }
+}
