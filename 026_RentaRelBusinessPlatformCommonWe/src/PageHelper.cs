@@ -6,21 +6,11 @@ using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Formula;
 using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Common.Navigation.Interfaces;
-using RentaRel.BusinessPlatform.Common.Web.Grid;
-using RentaRel.BusinessPlatform.Common.DictionaryControl;
-using RentaRel.BusinessPlatform.Common.Web.ActionFramework.Extensions;
 using RentaRel.BusinessPlatform.Common.Web.ActionFramework;
-using RentaRel.BusinessPlatform.Common.Web.DictionaryControl.Extensions;
-using RentaRel.BusinessPlatform.Common.Web.DictionaryControl.Rendering;
-using RentaRel.BusinessPlatform.Common.Web.DictionaryControl.Rendering.Strategies;
-using RentaRel.BusinessPlatform.Common.Web.Grid.Converters;
-using RentaRel.BusinessPlatform.Common.Web.Grid.Converters.Base;
-using RentaRel.BusinessPlatform.Common.Web.Grid.Converters.Grouping;
 using RentaRel.BusinessPlatform.Common.Web.Interfaces;
 using RentaRel.BusinessPlatform.Common.Web.Resources.Lang;
 using RentaRel.BusinessPlatform.Common.Web.Utility;
 using RentaRel.Framework.Mvc.Security;
-using RentaRel.Framework.Extensions;
 using RentaRel.VersionServer;
 
 namespace RentaRel.BusinessPlatform.Common.Web
@@ -134,7 +124,7 @@ namespace RentaRel.BusinessPlatform.Common.Web
         /// <param name="a_page">Aktualna strona</param>
         /// <param name="a_queryStringKey">Klucz, pod którym zapisana jest wartość</param>
         /// <returns>Typ otwarcia formatki na podstawie wartości zapisanej pod kluczem [a_queryStringKey]</returns>
-        public static FormOpenType GetFormOpenTypeFromQueryString(System.Web.UI.Page a_page, String a_queryStringKey)
+        public static FormOpenType GetFormOpenTypeFromQueryString(this System.Web.UI.Page a_page, String a_queryStringKey)
         {
             // A missing key passes null to GetFormOpenType, which throws because null matches no
             // case.
@@ -385,9 +375,7 @@ namespace RentaRel.BusinessPlatform.Common.Web
                     return FormOpenType.RedirectToElement;
                 case "PopupElement":
                     return FormOpenType.PopupElement;
-                // The trailing comma is part of the matched literal, so only "SwitchElement," with
-                // the comma maps to SwitchElement.
-                case "SwitchElement,":
+                case "SwitchElement":
                     return FormOpenType.SwitchElement;
                 case "ListPanel":
                     return FormOpenType.ListPanel;
