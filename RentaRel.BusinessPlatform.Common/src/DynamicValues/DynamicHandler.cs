@@ -5,5 +5,9 @@ namespace RentaRel.BusinessPlatform.Common.DynamicValues
   /// </summary>
   public abstract class DynamicHandler
   {
+    /// <summary>
+    /// Runs the handler in the context of its caller.
+    /// </summary>
+    public abstract void Invoke(DynamicContext a_context);
   }
 }

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Web.UI;
 using RentaRel.BusinessPlatform.Common.ActionFramework;
+using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Common.Web.ActionFramework;
 using RentaRel.BusinessPlatform.Common.Web.ExecutionContext;
+using RentaRel.Framework;
 using RentaRel.Framework.Formula;
 using Xunit;
 
@@ -21,13 +24,32 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
       : base(a_definition, a_mode, new string[0], new FormulaConfiguration(), false) { OnInit(EventArgs.Empty); }
   }
 
+  /// <summary>An action as the site's actions are built: on BaseAction, running with the context it was prepared in.</summary>
+  public class SaveAction : BaseAction<SaveActionData>
+  {
+    public DynamicContext Context { get; set; }
+    public DynamicContext RanIn { get; private set; }
+    protected override void ExecuteAction() => RanIn = Context;
+  }
+
+  /// <summary>The site's action manager, as far as preparing an action for its data.</summary>
+  public class SaveActionManager : IActionManagerHelper
+  {
+    public SaveAction Prepared { get; private set; }
+    public object PrepareAction(ActionData a_data, DynamicContext a_context) => Prepared = new SaveAction { Data = (SaveActionData)a_data, Context = a_context };
+    public bool IsActionSelectionIndependent(ActionData a_data) => true;
+    public bool IsActionMultiple(ActionData a_data) => false;
+    public bool IsActionSingle(ActionData a_data) => false;
+    public List<IVisitor> GetVisitors(ActionData a_data) => new List<IVisitor>();
+  }
+
   public class ActionPanelTests
   {
     private static ActionDataButtonDefinition Button(ButtonActionData a_action, bool a_readOnlyVisible = true) =>
       new ActionDataButtonDefinition { Id = Guid.NewGuid(), ReadOnlyVisibility = a_readOnlyVisible, OnClick = new ActionDynamicHandler { ActionData = a_action, ReloadKind = ReloadKinds.Page } };
 
     [Fact]
-    public void ClickedButtonHandsItsActionAndHandlerToThePanelAndDescribesItsContext()
+    public void ClickedButtonRunsItsActionInItsExecutionContext()
     {
       var action = new SaveActionData();
       var definition = new ActionDataPanelDefinition { PanelPosition = Positions.Top };
@@ -46,6 +68,12 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
       Assert.Equal("ActionPanel above", panel.CssClass);
       var context = Assert.IsType<ButtonExecutionContext>(button.DynamicContext);
       Assert.Equal($"Akcja: {definition.Buttons[0].Id} -> Panel Akcji", context.GetContextDescription());
+
+      var manager = new SaveActionManager();
+      ObjectBuilder.RegisterInstance<IActionManagerHelper>(manager);
+      clicked.Handler.Invoke(context);
+      Assert.Same(action, manager.Prepared.Data);
+      Assert.Same(context, manager.Prepared.RanIn);
     }
 
     [Fact]
