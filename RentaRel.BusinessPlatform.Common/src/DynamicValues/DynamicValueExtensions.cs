@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace RentaRel.BusinessPlatform.Common.DynamicValues {
   /// <summary>
   /// Reading dynamic values that may be absent.
@@ -5,6 +7,13 @@ namespace RentaRel.BusinessPlatform.Common.DynamicValues {
   public static class DynamicValue {
     public static bool IsNullOrEmpty<T>(DynamicValue<T> a_value) {
       return a_value == null || a_value.IsNullOrEmpty();
+    }
+
+    /// <summary>
+    /// Also true for a constant holding the type's default value.
+    /// </summary>
+    public static bool IsNullOrEmptyOrDefault<T>(DynamicValue<T> a_value) {
+      return IsNullOrEmpty(a_value) || a_value is ConstantValue<T> constant && EqualityComparer<T>.Default.Equals(constant.Value, default(T));
     }
 
     public static T GetValueOrDefault<T>(DynamicValue<T> a_value, IDynamicValueContext a_context, T a_default) {

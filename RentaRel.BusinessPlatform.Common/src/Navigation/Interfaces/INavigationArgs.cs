@@ -3,6 +3,8 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Interfaces {
   /// An action that opens an element, possibly in a popup.
   /// </summary>
   public interface INavigationArgs {
+    FormOpenType FormOpenType { get; }
+
     IPopupArgs PopupArgs { get; }
   }
 }
