@@ -19,6 +19,18 @@ namespace RentaRel.Framework.Web
 
     public void AddInfoMessage(string a_message) => m_messages.Add(new KeyValuePair<string, string>("CSS_Info", a_message));
 
+    private WebControls.UserMessagesControl m_userMessagesControl;
+
+    /// <summary>
+    /// The page's message area; once a page asks for it, the messages are shown there.
+    /// </summary>
+    public WebControls.UserMessagesControl UserMessagesControl => m_userMessagesControl ??= new WebControls.UserMessagesControl();
+
+    /// <summary>
+    /// Style sheet and script tags of the page's layout.
+    /// </summary>
+    public virtual string RegisterLayout() => string.Empty;
+
     protected override void OnPreRenderComplete(System.EventArgs e)
     {
       base.OnPreRenderComplete(e);
@@ -26,12 +38,15 @@ namespace RentaRel.Framework.Web
       {
         return;
       }
-      var panel = new Panel { CssClass = "CSS_Messages" };
+      var panel = m_userMessagesControl ?? new Panel { CssClass = "CSS_Messages" };
       foreach (var message in m_messages)
       {
         panel.Controls.Add(new Literal { Text = "<div class=\"" + message.Key + "\">" + HttpUtility.HtmlEncode(message.Value) + "</div>" });
       }
-      Form.Controls.AddAt(0, panel);
+      if (m_userMessagesControl == null)
+      {
+        Form.Controls.AddAt(0, panel);
+      }
     }
   }
 }

@@ -79,7 +79,7 @@ namespace Account.Services
 
             switch (a_request.AccountType)
             {
-                case AccountType.User:
+                case AccountType.CommonUser:
                     UserAccountDT foundUserAccount = null;
                     using (SimpleDataContextManager.CreateScoped())
                     {
@@ -102,7 +102,7 @@ namespace Account.Services
                     }
                     res = GetAccountInfoResponse.GetAccountInfoResponseForUserAccount(foundUserAccount);
                     break;
-                case AccountType.System:
+                case AccountType.Application:
                     SystemAccountDT foundSystemAccount = null;
                     using (SimpleDataContextManager.CreateScoped())
                     {

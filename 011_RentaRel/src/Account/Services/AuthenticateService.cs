@@ -56,7 +56,7 @@ namespace Account.Services
                         if (!m_applicationService.IsUserInApplication(a_request.Login, a_request.ApplicationId.Value))
                         {
                             authResult &= ~AuthenticationResult.Success;
-                            authResult |= AuthenticationResult.UserNotInApplication;
+                            authResult |= AuthenticationResult.AccessToApplicationDenied;
                             return new AuthenticateResponse(authResult);
                         }
                     
@@ -71,7 +71,7 @@ namespace Account.Services
                         if (profileResult.Profiles == null || profileResult.Profiles.Count == 0)
                         {
                             authResult &= ~AuthenticationResult.Success;
-                            authResult |= AuthenticationResult.UserHasNoProfile;
+                            authResult |= AuthenticationResult.InactiveProfile;
                             return new AuthenticateResponse(authResult);
                         }
                     }

@@ -7,7 +7,6 @@ using RentaRel.Framework.Data.ServiceModel;
 using System.ServiceModel.Activation;
 using ServiceExceptionHandler.Common;
 using Application.Services.FaultContracts;
-using RentaRel.Framework.ServiceModel;
 
 
 namespace Application.Services

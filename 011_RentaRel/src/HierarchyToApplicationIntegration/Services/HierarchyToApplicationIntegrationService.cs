@@ -8,10 +8,6 @@ using System.ServiceModel.Activation;
 using RentaRel.Framework;
 using RentaRel.Framework.Data;
 using RentaRel.Framework.Data.ServiceModel;
-using RentaRel.Framework.ServiceModel.Interfaces;
-using RentaRel.Framework.ServiceModel.Providers;
-using RentaRel.Framework.ServiceModel.Security.Utilities;
-using RentaRel.Framework.Util;
 using ServiceExceptionHandler.Common;
 
 namespace HierarchyToApplicationIntegration.Services

@@ -6,7 +6,6 @@ using RentaRel.Framework.Data.ServiceModel;
 using System.ServiceModel.Activation;
 using ServiceExceptionHandler.Common;
 using Role.Services.FaultContracts;
-using RentaRel.Framework.ServiceModel;
 
 
 namespace Role.Services
@@ -29,7 +28,7 @@ namespace Role.Services
         {
             // Each of these operations passes its raw result to GetRolesResponse, which filters to
             // active roles and expands grouped roles.
-            return new Contracts.RoleService.GetRolesResponse(m_roleServices.GetActivedInProfile_WCF(a_request.ProfileId));
+            return new Contracts.RoleService.GetRolesResponse(m_roleServices.GetActivedInProfile_WCF(a_request.ProfileId, null, null, null, null));
         }
 
         public Contracts.RoleService.GetRolesResponse GetAllRoles4Application(Contracts.RoleService.GetAllRoles4ApplicationRequest a_request)

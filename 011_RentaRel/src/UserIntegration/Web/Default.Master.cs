@@ -12,9 +12,8 @@ using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.UserCollector;
 using RentaRel.Framework.Web;
 using RentaRel.Framework.Web.Utility;
 using RentaRel.Framework.Web.WebControls;
-using RentaRel.Framework.Menu.Impl;
 using RentaRel.Identity.Provider.WebControls.Impl;
-using RentaRel.Identity.Provider.WebControls.Impl.Cache;
+using static RentaRel.Identity.Provider.WebControls.Impl.Cache;
 using RentaRel.Identity.Provider.WebControls.Impl.Generators.Web;
 using RentaRel.Identity.Provider.WebControls.Utility;
 using RentaRel.Identity.Provider.WebUI.Components;
@@ -117,9 +116,7 @@ namespace UserIntegration.Web
             var fileVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
             VersionNumber = fileVersionInfo.ProductVersion;
 
-            // Dereferences AccountInfo unchecked, so the null test on the next line never gets a
-            // null to handle.
-            UserLogin = a_userInfo.AccountInfo.Name;
+            UserLogin = a_userInfo.AccountInfo?.Name;
             this.UserFullName = a_userInfo.AccountInfo != null ?
                 string.Format("{0} {1}", a_userInfo.AccountInfo.UserAccount.FirstName,
                                 a_userInfo.AccountInfo.UserAccount.Surname) : "";

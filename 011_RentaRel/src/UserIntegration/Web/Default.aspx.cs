@@ -4,7 +4,6 @@ using RentaRel.Framework.AuthorizationProviders;
 using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.UserCollector;
 using RentaRel.Framework.Environment;
 using RentaRel.Framework.UserMessages;
-using RentaRel.Framework.UserMessages.WebControls;
 using RentaRel.Framework.Web;
 using RentaRel.Framework.Web.Utility;
 using RentaRel.Framework.Web.Core.WebControls;
@@ -115,9 +114,7 @@ namespace UserIntegration.Web
         /// </summary>
         public void InitPage(UserInfo a_userInfo)
         {
-            // Dereferences AccountInfo without a null check, so a null AccountInfo throws here
-            // before the guarded lines below.
-            UserLogin = a_userInfo.AccountInfo.Name;
+            UserLogin = a_userInfo.AccountInfo?.Name;
             // The name uses UserAccount without a null check even though later lines test it for
             // null.
             this.UserFullName = a_userInfo.AccountInfo != null ?

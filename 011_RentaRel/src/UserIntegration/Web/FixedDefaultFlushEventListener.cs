@@ -1,7 +1,6 @@
 using NHibernate.Event;
 using NHibernate.Event.Default;
 using NHibernate.Engine;
-using RentaRel.Framework.Data.NHibernate;
 
 namespace UserIntegration.Web
 {

@@ -66,10 +66,8 @@ using RentaRel.Framework.Web.Core.WebControls.Errors;
 using RentaRel.Framework.Web.Navigation.QueryNavigator;
 using RentaRel.Framework.Web.Navigation.QueryNavigator.StateManager;
 using RentaRel.Framework.Web.WebControls;
-using RentaRel.Framework.Web.WebControls.Errors;
 using RentaRel.Framework.UserMessages;
 using RentaRel.Framework.UserMessages.MessageContainer;
-using RentaRel.Framework.UserMessages.Web;
 using RentaRel.Identity.Provider.WebControls.HierarchyModule;
 using RentaRel.Identity.Provider.WebControls.Impl.Caches;
 using RentaRel.Identity.Provider.WebControls.Utility;
@@ -348,7 +346,7 @@ namespace UserIntegration.Web
 				    // "http" request gives false. Any other option value apart from Always gives
 				    // false.
 				    Response.Cookies[i].Secure = SessionHelper.CookieSecureOption == CookieSecureOption.Always 
-				                                 || (SessionHelper.CookieSecureOption == CookieSecureOption.SameAsCurrentRequest 
+				                                 || (SessionHelper.CookieSecureOption == CookieSecureOption.SameAsRequest 
 				                                     && Request.Url.Scheme.Equals(Uri.UriSchemeHttps, StringComparison.OrdinalIgnoreCase));
 			    }
 		    }

@@ -2,6 +2,7 @@ using System;
 using System.Web.Security;
 using RentaRel.Framework.Web;
 using RentaRel.Framework.Web.Core.Navigation;
+using QueryNavigator = RentaRel.Framework.Web.Core.Navigation.QueryNavigator;
 using WControls = RentaRel.Identity.Provider.WebControls;
 
 

@@ -1,6 +1,7 @@
 using System;
 using System.Web.UI.WebControls;
 using RentaRel.Framework.Web.Core.Navigation;
+using QueryNavigator = RentaRel.Framework.Web.Core.Navigation.QueryNavigator;
 using RentaRel.Identity.Provider.WebControls.Attribute.AttributeConfiguration;
 using RentaRel.Identity.Provider.WebUI.Resources;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Web;
-using VExceptionHandler.Objects;
 using RentaRel.Framework;
 
 using System.Web.UI.HtmlControls;

@@ -6,7 +6,7 @@ using RentaRel.Framework.AuthorizationProviders;
 using RentaRel.Framework.AuthorizationProviders.VipCommunication.Web;
 using RentaRel.Framework.AuthorizationProviders.VipCommunication.Web.DataAccess;
 using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.UserCollector;
-using RentaRel.Identity.Provider.WebControls.Impl.Cache;
+using static RentaRel.Identity.Provider.WebControls.Impl.Cache;
 
 namespace UserIntegration.Web.PageHandlers
 {

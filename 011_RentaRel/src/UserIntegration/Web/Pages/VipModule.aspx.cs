@@ -4,7 +4,7 @@ using System.Web;
 using System.Web.UI;
 using RentaRel.Framework.Web;
 using RentaRel.Framework.Web.WebControls;
-using RentaRel.Identity.Provider.WebControls.Impl.Cache;
+using static RentaRel.Identity.Provider.WebControls.Impl.Cache;
 using RentaRel.Identity.Provider.WebUI.Resources;
 
 namespace UserIntegration.Web.Pages

@@ -38,7 +38,7 @@ namespace Account.Services.Contracts.AccountService
             UserAccountInParams a_UserAccount
         )
         {
-            GetAccountInfoRequest request = new GetAccountInfoRequest(AccountType.User, a_Id, a_AccountName);
+            GetAccountInfoRequest request = new GetAccountInfoRequest(AccountType.CommonUser, a_Id, a_AccountName);
             request.UserAccount = a_UserAccount;
             return request;
         }
@@ -49,7 +49,7 @@ namespace Account.Services.Contracts.AccountService
             SystemAccountInParams a_systemAccount
         )
         {
-            GetAccountInfoRequest request = new GetAccountInfoRequest(AccountType.System, a_Id, a_AccountName);
+            GetAccountInfoRequest request = new GetAccountInfoRequest(AccountType.Application, a_Id, a_AccountName);
             request.SystemAccount = a_systemAccount;
             return request;
         }
@@ -98,7 +98,7 @@ namespace Account.Services.Contracts.AccountService
         {
             GetAccountInfoResponse res = new GetAccountInfoResponse();
             res.UserAccount = a_account;
-            res.AccountType = AccountType.User;
+            res.AccountType = AccountType.CommonUser;
             return res;
         }
 
@@ -106,7 +106,7 @@ namespace Account.Services.Contracts.AccountService
         {
             GetAccountInfoResponse res = new GetAccountInfoResponse();
             res.SystemAccount = a_account;
-            res.AccountType = AccountType.System;
+            res.AccountType = AccountType.Application;
             return res;
         }
     }

@@ -22,7 +22,7 @@ namespace Role.Services.Contracts.RoleService
 
             foreach (ServiceLayer.RoleDT roleDT in Roles)
             {
-                if (roleDT.Type != Convert.ToChar(Vip.DomainModel.Role.ROLE_TYPE.GROUPED))
+                if (roleDT.Type != Convert.ToChar(Vip.DomainModel.Role.ROLE_TYPE.GROUP))
                 {
                     if (!isRoleInList(roleDT, groupedRolesList))
                     {

@@ -10,6 +10,7 @@ using RentaRel.Identity.Provider.WebControls.Utility;
 using RentaRel.Identity.Provider.WebUI.MAIS.Providers.Lang;
 using RentaRel.Identity.Provider.WebUI.Resources;
 using RentaRel.Framework.UserMessages;
+using MessageContainer = RentaRel.Framework.UserMessages.MessageContainer;
 using RentaRel.Framework.Web.WebControls;
 
 

@@ -31,7 +31,11 @@ namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web
                 String password = CertificatesForApplicationManager.CertForAppSettings.First().ResponseCertPrivatePassword;
                 String tokenContent = parser.Data["TokenContent"];
 
-                TokenValidator.ValidateToken(tokenContent, path, password);
+                if (!TokenValidator.ValidateToken(tokenContent, path, password))
+                {
+                    HandleRequestTokenException(ErrorCodes.SAMLRequestTokenHasWrongFormat);
+                    return;
+                }
 
                 if (parser.Data["REDIRECT_MODE"] == "CHANGE_PASSWORD")
                     InitChangePassword();
@@ -105,6 +109,7 @@ namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web
                 requestSchemaReader = new XmlTextReader(stream);
 
                 settings.Schemas.Add(System.Xml.Schema.XmlSchema.Read(requestSchemaReader, new System.Xml.Schema.ValidationEventHandler(ValidationError)));
+                settings.ValidationType = ValidationType.Schema;
 
                 reader = XmlReader.Create(new System.IO.StringReader(a_Request), settings);
 
@@ -113,10 +118,12 @@ namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web
             catch (System.Xml.Schema.XmlSchemaValidationException)
             {
                 isValidated = false;
+                ErrorCode = ErrorCodes.SAMLRequestTokenHasWrongFormat;
             }
             catch (XmlException)
             {
                 isValidated = false;
+                ErrorCode = ErrorCodes.SAMLRequestTokenHasWrongFormat;
             }
             finally
             {

@@ -25,7 +25,7 @@ namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.Services
             foreach (ClaimSet c in a_col)
             {
                 foreach (Claim cl in c)
-                    claims.Add(new Structures.ClaimDC(cl.Resource.ToString(), cl.Resource.ToString()));
+                    claims.Add(new Structures.ClaimDC(cl.ClaimType, cl.Resource.ToString()));
             }
 
             return claims;

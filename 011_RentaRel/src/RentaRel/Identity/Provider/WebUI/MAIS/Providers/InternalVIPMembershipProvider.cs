@@ -6,6 +6,7 @@ using Account.ServiceLayer.DataTransfer;
 using RentaRel.Framework.AuthorizationProviders.VIPMembershipProvider;
 using RentaRel.Framework.Log;
 using RentaRel.Framework.UserMessages;
+using MessageContainer = RentaRel.Framework.UserMessages.MessageContainer;
 using RentaRel.Identity.Provider.WebUI.MAIS.Providers.Lang;
 
 namespace RentaRel.Identity.Provider.WebUI.MAIS.Providers
@@ -49,15 +50,15 @@ namespace RentaRel.Identity.Provider.WebUI.MAIS.Providers
 		}
 
 		/// <summary>
-		/// ApplicationName is parsed as an integer application id; an empty or non-numeric
-		/// ApplicationName makes Int32.Parse throw, and the result is never null.
+		/// ApplicationName is parsed as an integer application id; an empty ApplicationName gives
+		/// null (no application), a non-numeric one makes Int32.Parse throw.
 		/// </summary>
 		protected virtual string ApplicationIdKey => "CURRENT_APPLICATION_ID";
 
 		/// <summary>
 		/// Each read parses again, so ValidateUser parses twice per call.
 		/// </summary>
-		protected virtual int? ApplicationId => Int32.Parse(ApplicationName);
+		protected virtual int? ApplicationId => String.IsNullOrEmpty(ApplicationName) ? (int?)null : Int32.Parse(ApplicationName);
 		
 		public bool LogErrors
 		{
@@ -375,7 +376,7 @@ namespace RentaRel.Identity.Provider.WebUI.MAIS.Providers
 				{
 					GetMessagesForAuthenticationResult(response.Result);
 				}
-				else if ((response.Result & AuthenticationResult.NeedToChangePassword) > 0)
+				else if ((response.Result & AuthenticationResult.CommonPassword) > 0)
 				{
 					MessageContainer.MessageCodeMechanism.AddCode("-5");
 				}
@@ -397,11 +398,11 @@ namespace RentaRel.Identity.Provider.WebUI.MAIS.Providers
 		/// </summary>
 		private static void GetMessagesForAuthenticationResult(AuthenticationResult a_result)
 		{
-			if (a_result == AuthenticationResult.AuthenticationSuccessful)
+			if (a_result == AuthenticationResult.Success)
 			{
 				MessageContainer.MessageCodeMechanism.AddMessage(Lang.AuthorizationProviders_VIPMembershipProvider.AuthenticationSuccess);
 			}
-			else if (a_result == AuthenticationResult.InvalidUserOrPassword)
+			else if (a_result == AuthenticationResult.InvalidLoginOrPassword)
 			{
 				MessageContainer.MessageCodeMechanism.AddMessage(Lang.AuthorizationProviders_VIPMembershipProvider.InvalidLoginOrPassword);
 			}
@@ -411,29 +412,29 @@ namespace RentaRel.Identity.Provider.WebUI.MAIS.Providers
 			}
 			else
 			{
-				if ((a_result & AuthenticationResult.UserIsInactive) > 0)
+				if ((a_result & AuthenticationResult.InactiveAccount) > 0)
 				{
 					MessageContainer.MessageCodeMechanism.AddMessage(Lang.AuthorizationProviders_VIPMembershipProvider.InactiveAccount);
 				}
 
-				if ((a_result & AuthenticationResult.UserHasNoAccessRight) > 0)
+				if ((a_result & AuthenticationResult.AccessToApplicationDenied) > 0)
 				{
 					MessageContainer.MessageCodeMechanism.AddMessage(Lang.AuthorizationProviders_VIPMembershipProvider.AccessToApplicationDenied);
 				}
 
-				if ((a_result & AuthenticationResult.ProfileIsInactive) > 0)
+				if ((a_result & AuthenticationResult.InactiveProfile) > 0)
 				{
 					MessageContainer.MessageCodeMechanism.AddMessage(Lang.AuthorizationProviders_VIPMembershipProvider.InactiveProfile);
 				}
 
-				if ((a_result & AuthenticationResult.LoginAttemptsLimitReached) > 0)
+				if ((a_result & AuthenticationResult.LoginAttemptLimitReached) > 0)
 				{
 					MessageContainer.MessageCodeMechanism.AddMessage(Lang.AuthorizationProviders_VIPMembershipProvider.LoginAttemptLimitReached);
 				}
 
 				// Password expiry queues code "-4" before its message, letting callers detect it
 				// without parsing text.
-				if ((a_result & AuthenticationResult.PasswordExpired) > 0)
+				if ((a_result & AuthenticationResult.ExpiredPassword) > 0)
 				{
 					MessageContainer.MessageCodeMechanism.AddCode("-4");
 					MessageContainer.MessageCodeMechanism.AddMessage(Lang.AuthorizationProviders_VIPMembershipProvider.PasswordExpired);

@@ -23,7 +23,7 @@ public abstract class BaseVipClaimProvider : ProviderBase
 	{
 		IEnumerable<RoleDT> roles = null;
 		Mapper MAPPER;
-		GetRolesResponse response;
+		Role.Services.Contracts.RoleService.GetRolesResponse response;
 
 		if (a_nProfileId > 0)
 		{
@@ -62,21 +62,25 @@ public abstract class BaseVipClaimProvider : ProviderBase
 		if (a_nProfileId.HasValue && a_nProfileId > 0)
 		{
 			// unit for profile
-			unitdt = new Mapper(ObjectBuilder.GetInstance<MapperConfiguration>()).Map<UnitDT>(
-				ObjectBuilder.GetInstance<IUnitServices>().GetUnitById_WCF(a_nProfileId.Value)
-			);
+			var profileUnit = ObjectBuilder.GetInstance<ProfileToHierarchy.ServiceLayer.Interfaces.IProfileServices>()
+				.GetProfileById_WCF(a_nProfileId.Value)?.Profile2Unit?.Unit;
+			if (profileUnit != null)
+				unitdt = new Mapper(ObjectBuilder.GetInstance<MapperConfiguration>()).Map<UnitDT>(
+					ObjectBuilder.GetInstance<IUnitServices>().GetUnitById_WCF(profileUnit.Id)
+				);
 		}
 
 		if (unitdt == null)
 		{
 			// unit for account (workplace)
 			var app = ObjectBuilder.GetInstance<IApplicationServices>().GetById_WCF(a_nAppId);
-			var appId = app?.Id;
-			// If the application is not found, no workplace lookup happens and null is returned.
-			if (appId.HasValue)
+			var unitHierarchyId = app?.UnitHierarchy?.Id;
+			// If the application or its unit hierarchy is not found, no workplace lookup happens
+			// and null is returned.
+			if (unitHierarchyId.HasValue)
 			{
 				unitdt = new Mapper(ObjectBuilder.GetInstance<MapperConfiguration>()).Map<UnitDT>(
-					ObjectBuilder.GetInstance<IPersonServices>().GetWorkplace_WCF(a_accountLogOn, appId.Value)
+					ObjectBuilder.GetInstance<IPersonServices>().GetWorkplace_WCF(a_accountLogOn, unitHierarchyId.Value)
 				);
 			}
 		}

@@ -24,9 +24,6 @@ public class SAMLAuthReqProtocolParser
 
 	private static bool ValidateTokenSignature(XmlDocument a_doc, System.Security.Cryptography.X509Certificates.X509Certificate2 a_cert)
 	{
-		// Whitespace must be kept or the canonicalised bytes differ from what was signed and the
-		// check fails.
-		a_doc.PreserveWhitespace = true;
 		XmlElement root = a_doc.DocumentElement;
 		SignedXml x = new SignedXml(a_doc);
 		x.LoadXml(FindRootSignature(root));
@@ -68,6 +65,9 @@ public class SAMLAuthReqProtocolParser
 		XmlDocument doc = new XmlDocument();
 		// No resolver means external entities and DTD references in the request are not fetched.
 		doc.XmlResolver = null;
+		// Whitespace must be kept, set before loading, or the canonicalised bytes differ from what
+		// was signed and the check fails.
+		doc.PreserveWhitespace = true;
 		doc.Load(new StringReader(a_RequestContent));
 		return doc;
 	}
