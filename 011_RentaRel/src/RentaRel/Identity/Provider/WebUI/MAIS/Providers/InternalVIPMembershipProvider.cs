@@ -361,8 +361,6 @@ namespace RentaRel.Identity.Provider.WebUI.MAIS.Providers
 					Password = a_password
 				};
 
-				// Always true as written, because ApplicationId is an int parsed from
-				// ApplicationName.
 				if (ApplicationId.HasValue)
 				{
 					request.ApplicationId = ApplicationId.Value;
