@@ -38,6 +38,7 @@ namespace RentaRel.Identity.Provider.WebControls.Utility
         public static void ReplaceSessionID(HttpContext a_context)
         {
             var manager = new SessionIDManager();
+            manager.Initialize();
             manager.SaveSessionID(a_context, manager.CreateSessionID(a_context), out _, out _);
         }
 

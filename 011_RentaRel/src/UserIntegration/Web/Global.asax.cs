@@ -100,7 +100,14 @@ namespace UserIntegration.Web
             AppContext.SetSwitch("Switch.System.Security.Cryptography.Xml.UseInsecureHashAlgorithms", true);
             AppContext.SetSwitch("Switch.System.Security.Cryptography.Pkcs.UseInsecureHashAlgorithms", true);
             
-            ValidationSettings.UnobtrusiveValidationMode = UnobtrusiveValidationMode.None;
+            try
+            {
+                SetClassicValidation();
+            }
+            catch (TypeLoadException)
+            {
+                // Mono's System.Web has no ValidationSettings: its validators are never unobtrusive.
+            }
 
             ApplicationCache.SetCacheRepositoryProvider(WebCacheRepositoryProvider.ProvideRepositoryInstance);
 
@@ -343,7 +350,14 @@ namespace UserIntegration.Web
 				    // on the same host from receiving them. With the site at the root this is "/".
 				    Response.Cookies[i].Path = HostingEnvironment.ApplicationVirtualPath;
 				    Response.Cookies[i].HttpOnly = true;
-				    Response.Cookies[i].SameSite = SameSiteMode.Strict;
+				    try
+				    {
+					    SetSameSiteStrict(Response.Cookies[i]);
+				    }
+				    catch (Exception exception) when (exception is TypeLoadException || exception is MissingMemberException)
+				    {
+					    // Mono's System.Web has no SameSite on cookies.
+				    }
 				    // Secure is set in every case except SameAsCurrentRequest over plain HTTP. For
 				    // example, with SameAsCurrentRequest, an "https" request gives true and an
 				    // "http" request gives false. Any other option value apart from Always gives
@@ -412,6 +426,16 @@ namespace UserIntegration.Web
             // cleanup may still need configuration settings.
             EnvironmentConfigurationLifetimeManager.Instance.Teardown();
             CommonNodeEnvSetup.SetStatusStopped(EnvNode.Default, true);
+        }
+
+        private static void SetSameSiteStrict(HttpCookie a_cookie)
+        {
+            a_cookie.SameSite = SameSiteMode.Strict;
+        }
+
+        private static void SetClassicValidation()
+        {
+            ValidationSettings.UnobtrusiveValidationMode = UnobtrusiveValidationMode.None;
         }
 
         private void InitializeComponent()

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Security;
 using System.Web;
 using Application.ServiceLayer;
+using RentaRel.Framework.Data;
 using RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.Config;
 using RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.Logic.CertificateProvider;
 using RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.Logic.CertificateProvider.CertificateHandlers;
@@ -26,7 +27,8 @@ public class PostRequestParser
 			throw new SecurityException("SAMLRequest signature is not valid");
 	}
 
-	public string RelayState => m_token.RelayState;
+	/// <summary>The relay state, encoded for the log-on page's query string.</summary>
+	public string RelayState => HttpUtility.UrlEncode(m_token.RelayState);
 
 	public string StsInitData()
 	{
@@ -38,7 +40,8 @@ public class PostRequestParser
 		var app = CertificatesForApplicationManager.CertForAppSettings.FirstOrDefault(a_x => a_appUrl.Contains(a_x.AppStartUri.ToString()));
 		if (app == null)
 			throw new SecurityException("Unknown application: " + a_appUrl);
-		return ObjectBuilder.GetInstance<IApplicationServices>().GetByName(app.AppName).Id.ToString();
+		using (SimpleDataContextManager.CreateScoped())
+			return ObjectBuilder.GetInstance<IApplicationServices>().GetByName(app.AppName).Id.ToString();
 	}
 
 	public static string GetApplicationChangeProfileThemeName(string a_appUrl)

@@ -1,0 +1,1 @@
+<%@ Application Inherits="UserIntegration.Web.Global" Language="C#" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.SignOn" %>
