@@ -70,6 +70,7 @@ using RentaRel.Framework.Web.WebControls.Errors;
 using RentaRel.Framework.UserMessages;
 using RentaRel.Framework.UserMessages.MessageContainer;
 using RentaRel.Framework.UserMessages.Web;
+using IStateManager = RentaRel.Framework.Web.Core.Navigation.QueryNavigator.IStateManager;
 using RentaRel.Identity.Provider.WebControls.HierarchyModule;
 using RentaRel.Identity.Provider.WebControls.Impl.Caches;
 using RentaRel.Identity.Provider.WebControls.Utility;
@@ -99,7 +100,14 @@ namespace UserIntegration.Web
             AppContext.SetSwitch("Switch.System.Security.Cryptography.Xml.UseInsecureHashAlgorithms", true);
             AppContext.SetSwitch("Switch.System.Security.Cryptography.Pkcs.UseInsecureHashAlgorithms", true);
             
-            ValidationSettings.UnobtrusiveValidationMode = UnobtrusiveValidationMode.None;
+            try
+            {
+                SetClassicValidation();
+            }
+            catch (TypeLoadException)
+            {
+                // Mono's System.Web has no ValidationSettings: its validators are never unobtrusive.
+            }
 
             ApplicationCache.SetCacheRepositoryProvider(WebCacheRepositoryProvider.ProvideRepositoryInstance);
 
@@ -342,13 +350,20 @@ namespace UserIntegration.Web
 				    // on the same host from receiving them. With the site at the root this is "/".
 				    Response.Cookies[i].Path = HostingEnvironment.ApplicationVirtualPath;
 				    Response.Cookies[i].HttpOnly = true;
-				    Response.Cookies[i].SameSite = SameSiteMode.Strict;
+				    try
+				    {
+					    SetSameSiteStrict(Response.Cookies[i]);
+				    }
+				    catch (Exception exception) when (exception is TypeLoadException || exception is MissingMemberException)
+				    {
+					    // Mono's System.Web has no SameSite on cookies.
+				    }
 				    // Secure is set in every case except SameAsCurrentRequest over plain HTTP. For
 				    // example, with SameAsCurrentRequest, an "https" request gives true and an
 				    // "http" request gives false. Any other option value apart from Always gives
 				    // false.
 				    Response.Cookies[i].Secure = SessionHelper.CookieSecureOption == CookieSecureOption.Always 
-				                                 || (SessionHelper.CookieSecureOption == CookieSecureOption.SameAsCurrentRequest 
+				                                 || (SessionHelper.CookieSecureOption == CookieSecureOption.SameAsRequest 
 				                                     && Request.Url.Scheme.Equals(Uri.UriSchemeHttps, StringComparison.OrdinalIgnoreCase));
 			    }
 		    }
@@ -411,6 +426,16 @@ namespace UserIntegration.Web
             // cleanup may still need configuration settings.
             EnvironmentConfigurationLifetimeManager.Instance.Teardown();
             CommonNodeEnvSetup.SetStatusStopped(EnvNode.Default, true);
+        }
+
+        private static void SetSameSiteStrict(HttpCookie a_cookie)
+        {
+            a_cookie.SameSite = SameSiteMode.Strict;
+        }
+
+        private static void SetClassicValidation()
+        {
+            ValidationSettings.UnobtrusiveValidationMode = UnobtrusiveValidationMode.None;
         }
 
         private void InitializeComponent()
