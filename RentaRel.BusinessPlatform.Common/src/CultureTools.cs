@@ -43,7 +43,7 @@ namespace RentaRel.BusinessPlatform.Common {
     /// <summary>
     /// The current culture's pattern for a text format.
     /// </summary>
-    public static string GetCorrectDateTimeFormat(Controls.WebControls.WebControlCore.TextFormat a_format) {
+    public static string GetCorrectDateTimeFormat(Controls.WebControls.WebControlCore.TextFormat a_format = Controls.WebControls.WebControlCore.TextFormat.Date_format) {
       return CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
     }
 

@@ -16,5 +16,16 @@ namespace RentaRel.Framework.UserMessages
     public static UserMessageResult ShowShield(string a_text) => Manager.ShowShield(a_text);
 
     public static UserMessageResult ShowInfo(string a_text) => Manager.ShowInfo(a_text);
+
+    /// <summary>
+    /// With a title (and details): the title heads the text, the details follow it; empty parts are left out.
+    /// </summary>
+    public static UserMessageResult ShowError(string a_text, string a_title) => Manager.ShowError(Compose(a_title, a_text));
+
+    public static UserMessageResult ShowError(string a_text, string a_details, string a_title) => Manager.ShowError(Compose(a_title, a_text, a_details));
+
+    public static UserMessageResult ShowInfo(string a_text, string a_details, string a_title) => Manager.ShowInfo(Compose(a_title, a_text, a_details));
+
+    private static string Compose(params string[] a_parts) => string.Join(" ", System.Array.FindAll(a_parts, p => !string.IsNullOrEmpty(p)));
   }
 }
