@@ -23,10 +23,38 @@ namespace RentaRel.BusinessPlatform.Application.Contracts {
     public static global::System.Globalization.CultureInfo Culture { get; set; }
 
     /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Anuluj.
+    /// </summary>
+    public static string Cancel => ResourceManager.GetString("Cancel", Culture);
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Zmień.
+    /// </summary>
+    public static string Change => ResourceManager.GetString("Change", Culture);
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Wybierz plik.
+    /// </summary>
+    public static string ChooseFile => ResourceManager.GetString("ChooseFile", Culture);
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Potwierdzenie.
+    /// </summary>
+    public static string Confirmation => ResourceManager.GetString("Confirmation", Culture);
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Usuń.
+    /// </summary>
+    public static string Delete => ResourceManager.GetString("Delete", Culture);
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Usunąć plik?.
+    /// </summary>
+    public static string DeleteFile => ResourceManager.GetString("DeleteFile", Culture);
+    /// <summary>
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Podgląd dokumentu jest niemożliwy, format nie jest obsługiwany.
     /// </summary>
     public static string DocumentPreviewImpossibleFormatIsNotSupported => ResourceManager.GetString("DocumentPreviewImpossibleFormatIsNotSupported", Culture);
 
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Pobierz.
+    /// </summary>
+    public static string Download => ResourceManager.GetString("Download", Culture);
     /// <summary>
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Błąd.
     /// </summary>
@@ -82,6 +110,10 @@ namespace RentaRel.BusinessPlatform.Application.Contracts {
     /// </summary>
     public static string NoName => ResourceManager.GetString("NoName", Culture);
 
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do OK.
+    /// </summary>
+    public static string Ok => ResourceManager.GetString("Ok", Culture);
     /// <summary>
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Nieznany typ pliku.
     /// </summary>
