@@ -26,26 +26,32 @@ namespace RentaRel.BusinessPlatform.Application.Contracts {
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Anuluj.
     /// </summary>
     public static string Cancel => ResourceManager.GetString("Cancel", Culture);
+
     /// <summary>
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Zmień.
     /// </summary>
     public static string Change => ResourceManager.GetString("Change", Culture);
+
     /// <summary>
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Wybierz plik.
     /// </summary>
     public static string ChooseFile => ResourceManager.GetString("ChooseFile", Culture);
+
     /// <summary>
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Potwierdzenie.
     /// </summary>
     public static string Confirmation => ResourceManager.GetString("Confirmation", Culture);
+
     /// <summary>
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Usuń.
     /// </summary>
     public static string Delete => ResourceManager.GetString("Delete", Culture);
+
     /// <summary>
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Usunąć plik?.
     /// </summary>
     public static string DeleteFile => ResourceManager.GetString("DeleteFile", Culture);
+
     /// <summary>
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Podgląd dokumentu jest niemożliwy, format nie jest obsługiwany.
     /// </summary>
@@ -55,6 +61,7 @@ namespace RentaRel.BusinessPlatform.Application.Contracts {
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Pobierz.
     /// </summary>
     public static string Download => ResourceManager.GetString("Download", Culture);
+
     /// <summary>
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Błąd.
     /// </summary>
@@ -114,6 +121,7 @@ namespace RentaRel.BusinessPlatform.Application.Contracts {
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do OK.
     /// </summary>
     public static string Ok => ResourceManager.GetString("Ok", Culture);
+
     /// <summary>
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Nieznany typ pliku.
     /// </summary>
