@@ -43,7 +43,11 @@ namespace RentaRel.BusinessPlatform.Common.ActionFramework {
 
   public enum JavaScriptExecutionMode {
     OnClick,
-    OnMouseOver
+    OnMouseOver,
+    Before,
+    AfterViewLoaded,
+    DelayedExecution,
+    ExecuteAndNotAddNextStepToBreadcrumb
   }
 
   public interface IClientButtonActionData {
