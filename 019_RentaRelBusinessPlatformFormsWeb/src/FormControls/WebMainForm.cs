@@ -978,7 +978,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 		{
 			if (AfterDataLoaded != null)
 			{
-				AfterDataLoaded(DynamicContext);
+				AfterDataLoaded.Invoke(DynamicContext);
 			}
 		}
 
@@ -986,7 +986,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 		{
 			if (AfterDataCreated != null)
 			{
-				AfterDataCreated(DynamicContext);
+				AfterDataCreated.Invoke(DynamicContext);
 			}
 		}
 
@@ -999,7 +999,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 			_beforeActualValuesAlreadyFired = true;
 			var anyAction = WasThereAnyAction;
 			if (BeforeSetData != null)
-				BeforeSetData(DynamicContext);
+				BeforeSetData.Invoke(DynamicContext);
 			WasThereAnyAction = anyAction;
 		}
 
@@ -1082,7 +1082,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 			AfterMerge?.Invoke(this, EventArgs.Empty);
 
 			if (PreRenderDh != null)
-				PreRenderDh(DynamicContext);
+				PreRenderDh.Invoke(DynamicContext);
 			base.OnPreRender(e);
 			// The forced-save field is emitted as "false" on every render, so forcing applies to a
 			// single postback only.
