@@ -35,7 +35,7 @@ public class SAMLResponseGenerator : IProtocolGenerate
 	{
 		var atrs = TokenService.GetSamlAttributes(m_nAppId, m_strUserId, m_nProfileId);
 		SamlConditions cond = TokenService.GetSamlConditionsForApplication(a_RequestToken.IssuedBy);
-		SamlSecurityToken tok = SamlTokenCreator.CreateSamlToken(TokenService.Name,
+		SecurityToken tok = SamlTokenCreator.CreateSamlToken(TokenService.Name, m_strUserId,
 			certificateProvider.GetCertifiacteForResponseByApplication(a_RequestToken.IssuedBy),
 			cond,
 			atrs);

@@ -70,10 +70,11 @@ public static class SamlTokenCreator
 	}
 
 	/// <summary>
-	/// Signs with the given certificate; the subject names holder-of-key but carries no key
-	/// identifier, unlike the other overload.
+	/// Signs with the given certificate; the subject, named by the signed-on user, names
+	/// holder-of-key but carries no key identifier, unlike the other overload.
 	/// </summary>
-	public static SamlSecurityToken CreateSamlToken(string a_stsName,
+	public static SecurityToken CreateSamlToken(string a_stsName,
+		string a_subjectName,
 		X509Certificate2 a_certificate,
 		SamlConditions a_samlConditions,
 		IEnumerable<SamlAttribute> a_samlAttributes)
@@ -89,7 +90,7 @@ public static class SamlTokenCreator
 		confirmationMethods.Add(SamlConstants.HolderOfKey);
 		SamlAttributeStatement attrs =
 			new SamlAttributeStatement(
-				new SamlSubject(null, null, null, confirmationMethods, null, null),
+				new SamlSubject(null, null, a_subjectName, confirmationMethods, null, null),
 				a_samlAttributes);
 
 		//5. Create an attribute statement
@@ -112,7 +113,7 @@ public static class SamlTokenCreator
 			new SecurityKeyIdentifier(
 				new X509ThumbprintKeyIdentifierClause(a_certificate)));
 
-		//8. Create SamlSecurityToken with assertion
-		return new SamlSecurityToken(samlAssertion);
+		//8. Create the signed SAML token with assertion
+		return new SignedSamlSecurityToken(samlAssertion);
 	}
 }

@@ -3,6 +3,7 @@ using System.IdentityModel.Tokens;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Security;
 using System.Xml;
+using RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.Logic.STS;
 
 namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.Logic.Tokens;
 
@@ -53,7 +54,10 @@ public class ResponseSecurityToken : SecurityTokenBase
 		if (RequestedSecurityToken != null)
 		{
 			a_writer.WriteStartElement("RequestedSecurityToken", ns);
-			bodySerializer.WriteToken(a_writer, RequestedSecurityToken);
+			if (RequestedSecurityToken is SignedSamlSecurityToken saml)
+				saml.WriteTo(a_writer);
+			else
+				bodySerializer.WriteToken(a_writer, RequestedSecurityToken);
 			a_writer.WriteEndElement();
 		}
 
