@@ -27,6 +27,36 @@ namespace RentaRel.Framework.Web
     public WebControls.UserMessagesControl UserMessagesControl => m_userMessagesControl ??= new WebControls.UserMessagesControl();
 
     /// <summary>
+    /// The page asks the browser once per session for its available screen size (posted back to the page and kept
+    /// in the session as CLIENT_INFO, width and height); pages that must not be posted to again turn this off.
+    /// </summary>
+    public bool GetClientInfo { get; set; } = true;
+
+    private const string CLIENT_INFO = "CLIENT_INFO";
+
+    protected override void OnInit(System.EventArgs e)
+    {
+      base.OnInit(e);
+      // The size post gets no page content.
+      if (GetClientInfo && Context.Session != null && Session[CLIENT_INFO] == null && Request.Form["AVAILABLE_WIDTH"] != null)
+      {
+        Session[CLIENT_INFO] = new[] { int.Parse(Request.Form["AVAILABLE_WIDTH"]), int.Parse(Request.Form["AVAILABLE_HEIGHT"]) };
+        Response.End();
+      }
+    }
+
+    protected override void OnPreRender(System.EventArgs e)
+    {
+      if (GetClientInfo && Context.Session != null && Session[CLIENT_INFO] == null)
+      {
+        ClientScript.RegisterStartupScript(typeof(BasePage), CLIENT_INFO, "<script type=\"text/javascript\">var r = new XMLHttpRequest(); r.open('POST', '" +
+          HttpUtility.JavaScriptStringEncode(Request.Path) + "'); r.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded'); " +
+          "r.send('AVAILABLE_WIDTH=' + screen.availWidth + '&AVAILABLE_HEIGHT=' + screen.availHeight);</script>");
+      }
+      base.OnPreRender(e);
+    }
+
+    /// <summary>
     /// Style sheet and script tags of the page's layout.
     /// </summary>
     public virtual string RegisterLayout() => string.Empty;
