@@ -305,7 +305,7 @@ namespace RentaRel.Tests.VipImpl
     private readonly IDictionary<string, string> m_headers;
 
     public TestWorkerRequest(string a_page, string a_cookie, IDictionary<string, string> a_form, IDictionary<string, string> a_headers, TextWriter a_output)
-      : base(a_page, string.Empty, a_output)
+      : base(a_page.Split('?')[0], a_page.Contains("?") ? a_page.Substring(a_page.IndexOf('?') + 1) : string.Empty, a_output)
     {
       m_cookie = a_cookie;
       m_headers = a_headers ?? new Dictionary<string, string>();
