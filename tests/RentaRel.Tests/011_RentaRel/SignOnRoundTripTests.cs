@@ -31,7 +31,7 @@ namespace RentaRel.Tests.IdentityProviderSite
       VipBackEnd.Execute(File.ReadAllText(Path.Combine(site, "..", "029_Vip", "sql", "vip_first_admin.sql")));
       Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "idpsite-" + Guid.NewGuid().ToString("N"))).FullName;
       foreach (string file in Directory.GetFiles(site, "*", SearchOption.AllDirectories)
-                 .Where(a_f => !Regex.IsMatch(a_f.Substring(site.Length), @"^/(bin|obj|src|App_Data)/|\.csproj$")))
+                 .Where(a_f => !Regex.IsMatch(a_f.Substring(site.Length), @"^/(bin|obj|src|App_Data)/|\.csproj$|NLog\.config$")))
       {
         Directory.CreateDirectory(Path.GetDirectoryName(Dir + file.Substring(site.Length)));
         File.Copy(file, Dir + file.Substring(site.Length));
