@@ -33,6 +33,7 @@ namespace RentaRel.Tests.Account
 
     private static readonly object Sm_lock = new object();
     private static bool Sm_ready;
+    private static global::NHibernate.ISessionFactory Sm_sessionFactory;
 
     public static void EnsureReady()
     {
@@ -42,14 +43,18 @@ namespace RentaRel.Tests.Account
 
       lock (Sm_lock)
       {
-        if (Sm_ready)
-          return;
+        if (!Sm_ready)
+        {
+          Execute(File.ReadAllText(SchemaPath()));
 
-        Execute(File.ReadAllText(SchemaPath()));
+          // The configuration the identity provider reads (Configure()), shipped beside the mappings.
+          var config = new Configuration().Configure(Path.Combine(Path.GetDirectoryName(SchemaPath()), "..", "hibernate.cfg.xml"));
+          Sm_sessionFactory = config.BuildSessionFactory();
+          Sm_ready = true;
+        }
 
-        // The configuration the identity provider reads (Configure()), shipped beside the mappings.
-        var config = new Configuration().Configure(Path.Combine(Path.GetDirectoryName(SchemaPath()), "..", "hibernate.cfg.xml"));
-        ObjectBuilder.RegisterInstance(config.BuildSessionFactory());
+        // Registered for every test: other parts' tests register their own data contexts in the same ObjectBuilder.
+        ObjectBuilder.RegisterInstance(Sm_sessionFactory);
         ObjectBuilder.RegisterType<IDataContextFactoryCache, StaticDataContextFactoryCache>();
         ObjectBuilder.RegisterType<IDataContextManager, SimpleDataContextManager>(DataContext.DefaultName, Scope.Singleton);
         ObjectBuilder.RegisterType<IDataContextFactory, NHibernateDataContextFactory>(DataContext.DefaultName, Scope.Singleton);
@@ -118,7 +123,6 @@ namespace RentaRel.Tests.Account
         ObjectBuilder.RegisterType<global::HierarchyToApplicationIntegration.ServiceLayer.Interfaces.IHierarchyServices<global::HierarchyToApplicationIntegration.DomainModel.Unit>,
           global::HierarchyToApplicationIntegration.ServiceLayer.Impl.HierarchyServicesImpl<global::HierarchyToApplicationIntegration.DomainModel.Unit>>();
 
-        Sm_ready = true;
       }
     }
 
