@@ -83,7 +83,8 @@ namespace RentaRel.BusinessPlatform.Common.Web
             // A missing key yields null, which matches no case and reaches the default branch, so
             // this overload throws where the parameterless one falls back to NORMAL.
             string displayModeStr = ((a_page is ICustomQueryStringPage) ? ((ICustomQueryStringPage)a_page).QueryString : UrlEncryptor.DecryptQueryString(a_page.Request.Url.PathAndQuery))[a_queryStringKey];           
-            switch (displayModeStr)
+            // Links write the mode by its enum name (Normal, ReadOnly, Preview).
+            switch (displayModeStr?.ToUpperInvariant())
             {
                 // PREVIEW is treated exactly like NORMAL; only READONLY produces a read-only mode.
                 case "NORMAL":
@@ -106,7 +107,7 @@ namespace RentaRel.BusinessPlatform.Common.Web
             // An absent key defaults to NORMAL, so a page opened without a mode parameter runs in
             // DisplayMode.Normal instead of throwing.
             String modeStr = (((System.Web.HttpContext.Current.CurrentHandler is ICustomQueryStringPage) ? ((ICustomQueryStringPage)System.Web.HttpContext.Current.CurrentHandler).QueryString : UrlEncryptor.DecryptQueryString(System.Web.HttpContext.Current.Request.Url.PathAndQuery))[a_queryStringKey] ?? "NORMAL");
-            switch (modeStr)
+            switch (modeStr.ToUpperInvariant())
             {
                 case "NORMAL":
                 case "PREVIEW":

@@ -86,5 +86,21 @@ namespace RentaRel.BusinessPlatform.Application.Contracts {
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Nieznany typ pliku.
     /// </summary>
     public static string UnknownFileType => ResourceManager.GetString("UnknownFileType", Culture);
+  
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Anuluj.
+    /// </summary>
+    public static string Cancel => ResourceManager.GetString("Cancel", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Potwierdzenie operacji.
+    /// </summary>
+    public static string ConfirmationOfTheOperation => ResourceManager.GetString("ConfirmationOfTheOperation", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do OK.
+    /// </summary>
+    public static string Ok => ResourceManager.GetString("Ok", Culture);
   }
 }

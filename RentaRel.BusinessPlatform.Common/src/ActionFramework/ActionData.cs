@@ -43,7 +43,9 @@ namespace RentaRel.BusinessPlatform.Common.ActionFramework {
 
   public enum JavaScriptExecutionMode {
     OnClick,
-    OnMouseOver
+    OnMouseOver,
+    /// <summary>Runs on click without adding the next step to the breadcrumbs.</summary>
+    ExecuteAndNotAddNextStepToBreadcrumb
   }
 
   public interface IClientButtonActionData {

@@ -16,7 +16,7 @@ namespace RentaRel.BusinessPlatform.Common.DynamicValues {
       return IsNullOrEmpty(a_value) || a_value is ConstantValue<T> constant && EqualityComparer<T>.Default.Equals(constant.Value, default(T));
     }
 
-    public static T GetValueOrDefault<T>(DynamicValue<T> a_value, IDynamicValueContext a_context, T a_default) {
+    public static T GetValueOrDefault<T>(this DynamicValue<T> a_value, IDynamicValueContext a_context, T a_default) {
       return IsNullOrEmpty(a_value) ? a_default : a_value.GetValue(a_context);
     }
   }

@@ -13,5 +13,17 @@ namespace RentaRel.BusinessPlatform.Common.Navigation {
     public static string GenerateElementLink<T>(T a_navigationData) {
       return ObjectBuilder.GetInstance<IAddressBuilder<T>>().GenerateLink(a_navigationData);
     }
+
+    /// <summary>
+    /// Sends the request on to the element the navigation data points at: transferred on the server,
+    /// or redirected in the browser (the response is not ended).
+    /// </summary>
+    public static void RedirectToElement<T>(T a_navigationData, System.Web.HttpContext a_context, bool a_transfer) {
+      var link = GenerateElementLink(a_navigationData);
+      if (a_transfer)
+        a_context.Server.Transfer(link, false);
+      else
+        a_context.Response.Redirect(link, false);
+    }
   }
 }

@@ -17,6 +17,9 @@ namespace RentaRel.WorkflowStateMachine
 
     ExecutionStatus CurrentStatus { get; }
 
+    /// <summary>The stamp of the worker holding the instance (the ticket's).</summary>
+    string CurrentWorkerStamp { get; }
+
     Ticket Ticket { get; }
 
     TrackingData TrackingData { get; }
@@ -53,6 +56,8 @@ namespace RentaRel.WorkflowStateMachine
     public string CurrentPosition => CurrentOperation;
 
     public ExecutionStatus CurrentStatus { get; }
+
+    public string CurrentWorkerStamp => Ticket.WorkerStamp;
 
     public Ticket Ticket { get; }
 

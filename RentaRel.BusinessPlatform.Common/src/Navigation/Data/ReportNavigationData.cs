@@ -2,7 +2,8 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Data {
   /// <summary>
   /// Navigation to a report of the report server.
   /// </summary>
-  public class ReportNavigationData {
+  [System.Serializable]
+  public class ReportNavigationData : EventArgNavigation {
     /// <summary>
     /// Gets or sets the report's path on the report server.
     /// </summary>

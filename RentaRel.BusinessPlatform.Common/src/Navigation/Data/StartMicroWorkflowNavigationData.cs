@@ -4,7 +4,8 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Data {
   /// <summary>
   /// Navigation that starts a micro workflow.
   /// </summary>
-  public class StartMicroWorkflowNavigationData {
+  [System.Serializable]
+  public class StartMicroWorkflowNavigationData : EventArgNavigation {
     /// <summary>
     /// Gets or sets the micro workflow to start.
     /// </summary>

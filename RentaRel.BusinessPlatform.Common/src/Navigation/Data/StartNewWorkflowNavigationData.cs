@@ -4,7 +4,8 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Data {
   /// <summary>
   /// Navigation that starts a workflow.
   /// </summary>
-  public class StartNewWorkflowNavigationData {
+  [System.Serializable]
+  public class StartNewWorkflowNavigationData : EventArgNavigation {
     /// <summary>
     /// Gets or sets the workflow to start.
     /// </summary>

@@ -2,6 +2,7 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Data {
   /// <summary>
   /// Navigation to the welcome page.
   /// </summary>
-  public class WelcomeNavigationData {
+  [System.Serializable]
+  public class WelcomeNavigationData : EventArgNavigation {
   }
 }

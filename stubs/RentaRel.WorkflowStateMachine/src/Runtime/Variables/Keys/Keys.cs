@@ -28,6 +28,12 @@ namespace RentaRel.WorkflowStateMachine.Runtime.Variables.Keys
       return new FullKey(Access.Variable, a_key);
     }
 
+    /// <summary>
+    /// The key of a variable within a scope (a sub-process): its name is qualified by the scope.
+    /// </summary>
+    public static FullKey Create(string a_scope, FullKey a_key) =>
+      string.IsNullOrEmpty(a_scope) ? a_key : new FullKey(a_key.Access, a_scope + "." + a_key.Name);
+
     public bool Equals(FullKey a_other) => a_other != null && a_other.Access == Access && a_other.Name == Name;
 
     public override bool Equals(object a_other) => Equals(a_other as FullKey);
