@@ -126,5 +126,10 @@ namespace RentaRel.BusinessPlatform.Application.Contracts {
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Nieznany typ pliku.
     /// </summary>
     public static string UnknownFileType => ResourceManager.GetString("UnknownFileType", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Potwierdzenie operacji.
+    /// </summary>
+    public static string ConfirmationOfTheOperation => ResourceManager.GetString("ConfirmationOfTheOperation", Culture);
   }
 }

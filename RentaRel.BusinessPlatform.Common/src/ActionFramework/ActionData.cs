@@ -47,6 +47,7 @@ namespace RentaRel.BusinessPlatform.Common.ActionFramework {
     Before,
     AfterViewLoaded,
     DelayedExecution,
+    /// <summary>Runs on click without adding the next step to the breadcrumbs.</summary>
     ExecuteAndNotAddNextStepToBreadcrumb
   }
 
