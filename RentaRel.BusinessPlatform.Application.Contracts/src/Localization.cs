@@ -131,5 +131,10 @@ namespace RentaRel.BusinessPlatform.Application.Contracts {
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Potwierdzenie operacji.
     /// </summary>
     public static string ConfirmationOfTheOperation => ResourceManager.GetString("ConfirmationOfTheOperation", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Brak uprawnień do wykonania wybranej akcji.
+    /// </summary>
+    public static string AccessDeniedToExecuteSelectedAction => ResourceManager.GetString("AccessDeniedToExecuteSelectedAction", Culture);
   }
 }

@@ -31,7 +31,7 @@ namespace RentaRel.BusinessPlatform.Web.Navigation
 				// "A.B.Controllers" gives "A.B". Only assemblies named that way are scanned.
 				IEnumerable<string> namespaces = MvcNamespaces.RootNamespaces.Select(ns =>
 				{
-					var parts = ns.Split('.').Reverse().Skip(1).Reverse();
+					var parts = ns.Split('.').AsEnumerable().Reverse().Skip(1).Reverse();
 					return String.Join(".", parts);
 				});
 

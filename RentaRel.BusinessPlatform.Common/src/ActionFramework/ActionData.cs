@@ -15,6 +15,8 @@ namespace RentaRel.BusinessPlatform.Common.ActionFramework {
   public interface IConfirmableButtonActionData {
     DynamicValue<string> ConfirmationText { get; }
 
+    DynamicValue<bool> DisplayConfirmation { get; }
+
     bool AmIStaticConfirmation();
   }
 
@@ -24,6 +26,11 @@ namespace RentaRel.BusinessPlatform.Common.ActionFramework {
   [Serializable]
   public abstract class ButtonActionData : ActionData, IConfirmableButtonActionData {
     public DynamicValue<string> ConfirmationText { get; set; }
+
+    /// <summary>
+    /// Whether the confirmation is asked at all (a formula decides it on the server).
+    /// </summary>
+    public DynamicValue<bool> DisplayConfirmation { get; set; }
 
     /// <summary>
     /// The confirmation is asked on the page before the postback when the action has a text for it.

@@ -15,6 +15,15 @@ namespace RentaRel.BusinessPlatform.Common.Navigation {
     }
 
     /// <summary>
+    /// Builds the link for a page shown as the given kind (a pop-up kind is carried in the link).
+    /// </summary>
+    public static string GenerateElementLink<T>(T a_navigationData, PopupKind a_popupKind) {
+      var builder = ObjectBuilder.GetInstance<IAddressBuilder<T>>();
+      builder.PopupKind = a_popupKind;
+      return builder.GenerateLink(a_navigationData);
+    }
+
+    /// <summary>
     /// Sends the request on to the element the navigation data points at: transferred on the server,
     /// or redirected in the browser (the response is not ended).
     /// </summary>

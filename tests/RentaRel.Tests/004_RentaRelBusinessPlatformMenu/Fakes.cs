@@ -22,6 +22,7 @@ namespace RentaRel.Tests.BusinessPlatformMenu {
     public string[] UserRoles = new string[0];
     public bool SignedIn = true;
     public SpecialPage[] Pages = new SpecialPage[0];
+    public PopupKind PopupKind { get; set; }
 
     public static Fakes Register() {
       var fakes = new Fakes();

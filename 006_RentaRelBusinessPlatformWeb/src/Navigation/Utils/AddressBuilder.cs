@@ -14,6 +14,8 @@ using RentaRel.BusinessPlatform.Common.Web.Interfaces;
 using RentaRel.BusinessPlatform.Workflow.Activities.Services;
 using RentaRel.BusinessPlatform.Workflow.Navigation;
 using RentaRel.Framework;
+using RentaRel.Framework.Composition.ServiceLocation;
+using RentaRel.BusinessPlatform.Core;
 using RentaRel.Framework.Mvc.Security;
 using RentaRel.VersionServer;
 using RentaRel.BusinessPlatform.Web.Workflow;
@@ -21,6 +23,27 @@ using System.Web.Mvc;
 
 namespace RentaRel.BusinessPlatform.Web.Navigation.Utils
 {
+    // Each link is built by a new builder (the pop-up kind it is given stays with it).
+    [ApplicationServiceExport]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<ChangeRelationNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<ErrorPageNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<FormNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<HelpNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<ListNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<ListWithPreviewHandlerNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<LoginHandlerNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<LoginNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<LogoutHandlerNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<LogoutNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<MainPageNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<MaintananceInfoNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<RedirectionNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<ReportNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<RightUnavailableNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<StartMicroWorkflowNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<StartNewWorkflowNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<WelcomeNavigationData>))]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IAddressBuilder<WorkflowNavigationData>))]
     public class AddressBuilder : IAddressBuilder<ChangeRelationNavigationData>,
         IAddressBuilder<ErrorPageNavigationData>,
         IAddressBuilder<FormNavigationData>,

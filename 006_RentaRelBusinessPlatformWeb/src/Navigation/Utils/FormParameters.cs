@@ -9,6 +9,8 @@ using RentaRel.BusinessPlatform.Common.Navigation.Parameters;
 using RentaRel.BusinessPlatform.Common.Web;
 using RentaRel.BusinessPlatform.Common.Web.Controls.Navigation;
 using RentaRel.Framework;
+using RentaRel.Framework.Composition.ServiceLocation;
+using RentaRel.BusinessPlatform.Core;
 
 namespace RentaRel.BusinessPlatform.Web.Navigation.Utils
 {
@@ -17,6 +19,8 @@ namespace RentaRel.BusinessPlatform.Web.Navigation.Utils
    /// process.
    /// </summary>
    [Serializable]
+   [ApplicationServiceExport]
+   [PlatformServiceMetadata(PlatformElementType.Web, typeof(IFormParameters), null, Scope.PerHttpSession)]
    public class FormParameters : IFormParameters
    {
       #region Fields

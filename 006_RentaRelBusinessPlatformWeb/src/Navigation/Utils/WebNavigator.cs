@@ -8,6 +8,8 @@ using RentaRel.BusinessPlatform.Common.Navigation.Interfaces;
 using RentaRel.BusinessPlatform.Common.Web;
 using RentaRel.BusinessPlatform.Common.Web.Utility;
 using RentaRel.Framework.Mvc.Security;
+using RentaRel.Framework.Composition.ServiceLocation;
+using RentaRel.BusinessPlatform.Core;
 
 namespace RentaRel.BusinessPlatform.Web.Navigation.Utils
 {
@@ -15,6 +17,10 @@ namespace RentaRel.BusinessPlatform.Web.Navigation.Utils
    /// One navigator builds redirects, pop-up scripts and new-tab scripts; m_popupKind holds the
    /// kind chosen by the last pop-up call.
    /// </summary>
+   [ApplicationServiceExport]
+   [PlatformServiceMetadata(PlatformElementType.Web, typeof(IRedirector<>))]
+   [PlatformServiceMetadata(PlatformElementType.Web, typeof(IPopupBuilder<>))]
+   [PlatformServiceMetadata(PlatformElementType.Web, typeof(ITabBuilder<>))]
    public class WebNavigator<T> : IRedirector<T>, IPopupBuilder<T>, ITabBuilder<T> where T : EventArgNavigation
    {
       #region Fields

@@ -7,5 +7,10 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Interfaces {
     /// Builds the link for the navigation data.
     /// </summary>
     string GenerateLink(T a_navigationData);
+
+    /// <summary>
+    /// The kind of page the next links are built for.
+    /// </summary>
+    PopupKind PopupKind { get; set; }
   }
 }

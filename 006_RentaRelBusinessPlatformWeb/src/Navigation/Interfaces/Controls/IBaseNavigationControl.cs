@@ -19,5 +19,14 @@ namespace RentaRel.BusinessPlatform.Web.Navigation.Interfaces.Controls
     /// </summary>
     public interface IBaseNavigationControl<TR, T> : IBaseNavigationControl where TR : EventArgNavigation
     {
+        /// <summary>
+        /// The navigation data the element is shown with.
+        /// </summary>
+        TR DisplayInfo { get; }
+
+        /// <summary>
+        /// The viewer showing the element.
+        /// </summary>
+        T View { get; }
     }
 }

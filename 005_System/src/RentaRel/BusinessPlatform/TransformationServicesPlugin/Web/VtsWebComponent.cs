@@ -19,7 +19,7 @@ using Unity;
 
 namespace RentaRel.BusinessPlatform.TransformationServicesPlugin.Web;
 
-[PlatformComponentMetadata(PlatformModule.Vts, PlatformElementType.WebComponent, ApplicationComponentSource.Blob, PlatformModule.TransformationServices)]
+[PlatformComponentMetadata(PlatformModule.Vts, PlatformElementType.WebComponent, ApplicationComponentSource.Blob)]
 public class VtsWebComponent : IApplicationComponent
 {
     /// <summary>
