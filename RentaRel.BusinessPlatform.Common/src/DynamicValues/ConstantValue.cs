@@ -6,11 +6,16 @@ namespace RentaRel.BusinessPlatform.Common.DynamicValues {
   /// </summary>
   [Serializable]
   public class ConstantValue<T> : DynamicValue<T> {
+    /// <summary>
+    /// For reading a stored definition back.
+    /// </summary>
+    public ConstantValue() { }
+
     public ConstantValue(T a_value) {
       Value = a_value;
     }
 
-    public T Value { get; }
+    public T Value { get; set; }
 
     protected override T GetValueInternal(IDynamicValueContext a_context) {
       return Value;
