@@ -6,6 +6,8 @@ using System.Reflection;
 using RentaRel.BusinessPlatform.Common.ActionFramework;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Web.ActionFramework;
+using RentaRel.BusinessPlatform.Core;
+using RentaRel.Framework.Composition.ServiceLocation;
 
 namespace RentaRel.BusinessPlatform.Web.Actions
 {
@@ -13,6 +15,8 @@ namespace RentaRel.BusinessPlatform.Web.Actions
     /// Maps action data to the action of this part that runs it: the action class deriving from
     /// BaseWebAction&lt;TData, TContext&gt; for the data's type (exported under that base).
     /// </summary>
+    [ApplicationServiceExport]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IActionManagerHelper))]
     public class ActionManagerHelper : IActionManagerHelper
     {
         private static readonly ConcurrentDictionary<Type, Type> ActionTypes = new ConcurrentDictionary<Type, Type>();

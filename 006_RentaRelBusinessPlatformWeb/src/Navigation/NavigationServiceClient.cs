@@ -29,8 +29,10 @@ namespace RentaRel.BusinessPlatform.Web.Navigation
             string link = NavigationManager.GenerateElementLink((dynamic)a_navigationParams);
 
             // Removes every occurrence of the application path and prefixes "~", giving an
-            // app-relative link.
-            link = link.Replace(HttpContext.Current.Request.ApplicationPath, string.Empty);
+            // app-relative link; a site at the root ("/") has no path to remove.
+            var applicationPath = HttpContext.Current.Request.ApplicationPath.TrimEnd('/');
+            if (applicationPath.Length > 0)
+                link = link.Replace(applicationPath, string.Empty);
 
             return "~" + link;
         }
