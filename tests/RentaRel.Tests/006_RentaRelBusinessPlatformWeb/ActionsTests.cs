@@ -24,8 +24,22 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
     public bool Allowed => CheckRights();
   }
 
+  public class ActionsTestCheckBox : CheckBox, ISupportDynamicConfirmation {
+    public bool IsSupportedDynamicConfirmation => false;
+  }
+
   [Collection("ObjectBuilder")]
   public class ActionsTests : IMessageManager {
+    [Fact]
+    public void NoDialogIsRegisteredWhenTheClientConfirmsOrTheFormulaSaysNo() {
+      var data = new ActionsTestData { ConfirmationText = new ConstantValue<string>("Sure?"), DisplayConfirmation = new ConstantValue<bool>(true) };
+      var action = (ActionsTestAction)new ActionManagerHelper().PrepareAction(data, new WebExecutionContext());
+
+      Assert.False(action.RegisterDynamicConfirmationIfNeeded(new Button()));
+      data.DisplayConfirmation = new ConstantValue<bool>(false);
+      Assert.False(action.RegisterDynamicConfirmationIfNeeded(new ActionsTestCheckBox()));
+    }
+
     private readonly List<string> m_shown = new List<string>();
 
     public UserMessageResult ShowError(string text) => Show(text);
