@@ -8,7 +8,7 @@ namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.Services.Str
     public class SystemTokenDC
     {
         [DataMember]
-        public Collection<ClaimDC> Claims { get; }
+        public Collection<ClaimDC> Claims { get; private set; }
 
         [DataMember]
         public DateTime ExpirationTime { get; set; }
