@@ -170,7 +170,7 @@ namespace RentaRel.BusinessPlatform.Common.Web
         /// <param name="a_page">Strona</param>
         /// <param name="a_queryStringKey">Klucz</param>
         /// <returns>True - w QueryString znajduje się podany klucz, False - w QueryString nie znajduje się podany klucz</returns>
-        public static Boolean IsQueryStringKeyPresent(System.Web.UI.Page a_page, String a_queryStringKey)
+        public static Boolean IsQueryStringKeyPresent(this System.Web.UI.Page a_page, String a_queryStringKey)
         {
             // A key that is present but carries an empty value counts as absent, because this
             // tests the value, not the key.

@@ -23,6 +23,11 @@ namespace RentaRel.BusinessPlatform.Application.Contracts {
     public static global::System.Globalization.CultureInfo Culture { get; set; }
 
     /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Brak uprawnień do oglądania tej strony.
+    /// </summary>
+    public static string AccessDeniedToViewThisPage => ResourceManager.GetString("AccessDeniedToViewThisPage", Culture);
+
+    /// <summary>
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Anuluj.
     /// </summary>
     public static string Cancel => ResourceManager.GetString("Cancel", Culture);

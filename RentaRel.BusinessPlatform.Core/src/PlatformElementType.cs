@@ -77,6 +77,11 @@ namespace RentaRel.BusinessPlatform.Core {
     Portal = Web | 0x800,
 
     /// <summary>
+    /// The diagnostics of the business data an element reaches.
+    /// </summary>
+    Data = 0x1000,
+
+    /// <summary>
     /// Every element of the platform.
     /// </summary>
     Platform = Server | Service | Web | Console | Worker | Module,

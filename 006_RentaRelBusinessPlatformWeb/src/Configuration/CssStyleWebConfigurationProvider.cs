@@ -1,4 +1,5 @@
 using RentaRel.BusinessPlatform.Common.Configuration;
+using RentaRel.BusinessPlatform.Common.Configuration.CssStyle;
 using RentaRel.BusinessPlatform.Core;
 using RentaRel.BusinessPlatform.Core.Configuration;
 

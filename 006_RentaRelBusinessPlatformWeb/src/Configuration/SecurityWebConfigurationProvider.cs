@@ -4,7 +4,7 @@ using RentaRel.BusinessPlatform.Common.Web.Security;
 using RentaRel.BusinessPlatform.Core;
 using RentaRel.BusinessPlatform.Core.Configuration;
 using RentaRel.Framework.Composition.Configuration;
-using RentaRel.BusinessPlatform.Web.Resources.Lang;
+using Lang = RentaRel.BusinessPlatform.Web.Resources.Lang;
 
 namespace RentaRel.BusinessPlatform.Web.Configuration
 {
@@ -23,7 +23,7 @@ namespace RentaRel.BusinessPlatform.Web.Configuration
 
         #region ISecurityWebConfiguration
 
-        public RentaRel.Framework.Mvc.ConfigurationSections.ErrorLevel ErrorLevel => m_securitySection.ErrorLevel;
+        public ErrorLevel ErrorLevel => m_securitySection.ErrorLevel == RentaRel.Framework.Mvc.ConfigurationSections.ErrorLevel.Diagnostic ? ErrorLevel.Detailed : ErrorLevel.Release;
         public ContextBoolean SessionAbandonAfterException => m_securitySection.SessionAbandonAfterException;
         public ContextBoolean SessionAbandonAfterAccessViolation => m_securitySection.SessionAbandonAfterAccessViolation;
         public bool SessionFixationPrevention => m_securitySection.SessionFixationPrevention;

@@ -11,7 +11,7 @@ using System.Web.UI.HtmlControls;
 using RentaRel.Framework;
 using RentaRel.Framework.Log;
 using RentaRel.Framework.Mvc.Security;
-using RentaRel.archITekt.Core;
+using RentaRel.archITekt.Core.Composition;
 using RentaRel.BusinessPlatform.Application.Contracts;
 using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Common.Navigation.Data;
@@ -361,7 +361,7 @@ namespace RentaRel.BusinessPlatform.Web.Controls
 
             // jeśli logowanie dostępne na stronie, to logujemy
             if (WebLoggerEnabled)
-                Controls.Add(new WebLogger());
+                Controls.Add(new Common.WebLogger());
 
             if (LocalizationEnabled)
                 Controls.Add(new WebLocalization());

@@ -5,22 +5,16 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
-using RentaRel.archITekt.AdministrationManager;
-using RentaRel.Archives;
 using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Common.Navigation.Data;
-using RentaRel.BusinessPlatform.Common.Resources;
 using RentaRel.BusinessPlatform.Common.Web;
 using RentaRel.BusinessPlatform.Common.Web.Utility;
 using RentaRel.BusinessPlatform.Core;
-using RentaRel.BusinessPlatform.Core.Services;
-using RentaRel.BusinessPlatform.DataModeling;
 using RentaRel.BusinessPlatform.DataModule;
 using RentaRel.BusinessPlatform.Forms.Web;
 using RentaRel.BusinessPlatform.Forms.Web.Cache;
 using RentaRel.BusinessPlatform.Lists;
 using RentaRel.BusinessPlatform.Lists.Web;
-using RentaRel.BusinessPlatform.ModelDesignerPlugin;
 using RentaRel.BusinessPlatform.Rights;
 using RentaRel.BusinessPlatform.Web.Controls.Diagnostic;
 using RentaRel.BusinessPlatform.Web.Controls.ErrorInformer;
@@ -67,7 +61,7 @@ namespace RentaRel.BusinessPlatform.Web.Controls
 		private static void RegisterDiagnosticInfoBuildersIfNeeded()
 		{
 			var securityConfiguration = ObjectBuilder.GetInstance<RentaRel.BusinessPlatform.Common.Web.Security.ISecurityWebConfiguration>();
-			if (securityConfiguration != null && securityConfiguration.ErrorLevel == ErrorLevel.Detailed)
+			if (securityConfiguration != null && securityConfiguration.ErrorLevel == RentaRel.BusinessPlatform.Common.Web.Security.ErrorLevel.Detailed)
 			{
 				ObjectBuilder.RegisterType<IDiagnosticInfoBuilder<FormNavigationData>, FormDiagnosticInfoBuilder>(Scope.PerDependency);
 				ObjectBuilder.RegisterType<IDiagnosticInfoBuilder<ListNavigationData>, ListDiagnosticInfoBuilder>(Scope.PerDependency);
@@ -163,7 +157,7 @@ namespace RentaRel.BusinessPlatform.Web.Controls
 					{
 						// Without a field name, the whole form is discarded because any field may
 						// be unsafe.
-						CrossSiteUserMessage.CrossSiteUserMessage.ShowWarning("Invalid http request");
+						BusinessPlatform.Common.Web.CrossSiteUserMessage.CrossSiteUserMessage.ShowWarning("Invalid http request");
 						rw.Request.Form.Clear();
 					}
 					// Clearing these prevents the postback event from running again on the

@@ -7,6 +7,12 @@ namespace RentaRel.BusinessPlatform.Common.Web.Security
     {
         True,
         False,
-        ContextDependent
+        ContextDependent,
+
+        // The names the web site's settings use for the same three values.
+        Always = True,
+        Never = False,
+        OnlyDesigner = ContextDependent,
+        Analyze = ContextDependent
     }
 }

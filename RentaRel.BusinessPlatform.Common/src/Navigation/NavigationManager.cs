@@ -15,6 +15,15 @@ namespace RentaRel.BusinessPlatform.Common.Navigation {
     }
 
     /// <summary>
+    /// Builds the link for a page shown as the given kind (a pop-up kind is carried in the link).
+    /// </summary>
+    public static string GenerateElementLink<T>(T a_navigationData, PopupKind a_popupKind) {
+      var builder = ObjectBuilder.GetInstance<IAddressBuilder<T>>();
+      builder.PopupKind = a_popupKind;
+      return builder.GenerateLink(a_navigationData);
+    }
+
+    /// <summary>
     /// Sends the request on to the element the navigation data points at: transferred on the server,
     /// or redirected in the browser (the response is not ended).
     /// </summary>
@@ -24,6 +33,14 @@ namespace RentaRel.BusinessPlatform.Common.Navigation {
         a_context.Server.Transfer(link, false);
       else
         a_context.Response.Redirect(link, false);
+    }
+
+    /// <summary>
+    /// Reads the navigation data of the current request, with the address builder the application
+    /// registered for that kind of data.
+    /// </summary>
+    public static bool TryParseQueryString<T>(out T a_navigationData) {
+      return ObjectBuilder.GetInstance<IAddressBuilder<T>>().TryParseFromQueryString(out a_navigationData);
     }
   }
 }

@@ -21,6 +21,22 @@ namespace RentaRel.BusinessPlatform.Workflow.Activation
     }
 
     /// <summary>
+    /// A new instance run the given way, with normal priority and no input data.
+    /// </summary>
+    public WorkflowActivationParameters(Guid a_versionId, string a_userId, WorkflowInvokeType a_invokeType)
+      : this(Guid.NewGuid(), a_versionId, a_userId, a_invokeType)
+    {
+    }
+
+    /// <summary>
+    /// The instance given, run the given way, with normal priority and no input data.
+    /// </summary>
+    public WorkflowActivationParameters(Guid a_instanceId, Guid a_versionId, string a_userId, WorkflowInvokeType a_invokeType)
+      : this(a_instanceId, a_versionId, a_userId, a_invokeType, Priority.Normal, null)
+    {
+    }
+
+    /// <summary>
     /// A new instance with the data given.
     /// </summary>
     public WorkflowActivationParameters(Guid a_versionId, string a_userId, WorkflowInvokeType a_invokeType, Priority a_priority,

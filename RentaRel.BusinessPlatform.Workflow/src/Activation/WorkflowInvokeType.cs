@@ -12,6 +12,11 @@ namespace RentaRel.BusinessPlatform.Workflow.Activation
     Request = 3,
     AsyncRequest = 4,
     Message = 5,
-    Background = 6
+    Background = 6,
+
+    /// <summary>
+    /// Run by the workflow logic in the caller's process (the start pages of the web site), as <see cref="InProc"/>.
+    /// </summary>
+    Logic = InProc
   }
 }

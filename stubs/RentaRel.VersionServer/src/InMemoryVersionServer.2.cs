@@ -55,7 +55,8 @@ namespace RentaRel.VersionServer {
 
     public void Create(VersionInfo a_version, bool a_checkOut) {
       var version = new VersionInfo(a_version.Id, a_version.Type, a_version.Path, a_version.Name) {
-        IsNew = true, CreatorId = User, ModifierId = User, ModificationDate = DateTime.Now
+        IsNew = true, CreatorId = User, ModifierId = User, ModificationDate = DateTime.Now,
+        CreationDate = DateTime.Now, Description = a_version.Description, Catalog = a_version.Catalog
       };
       if (!m_versions.TryAdd(a_version.Id.Id, Tuple.Create(version, (object)string.Empty)))
         throw new InvalidOperationException("Version " + a_version.Id + " already exists.");

@@ -33,6 +33,21 @@ namespace RentaRel.VersionServer {
     public string CreatorId { get; set; }
 
     /// <summary>
+    /// Gets or sets the description the version was saved with.
+    /// </summary>
+    public string Description { get; set; }
+
+    /// <summary>
+    /// Gets or sets when the version was created.
+    /// </summary>
+    public DateTime CreationDate { get; set; }
+
+    /// <summary>
+    /// Gets or sets the catalog (the top folder of the path) the version belongs to.
+    /// </summary>
+    public string Catalog { get; set; }
+
+    /// <summary>
     /// Gets or sets the id of the user who changed the version last.
     /// </summary>
     public string ModifierId { get; set; }

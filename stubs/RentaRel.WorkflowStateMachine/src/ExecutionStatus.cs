@@ -24,6 +24,10 @@ namespace RentaRel.WorkflowStateMachine
     Exception = 64,
     /// <summary>Stopped by an operator.</summary>
     ManuallyTerminated = 128,
-    ExceptionHandled = Exception | Completed
+    ExceptionHandled = Exception | Completed,
+    /// <summary>Alive: waiting for a trigger (the web's name for <see cref="Idle"/>).</summary>
+    Executing = Idle,
+    /// <summary>The first of the statuses that end the instance (the web's name for <see cref="Completed"/>).</summary>
+    Aborted = Completed
   }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Web.UI;
-using RentaRel.BusinessPlatform.Core.Modules.Aliases;
 
 namespace RentaRel.BusinessPlatform.Web.Controls.Application
 {

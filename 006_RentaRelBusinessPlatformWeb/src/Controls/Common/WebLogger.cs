@@ -3,8 +3,7 @@ using System.Configuration;
 using System.Text;
 using System.Web.UI;
 using RentaRel.BusinessPlatform.Core.Configuration;
-using RentaRel.BusinessPlatform.Core.Modules.Aliases;
-using RentaRel.BusinessPlatform.Web.Resources.Lang;
+using Lang = RentaRel.BusinessPlatform.Web.Resources.Lang;
 
 namespace RentaRel.BusinessPlatform.Web.Controls.Common
 {

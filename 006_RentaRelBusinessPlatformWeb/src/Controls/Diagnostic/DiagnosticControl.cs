@@ -6,10 +6,9 @@ using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Common.Web.Controls;
 using RentaRel.BusinessPlatform.Common.Web.Security;
 using RentaRel.BusinessPlatform.Common.Web.Utility;
-using RentaRel.BusinessPlatform.Web.Resources.Lang;
+using Lang = RentaRel.BusinessPlatform.Web.Resources.Lang;
 using RentaRel.Framework;
 using RentaRel.Framework.Log;
-using RentaRel.Framework.Mvc.ConfigurationSections;
 
 namespace RentaRel.BusinessPlatform.Web.Controls.Diagnostic
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using RentaRel.BusinessPlatform.Common.Navigation;
-using RentaRel.BusinessPlatform.Web.Resources.Lang;
+using Lang = RentaRel.BusinessPlatform.Web.Resources.Lang;
 using RentaRel.Framework;
 using RentaRel.Framework.Mvc.Security;
 using RentaRel.VersionServer;

@@ -6,7 +6,7 @@ using System.Web.UI;
 using RentaRel.BusinessPlatform.Common.Navigation.Data;
 using RentaRel.BusinessPlatform.Forms.Web;
 using RentaRel.BusinessPlatform.Forms.Web.FormControls;
-using RentaRel.BusinessPlatform.Web.Resources.Lang;
+using Lang = RentaRel.BusinessPlatform.Web.Resources.Lang;
 using RentaRel.Framework;
 using RentaRel.VersionServer;
 

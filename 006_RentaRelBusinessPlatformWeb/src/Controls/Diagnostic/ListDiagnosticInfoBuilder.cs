@@ -1,6 +1,6 @@
 using System.Web.UI;
 using RentaRel.BusinessPlatform.Common.Navigation.Data;
-using RentaRel.BusinessPlatform.Web.Resources.Lang;
+using Lang = RentaRel.BusinessPlatform.Web.Resources.Lang;
 using RentaRel.Framework;
 using RentaRel.Framework.Environment.Diagnostics;
 using RentaRel.Framework.Environment.Diagnostics.Impl;

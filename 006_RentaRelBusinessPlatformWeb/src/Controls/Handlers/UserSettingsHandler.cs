@@ -6,8 +6,6 @@ using RentaRel.BusinessPlatform.Common.Web;
 using RentaRel.BusinessPlatform.Common.Web.UserSettings;
 using RentaRel.Framework;
 using System.Web.SessionState;
-using RentaRel.BusinessPlatform.Common.Services.Utilities.Upload;
-using RentaRel.BusinessPlatform.Common.SessionCache;
 using RentaRel.BusinessPlatform.Web.Resources.Lang;
 
 namespace RentaRel.BusinessPlatform.Web.Controls.Handlers {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Web.UI;
 
 using RentaRel.BusinessPlatform.Common.Web.Interfaces;
-using RentaRel.BusinessPlatform.Resources;
 using RentaRel.BusinessPlatform.Web.Controls.Pages.PageHandlers;
 using RentaRel.BusinessPlatform.Web.Controls.Pages;
 using RentaRel.BusinessPlatform.Web.Resources.Lang;

@@ -41,7 +41,7 @@ namespace RentaRel.BusinessPlatform.Web.Controls.Security
 			if (AvoidSingleOpening && !((VbpBasePage)Page).IsDesignMode && ((VbpBasePage)Page).QueryString["Mode"] != "PRINT" && ((VbpBasePage)Page).QueryString["PopupMode"] != "True")
 			{
 				var singleOpeningResolver = "if(window.location == window.parent.location) { window.location = '" +
-					Common.Navigation.NavigationManager.GenerateElementLink(new MainPageNavigationData { RedirectTo = Page.Request.RawUrl }, Common.Navigation.Interfaces.PopupKind.None) + "'; }";
+					BusinessPlatform.Common.Navigation.NavigationManager.GenerateElementLink(new MainPageNavigationData { RedirectTo = Page.Request.RawUrl }, BusinessPlatform.Common.Navigation.Interfaces.PopupKind.None) + "'; }";
 				JsArgumentsHelper.AddSimpleJs(Page, singleOpeningResolver);
 			}
 		}
@@ -78,7 +78,7 @@ namespace RentaRel.BusinessPlatform.Web.Controls.Security
 			get
 			{
 				// Enabled on platform pages outside design mode; assigned values are ignored.
-				return Page is Common.Web.Interfaces.IVbpBasePage && !((Common.Web.Interfaces.IVbpBasePage)Page).IsDesignMode;
+				return Page is BusinessPlatform.Common.Web.Interfaces.IVbpBasePage && !((BusinessPlatform.Common.Web.Interfaces.IVbpBasePage)Page).IsDesignMode;
 			}
 			set
 			{

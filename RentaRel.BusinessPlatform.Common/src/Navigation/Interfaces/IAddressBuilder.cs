@@ -2,10 +2,20 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Interfaces {
   /// <summary>
   /// Builds the addresses of one kind of navigation data.
   /// </summary>
-  public interface IAddressBuilder<in T> {
+  public interface IAddressBuilder<T> {
     /// <summary>
     /// Builds the link for the navigation data.
     /// </summary>
     string GenerateLink(T a_navigationData);
+
+    /// <summary>
+    /// The kind of page the next links are built for.
+    /// </summary>
+    PopupKind PopupKind { get; set; }
+
+    /// <summary>
+    /// Reads the navigation data from the current request's query string; false when it holds none.
+    /// </summary>
+    bool TryParseFromQueryString(out T a_navigationData);
   }
 }

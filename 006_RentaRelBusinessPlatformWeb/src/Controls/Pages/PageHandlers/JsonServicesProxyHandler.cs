@@ -1,7 +1,6 @@
 using System.Web.UI;
 using RentaRel.BusinessPlatform.Common.Web.Controls.WebServiceProxy;
 using RentaRel.BusinessPlatform.Common.Web.Controls;
-using RentaRel.BusinessPlatform.Resources;
 using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Web.Resources.Lang;
 using RentaRel.BusinessPlatform.Web.Controls.Pages.PageHandlers;

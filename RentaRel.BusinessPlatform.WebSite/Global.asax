@@ -1,0 +1,1 @@
+<%@ Application Inherits="RentaRel.BusinessPlatform.WebSite.Global" Language="C#" %>
