@@ -34,5 +34,13 @@ namespace RentaRel.BusinessPlatform.Common.Navigation {
       else
         a_context.Response.Redirect(link, false);
     }
+
+    /// <summary>
+    /// Reads the navigation data of the current request, with the address builder the application
+    /// registered for that kind of data.
+    /// </summary>
+    public static bool TryParseQueryString<T>(out T a_navigationData) {
+      return ObjectBuilder.GetInstance<IAddressBuilder<T>>().TryParseFromQueryString(out a_navigationData);
+    }
   }
 }

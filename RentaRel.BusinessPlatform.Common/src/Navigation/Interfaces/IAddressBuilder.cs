@@ -2,7 +2,7 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Interfaces {
   /// <summary>
   /// Builds the addresses of one kind of navigation data.
   /// </summary>
-  public interface IAddressBuilder<in T> {
+  public interface IAddressBuilder<T> {
     /// <summary>
     /// Builds the link for the navigation data.
     /// </summary>
@@ -12,5 +12,10 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Interfaces {
     /// The kind of page the next links are built for.
     /// </summary>
     PopupKind PopupKind { get; set; }
+
+    /// <summary>
+    /// Reads the navigation data from the current request's query string; false when it holds none.
+    /// </summary>
+    bool TryParseFromQueryString(out T a_navigationData);
   }
 }
