@@ -13,6 +13,11 @@ namespace RentaRel.BusinessPlatform.Lists.Columns {
     public IColumn Column { get; set; }
 
     /// <summary>
+    /// Gets or sets the display format of the column's values (a mask name, a .NET format or "M:" and a format).
+    /// </summary>
+    public string DataFormatString { get; set; }
+
+    /// <summary>
     /// Tells whether the column shows a data source column.
     /// </summary>
     public bool HasDataColumn => Column != null;

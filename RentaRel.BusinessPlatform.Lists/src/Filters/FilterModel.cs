@@ -11,7 +11,18 @@ namespace RentaRel.BusinessPlatform.Lists.Filters {
     /// <summary>
     /// Gets or sets the id of the filter group the object is shown in.
     /// </summary>
-    public string GroupId { get; set; }
+    public Guid GroupId { get; set; }
+
+    /// <summary>
+    /// Gets or sets the id of the object's definition.
+    /// </summary>
+    public Guid Id { get; set; }
+
+    /// <summary>
+    /// Gets or sets the configuration the object was read from.
+    /// </summary>
+    [System.Xml.Serialization.XmlIgnore]
+    public Strategies.Config ParentConfigStrategy { get; set; }
   }
 
   /// <summary>
@@ -38,36 +49,8 @@ namespace RentaRel.BusinessPlatform.Lists.Filters {
     }
   }
 
-  /// <summary>
-  /// A filter's value as the list's parameters give it.
-  /// </summary>
-  [Serializable]
-  public class Filter {
-    public object Value { get; set; }
-  }
 
-  /// <summary>
-  /// The default value of a filter; two values stand for "the column is empty" and "the column is not empty".
-  /// </summary>
-  [Serializable]
-  public class FilterDefaultValue {
-    public const string IS_NULL_DEFAULT_VALUE = "IS_NULL_DEFAULT_VALUE";
-    public const string IS_NOT_NULL_DEFAULT_VALUE = "IS_NOT_NULL_DEFAULT_VALUE";
 
-    public string Value { get; set; }
-
-    public static bool IsNullOrNotNull(string a_value) {
-      return a_value == IS_NULL_DEFAULT_VALUE || a_value == IS_NOT_NULL_DEFAULT_VALUE;
-    }
-  }
-
-  /// <summary>
-  /// When a filter applies itself without being shown.
-  /// </summary>
-  public enum FilterAutoRunStates {
-    NEVER,
-    AUTO
-  }
 
   /// <summary>
   /// How a text filter adds wildcards to what is typed.
@@ -80,13 +63,6 @@ namespace RentaRel.BusinessPlatform.Lists.Filters {
     Contains
   }
 
-  /// <summary>
-  /// The dash layout of a NIP number: 3-2-2-3 (ordinary) or 3-3-2-2 (special).
-  /// </summary>
-  public enum NipFieldType {
-    OrdinaryNip,
-    SpecialNip
-  }
 
   /// <summary>
   /// The kind of REGON number: 9 digits (territorial unit), 14 digits (local unit), 14 digits ending in zeros.
@@ -105,6 +81,10 @@ namespace RentaRel.BusinessPlatform.Lists.Filters {
       InputType = a_inputType;
     }
 
+    public TypeBasedCreationArgs(StandardFields.InputType a_inputType, int a_minimumLength, int a_maximumLength, bool a_wildcards)
+      : this(a_inputType == StandardFields.InputType.Decimal ? typeof(decimal).FullName : a_inputType == StandardFields.InputType.Integer ? typeof(int).FullName : null) {
+    }
+
     public string InputType { get; }
   }
 
@@ -112,7 +92,7 @@ namespace RentaRel.BusinessPlatform.Lists.Filters {
   /// The type of a filter's input and its conversion.
   /// </summary>
   public class InputTypeDef {
-    private readonly Type m_type;
+    private Type m_type;
 
     private InputTypeDef(Type a_type) {
       m_type = a_type;
@@ -123,10 +103,64 @@ namespace RentaRel.BusinessPlatform.Lists.Filters {
     }
 
     /// <summary>
+    /// Takes the type of another input type definition.
+    /// </summary>
+    public void Specify(InputTypeDef a_other) {
+      m_type = a_other.m_type;
+    }
+
+    /// <summary>
     /// Converts typed text to the input type.
     /// </summary>
     public object ConvertValue(string a_input) {
       return a_input == null || m_type == typeof(string) ? a_input : Convert.ChangeType(a_input, m_type, System.Globalization.CultureInfo.CurrentCulture);
     }
+  }
+}
+
+namespace RentaRel.BusinessPlatform.Lists {
+  /// <summary>
+  /// A filter's value as the list's parameters give it.
+  /// </summary>
+  [System.Serializable]
+  public class Filter {
+    public object Value { get; set; }
+  }
+}
+
+namespace RentaRel.BusinessPlatform.Lists.Filters.StandardFields {
+  /// <summary>
+  /// The default value of a filter; two values stand for "the column is empty" and "the column is not empty".
+  /// </summary>
+  [System.Serializable]
+  public class FilterDefaultValue {
+    public const string IS_NULL_DEFAULT_VALUE = "IS_NULL_DEFAULT_VALUE";
+    public const string IS_NOT_NULL_DEFAULT_VALUE = "IS_NOT_NULL_DEFAULT_VALUE";
+
+    public string Value { get; set; }
+
+    public static bool IsNullOrNotNull(string a_value) {
+      return a_value == IS_NULL_DEFAULT_VALUE || a_value == IS_NOT_NULL_DEFAULT_VALUE;
+    }
+  }
+  /// <summary>
+  /// When a filter applies itself without being shown.
+  /// </summary>
+  public enum FilterAutoRunStates {
+    Off,
+    Active,
+    AutoRun,
+    NEVER = Off,
+    AUTO = AutoRun
+  }
+  /// <summary>
+  /// The dash layout of a NIP number: 3-2-2-3 (ordinary) or 3-3-2-2 (special).
+  /// </summary>
+  public enum NipFieldType {
+    None,
+    PhisicalSubject,
+    LawSubject,
+    OrdinaryNip,
+    SpecialNip
   }
 }

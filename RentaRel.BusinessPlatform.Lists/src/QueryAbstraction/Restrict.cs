@@ -19,7 +19,13 @@ namespace RentaRel.BusinessPlatform.Lists.QueryAbstraction {
       SQL_LIKE,
       IS_NULL,
       IS_NOT_NULL,
-      IN
+      IN,
+      AreEqual,
+      AreLowerThan,
+      AreLowerThanOrEqual,
+      AreGreaterThanOrEqual,
+      LTE = AreLowerThanOrEqual,
+      GTE = AreGreaterThanOrEqual
     }
 
     public Restrict() { }

@@ -40,6 +40,7 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
     {
       public string Name { get; set; }
       public string DataType => typeof(string).AssemblyQualifiedName;
+      public string DataBindingDataField => Name;
     }
 
     [Fact]

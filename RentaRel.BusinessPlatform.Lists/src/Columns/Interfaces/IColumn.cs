@@ -12,5 +12,10 @@ namespace RentaRel.BusinessPlatform.Lists.Columns.Interfaces {
     /// Gets the assembly-qualified name of the column's .NET type.
     /// </summary>
     string DataType { get; }
+
+    /// <summary>
+    /// Gets the name of the record's field the column is bound to.
+    /// </summary>
+    string DataBindingDataField { get; }
   }
 }

@@ -76,3 +76,14 @@ namespace RentaRel.BusinessPlatform.Lists.Filters.Interfaces {
     public int Value { get; }
   }
 }
+
+namespace RentaRel.BusinessPlatform.Lists.Filters.Interfaces {
+  public static class FilterFieldChecks {
+    /// <summary>
+    /// Tells whether the filter is there and set up by its own kind of definition (not the plain standard one).
+    /// </summary>
+    public static bool NotStandardFieldAndNotNull(this IFilterField a_field) {
+      return a_field?.Flavour != null && a_field.Flavour.GetType() != typeof(StandardFields.StandardFieldFlavour);
+    }
+  }
+}

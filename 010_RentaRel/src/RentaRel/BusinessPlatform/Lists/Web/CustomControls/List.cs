@@ -45,7 +45,7 @@ using RentaRel.BusinessPlatform.Lists.ElementSelection;
 using RentaRel.BusinessPlatform.Lists.Filters.Interfaces;
 using RentaRel.BusinessPlatform.Lists.Filters.StandardFields;
 using RentaRel.BusinessPlatform.Lists.Formula;
-using RentaRel.BusinessPlatform.Lists.QueryAbstraction.Restrict;
+using static RentaRel.BusinessPlatform.Lists.QueryAbstraction.Restrict;
 using RentaRel.BusinessPlatform.Lists.Sql;
 using RentaRel.BusinessPlatform.Lists.UserColumn;
 using RentaRel.BusinessPlatform.Lists.Web.Filters;
@@ -402,6 +402,8 @@ namespace RentaRel.BusinessPlatform.Lists.Web.CustomControls
         }
 
         public DynamicValue<VersionId> Right => ListDefinition.Right;
+
+        public IRecordSpec RecordSpec { get; }
 
         public bool? WasRendered { set; get; }
 
