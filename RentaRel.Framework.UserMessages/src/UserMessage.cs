@@ -22,6 +22,8 @@ namespace RentaRel.Framework.UserMessages
     /// </summary>
     public static UserMessageResult ShowError(string a_text, string a_title) => Manager.ShowError(Compose(a_title, a_text));
 
+    public static UserMessageResult ShowWarning(string a_text, string a_title) => Manager.ShowWarning(Compose(a_title, a_text));
+
     public static UserMessageResult ShowError(string a_text, string a_details, string a_title) => Manager.ShowError(Compose(a_title, a_text, a_details));
 
     public static UserMessageResult ShowInfo(string a_text, string a_details, string a_title) => Manager.ShowInfo(Compose(a_title, a_text, a_details));

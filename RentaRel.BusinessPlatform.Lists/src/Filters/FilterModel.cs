@@ -125,6 +125,11 @@ namespace RentaRel.BusinessPlatform.Lists {
   [System.Serializable]
   public class Filter {
     public object Value { get; set; }
+
+    /// <summary>
+    /// Gets or sets the comparison the value is filtered with, for filters that let it be chosen.
+    /// </summary>
+    public QueryAbstraction.Restrict.OP Operator { get; set; }
   }
 }
 

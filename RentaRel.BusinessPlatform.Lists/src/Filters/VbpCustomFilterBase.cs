@@ -43,6 +43,11 @@ namespace RentaRel.BusinessPlatform.Lists.Filters {
 
     public virtual bool Validate(List<string> a_errors, List<string> a_warnings) => true;
 
+    /// <summary>
+    /// Changes the list's final conditions, after the parent and version keywords are filled.
+    /// </summary>
+    public virtual void ModifyGeneratedRestrictions(List<Restrict> a_restricts) { }
+
     public virtual void ModifyResult(DataTable a_results) { }
 
     public virtual void ModifyVisibleColumns(FlavouredObjectCollection<ColumnDefinition, ColumnDefinition> a_columns) { }

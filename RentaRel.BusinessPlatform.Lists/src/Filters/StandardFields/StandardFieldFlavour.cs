@@ -109,7 +109,7 @@ namespace RentaRel.BusinessPlatform.Lists.Filters.StandardFields {
     public bool ShowEmptyValue { get; set; }
     public bool Multiselect { get; set; }
     public bool SearchEnabled { get; set; }
-    public int? CacheTimeout { get; set; }
+    public double CacheTimeout { get; set; }
   }
 
   [Serializable]

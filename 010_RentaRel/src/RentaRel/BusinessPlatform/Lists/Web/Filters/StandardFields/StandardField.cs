@@ -101,6 +101,11 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
         public FormulaConfiguration Configuration { get; private set; }
 
         /// <summary>
+        /// Fills the parent's id and version in a filter's text.
+        /// </summary>
+        protected PredefinedParameters PredefinedParameters { get; } = new PredefinedParameters();
+
+        /// <summary>
         /// Zwraca kolumnę filtra.
         /// </summary>
         public IColumn FilterColumn { get; set; }
