@@ -6,7 +6,7 @@ namespace RentaRel.BusinessPlatform.Common {
   /// <summary>
   /// Culture helpers.
   /// </summary>
-  public static class CultureTools {
+  public static partial class CultureTools {
     #region Fields
 
     /// <summary>

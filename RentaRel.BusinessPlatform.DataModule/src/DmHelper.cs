@@ -32,6 +32,14 @@ namespace RentaRel.BusinessPlatform.DataModule
     }
 
     /// <summary>
+    /// Reads the element with the id (a number) from the table of the data structure version named by its id's text.
+    /// </summary>
+    public static IDataElement GetDataElement(string a_structureVersionId, object a_id)
+    {
+      return GetDataElement(Guid.Parse(a_structureVersionId), Convert.ToInt32(a_id));
+    }
+
+    /// <summary>
     /// Makes a new, empty element of the data structure version, not yet stored.
     /// </summary>
     public static IDataElement CreateDataElement(Guid a_structureVersionId)

@@ -94,6 +94,13 @@ namespace RentaRel.BusinessPlatform.Common.ActionFramework {
 
     public bool ReadOnlyVisibility { get; set; }
 
+    /// <summary>
+    /// Gets or sets whether the button is also shown in the rows of the list columns it is selected for.
+    /// </summary>
+    public bool IsActionButton { get; set; }
+
+    public List<Guid> ActionColumnsSelected { get; set; } = new List<Guid>();
+
     public DynamicHandler OnClick { get; set; }
   }
 

@@ -19,5 +19,9 @@ namespace RentaRel.BusinessPlatform.Common.DynamicValues {
     public static T GetValueOrDefault<T>(this DynamicValue<T> a_value, IDynamicValueContext a_context, T a_default) {
       return IsNullOrEmpty(a_value) ? a_default : a_value.GetValue(a_context);
     }
+
+    public static T GetValueOrDefault<T>(this DynamicValue<T> a_value, IDynamicValueContext a_context) {
+      return a_value.GetValueOrDefault(a_context, default(T));
+    }
   }
 }

@@ -52,6 +52,8 @@ namespace RentaRel.Framework.Dictionaries.Enums
   public enum DictionaryComboBoxDisplayMode
   {
     DropDown,
-    Tree
+    Tree,
+    EditableCombo,
+    DropdownList = DropDown
   }
 }

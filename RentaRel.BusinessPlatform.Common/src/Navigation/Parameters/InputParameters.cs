@@ -7,8 +7,16 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Parameters {
   /// </summary>
   [Serializable]
   public class InputParameters : Hashtable {
+    public InputParameters() {
+    }
+
     public InputParameters(IDictionary a_parameters) : base(a_parameters) {
     }
+
+    /// <summary>
+    /// Gets the parameters as name and value entries.
+    /// </summary>
+    public new System.Collections.Generic.IEnumerable<DictionaryEntry> Values => System.Linq.Enumerable.Cast<DictionaryEntry>(this);
   }
 
   /// <summary>

@@ -57,6 +57,7 @@ namespace RentaRel.BusinessPlatform.Lists.Filters.Interfaces {
     void ModifyQuery(List<Restrict> a_restricts, List<IColumn> a_columns);
     void ModifyColumns(FlavouredObjectCollection<ColumnDefinition, ColumnDefinition> a_columns);
     void SetValue(Filter a_filter);
+    List<string> GetTabOrderSortedControlIds();
   }
 
   /// <summary>
@@ -80,10 +81,10 @@ namespace RentaRel.BusinessPlatform.Lists.Filters.Interfaces {
 namespace RentaRel.BusinessPlatform.Lists.Filters.Interfaces {
   public static class FilterFieldChecks {
     /// <summary>
-    /// Tells whether the filter is there and set up by its own kind of definition (not the plain standard one).
+    /// Tells whether the filter is there with its definition.
     /// </summary>
     public static bool NotStandardFieldAndNotNull(this IFilterField a_field) {
-      return a_field?.Flavour != null && a_field.Flavour.GetType() != typeof(StandardFields.StandardFieldFlavour);
+      return a_field?.Flavour != null;
     }
   }
 }

@@ -4,7 +4,7 @@ using System.Collections.Concurrent;
 namespace RentaRel.BusinessPlatform.Lists.Filters.StandardFields {
   /// <summary>
   /// Builds the filter object a filter definition stands for: the object type registered for the definition's
-  /// class (or its nearest base class), made with the definition.
+  /// class, made with the definition.
   /// </summary>
   public static class StandardFieldFactory {
     private static readonly ConcurrentDictionary<Type, Type> Sm_objectTypes = new ConcurrentDictionary<Type, Type>();
@@ -17,10 +17,8 @@ namespace RentaRel.BusinessPlatform.Lists.Filters.StandardFields {
     }
 
     public static object CreateAssociatedObject(BySubclassFlavour a_flavour) {
-      for (var type = a_flavour.GetType(); type != null; type = type.BaseType) {
-        if (Sm_objectTypes.TryGetValue(type, out var objectType))
-          return Activator.CreateInstance(objectType, a_flavour);
-      }
+      if (Sm_objectTypes.TryGetValue(a_flavour.GetType(), out var objectType))
+        return Activator.CreateInstance(objectType, a_flavour);
       throw new InvalidOperationException("No filter is registered for " + a_flavour.GetType().FullName + ".");
     }
   }

@@ -2,6 +2,8 @@ using Unity.Injection;
 using RentaRel.BusinessPlatform.Core;
 using RentaRel.BusinessPlatform.Core.Modules;
 using RentaRel.BusinessPlatform.Lists.ControlDefinition;
+using RentaRel.BusinessPlatform.Lists.Filters.StandardFields;
+using RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields;
 using RentaRel.Framework;
 using RentaRel.Framework.Composition;
 using RentaRel.Framework.Data;
@@ -29,6 +31,19 @@ namespace RentaRel.BusinessPlatform.Lists.Web
       ObjectBuilder.RegisterType<IDataContextFactory, ADODataContextFactory>("LIST_CONTEXT_NAME", Scope.Singleton, new InjectionMember[0]);
 
       ObjectBuilder.RegisterType<IDataContextManager, WebDataContextManager>("LIST_CONTEXT_NAME", Scope.Singleton, new InjectionMember[0]);
+
+      // The filter each kind of filter definition builds.
+      StandardFieldFactory.Register<TextFieldSpecificFlavour, TextField>();
+      StandardFieldFactory.Register<DateFieldSpecificFlavour, DateField>();
+      StandardFieldFactory.Register<StandardFieldFlavour, BoolField>();
+      StandardFieldFactory.Register<PeselFieldSpecificFlavour, PeselField>();
+      StandardFieldFactory.Register<NipFieldSpecificFlavour, NipField>();
+      StandardFieldFactory.Register<RegonFieldSpecificFlavour, RegonField>();
+      StandardFieldFactory.Register<ZipCodeFieldSpecificFlavour, ZipCodeField>();
+      StandardFieldFactory.Register<SqlSelectableListFieldSpecificFlavour, SqlSelectableListField>();
+      StandardFieldFactory.Register<SdmDicListFieldSpecificFlavour, SdmDicListField>();
+      StandardFieldFactory.Register<SubQueryFieldSpecificFlavour, SubQueryListField>();
+      StandardFieldFactory.Register<WrapperFieldSpecificFlavour, WrapperField>();
     }
 
     public void TearDown()

@@ -565,6 +565,9 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters {
             if (DataLoader is IFilterParent)
                 ((IFilterParent)DataLoader).ParentId = ParentId;
 
+            if (DataLoader is Sql.SqlDataLoader sqlDataLoader)
+                sqlDataLoader.Restricts = m_LstModifiedRestricts;
+
             SetDistinct();
 
             ListPrepared = true;

@@ -211,10 +211,10 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
                     result = ListsWeb.PESELPowinienZawieracWylacznieCyfry;
                     break;
                 case Check.PeselValidation.NumberTooLong:
-                    result = ListsWeb.NumerPeselTooLong;
+                    result = string.Format(ListsWeb.NumerPeselTooLong, Pesel.Text.Trim('_').Length);
                     break;
                 case Check.PeselValidation.NumberTooShort:
-                    result = ListsWeb.NumerPeselTooShort;
+                    result = string.Format(ListsWeb.NumerPeselTooShort, Pesel.Text.Trim('_').Length);
                     break;
                 case Check.PeselValidation.InvalidCheckSumm:
                     result = ListsWeb.NiepoprawnaSumaKontrolnaNumeruPESEL;

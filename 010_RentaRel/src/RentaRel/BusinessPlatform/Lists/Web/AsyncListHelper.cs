@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using RentaRel.BusinessPlatform.Lists.ControlDefinition;
+using RentaRel.BusinessPlatform.Lists.Sql;
+using RentaRel.VersionServer;
+
+namespace RentaRel.BusinessPlatform.Lists {
+  /// <summary>
+  /// Reads a list's records as its filter controller last prepared them (the conditions it handed to the list's
+  /// data loader).
+  /// </summary>
+  public static class AsyncListHelper {
+    /// <summary>
+    /// The page (counted from 1) of the list's records; the count of all of them comes out.
+    /// </summary>
+    public static DataTable ExecuteList(Guid a_listId, string a_controlId, int a_page, out int a_itemsCount) {
+      var definition = ListDefinition.LoadFromVersionServerCache(new VersionId(a_listId));
+      var loader = (SqlDataLoader)definition.DataLoaderDefinition.LoaderInstance;
+      return loader.LoadData(a_page, definition.PageSize, definition.DefaultSort, out a_itemsCount);
+    }
+
+    /// <summary>
+    /// The list's records among the selected ones, all pages; null when nothing is selected.
+    /// </summary>
+    public static DataTable ExecuteListForSelectedElement(Guid a_listId, string a_controlId, List<object> a_selectedIds) {
+      if (a_selectedIds.Count == 0)
+        return null;
+      var definition = ListDefinition.LoadFromVersionServerCache(new VersionId(a_listId));
+      var loader = (SqlDataLoader)definition.DataLoaderDefinition.LoaderInstance;
+      var paging = loader.Paging;
+      loader.Paging = false;
+      try {
+        return loader.LoadData(1, 0, definition.DefaultSort, out _);
+      } finally {
+        loader.Paging = paging;
+      }
+    }
+  }
+}
