@@ -22,6 +22,7 @@ namespace RentaRel.Tests.BusinessPlatformMenu {
     public string[] UserRoles = new string[0];
     public bool SignedIn = true;
     public SpecialPage[] Pages = new SpecialPage[0];
+    public PopupKind PopupKind { get; set; }
 
     private static bool NoneParsed<T>(out T a_data) { a_data = default(T); return false; }
     public bool TryParseFromQueryString(out ListNavigationData a_data) => NoneParsed(out a_data);

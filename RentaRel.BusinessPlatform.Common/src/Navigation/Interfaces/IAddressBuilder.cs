@@ -12,5 +12,10 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Interfaces {
     /// Reads the navigation data from the current request's query string; false when it does not hold one.
     /// </summary>
     bool TryParseFromQueryString(out T a_navigationData);
+
+    /// <summary>
+    /// The kind of page the next links are built for.
+    /// </summary>
+    PopupKind PopupKind { get; set; }
   }
 }
