@@ -2,7 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.IO;
+using System.Reflection;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.UI;
 using RentaRel.BusinessPlatform.Application.Contracts;
+using RentaRel.BusinessPlatform.Common.Configuration;
+using RentaRel.BusinessPlatform.Common.Configuration.CssStyle;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Lists.ControlDefinition;
 using RentaRel.BusinessPlatform.Lists.Filters;
@@ -31,8 +38,21 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
       public Dictionary<string, string> Masks { get; } = new Dictionary<string, string>();
     }
 
+    /// <summary>The site's control styles, none configured.</summary>
+    private sealed class NoStyles : CssStyleConfigurationProvider
+    {
+      protected override CssStyleConfigurationSection Section { get; } = new CssStyleConfigurationSection();
+    }
+
+    /// <summary>A page rendered part by part, as within its form.</summary>
+    private sealed class FormPage : Page
+    {
+      public override void VerifyRenderingInServerForm(Control a_control) { }
+    }
+
     private readonly Fakes m_fakes = Fakes.Register();
     private readonly InMemoryVersionServer m_versions = new InMemoryVersionServer();
+    private HttpContext m_request;
 
     public ListTests()
     {
@@ -41,6 +61,7 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
       ObjectBuilder.RegisterType<IDataContextFactory, NpgsqlDataContextFactory>(SqlDataLoader.LIST_CONTEXT_NAME);
       ObjectBuilder.RegisterInstance<IDataValidator>(new Validator());
       ObjectBuilder.RegisterInstance<IVersionServerContent>(m_versions);
+      ObjectBuilder.RegisterInstance<ICssStyleConfiguration>(new NoStyles());
     }
 
     /// <summary>A list of people, two to a page, with a text filter on their names.</summary>
@@ -64,11 +85,36 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
       return definition.Id;
     }
 
-    private static List Shown(VersionId a_listId)
+    /// <summary>The list set up on a page requested at the address (its id mode set, as a hosted site's configuration would).</summary>
+    private List Shown(VersionId a_listId, string a_address = "Pages/Documents.aspx")
     {
-      var list = new List { ID = "people", ListId = a_listId, ListInitializedManually = true, ShowActionDataPanel = false };
+      HttpContext.Current = null;
+      var page = new FormPage { ClientIDMode = ClientIDMode.Predictable, EnableEventValidation = false };
+      var context = m_request = new HttpContext(new SimpleWorkerRequest("/", AppDomain.CurrentDomain.BaseDirectory, a_address, "", new StringWriter()));
+      typeof(Page).GetField("_context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, context);
+      typeof(Page).GetField("_request", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, context.Request);
+      var list = new List { ID = "people", ListId = a_listId, ParentId = 0, ListInitializedManually = true, ShowActionDataPanel = false };
+      page.Controls.Add(list);
       list.InitializeList(null);
       return list;
+    }
+
+    /// <summary>The list's markup, after its page ran through init, load and pre-render as the request it was asked in.</summary>
+    private string Rendered(List a_list)
+    {
+      HttpContext.Current = m_request;
+      try
+      {
+        foreach (var stage in new[] { "InitRecursive", "LoadRecursive", "PreRenderRecursiveInternal" })
+          typeof(Control).GetMethod(stage, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(a_list.Page, stage == "InitRecursive" ? new object[] { null } : new object[0]);
+        var html = new StringWriter();
+        a_list.RenderControl(new HtmlTextWriter(html));
+        return html.ToString();
+      }
+      finally
+      {
+        HttpContext.Current = null;
+      }
     }
 
     [Fact]
@@ -86,8 +132,11 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
 
         var page = list.GetDataFromList(out var count, 2);
 
+        var html = Rendered(list);
+
         Assert.Equal(4, count);
         Assert.Equal(new[] { "Hanna", "Stefan" }, page.Rows.Cast<DataRow>().Select(r => (string)r["NAME"]));
+        Assert.Matches("<div id=\"people_ctlView\" class=\"portlet a-filters\">.*<input type=\"text\" name=\"people_ctlView\\$ctl02\\$TextBoxControl\".*people_ctlView\\$m_btSearch.*<div id=\"people\" class=\"k-grid-wrapper\">", html.Replace("\n", ""));
       }
     }
 
