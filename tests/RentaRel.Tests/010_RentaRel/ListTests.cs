@@ -24,6 +24,8 @@ using RentaRel.BusinessPlatform.Rights.Contracts;
 using RentaRel.Framework;
 using RentaRel.Framework.Data;
 using RentaRel.Framework.Data.ADO;
+using RentaRel.Framework.UserMessages;
+using RentaRel.Framework.UserMessages.Common;
 using RentaRel.Tests.BusinessPlatformMenu;
 using RentaRel.Tests.RentaRelBusinessPlatformWorkflow;
 using RentaRel.VersionServer;
@@ -31,8 +33,15 @@ using Xunit;
 
 namespace RentaRel.Tests.BusinessPlatformListsWeb
 {
-  public class ListTests
+  public class ListTests : IMessageManager
   {
+    private readonly List<string> m_errors = new List<string>();
+    public UserMessageResult ShowError(string a_text) { m_errors.Add(a_text); return default(UserMessageResult); }
+    public UserMessageResult ShowWarning(string a_text) => default(UserMessageResult);
+    public UserMessageResult ShowShield(string a_text) => default(UserMessageResult);
+    public UserMessageResult ShowInfo(string a_text) => default(UserMessageResult);
+    public UserMessageResult ShowQuestion(string a_text) => default(UserMessageResult);
+
     private sealed class Validator : IDataValidator
     {
       public Dictionary<string, string> Masks { get; } = new Dictionary<string, string>();
@@ -62,6 +71,7 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
       ObjectBuilder.RegisterInstance<IDataValidator>(new Validator());
       ObjectBuilder.RegisterInstance<IVersionServerContent>(m_versions);
       ObjectBuilder.RegisterInstance<ICssStyleConfiguration>(new NoStyles());
+      ObjectBuilder.RegisterInstance<IMessageManager>(this);
     }
 
     /// <summary>A list of people, two to a page, with a text filter on their names.</summary>
@@ -79,7 +89,7 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
       definition.ConfigList.Groups.Add(group);
       definition.ConfigList.FilterFields.Add(new TextFieldSpecificFlavour
       {
-        Id = Guid.NewGuid(), GroupId = group.Id, Column = new FilterFieldTests.Column("NAME", typeof(string)), WildcardSearch = WildcardSearchMode.Contains, CompareOperator = BusinessPlatform.Lists.QueryAbstraction.Restrict.OP.LIKE
+        Id = Guid.NewGuid(), GroupId = group.Id, Title = new ConstantValue<string>("Imię"), Column = new FilterFieldTests.Column("NAME", typeof(string)), WildcardSearch = WildcardSearchMode.Contains, CompareOperator = BusinessPlatform.Lists.QueryAbstraction.Restrict.OP.LIKE
       });
       m_versions.Save(new VersionInfo { Id = definition.Id, Name = "People", Type = "list" }, definition);
       return definition.Id;
@@ -138,6 +148,21 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
         Assert.Equal(new[] { "Hanna", "Stefan" }, page.Rows.Cast<DataRow>().Select(r => (string)r["NAME"]));
         Assert.Matches("<div id=\"people_ctlView\" class=\"portlet a-filters\">.*<input type=\"text\" name=\"people_ctlView\\$ctl02\\$TextBoxControl\".*people_ctlView\\$m_btSearch.*<div id=\"people\" class=\"k-grid-wrapper\">", html.Replace("\n", ""));
       }
+    }
+
+    [Fact]
+    public void SearchedKeywordTheColumnDoesNotTakeIsRefused()
+    {
+      var controller = Shown(People()).Controls.OfType<FilterController>().Single();
+      var name = (TextField)controller.Fields.SortedList.Single();
+      controller.PrepareList();
+
+      name.Text = "@Today";
+      Assert.False(controller.ValidateSearchControls());
+      name.Text = "@Me";
+      Assert.True(controller.ValidateSearchControls());
+
+      Assert.Equal(new[] { string.Format(Localization.AnErrorOccurredInField0KeyWordIsForbidden, "Imię") }, m_errors);
     }
 
     [Fact]
