@@ -11,7 +11,7 @@ namespace RentaRel.VersionServer {
     /// <summary>
     /// Gives the id of the version with the guid <paramref name="a_id"/>.
     /// </summary>
-    public static explicit operator VersionId(Guid a_id) {
+    public static implicit operator VersionId(Guid a_id) {
       return new VersionId(a_id);
     }
   }
