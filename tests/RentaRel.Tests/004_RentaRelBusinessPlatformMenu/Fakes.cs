@@ -24,13 +24,6 @@ namespace RentaRel.Tests.BusinessPlatformMenu {
     public SpecialPage[] Pages = new SpecialPage[0];
     public PopupKind PopupKind { get; set; }
 
-    private static bool NoneParsed<T>(out T a_data) { a_data = default(T); return false; }
-    public bool TryParseFromQueryString(out ListNavigationData a_data) => NoneParsed(out a_data);
-    public bool TryParseFromQueryString(out FormNavigationData a_data) => NoneParsed(out a_data);
-    public bool TryParseFromQueryString(out StartNewWorkflowNavigationData a_data) => NoneParsed(out a_data);
-    public bool TryParseFromQueryString(out StartMicroWorkflowNavigationData a_data) => NoneParsed(out a_data);
-    public bool TryParseFromQueryString(out ReportNavigationData a_data) => NoneParsed(out a_data);
-
     public static Fakes Register() {
       var fakes = new Fakes();
       ObjectBuilder.RegisterInstance<IRightsClient>(fakes);

@@ -17,10 +17,5 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Interfaces {
     /// The kind of page the next links are built for.
     /// </summary>
     PopupKind PopupKind { get; set; }
-
-    /// <summary>
-    /// Reads the navigation data from the current request's query string; false when it holds none.
-    /// </summary>
-    bool TryParseFromQueryString(out T a_navigationData);
   }
 }
