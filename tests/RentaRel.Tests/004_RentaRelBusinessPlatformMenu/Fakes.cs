@@ -64,6 +64,11 @@ namespace RentaRel.Tests.BusinessPlatformMenu {
     public string GenerateLink(StartNewWorkflowNavigationData a_data) => "/workflow?WorkflowId=" + a_data.WorkflowId;
     public string GenerateLink(StartMicroWorkflowNavigationData a_data) => "/micro?MicroWorkflowId=" + a_data.MicroWorkflowId;
     public string GenerateLink(ReportNavigationData a_data) => "/report?ReportPath=" + a_data.ReportPath;
+    public bool TryParseFromQueryString(out ListNavigationData a_data) => throw new NotSupportedException();
+    public bool TryParseFromQueryString(out FormNavigationData a_data) => throw new NotSupportedException();
+    public bool TryParseFromQueryString(out StartNewWorkflowNavigationData a_data) => throw new NotSupportedException();
+    public bool TryParseFromQueryString(out StartMicroWorkflowNavigationData a_data) => throw new NotSupportedException();
+    public bool TryParseFromQueryString(out ReportNavigationData a_data) => throw new NotSupportedException();
   }
 
   /// <summary>
