@@ -23,7 +23,8 @@ namespace RentaRel.BusinessPlatform.Common.Web
 			Label,
 			FormGroup,
 			Disabled,
-			ReadOnly
+			ReadOnly,
+			DialogButton
 		}
 		#endregion
 
@@ -42,6 +43,7 @@ namespace RentaRel.BusinessPlatform.Common.Web
 			{ DefaultClasses.FormGroup, "form-group" },
 			{ DefaultClasses.Disabled, "k-state-disabled" },
 			{ DefaultClasses.ReadOnly, "mark-readonly" },
+			{ DefaultClasses.DialogButton, "k-button k-button-solid-base k-button-sm k-rounded-md" },
 		};
 		#endregion
 

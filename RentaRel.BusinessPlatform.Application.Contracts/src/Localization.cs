@@ -2,7 +2,7 @@ namespace RentaRel.BusinessPlatform.Application.Contracts {
   /// <summary>
   ///   Teksty aplikacji (zasób Localization.resx).
   /// </summary>
-  public class Localization {
+  public partial class Localization {
     private static global::System.Resources.ResourceManager resourceMan;
 
     /// <summary>

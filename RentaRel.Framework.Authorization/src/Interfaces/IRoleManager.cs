@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace RentaRel.Framework.Authorization.Interfaces
@@ -11,5 +12,10 @@ namespace RentaRel.Framework.Authorization.Interfaces
     /// Whether a role of the given name exists.
     /// </summary>
     Task<bool> RoleExistsAsync(string a_roleName);
+
+    /// <summary>
+    /// All roles.
+    /// </summary>
+    IQueryable<TRole> Roles { get; }
   }
 }

@@ -2,6 +2,7 @@
 // served): the persistence a user or role manager works through; an application supplies them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace Microsoft.AspNet.Identity {
@@ -57,5 +58,9 @@ namespace Microsoft.AspNet.Identity {
     Task DeleteAsync(TRole a_role);
     Task<TRole> FindByIdAsync(TKey a_roleId);
     Task<TRole> FindByNameAsync(string a_roleName);
+  }
+
+  public interface IQueryableRoleStore<TRole, in TKey> : IRoleStore<TRole, TKey> where TRole : IRole<TKey> {
+    IQueryable<TRole> Roles { get; }
   }
 }

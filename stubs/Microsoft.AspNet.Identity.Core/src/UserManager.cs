@@ -2,6 +2,7 @@
 // served): user operations over an IUserStore, with password hashing and lockout counting.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Claims;
 using System.Threading.Tasks;
 
@@ -250,6 +251,9 @@ namespace Microsoft.AspNet.Identity {
 
     public virtual Task<TRole> FindByNameAsync(string a_roleName) =>
       Store.FindByNameAsync(a_roleName ?? throw new ArgumentNullException(nameof(a_roleName)));
+
+    public virtual IQueryable<TRole> Roles =>
+      (Store as IQueryableRoleStore<TRole, TKey> ?? throw new NotSupportedException("The store does not implement IQueryableRoleStore.")).Roles;
 
     public virtual async Task<bool> RoleExistsAsync(string a_roleName) =>
       await FindByNameAsync(a_roleName).ConfigureAwait(false) != null;

@@ -38,7 +38,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
       new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
 
     /// <summary>The page requested at the link (in the site at the root, in one session), whose query string the parse reads.</summary>
-    private static AddressBuilder At(string a_link) {
+    internal static AddressBuilder At(string a_link) {
       var parts = a_link.Split('?');
       var context = new HttpContext(new SimpleWorkerRequest("/", AppDomain.CurrentDomain.BaseDirectory, parts[0].TrimStart('/'), parts.Length > 1 ? parts[1] : "", new StringWriter()));
       SessionStateUtility.AddHttpSessionStateToContext(context, Session);
