@@ -16,6 +16,7 @@ namespace RentaRel.BusinessPlatform.Common.Web
 		{
 			Unset,
 			Button,
+			DialogButton,
 			Portlet,
 			PortletTitle,
 			PortletBody,
@@ -23,8 +24,7 @@ namespace RentaRel.BusinessPlatform.Common.Web
 			Label,
 			FormGroup,
 			Disabled,
-			ReadOnly,
-			DialogButton
+			ReadOnly
 		}
 		#endregion
 
@@ -35,6 +35,7 @@ namespace RentaRel.BusinessPlatform.Common.Web
 		private static readonly Dictionary<DefaultClasses, string> DefaultStyles = new Dictionary<DefaultClasses, string>
 		{
 			{ DefaultClasses.Button, "k-button k-button-solid-base k-button-sm k-rounded-md" },
+			{ DefaultClasses.DialogButton, "k-button k-button-solid-base k-button-sm k-rounded-md" },
 			{ DefaultClasses.Portlet, "portlet" },
 			{ DefaultClasses.PortletFlow, "portlet a-flowLayoutPanel" },
 			{ DefaultClasses.PortletTitle, "portlet-title" },
@@ -43,7 +44,6 @@ namespace RentaRel.BusinessPlatform.Common.Web
 			{ DefaultClasses.FormGroup, "form-group" },
 			{ DefaultClasses.Disabled, "k-state-disabled" },
 			{ DefaultClasses.ReadOnly, "mark-readonly" },
-			{ DefaultClasses.DialogButton, "k-button k-button-solid-base k-button-sm k-rounded-md" },
 		};
 		#endregion
 
