@@ -24,6 +24,13 @@ namespace RentaRel.Tests.BusinessPlatformMenu {
     public SpecialPage[] Pages = new SpecialPage[0];
     public PopupKind PopupKind { get; set; }
 
+    private static bool NoneParsed<T>(out T a_data) { a_data = default(T); return false; }
+    public bool TryParseFromQueryString(out ListNavigationData a_data) => NoneParsed(out a_data);
+    public bool TryParseFromQueryString(out FormNavigationData a_data) => NoneParsed(out a_data);
+    public bool TryParseFromQueryString(out StartNewWorkflowNavigationData a_data) => NoneParsed(out a_data);
+    public bool TryParseFromQueryString(out StartMicroWorkflowNavigationData a_data) => NoneParsed(out a_data);
+    public bool TryParseFromQueryString(out ReportNavigationData a_data) => NoneParsed(out a_data);
+
     public static Fakes Register() {
       var fakes = new Fakes();
       ObjectBuilder.RegisterInstance<IRightsClient>(fakes);
@@ -64,11 +71,6 @@ namespace RentaRel.Tests.BusinessPlatformMenu {
     public string GenerateLink(StartNewWorkflowNavigationData a_data) => "/workflow?WorkflowId=" + a_data.WorkflowId;
     public string GenerateLink(StartMicroWorkflowNavigationData a_data) => "/micro?MicroWorkflowId=" + a_data.MicroWorkflowId;
     public string GenerateLink(ReportNavigationData a_data) => "/report?ReportPath=" + a_data.ReportPath;
-    public bool TryParseFromQueryString(out ListNavigationData a_data) => throw new NotSupportedException();
-    public bool TryParseFromQueryString(out FormNavigationData a_data) => throw new NotSupportedException();
-    public bool TryParseFromQueryString(out StartNewWorkflowNavigationData a_data) => throw new NotSupportedException();
-    public bool TryParseFromQueryString(out StartMicroWorkflowNavigationData a_data) => throw new NotSupportedException();
-    public bool TryParseFromQueryString(out ReportNavigationData a_data) => throw new NotSupportedException();
   }
 
   /// <summary>

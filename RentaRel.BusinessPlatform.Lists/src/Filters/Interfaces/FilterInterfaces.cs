@@ -57,6 +57,7 @@ namespace RentaRel.BusinessPlatform.Lists.Filters.Interfaces {
     void ModifyQuery(List<Restrict> a_restricts, List<IColumn> a_columns);
     void ModifyColumns(FlavouredObjectCollection<ColumnDefinition, ColumnDefinition> a_columns);
     void SetValue(Filter a_filter);
+    List<string> GetTabOrderSortedControlIds();
   }
 
   /// <summary>
@@ -74,5 +75,16 @@ namespace RentaRel.BusinessPlatform.Lists.Filters.Interfaces {
     /// Gets the number of columns.
     /// </summary>
     public int Value { get; }
+  }
+}
+
+namespace RentaRel.BusinessPlatform.Lists.Filters.Interfaces {
+  public static class FilterFieldChecks {
+    /// <summary>
+    /// Tells whether the filter is there with its definition.
+    /// </summary>
+    public static bool NotStandardFieldAndNotNull(this IFilterField a_field) {
+      return a_field?.Flavour != null;
+    }
   }
 }
