@@ -5,22 +5,17 @@ using RentaRel.BusinessPlatform.Common.Navigation.Data;
 using RentaRel.BusinessPlatform.Common.Navigation.Interfaces;
 using RentaRel.BusinessPlatform.ReportDesigner.Services;
 using RentaRel.BusinessPlatform.Web.Controls.Pages.PageHandlers;
+using RentaRel.BusinessPlatform.Web.Controls.Report;
 using RentaRel.Framework;
+using RentaRel.Tests.BusinessPlatformMenu;
 using RentaRel.Tests.RentaRelFrameworkMvc;
 using Xunit;
 
 namespace RentaRel.Tests.BusinessPlatformWeb {
   [Collection("ObjectBuilder")]
-  public class ReportsTests : IReportAccess {
+  public class ReportsTests {
     private class ReportPage : RenderReportHandler {
       public bool Access() => HasPageAccess();
-    }
-
-    private readonly List<string> m_asked = new List<string>();
-
-    public bool CheckAccess(string a_reportPath) {
-      m_asked.Add(a_reportPath);
-      return false;
     }
 
     /// <summary>The report page (behind the site's start-up) at the link, its access checked as the page does before it shows the report.</summary>
@@ -32,14 +27,17 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
     [Fact]
     public void TheReportPageRefusesAnAddressWithoutAReportAndAsksForTheRightToTheReportGiven() {
       TestWeb.Security(a_encrypt: true);
-      ObjectBuilder.RegisterInstance<IReportAccess>(this);
+      var rights = Fakes.Register();
+      ObjectBuilder.RegisterInstance<IReportAccess>(new ReportAccess());
 
       Assert.Throws<Exception>(() => Access("/Pages/RenderReport.aspx"));
-      Assert.Empty(m_asked);
+      Assert.Empty(rights.RightKeys);
 
       var link = AddressBuilderTests.At("/Pages/Welcome.aspx").GenerateLink(new ReportNavigationData { ReportPath = "/Sales/Year" });
       Assert.False(Access(link));
-      Assert.Equal(new[] { "/Sales/Year" }, m_asked);
+      Assert.Equal(new[] { "Sales/Year" }, rights.RightKeys);
+      rights.Granted.Add(rights.GetRight(new Guid("B8DC917F-4C90-409b-8347-5B1C5B3D4DB7"), "Sales/Year"));
+      Assert.True(Access(link));
     }
   }
 }
