@@ -1,10 +1,9 @@
 using System;
 using RentaRel.BusinessPlatform.Common.Web;
 using RentaRel.BusinessPlatform.Lists.Web.CustomControls;
-using RentaRel.BusinessPlatform.Web.ConfigHelpers;
 using RentaRel.BusinessPlatform.Web.Controls.Navigation;
 using RentaRel.BusinessPlatform.Web.Exceptions;
-using RentaRel.BusinessPlatform.Web.Interfaces;
+using RentaRel.BusinessPlatform.Web.Navigation.Interfaces.Controls;
 using System.Collections.Generic;
 using RentaRel.VersionServer;
 using RentaRel.BusinessPlatform.Common.Navigation.Data;

@@ -17,6 +17,11 @@ namespace RentaRel.BusinessPlatform.Common.DynamicValues {
 
     public T Value { get; set; }
 
+    /// <summary>
+    /// The value given, as callers read it.
+    /// </summary>
+    public T Constant => Value;
+
     protected override T GetValueInternal(IDynamicValueContext a_context) {
       return Value;
     }

@@ -77,7 +77,7 @@ namespace RentaRel.BusinessPlatform.Web.Controls.Handlers {
                     if (rootRightValue != null) {
                         VersionId rootRight = rootRightValue.Constant;
                         if (rootRight == null || !ObjectBuilder.GetInstance<IRightsClient>().CheckRights(rootRight.Id)) {
-                            throw new UnauthorizedAccessException(Application.Contracts.Localization.AccessDeniedToViewTheList);
+                            throw new UnauthorizedAccessException(BusinessPlatform.Application.Contracts.Localization.AccessDeniedToViewTheList);
                         }
                     }
                     // Nulls and default values are written explicitly so that every column keeps

@@ -22,6 +22,17 @@ namespace RentaRel.BusinessPlatform.Lists {
     }
 
     /// <summary>
+    /// The page of the list's records a request asks (the list's page size and sort where it names none); the
+    /// count of all of them and the list's definition come out.
+    /// </summary>
+    public static DataTable ExecuteList(ListParameters a_parameters, out int a_itemsCount, out ListDefinition a_definition) {
+      a_definition = ListDefinition.LoadFromVersionServerCache(new VersionId(a_parameters.ListId));
+      var loader = (SqlDataLoader)a_definition.DataLoaderDefinition.LoaderInstance;
+      return loader.LoadData(a_parameters.Page, a_parameters.PageSize > 0 ? a_parameters.PageSize : a_definition.PageSize,
+        a_parameters.Sort.Values.Count > 0 ? a_parameters.Sort : a_definition.DefaultSort, out a_itemsCount);
+    }
+
+    /// <summary>
     /// The list's records among the selected ones, all pages; null when nothing is selected.
     /// </summary>
     public static DataTable ExecuteListForSelectedElement(Guid a_listId, string a_controlId, List<object> a_selectedIds) {
