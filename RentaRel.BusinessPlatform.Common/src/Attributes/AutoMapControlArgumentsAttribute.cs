@@ -23,15 +23,11 @@ namespace RentaRel.BusinessPlatform.Common.Attributes
     public string ControlArgumentName { get; }
 
     /// <summary>
-    /// Pairs the argument name with the value (the default when null); a required argument with no value throws.
+    /// Pairs the argument name with the value (the default when null); a required argument is passed even with no value.
     /// </summary>
     public KeyValuePair<string, object> MapArgument(object a_value)
     {
       var value = a_value ?? DefaultValue;
-      if (value == null && Required)
-      {
-        throw new ArgumentNullException(ControlArgumentName);
-      }
       return new KeyValuePair<string, object>(ControlArgumentName, value);
     }
   }

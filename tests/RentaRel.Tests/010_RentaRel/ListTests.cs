@@ -75,7 +75,7 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
     }
 
     /// <summary>A list of people, two to a page, with a text filter on their names.</summary>
-    private VersionId People(DynamicValue<VersionId> a_right = null)
+    internal VersionId People(DynamicValue<VersionId> a_right = null)
     {
       var group = new FilterGroupDefinition { Id = Guid.NewGuid() };
       var definition = new ListDefinition
@@ -96,7 +96,7 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
     }
 
     /// <summary>The list set up on a page requested at the address (its id mode set, as a hosted site's configuration would).</summary>
-    private List Shown(VersionId a_listId, string a_address = "Pages/Documents.aspx")
+    internal List Shown(VersionId a_listId, string a_address = "Pages/Documents.aspx")
     {
       HttpContext.Current = null;
       var page = new FormPage { ClientIDMode = ClientIDMode.Predictable, EnableEventValidation = false };
@@ -110,7 +110,7 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
     }
 
     /// <summary>The list's markup, after its page ran through init, load and pre-render as the request it was asked in.</summary>
-    private string Rendered(List a_list)
+    internal string Rendered(List a_list)
     {
       HttpContext.Current = m_request;
       try
