@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
@@ -6,13 +7,17 @@ using System.Runtime.Remoting.Proxies;
 using Newtonsoft.Json.Linq;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Web.Security;
+using RentaRel.BusinessPlatform.Lists.Configuration;
+using RentaRel.BusinessPlatform.Lists.Filters.StandardFields;
 using RentaRel.BusinessPlatform.Lists.Sql;
+using RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields;
 using RentaRel.BusinessPlatform.Web.Controls.Handlers;
 using RentaRel.Framework.Data;
 using RentaRel.Framework.Data.ADO;
 using RentaRel.Tests.BusinessPlatformListsWeb;
 using RentaRel.Tests.RentaRelFrameworkMvc;
 using RentaRel.Framework;
+using RentaRel.Framework.Composition.Configuration;
 using RentaRel.VersionServer;
 using Xunit;
 
@@ -92,6 +97,22 @@ namespace RentaRel.Tests.BusinessPlatformWeb
       {
         People();
         Assert.Contains("<div id=\"people\" class=\"k-grid-wrapper\">", m_lists.Rendered(list));
+      }
+    }
+
+    [Fact]
+    public void WebElementGivesTheListsConfigurationWithEachFilterFieldsFlavour()
+    {
+      var configurator = ApplicationConfigurator.Initialize(new TypeCatalog(typeof(AsyncListHandler).Assembly.GetType("RentaRel.BusinessPlatform.Web.Configuration.ListsWebConfigurationProvider")));
+      try
+      {
+        configurator.Configure("Web");
+        var bool_ = ObjectBuilder.GetInstance<IListsConfiguration>().TypeReferenceTemplates.Single(t => t.Name == "BoolField");
+        Assert.Equal((typeof(BoolFieldSpecificFlavour), typeof(BoolField)), (bool_.Type, bool_.CreatedType));
+      }
+      finally
+      {
+        ApplicationConfigurator.CleanUp();
       }
     }
   }

@@ -25,6 +25,10 @@ namespace RentaRel.BusinessPlatform.Lists.Filters.StandardFields {
   }
 
   [Serializable]
+  public class BoolFieldSpecificFlavour : StandardFieldFlavour {
+  }
+
+  [Serializable]
   public class PeselFieldSpecificFlavour : StandardFieldFlavour {
     public string InputType { get; set; }
     public Restrict.OP CompareOperator { get; set; }
