@@ -58,6 +58,12 @@ namespace RentaRel.BusinessPlatform.Web.Controls
 			ApplicationServicesManager.Configure(PlatformElementType.Web.ToString());
 		}
 
+		public override void Application_Start(object sender, EventArgs e)
+		{
+			ApplicationComponentManager.InitializeComponents(PlatformElementType.Web.ToString());
+			RegisterDiagnosticInfoBuildersIfNeeded();
+		}
+
 		private static void RegisterDiagnosticInfoBuildersIfNeeded()
 		{
 			var securityConfiguration = ObjectBuilder.GetInstance<RentaRel.BusinessPlatform.Common.Web.Security.ISecurityWebConfiguration>();
