@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using RentaRel.BusinessPlatform.Common.DynamicValues;
+using RentaRel.BusinessPlatform.Common.Enums;
+using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
+using RentaRel.BusinessPlatform.Guts.CustomEventsFramework;
+using VTS2.Base.Data;
+using VTS2.Base.Data.SchemaRT;
+using RentaRel.BusinessPlatform.Forms.ControlDefinitions;
+
+namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions.Abstract
+{
+  /// <summary>
+  /// A control of a stored form definition: its place in the form's grid, its visibility and styles. The form
+  /// builds the web control mapped to the definition's type from it.
+  /// </summary>
+  [Serializable]
+  public abstract class ControlDefinition : IBaseControl
+  {
+    public Guid Id { get; set; } = Guid.NewGuid();
+
+    public string Name { get; set; }
+
+    public int Column { get; set; }
+
+    public int ColumnSpan { get; set; } = 1;
+
+    public int Row { get; set; }
+
+    public int RowSpan { get; set; } = 1;
+
+    public DynamicValue<bool> IsVisible { get; set; }
+
+    public HidingMode ControlHidingMode { get; set; }
+
+    public DynamicValue<string> Styles { get; set; }
+
+    public DynamicValue<ReadOnlyMode> IsReadOnly { get; set; }
+
+    public int TabOrder { get; set; }
+
+    public List<CustomEvent> CustomEvents { get; set; } = new List<CustomEvent>();
+
+    /// <summary>
+    /// The record of the control's own settings that formulas read through the CTL tree.
+    /// </summary>
+    [NonSerialized] private RecordSpec m_ctlTree;
+
+    public RecordSpecF CtlTree => m_ctlTree ?? (m_ctlTree = CtlTreeSpec.For(GetType()));
+
+    public virtual string DebuggerDisplay => GetType().Name + " '" + Name + "'";
+  }
+
+  /// <summary>
+  /// A container laying its controls out in rows and columns.
+  /// </summary>
+  [Serializable]
+  public abstract class ComplexControlDefinitionBase : ContainerDefinition
+  {
+    public int ColumnCount { get; set; } = 1;
+
+    public int RowCount { get; set; } = 1;
+
+    public bool RenderContentOnly { get; set; }
+  }
+}

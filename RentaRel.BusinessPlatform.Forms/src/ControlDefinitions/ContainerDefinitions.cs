@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using RentaRel.BusinessPlatform.Common.ActionFramework;
+using RentaRel.BusinessPlatform.Common.DynamicValues;
+using RentaRel.BusinessPlatform.Common.Serialization;
+using RentaRel.BusinessPlatform.Forms.ControlDefinitions.Abstract;
+using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
+using RentaRel.BusinessPlatform.Forms.Enums;
+using RentaRel.BusinessPlatform.Forms.Validation.Validations;
+using RentaRel.VersionServer;
+
+namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
+{
+  /// <summary>
+  /// A control holding other controls: a titled, possibly collapsible and asynchronously refreshed panel.
+  /// </summary>
+  [Serializable]
+  public abstract class ContainerDefinition : ControlDefinition
+  {
+    public List<ControlDefinition> Controls { get; set; } = new List<ControlDefinition>();
+
+    public bool RenderContentOnStart { get; set; }
+
+    public string AfterRefreshScript { get; set; }
+
+    public DynamicValue<bool> Collapsible { get; set; }
+
+    public DynamicValue<bool> IsCollapsed { get; set; }
+
+    public DynamicValue<string> Title { get; set; }
+
+    public bool IsAsynchronous { get; set; }
+
+    public bool AttachHeader { get; set; }
+
+    public bool RefreshActionPanel { get; set; }
+  }
+
+  /// <summary>
+  /// A portlet: a container with a grid of rows and columns.
+  /// </summary>
+  [Serializable]
+  public class ComplexControlDefinition : ComplexControlDefinitionBase
+  {
+  }
+
+  /// <summary>
+  /// A stored form: its controls, the data structure of the record it edits, its validations, rights, scripts and
+  /// the handlers run as its data is loaded, created and set.
+  /// </summary>
+  [Serializable]
+  public class FormDefinition : ComplexControlDefinition, IMainForm
+  {
+    public bool UseNewDataStructures { get; set; }
+
+    public VtsSchemaSpec DeclaredDataStructure { get; set; }
+
+    public VtsSchemaMapInPlace InitialMapping { get; set; }
+
+    public DynamicValue<VersionId> DataSource { get; set; }
+
+    public List<RelationValues> FormValidation { get; set; } = new List<RelationValues>();
+
+    public string JavaScriptOnPage { get; set; }
+
+    public DynamicValue<string> FormName { get; set; }
+
+    public DynamicValue<VersionId> Right { get; set; }
+
+    public ActionDataPanelDefinition ActionPanelDefinition { get; set; }
+
+    public DynamicHandler AfterDataLoaded { get; set; }
+
+    public DynamicHandler AfterDataCreated { get; set; }
+
+    public DynamicHandler BeforeSetData { get; set; }
+
+    public DynamicHandler PreRender { get; set; }
+
+    public bool DisableIDsGenerate { get; set; }
+
+    public bool CompactControlsInRows { get; set; }
+
+    public DynamicValue<bool> SaveObjectAccessLog { get; set; }
+
+    public BeyondFormChangesMode BeyondFormChanges { get; set; }
+  }
+
+  /// <summary>
+  /// A group of controls shown together, side by side or one under another.
+  /// </summary>
+  [Serializable]
+  public class FormGroupDefinition : ContainerDefinition
+  {
+    public bool IsVerticalLayout { get; set; }
+  }
+
+  /// <summary>
+  /// Controls flowing one after another instead of in a grid.
+  /// </summary>
+  [Serializable]
+  public class FlowLayoutContainerDefinition : ContainerDefinition
+  {
+    public bool IsVerticalLayout { get; set; }
+  }
+
+  /// <summary>
+  /// The tab strip of a form; its controls are its tabs.
+  /// </summary>
+  [Serializable]
+  public class TabsDefinition : ContainerDefinition
+  {
+    public Dictionary<string, DynamicValue<string>> ButtonTexts { get; set; }
+
+    public Dictionary<string, DynamicValue<string>> ButtonTooltips { get; set; }
+
+    public Dictionary<string, DynamicValue<string>> ButtonStyles { get; set; }
+
+    public Dictionary<string, Guid?> ButtonIcons { get; set; }
+
+    public ListLoadingMode ListLoadingMode { get; set; }
+
+    public TabsLoadingMode TabsLoadingMode { get; set; }
+
+    public TabModes TabMode { get; set; }
+  }
+
+  /// <summary>
+  /// One tab of a tab strip.
+  /// </summary>
+  [Serializable]
+  public class TabDefinition : ComplexControlDefinitionBase
+  {
+    public string Text { get; set; }
+  }
+
+  /// <summary>
+  /// Another stored form shown inside this one, on a part of its record.
+  /// </summary>
+  [Serializable]
+  public class SubFormDefinition : ContainerDefinition
+  {
+    public DynamicValue<VersionId> FormId { get; set; }
+
+    public DynamicValue<bool> LoadSubFormCondition { get; set; }
+
+    public DynamicValue<string> FormDataSource { get; set; }
+
+    public bool RenderContentOnly { get; set; }
+  }
+}
