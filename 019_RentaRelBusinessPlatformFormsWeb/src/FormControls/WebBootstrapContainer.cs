@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using RentaRel.BusinessPlatform.Common.Web.StylesHelper;
+using static RentaRel.BusinessPlatform.Common.Web.StylesHelper;
 using RentaRel.BusinessPlatform.Common.Web.Utility;
 using RentaRel.BusinessPlatform.Forms.Configuration;
 using RentaRel.BusinessPlatform.Forms.ControlDefinitions;

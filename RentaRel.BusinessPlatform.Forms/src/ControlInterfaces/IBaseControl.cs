@@ -19,14 +19,6 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
   }
 
   /// <summary>
-  /// A control bound to a field of the form's record by its data source path.
-  /// </summary>
-  public interface IDataBoundControl : IBaseControl
-  {
-    VtsPathWrapper DataSource { get; }
-  }
-
-  /// <summary>
   /// A control placed in a cell of its container's grid.
   /// </summary>
   public interface ICell
@@ -59,5 +51,18 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
   public interface IWebBaseControlRt
   {
     IMainFormRt Form { get; }
+  }
+}
+
+namespace RentaRel.BusinessPlatform.Forms
+{
+  using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
+
+  /// <summary>
+  /// A control bound to a field of the form's record by its data source path.
+  /// </summary>
+  public interface IDataBoundControl : IBaseControl
+  {
+    VtsPathWrapper DataSource { get; }
   }
 }

@@ -9,3 +9,19 @@ namespace RentaRel.BusinessPlatform.Forms.Enums
     AlwaysReload
   }
 }
+
+namespace RentaRel.BusinessPlatform.Forms.Enums
+{
+  /// <summary>
+  /// Which whole numbers a number field takes.
+  /// </summary>
+  public enum NumberRangeLimitation
+  {
+    None,
+    NoLimitation = None,
+    Negative,
+    NegativeNotIncludingZero,
+    Positve,
+    PositveNotIncludingZero
+  }
+}

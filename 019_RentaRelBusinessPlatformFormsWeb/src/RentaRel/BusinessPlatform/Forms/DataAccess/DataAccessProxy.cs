@@ -17,7 +17,7 @@ using RentaRel.BusinessPlatform.Forms.Extensions;
 using RentaRel.BusinessPlatform.Forms.Resources.Lang;
 using RentaRel.BusinessPlatform.Forms.Web.FormControls;
 using RentaRel.archITekt.Core.Data;
-using RentaRel.Framework.ObjectBuilder;
+using RentaRel.Framework;
 using VTS2.Base.Data;
 using VTS2.Base.Data.SchemaRT;
 using VTS2.Profiles.VBP.Data;

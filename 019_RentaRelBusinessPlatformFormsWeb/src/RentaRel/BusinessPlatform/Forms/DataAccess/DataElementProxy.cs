@@ -21,7 +21,7 @@ using RentaRel.BusinessPlatform.Forms.Exceptions;
 using RentaRel.BusinessPlatform.Forms.Resources.Lang;
 using RentaRel.BusinessPlatform.Forms.Web.FormControls;
 using RentaRel.Framework.Formula.Features.Mapping;
-using RentaRel.Framework.ObjectBuilder;
+using RentaRel.Framework;
 using VTS2.Base.Data;
 using VTS2.Base.Data.SchemaRT;
 using VTS2.Profiles.VBP;

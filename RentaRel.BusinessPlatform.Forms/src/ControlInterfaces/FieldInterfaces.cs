@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using RentaRel.BusinessPlatform.Forms.Validation.Validations;
+
+namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
+{
+  /// <summary>
+  /// How a yes/no field is shown: a check box, or a drop-down that may also leave the choice empty.
+  /// </summary>
+  public enum BoolControlKind
+  {
+    CheckBox,
+    DropDownList,
+    BOOLEAN = CheckBox,
+    TRISTATE = DropDownList
+  }
+
+  public interface ITextBox : IDataBoundControl
+  {
+  }
+
+  public interface IStringTextBox : ITextBox
+  {
+  }
+
+  public interface IIntTextBox : ITextBox
+  {
+  }
+
+  public interface IDateTextBox : ITextBox
+  {
+  }
+
+  public interface ICheckBox : IDataBoundControl
+  {
+  }
+
+  public interface ILabelDefinition : IBaseControl
+  {
+  }
+
+  /// <summary>
+  /// A control that may take a place in the form's tab order.
+  /// </summary>
+  public interface ITabIndex
+  {
+    int TabOrder { get; }
+  }
+
+  public interface ITabControl : IBaseContainer
+  {
+  }
+
+  public interface ISubFormControl : IBaseContainer
+  {
+  }
+
+  /// <summary>
+  /// The control showing the errors of other controls.
+  /// </summary>
+  public interface IValidationControl
+  {
+  }
+
+  /// <summary>
+  /// A control with rules of its own besides being obligatory.
+  /// </summary>
+  public interface IValidableControl
+  {
+    List<AdditionalFieldValidator> AddValidations { get; }
+  }
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+
+namespace RentaRel.archITekt.Core.Data {
+  /// <summary>
+  /// A named object of a data structure: a field or a record.
+  /// </summary>
+  public interface ISchemaObject {
+    string Name { get; }
+  }
+
+  /// <summary>
+  /// A field of a data structure; an audit field (AuditTypeValue: 2 modified on, 3 modified by) is kept by the
+  /// data module itself.
+  /// </summary>
+  public interface IFieldSpec : ISchemaObject {
+    IFieldType Type { get; }
+
+    bool IsAuditType { get; }
+
+    int AuditTypeValue { get; }
+  }
+
+  /// <summary>
+  /// The type of a field's values.
+  /// </summary>
+  public interface IFieldType {
+  }
+
+  public interface IFieldTypeText : IFieldType {
+    long Length { get; }
+  }
+
+  public interface IFieldTypeInt : IFieldType {
+  }
+
+  public interface IFieldTypeDateTime : IFieldType {
+  }
+
+  /// <summary>
+  /// A data element with fields, shaped by its record specification.
+  /// </summary>
+  public interface IDataComplex : IDataElement {
+    IRecordSpec RecordSpec { get; }
+  }
+}
