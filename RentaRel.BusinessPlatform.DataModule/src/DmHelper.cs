@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using RentaRel.archITekt.Core.Data;
+using RentaRel.BusinessPlatform.DataModule.DataAccess;
 using RentaRel.Framework.Data;
 using RentaRel.Framework.Data.ADO;
 
@@ -24,11 +25,19 @@ namespace RentaRel.BusinessPlatform.DataModule
         if (!reader.Read())
           return null;
 
-        var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        var element = new TableDataElement(a_structureVersionId, ColumnTypes(reader));
         for (var i = 0; i < reader.FieldCount; i++)
-          values[reader.GetName(i)] = reader.IsDBNull(i) ? null : reader.GetValue(i);
-        return new DataElement(values);
+          element.Set(reader.GetName(i), reader.IsDBNull(i) ? null : reader.GetValue(i));
+        return element;
       }
+    }
+
+    /// <summary>
+    /// Reads the element for a data access (which writes it back when it is saved); null without an id.
+    /// </summary>
+    public static IDataElement GetDataElement(Guid a_structureVersionId, int? a_id, IDataAccess a_dataAccess, bool a_saveAuditInfo = false, string a_businessContext = null)
+    {
+      return a_id.HasValue ? GetDataElement(a_structureVersionId, a_id.Value) : null;
     }
 
     /// <summary>
@@ -36,27 +45,33 @@ namespace RentaRel.BusinessPlatform.DataModule
     /// </summary>
     public static IDataElement CreateDataElement(Guid a_structureVersionId)
     {
-      return new DataElement(new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase));
+      using (var reader = DataContext.Current().ExecuteReader("SELECT * FROM " + DataModuleTables.GetTableName(a_structureVersionId) + " WHERE 1=0"))
+        return new TableDataElement(a_structureVersionId, ColumnTypes(reader));
     }
 
     /// <summary>
-    /// A data element read from its table: a field's path names its column, the dots of nested fields written as
-    /// underscores.
+    /// Makes a new element for a data access, stored when the access saves it.
     /// </summary>
-    private sealed class DataElement : IDataElement
+    public static IDataElement CreateDataElement(Guid a_structureVersionId, IDataAccess a_dataAccess)
     {
-      private readonly Dictionary<string, object> m_values;
+      return CreateDataElement(a_structureVersionId);
+    }
 
-      public DataElement(Dictionary<string, object> a_values)
-      {
-        m_values = a_values;
-      }
+    /// <summary>
+    /// Links an element to another: the field at the relation path takes the other element's id.
+    /// </summary>
+    public static void Link(IDataElement a_element, IDataElement a_linkedElement, string a_relationPath)
+    {
+      if (!string.IsNullOrEmpty(a_relationPath) && a_linkedElement != null)
+        a_element.Set(a_relationPath, a_linkedElement.Id);
+    }
 
-      public object Get(string a_path)
-      {
-        object value;
-        return m_values.TryGetValue(a_path.Replace('.', '_'), out value) ? value : null;
-      }
+    private static Dictionary<string, Type> ColumnTypes(IDataReader a_reader)
+    {
+      var types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+      for (var i = 0; i < a_reader.FieldCount; i++)
+        types[a_reader.GetName(i)] = a_reader.GetFieldType(i);
+      return types;
     }
   }
 }

@@ -25,7 +25,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         #region Properties
         #region IDateTextBox
 
-        public System.Collections.Generic.List<Validation.Validations.AdditionalFieldValidator> AddValidations { get; set; }
+        public System.Collections.Generic.List<Forms.Validation.Validations.AdditionalFieldValidator> AddValidations { get; set; }
 
         public bool ShowCalendarButton { get; set; }
         public bool HideInReadOnlyMode { get; set; }

@@ -1,11 +1,20 @@
 namespace RentaRel.archITekt.Core.Data {
   /// <summary>
-  /// A data element (record) of a data structure.
+  /// A data element (a record of a data structure): its fields read and written by path.
   /// </summary>
   public interface IDataElement {
-    /// <summary>
-    /// Gets the value of the field at the path (field names joined with dots).
-    /// </summary>
     object Get(string a_path);
+
+    void Set(string a_path, object a_value);
+
+    /// <summary>
+    /// The element's id; zero or less while it is not stored.
+    /// </summary>
+    int Id { get; }
+
+    /// <summary>
+    /// What the element is stored as (its table).
+    /// </summary>
+    object EntityObject { get; }
   }
 }

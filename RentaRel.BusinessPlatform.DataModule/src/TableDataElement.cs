@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RentaRel.archITekt.Core.Data;
+
+namespace RentaRel.BusinessPlatform.DataModule
+{
+  /// <summary>
+  /// A data element kept in the table of its data structure: one column a field (the dots of a nested field's path
+  /// written as underscores), ID its id; MODIFIED_ON and MODIFIED_BY, where the table has them, its audit fields.
+  /// </summary>
+  public sealed class TableDataElement : IDataComplex
+  {
+    public const string IdColumn = "ID";
+    public const string ModifiedOnColumn = "MODIFIED_ON";
+    public const string ModifiedByColumn = "MODIFIED_BY";
+
+    private readonly Dictionary<string, object> m_values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+    public TableDataElement(Guid a_structureVersionId, Dictionary<string, Type> a_columnTypes)
+    {
+      StructureVersionId = a_structureVersionId;
+      ColumnTypes = a_columnTypes;
+      RecordSpec = new TableRecordSpec(a_columnTypes);
+    }
+
+    public Guid StructureVersionId { get; }
+
+    /// <summary>
+    /// The table's columns and the types of their values.
+    /// </summary>
+    public Dictionary<string, Type> ColumnTypes { get; }
+
+    public IRecordSpec RecordSpec { get; }
+
+    public int Id => m_values.TryGetValue(IdColumn, out var id) && id != null ? Convert.ToInt32(id) : 0;
+
+    public object EntityObject => DataModuleTables.GetTableName(StructureVersionId);
+
+    public object Get(string a_path)
+    {
+      return m_values.TryGetValue(Column(a_path), out var value) ? value : null;
+    }
+
+    public void Set(string a_path, object a_value)
+    {
+      m_values[Column(a_path)] = a_value;
+    }
+
+    private static string Column(string a_path) => a_path.Replace('.', '_');
+
+    private sealed class TableRecordSpec : IRecordSpec
+    {
+      public TableRecordSpec(Dictionary<string, Type> a_columnTypes)
+      {
+        ChildFields = a_columnTypes.Select(c => (IFieldSpec)new ColumnFieldSpec(c.Key, c.Value)).ToList();
+      }
+
+      public IEnumerable<IFieldSpec> ChildFields { get; }
+    }
+
+    private sealed class ColumnFieldSpec : IFieldSpec
+    {
+      public ColumnFieldSpec(string a_name, Type a_type)
+      {
+        Name = a_name;
+        Type = a_type == typeof(string) ? new TextType() : a_type == typeof(DateTime) ? new DateTimeType() : a_type == typeof(int) ? new IntType() : null;
+      }
+
+      public string Name { get; }
+
+      public IFieldType Type { get; }
+
+      public bool IsAuditType => AuditTypeValue != 0;
+
+      public int AuditTypeValue =>
+        Name.Equals(ModifiedOnColumn, StringComparison.OrdinalIgnoreCase) ? 2 : Name.Equals(ModifiedByColumn, StringComparison.OrdinalIgnoreCase) ? 3 : 0;
+    }
+
+    private sealed class TextType : IFieldTypeText
+    {
+      public long Length => 0;
+    }
+
+    private sealed class IntType : IFieldTypeInt
+    {
+    }
+
+    private sealed class DateTimeType : IFieldTypeDateTime
+    {
+    }
+  }
+}
