@@ -23,7 +23,16 @@ namespace RentaRel.BusinessPlatform.Common.Web
 			Label,
 			FormGroup,
 			Disabled,
-			ReadOnly
+			ReadOnly,
+			GroupForm,
+			CorrectField,
+			Row,
+			DEF = Unset,
+			Default = Unset,
+			FLOW_LAYOUT = PortletFlow,
+			FORM_GROUP = FormGroup,
+			GROUP_FORM = GroupForm,
+			CONTAINER_CORECT_FIELD = CorrectField
 		}
 		#endregion
 
@@ -42,6 +51,9 @@ namespace RentaRel.BusinessPlatform.Common.Web
 			{ DefaultClasses.FormGroup, "form-group" },
 			{ DefaultClasses.Disabled, "k-state-disabled" },
 			{ DefaultClasses.ReadOnly, "mark-readonly" },
+			{ DefaultClasses.GroupForm, "form-group-controls" },
+			{ DefaultClasses.CorrectField, "has-error" },
+			{ DefaultClasses.Row, "row" },
 		};
 		#endregion
 
@@ -53,6 +65,14 @@ namespace RentaRel.BusinessPlatform.Common.Web
 		public static string GetStyleFor(this DefaultClasses @class)
 		{
 			return DefaultStyles[@class];
+		}
+
+		/// <summary>
+		/// Styles the control as configured for the given control type.
+		/// </summary>
+		public static void CorrectControlStyle(WebControl control, Type configControlType)
+		{
+			CorrectControlStyle(control, DefaultClasses.Unset, configControlType);
 		}
 
 		public static void CorrectControlStyle(WebControl control, DefaultClasses defaultClass = DefaultClasses.Unset, Type configControlType = null)

@@ -57,6 +57,11 @@ namespace RentaRel.BusinessPlatform.DataModule
       }
 
       public IEnumerable<IFieldSpec> ChildFields { get; }
+
+      public ISchemaObject GetStructObject(string a_path)
+      {
+        return ChildFields.FirstOrDefault(f => f.Name.Equals(Column(a_path), StringComparison.OrdinalIgnoreCase));
+      }
     }
 
     private sealed class ColumnFieldSpec : IFieldSpec

@@ -12,6 +12,7 @@ using RentaRel.BusinessPlatform.Common;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Enums;
 using RentaRel.BusinessPlatform.Common.ValueProviders;
+using RentaRel.BusinessPlatform.Common.Web;
 using RentaRel.BusinessPlatform.Common.Web.Controls;
 using RentaRel.BusinessPlatform.Common.Web.Enums;
 using RentaRel.BusinessPlatform.Common.Web.Interfaces;

@@ -8,6 +8,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using RentaRel.BusinessPlatform.Common;
+using StringSerialization = RentaRel.Framework.Web.Core.StringSerialization;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Enums;
 using RentaRel.BusinessPlatform.Common.Extensions;

@@ -217,12 +217,12 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
             {
                 if (ControlDefinitionMappings.TryGetValue(definitionType, out Type newControlType))
                 {
-                    return newControlType.CreateInstantiateObjectHandler(definitionType);
+                    return Framework.Reflection.ObjectBuilderHelper.CreateInstantiateObjectHandler(newControlType, new[] { definitionType });
                 }
 
                 // Definition types with no mapped control type throw here, and GetOrAdd caches
                 // nothing for them, so each later call throws again.
-                throw new Exception(string.Format(Resources.Lang.Forms.NieZnalezionoOdpowiedniegoTypuDoUtworzeniaKontrolkiODefinicjiTypu0,
+                throw new Exception(string.Format(Forms.Resources.Lang.Forms.NieZnalezionoOdpowiedniegoTypuDoUtworzeniaKontrolkiODefinicjiTypu0,
                     definitionType));
             });
         }

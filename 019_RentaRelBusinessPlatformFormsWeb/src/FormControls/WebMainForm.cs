@@ -33,7 +33,6 @@ using RentaRel.BusinessPlatform.Forms.Web.ActionSettings;
 using RentaRel.BusinessPlatform.Forms.Web.Configuration;
 using RentaRel.BusinessPlatform.Forms.Web.Contracts;
 using RentaRel.BusinessPlatform.Forms.Web.EventArguments;
-using RentaRel.BusinessPlatform.Forms.Web.Localization;
 using RentaRel.BusinessPlatform.Forms.Web.Logging;
 using RentaRel.BusinessPlatform.Forms.Web.Resources.Lang;
 using RentaRel.BusinessPlatform.Forms.Web.UI;

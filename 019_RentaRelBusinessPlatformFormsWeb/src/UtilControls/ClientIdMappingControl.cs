@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using RentaRel.BusinessPlatform.Forms.Web.FormControls;
 using RentaRel.BusinessPlatform.Common.Web;
 using RentaRel.BusinessPlatform.Forms.Exceptions;
-using RentaRel.BusinessPlatform.Forms.Common;
 using RentaRel.archITekt.Core;
 using RentaRel.BusinessPlatform.Common;
 using RentaRel.BusinessPlatform.Common.ActionFramework;

@@ -149,3 +149,26 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     public bool RenderContentOnly { get; set; }
   }
 }
+
+namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
+{
+  /// <summary>
+  /// Where a list of repeated sub-records shows its add button.
+  /// </summary>
+  public enum AddButtonLocations
+  {
+    BottomStatic,
+    Header,
+    Right,
+    Both
+  }
+
+  /// <summary>
+  /// A list repeating its controls for each sub-record of a list in the form's record.
+  /// </summary>
+  [Serializable]
+  public class ListDefinition : ContainerDefinition
+  {
+    public AddButtonLocations AddButtonLocation { get; set; }
+  }
+}

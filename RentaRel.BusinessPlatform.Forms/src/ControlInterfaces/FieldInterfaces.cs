@@ -68,4 +68,11 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
   {
     List<AdditionalFieldValidator> AddValidations { get; }
   }
+
+  /// <summary>
+  /// A control showing the value of a formula.
+  /// </summary>
+  public interface IFormulaControl
+  {
+  }
 }

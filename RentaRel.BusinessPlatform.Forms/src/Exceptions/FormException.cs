@@ -35,3 +35,17 @@ namespace RentaRel.BusinessPlatform.Forms.Exceptions
     public IBaseControl Control { get; }
   }
 }
+
+namespace RentaRel.BusinessPlatform.Forms.Exceptions
+{
+  /// <summary>
+  /// The controls of a container take more columns than its grid has.
+  /// </summary>
+  public class MoreThanDefaultNumberOfColumnsException : FormException
+  {
+    public MoreThanDefaultNumberOfColumnsException(int a_columnCount)
+      : base("The controls take " + a_columnCount + " columns, more than the grid has.")
+    {
+    }
+  }
+}

@@ -43,3 +43,11 @@ namespace RentaRel.archITekt.Core.Data {
     IRecordSpec RecordSpec { get; }
   }
 }
+
+namespace RentaRel.archITekt.Core.Data {
+  /// <summary>
+  /// A list of data elements in a data element.
+  /// </summary>
+  public interface IDataList : IDataElement {
+  }
+}

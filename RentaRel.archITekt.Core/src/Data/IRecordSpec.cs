@@ -9,5 +9,10 @@ namespace RentaRel.archITekt.Core.Data {
     /// The fields of the record.
     /// </summary>
     IEnumerable<IFieldSpec> ChildFields { get; }
+
+    /// <summary>
+    /// The field or record at the path; null when there is none.
+    /// </summary>
+    ISchemaObject GetStructObject(string a_path);
   }
 }

@@ -14,7 +14,7 @@ using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
 using RentaRel.BusinessPlatform.Forms.ControlInterfaces.AdditionalInterfaces;
 using RentaRel.BusinessPlatform.Forms.Exceptions;
 using RentaRel.BusinessPlatform.Forms.Extensions;
-using RentaRel.BusinessPlatform.Forms.Resources.Lang;
+using Lang = RentaRel.BusinessPlatform.Forms.Resources.Lang;
 using RentaRel.BusinessPlatform.Forms.Web.FormControls;
 using RentaRel.archITekt.Core.Data;
 using RentaRel.Framework;

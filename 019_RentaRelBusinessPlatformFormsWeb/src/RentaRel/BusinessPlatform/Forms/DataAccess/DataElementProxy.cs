@@ -18,7 +18,7 @@ using RentaRel.BusinessPlatform.Forms.ControlDefinitions.Abstract;
 using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
 using RentaRel.BusinessPlatform.Forms.ControlInterfaces.AdditionalInterfaces;
 using RentaRel.BusinessPlatform.Forms.Exceptions;
-using RentaRel.BusinessPlatform.Forms.Resources.Lang;
+using Lang = RentaRel.BusinessPlatform.Forms.Resources.Lang;
 using RentaRel.BusinessPlatform.Forms.Web.FormControls;
 using RentaRel.Framework.Formula.Features.Mapping;
 using RentaRel.Framework;

@@ -1,4 +1,6 @@
-namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
+using System;
+
+namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
 {
   /// <summary>
   /// When the lists on tabs are loaded.
@@ -24,5 +26,16 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
   public enum TabModes
   {
     Top
+  }
+
+  public static class TabModesExtensions
+  {
+    /// <summary>
+    /// The tab mode as stored, or the top tabs when the stored value is not one known.
+    /// </summary>
+    public static TabModes GetCorrectValue(this TabModes a_mode)
+    {
+      return Enum.IsDefined(typeof(TabModes), a_mode) ? a_mode : TabModes.Top;
+    }
   }
 }
