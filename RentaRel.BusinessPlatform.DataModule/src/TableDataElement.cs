@@ -69,7 +69,7 @@ namespace RentaRel.BusinessPlatform.DataModule
       public ColumnFieldSpec(string a_name, Type a_type)
       {
         Name = a_name;
-        Type = a_type == typeof(string) ? new TextType() : a_type == typeof(DateTime) ? new DateTimeType() : a_type == typeof(int) ? new IntType() : null;
+        Type = a_type == typeof(string) ? new TextType() : a_type == typeof(DateTime) ? new DateTimeType() : a_type == typeof(int) ? (IFieldType)new IntType() : new OtherType(a_type);
       }
 
       public string Name { get; }
@@ -82,17 +82,39 @@ namespace RentaRel.BusinessPlatform.DataModule
         Name.Equals(ModifiedOnColumn, StringComparison.OrdinalIgnoreCase) ? 2 : Name.Equals(ModifiedByColumn, StringComparison.OrdinalIgnoreCase) ? 3 : 0;
     }
 
-    private sealed class TextType : IFieldTypeText
+    private class OtherType : IFieldType
     {
+      public OtherType(Type a_type)
+      {
+        ClrType = a_type;
+      }
+
+      public Type ClrType { get; }
+
+      public string ClrTypeName => ClrType.Name;
+    }
+
+    private sealed class TextType : OtherType, IFieldTypeText
+    {
+      public TextType() : base(typeof(string))
+      {
+      }
+
       public long Length => 0;
     }
 
-    private sealed class IntType : IFieldTypeInt
+    private sealed class IntType : OtherType, IFieldTypeInt
     {
+      public IntType() : base(typeof(int))
+      {
+      }
     }
 
-    private sealed class DateTimeType : IFieldTypeDateTime
+    private sealed class DateTimeType : OtherType, IFieldTypeDateTime
     {
+      public DateTimeType() : base(typeof(DateTime))
+      {
+      }
     }
   }
 }

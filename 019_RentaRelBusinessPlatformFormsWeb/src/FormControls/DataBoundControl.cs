@@ -158,7 +158,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 
             // Values are saved here, before any data is set into the form, so that each control
             // writes its posted value first.
-            if (Form.DataState < WebForm.SchemaDataState.DataSetted)
+            if (Form.DataState < FormDataStates.DataSetted)
             {
                 // Validation failures are ignored at this stage; SaveOnPostback just leaves the
                 // value unsaved.

@@ -163,7 +163,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Validation
 
       return errors;
     }
-    public static List<ControlError> ValidateWithAdditionalFunctions( WebBaseControl a_callingControl, List<IFormulaValidation> a_validations, RequiedValidationType a_rvtValidation,
+    public static List<ControlError> ValidateWithAdditionalFunctions(this WebBaseControl a_callingControl, List<IFormulaValidation> a_validations, RequiedValidationType a_rvtValidation,
                                                                       List<Guid> a_lstRequiredValidations, bool a_useInitialStructure )
     {
       var lstErrors = new List<ControlError>();
@@ -256,7 +256,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Validation
       }
     }
 
-    public static bool AreInTheSameList( WebBaseControl aCallingControl, WebBaseControl control, out WebBaseContainer a_listContainer1, out WebBaseContainer a_listContainer2 )
+    public static bool AreInTheSameList(this WebBaseControl aCallingControl, WebBaseControl control, out WebBaseContainer a_listContainer1, out WebBaseContainer a_listContainer2 )
     {
       var list = GetList(aCallingControl, out a_listContainer1);
       var list2 = GetList(control, out a_listContainer2);
@@ -314,7 +314,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Validation
     /// A field validation exception becomes one error, added only if validation has not already
     /// marked the control invalid; any other exception is wrapped with the control for context.
     /// </summary>
-    public static bool TryValidateControl(DataBoundControl a_callingControl, ControlValidationCtx a_validationCtx, Func<bool> a_additionalConditionMethod = null)
+    public static bool TryValidateControl(this DataBoundControl a_callingControl, ControlValidationCtx a_validationCtx, Func<bool> a_additionalConditionMethod = null)
     {
       bool isValid;
       try

@@ -12,6 +12,11 @@ namespace RentaRel.BusinessPlatform.Common.ControlInterfaces {
     /// <summary>
     /// A confirmation without the cancel button.
     /// </summary>
-    ConfirmationHiddenCancel
+    ConfirmationHiddenCancel,
+
+    /// <summary>
+    /// A message with only the OK button.
+    /// </summary>
+    OK
   }
 }

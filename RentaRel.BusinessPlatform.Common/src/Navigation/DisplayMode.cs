@@ -10,6 +10,7 @@ namespace RentaRel.BusinessPlatform.Common.Navigation {
     View,
     Edit,
     EditMode,
-    Preview
+    Preview,
+    PresentationMode
   }
 }

@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using RentaRel.BusinessPlatform.Forms.Validation.Validations;
-
 namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
 {
   /// <summary>
@@ -61,18 +58,19 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
   {
   }
 
-  /// <summary>
-  /// A control with rules of its own besides being obligatory.
-  /// </summary>
-  public interface IValidableControl
-  {
-    List<AdditionalFieldValidator> AddValidations { get; }
-  }
 
   /// <summary>
   /// A control showing the value of a formula.
   /// </summary>
   public interface IFormulaControl
   {
+  }
+
+  /// <summary>
+  /// A control tied to a text box of the form, named by the text box's control name.
+  /// </summary>
+  public interface IWebContainRelatedControl
+  {
+    string RelatedTextBoxControlName { get; }
   }
 }

@@ -41,7 +41,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
   /// <summary>
   /// The live main form, as its controls reach it at run time.
   /// </summary>
-  public interface IMainFormRt
+  public interface IMainFormRt : IMainForm
   {
   }
 

@@ -24,6 +24,12 @@ namespace RentaRel.archITekt.Core.Data {
   /// The type of a field's values.
   /// </summary>
   public interface IFieldType {
+    /// <summary>
+    /// The .NET type of the values.
+    /// </summary>
+    System.Type ClrType { get; }
+
+    string ClrTypeName { get; }
   }
 
   public interface IFieldTypeText : IFieldType {

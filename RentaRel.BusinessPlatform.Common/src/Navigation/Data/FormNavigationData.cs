@@ -38,5 +38,10 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Data {
     public FormOpenType FormOpenType { get; set; } = FormOpenType.DocumentView;
 
     public InputParameters Parameters { get; set; }
+
+    /// <summary>
+    /// Whether the form's data access drops what it read before the form is shown.
+    /// </summary>
+    public bool RefreshData { get; set; }
   }
 }

@@ -7,6 +7,9 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Parameters {
   /// </summary>
   [Serializable]
   public class InputParameters : Hashtable {
+    public InputParameters() : base(new Hashtable()) {
+    }
+
     public InputParameters(IDictionary a_parameters) : base(a_parameters) {
     }
   }

@@ -9,5 +9,10 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces.AdditionalInterfaces
     /// Stores the form's common values (e.g. the form itself) in the configuration.
     /// </summary>
     void FillFormulaConfigurationWithCommonValues(IMainForm a_form, FormulaConfiguration a_formulaConfiguration);
+
+    /// <summary>
+    /// Stores the form's data element in the configuration.
+    /// </summary>
+    void FillFormulaConfigurationWithDataElement(IMainForm a_form, FormulaConfiguration a_formulaConfiguration);
   }
 }

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using RentaRel.BusinessPlatform.Forms.Validation.Validations;
+
 namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces.AdditionalInterfaces
 {
   /// <summary>
@@ -27,5 +30,13 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces.AdditionalInterfaces
   /// </summary>
   public interface IRecurringListControl
   {
+  }
+
+  /// <summary>
+  /// A control with rules of its own besides being obligatory.
+  /// </summary>
+  public interface IValidableControl
+  {
+    List<AdditionalFieldValidator> AddValidations { get; }
   }
 }

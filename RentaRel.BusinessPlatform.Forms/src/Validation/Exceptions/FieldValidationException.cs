@@ -19,11 +19,16 @@ namespace RentaRel.BusinessPlatform.Forms.Validation.Exceptions
 
     public FieldValidationException(IBaseControl a_control, string a_message, string a_clientId) : this(a_message, a_clientId)
     {
-      Control = a_control;
+      CallingControl = a_control;
     }
 
     public string ClientId { get; }
 
-    public IBaseControl Control { get; }
+    /// <summary>
+    /// The control whose value was refused, when the exception names it.
+    /// </summary>
+    public IBaseControl CallingControl { get; }
+
+    public string MessageText => Message;
   }
 }
