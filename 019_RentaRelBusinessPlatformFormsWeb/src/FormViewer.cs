@@ -448,7 +448,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web
             // throws.
             if (cacheEntry.ValidationResult.Status >= RentaRel.archITekt.Core.Integrity.IntegrityStatus.Warning)
             {
-                var faults = cacheEntry.ValidationResult.CheckItems.Where(i => i.Status >= RentaRel.archITekt.Core.Integrity.IntegrityStatus.Warning).ToList();
+                var faults = cacheEntry.ValidationResult.CheckItems.Where(i => (RentaRel.archITekt.Core.Integrity.IntegrityStatus)i.Status >= RentaRel.archITekt.Core.Integrity.IntegrityStatus.Warning).ToList();
                  
                 // Each fault becomes one entry numbered from 0. For example, "0: message",
                 // followed by the target name and the exception text, each on its own line. A null

@@ -131,5 +131,65 @@ namespace RentaRel.BusinessPlatform.Application.Contracts {
     ///   Wyszukuje zlokalizowany ciąg znaków podobny do Potwierdzenie operacji.
     /// </summary>
     public static string ConfirmationOfTheOperation => ResourceManager.GetString("ConfirmationOfTheOperation", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Brak uprawnień do wyświetlenia formularza.
+    /// </summary>
+    public static string AccessDeniedToViewTheForm => ResourceManager.GetString("AccessDeniedToViewTheForm", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Data musi się mieścić w zakresie od {0} do {1}.
+    /// </summary>
+    public static string DateMustBeBetween0And1 => ResourceManager.GetString("DateMustBeBetween0And1", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Pole nie może być puste.
+    /// </summary>
+    public static string FieldValue0CanNotBeEmpty => ResourceManager.GetString("FieldValue0CanNotBeEmpty", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Niepoprawny format daty.
+    /// </summary>
+    public static string InvalidDateFormat => ResourceManager.GetString("InvalidDateFormat", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Niepoprawna wartość.
+    /// </summary>
+    public static string InvalidValue => ResourceManager.GetString("InvalidValue", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Niepoprawna wartość: pole przyjmuje tylko wartości ujemne.
+    /// </summary>
+    public static string InvalidValueFieldAcceptsOnlyNegativeValues => ResourceManager.GetString("InvalidValueFieldAcceptsOnlyNegativeValues", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Niepoprawna wartość: pole przyjmuje tylko wartości ujemne lub 0.
+    /// </summary>
+    public static string InvalidValueFieldAcceptsOnlyNegativeValuesOr0 => ResourceManager.GetString("InvalidValueFieldAcceptsOnlyNegativeValuesOr0", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Niepoprawna wartość: pole przyjmuje tylko wartości dodatnie.
+    /// </summary>
+    public static string InvalidValueFieldAcceptsOnlyPositiveValues => ResourceManager.GetString("InvalidValueFieldAcceptsOnlyPositiveValues", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Niepoprawna wartość: pole przyjmuje tylko wartości dodatnie lub 0.
+    /// </summary>
+    public static string InvalidValueFieldAcceptsOnlyPositiveValuesOr0 => ResourceManager.GetString("InvalidValueFieldAcceptsOnlyPositiveValuesOr0", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Wystąpiły błędy walidacji. Czy kontynuować zapis?.
+    /// </summary>
+    public static string ValidationErrorsHaveOccurredContinueSaving => ResourceManager.GetString("ValidationErrorsHaveOccurredContinueSaving", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Wartość za duża, największa dopuszczalna wartość to {0}.
+    /// </summary>
+    public static string ValueTooLargeMaximumAcceptableValueIs0 => ResourceManager.GetString("ValueTooLargeMaximumAcceptableValueIs0", Culture);
+
+    /// <summary>
+    ///   Wyszukuje zlokalizowany ciąg znaków podobny do Wartość za mała, najmniejsza dopuszczalna wartość to {0}.
+    /// </summary>
+    public static string ValueTooSmallMinimumAcceptableValueIs0 => ResourceManager.GetString("ValueTooSmallMinimumAcceptableValueIs0", Culture);
   }
 }

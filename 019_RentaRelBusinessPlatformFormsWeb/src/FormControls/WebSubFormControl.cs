@@ -268,7 +268,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
           IntegrityCheck validationResult = entry.ValidationResult;
           validationResult.AddRange(integrityCheck);
           if (validationResult.Status >= IntegrityStatus.Error)
-            throw new FormValidationException(validationResult.Status, FormsWeb.WystapilBladPodczasWalidacjiDefinicjiFormularza, validationResult.CheckItems.Where<IntegrityCheckItem>((Func<IntegrityCheckItem, bool>) (i => i.Status >= IntegrityStatus.Error)).Select<IntegrityCheckItem, string>((Func<IntegrityCheckItem, string>) (i => i.Message)));
+            throw new FormValidationException(validationResult.Status, FormsWeb.WystapilBladPodczasWalidacjiDefinicjiFormularza, validationResult.CheckItems.Where<IntegrityCheckItem>((Func<IntegrityCheckItem, bool>) (i => (IntegrityStatus)i.Status >= IntegrityStatus.Error)).Select<IntegrityCheckItem, string>((Func<IntegrityCheckItem, string>) (i => i.Message)));
           // Old and new data-structure modes cannot be mixed between a form and its subform.
           if (entry.Definition.UseNewDataStructures != this.Form.UseNewDataStructures)
             throw new FormLoadingException(string.Format(FormsWeb.TrybStrukturyDanychPodformularza0NieZgadzaSieZTrybemFormularza1, (object) this.ComputedSubFormId));

@@ -22,7 +22,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 	[ControlDefinition(typeof(ControlValidationSummaryDefinition))]
 	public class WebValidationControl : WebBaseControl, Forms.ControlInterfaces.IValidationControl
 	{
-		private readonly Label _mLabelToDisplay = new Label();
+		private readonly System.Web.UI.WebControls.Label _mLabelToDisplay = new System.Web.UI.WebControls.Label();
 		private readonly List<string> ControlListWithPrefixes = new List<string>();
 
 		public WebValidationControl(ControlValidationSummaryDefinition a_definition)

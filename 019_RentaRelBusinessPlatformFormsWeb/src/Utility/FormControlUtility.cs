@@ -43,7 +43,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Utility
         }
 
         public static void SetControlVisibility(HidingMode a_mode, WebBaseControl a_control,
-            WebControl[] a_controlsToHide)
+            params WebControl[] a_controlsToHide)
         {
             // A control already marked as not rendered stays that way: the method returns before
             // recomputing visibility, so a hidden control cannot be shown again by this path.

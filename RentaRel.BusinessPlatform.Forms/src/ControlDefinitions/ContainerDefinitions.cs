@@ -8,6 +8,8 @@ using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
 using RentaRel.BusinessPlatform.Forms.Enums;
 using RentaRel.BusinessPlatform.Forms.Validation.Validations;
 using RentaRel.VersionServer;
+using RentaRel.archITekt.Core.Data;
+using RentaRel.archITekt.Core.Integrity;
 
 namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
 {
@@ -34,6 +36,14 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     public bool AttachHeader { get; set; }
 
     public bool RefreshActionPanel { get; set; }
+
+    public override IntegrityCheck Check(IntegrityContext a_context)
+    {
+      var check = base.Check(a_context);
+      foreach (var control in Controls)
+        check.AddRange(control.Check(a_context));
+      return check;
+    }
   }
 
   /// <summary>
@@ -84,6 +94,11 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     public DynamicValue<bool> SaveObjectAccessLog { get; set; }
 
     public BeyondFormChangesMode BeyondFormChanges { get; set; }
+
+    /// <summary>
+    /// Whether the form is shown for prototyping (its controls' client ids published for the designer).
+    /// </summary>
+    public bool PrototypingMode { get; set; }
   }
 
   /// <summary>
@@ -147,6 +162,19 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     public DynamicValue<string> FormDataSource { get; set; }
 
     public bool RenderContentOnly { get; set; }
+
+    /// <summary>
+    /// The form shown, when it is fixed in the definition rather than read from the version server.
+    /// </summary>
+    public FormsCache.Entry ConstForm { get; set; }
+
+    /// <summary>
+    /// The sub-form's checked definition from the forms cache.
+    /// </summary>
+    public FormsCache.Entry GetFromFormsCache(VersionId a_formId, IntegrityContext a_context, IRecordSpec a_recordSpec, bool a_refresh, bool a_deep)
+    {
+      return FormsCache.Shared.GetValidDefinition(a_formId, a_context, a_recordSpec, a_refresh, new List<VTS2.Base.Data.RecordSpec>(), a_deep);
+    }
   }
 }
 

@@ -72,5 +72,15 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
   public interface IWebContainRelatedControl
   {
     string RelatedTextBoxControlName { get; }
+
+    /// <summary>
+    /// The text box's posted value as the related control turns it before it is saved.
+    /// </summary>
+    object RelatedControlActionOnSave<T>(object a_value);
+
+    /// <summary>
+    /// The field's value as the related control turns it before the text box shows it.
+    /// </summary>
+    object RelatedControlActionOnLoad<T>(object a_value);
   }
 }

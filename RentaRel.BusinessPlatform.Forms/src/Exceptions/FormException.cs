@@ -49,3 +49,39 @@ namespace RentaRel.BusinessPlatform.Forms.Exceptions
     }
   }
 }
+
+namespace RentaRel.BusinessPlatform.Forms
+{
+  using System.Collections.Generic;
+  using RentaRel.BusinessPlatform.Forms.Exceptions;
+  using System.Linq;
+  using RentaRel.archITekt.Core.Integrity;
+
+  /// <summary>
+  /// A form definition whose check found faults; the message lists them.
+  /// </summary>
+  public class FormValidationException : FormException
+  {
+    public FormValidationException(IntegrityStatus a_status, string a_message, IEnumerable<string> a_faults)
+      : base(a_message + Environment.NewLine + string.Join(Environment.NewLine, a_faults ?? Enumerable.Empty<string>()))
+    {
+      Status = a_status;
+    }
+
+    public IntegrityStatus Status { get; }
+  }
+
+  /// <summary>
+  /// The web controls of a form could not be built from its definition.
+  /// </summary>
+  public class FormLoadingException : FormException
+  {
+    public FormLoadingException(string a_message) : base(a_message)
+    {
+    }
+
+    public FormLoadingException(string a_message, Exception a_inner) : base(a_message, a_inner)
+    {
+    }
+  }
+}

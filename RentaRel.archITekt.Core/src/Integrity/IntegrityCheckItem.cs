@@ -20,5 +20,15 @@ namespace RentaRel.archITekt.Core.Integrity {
     /// Gets the status.
     /// </summary>
     public IntegrityCheckStatus Status { get; }
+
+    /// <summary>
+    /// The name of what the finding is about, if any.
+    /// </summary>
+    public string TargetName { get; set; }
+
+    /// <summary>
+    /// The fault found, if any.
+    /// </summary>
+    public System.Exception Exception { get; set; }
   }
 }

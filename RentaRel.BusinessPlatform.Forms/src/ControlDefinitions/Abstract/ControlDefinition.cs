@@ -4,6 +4,7 @@ using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Enums;
 using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
 using RentaRel.BusinessPlatform.Guts.CustomEventsFramework;
+using RentaRel.archITekt.Core.Integrity;
 using VTS2.Base.Data;
 using VTS2.Base.Data.SchemaRT;
 using RentaRel.BusinessPlatform.Forms.ControlDefinitions;
@@ -15,7 +16,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions.Abstract
   /// builds the web control mapped to the definition's type from it.
   /// </summary>
   [Serializable]
-  public abstract class ControlDefinition : IBaseControl
+  public abstract class ControlDefinition : IBaseControl, IIntegrity
   {
     public Guid Id { get; set; } = Guid.NewGuid();
 
@@ -49,6 +50,14 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions.Abstract
     public RecordSpecF CtlTree => m_ctlTree ?? (m_ctlTree = CtlTreeSpec.For(GetType()));
 
     public virtual string DebuggerDisplay => GetType().Name + " '" + Name + "'";
+
+    /// <summary>
+    /// Checks the definition; a container checks its controls too.
+    /// </summary>
+    public virtual IntegrityCheck Check(IntegrityContext a_context)
+    {
+      return new IntegrityCheck();
+    }
   }
 
   /// <summary>
