@@ -7,7 +7,7 @@ namespace RentaRel.Framework.Formula {
   public class FormulaConfiguration {
     #region Fields
 
-    private readonly Dictionary<string, object> m_data = new Dictionary<string, object>();
+    private readonly Dictionary<object, object> m_data = new Dictionary<object, object>();
 
     #endregion
 
@@ -17,6 +17,13 @@ namespace RentaRel.Framework.Formula {
     /// Stores a value under a name, replacing the earlier one.
     /// </summary>
     public void SetData(string a_key, object a_value) {
+      m_data[a_key] = a_value;
+    }
+
+    /// <summary>
+    /// Stores a value under a key other than a name (e.g. the id of the data structure of a sub-form's record).
+    /// </summary>
+    public void SetData(object a_key, object a_value) {
       m_data[a_key] = a_value;
     }
 

@@ -159,7 +159,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
     public override WebSubFormControl ParentSubForm => this;
 
     public WebSubFormControl(SubFormDefinition a_boFormWrapper)
-      : base((ControlDefinition) a_boFormWrapper)
+      : base(a_boFormWrapper)
     {
       this.FormId = a_boFormWrapper.FormId;
       this.LoadSubFormCondition = a_boFormWrapper.LoadSubFormCondition;
@@ -275,7 +275,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         }
         this.rcDefinition = entry.Definition;
         WebPortlet webPortlet = this.SubFormControl = this.GetSubForm(entry.Definition);
-        webPortlet.ParentContainer = (IBaseContainer) this;
+        webPortlet.ParentContainer = this;
         webPortlet.FileId = this.ComputedSubFormId;
         this.m_ivSubFormDataSource = this.rcDefinition.DataSource.GetValue((IDynamicValueContext) this.ParentContainer);
         VersionId versionId1 = this.Form.DataSource.GetValue((IDynamicValueContext) this.ParentContainer);
@@ -347,7 +347,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
           };
           this.m_ccControl = (WebBaseControl) new Label(labelDefinition)
           {
-            ParentContainer = (IBaseContainer) this
+            ParentContainer = this
           };
         }
       }

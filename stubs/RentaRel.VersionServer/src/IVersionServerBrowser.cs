@@ -1,4 +1,5 @@
 // Stands in for RentaRel.VersionServer.IVersionServerBrowser, the version server's query service.
+using System;
 using System.Collections.Generic;
 using RentaRel.VersionServer.Query.Filtering;
 
@@ -11,5 +12,10 @@ namespace RentaRel.VersionServer {
     /// Gets the versions the filter matches.
     /// </summary>
     IEnumerable<VersionInfo> GetVersions(Filter a_filter);
+
+    /// <summary>
+    /// Gets the path of the version in the version server's tree.
+    /// </summary>
+    string GetVersionFullPath(Guid a_versionId);
   }
 }
