@@ -19,17 +19,18 @@ namespace RentaRel.BusinessPlatform.DataModule
     /// </summary>
     public static IDataElement GetDataElement(Guid a_structureVersionId, int a_id)
     {
-      var query = "SELECT * FROM " + DataModuleTables.GetTableName(a_structureVersionId) + " WHERE ID=@ID";
-      using (var reader = DataContext.Current().ExecuteReader(query, new ADOParameter("@ID", a_id, DbType.Int32)))
-      {
-        if (!reader.Read())
-          return null;
+      return ReadElement(a_structureVersionId, DataModuleTables.GetTableName(a_structureVersionId), a_id);
+    }
 
-        var element = new TableDataElement(a_structureVersionId, ColumnTypes(reader));
-        for (var i = 0; i < reader.FieldCount; i++)
-          element.Set(reader.GetName(i), reader.IsDBNull(i) ? null : reader.GetValue(i));
-        return element;
-      }
+    /// <summary>
+    /// Reads an element of a list in the elements of a data structure: the list's elements are kept in the table of
+    /// the structure followed by the list's name (the last part of its path, e.g. "DOC.ATTACHMENTS" gives
+    /// DM_..._ATTACHMENTS); null when there is none.
+    /// </summary>
+    public static IDataElement GetDataElement(Guid a_structureVersionId, string a_listDataSource, int a_elementId)
+    {
+      var list = a_listDataSource.Substring(a_listDataSource.LastIndexOf('.') + 1).ToUpperInvariant();
+      return ReadElement(a_structureVersionId, DataModuleTables.GetTableName(a_structureVersionId) + "_" + list, a_elementId);
     }
 
     /// <summary>
@@ -64,6 +65,20 @@ namespace RentaRel.BusinessPlatform.DataModule
     {
       if (!string.IsNullOrEmpty(a_relationPath) && a_linkedElement != null)
         a_element.Set(a_relationPath, a_linkedElement.Id);
+    }
+
+    private static IDataElement ReadElement(Guid a_structureVersionId, string a_table, int a_id)
+    {
+      using (var reader = DataContext.Current().ExecuteReader("SELECT * FROM " + a_table + " WHERE ID=@ID", new ADOParameter("@ID", a_id, DbType.Int32)))
+      {
+        if (!reader.Read())
+          return null;
+
+        var element = new TableDataElement(a_structureVersionId, ColumnTypes(reader));
+        for (var i = 0; i < reader.FieldCount; i++)
+          element.Set(reader.GetName(i), reader.IsDBNull(i) ? null : reader.GetValue(i));
+        return element;
+      }
     }
 
     private static Dictionary<string, Type> ColumnTypes(IDataReader a_reader)

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using System.Web.UI.HtmlControls;
 using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
-using RentaRel.BusinessPlatform.Forms.ControlInterfaces.RenderingAndDisplay;
 using RentaRel.Framework;
 
 namespace RentaRel.BusinessPlatform.Forms.Web.Cache

@@ -16,7 +16,6 @@ using RentaRel.Framework.Log;
 using RentaRel.Framework.Mvc.Security;
 using RentaRel.BusinessPlatform.Application.Contracts;
 using System.Web.UI;
-using RentaRel.Framework.Mvc.Security.Web;
 #endregion
 namespace RentaRel.BusinessPlatform.Forms.Web.Handlers
 {
@@ -201,7 +200,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Handlers
             Guid gInstanceId;
             if (Guid.TryParse(sControlId, out gControlId) && Guid.TryParse(sInstanceId, out gInstanceId))
             {
-                FormCache formCache = FormCache.GetCache(gInstanceId);
+                var formCache = FormCache.GetCache(gInstanceId);
                 formCache.DeleteFile(gControlId);
             }
 
