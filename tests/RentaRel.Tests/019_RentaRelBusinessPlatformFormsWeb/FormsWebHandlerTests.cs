@@ -5,9 +5,11 @@ using System.Threading;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
+using RentaRel.BusinessPlatform.Application.Contracts;
 using RentaRel.BusinessPlatform.DataModule;
 using RentaRel.BusinessPlatform.Forms.Web.Cache;
 using RentaRel.BusinessPlatform.Forms.Web.Handlers;
+using RentaRel.BusinessPlatform.Forms.Web.UtilControls.MultipleFileUploader;
 using RentaRel.BusinessPlatform.Guts.Security.User;
 using RentaRel.BusinessPlatform.Lists.Export;
 using RentaRel.Framework;
@@ -43,10 +45,10 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     /// <summary>
     /// A request for the page (site-relative) and query, served by a worker request, with a session.
     /// </summary>
-    private HttpContext NewRequest(string a_pathAndQuery)
+    private HttpContext NewRequest(string a_pathAndQuery, string a_fileName = null, byte[] a_file = null)
     {
       var parts = a_pathAndQuery.TrimStart('/').Split(new[] { '?' }, 2);
-      var context = new HttpContext(new SimpleWorkerRequest("/", AppDomain.CurrentDomain.BaseDirectory, parts[0], parts.Length > 1 ? parts[1] : "", m_output));
+      var context = new HttpContext(new UploadRequest(parts[0], parts.Length > 1 ? parts[1] : "", m_output, a_fileName, a_file)) { ApplicationInstance = new HttpApplication() };
       SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
         new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
       HttpContext.Current = context;
@@ -136,6 +138,83 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
 
       Assert.Equal("text/csv", context.Response.ContentType);
       Assert.Null(context.Session["lista.csv"]);
+    }
+
+    [Fact]
+    public void MultipleFileUpload_AnUploadIsKeptForTheForm_AStoredAttachmentIsDownloaded()
+    {
+      var instance = Guid.NewGuid();
+      var png = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 1, 2, 3 };
+      var structure = Guid.NewGuid();
+      var list = DataModuleTables.GetTableName(structure) + "_ATTACHMENTS";
+      WorkflowDatabase.Execute($"CREATE TABLE {list} (ID SERIAL PRIMARY KEY, NAME TEXT, CONTENT BYTEA)");
+      try
+      {
+        using (SimpleDataContextManager.CreateScoped())
+        {
+          var upload = NewRequest(UrlEncryptor.EncryptUrl($"/MultipleFileUpload.ashx?Command=UploadFile&InstanceId={instance}"), "skan.png", png);
+          var stored = Guid.NewGuid();
+          var id = Convert.ToInt32(WorkflowDatabase.Scalar($"INSERT INTO {list} (NAME, CONTENT) VALUES ('umowa.txt', @p0) RETURNING ID", new byte[] { 1, 2, 3 }));
+          upload.Session[instance.ToString()] = new MultipleFileUploaderSessionData
+          {
+            FileExtensions = "pdf;png", StructureId = structure, ListDataSource = "DOC.ATTACHMENTS", FilePath = "DOC.ATTACHMENTS.CONTENT",
+            FileNamePath = "DOC.ATTACHMENTS.NAME", LoadedFiles = new System.Collections.Generic.List<MultipleFileItem> { new MultipleFileItem { ElementId = id, FileId = stored } }
+          };
+          Run(new MultipleFileUploadHandler(), null, upload);
+          Assert.Equal("skan.png", WorkflowDatabase.Scalar("SELECT T_NAME FROM TEMP_FILE WHERE T_FORM_ENTRY_ID=@p0", instance));
+          m_output.GetStringBuilder().Clear();
+
+          var download = NewRequest(UrlEncryptor.EncryptUrl($"/MultipleFileUpload.ashx?Command=DownloadFile&InstanceId={instance}&FileId={stored}"));
+          download.Session[instance.ToString()] = upload.Session[instance.ToString()];
+          Run(new MultipleFileUploadHandler(), null, download);
+
+          Assert.Equal("attachment; filename*=UTF-8''umowa.txt", download.Response.Headers["content-disposition"]);
+          Assert.EndsWith("\u0001\u0002\u0003", m_output.ToString());
+        }
+      }
+      finally
+      {
+        WorkflowDatabase.Execute($"DROP TABLE {list}");
+      }
+    }
+
+    [Fact]
+    public void MultipleFileUpload_AFileOfAnExtensionNotAllowedIsRefused()
+    {
+      var instance = Guid.NewGuid();
+      var upload = NewRequest(UrlEncryptor.EncryptUrl($"/MultipleFileUpload.ashx?Command=UploadFile&InstanceId={instance}"), "skan.exe", new byte[] { 0x4D, 0x5A, 0x90 });
+      upload.Session[instance.ToString()] = new MultipleFileUploaderSessionData { FileExtensions = "pdf;png" };
+      Run(new MultipleFileUploadHandler(), null, upload);
+
+      Assert.Equal(Localization.FileExtensionIsNotAllowed, (string)Newtonsoft.Json.Linq.JObject.Parse(m_output.ToString())["m"]);
+    }
+
+    /// <summary>
+    /// A request of the page and query; with a file, a POST of its bytes named in the X-File-Name header, as the
+    /// uploader sends them.
+    /// </summary>
+    private sealed class UploadRequest : SimpleWorkerRequest
+    {
+      private readonly string m_fileName;
+      private readonly byte[] m_file;
+
+      public UploadRequest(string a_page, string a_query, TextWriter a_output, string a_fileName, byte[] a_file)
+        : base("/", AppDomain.CurrentDomain.BaseDirectory, a_page, a_query, a_output)
+      {
+        m_fileName = a_fileName;
+        m_file = a_file;
+      }
+
+      public override string GetHttpVerbName() => m_file == null ? "GET" : "POST";
+
+      public override string GetKnownRequestHeader(int a_index) =>
+        m_file != null && a_index == HeaderContentLength ? m_file.Length.ToString() : base.GetKnownRequestHeader(a_index);
+
+      public override string[][] GetUnknownRequestHeaders() => m_fileName == null ? null : new[] { new[] { "X-File-Name", m_fileName } };
+
+      public override byte[] GetPreloadedEntityBody() => m_file;
+
+      public override bool IsEntireEntityBodyIsPreloaded() => m_file != null;
     }
 
     [Fact]
