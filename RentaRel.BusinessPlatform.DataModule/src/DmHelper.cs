@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using RentaRel.archITekt.Core.Data;
+using RentaRel.BusinessPlatform.DataModule.DataAccess;
 using RentaRel.Framework.Data;
 using RentaRel.Framework.Data.ADO;
 
@@ -18,17 +19,26 @@ namespace RentaRel.BusinessPlatform.DataModule
     /// </summary>
     public static IDataElement GetDataElement(Guid a_structureVersionId, int a_id)
     {
-      var query = "SELECT * FROM " + DataModuleTables.GetTableName(a_structureVersionId) + " WHERE ID=@ID";
-      using (var reader = DataContext.Current().ExecuteReader(query, new ADOParameter("@ID", a_id, DbType.Int32)))
-      {
-        if (!reader.Read())
-          return null;
+      return ReadElement(a_structureVersionId, DataModuleTables.GetTableName(a_structureVersionId), a_id);
+    }
 
-        var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-        for (var i = 0; i < reader.FieldCount; i++)
-          values[reader.GetName(i)] = reader.IsDBNull(i) ? null : reader.GetValue(i);
-        return new DataElement(values);
-      }
+    /// <summary>
+    /// Reads an element of a list in the elements of a data structure: the list's elements are kept in the table of
+    /// the structure followed by the list's name (the last part of its path, e.g. "DOC.ATTACHMENTS" gives
+    /// DM_..._ATTACHMENTS); null when there is none.
+    /// </summary>
+    public static IDataElement GetDataElement(Guid a_structureVersionId, string a_listDataSource, int a_elementId)
+    {
+      var list = a_listDataSource.Substring(a_listDataSource.LastIndexOf('.') + 1).ToUpperInvariant();
+      return ReadElement(a_structureVersionId, DataModuleTables.GetTableName(a_structureVersionId) + "_" + list, a_elementId);
+    }
+
+    /// <summary>
+    /// Reads the element for a data access (which writes it back when it is saved); null without an id.
+    /// </summary>
+    public static IDataElement GetDataElement(Guid a_structureVersionId, int? a_id, IDataAccess a_dataAccess, bool a_saveAuditInfo = false, string a_businessContext = null)
+    {
+      return a_id.HasValue ? GetDataElement(a_structureVersionId, a_id.Value) : null;
     }
 
     /// <summary>
@@ -44,27 +54,47 @@ namespace RentaRel.BusinessPlatform.DataModule
     /// </summary>
     public static IDataElement CreateDataElement(Guid a_structureVersionId)
     {
-      return new DataElement(new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase));
+      using (var reader = DataContext.Current().ExecuteReader("SELECT * FROM " + DataModuleTables.GetTableName(a_structureVersionId) + " WHERE 1=0"))
+        return new TableDataElement(a_structureVersionId, ColumnTypes(reader));
     }
 
     /// <summary>
-    /// A data element read from its table: a field's path names its column, the dots of nested fields written as
-    /// underscores.
+    /// Makes a new element for a data access, stored when the access saves it.
     /// </summary>
-    private sealed class DataElement : IDataElement
+    public static IDataElement CreateDataElement(Guid a_structureVersionId, IDataAccess a_dataAccess)
     {
-      private readonly Dictionary<string, object> m_values;
+      return CreateDataElement(a_structureVersionId);
+    }
 
-      public DataElement(Dictionary<string, object> a_values)
-      {
-        m_values = a_values;
-      }
+    /// <summary>
+    /// Links an element to another: the field at the relation path takes the other element's id.
+    /// </summary>
+    public static void Link(IDataElement a_element, IDataElement a_linkedElement, string a_relationPath)
+    {
+      if (!string.IsNullOrEmpty(a_relationPath) && a_linkedElement != null)
+        a_element.Set(a_relationPath, a_linkedElement.Id);
+    }
 
-      public object Get(string a_path)
+    private static IDataElement ReadElement(Guid a_structureVersionId, string a_table, int a_id)
+    {
+      using (var reader = DataContext.Current().ExecuteReader("SELECT * FROM " + a_table + " WHERE ID=@ID", new ADOParameter("@ID", a_id, DbType.Int32)))
       {
-        object value;
-        return m_values.TryGetValue(a_path.Replace('.', '_'), out value) ? value : null;
+        if (!reader.Read())
+          return null;
+
+        var element = new TableDataElement(a_structureVersionId, ColumnTypes(reader));
+        for (var i = 0; i < reader.FieldCount; i++)
+          element.Set(reader.GetName(i), reader.IsDBNull(i) ? null : reader.GetValue(i));
+        return element;
       }
+    }
+
+    private static Dictionary<string, Type> ColumnTypes(IDataReader a_reader)
+    {
+      var types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+      for (var i = 0; i < a_reader.FieldCount; i++)
+        types[a_reader.GetName(i)] = a_reader.GetFieldType(i);
+      return types;
     }
   }
 }

@@ -159,7 +159,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
     public override WebSubFormControl ParentSubForm => this;
 
     public WebSubFormControl(SubFormDefinition a_boFormWrapper)
-      : base((ControlDefinition) a_boFormWrapper)
+      : base(a_boFormWrapper)
     {
       this.FormId = a_boFormWrapper.FormId;
       this.LoadSubFormCondition = a_boFormWrapper.LoadSubFormCondition;
@@ -268,14 +268,14 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
           IntegrityCheck validationResult = entry.ValidationResult;
           validationResult.AddRange(integrityCheck);
           if (validationResult.Status >= IntegrityStatus.Error)
-            throw new FormValidationException(validationResult.Status, FormsWeb.WystapilBladPodczasWalidacjiDefinicjiFormularza, validationResult.CheckItems.Where<IntegrityCheckItem>((Func<IntegrityCheckItem, bool>) (i => i.Status >= IntegrityStatus.Error)).Select<IntegrityCheckItem, string>((Func<IntegrityCheckItem, string>) (i => i.Message)));
+            throw new FormValidationException(validationResult.Status, FormsWeb.WystapilBladPodczasWalidacjiDefinicjiFormularza, validationResult.CheckItems.Where<IntegrityCheckItem>((Func<IntegrityCheckItem, bool>) (i => (IntegrityStatus)i.Status >= IntegrityStatus.Error)).Select<IntegrityCheckItem, string>((Func<IntegrityCheckItem, string>) (i => i.Message)));
           // Old and new data-structure modes cannot be mixed between a form and its subform.
           if (entry.Definition.UseNewDataStructures != this.Form.UseNewDataStructures)
             throw new FormLoadingException(string.Format(FormsWeb.TrybStrukturyDanychPodformularza0NieZgadzaSieZTrybemFormularza1, (object) this.ComputedSubFormId));
         }
         this.rcDefinition = entry.Definition;
         WebPortlet webPortlet = this.SubFormControl = this.GetSubForm(entry.Definition);
-        webPortlet.ParentContainer = (IBaseContainer) this;
+        webPortlet.ParentContainer = this;
         webPortlet.FileId = this.ComputedSubFormId;
         this.m_ivSubFormDataSource = this.rcDefinition.DataSource.GetValue((IDynamicValueContext) this.ParentContainer);
         VersionId versionId1 = this.Form.DataSource.GetValue((IDynamicValueContext) this.ParentContainer);
@@ -347,7 +347,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
           };
           this.m_ccControl = (WebBaseControl) new Label(labelDefinition)
           {
-            ParentContainer = (IBaseContainer) this
+            ParentContainer = this
           };
         }
       }

@@ -12,7 +12,7 @@ namespace RentaRel.BusinessPlatform.Common.DynamicValues {
     /// <summary>
     /// Also true for a constant holding the type's default value.
     /// </summary>
-    public static bool IsNullOrEmptyOrDefault<T>(DynamicValue<T> a_value) {
+    public static bool IsNullOrEmptyOrDefault<T>(this DynamicValue<T> a_value) {
       return IsNullOrEmpty(a_value) || a_value is ConstantValue<T> constant && EqualityComparer<T>.Default.Equals(constant.Value, default(T));
     }
 
@@ -22,6 +22,13 @@ namespace RentaRel.BusinessPlatform.Common.DynamicValues {
 
     public static T GetValueOrDefault<T>(this DynamicValue<T> a_value, IDynamicValueContext a_context) {
       return a_value.GetValueOrDefault(a_context, default(T));
+    }
+
+    /// <summary>
+    /// True when no handler is set.
+    /// </summary>
+    public static bool IsNullOrEmpty(this DynamicHandler a_handler) {
+      return a_handler == null;
     }
   }
 }

@@ -1,7 +1,18 @@
+using System.Collections.Generic;
+
 namespace RentaRel.archITekt.Core.Data {
   /// <summary>
   /// The structure (record specification) of a data element.
   /// </summary>
   public interface IRecordSpec {
+    /// <summary>
+    /// The fields of the record.
+    /// </summary>
+    IEnumerable<IFieldSpec> ChildFields { get; }
+
+    /// <summary>
+    /// The field or record at the path; null when there is none.
+    /// </summary>
+    ISchemaObject GetStructObject(string a_path);
   }
 }
