@@ -14,6 +14,12 @@ using Xunit;
 
 namespace RentaRel.Tests.BusinessPlatformWeb {
   public class SiteRuntimeTests {
+    [Fact]
+    public void TheSiteStartWaitsForTheStartUpWorkAndStopsAtTheLicenceCheck() {
+      var error = Assert.Throws<AggregateException>(() => RentaRel.BusinessPlatform.Web.Initializer.FinishLoading());
+      Assert.Contains(error.Flatten().InnerExceptions, a_error => a_error is System.ComponentModel.LicenseException);
+    }
+
     /// <summary>The workflow services, knowing one instance in the status given, at operation "Accept" by worker "w1".</summary>
     private class Workflow : RealProxy {
       private readonly ExecutionStatus m_status;
