@@ -40,8 +40,9 @@ namespace RentaRel.Identity.Provider.WebControls.Impl.Services {
 
                         if (lMenuSection != null) {
                             var lProviderCollection = new ProviderCollection();
+                            // Mono's ProvidersHelper takes only a ProviderBase type; the cast below checks IMenuProvider.
                             ProvidersHelper.InstantiateProviders(lMenuSection.Providers, lProviderCollection,
-                                                                 typeof (IMenuProvider));
+                                                                 typeof (ProviderBase));
                             // The cast fails if the default provider name matches no configured
                             // provider, leaving a null provider.
                             m_oMenuProvider =

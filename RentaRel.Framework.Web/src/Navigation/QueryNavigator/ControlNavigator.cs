@@ -150,6 +150,8 @@ namespace RentaRel.Framework.Web.Navigation.QueryNavigator
         navigable.OnMovePrev += OnStepMovePrev;
       }
       LoadState();
+      // A composite step builds its children before it joins the page: its OnInit and InitControl work on them.
+      _ = (m_current as CompositeControl)?.Controls;
       Controls.Add(m_current);
       LoadControl?.Invoke(this, new ControlEventArgs(m_current));
       (m_current as ICBaseControl)?.InitControl(arg);
