@@ -5,7 +5,9 @@ namespace RentaRel.Framework.Web.WebControls
 {
   /// <summary>
   /// Drop-down list of the control kit: options added by value and text, an optional client function
-  /// called on change and a maximum height of the open list.
+  /// called on change and a maximum height of the open list. Its owner adds the options on each request (they are
+  /// not kept in the view state), its DataSource is bound after them before rendering, and its selected value is the
+  /// one posted unless its owner chooses one.
   /// </summary>
   public class DropDownListControl : DropDownList
   {
@@ -15,6 +17,39 @@ namespace RentaRel.Framework.Web.WebControls
     public string OnChangeClient { get; set; }
 
     public Unit MaxOptionHeight { get; set; }
+
+    private bool m_selectedByOwner;
+
+    public DropDownListControl()
+    {
+      EnableViewState = false;
+      AppendDataBoundItems = true;
+    }
+
+    private string PostedValue => Page != null && Page.IsPostBack ? Page.Request.Form[UniqueID] : null;
+
+    public override string SelectedValue
+    {
+      get => !m_selectedByOwner && PostedValue != null ? PostedValue : base.SelectedValue;
+      set
+      {
+        base.SelectedValue = value;
+        m_selectedByOwner = true;
+      }
+    }
+
+    protected override void OnPreRender(System.EventArgs e)
+    {
+      if (DataSource != null)
+      {
+        DataBind();
+      }
+      if (!m_selectedByOwner && Items.FindByValue(PostedValue ?? string.Empty) != null)
+      {
+        base.SelectedValue = PostedValue;
+      }
+      base.OnPreRender(e);
+    }
 
     public void AddOption(string a_value, string a_text)
     {
@@ -27,7 +62,7 @@ namespace RentaRel.Framework.Web.WebControls
     public void AddOptionDefault(string a_value, string a_text)
     {
       AddOption(a_value, a_text);
-      SelectedValue = a_value;
+      base.SelectedValue = a_value;
     }
 
     protected override void AddAttributesToRender(HtmlTextWriter writer)

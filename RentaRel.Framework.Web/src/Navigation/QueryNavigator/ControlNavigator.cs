@@ -169,18 +169,11 @@ namespace RentaRel.Framework.Web.Navigation.QueryNavigator
     {
       a_arg = a_arg ?? new QueryArgNavigation();
       var currentKey = m_navigateControls[ControlIndex].Key;
-      string key;
-      if (MoveTo != null)
+      // A handler giving no key leaves the choice to the step's arguments and order.
+      string key = MoveTo?.Invoke(currentKey, ref a_arg);
+      if (string.IsNullOrEmpty(key))
       {
-        key = MoveTo(currentKey, ref a_arg);
-      }
-      else if (!string.IsNullOrEmpty(a_arg.Key))
-      {
-        key = a_arg.Key;
-      }
-      else
-      {
-        key = m_navigateControls[ControlIndex].NextKey
+        key = !string.IsNullOrEmpty(a_arg.Key) ? a_arg.Key : m_navigateControls[ControlIndex].NextKey
               ?? m_navigateControls[Math.Min(ControlIndex + 1, m_navigateControls.Count - 1)].Key;
       }
       Navigate(key, a_arg);
@@ -190,18 +183,10 @@ namespace RentaRel.Framework.Web.Navigation.QueryNavigator
     {
       a_arg = a_arg ?? new QueryArgNavigation();
       var currentKey = m_navigateControls[ControlIndex].Key;
-      string key;
-      if (MovePrev != null)
+      string key = MovePrev?.Invoke(currentKey, ref a_arg);
+      if (string.IsNullOrEmpty(key))
       {
-        key = MovePrev(currentKey, ref a_arg);
-      }
-      else if (!string.IsNullOrEmpty(a_arg.Key))
-      {
-        key = a_arg.Key;
-      }
-      else
-      {
-        key = m_navigateControls[Math.Max(ControlIndex - 1, 0)].Key;
+        key = !string.IsNullOrEmpty(a_arg.Key) ? a_arg.Key : m_navigateControls[Math.Max(ControlIndex - 1, 0)].Key;
       }
       if (RemoveDataFromPrevPages)
       {
