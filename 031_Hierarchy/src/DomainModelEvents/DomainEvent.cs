@@ -28,8 +28,8 @@ namespace DomainModelEvents
         }
 
         /// <summary>
-        /// Runs the single callback set by SetCallback on a thread-pool task, so the caller returns
-        /// before it finishes; does nothing when no callback is set.
+        /// Runs the single callback set by SetCallback on a thread-pool task and waits for it, so its
+        /// message reaches the page before it renders; does nothing when no callback is set.
         /// </summary>
         public void RaiseMessage()
         {
@@ -48,7 +48,7 @@ namespace DomainModelEvents
 
                     // Invoke the callback within the new thread
                     _messageAction();
-                });
+                }).Wait();
             }
         }
 

@@ -301,6 +301,7 @@ namespace RentaRel.Tests.VipImpl
   internal sealed class TestWorkerRequest : SimpleWorkerRequest
   {
     private readonly string m_cookie;
+    private readonly string m_path;
     private readonly byte[] m_body;
     private readonly IDictionary<string, string> m_headers;
 
@@ -308,12 +309,22 @@ namespace RentaRel.Tests.VipImpl
       : base(a_page.Split('?')[0], a_page.Contains("?") ? a_page.Substring(a_page.IndexOf('?') + 1) : string.Empty, a_output)
     {
       m_cookie = a_cookie;
+      m_path = a_page.Split('?')[0];
       m_headers = a_headers ?? new Dictionary<string, string>();
       if(a_form != null)
       {
         m_body = Encoding.ASCII.GetBytes(string.Join("&", a_form.Select(a_f => HttpUtility.UrlEncode(a_f.Key) + "=" + HttpUtility.UrlEncode(a_f.Value))));
       }
     }
+
+    // The page's path as a whole (SimpleWorkerRequest takes all after its first segment for path info).
+    public override string GetUriPath() => HttpRuntime.AppDomainAppVirtualPath.TrimEnd('/') + "/" + m_path;
+
+    public override string GetFilePath() => GetUriPath();
+
+    public override string GetPathInfo() => string.Empty;
+
+    public override string GetFilePathTranslated() => Path.Combine(HttpRuntime.AppDomainAppPath, m_path);
 
     public ManualResetEvent Done { get; } = new ManualResetEvent(false);
     public int Status { get; private set; }
