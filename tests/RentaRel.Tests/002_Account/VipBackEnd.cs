@@ -128,6 +128,8 @@ namespace RentaRel.Tests.Account
 
     public static object Scalar(string a_sql, params object[] a_params)
     {
+      // Outside any ambient transaction a hosted service left on the thread: each statement commits at once.
+      using (new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.Suppress))
       using (var connection = new NpgsqlConnection(CONNECTION_STRING))
       using (var command = new NpgsqlCommand(a_sql, connection))
       {
