@@ -82,6 +82,11 @@ namespace RentaRel.BusinessPlatform.Core {
     Data = 0x1000,
 
     /// <summary>
+    /// The application components of the web applications (its own bit, 0x2000, names no element).
+    /// </summary>
+    ApplicationComponent = Web | 0x2000,
+
+    /// <summary>
     /// Every element of the platform.
     /// </summary>
     Platform = Server | Service | Web | Console | Worker | Module,

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.Entity;
+using RentaRel.Framework.SystemInterfaces;
 
 namespace RentaRel.Framework.Data.Entities.Edm6
 {
@@ -19,6 +20,8 @@ namespace RentaRel.Framework.Data.Entities.Edm6
 
     public string Name { get; }
 
+    public event EventHandler<TransactionEventArgs> TransactionComplete;
+
     /// <summary>
     /// Gets the DbContext of this data context.
     /// </summary>
@@ -30,7 +33,7 @@ namespace RentaRel.Framework.Data.Entities.Edm6
     {
       if (ActiveTransaction != null)
         return new Edm6Transaction(null);
-      m_transaction = new Edm6Transaction(DbContext.Database.BeginTransaction());
+      m_transaction = new Edm6Transaction(DbContext.Database.BeginTransaction(), this);
       return m_transaction;
     }
 
@@ -56,10 +59,12 @@ namespace RentaRel.Framework.Data.Entities.Edm6
     private sealed class Edm6Transaction : ITransaction
     {
       private readonly DbContextTransaction m_transaction;
+      private readonly Edm6DataContext m_context;
 
-      public Edm6Transaction(DbContextTransaction a_transaction)
+      public Edm6Transaction(DbContextTransaction a_transaction, Edm6DataContext a_context = null)
       {
         m_transaction = a_transaction;
+        m_context = a_context;
       }
 
       public bool IsFinished { get; private set; }
@@ -70,6 +75,7 @@ namespace RentaRel.Framework.Data.Entities.Edm6
           return;
         m_transaction.Commit();
         IsFinished = true;
+        m_context.TransactionComplete?.Invoke(m_context, new TransactionEventArgs());
       }
 
       public void Rollback()

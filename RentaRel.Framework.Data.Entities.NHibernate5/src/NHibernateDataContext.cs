@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using NHibernate;
 using NHibernate.Criterion;
+using RentaRel.Framework.SystemInterfaces;
 
 namespace RentaRel.Framework.Data.Entities.NHibernate5
 {
@@ -34,6 +35,8 @@ namespace RentaRel.Framework.Data.Entities.NHibernate5
     public ISession Session => m_session;
 
     public ITransaction ActiveTransaction => m_transaction;
+
+    public event EventHandler<TransactionEventArgs> TransactionComplete;
 
     #endregion
 
@@ -160,6 +163,7 @@ namespace RentaRel.Framework.Data.Entities.NHibernate5
         {
           End();
         }
+        m_context.TransactionComplete?.Invoke(m_context, new TransactionEventArgs());
       }
 
       public void Rollback()

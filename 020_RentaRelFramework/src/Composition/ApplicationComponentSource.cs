@@ -47,6 +47,11 @@ namespace RentaRel.Framework.Composition {
 		/// <summary>
 		/// Komponenty bez określonego źródła pochodzenia.
 		/// </summary>
-		Unknown = 7
+		Unknown = 7,
+
+		/// <summary>
+		/// Komponenty wskazane klasą w zestawie (assembly) modułu, inicjowane po pozostałych.
+		/// </summary>
+		ClassfileInAssembly = 9
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using RentaRel.Framework.SystemInterfaces;
 
 namespace RentaRel.Framework.Data
 {
@@ -34,6 +35,11 @@ namespace RentaRel.Framework.Data
     /// Joins the transaction in progress, or begins one when there is none.
     /// </summary>
     ITransaction ContinueTransaction();
+
+    /// <summary>
+    /// Raised after a transaction of the context was committed.
+    /// </summary>
+    event EventHandler<TransactionEventArgs> TransactionComplete;
 
     #endregion
 

@@ -14,7 +14,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls
     /// element named by ElementID and a function that opens the dialog with buttons chosen by Type
     /// and the postback flags.
     /// </summary>
-    public class DialogBoxControl : WebControl
+    public partial class DialogBoxControl : WebControl
     {
         public DialogType Type { get; set; }
 

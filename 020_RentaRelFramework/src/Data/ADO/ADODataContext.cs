@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using RentaRel.Framework.SystemInterfaces;
 
 namespace RentaRel.Framework.Data.ADO
 {
@@ -30,6 +31,18 @@ namespace RentaRel.Framework.Data.ADO
 
     public ITransaction ActiveTransaction => m_owner != null ? m_owner.ActiveTransaction : m_transaction;
 
+    /// <summary>
+    /// Raised after the context's transaction commits; a context on another's connection hands its handlers to
+    /// that context, whose transaction it works in.
+    /// </summary>
+    public event EventHandler<TransactionEventArgs> TransactionComplete
+    {
+      add { if (m_owner != null) m_owner.TransactionComplete += value; else m_transactionComplete += value; }
+      remove { if (m_owner != null) m_owner.TransactionComplete -= value; else m_transactionComplete -= value; }
+    }
+
+    private EventHandler<TransactionEventArgs> m_transactionComplete;
+
     public IDbTransaction Transaction => m_owner != null ? m_owner.Transaction : m_transaction?.DbTransaction;
 
     public IDbConnection GetConnection()
@@ -55,7 +68,8 @@ namespace RentaRel.Framework.Data.ADO
         return m_owner.BeginTransaction();
 
       if (m_transaction == null)
-        m_transaction = new AdoTransaction(GetConnection().BeginTransaction(), () => m_transaction = null);
+        m_transaction = new AdoTransaction(GetConnection().BeginTransaction(), () => m_transaction = null,
+          () => m_transactionComplete?.Invoke(this, new TransactionEventArgs()));
       return m_transaction;
     }
 
@@ -86,11 +100,13 @@ namespace RentaRel.Framework.Data.ADO
     private sealed class AdoTransaction : ITransaction
     {
       private readonly Action m_ended;
+      private readonly Action m_committed;
 
-      public AdoTransaction(IDbTransaction a_transaction, Action a_ended)
+      public AdoTransaction(IDbTransaction a_transaction, Action a_ended, Action a_committed)
       {
         DbTransaction = a_transaction;
         m_ended = a_ended;
+        m_committed = a_committed;
       }
 
       public IDbTransaction DbTransaction { get; }
@@ -99,6 +115,7 @@ namespace RentaRel.Framework.Data.ADO
       {
         DbTransaction.Commit();
         End();
+        m_committed();
       }
 
       public void Rollback()

@@ -9,7 +9,7 @@ namespace RentaRel.BusinessPlatform.Common.ActionFramework
   /// A handler that runs an action, and what the page refreshes after it. It sits beside BaseAction in
   /// this assembly, where the action manager that prepares actions is.
   /// </summary>
-  public class ActionDynamicHandler : DynamicHandler
+  public partial class ActionDynamicHandler : DynamicHandler
   {
     public ReloadKinds ReloadKind { get; set; }
 
