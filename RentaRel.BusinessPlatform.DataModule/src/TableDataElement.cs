@@ -47,6 +47,11 @@ namespace RentaRel.BusinessPlatform.DataModule
       m_values[Column(a_path)] = a_value;
     }
 
+    /// <summary>
+    /// A table row is no dictionary element.
+    /// </summary>
+    public Guid GetDictionaryId() => Guid.Empty;
+
     private static string Column(string a_path) => a_path.Replace('.', '_');
 
     private sealed class TableRecordSpec : IRecordSpec
@@ -57,6 +62,8 @@ namespace RentaRel.BusinessPlatform.DataModule
       }
 
       public IEnumerable<IFieldSpec> ChildFields { get; }
+
+      public bool IsDictionary => false;
 
       public ISchemaObject GetStructObject(string a_path)
       {
@@ -108,6 +115,8 @@ namespace RentaRel.BusinessPlatform.DataModule
       public IntType() : base(typeof(int))
       {
       }
+
+      public int ByteLength => sizeof(int);
     }
 
     private sealed class DateTimeType : OtherType, IFieldTypeDateTime

@@ -1,4 +1,3 @@
-using RentaRel.archITekt.Core.Data;
 using VTS2.Base.Expression;
 
 namespace RentaRel.BusinessPlatform.Common.DynamicValues {
@@ -6,8 +5,6 @@ namespace RentaRel.BusinessPlatform.Common.DynamicValues {
   /// A context that fills the data of value expressions (the record they read).
   /// </summary>
   public interface IExpressionValueContext {
-    IRecordSpec RecordSpec { get; }
-
     ExpressionGroupRunner FillValueExpressionData(ValueExpression a_ve);
 
     ValueExpressionRunner FillExpressionGroupRunnerData(ValueExpression a_ve, ExpressionGroupRunner a_egr);

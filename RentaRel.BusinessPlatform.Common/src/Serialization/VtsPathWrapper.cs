@@ -6,7 +6,7 @@ namespace RentaRel.BusinessPlatform.Common.Serialization
   /// A data source path of a form control (e.g. "DOC.NAME"), as stored in its definition.
   /// </summary>
   [Serializable]
-  public class VtsPathWrapper
+  public partial class VtsPathWrapper
   {
     public VtsPathWrapper(string a_dataSource)
     {

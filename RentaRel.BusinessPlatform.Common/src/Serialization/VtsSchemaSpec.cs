@@ -17,7 +17,7 @@ namespace RentaRel.BusinessPlatform.Common.Serialization
   /// A mapping declared in a definition, kept as stored.
   /// </summary>
   [Serializable]
-  public class VtsSchemaMapInPlace
+  public partial class VtsSchemaMapInPlace
   {
     public SchemaMapInPlace WrappedMap { get; set; }
   }

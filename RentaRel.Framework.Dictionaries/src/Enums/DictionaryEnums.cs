@@ -33,7 +33,11 @@ namespace RentaRel.Framework.Dictionaries.Enums
     Name,
     Description,
     Value,
-    Attribute
+    Attribute,
+    ID_ORM,
+    ID_ORM_PATH,
+    ID_ORM_PATHID_STRUCTURE,
+    ONLY_STRUCTURE
   }
 
   /// <summary>
@@ -54,6 +58,7 @@ namespace RentaRel.Framework.Dictionaries.Enums
     DropDown,
     Tree,
     EditableCombo,
-    DropdownList = DropDown
+    DropdownList = DropDown,
+    DROPDOWNLIST = DropDown
   }
 }

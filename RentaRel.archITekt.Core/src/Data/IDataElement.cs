@@ -16,5 +16,16 @@ namespace RentaRel.archITekt.Core.Data {
     /// What the element is stored as (its table).
     /// </summary>
     object EntityObject { get; }
+
+    /// <summary>
+    /// The structure of the element.
+    /// </summary>
+    IRecordSpec RecordSpec { get; }
+
+    /// <summary>
+    /// The id of the dictionary element a record of a dictionary structure stands for; <see cref="System.Guid.Empty"/>
+    /// for other elements.
+    /// </summary>
+    System.Guid GetDictionaryId();
   }
 }

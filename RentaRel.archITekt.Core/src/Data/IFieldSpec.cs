@@ -37,6 +37,16 @@ namespace RentaRel.archITekt.Core.Data {
   }
 
   public interface IFieldTypeInt : IFieldType {
+    /// <summary>
+    /// How many bytes a value takes (4 or 8).
+    /// </summary>
+    int ByteLength { get; }
+  }
+
+  public interface IFieldTypeDecimal : IFieldType {
+    int Precision { get; }
+
+    int Scale { get; }
   }
 
   public interface IFieldTypeDateTime : IFieldType {
@@ -46,7 +56,6 @@ namespace RentaRel.archITekt.Core.Data {
   /// A data element with fields, shaped by its record specification.
   /// </summary>
   public interface IDataComplex : IDataElement {
-    IRecordSpec RecordSpec { get; }
   }
 }
 
@@ -54,6 +63,18 @@ namespace RentaRel.archITekt.Core.Data {
   /// <summary>
   /// A list of data elements in a data element.
   /// </summary>
-  public interface IDataList : IDataElement {
+  public interface IDataList : IDataElement, IEnumerable<IDataElement> {
+    int Count { get; }
+
+    IDataElement this[int a_index] { get; }
+
+    /// <summary>
+    /// Adds a new element at the end of the list and gives it.
+    /// </summary>
+    IDataElement AddNew();
+
+    void Remove(IDataElement a_element);
+
+    void Clear();
   }
 }

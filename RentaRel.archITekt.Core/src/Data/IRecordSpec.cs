@@ -14,5 +14,10 @@ namespace RentaRel.archITekt.Core.Data {
     /// The field or record at the path; null when there is none.
     /// </summary>
     ISchemaObject GetStructObject(string a_path);
+
+    /// <summary>
+    /// Whether the records are the elements of a dictionary.
+    /// </summary>
+    bool IsDictionary { get; }
   }
 }

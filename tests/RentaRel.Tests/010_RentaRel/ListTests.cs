@@ -45,6 +45,8 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
     private sealed class Validator : IDataValidator
     {
       public Dictionary<string, string> Masks { get; } = new Dictionary<string, string>();
+      public Dictionary<string, string> Patterns { get; } = new Dictionary<string, string>();
+      public void ValidateFieldValue(object a_control, string a_validation, object a_value, bool a_allowShorter) { }
     }
 
     /// <summary>The site's control styles, none configured.</summary>

@@ -11,7 +11,7 @@ namespace VTS2.Base.Data {
   /// field's index, child records by the child record's index; the records of a repeating child
   /// are siblings of one another.
   /// </summary>
-  public class DataRecord {
+  public partial class DataRecord {
     private object[] m_values = new object[0];
     private List<DataRecord>[] m_children = new List<DataRecord>[0];
     private List<DataRecord> m_siblings;
@@ -65,6 +65,7 @@ namespace VTS2.Base.Data {
           Array.Resize(ref m_values, a_idx + 1);
         }
         m_values[a_idx] = value;
+        IsSomeFieldModified = true;
       }
     }
 
@@ -90,6 +91,7 @@ namespace VTS2.Base.Data {
     /// The first record of the child at <paramref name="a_idx"/>; null when there is none.
     /// </summary>
     public DataRecord FirstChildAt(int a_idx) {
+      LoadLazyChildren(a_idx);
       var chain = a_idx < m_children.Length ? m_children[a_idx] : null;
       return chain == null || chain.Count == 0 ? null : chain[0];
     }
@@ -211,7 +213,7 @@ namespace VTS2.Base.Data {
   /// <summary>
   /// Finds the data records at a schema path, starting from a record shaped by the path's start.
   /// </summary>
-  public class PathResolver {
+  public partial class PathResolver {
     private readonly List<Step> m_steps = new List<Step>();
     private readonly bool m_absolute;
     private readonly FieldSpec m_field;
@@ -220,6 +222,8 @@ namespace VTS2.Base.Data {
     /// A resolver for <paramref name="a_path"/> starting at <paramref name="a_start"/>.
     /// </summary>
     public PathResolver(BaseSchemaObject a_start, SchemaPath a_path) {
+      m_origin = a_start;
+      m_path = a_path;
       m_absolute = a_path.IsAbsolute;
       BaseSchemaObject current = a_path.IsAbsolute ? (a_start.Schema?.RootRecord ?? a_start.TreeRoot) : a_start;
       foreach (var name in a_path.NamesPath) {

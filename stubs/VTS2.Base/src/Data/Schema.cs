@@ -11,7 +11,7 @@ namespace VTS2.Base.Data {
   /// A record or field of a schema: its name, place in the tree and annotations.
   /// </summary>
   [Serializable]
-  public abstract class BaseSchemaObject : BaseSchemaObjectF, IRootedBso {
+  public abstract partial class BaseSchemaObject : BaseSchemaObjectF, IRootedBso {
     private readonly List<AnnotationBase> m_annotations = new List<AnnotationBase>();
     private SchemaSpec m_schema;
 
@@ -242,7 +242,7 @@ namespace VTS2.Base.Data {
   /// A field: a named value of one type.
   /// </summary>
   [Serializable]
-  public class FieldSpec : BaseSchemaObject, FieldSpecF {
+  public partial class FieldSpec : BaseSchemaObject, FieldSpecF {
     /// <summary>
     /// A text field without a name.
     /// </summary>
@@ -281,7 +281,7 @@ namespace VTS2.Base.Data {
   /// A record: named fields and child records; a multiple record repeats.
   /// </summary>
   [Serializable]
-  public class RecordSpec : BaseSchemaObject, RecordSpecF {
+  public partial class RecordSpec : BaseSchemaObject, RecordSpecF {
     /// <summary>
     /// An empty record.
     /// </summary>
@@ -433,7 +433,7 @@ namespace VTS2.Base.Data {
   /// Runtime data of a record.
   /// </summary>
   [Serializable]
-  public class RecordFData {
+  public partial class RecordFData {
     private readonly RecordSpec m_record;
 
     internal RecordFData(RecordSpec a_record) {

@@ -9,7 +9,7 @@ namespace VTS2.Base.Data {
   /// the record it is resolved from, and ".." steps up to the parent record.
   /// </summary>
   [Serializable]
-  public class SchemaPath : IEquatable<SchemaPath> {
+  public partial class SchemaPath : IEquatable<SchemaPath> {
     /// <summary>
     /// The separator between names.
     /// </summary>

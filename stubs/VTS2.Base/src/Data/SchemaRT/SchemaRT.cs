@@ -18,12 +18,21 @@ namespace VTS2.Base.Data.SchemaRT {
     /// Gets the position within the parent record (fields and records are counted apart).
     /// </summary>
     int Idx { get; }
+
+    /// <summary>
+    /// The first annotation of type <typeparamref name="T"/>; null when there is none.
+    /// </summary>
+    T GetAnnotation<T>() where T : AnnotationBase;
   }
 
   /// <summary>
   /// Read-only view of a field.
   /// </summary>
   public interface FieldSpecF : BaseSchemaObjectF {
+    /// <summary>
+    /// Gets the type of the field's values.
+    /// </summary>
+    Types.Vts2Type Type { get; }
   }
 
   /// <summary>
@@ -39,10 +48,20 @@ namespace VTS2.Base.Data.SchemaRT {
   /// <summary>
   /// Read-only view of a record.
   /// </summary>
-  public interface RecordSpecF : IRootedBso {
+  public interface RecordSpecF : IRootedBso, RentaRel.archITekt.Core.Data.IRecordSpec {
     /// <summary>
     /// Gets whether the record repeats.
     /// </summary>
     bool Multiple { get; }
+
+    /// <summary>
+    /// Gets the fields of the record.
+    /// </summary>
+    SchemaObjCollection<FieldSpec, FieldSpecF> Fields { get; }
+
+    /// <summary>
+    /// Gets the child records of the record.
+    /// </summary>
+    SchemaObjCollection<RecordSpec, RecordSpecF> ChildRecords { get; }
   }
 }

@@ -7,7 +7,7 @@ namespace VTS2.Base.Data.Types {
   /// A VTS2 field type: the .NET type of its values and the conversions into it.
   /// </summary>
   [Serializable]
-  public abstract class Vts2Type {
+  public abstract partial class Vts2Type {
     /// <summary>
     /// Gets the .NET type of the values.
     /// </summary>
@@ -61,7 +61,7 @@ namespace VTS2.Base.Data.Types {
   /// Text.
   /// </summary>
   [Serializable]
-  public class Vts2String : Vts2Type {
+  public partial class Vts2String : Vts2TypeScalar {
     /// <summary>
     /// A text type without a length limit.
     /// </summary>
@@ -88,7 +88,7 @@ namespace VTS2.Base.Data.Types {
   /// A yes/no value.
   /// </summary>
   [Serializable]
-  public class Vts2Boolean : Vts2Type {
+  public partial class Vts2Boolean : Vts2TypeScalar {
     public override Type DotNetType => typeof(bool);
   }
 
@@ -96,7 +96,7 @@ namespace VTS2.Base.Data.Types {
   /// A decimal number with a precision and scale.
   /// </summary>
   [Serializable]
-  public class Vts2Decimal : Vts2Type {
+  public partial class Vts2Decimal : Vts2TypeScalar {
     public Vts2Decimal() : this(18, 6) { }
 
     public Vts2Decimal(int a_precision, int a_scale) {
@@ -122,7 +122,7 @@ namespace VTS2.Base.Data.Types {
   /// A floating point number.
   /// </summary>
   [Serializable]
-  public class Vts2Double : Vts2Type {
+  public partial class Vts2Double : Vts2TypeScalar {
     public override Type DotNetType => typeof(double);
 
     /// <summary>
@@ -137,7 +137,7 @@ namespace VTS2.Base.Data.Types {
   /// A whole number.
   /// </summary>
   [Serializable]
-  public class Vts2Long : Vts2Type {
+  public partial class Vts2Long : Vts2TypeScalar {
     public override Type DotNetType => typeof(long);
   }
 
@@ -145,7 +145,7 @@ namespace VTS2.Base.Data.Types {
   /// A date and time.
   /// </summary>
   [Serializable]
-  public class Vts2DateTime : Vts2Type {
+  public partial class Vts2DateTime : Vts2TypeScalar {
     /// <summary>
     /// The shared instance.
     /// </summary>
@@ -158,7 +158,7 @@ namespace VTS2.Base.Data.Types {
   /// A unique identifier.
   /// </summary>
   [Serializable]
-  public class Vts2Guid : Vts2Type {
+  public partial class Vts2Guid : Vts2TypeScalar {
     public override Type DotNetType => typeof(Guid);
 
     public override object Parse(string a_text) => string.IsNullOrWhiteSpace(a_text) ? (object)null : Guid.Parse(a_text);

@@ -21,6 +21,11 @@ namespace VTS2.Profiles.VBP.Data {
     /// </summary>
     public EdmxNavProperty NavProperty { get; set; }
 
+    /// <summary>
+    /// Gets or sets the entity (table) of the structure the record stands for.
+    /// </summary>
+    public EdmxEntityInfo TargetEI { get; set; }
+
     public override string Describe(BaseSchemaObjectF a_parentSchemaObject) => "Edmx: " + StructureId;
   }
 
@@ -32,6 +37,14 @@ namespace VTS2.Profiles.VBP.Data {
     public Guid DictionaryStructureId { get; set; }
 
     public Guid DictionaryCollectionId { get; set; }
+  }
+
+  /// <summary>
+  /// An entity (table) of a data module structure.
+  /// </summary>
+  [Serializable]
+  public class EdmxEntityInfo {
+    public string Name { get; set; }
   }
 
   /// <summary>

@@ -1,0 +1,84 @@
+// Stands in for the VTS2 schema objects as the platform's data structures (archITekt.Core.Data), with what the form
+// controls read of them.
+using System.Collections.Generic;
+using System.Linq;
+using RentaRel.archITekt.Core.Data;
+
+namespace VTS2.Base.Data {
+  public abstract partial class BaseSchemaObject : ISchemaObject {
+  }
+
+  public partial class FieldSpec : IFieldSpec {
+    IFieldType IFieldSpec.Type => Type;
+
+    /// <summary>
+    /// VTS2 fields hold no audit values (the data module keeps those itself).
+    /// </summary>
+    public bool IsAuditType => false;
+
+    public int AuditTypeValue => 0;
+  }
+
+  public partial class RecordSpec {
+    /// <summary>
+    /// Gets or sets whether the records are the elements of a dictionary.
+    /// </summary>
+    public bool IsDictionary { get; set; }
+
+    public IEnumerable<IFieldSpec> ChildFields => Fields;
+
+    /// <summary>
+    /// The field or record at <paramref name="a_path"/> (names joined with dots) from this record; null when there is none.
+    /// </summary>
+    public ISchemaObject GetStructObject(string a_path) => TryResolveElement(new SchemaPath(a_path.Replace('.', SchemaPath.Separator)));
+
+    /// <summary>
+    /// Gets the record this one stands for: the record its <see cref="ARecordRef"/> refers to, else itself.
+    /// </summary>
+    public RecordSpec TargetRecord {
+      get {
+        var refs = GetAnnotation<ARecordRef>()?.Refs;
+        return string.IsNullOrEmpty(refs) ? this : ResolveRecord(new SchemaPath(refs))?.TargetRecord ?? this;
+      }
+    }
+
+    /// <summary>
+    /// Whether this record and <paramref name="a_other"/> were cloned from one prototype (or are one record).
+    /// </summary>
+    public bool HasCommonProto(RecordSpec a_other) => a_other != null && ProtoRoot(this) == ProtoRoot(a_other);
+
+    private static RecordSpec ProtoRoot(RecordSpec a_record) {
+      while (a_record.Prototype != null) {
+        a_record = a_record.Prototype;
+      }
+      return a_record;
+    }
+  }
+
+  public partial class RecordFData {
+    /// <summary>
+    /// A new data record of the record (<paramref name="a_withChildren"/>: with one record of each single child record
+    /// under it); the flags <paramref name="a_withMultiple"/> and <paramref name="a_withDefaults"/> add a record of each
+    /// repeating child and the fields' default values, which VTS2 schemas here have none of.
+    /// </summary>
+    public DataRecord CreateSimplestData(bool a_withMultiple, bool a_withChildren, bool a_withDefaults) {
+      var record = new DataRecord(m_record);
+      if (a_withChildren) {
+        foreach (var child in m_record.ChildRecords.Where(c => a_withMultiple || !c.Multiple)) {
+          record.AppendChild(child.FData.CreateSimplestData(a_withMultiple, a_withChildren, a_withDefaults));
+        }
+      }
+      return record;
+    }
+
+    /// <summary>
+    /// A new schema (<paramref name="a_schema"/>, or a new one) with a copy of the record as its root;
+    /// <paramref name="a_asPrototype"/> keeps this record as the copy's prototype.
+    /// </summary>
+    public SchemaSpec WrapInNewSchema(bool a_asPrototype, SchemaSpec a_schema) {
+      var schema = a_schema ?? new SchemaSpec();
+      schema.RootRecord = m_record.Clone(schema, a_asPrototype, true, true);
+      return schema;
+    }
+  }
+}
