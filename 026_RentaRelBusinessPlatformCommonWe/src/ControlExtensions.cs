@@ -16,5 +16,10 @@ namespace RentaRel.BusinessPlatform.Common.Web
             return children.OfType<T>()
                 .Concat(children.SelectMany(FlattenChildren<T>));
         }
+
+        /// <summary>
+        /// Every control below the control, as <see cref="FlattenChildren{T}"/> orders them.
+        /// </summary>
+        public static IEnumerable<Control> FlattenChildren(this Control control) => control.FlattenChildren<Control>();
     }
 }

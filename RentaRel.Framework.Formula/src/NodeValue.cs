@@ -2,7 +2,7 @@ namespace RentaRel.Framework.Formula {
   /// <summary>
   /// The result of calculating a formula node.
   /// </summary>
-  public class NodeValue {
+  public class NodeValue : ReturnType.IReturnedType {
     /// <summary>
     /// Initializes a new instance of the <see cref="NodeValue"/> class.
     /// </summary>
@@ -14,5 +14,7 @@ namespace RentaRel.Framework.Formula {
     /// Gets the calculated value.
     /// </summary>
     public object Value { get; }
+
+    public bool IsNull() => Value == null;
   }
 }

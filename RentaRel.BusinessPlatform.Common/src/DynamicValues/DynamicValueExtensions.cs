@@ -20,8 +20,8 @@ namespace RentaRel.BusinessPlatform.Common.DynamicValues {
       return IsNullOrEmpty(a_value) ? a_default : a_value.GetValue(a_context);
     }
 
-    public static T GetValueOrDefault<T>(this DynamicValue<T> a_value, IDynamicValueContext a_context) {
-      return a_value.GetValueOrDefault(a_context, default(T));
+    public static T GetValueOrDefault<T>(this DynamicValue<T> a_value, IDynamicValueContext a_mainControl) {
+      return a_value.GetValueOrDefault(a_mainControl, default(T));
     }
 
     /// <summary>

@@ -49,3 +49,19 @@ namespace RentaRel.BusinessPlatform.Common.Serialization
       a_context + "." + (a_path ?? string.Empty).Trim(Separators).Replace(SchemaPath.Separator, '.');
   }
 }
+
+namespace RentaRel.BusinessPlatform.Common.Serialization
+{
+  public partial class VtsPathWrapper
+  {
+    /// <summary>
+    /// The path <paramref name="a_dataSource"/>, resolved in <paramref name="a_record"/> (after the mappings) and in
+    /// <paramref name="a_initialRecord"/> (as first read) where it leads somewhere there.
+    /// </summary>
+    public VtsPathWrapper(string a_dataSource, RecordSpec a_record, RecordSpec a_initialRecord) : this(a_dataSource)
+    {
+      m_resolver = a_record?.TryResolveElement(Path) != null ? new PathResolver(a_record, Path) : null;
+      m_initialResolver = a_initialRecord?.TryResolveElement(Path) != null ? new PathResolver(a_initialRecord, Path) : null;
+    }
+  }
+}

@@ -10,6 +10,10 @@ namespace RentaRel.BusinessPlatform.DataModule.Exceptions
     public DataElementNotLoadedException(string a_message) : base(a_message)
     {
     }
+
+    public DataElementNotLoadedException(string a_message, Exception a_inner) : base(a_message, a_inner)
+    {
+    }
   }
 
   /// <summary>

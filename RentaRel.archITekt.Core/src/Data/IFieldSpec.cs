@@ -61,12 +61,17 @@ namespace RentaRel.archITekt.Core.Data {
 
 namespace RentaRel.archITekt.Core.Data {
   /// <summary>
+  /// Something that holds data elements by position.
+  /// </summary>
+  public interface IWithDataElement {
+    IDataElement this[int a_index] { get; }
+  }
+
+  /// <summary>
   /// A list of data elements in a data element.
   /// </summary>
-  public interface IDataList : IDataElement, IEnumerable<IDataElement> {
+  public interface IDataList : IDataElement, IWithDataElement, IEnumerable<IDataElement> {
     int Count { get; }
-
-    IDataElement this[int a_index] { get; }
 
     /// <summary>
     /// Adds a new element at the end of the list and gives it.

@@ -1,4 +1,5 @@
 // Stands in for FileSignatures' FileFormatInspector and FileFormat: a file's format from the signature bytes it begins with.
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -46,5 +47,28 @@ namespace FileSignatures {
       a_stream.Position = 0;
       return Sm_formats.FirstOrDefault(f => read >= f.Signature.Length && f.Signature.SequenceEqual(head.Take(f.Signature.Length)));
     }
+
+    /// <summary>
+    /// As <see cref="DetermineFileFormat(Stream)"/>, a format of the extension <paramref name="a_extension"/> (with or
+    /// without the dot) first where the content fits several.
+    /// </summary>
+    public FileFormat DetermineFileFormat(Stream a_stream, string a_extension) {
+      var head = new byte[Sm_formats.Max(f => f.Signature.Length)];
+      a_stream.Position = 0;
+      var read = a_stream.Read(head, 0, head.Length);
+      a_stream.Position = 0;
+      var extension = (a_extension ?? string.Empty).TrimStart('.');
+      return Sm_formats.Where(f => read >= f.Signature.Length && f.Signature.SequenceEqual(head.Take(f.Signature.Length)))
+        .OrderBy(f => string.Equals(f.Extension, extension, System.StringComparison.OrdinalIgnoreCase) ? 0 : 1).FirstOrDefault();
+    }
+
+    internal static FileFormat[] Formats => Sm_formats;
+  }
+
+  /// <summary>
+  /// The file formats the inspector knows.
+  /// </summary>
+  public static class FileFormatLocator {
+    public static IEnumerable<FileFormat> GetFormats() => FileFormatInspector.Formats;
   }
 }

@@ -6,6 +6,12 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Data {
   /// </summary>
   [Serializable]
   public class RedirectionNavigationData : EventArgNavigation {
+    public RedirectionNavigationData() { }
+
+    public RedirectionNavigationData(string a_url) {
+      Url = a_url;
+    }
+
     public string Url { get; set; }
   }
 }

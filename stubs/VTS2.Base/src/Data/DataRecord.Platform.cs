@@ -236,5 +236,10 @@ namespace VTS2.Base.Data {
     /// A resolver for the path without its last <paramref name="a_count"/> names.
     /// </summary>
     public PathResolver TrimEnd(int a_count) => new PathResolver(m_origin, m_path.TrimEnd(a_count));
+
+    /// <summary>
+    /// The first record at the path from <paramref name="a_record"/>, or null.
+    /// </summary>
+    public DataRecord ResolveRecord(DataRecord a_record) => ResolveRecord(a_record, null);
   }
 }

@@ -38,6 +38,7 @@ namespace VTS2.Base.Expression {
     /// </summary>
     public ExprGroupDataProviderRegistration RegisterDataProvider(string a_name, Func<object, RecordSpec> a_provider) {
       var registration = new ExprGroupDataProviderRegistration(a_name ?? string.Empty, a_provider);
+      registration.Group = this;
       m_dataProviders[registration.Name] = registration;
       return registration;
     }
@@ -99,7 +100,7 @@ namespace VTS2.Base.Expression {
   /// <summary>
   /// A data tree registered in an expression group.
   /// </summary>
-  public class ExprGroupDataProviderRegistration {
+  public partial class ExprGroupDataProviderRegistration {
     internal ExprGroupDataProviderRegistration(string a_name, Func<object, RecordSpec> a_provider) {
       Name = a_name;
       DataProvider = a_provider;
@@ -168,7 +169,9 @@ namespace VTS2.Base.Expression {
       foreach (var pair in m_treeData) {
         context.Trees[pair.Key] = pair.Value;
       }
-      context.Trees[string.Empty] = a_default;
+      if (a_default != null || !context.Trees.ContainsKey(string.Empty)) {
+        context.Trees[string.Empty] = a_default;
+      }
       return context;
     }
   }

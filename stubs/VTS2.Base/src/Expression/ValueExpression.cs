@@ -11,7 +11,7 @@ namespace VTS2.Base.Expression {
   /// <summary>
   /// An expression that computes one value within its group.
   /// </summary>
-  public class ValueExpression {
+  public partial class ValueExpression {
     private readonly List<ExpressionError> m_errors = new List<ExpressionError>();
     private CalcNode m_root;
     private List<CalcToken> m_tokens = new List<CalcToken>();
@@ -161,7 +161,7 @@ namespace VTS2.Base.Expression {
   /// <summary>
   /// Runs an expression on data records.
   /// </summary>
-  public class ValueExpressionRunner {
+  public partial class ValueExpressionRunner {
     private readonly CalcNode m_root;
     private readonly ExpressionGroupRunner m_groupRunner;
 
