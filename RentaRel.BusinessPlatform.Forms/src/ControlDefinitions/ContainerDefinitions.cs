@@ -10,6 +10,7 @@ using RentaRel.BusinessPlatform.Forms.Validation.Validations;
 using RentaRel.VersionServer;
 using RentaRel.archITekt.Core.Data;
 using RentaRel.archITekt.Core.Integrity;
+using VTS2.Base.Data;
 
 namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
 {
@@ -99,6 +100,25 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     /// Whether the form is shown for prototyping (its controls' client ids published for the designer).
     /// </summary>
     public bool PrototypingMode { get; set; }
+
+    [NonSerialized] private ISchemaMerger m_actionsSchemaMerger;
+
+    /// <summary>
+    /// Merges the record with the structures the form's actions add, once the form knows them.
+    /// </summary>
+    public ISchemaMerger ActionsSchemaMerger
+    {
+      get { return m_actionsSchemaMerger; }
+      set { m_actionsSchemaMerger = value; }
+    }
+  }
+
+  /// <summary>
+  /// Gives a record in a merged data structure, with the values of the record it is given.
+  /// </summary>
+  public interface ISchemaMerger
+  {
+    DataRecord EvalData(DataRecord a_record);
   }
 
   /// <summary>
@@ -178,7 +198,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
   }
 }
 
-namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
+namespace RentaRel.BusinessPlatform.Forms.Enums
 {
   /// <summary>
   /// Where a list of repeated sub-records shows its add button.
@@ -190,7 +210,10 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     Right,
     Both
   }
+}
 
+namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
+{
   /// <summary>
   /// A list repeating its controls for each sub-record of a list in the form's record.
   /// </summary>
@@ -198,5 +221,45 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
   public class ListDefinition : ContainerDefinition
   {
     public AddButtonLocations AddButtonLocation { get; set; }
+
+    public VtsPathWrapper MainDataSource { get; set; }
+
+    public ListMode Mode { get; set; }
+
+    /// <summary>
+    /// The controls repeated for each element, and those of the header row shown above them.
+    /// </summary>
+    public ComplexControlDefinition RowDefinition { get; set; }
+
+    public ComplexControlDefinition FirstRowDefinition { get; set; }
+
+    public bool FirstRowAsHeader { get; set; }
+
+    public DynamicValue<string> EmptyListMessage { get; set; }
+
+    public DynamicValue<bool> ShowAddButton { get; set; }
+    public DynamicValue<string> AddButtonCaption { get; set; }
+    public DynamicValue<string> AddButtonTooltip { get; set; }
+    public DynamicValue<string> AddButtonStyles { get; set; }
+    public string AddButtonImage { get; set; }
+    public Guid? AddButtonImageId { get; set; }
+
+    public DynamicValue<bool> ShowDeleteButton { get; set; }
+    public DynamicValue<bool> CanRemoveElement { get; set; }
+    public DynamicValue<string> UnableToRemoveElementMessage { get; set; }
+    public DeleteButtonLocations DeleteButtonLocation { get; set; }
+    public DynamicValue<string> DeleteButtonCaption { get; set; }
+    public DynamicValue<string> DeleteButtonTooltip { get; set; }
+    public DynamicValue<string> DeleteButtonStyles { get; set; }
+    public string DeleteButtonImage { get; set; }
+    public Guid? DeleteButtonImageId { get; set; }
+    public ElementDeleteMode DeleteMode { get; set; }
+    public bool DeleteWithConfirmation { get; set; }
+    public DynamicValue<string> DeleteConfirmationDialogTitle { get; set; }
+    public DynamicValue<string> DeleteConfirmationText { get; set; }
+
+    public DynamicHandler ElementInitNew { get; set; }
+    public DynamicHandler ElementAdded { get; set; }
+    public DynamicHandler ElementDeleted { get; set; }
   }
 }

@@ -8,6 +8,7 @@ using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
 using RentaRel.BusinessPlatform.Forms.Enums;
 using RentaRel.BusinessPlatform.Forms.Validation.Validations;
 using RentaRel.archITekt.Core.Data;
+using VTS2.Base.Data;
 
 namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions.Abstract
 {
@@ -55,7 +56,34 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
       set { m_boundField = value; }
     }
 
+    /// <summary>
+    /// The field or record of the data structure the control is bound to, once the form knows it.
+    /// </summary>
+    [NonSerialized] private ISchemaObject m_boundSchemaObject;
+
+    public ISchemaObject BoundSchemaObject
+    {
+      get { return m_boundSchemaObject; }
+      set { m_boundSchemaObject = value; }
+    }
+
     public List<AdditionalFieldValidator> AddValidations { get; set; } = new List<AdditionalFieldValidator>();
+
+    /// <summary>
+    /// Whether the control reads its record through the new data structures.
+    /// </summary>
+    public bool UseNewDataStructures { get; set; }
+
+    /// <summary>
+    /// The path from the form's record to the record holding the bound field, once the form knows it.
+    /// </summary>
+    [NonSerialized] private PathResolver m_parentResolver;
+
+    public PathResolver ParentResolver
+    {
+      get { return m_parentResolver; }
+      set { m_parentResolver = value; }
+    }
   }
 
   [Serializable]

@@ -22,6 +22,10 @@ namespace RentaRel.BusinessPlatform.Forms.Enums
     Negative,
     NegativeNotIncludingZero,
     Positve,
-    PositveNotIncludingZero
+    PositveNotIncludingZero,
+    OnlyNegativeNumbers = Negative,
+    OnlyNegativeNumberOr0 = NegativeNotIncludingZero,
+    OnlyPositiveNumbers = Positve,
+    OnlyPositiveNumberOr0 = PositveNotIncludingZero
   }
 }

@@ -20,3 +20,19 @@ namespace RentaRel.BusinessPlatform.Forms.Exceptions
     public object Value { get; }
   }
 }
+
+namespace RentaRel.BusinessPlatform.Forms.Exceptions
+{
+  /// <summary>
+  /// A list control found no list at its data source path.
+  /// </summary>
+  public class ListEmptyException : FormControlException
+  {
+    public ListEmptyException(string a_message, string a_dataSource, IBaseControl a_control) : base(a_message, a_control)
+    {
+      DataSource = a_dataSource;
+    }
+
+    public string DataSource { get; }
+  }
+}

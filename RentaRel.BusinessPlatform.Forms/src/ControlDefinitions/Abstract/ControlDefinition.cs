@@ -4,6 +4,7 @@ using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Enums;
 using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
 using RentaRel.BusinessPlatform.Guts.CustomEventsFramework;
+using RentaRel.archITekt.Core.Data;
 using RentaRel.archITekt.Core.Integrity;
 using VTS2.Base.Data;
 using VTS2.Base.Data.SchemaRT;
@@ -48,6 +49,27 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions.Abstract
     [NonSerialized] private RecordSpec m_ctlTree;
 
     public RecordSpecF CtlTree => m_ctlTree ?? (m_ctlTree = CtlTreeSpec.For(GetType()));
+
+    [NonSerialized] private IRecordSpec m_initialMappingsRecordSpec;
+    [NonSerialized] private IRecordSpec m_postActionsRecordSpec;
+
+    /// <summary>
+    /// The structure of the record as the form's initial mapping leaves it, once the form knows it.
+    /// </summary>
+    public IRecordSpec InitialMappingsRecordSpec
+    {
+      get { return m_initialMappingsRecordSpec; }
+      set { m_initialMappingsRecordSpec = value; }
+    }
+
+    /// <summary>
+    /// The structure of the record after the actions run, once the form knows it.
+    /// </summary>
+    public IRecordSpec PostActionsRecordSpec
+    {
+      get { return m_postActionsRecordSpec; }
+      set { m_postActionsRecordSpec = value; }
+    }
 
     public virtual string DebuggerDisplay => GetType().Name + " '" + Name + "'";
 

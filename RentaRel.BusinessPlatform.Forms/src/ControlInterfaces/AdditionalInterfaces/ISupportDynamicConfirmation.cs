@@ -4,14 +4,6 @@ using RentaRel.BusinessPlatform.Forms.Validation.Validations;
 namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces.AdditionalInterfaces
 {
   /// <summary>
-  /// A control that can ask the user to confirm an action in a dialog of its own, on the server's request.
-  /// </summary>
-  public interface ISupportDynamicConfirmation
-  {
-    bool IsSupportedDynamicConfirmation { get; }
-  }
-
-  /// <summary>
   /// A control giving the value of its field.
   /// </summary>
   public interface IFieldValue
@@ -29,6 +21,17 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces.AdditionalInterfaces
   /// A list control repeating its controls for each element of a list in the record.
   /// </summary>
   public interface IRecurringListControl
+  {
+    /// <summary>
+    /// The unique id of the element panel of the list holding the control of the given unique id.
+    /// </summary>
+    string GetBasePanelControlUniqueID(string a_controlUniqueId);
+  }
+
+  /// <summary>
+  /// The data a form's mappings run with: the mapping thread data of the form's dynamic context.
+  /// </summary>
+  public interface IFormsMappingThreadData : VTS2.Base.Data.Map.SchemaMapInPlace.IMappingThreadData
   {
   }
 

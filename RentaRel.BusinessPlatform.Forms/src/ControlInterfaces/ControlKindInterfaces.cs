@@ -1,0 +1,100 @@
+namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
+{
+  // The kinds of form controls, as the live controls built from their definitions declare themselves.
+
+  public interface IDateTimeTextBox : ITextBox
+  {
+  }
+
+  public interface IDecimalTextBox : ITextBox
+  {
+  }
+
+  public interface IPercentTextBoxDefinition : IDecimalTextBox
+  {
+  }
+
+  public interface IGuidTextBox : ITextBox
+  {
+  }
+
+  public interface IMaskedTextBox : ITextBox
+  {
+  }
+
+  public interface IEditorControl : IDataBoundControl
+  {
+  }
+
+  public interface IDictionaryControlDefinition : IDataBoundControl
+  {
+  }
+
+  public interface IComboBoxDefinition : IDictionaryControlDefinition
+  {
+  }
+
+  public interface IRadioButton : IDictionaryControlDefinition
+  {
+  }
+
+  public interface IListComboBox : IDataBoundControl
+  {
+  }
+
+  public interface IRelationControl : IDataBoundControl
+  {
+  }
+
+  public interface IRelationChangeControl : IDataBoundControl
+  {
+  }
+
+  public interface IUploadControl : IDataBoundControl
+  {
+  }
+
+  public interface IMultiUploadControl : IDataBoundControl
+  {
+  }
+
+  public interface IBinaryControl : IBaseControl
+  {
+  }
+
+  public interface IImageControl : IBaseControl
+  {
+  }
+
+  public interface IHtmlControl : IBaseControl
+  {
+  }
+
+  public interface IButton : IBaseControl
+  {
+  }
+
+  public interface ILinkDefinition : IBaseControl
+  {
+  }
+
+  public interface ISubListControl : IBaseContainer
+  {
+  }
+
+  public interface IHorizontalListControl : IBaseContainer
+  {
+  }
+
+  public interface IVerticalListControl : IBaseContainer
+  {
+  }
+
+  /// <summary>
+  /// A control tied to a text box of the form (see <see cref="IWebContainRelatedControl"/>).
+  /// </summary>
+  public interface IContainRelatedControl
+  {
+    string RelatedTextBoxControlName { get; }
+  }
+}
