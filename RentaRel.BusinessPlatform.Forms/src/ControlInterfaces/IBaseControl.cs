@@ -48,7 +48,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
   /// <summary>
   /// A live form control, reaching its form at run time.
   /// </summary>
-  public interface IWebBaseControlRt
+  public interface IWebBaseControlRt : IBaseControl
   {
     IMainFormRt Form { get; }
   }
