@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using RentaRel.BusinessPlatform.Common.Navigation.Parameters;
+using RentaRel.BusinessPlatform.Forms.DataAccess;
 using VTS2.Base.Data;
 using VTS2.Base.Expression;
 
@@ -14,16 +15,6 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces.AdditionalInterfaces
     string AdditionalDataSource { get; }
 
     List<DataSourceInitializationInfo> CompleteDataSourceInitializers { get; }
-  }
-
-  /// <summary>
-  /// A list element chosen for a data source path: its number, written at the given index of the path's text.
-  /// </summary>
-  public class DataSourceInitializationInfo
-  {
-    public int ListElementNumber { get; set; }
-
-    public int DataSourceStringIndex { get; set; }
   }
 
   /// <summary>
@@ -48,5 +39,24 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces.AdditionalInterfaces
   public interface IMainDataRecordProvider
   {
     DataRecord MainDataRecord { get; }
+  }
+}
+
+namespace RentaRel.BusinessPlatform.Forms.DataAccess
+{
+  /// <summary>
+  /// A list element chosen for a data source path: its number, written at the given index of the path's text.
+  /// </summary>
+  public class DataSourceInitializationInfo
+  {
+    public DataSourceInitializationInfo(int a_dataSourceStringIndex, int a_listElementNumber)
+    {
+      DataSourceStringIndex = a_dataSourceStringIndex;
+      ListElementNumber = a_listElementNumber;
+    }
+
+    public int ListElementNumber { get; set; }
+
+    public int DataSourceStringIndex { get; set; }
   }
 }
