@@ -24,7 +24,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
         internal override bool CheckCondition(BaseListActionData a_data, ListExecutionContext a_context, List<string> a_messages)
         {
             // A missing or empty condition always allows the action.
-            if (a_data.Condition.IsNullOrEmpty())
+            if (DynamicValue.IsNullOrEmpty(a_data.Condition))
             {
                 return true;
             }

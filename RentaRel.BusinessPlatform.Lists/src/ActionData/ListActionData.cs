@@ -7,7 +7,7 @@ namespace RentaRel.BusinessPlatform.Lists.ActionData
 {
   /// <summary>
   /// The data of an action run from a list: the condition the selected elements must meet and the messages when
-  /// they don't or are gone.
+  /// they don't or are gone; what of the hosting form is refreshed after, and whether the last run went through.
   /// </summary>
   [Serializable]
   public abstract class BaseListActionData : ButtonActionData
@@ -17,6 +17,10 @@ namespace RentaRel.BusinessPlatform.Lists.ActionData
     public DynamicValue<string> ConditionNotSatisfiedMessage { get; set; }
 
     public DynamicValue<string> ElementDontExistMessage { get; set; }
+
+    public RefreshDataSourceType RefreshData { get; set; }
+
+    public bool ActionExecuted { get; set; }
   }
 
   /// <summary>
