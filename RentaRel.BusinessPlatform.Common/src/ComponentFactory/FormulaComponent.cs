@@ -14,7 +14,7 @@ namespace RentaRel.BusinessPlatform.Common.ComponentFactory
 
     public TypedValue CalculateTypedValue(FormulaConfiguration a_configuration)
     {
-      return new TypedValue(Root?.CalculateValue(a_configuration)?.Value);
+      return new TypedValue(Root.CalculateValue(a_configuration).Value);
     }
   }
 

@@ -1,6 +1,7 @@
 using System;
 using RentaRel.BusinessPlatform.Common.ComponentFactory;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
+using RentaRel.BusinessPlatform.Lists.Export.Output;
 using RentaRel.VersionServer;
 using MappingsMechanismBLL.Mappings;
 
@@ -142,5 +143,7 @@ namespace RentaRel.BusinessPlatform.Lists.ActionData
     }
 
     public ExportRanges ExportRange { get; set; }
+
+    public DynamicValue<OutputFileAbstract> OutputFormat { get; set; }
   }
 }

@@ -14,6 +14,13 @@ namespace RentaRel.BusinessPlatform.Lists.Export {
       Encoding = a_encoding;
     }
 
+    /// <summary>
+    /// The file an export wrote, in the encoding given.
+    /// </summary>
+    public FileDetails(Output.OutputFileAbstract a_output, Encoding a_encoding)
+      : this(a_encoding.GetBytes(a_output.Content), a_output.OutputFileName, a_output.MimeType, a_encoding) {
+    }
+
     public byte[] Content { get; }
 
     public string FileName { get; }
