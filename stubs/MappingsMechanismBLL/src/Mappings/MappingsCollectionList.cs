@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace MappingsMechanismBLL.Mappings
 {
   /// <summary>
-  /// The mapping collections of a definition, each run by its own executor in turn.
+  /// Collections of mappings run one after another, each by its own executor.
   /// </summary>
   [Serializable]
   public class MappingsCollectionList : List<MappingsCollection>
