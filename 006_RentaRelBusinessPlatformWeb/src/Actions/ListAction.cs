@@ -5,7 +5,6 @@ using System.Linq;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Lists.ActionData;
 using RentaRel.BusinessPlatform.Lists.ControlDefinition;
-using RentaRel.BusinessPlatform.Web.Actions.Common;
 using RentaRel.BusinessPlatform.Web.Actions.ExecutionContext;
 using RentaRel.Framework.UserMessages;
 using VTS2.Base.Expression;
