@@ -28,7 +28,9 @@ namespace RentaRel.BusinessPlatform.Common.Web
 			GroupForm,
 			CorrectField,
 			Row,
+			ListControl,
 			DEF = Unset,
+			None = Unset,
 			Default = Unset,
 			FLOW_LAYOUT = PortletFlow,
 			FORM_GROUP = FormGroup,
@@ -56,6 +58,7 @@ namespace RentaRel.BusinessPlatform.Common.Web
 			{ DefaultClasses.GroupForm, "form-group-controls" },
 			{ DefaultClasses.CorrectField, "has-error" },
 			{ DefaultClasses.Row, "row" },
+			{ DefaultClasses.ListControl, "form-control" },
 		};
 		#endregion
 

@@ -69,6 +69,35 @@ namespace RentaRel.BusinessPlatform.DataModule
     /// <summary>
     /// Links an element to another: the field at the relation path takes the other element's id.
     /// </summary>
+    /// <summary>
+    /// The data structure version elements of <paramref name="a_recordSpec"/> are kept in; empty for none.
+    /// </summary>
+    public static Guid GetVersionId(IRecordSpec a_recordSpec)
+    {
+      return (a_recordSpec as IStructureRecordSpec)?.StructureVersionId ?? Guid.Empty;
+    }
+
+    /// <summary>
+    /// The stored elements of the data structure <paramref name="a_recordSpec"/> is kept in, in the order of their ids.
+    /// </summary>
+    public static IEnumerable<IDataElement> GetDataElements(IRecordSpec a_recordSpec)
+    {
+      var versionId = GetVersionId(a_recordSpec);
+      var elements = new List<IDataElement>();
+      using (var reader = DataContext.Current().ExecuteReader("SELECT * FROM " + DataModuleTables.GetTableName(versionId) + " ORDER BY ID"))
+      {
+        var columns = ColumnTypes(reader);
+        while (reader.Read())
+        {
+          var element = new TableDataElement(versionId, columns);
+          for (var i = 0; i < reader.FieldCount; i++)
+            element.Set(reader.GetName(i), reader.IsDBNull(i) ? null : reader.GetValue(i));
+          elements.Add(element);
+        }
+      }
+      return elements;
+    }
+
     public static void Link(IDataElement a_element, IDataElement a_linkedElement, string a_relationPath)
     {
       if (!string.IsNullOrEmpty(a_relationPath) && a_linkedElement != null)

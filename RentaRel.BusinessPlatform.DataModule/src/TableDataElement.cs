@@ -21,7 +21,7 @@ namespace RentaRel.BusinessPlatform.DataModule
     {
       StructureVersionId = a_structureVersionId;
       ColumnTypes = a_columnTypes;
-      RecordSpec = new TableRecordSpec(a_columnTypes);
+      RecordSpec = new TableRecordSpec(a_columnTypes) { StructureVersionId = a_structureVersionId };
     }
 
     public Guid StructureVersionId { get; }
@@ -54,7 +54,7 @@ namespace RentaRel.BusinessPlatform.DataModule
 
     private static string Column(string a_path) => a_path.Replace('.', '_');
 
-    private sealed class TableRecordSpec : IRecordSpec
+    private sealed class TableRecordSpec : IRecordSpec, IStructureRecordSpec
     {
       public TableRecordSpec(Dictionary<string, Type> a_columnTypes)
       {
@@ -64,6 +64,8 @@ namespace RentaRel.BusinessPlatform.DataModule
       public IEnumerable<IFieldSpec> ChildFields { get; }
 
       public bool IsDictionary => false;
+
+      public Guid StructureVersionId { get; set; }
 
       public ISchemaObject GetStructObject(string a_path)
       {

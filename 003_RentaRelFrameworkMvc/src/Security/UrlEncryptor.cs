@@ -29,7 +29,7 @@ namespace RentaRel.Framework.Mvc.Security
         }
 
         #region Encryption
-        public static string EncryptUrl(string a_strUrl)
+        public static string EncryptUrl(this string a_strUrl)
         {
             if (string.IsNullOrEmpty(a_strUrl) || !a_strUrl.Contains("?") || IsEncrypted(a_strUrl.Split('?')))
             {

@@ -5,6 +5,7 @@ namespace RentaRel.BusinessPlatform.Common.ControlInterfaces {
   public enum DialogType {
     Standard,
     Info,
+    Information = Info,
     Warning,
     Question,
     Confirmation,

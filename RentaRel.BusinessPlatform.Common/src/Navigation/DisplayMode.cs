@@ -11,6 +11,7 @@ namespace RentaRel.BusinessPlatform.Common.Navigation {
     Edit,
     EditMode,
     Preview,
-    PresentationMode
+    PresentationMode,
+    READ_ONLY = ReadOnly
   }
 }

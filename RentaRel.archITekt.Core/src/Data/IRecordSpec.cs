@@ -20,4 +20,14 @@ namespace RentaRel.archITekt.Core.Data {
     /// </summary>
     bool IsDictionary { get; }
   }
+
+  /// <summary>
+  /// The structure of elements kept in a data structure (version) of the data module.
+  /// </summary>
+  public interface IStructureRecordSpec {
+    /// <summary>
+    /// Gets the id of the data structure version; empty when the record is kept in none.
+    /// </summary>
+    System.Guid StructureVersionId { get; }
+  }
 }

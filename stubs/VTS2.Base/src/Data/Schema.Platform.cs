@@ -19,7 +19,19 @@ namespace VTS2.Base.Data {
     public int AuditTypeValue => 0;
   }
 
-  public partial class RecordSpec {
+  /// <summary>
+  /// An annotation that names the data structure a record is kept in.
+  /// </summary>
+  public interface IStructureAnnotation {
+    System.Guid StructureId { get; }
+  }
+
+  public partial class RecordSpec : IStructureRecordSpec {
+    /// <summary>
+    /// Gets the data structure the record is kept in, by its <see cref="IStructureAnnotation"/>.
+    /// </summary>
+    public System.Guid StructureVersionId => Annotations.OfType<IStructureAnnotation>().FirstOrDefault()?.StructureId ?? System.Guid.Empty;
+
     /// <summary>
     /// Gets or sets whether the records are the elements of a dictionary.
     /// </summary>
@@ -80,5 +92,21 @@ namespace VTS2.Base.Data {
       schema.RootRecord = m_record.Clone(schema, a_asPrototype, true, true);
       return schema;
     }
+  }
+}
+
+namespace VTS2.Base.Data {
+  public partial class DataRecord {
+    /// <summary>
+    /// Changes the schema of the record and its children to the record of <paramref name="a_data"/>.
+    /// </summary>
+    public void ForceSetSchema(RecordFData a_data) => ForceSetSchema(a_data.Record);
+  }
+
+  public partial class RecordFData {
+    /// <summary>
+    /// Gets the record the runtime data belongs to.
+    /// </summary>
+    public RecordSpec Record => m_record;
   }
 }

@@ -10,7 +10,7 @@ namespace VTS2.Profiles.VBP.Data {
   /// a dictionary navigation property names that dictionary in <see cref="NavProperty"/>.
   /// </summary>
   [Serializable]
-  public class AEdmxRec : AnnotationBase {
+  public class AEdmxRec : AnnotationBase, IStructureAnnotation {
     /// <summary>
     /// Gets or sets the id (version) of the data module structure.
     /// </summary>
