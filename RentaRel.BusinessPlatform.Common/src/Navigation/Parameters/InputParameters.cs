@@ -17,6 +17,19 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Parameters {
     /// Gets the parameters as name and value entries.
     /// </summary>
     public new System.Collections.Generic.IEnumerable<DictionaryEntry> Values => System.Linq.Enumerable.Cast<DictionaryEntry>(this);
+
+    /// <summary>
+    /// Adds the parameters of <paramref name="a_other"/>; one already here keeps its value when
+    /// <paramref name="a_keepExisting"/>, else takes the other's.
+    /// </summary>
+    public void MergeParameters(IDictionary a_other, bool a_keepExisting) {
+      if (a_other == null)
+        return;
+      foreach (DictionaryEntry entry in a_other) {
+        if (!a_keepExisting || !ContainsKey(entry.Key))
+          this[entry.Key] = entry.Value;
+      }
+    }
   }
 
   /// <summary>
