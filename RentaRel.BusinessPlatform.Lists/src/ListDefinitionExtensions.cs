@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections;
 using System.Data;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Navigation.Parameters;
@@ -21,11 +21,11 @@ namespace RentaRel.BusinessPlatform.Lists {
     /// may fill further; <paramref name="a_context"/> is the caller's (the form's) formula context.
     /// </summary>
     public static DataTable ExecuteListQuery(this VersionId a_listId, out ListDefinition a_definition, IFilterParent a_parent,
-      IFormulaValueContext a_context, Action<IFormulaValueContext, ListDefinition> a_prepare = null, Dictionary<string, object> a_parameters = null) {
+      IFormulaValueContext a_context, Action<IFormulaValueContext, ListDefinition> a_prepare = null, IDictionary a_parameters = null) {
       a_definition = ListDefinition.LoadFromVersionServerCache(a_listId) ?? throw new InvalidOperationException("The list " + a_listId?.Id + " has no valid definition.");
       var listContext = new FormulaValueContext(new FormulaConfiguration());
       listContext.Configuration.SetData("ListDefinition", a_definition);
-      listContext.Configuration.SetData("ListParameters", new InputParameters(a_parameters ?? new Dictionary<string, object>()));
+      listContext.Configuration.SetData("ListParameters", new InputParameters(a_parameters ?? new Hashtable()));
       a_prepare?.Invoke(listContext, a_definition);
       var loader = (SqlDataLoader)a_definition.DataLoaderDefinition.LoaderInstance;
       loader.ParentId = a_parent?.ParentId;
