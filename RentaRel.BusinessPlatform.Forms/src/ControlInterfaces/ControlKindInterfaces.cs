@@ -78,7 +78,10 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
   {
   }
 
-  public interface ISubListControl : IBaseContainer
+  /// <summary>
+  /// A stored list shown in a form, previewing its chosen row in another stored form.
+  /// </summary>
+  public interface ISubListControl : IBaseContainer, ControlDefinitions.IPreviewForm
   {
   }
 
