@@ -38,7 +38,10 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
   {
   }
 
-  public interface IListComboBox : IDataBoundControl
+  /// <summary>
+  /// A drop-down of a stored list's rows; the list's rows are those under the control's parent.
+  /// </summary>
+  public interface IListComboBox : IDataBoundControl, Guts.ModularFilter.Interfaces.IFilterParent
   {
   }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 
@@ -12,8 +13,8 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Parameters {
     /// The values by parameter name, worked out in <paramref name="a_context"/>; with <paramref name="a_skipEmpty"/>
     /// a parameter without a value of its own is left out (so a value given elsewhere under its name stays).
     /// </summary>
-    public Dictionary<string, object> CalculateParams(IDynamicValueContext a_context, bool a_skipEmpty = false) {
-      var values = new Dictionary<string, object>();
+    public Hashtable CalculateParams(IDynamicValueContext a_context, bool a_skipEmpty = false) {
+      var values = new Hashtable();
       foreach (var parameter in this) {
         if (a_skipEmpty && DynamicValue.IsNullOrEmpty(parameter.Value)) {
           continue;
