@@ -38,7 +38,10 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
   {
   }
 
-  public interface IListComboBox : IDataBoundControl
+  /// <summary>
+  /// A drop-down of a stored list's rows; the list's rows are those under the control's parent.
+  /// </summary>
+  public interface IListComboBox : IDataBoundControl, Guts.ModularFilter.Interfaces.IFilterParent
   {
   }
 
@@ -78,7 +81,10 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
   {
   }
 
-  public interface ISubListControl : IBaseContainer
+  /// <summary>
+  /// A stored list shown in a form, previewing its chosen row in another stored form.
+  /// </summary>
+  public interface ISubListControl : IBaseContainer, ControlDefinitions.IPreviewForm
   {
   }
 
