@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IdentityModel.Selectors;
 using System.IO;
+using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -41,9 +42,19 @@ namespace RentaRel.Tests.IdentityProviderSite
         throw new InvalidOperationException(opened);
     }
 
+    /// <summary>
+    /// The site's folder goes, its domain stays: ASP.NET's watchers would unload the domain, and Mono frees with it the
+    /// generic-sharing data the JIT left there for the WCF listener's code, which the next WCF service opened in
+    /// another domain then reads (the test host crashed natively in InternalChannelListenerBase.OnBeginAcceptChannel).
+    /// </summary>
     public void Dispose()
     {
-      Run((a_context, a_argument) => { Sm_hosts.ForEach(a_host => a_host.Abort()); return ""; }, null);
+      Run((a_context, a_argument) =>
+      {
+        Sm_hosts.ForEach(a_host => a_host.Abort());
+        typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory").GetMethod("DisableWatchers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        return "";
+      }, null);
       Directory.Delete(Site.Dir, true);
     }
 
