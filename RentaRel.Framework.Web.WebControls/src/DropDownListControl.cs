@@ -19,6 +19,8 @@ namespace RentaRel.Framework.Web.WebControls
     public Unit MaxOptionHeight { get; set; }
 
     private bool m_selectedByOwner;
+    // The owner's choice, also before its options are added (the list has none to select until then).
+    private string m_ownerValue;
 
     public DropDownListControl()
     {
@@ -30,10 +32,10 @@ namespace RentaRel.Framework.Web.WebControls
 
     public override string SelectedValue
     {
-      get => !m_selectedByOwner && PostedValue != null ? PostedValue : base.SelectedValue;
+      get => m_selectedByOwner ? m_ownerValue : PostedValue ?? base.SelectedValue;
       set
       {
-        base.SelectedValue = value;
+        base.SelectedValue = m_ownerValue = value;
         m_selectedByOwner = true;
       }
     }

@@ -61,9 +61,11 @@ namespace RentaRel.Framework.Web
     /// </summary>
     public virtual string RegisterLayout() => string.Empty;
 
-    protected override void OnPreRenderComplete(System.EventArgs e)
+    // Once the view state is saved: a panel put first in the form before would shift the saved state of the form's
+    // controls, so the page's controls lost their state on the next post.
+    protected override void OnSaveStateComplete(System.EventArgs e)
     {
-      base.OnPreRenderComplete(e);
+      base.OnSaveStateComplete(e);
       if (m_messages.Count == 0 || Form == null)
       {
         return;

@@ -115,7 +115,7 @@ namespace RentaRel.Tests.IdentityProviderSite
     }
 
     [Fact]
-    public void CreatesAUnitType()
+    public void CreatesAndPublishesAUnitType()
     {
       const string TYPE = "UnitTypeNavControl1$ctl01$UnitTypeEdit$";
       SiteResponse edit = m_browser.Post(m_browser.Get("Pages/Hierarchy/UnitType/Default.aspx"), null,
@@ -123,7 +123,112 @@ namespace RentaRel.Tests.IdentityProviderSite
 
       edit = m_browser.Post(edit, null, new Dictionary<string, string> { { TYPE + "ctl02", "Typ " + m_name }, { TYPE + "ctl03", m_name.Substring(0, 8) }, { TYPE + "ctl06", "Zapisz" } });
       Assert.Equal("Typ jednostki został zapisany.", AdminBrowser.Messages(edit));
-      Assert.Equal(m_name.Substring(0, 8), VipBackEnd.Scalar("SELECT HUT_SYMBOL FROM HierarchyUnitType WHERE HUT_NAME = @p0", "Typ " + m_name));
+      // Published from the page the save showed: the type saved is the one published.
+      Assert.Equal("Typ jednostki został opublikowany.", AdminBrowser.Messages(m_browser.Post(edit, null, new Dictionary<string, string> { { TYPE + "ctl07", "Opublikuj" } })));
+      Assert.Equal(true, VipBackEnd.Scalar("SELECT HUT_PUBLISHED FROM HierarchyUnitType WHERE HUT_NAME = @p0", "Typ " + m_name));
+    }
+
+    [Fact]
+    public void CreatesAndPublishesAnApplication()
+    {
+      const string EDIT = "m_navigator$ctl01$ApplicationEdit$";
+      SiteResponse edit = m_browser.Post(m_browser.Get("Pages/Application/Applications.aspx"), null,
+        new Dictionary<string, string> { { "m_navigator$ctl01$ApplicationSearch$m_searchPanel$m_toolbarContainer$m_New", "Nowy" } });
+
+      edit = m_browser.Post(edit, null, new Dictionary<string, string> { { EDIT + "m_tabControl$ctl06", m_name }, { EDIT + "ctl03", "Zapisz" } });
+      Assert.Equal("Zapis zakończony pomyślnie", AdminBrowser.Messages(edit));
+      Assert.Equal("Publikacja zakończona pomyślnie", AdminBrowser.Messages(m_browser.Post(edit, null, new Dictionary<string, string> { { EDIT + "m_tabControl$ctl13", "Publikuj" } })));
+      Assert.Equal(true, VipBackEnd.Scalar("SELECT APP_PUBLISHED FROM RoleModuleApplication WHERE APP_NAME = @p0", m_name));
+    }
+
+    [Fact]
+    public void CreatesAProfileOfAnAccountInItsApplication()
+    {
+      object account = VipBackEnd.Scalar("WITH a AS (INSERT INTO Account (ACC_NAME, ACC_IS_ACTIVE) VALUES (@p0, true) RETURNING ACC_ID), " +
+        "u AS (INSERT INTO AccountUser (ACCUSR_ID, ACCUSR_FIRST_NAME, ACCUSR_SURNAME) SELECT ACC_ID, 'Jan', 'Nowak' FROM a), " +
+        "p AS (INSERT INTO AccountApplication (ACCAPP_ACC_ID, ACCAPP_APP_ID) SELECT ACC_ID, 1 FROM a) SELECT ACC_ID FROM a", m_name);
+      const string NAV = "m_ProfileNavigator$ctl01$", DETAILS = NAV + "ProfileDetails$ctl02$ctl02$";
+      SiteResponse accounts = m_browser.Post(m_browser.Get("Pages/Role/DefaultProfile.aspx"), null, new Dictionary<string, string>
+        { { NAV + "AccountSearch$m_searchPanel$m_criteriaTemplateContainer$m_nameTB", m_name }, { NAV + "AccountSearch$m_searchPanel$m_searchButton", "Szukaj" } });
+      SiteResponse profiles = m_browser.Post(accounts, null, new Dictionary<string, string>
+        { { NAV + "AccountSearch$m_searchPanel$m_resultGrid$sel", account.ToString() }, { NAV + "AccountSearch$m_searchPanel$m_selectedItemToolbarContainer$m_showProfilesButton", "Dalej" } });
+      SiteResponse edit = m_browser.Post(profiles, null, new Dictionary<string, string> { { NAV + "ProfileSearch$m_searchPanel$m_toolbarContainer$m_newButton", "Nowy" } });
+
+      SiteResponse saved = m_browser.Post(edit, null, new Dictionary<string, string>
+        { { DETAILS + "m_AppCb", "1" }, { DETAILS + "m_ProfNameTb", "Profil " + m_name }, { DETAILS + "m_ProfDateActiveFrom", DateTime.Today.ToString("yyyy-MM-dd") }, { DETAILS + "m_saveButton", "Zapisz" } });
+
+      Assert.Equal("Zapisano", AdminBrowser.Messages(saved));
+      Assert.Equal(1, VipBackEnd.Scalar("SELECT PROF_APP_ID FROM RoleModuleProfile WHERE PROF_ACC_ID = @p0 AND PROF_NAME = @p1", account, "Profil " + m_name));
+    }
+
+    [Fact]
+    public void CreatesAnAttributeOfAnObjectType()
+    {
+      var type = Guid.NewGuid();
+      VipBackEnd.Execute("INSERT INTO AttributeObjectType (AOT_OBJECT_TYPE, AOT_TYPE_NAME, AOT_DESCRIPTION) VALUES (@p0, @p1, @p1)", type, m_name);
+      const string NAV = "AttributeNavigationControl1$ctl01$";
+      SiteResponse attributes = m_browser.Post(m_browser.Get("Pages/Attribute/Default.aspx"), null, new Dictionary<string, string>
+        { { NAV + "AttributeObjectTypeSearch$m_searchPanel$m_resultGrid$sel", type.ToString() }, { NAV + "AttributeObjectTypeSearch$m_searchPanel$m_selectedItemToolbarContainer$m_Edit", "Edytuj" } });
+      SiteResponse edit = m_browser.Post(attributes, null, new Dictionary<string, string> { { NAV + "AttributeSearch$m_new", "Nowy atrybut" } });
+
+      SiteResponse saved = m_browser.Post(edit, null, new Dictionary<string, string>
+        { { NAV + "AttributeEdit$ctl09", "Kolor" }, { NAV + "AttributeEdit$ctl11", "tekst" }, { NAV + "AttributeEdit$ctl12", "String" }, { NAV + "AttributeEdit$ctl29", "Zapisz" } });
+
+      Assert.Equal("Zapisywanie powiodło się", AdminBrowser.Messages(saved));
+      Assert.Equal("String", VipBackEnd.Scalar("SELECT AT_KIND FROM AttributeTemplate JOIN AttributeType ON AT_ID = ATPL_TYPE_ID JOIN AttributeObjectType ON AOT_ID = ATPL_OBJECT_TYPE_ID WHERE AOT_OBJECT_TYPE = @p0 AND ATPL_NAME = 'Kolor'", type));
+    }
+
+    [Fact]
+    public void TheNewUserWizardCreatesTheAccountOfItsFirstStep()
+    {
+      const string STEP = "m_navigator$ctl01$MainAccountData$", DATA = STEP + "ctl02$";
+
+      SiteResponse next = m_browser.Post(m_browser.Get("Pages/Wizard/NewUserWizard.aspx"), null, new Dictionary<string, string>
+        { { DATA + "m_AccFirstNameTB", "Anna" }, { DATA + "m_AccSurnameTB", "Nowak" }, { DATA + "m_AccLoginNameTB", m_name }, { DATA + "m_AccIdentTB", m_name }, { DATA + "m_AccCityTB", "Gdańsk" }, { STEP + "m_NextButton", "Dalej" } });
+
+      Assert.Contains("m_navigator$ctl01$UserAttribute$m_NextButton", next.Body);
+      Assert.Equal("Anna", VipBackEnd.Scalar("SELECT ACCUSR_FIRST_NAME FROM Account JOIN AccountUser ON ACCUSR_ID = ACC_ID WHERE ACC_NAME = @p0", m_name));
+    }
+
+    [Fact]
+    public void ExportsThePersonHierarchiesToTheFileGiven()
+    {
+      const string PANEL = "HierarchyImportExportNavigationControl1$ctl00$HierarchyImportExportPanel$";
+      string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), m_name + ".csv");
+
+      SiteResponse exported = m_browser.Post(m_browser.Get("Pages/Hierarchy/HierarchyImportExport/Default.aspx"), null,
+        new Dictionary<string, string> { { PANEL + "ctl02", file }, { PANEL + "ctl04", "Eksport" } });
+
+      Assert.Equal("Hierarchie osób zostały wyeksportowane.", AdminBrowser.Messages(exported));
+      Assert.Contains("1,,VIP,Administrator,admin,", System.IO.File.ReadAllText(file));
+      System.IO.File.Delete(file);
+    }
+
+    [Fact]
+    public void TheEventReportFindsAnIntegrationEventAndShowsItsDetails()
+    {
+      object id = VipBackEnd.Scalar("INSERT INTO IntegrationEvent (IE_IDENTIFIER, IE_DATE, IE_ACCOUNT_NAME, IE_SOURCE, IE_EXCEPTION) VALUES (@p0, now(), @p1, 'Test', 'Brak jednostki') RETURNING IE_ID", Guid.NewGuid(), m_name);
+      const string PANEL = "m_navigator$ctl01$EventsSearch$m_searchPanel$";
+      SiteResponse found = m_browser.Post(m_browser.Get("Pages/Report/Events.aspx"), null,
+        new Dictionary<string, string> { { PANEL + "m_criteriaTemplateContainer$m_login", m_name }, { PANEL + "m_searchButton", "Szukaj" } });
+
+      SiteResponse details = m_browser.Post(found, null, new Dictionary<string, string> { { PANEL + "m_resultGrid$sel", id.ToString() }, { PANEL + "m_selectedItemToolbarContainer$m_Details", "Szczegóły" } });
+
+      Assert.Contains(m_name, details.Body);
+      Assert.Contains("Brak jednostki", details.Body);
+    }
+
+    [Fact]
+    public void CreatesAUnitHierarchy()
+    {
+      const string NAV = "UnitHierarchyNavControl1$ctl01$";
+      SiteResponse edit = m_browser.Post(m_browser.Get("Pages/Hierarchy/HierarchyUnit/Default.aspx"), null,
+        new Dictionary<string, string> { { NAV + "HierarchyUnitSearch$m_searchPanel$m_toolbarContainer$m_New", "Nowa hierarchia" } });
+
+      SiteResponse saved = m_browser.Post(edit, null, new Dictionary<string, string> { { NAV + "HierarchyUnitEdit$ctl03", m_name }, { NAV + "HierarchyUnitEdit$ctl04", "Zapisz" } });
+
+      Assert.Equal("Hierarchia została zapisana.", AdminBrowser.Messages(saved));
+      Assert.Equal(1L, VipBackEnd.Scalar("SELECT count(*) FROM HierarchyUnitHierarchy WHERE HUH_NAME = @p0", m_name));
     }
 
     [Fact]

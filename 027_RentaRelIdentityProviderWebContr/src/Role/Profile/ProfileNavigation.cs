@@ -39,7 +39,8 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Profile
          m_navigator.RemoveDataFromPrevPages = true;
          m_navigator.NavigateControls.Add(new VipNavigateControl<ProfileSearch>(PolishResources.ProfileListNavigator));
          m_navigator.RemoveDataFromPrevPages = true;
-         m_navigator.NavigateControls.Add(new VipNavigateControl<ProfileEdit>(PolishResources.ProfileDetailsNavigator));
+         // Under the key the profile list moves to.
+         m_navigator.NavigateControls.Add(new VipNavigateControl<ProfileEdit>(PolishResources.ProfileDetailsNavigator) { Key = "ProfileDetails" });
          outerRow.Cells.Add(outerCell);
          table.Rows.Add(outerRow);
 

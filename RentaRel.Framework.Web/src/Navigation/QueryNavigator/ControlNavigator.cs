@@ -150,10 +150,11 @@ namespace RentaRel.Framework.Web.Navigation.QueryNavigator
         navigable.OnMovePrev += OnStepMovePrev;
       }
       LoadState();
+      // Before the step builds its children: the handlers set what they are built by.
+      LoadControl?.Invoke(this, new ControlEventArgs(m_current));
       // A composite step builds its children before it joins the page: its OnInit and InitControl work on them.
       _ = (m_current as CompositeControl)?.Controls;
       Controls.Add(m_current);
-      LoadControl?.Invoke(this, new ControlEventArgs(m_current));
       (m_current as ICBaseControl)?.InitControl(arg);
     }
 
