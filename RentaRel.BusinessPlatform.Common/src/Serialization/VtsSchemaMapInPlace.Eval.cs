@@ -10,6 +10,11 @@ namespace RentaRel.BusinessPlatform.Common.Serialization
   public partial class VtsSchemaMapInPlace
   {
     /// <summary>
+    /// Gets or sets whether the mapped record keeps the schema it came in with.
+    /// </summary>
+    public bool KeepInputSchema { get; set; }
+
+    /// <summary>
     /// Maps <paramref name="a_record"/> in place with the map, on the thread data <paramref name="a_threadData"/>
     /// (its runner is made on first use); null gives null.
     /// </summary>

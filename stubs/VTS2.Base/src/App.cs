@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using Vision.DataAccess;
+using VTS2.Base.Runtime;
 
 namespace VTS2.Base {
   /// <summary>
@@ -17,16 +18,6 @@ namespace VTS2.Base {
     /// Gets or sets what turns data source names into client settings.
     /// </summary>
     public INameResolver NameResolver { get; set; } = new DataSourceRegistry();
-  }
-
-  /// <summary>
-  /// Turns a data source name (and environment) into database client settings.
-  /// </summary>
-  public interface INameResolver {
-    /// <summary>
-    /// The settings of <paramref name="a_dataSourceName"/> in <paramref name="a_environment"/>; null when unknown.
-    /// </summary>
-    ClientParams GetClientParams(string a_dataSourceName, string a_environment);
   }
 
   /// <summary>

@@ -3,9 +3,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using RentaRel.archITekt.Core.Data;
+using VTS2.Base.Data.SchemaRT;
 
 namespace VTS2.Base.Data {
   public abstract partial class BaseSchemaObject : ISchemaObject {
+    /// <summary>
+    /// The first annotation of the type <paramref name="a_type"/> (or derived from it); null when there is none.
+    /// </summary>
+    public AnnotationBase GetAnnotation(System.Type a_type) => Annotations.FirstOrDefault(a_type.IsInstanceOfType);
   }
 
   public partial class FieldSpec : IFieldSpec {
@@ -101,6 +106,18 @@ namespace VTS2.Base.Data {
     /// Changes the schema of the record and its children to the record of <paramref name="a_data"/>.
     /// </summary>
     public void ForceSetSchema(RecordFData a_data) => ForceSetSchema(a_data.Record);
+
+    /// <summary>
+    /// Changes the schema of the record to <paramref name="a_spec"/>, and of its children too when
+    /// <paramref name="a_withChildren"/>.
+    /// </summary>
+    public void ForceSetSchema(RecordSpecF a_spec, bool a_withChildren) {
+      if (a_withChildren) {
+        ForceSetSchema(a_spec);
+      } else {
+        RecordSpec = a_spec;
+      }
+    }
   }
 
   public partial class RecordFData {

@@ -480,6 +480,11 @@ namespace VTS2.Base.Data {
     public int Count => m_items.Count;
 
     /// <summary>
+    /// Gets the elements that are not technical.
+    /// </summary>
+    public IEnumerable<TBso> NonTechnical => m_items.Where(i => !i.IsTechnical);
+
+    /// <summary>
     /// Gets the element at <paramref name="a_index"/>.
     /// </summary>
     public TBso this[int a_index] => m_items[a_index];

@@ -1,5 +1,6 @@
 // Stands in for VTS2.Base.Runtime, the per-thread context VTS2 runtime services are taken from.
 using System;
+using Vision.DataAccess;
 
 namespace VTS2.Base.Runtime {
   /// <summary>
@@ -11,15 +12,25 @@ namespace VTS2.Base.Runtime {
   /// <summary>
   /// A thread context that offers no services.
   /// </summary>
-  public sealed class DummyThreadContext : IThreadContext {
+  /// <summary>
+  /// Turns a data source name (and environment) into database client settings.
+  /// </summary>
+  public interface INameResolver {
+    /// <summary>
+    /// The settings of <paramref name="a_dataSourceName"/> in <paramref name="a_environment"/>; null when unknown.
+    /// </summary>
+    ClientParams GetClientParams(string a_dataSourceName, string a_environment);
+  }
+
+  public class DummyThreadContext : IThreadContext {
     /// <summary>
     /// The shared instance.
     /// </summary>
     public static readonly DummyThreadContext Instance = new DummyThreadContext();
 
-    private DummyThreadContext() {
+    public DummyThreadContext() {
     }
 
-    public object GetService(Type a_serviceType) => null;
+    public virtual object GetService(Type a_serviceType) => null;
   }
 }
