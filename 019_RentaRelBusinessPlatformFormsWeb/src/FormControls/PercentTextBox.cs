@@ -127,7 +127,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
             base.InitializeInnerControl();
             // A one-row table holds the input beside a fixed-width "%" label.
             m_tabContainer = new Table { CellPadding = 0, CellSpacing = 0 };
-            var label = new Label { Text = "%", Width = Unit.Percentage(100) };
+            var label = new System.Web.UI.WebControls.Label { Text = "%", Width = Unit.Percentage(100) };
             var tableRow = new TableRow();
             var contentCell = new TableCell();
             var descriptionCell = new TableCell { Width = 15, HorizontalAlign = HorizontalAlign.Right };

@@ -34,7 +34,6 @@ using RentaRel.BusinessPlatform.Forms.DataAccess.Results;
 using RentaRel.BusinessPlatform.Forms.DataAccess.Results.Exceptions;
 using RentaRel.BusinessPlatform.Forms.DataAccess.Utility.Config;
 using RentaRel.BusinessPlatform.Forms.ExpressionLanguage.Defs.BuiltInDef.Abstract;
-using RentaRel.BusinessPlatform.Forms.Parameters;
 using RentaRel.BusinessPlatform.Forms.plugins;
 using RentaRel.BusinessPlatform.Forms.Validation;
 using RentaRel.BusinessPlatform.Forms.Validation.Errors;

@@ -1,5 +1,4 @@
 using RentaRel.BusinessPlatform.Common.ActionFramework;
-using RentaRel.BusinessPlatform.Common.Web.Extensions;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using RentaRel.BusinessPlatform.Application.Contracts.DynamicValues;

@@ -44,6 +44,7 @@ using RentaRel.BusinessPlatform.Guts.SearchFramework.Interfaces;
 using RentaRel.BusinessPlatform.Guts.SearchFramework.Results;
 using RentaRel.BusinessPlatform.Lists;
 using RentaRel.BusinessPlatform.Lists.ControlDefinition;
+using ListDefinition = RentaRel.BusinessPlatform.Lists.ControlDefinition.ListDefinition;
 using RentaRel.Framework.Formula;
 using RentaRel.VersionServer;
 using VTS2.Base.Expression;

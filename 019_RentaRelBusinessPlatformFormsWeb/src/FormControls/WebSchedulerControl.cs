@@ -24,6 +24,7 @@ using RentaRel.BusinessPlatform.Forms.Web.Resources.Lang;
 using RentaRel.BusinessPlatform.Guts.ModularFilter.Interfaces;
 using RentaRel.BusinessPlatform.Lists;
 using RentaRel.BusinessPlatform.Lists.ControlDefinition;
+using ListDefinition = RentaRel.BusinessPlatform.Lists.ControlDefinition.ListDefinition;
 using RentaRel.Framework.Environment;
 using RentaRel.VersionServer;
 using VTS2.Base.Expression;

@@ -31,7 +31,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 	using RentaRel.BusinessPlatform.Lists.Web.CustomControls;
 	using RentaRel.BusinessPlatform.Lists.Web.Interfaces;
 	using RentaRel.BusinessPlatform.Rights.Contracts;
-	using RentaRel.BusinessPlatform.Forms.Web.Script.Builder;
+	using RentaRel.BusinessPlatform.Forms.Web.Script;
 	using RentaRel.Framework;
 	using RentaRel.VersionServer;
     using VTS2.Base.Data;
@@ -352,7 +352,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 					// Nulling the list here makes every later stage (load, prerender, tab order,
 					// parent) skip list work.
 					CustomListToDisplay = null;
-					var label = new Label { Text = Localization.AccessDeniedToViewTheList };
+					var label = new System.Web.UI.WebControls.Label { Text = Localization.AccessDeniedToViewTheList };
 					cell.Controls.Add(label);
 				}
 				else
@@ -362,7 +362,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 			}
 			else
 			{
-				var label = new Label { Text = FormsWeb.NieOkreslonoListyJakaMaBycWyswietlana };
+				var label = new System.Web.UI.WebControls.Label { Text = FormsWeb.NieOkreslonoListyJakaMaBycWyswietlana };
 				cell.Controls.Add(label);
 			}
 

@@ -1,4 +1,4 @@
-namespace RentaRel.BusinessPlatform.Forms.Web.UtilControls
+namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 {
   /// <summary>
   /// A control whose content is laid out without grid rows: a row inside it renders as a plain container.

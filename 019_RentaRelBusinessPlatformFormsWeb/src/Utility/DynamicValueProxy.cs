@@ -9,7 +9,6 @@ using RentaRel.BusinessPlatform.Common.Web.Controls.WebControls;
 using RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrappers;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.DataModule.Web.Filter;
-using RentaRel.BusinessPlatform.Forms.Forms;
 using RentaRel.BusinessPlatform.Forms.Presenter;
 using RentaRel.BusinessPlatform.Forms.Tabs;
 using RentaRel.BusinessPlatform.Forms.Validation;

@@ -3,6 +3,7 @@ using System.Web.UI.WebControls;
 using RentaRel.BusinessPlatform.Application.Contracts;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Forms.Web.FormControls;
+using Label = System.Web.UI.WebControls.Label;
 
 namespace RentaRel.BusinessPlatform.Forms.Web.UtilControls.ListControls
 {
