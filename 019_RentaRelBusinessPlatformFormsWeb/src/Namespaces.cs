@@ -109,3 +109,5 @@ namespace RentaRel.archITekt.Guts.DescribedData { }
 namespace RentaRel.BusinessPlatform.Forms.Web.Controls.WebControls.KendoWrappers { }
 namespace RentaRel.BusinessPlatform.Forms.Form.Enums { }
 namespace VTS2.Base.DataProcessing { }
+namespace RentaRel.archITekt.Common.Helpers.ExtensionsAndAttributes.SystemLocal { }
+namespace RentaRel.BusinessPlatform.Forms.ExpressionLanguage.Defs.BuiltInDef.Abstract { }
