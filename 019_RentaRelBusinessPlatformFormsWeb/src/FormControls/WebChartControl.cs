@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using RentaRel.BusinessPlatform.Common.Controls.WebControls.KendoWrappers;
+using KendoCharts = RentaRel.BusinessPlatform.Common.Controls.WebControls.KendoWrappers.KendoCharts;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Web;
 using RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrappers;

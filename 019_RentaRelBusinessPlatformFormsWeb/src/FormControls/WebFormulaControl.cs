@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Web;
+using System.Web.UI;
 using System.Web.UI.WebControls;
 using RentaRel.BusinessPlatform.Common;
 using RentaRel.BusinessPlatform.Common.DynamicValues;

@@ -31,7 +31,8 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 	using RentaRel.BusinessPlatform.Lists.Web.CustomControls;
 	using RentaRel.BusinessPlatform.Lists.Web.Interfaces;
 	using RentaRel.BusinessPlatform.Rights.Contracts;
-	using RentaRel.BusinessPlatform.Forms.Web.Script;
+	using static RentaRel.BusinessPlatform.Forms.Web.Script.Builder;
+	using Preview = RentaRel.BusinessPlatform.Forms.Web.FormControls.WebAjaxControl.Preview;
 	using RentaRel.Framework;
 	using RentaRel.VersionServer;
     using VTS2.Base.Data;

@@ -12,6 +12,7 @@ using RentaRel.BusinessPlatform.Forms.DataAccess;
 using RentaRel.BusinessPlatform.Forms.Exceptions;
 using RentaRel.BusinessPlatform.Forms.Web.Bootstrap;
 using RentaRel.BusinessPlatform.Forms.Web.Resources;
+using Lang = RentaRel.BusinessPlatform.Forms.Web.Resources.Lang;
 using RentaRel.BusinessPlatform.Common.Serialization;
 using VTS2.Base.Data;
 using IDataList = RentaRel.archITekt.Core.Data.IDataList;
