@@ -58,7 +58,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
     [ControlDefinition(typeof(ControlDefinition))]
     [DebuggerDisplay("{DebuggerDisplay}")]
     public abstract class WebBaseControl : Panel, IDynamicContextId, IPartialRender, IHandlerControlAssignments, IEvents,
-        Forms.ControlInterfaces.IWebBaseControlRt, ICell, Common.DynamicValues.IFormulaValueContext, IFormParametersContainer,
+        Forms.ControlInterfaces.IWebBaseControlRt, ICell, Common.DynamicValues.IFormulaValueContext, Common.DynamicValues.IExpressionValueContext, IFormParametersContainer,
         ICtlTreeGetter, IMainDataRecordProvider, IServiceProvider
     {
         #region Fields

@@ -49,6 +49,7 @@ using RentaRel.Framework.Formula;
 using RentaRel.VersionServer;
 using VTS2.Base.Expression;
 using DataRecord = VTS2.Base.Data.DataRecord;
+using RentaRel.BusinessPlatform.DictionaryProvider;
 using DictionaryProvider = RentaRel.BusinessPlatform.Lists.DictionaryProvider;
 using RentaRel.BusinessPlatform.Forms.Web.Interfaces;
 

@@ -198,10 +198,10 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 				// the download cache and the link points there instead of at the record.
 				if (structureId == null || parentRecord.IsSomeFieldModified)
 				{
-					structureId = Handlers.Download.CachedBlobKey;
+					structureId = Web.Handlers.Download.CachedBlobKey;
 					Vts2BinaryInstance fileContent = (Vts2BinaryInstance)thisRecord.ResolveField(this.BlobDataSource.Resolver);
 					string fileName = thisRecord.ResolveField(DataSource.Resolver) as string;
-					elementId = Handlers.Download.CachedBlobs.SetData(fileContent?.Value, fileName, true);
+					elementId = Web.Handlers.Download.CachedBlobs.SetData(fileContent?.Value, fileName, true);
 				}
 				else elementId = parentRecord["Id"];
 			}
