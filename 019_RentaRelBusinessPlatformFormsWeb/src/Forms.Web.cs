@@ -31,7 +31,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web
     /// <summary>Metoda ustawia klasę css podanej kontrolki. Zawsze kiedy to jest możliwe preferowane jest by wszystkie kontrolki dziedziczyły po <see cref="BaseControl"/></summary>
     /// <param name="a_oWebControl">a WebControl. If the WebControl is null, then the method does nothing</param>
     /// <param name="a_strCssClass">new class, which is to be set</param>
-    public static void SetCssClass( WebControl a_oWebControl, string a_strCssClass )
+    public static void SetCssClass( this WebControl a_oWebControl, string a_strCssClass )
     {
       if( a_oWebControl != null )
       {

@@ -192,7 +192,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls {
             this.Form.DictionaryViewCache.GetDictStructureAndCollectionId(a_gVersion, a_dataSource, out gDicStructure, out gDictCollectionId);
             a_lstObjects.ForEach((a_pair) => lstDicValues.Add(
                 new KeyValuePair<string, Guid>(this.TryLocalizeValues ? DictionaryLacalizationHelper.TryLocalizeDictinonaryItem(gDicStructure, a_pair.Value, a_pair.Key) : a_pair.Key, a_pair.Value)));
-            m_wcInnerControl.Values = lstDicValues;
+            InnerCtl.Values = lstDicValues;
         }
 
         public override List<string> GetTabOrderSortedControlIds()
@@ -277,7 +277,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls {
 				// The given id is selected after filling so the selection refers to an item that
 				// already exists.
 				if (a_guid != Guid.Empty)
-					m_wcInnerControl.SelectValue(a_guid); // setting the value so that Form Editor might get new dictionary value on save (fix for bug #153076)
+					InnerCtl.SelectValue(a_guid); // setting the value so that Form Editor might get new dictionary value on save (fix for bug #153076)
             }
         }
 		
