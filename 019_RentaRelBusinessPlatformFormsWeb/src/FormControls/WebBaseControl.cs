@@ -34,7 +34,6 @@ using RentaRel.BusinessPlatform.Forms.DataAccess.Results;
 using RentaRel.BusinessPlatform.Forms.DataAccess.Results.Exceptions;
 using RentaRel.BusinessPlatform.Forms.DataAccess.Utility.Config;
 using RentaRel.BusinessPlatform.Forms.ExpressionLanguage.Defs.BuiltInDef.Abstract;
-using RentaRel.BusinessPlatform.Forms.Parameters;
 using RentaRel.BusinessPlatform.Forms.plugins;
 using RentaRel.BusinessPlatform.Forms.Validation;
 using RentaRel.BusinessPlatform.Forms.Validation.Errors;
@@ -59,7 +58,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
     [ControlDefinition(typeof(ControlDefinition))]
     [DebuggerDisplay("{DebuggerDisplay}")]
     public abstract class WebBaseControl : Panel, IDynamicContextId, IPartialRender, IHandlerControlAssignments, IEvents,
-        Forms.ControlInterfaces.IWebBaseControlRt, ICell, Common.DynamicValues.IFormulaValueContext, IFormParametersContainer,
+        Forms.ControlInterfaces.IWebBaseControlRt, ICell, Common.DynamicValues.IFormulaValueContext, Common.DynamicValues.IExpressionValueContext, IFormParametersContainer,
         ICtlTreeGetter, IMainDataRecordProvider, IServiceProvider
     {
         #region Fields

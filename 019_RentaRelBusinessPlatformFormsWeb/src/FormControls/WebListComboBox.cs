@@ -44,10 +44,12 @@ using RentaRel.BusinessPlatform.Guts.SearchFramework.Interfaces;
 using RentaRel.BusinessPlatform.Guts.SearchFramework.Results;
 using RentaRel.BusinessPlatform.Lists;
 using RentaRel.BusinessPlatform.Lists.ControlDefinition;
+using ListDefinition = RentaRel.BusinessPlatform.Lists.ControlDefinition.ListDefinition;
 using RentaRel.Framework.Formula;
 using RentaRel.VersionServer;
 using VTS2.Base.Expression;
 using DataRecord = VTS2.Base.Data.DataRecord;
+using RentaRel.BusinessPlatform.DictionaryProvider;
 using DictionaryProvider = RentaRel.BusinessPlatform.Lists.DictionaryProvider;
 using RentaRel.BusinessPlatform.Forms.Web.Interfaces;
 
