@@ -98,6 +98,28 @@ namespace RentaRel.BusinessPlatform.DataModule
       return elements;
     }
 
+    /// <summary>
+    /// Links the stored element with the id to the list: a new entry of the list standing for it.
+    /// </summary>
+    public static void AddById(IDataList a_list, int a_id, IDataAccess a_dataAccess)
+    {
+      a_list.AddNew().Set("ID", a_id);
+    }
+
+    /// <summary>
+    /// Unlinks the element with the id from the list; throws when the list holds none.
+    /// </summary>
+    public static void RemoveById(IDataList a_list, int a_id, IDataAccess a_dataAccess)
+    {
+      foreach (var element in a_list)
+        if (element.Id == a_id)
+        {
+          a_list.Remove(element);
+          return;
+        }
+      throw new KeyNotFoundException("The list holds no element " + a_id + ".");
+    }
+
     public static void Link(IDataElement a_element, IDataElement a_linkedElement, string a_relationPath)
     {
       if (!string.IsNullOrEmpty(a_relationPath) && a_linkedElement != null)

@@ -8,6 +8,7 @@ namespace RentaRel.Framework.Mvc.Breadcrumbs
 		BadUrl = 0,
 		Remove = 1,
 		Restore = 2,
-		IntermediateLinkButton = 3
+		IntermediateLinkButton = 3,
+		AddToFirstMenuItem = 4
 	}
 }

@@ -98,7 +98,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
                 return;
             }
 
-            Breadcrumbs.Breadcrumbs(Context.CurrentPage).AddFlags(BreadcrumbFlag.AddToFirstMenuItem);
+            BreadcrumbExtensions.Breadcrumbs(Context.CurrentPage).AddFlags(BreadcrumbFlag.AddToFirstMenuItem);
             
             if (!CheckRights())
             {
@@ -196,7 +196,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
         /// </summary>
         private bool ValidateMapAndSave()
         {
-            if (Data.Save) Breadcrumbs.Breadcrumbs(Context.CurrentPage).AddFlags(BreadcrumbFlag.AddToFirstMenuItem);
+            if (Data.Save) BreadcrumbExtensions.Breadcrumbs(Context.CurrentPage).AddFlags(BreadcrumbFlag.AddToFirstMenuItem);
 
             // The previous flag is read before it is set, so only the first action handled in a
             // request raises validation events. Later actions take the
@@ -256,7 +256,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
             {
                 // Breadcrumb ids are replaced only after Save, because a new record gets its id
                 // there.
-                Breadcrumbs.Breadcrumbs(Context.CurrentPage).ReplaceElementId(Context.DataElement.Id);
+                BreadcrumbExtensions.Breadcrumbs(Context.CurrentPage).ReplaceElementId(Context.DataElement.Id);
             }
             if (Data.MappingsMode == MappingsExecutionMode.AfterValidation)
             {

@@ -85,7 +85,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
             OnPreExecute();
             FillFormulaConfiguration();
             EstablishConditionChecker();
-            Breadcrumbs.Breadcrumbs(Context.CurrentPage).AddFlags(BreadcrumbFlag.AddToFirstMenuItem);
+            BreadcrumbExtensions.Breadcrumbs(Context.CurrentPage).AddFlags(BreadcrumbFlag.AddToFirstMenuItem);
             // The || chain short-circuits, so rights and conditions are checked only after a valid
             // selection. Each check shows its own messages.
             if (!checker.CheckSelectionAndShowMessages(Context) || 

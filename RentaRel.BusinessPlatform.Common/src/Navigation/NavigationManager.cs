@@ -36,6 +36,43 @@ namespace RentaRel.BusinessPlatform.Common.Navigation {
     }
 
     /// <summary>
+    /// Opens the element in a pop-up, by script added to the page (the pop-up builder the application registered).
+    /// </summary>
+    public static void PopupElement<T>(T a_navigationData, System.Web.HttpContext a_context, IPopupArgs a_popupArgs, string a_senderId,
+      RentaRel.BusinessPlatform.Common.DynamicValues.IFormulaValueContext a_formulaValueContext = null) {
+      ObjectBuilder.GetInstance<IPopupBuilder<T>>().PopupElement(a_navigationData, a_context, a_popupArgs, a_senderId, a_formulaValueContext);
+    }
+
+    /// <summary>
+    /// Opens the element in a panel docked beside the sender.
+    /// </summary>
+    public static void PopupInPanel<T>(T a_navigationData, System.Web.HttpContext a_context, IPopupArgs a_popupArgs, string a_senderId,
+      RentaRel.BusinessPlatform.Common.DynamicValues.IFormulaValueContext a_formulaValueContext = null) {
+      ObjectBuilder.GetInstance<IPopupBuilder<T>>().PopupInPanel(a_navigationData, a_context, a_popupArgs, a_senderId, a_formulaValueContext);
+    }
+
+    /// <summary>
+    /// Opens the element in a new browser tab.
+    /// </summary>
+    public static void OpenBrowserTab<T>(T a_navigationData, System.Web.HttpContext a_context) {
+      ObjectBuilder.GetInstance<ITabBuilder<T>>().OpenBrowserTab(a_navigationData, a_context);
+    }
+
+    /// <summary>
+    /// Shows the element in place of the navigation control's current one.
+    /// </summary>
+    public static void SwitchElement<T>(T a_navigationData, PageNavigation.ICBaseControl a_navigationControl) where T : EventArgNavigation {
+      a_navigationControl.SwitchCurrent(a_navigationData);
+    }
+
+    /// <summary>
+    /// Moves the navigation control on to the element (the way back leads to the current one).
+    /// </summary>
+    public static void NavigateToElement<T>(T a_navigationData, PageNavigation.ICBaseControl a_navigationControl) where T : EventArgNavigation {
+      a_navigationControl.MoveNext(a_navigationData);
+    }
+
+    /// <summary>
     /// Reads the navigation data of the current request, with the address builder the application
     /// registered for that kind of data.
     /// </summary>

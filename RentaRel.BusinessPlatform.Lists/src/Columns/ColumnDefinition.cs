@@ -13,6 +13,11 @@ namespace RentaRel.BusinessPlatform.Lists.Columns {
     public IColumn Column { get; set; }
 
     /// <summary>
+    /// Gets or sets the name of the column in the list's data.
+    /// </summary>
+    public string ColumnName { get; set; }
+
+    /// <summary>
     /// Gets or sets the display format of the column's values (a mask name, a .NET format or "M:" and a format).
     /// </summary>
     public string DataFormatString { get; set; }

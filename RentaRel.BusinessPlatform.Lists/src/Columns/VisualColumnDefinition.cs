@@ -19,8 +19,6 @@ namespace RentaRel.BusinessPlatform.Lists.Columns {
   public class VisualColumnDefinition : ColumnDefinition {
     public Guid Id { get; set; }
 
-    public string ColumnName { get; set; }
-
     public DynamicValue<string> HeaderText { get; set; }
 
     public bool IsActionColumn { get; set; }

@@ -11,7 +11,7 @@ namespace RentaRel.BusinessPlatform.Lists.Strategies {
   public class Config {
     public List<IColumn> DataColumns { get; } = new List<IColumn>();
 
-    public List<VisualColumnDefinition> Columns { get; } = new List<VisualColumnDefinition>();
+    public List<ColumnDefinition> Columns { get; } = new List<ColumnDefinition>();
 
     public List<BySubclassFlavour> FilterFields { get; } = new List<BySubclassFlavour>();
 

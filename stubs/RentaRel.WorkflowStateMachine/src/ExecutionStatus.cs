@@ -28,6 +28,14 @@ namespace RentaRel.WorkflowStateMachine
     /// <summary>Alive: waiting for a trigger (the web's name for <see cref="Idle"/>).</summary>
     Executing = Idle,
     /// <summary>The first of the statuses that end the instance (the web's name for <see cref="Completed"/>).</summary>
-    Aborted = Completed
+    Aborted = Completed,
+    /// <summary>The web actions' names: waiting for a user's action (<see cref="Idle"/>).</summary>
+    Running = Idle,
+    WaitForUserCommand = Idle,
+    OK = Idle,
+    /// <summary>The web viewer's names of <see cref="ManuallyTerminated"/>, <see cref="Exception"/> and <see cref="ExceptionHandled"/>.</summary>
+    Stopped = ManuallyTerminated,
+    WithException = Exception,
+    WithExceptionHandled = ExceptionHandled
   }
 }

@@ -70,11 +70,11 @@ namespace RentaRel.BusinessPlatform.Web.Actions.FormActions
             var currentUserInfo = m_userManager.GetCurrentUserInfo();
 
             var parameters = new WorkflowActivationParameters(
-                version: versionUri.Id,
-                userId: currentUserInfo.ID.ToString(),
-                invokeType: Data.AsynchronousInvoke ? WorkflowInvokeType.AsynchronousInvoke : WorkflowInvokeType.SynchronousInvoke,
-                priority: Priority.Normal,
-                inputParameters: inputParameters);
+                versionUri.Id,
+                currentUserInfo.ID.ToString(),
+                Data.AsynchronousInvoke ? WorkflowInvokeType.AsyncRequest : WorkflowInvokeType.Request,
+                Priority.Normal,
+                inputParameters);
 
             // Synchronous or asynchronous activation follows the AsynchronousInvoke setting; the
             // instance id is read back from parameters later.

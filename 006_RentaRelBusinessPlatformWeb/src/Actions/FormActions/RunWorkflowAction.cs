@@ -109,7 +109,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.FormActions
 
         protected override void ExecuteAction()
         {
-            WorkflowInvokeType invokeType = Data.AsynchronousInvoke ? WorkflowInvokeType.Async : WorkflowInvokeType.Sync;
+            WorkflowInvokeType invokeType = Data.AsynchronousInvoke ? WorkflowInvokeType.AsyncRequest : WorkflowInvokeType.Request;
 
             try
             {

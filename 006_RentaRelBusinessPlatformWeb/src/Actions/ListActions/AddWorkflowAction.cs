@@ -60,7 +60,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
             }
 
             IUserInfo user = m_userManager.GetCurrentUserInfo();
-            WorkflowInvokeType invokeType = Data.AsynchronousInvoke ? WorkflowInvokeType.InvokeAndForget : WorkflowInvokeType.InvokeAndWaitForResult;
+            WorkflowInvokeType invokeType = Data.AsynchronousInvoke ? WorkflowInvokeType.AsyncRequest : WorkflowInvokeType.Request;
 
             Guid instanceId= Guid.Empty;
             Lazy<RentaRel.WorkflowStateMachine.IStateRepresentation> state = null;
@@ -135,7 +135,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
                                                a_currentUserInfo.ID.ToString(),
                                                a_invokeType,
                                                Priority.Normal,
-                                               data: data);
+                                               data);
 
           // The instance id comes from the activation parameters, so it is known before Activate
           // runs.

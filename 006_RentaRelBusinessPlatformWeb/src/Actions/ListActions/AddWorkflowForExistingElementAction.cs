@@ -57,7 +57,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
 				Guid? workflowId = m_workflowInstanceInformation.GetWorflowInstanceId(id, Data.DsVersion.GetValue(this));
 				if (workflowId is Guid)
 				{
-					if (m_workflowInstanceInformation.GetWorkflowStatus((Guid) workflowId) < Status.Finished)
+					if (m_workflowInstanceInformation.GetWorkflowStatus((Guid) workflowId) < ExecutionStatus.Finished)
 					{
 						UserMessage.ShowError(Data.WorkflowAlreadyRunnedMessage.GetValue(this));
 						return false;
@@ -88,8 +88,8 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
 			var user = m_userManager.GetCurrentUserInfo();
 
 			WorkflowInvokeType invokeType = Data.AsynchronousInvoke
-													? WorkflowInvokeType.Asynchronous
-													: WorkflowInvokeType.Synchronous;
+													? WorkflowInvokeType.AsyncRequest
+													: WorkflowInvokeType.Request;
 
 			// The instance id used for navigation is read from these parameters after activation,
 			// so the same object must be passed to Activate.

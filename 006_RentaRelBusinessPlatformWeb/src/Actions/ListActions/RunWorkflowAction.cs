@@ -163,7 +163,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
 		private bool RunWorkflow(Guid a_workflowInstanceId, Ticket a_actionTicket, out Lazy<IStateRepresentation> a_workflowState)
 		{
 			a_workflowState = null;
-			var invokeType = Data.AsynchronousInvoke ? WorkflowInvokeType.Asynchronous : WorkflowInvokeType.Synchronous;
+			var invokeType = Data.AsynchronousInvoke ? WorkflowInvokeType.AsyncRequest : WorkflowInvokeType.Request;
 			try
 			{
 				a_workflowState = m_workflowUserAction.SendUserAction(a_workflowInstanceId, invokeType, a_actionTicket, Data.ActionCode.GetValue(this), m_currentUserId);

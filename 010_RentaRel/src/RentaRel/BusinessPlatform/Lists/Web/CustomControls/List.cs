@@ -1354,6 +1354,11 @@ namespace RentaRel.BusinessPlatform.Lists.Web.CustomControls
             return null;
         }
 
+        public DataTable GetDataFromList(out int itemsCount)
+        {
+            return GetDataFromList(out itemsCount, _kendoArchGrid.PageIndex - 1);
+        }
+
         public DataTable GetDataFromList()
         {
             int itemsCount;
