@@ -42,6 +42,22 @@ namespace RentaRel.BusinessPlatform.DataModule
     }
 
     /// <summary>
+    /// Reads the element with the id (a number or its text) from the table of the data structure version.
+    /// </summary>
+    public static IDataElement GetDataElement(Guid a_structureVersionId, object a_id)
+    {
+      return GetDataElement(a_structureVersionId, Convert.ToInt32(a_id));
+    }
+
+    /// <summary>
+    /// Reads the element for a data access from the table of the data structure version named by its id's text.
+    /// </summary>
+    public static IDataElement GetDataElement(string a_structureVersionId, object a_id, IDataAccess a_dataAccess, bool a_saveAuditInfo = false)
+    {
+      return GetDataElement(a_structureVersionId, a_id);
+    }
+
+    /// <summary>
     /// Reads the element with the id (a number) from the table of the data structure version named by its id's text.
     /// </summary>
     public static IDataElement GetDataElement(string a_structureVersionId, object a_id)

@@ -34,6 +34,7 @@ using RentaRel.BusinessPlatform.Forms.Web;
 using RentaRel.BusinessPlatform.Web.Actions.ActionManager;
 using RentaRel.Framework.UserMessages;
 using RentaRel.VersionServer;
+using Lang = RentaRel.BusinessPlatform.Web.Resources.Lang;
 
 namespace RentaRel.BusinessPlatform.Web.Actions
 {

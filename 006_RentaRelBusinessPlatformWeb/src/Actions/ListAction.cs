@@ -12,6 +12,7 @@ using RentaRel.BusinessPlatform.Forms.Web.DynamicValues;
 using RentaRel.BusinessPlatform.Common;
 using RentaRel.BusinessPlatform.Common.ActionFramework;
 using RentaRel.BusinessPlatform.Common.Web.Breadcrumbs;
+using RentaRel.BusinessPlatform.Common.Web.Utility;
 using RentaRel.BusinessPlatform.DataModule;
 using RentaRel.BusinessPlatform.Forms.Enums;
 using RentaRel.BusinessPlatform.Forms.Web.FormControls;

@@ -16,6 +16,7 @@ using RentaRel.BusinessPlatform.Workflow.Activities.Services;
 using RentaRel.BusinessPlatform.Workflow.Navigation;
 using RentaRel.BusinessPlatform.Common.Web;
 using RentaRel.WorkflowStateMachine;
+using Lang = RentaRel.BusinessPlatform.Web.Resources.Lang;
 
 namespace RentaRel.BusinessPlatform.Web.Navigation
 {

@@ -12,6 +12,8 @@ namespace RentaRel.BusinessPlatform.Common.Navigation {
     EditMode,
     Preview,
     PresentationMode,
-    READ_ONLY = ReadOnly
+    READ_ONLY = ReadOnly,
+    /// <summary>The form actions' name of <see cref="ReadOnly"/> (a form switched out of edit).</summary>
+    Display = ReadOnly
   }
 }

@@ -60,6 +60,18 @@ namespace RentaRel.BusinessPlatform.Lists.ControlDefinition {
     [XmlIgnore]
     public List<CustomEvent> CustomEvents { get; set; } = new List<CustomEvent>();
 
+    /// <summary>
+    /// Gets or sets the handlers run before the list renders, and before and after its filters are reset.
+    /// </summary>
+    [XmlIgnore]
+    public DynamicHandler ListPreRenderStart { get; set; }
+
+    [XmlIgnore]
+    public DynamicHandler ResetStart { get; set; }
+
+    [XmlIgnore]
+    public DynamicHandler ResetEnd { get; set; }
+
     [XmlIgnore]
     public SortDef DefaultSort { get; set; }
 

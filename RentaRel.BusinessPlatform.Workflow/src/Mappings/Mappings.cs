@@ -27,7 +27,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Mappings
     private readonly IDictionary<AccessNameKey, object> m_variables;
     private readonly IMappingsDataAccessFactory[] m_factories;
 
-    public WorkflowExternalMappingsDataAccess(string a_name, IDictionary<AccessNameKey, object> a_variables, IMappingsDataAccessFactory[] a_factories)
+    public WorkflowExternalMappingsDataAccess(string a_name, IDictionary<AccessNameKey, object> a_variables, IMappingsDataAccessFactory[] a_factories = null)
     {
       m_name = a_name;
       m_variables = a_variables;

@@ -110,7 +110,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.FormActions
                     // Each instance gets its own bucket before subscribing, because OnNext indexes
                     // the dictionary directly and would throw on a missing key.
                     m_processDataPackagesItems.Add(instanceId, new List<IProcessDataItem>());
-                    var processDataProvider = ProcessDataProviderExportContext.CreateProcessDataProvider(instanceId);
+                    var processDataProvider = ProcessDataProviderExportContext.CreateProcessDataProvider(instanceId, null, null);
                     m_providers.Add(instanceId, processDataProvider);
                     var subscribe = processDataProvider.ObservablePackage.Subscribe(item => OnNext(item, instanceId), OnError);
                     m_subscriptions.Add(instanceId, subscribe);
@@ -128,7 +128,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.FormActions
                 Clean();
             }
 
-            var content = ExportTrackingHelper.CreateExportPackage(context, m_processDataPackagesItems, level, level);
+            var content = ExportTrackingHelper.CreateExportPackage(context, m_processDataPackagesItems, level, level, null, null);
             var fileName = ExportTrackingHelper.GetPackageFileName(context);
 
             var model = new FileDetails(content, fileName, "application/zip", Encoding.UTF8);

@@ -10,6 +10,7 @@ using RentaRel.BusinessPlatform.DataModule.Properties;
 using RentaRel.BusinessPlatform.Lists.FormulaManager;
 using RentaRel.BusinessPlatform.Web.Actions.ExecutionContext;
 using RentaRel.BusinessPlatform.Lists.ActionData;
+using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Web.Resources.Lang;
 using RentaRel.Framework.UserMessages;
 using RentaRel.Framework;
@@ -95,7 +96,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
 
                     formNavigationData.ElementId = EstablishElementId();
                     formNavigationData.PrecedentElementRelationPath = Data.PrecedentElementRelationPath;
-                    formNavigationData.PrecedentElementId = Context.ParentId;
+                    formNavigationData.PrecedentElementId = GetId(Context.ParentId);
                     formNavigationData.PrecedentElementStructureVersion = Data.DsVersion.GetValue(this);
                 }
                 else

@@ -5,6 +5,7 @@ using RentaRel.BusinessPlatform.Common.ActionFramework;
 using RentaRel.BusinessPlatform.DataModule;
 using RentaRel.BusinessPlatform.DataModule.DataAccess;
 using RentaRel.BusinessPlatform.Lists.ActionData;
+using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Forms;
 using RentaRel.BusinessPlatform.Guts.Security.User;
 using RentaRel.BusinessPlatform.Web.Actions.ExecutionContext;

@@ -1,5 +1,6 @@
 using System.Linq;
 using RentaRel.BusinessPlatform.Lists.ActionData;
+using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.Framework.UserMessages;
 
 namespace RentaRel.BusinessPlatform.Web.Actions.ListActions

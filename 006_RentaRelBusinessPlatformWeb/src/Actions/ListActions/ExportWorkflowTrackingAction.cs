@@ -6,6 +6,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
    using System.Reactive.Linq;
    using System.Text;
    using Web.ActionResults;
+   using Lists.Export;
    using BusinessPlatform.Workflow.Activities.Services;
    using BusinessPlatform.Workflow.Services.Monitor;
    using BusinessPlatform.Workflow.Services.Monitor.Data;
@@ -113,7 +114,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
 
          // Only runs after the loop succeeds; the package is built from every collected instance
          // list.
-         var exportData = ExportTrackingHelper.CreateExportPackage( context, m_processDataPackagesItems, level, level );
+         var exportData = ExportTrackingHelper.CreateExportPackage( context, m_processDataPackagesItems, level, level, null, null );
          var fileName = ExportTrackingHelper.GetPackageFileName( context );
          this.Context.CurrentPage.Session[fileName] = new FileDetails( exportData, fileName, "application/zip", Encoding.UTF8 );
          var reportUrl = this.Context.CurrentPage.ResolveUrl( "~/SessionFileDownload/" + fileName );

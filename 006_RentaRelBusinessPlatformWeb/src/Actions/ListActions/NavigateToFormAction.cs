@@ -12,6 +12,8 @@ using RentaRel.BusinessPlatform.Web.Actions.ExecutionContext;
 using RentaRel.BusinessPlatform.Web.Actions.Messages;
 using RentaRel.BusinessPlatform.Web.Resources;
 using RentaRel.VersionServer;
+using Lang = RentaRel.BusinessPlatform.Web.Resources.Lang;
+using UserMessages = RentaRel.Framework.UserMessages;
 
 namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
 {

@@ -10,6 +10,7 @@ using RentaRel.BusinessPlatform.Lists.ActionData;
 using RentaRel.BusinessPlatform.Web.Actions.VisitorBehavior.AccessDecider;
 using RentaRel.BusinessPlatform.Web.Resources;
 using RentaRel.VersionServer;
+using Lang = RentaRel.BusinessPlatform.Web.Resources.Lang;
 
 namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
 {

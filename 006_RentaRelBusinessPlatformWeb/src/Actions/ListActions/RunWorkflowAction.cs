@@ -18,6 +18,7 @@ using RentaRel.BusinessPlatform.Workflow.Services.Exceptions;
 using RentaRel.Framework.Log;
 using RentaRel.Framework.UserMessages;
 using RentaRel.WorkflowStateMachine;
+using Lang = RentaRel.BusinessPlatform.Web.Resources.Lang;
 
 namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
 {

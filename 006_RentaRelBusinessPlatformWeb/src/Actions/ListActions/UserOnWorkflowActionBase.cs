@@ -7,6 +7,7 @@ using RentaRel.BusinessPlatform.Web.Actions.ExecutionContext;
 using RentaRel.BusinessPlatform.Workflow.Activities.Services;
 using RentaRel.BusinessPlatform.Workflow.Services.Configuration;
 using RentaRel.WorkflowStateMachine;
+using UserMessages = RentaRel.Framework.UserMessages;
 
 namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
 {

@@ -9,6 +9,7 @@ using RentaRel.BusinessPlatform.Workflow.Activities.Services;
 using RentaRel.BusinessPlatform.Workflow.Navigation;
 using RentaRel.VersionServer;
 using System;
+using UserMessages = RentaRel.Framework.UserMessages;
 
 namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
 {

@@ -16,7 +16,7 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.Data {
     /// <summary>
     /// Gets or sets the element whose related elements the list shows.
     /// </summary>
-    public int? ParentId { get; set; }
+    public object ParentId { get; set; }
 
     public string ActionFilter { get; set; }
 

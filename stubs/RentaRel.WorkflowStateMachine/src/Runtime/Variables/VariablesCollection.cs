@@ -72,7 +72,10 @@ namespace RentaRel.WorkflowStateMachine.Runtime.Variables
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
   }
+}
 
+namespace RentaRel.WorkflowStateMachine.Definition
+{
   /// <summary>
   /// Turns declared variables into their run-time values.
   /// </summary>
