@@ -17,3 +17,5 @@ namespace RentaRel.BusinessPlatform.DataModule.Properties { }
 namespace RentaRel.Framework.UserMessages.Interfaces { }
 namespace RentaRel.WorkflowStateMachine.Analysis { }
 namespace VTS2.Profiles.VBP.Base { }
+namespace RentaRel.BusinessPlatform.Lists.Controls.ListViewerParts { }
+namespace VTS2.Profiles.VBP.Base.Data { }

@@ -60,7 +60,7 @@ class WorkflowMappingHelper
     /// </summary>
     public static void ApplyOutputParameters(IStateRepresentation a_output, DataRecord a_record)
     {
-        foreach (var variables in a_output.Data.Where(i => i.Key.Access is Access.Global or Access.Output))
+        foreach (var variables in a_output.Data.Where(i => i.Key.Access is Access.InOut or Access.Out))
         {
             var field = a_record.RecordSpec.Fields.FirstOrDefault(f => f.Name == variables.Key.Name);
             if (field == null)

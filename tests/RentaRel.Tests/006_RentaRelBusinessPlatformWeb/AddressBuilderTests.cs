@@ -66,7 +66,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
       Assert.Equal((id.Id, 7, DisplayMode.ReadOnly, 3, 5), (f.FormId.Id, (int)f.ElementId, f.FormMode, f.PrecedentElementId.Value, (int)f.Parameters["p"]));
 
       Assert.True(At(builder.GenerateLink(new ListNavigationData { ListId = id, ParentId = 4, ShowActionPanel = false })).TryParseFromQueryString(out ListNavigationData l));
-      Assert.Equal((id.Id, 4, false), (l.ListId.Id, l.ParentId.Value, l.ShowActionPanel));
+      Assert.Equal((id.Id, 4, false), (l.ListId.Id, (int)l.ParentId, l.ShowActionPanel));
       Assert.True(At(builder.GenerateLink(new ChangeRelationNavigationData { ListId = id, RelationElementKey = id.Id, AllowMultipleSelection = true })).TryParseFromQueryString(out ChangeRelationNavigationData r));
       Assert.Equal((id.Id, id.Id, true), (r.ListId.Id, r.RelationElementKey, r.AllowMultipleSelection));
       At(builder.GenerateLink(new ListWithPreviewHandlerNavigationData { FormId = id, Mode = DisplayMode.Preview, Async = true })).TryParseFromQueryString(out ListWithPreviewHandlerNavigationData p);

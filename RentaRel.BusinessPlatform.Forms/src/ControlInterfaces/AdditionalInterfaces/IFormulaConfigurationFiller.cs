@@ -14,5 +14,10 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces.AdditionalInterfaces
     /// Stores the form's data element in the configuration.
     /// </summary>
     void FillFormulaConfigurationWithDataElement(IMainForm a_form, FormulaConfiguration a_formulaConfiguration);
+
+    /// <summary>
+    /// Adds an element other than the form's own, under its data structure's version.
+    /// </summary>
+    void FillFormulaConfigurationWithCustomDataElement(RentaRel.archITekt.Core.Data.IDataElement a_dataElement, FormulaConfiguration a_formulaConfiguration);
   }
 }

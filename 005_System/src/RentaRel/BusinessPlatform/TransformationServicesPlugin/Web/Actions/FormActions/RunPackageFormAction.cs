@@ -12,6 +12,7 @@ using RentaRel.BusinessPlatform.Forms.Web.EventArguments;
 using VTS2.Base.Data;
 using VTS2.Base.Data.SchemaRT;
 using VTS2.Core.Blocks;
+using VTS2.Core.Blocks.Utils;
 using VTS2.Core.Remote;
 
 namespace RentaRel.BusinessPlatform.TransformationServicesPlugin.Web.Actions.FormActions;

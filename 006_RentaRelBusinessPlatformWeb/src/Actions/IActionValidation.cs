@@ -1,7 +1,7 @@
 using System;
 using RentaRel.BusinessPlatform.Forms.Web.Validation;
 
-namespace RentaRel.BusinessPlatform.Web.Actions.ActionManager
+namespace RentaRel.BusinessPlatform.Web.Actions
 {
     /// <summary>
     /// An action validating the form before it runs (a composite action validates with each of its actions).
