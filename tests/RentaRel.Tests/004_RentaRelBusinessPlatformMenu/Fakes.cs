@@ -55,6 +55,7 @@ namespace RentaRel.Tests.BusinessPlatformMenu {
     public IUserInfo GetCurrentUserInfo() => SignedIn ? this : null;
     public IEnumerable<string> Roles => UserRoles;
     public object ID => "u1";
+    public string PrimaryId => "u1";
     public string Login => "u1";
     public void EstablishUserInfo(IUserInfo a_userInfo) { }
     public CatalogElement[] Reports => new CatalogElement[0];

@@ -11,6 +11,11 @@ namespace RentaRel.BusinessPlatform.Guts.Security.User {
     object ID { get; }
 
     /// <summary>
+    /// Gets the user's id as text (as the user is named to the services it runs, e.g. transformation packages).
+    /// </summary>
+    string PrimaryId { get; }
+
+    /// <summary>
     /// Gets the user's log-in name.
     /// </summary>
     string Login { get; }

@@ -7,6 +7,8 @@ namespace RentaRel.BusinessPlatform.Guts.Security.User {
   public class UserInfo : IUserInfo {
     public object ID { get; set; }
 
+    public string PrimaryId => ID?.ToString();
+
     public string Login { get; set; }
 
     public IEnumerable<string> Roles { get; set; } = new string[0];
