@@ -34,6 +34,7 @@ using RentaRel.BusinessPlatform.Forms.Web;
 using RentaRel.BusinessPlatform.Web.Actions.ActionManager;
 using RentaRel.Framework.UserMessages;
 using RentaRel.VersionServer;
+using Lang = RentaRel.BusinessPlatform.Web.Resources.Lang;
 
 namespace RentaRel.BusinessPlatform.Web.Actions
 {
@@ -98,7 +99,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
                 return;
             }
 
-            Breadcrumbs.Breadcrumbs(Context.CurrentPage).AddFlags(BreadcrumbFlag.AddToFirstMenuItem);
+            BreadcrumbExtensions.Breadcrumbs(Context.CurrentPage).AddFlags(BreadcrumbFlag.AddToFirstMenuItem);
             
             if (!CheckRights())
             {
@@ -196,7 +197,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
         /// </summary>
         private bool ValidateMapAndSave()
         {
-            if (Data.Save) Breadcrumbs.Breadcrumbs(Context.CurrentPage).AddFlags(BreadcrumbFlag.AddToFirstMenuItem);
+            if (Data.Save) BreadcrumbExtensions.Breadcrumbs(Context.CurrentPage).AddFlags(BreadcrumbFlag.AddToFirstMenuItem);
 
             // The previous flag is read before it is set, so only the first action handled in a
             // request raises validation events. Later actions take the
@@ -256,7 +257,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
             {
                 // Breadcrumb ids are replaced only after Save, because a new record gets its id
                 // there.
-                Breadcrumbs.Breadcrumbs(Context.CurrentPage).ReplaceElementId(Context.DataElement.Id);
+                BreadcrumbExtensions.Breadcrumbs(Context.CurrentPage).ReplaceElementId(Context.DataElement.Id);
             }
             if (Data.MappingsMode == MappingsExecutionMode.AfterValidation)
             {

@@ -12,6 +12,7 @@ using RentaRel.BusinessPlatform.Forms.Web.DynamicValues;
 using RentaRel.BusinessPlatform.Common;
 using RentaRel.BusinessPlatform.Common.ActionFramework;
 using RentaRel.BusinessPlatform.Common.Web.Breadcrumbs;
+using RentaRel.BusinessPlatform.Common.Web.Utility;
 using RentaRel.BusinessPlatform.DataModule;
 using RentaRel.BusinessPlatform.Forms.Enums;
 using RentaRel.BusinessPlatform.Forms.Web.FormControls;
@@ -85,7 +86,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
             OnPreExecute();
             FillFormulaConfiguration();
             EstablishConditionChecker();
-            Breadcrumbs.Breadcrumbs(Context.CurrentPage).AddFlags(BreadcrumbFlag.AddToFirstMenuItem);
+            BreadcrumbExtensions.Breadcrumbs(Context.CurrentPage).AddFlags(BreadcrumbFlag.AddToFirstMenuItem);
             // The || chain short-circuits, so rights and conditions are checked only after a valid
             // selection. Each check shows its own messages.
             if (!checker.CheckSelectionAndShowMessages(Context) || 

@@ -5,6 +5,7 @@ using RentaRel.BusinessPlatform.Common.ActionFramework;
 using RentaRel.BusinessPlatform.DataModule;
 using RentaRel.BusinessPlatform.DataModule.DataAccess;
 using RentaRel.BusinessPlatform.Lists.ActionData;
+using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Forms;
 using RentaRel.BusinessPlatform.Guts.Security.User;
 using RentaRel.BusinessPlatform.Web.Actions.ExecutionContext;
@@ -60,7 +61,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
             }
 
             IUserInfo user = m_userManager.GetCurrentUserInfo();
-            WorkflowInvokeType invokeType = Data.AsynchronousInvoke ? WorkflowInvokeType.InvokeAndForget : WorkflowInvokeType.InvokeAndWaitForResult;
+            WorkflowInvokeType invokeType = Data.AsynchronousInvoke ? WorkflowInvokeType.AsyncRequest : WorkflowInvokeType.Request;
 
             Guid instanceId= Guid.Empty;
             Lazy<RentaRel.WorkflowStateMachine.IStateRepresentation> state = null;
@@ -135,7 +136,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
                                                a_currentUserInfo.ID.ToString(),
                                                a_invokeType,
                                                Priority.Normal,
-                                               data: data);
+                                               data);
 
           // The instance id comes from the activation parameters, so it is known before Activate
           // runs.

@@ -18,6 +18,7 @@ using RentaRel.BusinessPlatform.Workflow.Services.Exceptions;
 using RentaRel.Framework.Log;
 using RentaRel.Framework.UserMessages;
 using RentaRel.WorkflowStateMachine;
+using Lang = RentaRel.BusinessPlatform.Web.Resources.Lang;
 
 namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
 {
@@ -163,7 +164,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ListActions
 		private bool RunWorkflow(Guid a_workflowInstanceId, Ticket a_actionTicket, out Lazy<IStateRepresentation> a_workflowState)
 		{
 			a_workflowState = null;
-			var invokeType = Data.AsynchronousInvoke ? WorkflowInvokeType.Asynchronous : WorkflowInvokeType.Synchronous;
+			var invokeType = Data.AsynchronousInvoke ? WorkflowInvokeType.AsyncRequest : WorkflowInvokeType.Request;
 			try
 			{
 				a_workflowState = m_workflowUserAction.SendUserAction(a_workflowInstanceId, invokeType, a_actionTicket, Data.ActionCode.GetValue(this), m_currentUserId);
