@@ -108,7 +108,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
   [Serializable]
   public class CustomComboBoxDefinition : DataBoundControlDefinition
   {
-    public DynamicValue<VersionId> ListId { get; set; }
+    public DynamicValue<VersionId> ListId { get; set; } = new EmptyValue<VersionId>();
 
     public DynamicValue<string> ItemText { get; set; }
 

@@ -179,7 +179,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
 
     public DynamicValue<bool> LoadSubFormCondition { get; set; }
 
-    public DynamicValue<string> FormDataSource { get; set; }
+    public DynamicValue<string> FormDataSource { get; set; } = new EmptyValue<string>();
 
     public bool RenderContentOnly { get; set; }
 
@@ -240,7 +240,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     public DynamicValue<bool> ShowAddButton { get; set; }
     public DynamicValue<string> AddButtonCaption { get; set; }
     public DynamicValue<string> AddButtonTooltip { get; set; }
-    public DynamicValue<string> AddButtonStyles { get; set; }
+    public DynamicValue<string> AddButtonStyles { get; set; } = new EmptyValue<string>();
     public string AddButtonImage { get; set; }
     public Guid? AddButtonImageId { get; set; }
 
@@ -250,7 +250,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     public DeleteButtonLocations DeleteButtonLocation { get; set; }
     public DynamicValue<string> DeleteButtonCaption { get; set; }
     public DynamicValue<string> DeleteButtonTooltip { get; set; }
-    public DynamicValue<string> DeleteButtonStyles { get; set; }
+    public DynamicValue<string> DeleteButtonStyles { get; set; } = new EmptyValue<string>();
     public string DeleteButtonImage { get; set; }
     public Guid? DeleteButtonImageId { get; set; }
     public ElementDeleteMode DeleteMode { get; set; }

@@ -34,7 +34,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
   {
     public VtsPathWrapper DataSource { get; set; }
 
-    public DynamicValue<string> Description { get; set; }
+    public DynamicValue<string> Description { get; set; } = new EmptyValue<string>();
 
     public DynamicValue<bool> IsObligatory { get; set; }
 

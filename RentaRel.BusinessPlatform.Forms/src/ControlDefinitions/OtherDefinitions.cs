@@ -83,7 +83,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
   {
     public DynamicValue<string> ButtonText { get; set; }
 
-    public DynamicValue<string> ToolTipDynamic { get; set; }
+    public DynamicValue<string> ToolTipDynamic { get; set; } = new EmptyValue<string>();
 
     public Guid? IconId { get; set; }
 
@@ -206,11 +206,11 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     public Guid? IconId { get; set; }
     public DynamicValue<string> IconWidth { get; set; }
     public DynamicValue<string> IconHeight { get; set; }
-    public DynamicValue<string> MainText { get; set; }
-    public DynamicValue<string> InfoText { get; set; }
+    public DynamicValue<string> MainText { get; set; } = new EmptyValue<string>();
+    public DynamicValue<string> InfoText { get; set; } = new EmptyValue<string>();
     public LinkKind LinkKind { get; set; }
-    public DynamicValue<string> SimpleLink { get; set; }
-    public DynamicValue<VersionId> VersionServerLink { get; set; }
+    public DynamicValue<string> SimpleLink { get; set; } = new EmptyValue<string>();
+    public DynamicValue<VersionId> VersionServerLink { get; set; } = new EmptyValue<VersionId>();
   }
 
   /// <summary>
@@ -286,7 +286,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     public DynamicValue<decimal> LargeStep { get; set; }
     public DynamicValue<decimal> Min { get; set; }
     public DynamicValue<decimal> Max { get; set; }
-    public DynamicValue<KendoControlOrientation> Orientation { get; set; }
+    public DynamicValue<KendoControlOrientation> Orientation { get; set; } = new EmptyValue<KendoControlOrientation>();
     public string RelatedTextBoxControlName { get; set; }
     public SliderDataType DataType { get; set; }
     public DynamicValue<bool> ShowButtons { get; set; }
@@ -320,7 +320,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     public DynamicValue<int> ChunkCount { get; set; }
     public DynamicValue<decimal> Min { get; set; }
     public DynamicValue<decimal> Max { get; set; }
-    public DynamicValue<KendoControlOrientation> Orientation { get; set; }
+    public DynamicValue<KendoControlOrientation> Orientation { get; set; } = new EmptyValue<KendoControlOrientation>();
     public DynamicValue<bool> Reverse { get; set; }
     public DynamicValue<bool> ShowStatus { get; set; }
     public ProgressBarType Type { get; set; }
@@ -378,7 +378,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     public string ValueDisplayFormat { get; set; }
     public string CategoryAxisFormat { get; set; }
     public string JavaScriptCode { get; set; }
-    public DynamicValue<int> ParentId { get; set; }
+    public DynamicValue<int> ParentId { get; set; } = new EmptyValue<int>();
     public List<ChartSeriesDefinition> Series { get; set; } = new List<ChartSeriesDefinition>();
     public ChartPieSeriesDefinition PieSeries { get; set; }
   }
@@ -389,7 +389,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
   [Serializable]
   public class SchedulerControlDefinition : ControlDefinition
   {
-    public DynamicValue<VersionId> ListId { get; set; }
+    public DynamicValue<VersionId> ListId { get; set; } = new EmptyValue<VersionId>();
     public Parameters Parameters { get; set; }
     public DynamicValue<DateTime> StartDateValue { get; set; }
     public DynamicValue<DateTime> EndDateValue { get; set; }
@@ -519,7 +519,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlInterfaces
   {
     public DynamicValue<VersionId> ListId { get; set; }
     public DynamicValue<string> NodeText { get; set; }
-    public DynamicValue<string> NodeStyle { get; set; }
+    public DynamicValue<string> NodeStyle { get; set; } = new EmptyValue<string>();
     public DynamicValue<bool> HasChildren { get; set; }
     public bool IsPreviewSwitchOn { get; set; }
     public DynamicValue<VersionId> PreviewForm { get; set; }

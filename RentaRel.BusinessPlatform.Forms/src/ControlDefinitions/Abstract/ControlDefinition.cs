@@ -31,13 +31,13 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions.Abstract
 
     public int RowSpan { get; set; } = 1;
 
-    public DynamicValue<bool> IsVisible { get; set; }
+    public DynamicValue<bool> IsVisible { get; set; } = new EmptyValue<bool>();
 
     public HidingMode ControlHidingMode { get; set; }
 
     public DynamicValue<string> Styles { get; set; }
 
-    public DynamicValue<ReadOnlyMode> IsReadOnly { get; set; }
+    public DynamicValue<ReadOnlyMode> IsReadOnly { get; set; } = new EmptyValue<ReadOnlyMode>();
 
     public int TabOrder { get; set; }
 
