@@ -92,7 +92,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
 
     public bool CompactControlsInRows { get; set; }
 
-    public DynamicValue<bool> SaveObjectAccessLog { get; set; }
+    public DynamicValue<bool> SaveObjectAccessLog { get; set; } = new EmptyValue<bool>();
 
     public BeyondFormChangesMode BeyondFormChanges { get; set; }
 
