@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.SessionState;
+using System.Web.UI;
+using RentaRel.BusinessPlatform.Application.Contracts;
+using RentaRel.BusinessPlatform.Common.ActionFramework;
+using RentaRel.BusinessPlatform.Common.Configuration;
+using RentaRel.BusinessPlatform.Common.Configuration.CssStyle;
+using RentaRel.BusinessPlatform.Common.DynamicValues;
+using RentaRel.BusinessPlatform.Common.Navigation;
+using RentaRel.BusinessPlatform.Common.Navigation.Interfaces;
+using RentaRel.BusinessPlatform.Common.Web;
+using RentaRel.BusinessPlatform.Common.Web.Controls;
+using RentaRel.BusinessPlatform.Common.Web.Interfaces;
+using RentaRel.BusinessPlatform.Guts.Security.User;
+using RentaRel.BusinessPlatform.Common.Serialization;
+using RentaRel.BusinessPlatform.DataModule;
+using RentaRel.BusinessPlatform.DataModule.DataAccess;
+using RentaRel.BusinessPlatform.DataModule.DataAccess.Impl;
+using RentaRel.BusinessPlatform.Forms.Attributes;
+using RentaRel.BusinessPlatform.Forms.Configuration;
+using RentaRel.BusinessPlatform.Forms.ControlDefinitions;
+using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
+using RentaRel.BusinessPlatform.Forms.ControlInterfaces.AdditionalInterfaces;
+using RentaRel.BusinessPlatform.Forms.Validation;
+using RentaRel.BusinessPlatform.Forms.Web;
+using RentaRel.BusinessPlatform.Forms.Web.Contracts;
+using RentaRel.BusinessPlatform.Forms.Web.Contracts.Implementation;
+using RentaRel.BusinessPlatform.Forms.Web.FormControls;
+using RentaRel.BusinessPlatform.Forms.Web.UtilControls.Configuration;
+using RentaRel.Framework;
+using RentaRel.Framework.Data;
+using RentaRel.Framework.Formula;
+using RentaRel.Tests.BusinessPlatformMenu;
+using RentaRel.Tests.RentaRelFrameworkMvc;
+using RentaRel.Tests.RentaRelBusinessPlatformWorkflow;
+using RentaRel.VersionServer;
+using Xunit;
+
+namespace RentaRel.Tests.BusinessPlatformFormsWeb
+{
+  /// <summary>
+  /// 019's form viewer showing a form built from its definition for a record of a data structure's table in the
+  /// business database (PostgreSQL), as the business platform web site's documents page runs it after its licence check.
+  /// </summary>
+  [Collection("003 web")]
+  public class FormTests
+  {
+    private sealed class Validator : IDataValidator
+    {
+      public Dictionary<string, string> Masks { get; } = new Dictionary<string, string>();
+      public Dictionary<string, string> Patterns { get; } = new Dictionary<string, string>();
+      public void ValidateFieldValue(object a_control, string a_validation, object a_value, bool a_allowShorter) { }
+    }
+
+    /// <summary>The form's record in its formulas, as the site's filler puts it.</summary>
+    private sealed class Filler : IFormulaConfigurationFiller
+    {
+      public void FillFormulaConfigurationWithCommonValues(IMainForm a_form, FormulaConfiguration a_configuration) => a_configuration.SetData("CurrentRootControl", a_form);
+      public void FillFormulaConfigurationWithDataElement(IMainForm a_form, FormulaConfiguration a_configuration) { }
+    }
+
+    /// <summary>The site's forms configuration: each form control class found by its definition's type, as the site's provider maps them.</summary>
+    private sealed class Configuration : IFormsWebConfiguration
+    {
+      public Dictionary<Type, Type> ControlDefinitionMappings { get; } = new CompositionContainer(new AssemblyCatalog(typeof(WebMainForm).Assembly))
+        .GetExportTypes<IBaseControl, IControlDefinitionMetadata>().ToDictionary(t => t.Item2.DefinitionType, t => t.Item1);
+      public string DownloadPageUrl => "Download.ashx";
+      public string PreviewHandlerUrl => "BinaryDataPreview.ashx";
+      public int AnimationDuration => 0;
+    }
+
+    private sealed class NoStyles : CssStyleConfigurationProvider
+    {
+      protected override CssStyleConfigurationSection Section { get; } = new CssStyleConfigurationSection();
+    }
+
+    /// <summary>The site's documents page hosting the viewer (not in design mode).</summary>
+    private sealed class FormPage : Page, IVbpBasePage
+    {
+      public override void VerifyRenderingInServerForm(Control a_control) { }
+      public NameValueCollection QueryString => Request.QueryString;
+      public PopupKind PopupKind => PopupKind.None;
+      public UserMessagesControl UserMessages => null;
+      public EventArgNavigation CurrentNavigationData { get; set; }
+      public bool IsDesignMode => false;
+      public bool PageRefreshDetected => false;
+      public IUserInfo UserInfo => null;
+      public bool IsAsynchronous { get; set; }
+      public Guid NavigationElementId => Guid.Empty;
+    }
+
+    private readonly Fakes m_fakes = Fakes.Register();
+    private readonly Guid m_structure = Guid.NewGuid();
+    private readonly HttpSessionStateContainer m_session = new HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
+      new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+
+    public FormTests()
+    {
+      TestWeb.Security(a_encrypt: false);
+      ObjectBuilder.RegisterType<IDataContextManager, SimpleDataContextManager>(DataContext.DefaultName);
+      ObjectBuilder.RegisterType<IDataContextFactory, NpgsqlDataContextFactory>(DataContext.DefaultName);
+      ObjectBuilder.RegisterType<IDataAccess, TableDataAccess>();
+      ObjectBuilder.RegisterInstance<IDataValidator>(new Validator());
+      ObjectBuilder.RegisterInstance<IFormulaConfigurationFiller>(new Filler());
+      ObjectBuilder.RegisterInstance<ICssStyleConfiguration>(new NoStyles());
+      ObjectBuilder.RegisterType<IFormRights, FormRights>();
+      var configuration = new Configuration();
+      ObjectBuilder.RegisterInstance<IFormsConfiguration>(configuration);
+      ObjectBuilder.RegisterInstance<IFormsWebConfiguration>(configuration);
+    }
+
+    /// <summary>A form of one required text field, the person's name, over the test's data structure.</summary>
+    private FormDefinition PersonForm(DynamicValue<VersionId> a_right = null)
+    {
+      var form = new FormDefinition { Name = "person", ActionPanelDefinition = new ActionDataPanelDefinition(), IsVisible = new EmptyValue<bool>(), DataSource = new ConstantValue<VersionId>(new VersionId(m_structure)), Right = a_right, SaveObjectAccessLog = new ConstantValue<bool>(false) };
+      form.Controls.Add(new StringTextBoxDefinition { Name = "name", IsVisible = new EmptyValue<bool>(), DataSource = new VtsPathWrapper("NAME"), IsObligatory = new ConstantValue<bool>(true) });
+      return form;
+    }
+
+    private object m_viewState;
+
+    private static object Stage(Control a_page, string a_stage, params object[] a_arguments) =>
+      typeof(Control).GetMethod(a_stage, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(a_page, a_arguments);
+
+    /// <summary>
+    /// The viewer showing the form for the record on a page of its own request, through init and load: a first request
+    /// renders the form and keeps its view state; a postback takes that state back and the value the user typed.
+    /// </summary>
+    private FormViewer Shown(FormDefinition a_form, int a_id, string a_typedName = null)
+    {
+      HttpContext.Current = null;
+      var page = new FormPage { ClientIDMode = ClientIDMode.Predictable, EnableEventValidation = false };
+      var context = new HttpContext(new SimpleWorkerRequest("/", AppDomain.CurrentDomain.BaseDirectory, "Pages/Documents.aspx", "", new StringWriter()));
+      SessionStateUtility.AddHttpSessionStateToContext(context, m_session);
+      typeof(Page).GetField("_context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, context);
+      typeof(Page).GetField("_request", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, context.Request);
+      HttpContext.Current = context;
+      var viewer = new FormViewer { ID = "fv" };
+      page.Controls.Add(viewer);
+      viewer.DisplayForm(a_form, a_id);
+      Stage(page, "InitRecursive", new object[] { null });
+      if (a_typedName != null)
+      {
+        Stage(page, "LoadViewStateRecursive", m_viewState);
+        NameBox(viewer).InnerCtl.Text = a_typedName;
+      }
+      Stage(page, "LoadRecursive");
+      if (a_typedName == null)
+      {
+        Stage(page, "PreRenderRecursiveInternal");
+        typeof(Page).GetMethod("OnPreRenderComplete", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { EventArgs.Empty });
+        m_viewState = Stage(page, "SaveViewStateRecursive");
+        viewer.ActualForm.RenderControl(new HtmlTextWriter(new StringWriter()));
+      }
+      return viewer;
+    }
+
+    /// <summary>Runs the test on a person record (NAME, with the audit fields) of the structure's own table.</summary>
+    private void WithPerson(string a_name, Action<int> a_test)
+    {
+      var table = DataModuleTables.GetTableName(m_structure);
+      WorkflowDatabase.Execute($"CREATE TABLE {table} (ID SERIAL PRIMARY KEY, NAME TEXT, MODIFIED_ON TIMESTAMP, MODIFIED_BY TEXT)");
+      try
+      {
+        var id = Convert.ToInt32(WorkflowDatabase.Scalar($"INSERT INTO {table} (NAME, MODIFIED_ON) VALUES (@p0, @p1) RETURNING ID", a_name, DateTime.Now.AddDays(-1)));
+        using (SimpleDataContextManager.CreateScoped())
+          a_test(id);
+      }
+      finally
+      {
+        HttpContext.Current = null;
+        WorkflowDatabase.Execute($"DROP TABLE {table}");
+      }
+    }
+
+    private static WebStringTextBox NameBox(FormViewer a_viewer) => a_viewer.ActualForm.FormControls.OfType<WebStringTextBox>().Single();
+
+    [Fact]
+    public void FormShowsTheRecord_AChangedFieldIsValidatedAndSaved()
+    {
+      WithPerson("Jan", id =>
+      {
+        Assert.Equal("Jan", Shown(PersonForm(), id).ActualForm.DataAccess.Element.Get("NAME"));
+
+        var form = Shown(PersonForm(), id, "Janina").ActualForm;
+        form.SetActualValues();
+        Assert.Empty(form.Validate(null, RequiedValidationType.Inteligentna, null, false));
+        Assert.True(form.Save(null));
+
+        Assert.Equal("Janina", WorkflowDatabase.Scalar($"SELECT NAME FROM {DataModuleTables.GetTableName(m_structure)} WHERE ID=@p0", id));
+      });
+    }
+  }
+}
