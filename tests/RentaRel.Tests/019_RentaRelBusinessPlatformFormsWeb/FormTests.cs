@@ -5,6 +5,7 @@ using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
@@ -15,6 +16,7 @@ using RentaRel.BusinessPlatform.Common.Configuration;
 using RentaRel.BusinessPlatform.Common.Configuration.CssStyle;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Navigation;
+using RentaRel.BusinessPlatform.Common.Navigation.Data;
 using RentaRel.BusinessPlatform.Common.Navigation.Interfaces;
 using RentaRel.BusinessPlatform.Common.Web;
 using RentaRel.BusinessPlatform.Common.Web.Controls;
@@ -25,6 +27,7 @@ using RentaRel.BusinessPlatform.DataModule;
 using RentaRel.BusinessPlatform.DataModule.DataAccess;
 using RentaRel.BusinessPlatform.DataModule.DataAccess.Impl;
 using RentaRel.BusinessPlatform.Forms.Attributes;
+using RentaRel.BusinessPlatform.Forms.Enums;
 using RentaRel.BusinessPlatform.Forms.Configuration;
 using RentaRel.BusinessPlatform.Forms.ControlDefinitions;
 using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
@@ -38,6 +41,8 @@ using RentaRel.BusinessPlatform.Forms.Web.UtilControls.Configuration;
 using RentaRel.Framework;
 using RentaRel.Framework.Data;
 using RentaRel.Framework.Formula;
+using RentaRel.Framework.UserMessages;
+using RentaRel.Framework.UserMessages.Common;
 using RentaRel.Tests.BusinessPlatformMenu;
 using RentaRel.Tests.RentaRelFrameworkMvc;
 using RentaRel.Tests.RentaRelBusinessPlatformWorkflow;
@@ -51,8 +56,15 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
   /// business database (PostgreSQL), as the business platform web site's documents page runs it after its licence check.
   /// </summary>
   [Collection("003 web")]
-  public class FormTests
+  public class FormTests : IMessageManager
   {
+    private readonly List<string> m_warnings = new List<string>();
+    public UserMessageResult ShowError(string a_text) => default(UserMessageResult);
+    public UserMessageResult ShowWarning(string a_text) { m_warnings.Add(a_text); return default(UserMessageResult); }
+    public UserMessageResult ShowShield(string a_text) => default(UserMessageResult);
+    public UserMessageResult ShowInfo(string a_text) => default(UserMessageResult);
+    public UserMessageResult ShowQuestion(string a_text) => default(UserMessageResult);
+
     private sealed class Validator : IDataValidator
     {
       public Dictionary<string, string> Masks { get; } = new Dictionary<string, string>();
@@ -99,6 +111,7 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
 
     private readonly Fakes m_fakes = Fakes.Register();
     private readonly Guid m_structure = Guid.NewGuid();
+    private readonly InMemoryVersionServer m_versions = new InMemoryVersionServer();
     private readonly HttpSessionStateContainer m_session = new HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
       new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
 
@@ -112,29 +125,37 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
       ObjectBuilder.RegisterInstance<IFormulaConfigurationFiller>(new Filler());
       ObjectBuilder.RegisterInstance<ICssStyleConfiguration>(new NoStyles());
       ObjectBuilder.RegisterType<IFormRights, FormRights>();
+      ObjectBuilder.RegisterType<IDataModificationHandler, DataModificationHandler>();
+      ObjectBuilder.RegisterInstance<IMessageManager>(this);
+      ObjectBuilder.RegisterInstance<IVersionServerContent>(m_versions);
       var configuration = new Configuration();
       ObjectBuilder.RegisterInstance<IFormsConfiguration>(configuration);
       ObjectBuilder.RegisterInstance<IFormsWebConfiguration>(configuration);
     }
 
-    /// <summary>A form of one required text field, the person's name, over the test's data structure.</summary>
-    private FormDefinition PersonForm(DynamicValue<VersionId> a_right = null)
+    /// <summary>A form of one required text field, the person's name, over the test's data structure, kept in the version server.</summary>
+    private VersionId PersonForm(DynamicValue<VersionId> a_right = null, BeyondFormChangesMode a_changes = BeyondFormChangesMode.DetectDataModification)
     {
-      var form = new FormDefinition { Name = "person", ActionPanelDefinition = new ActionDataPanelDefinition(), IsVisible = new EmptyValue<bool>(), DataSource = new ConstantValue<VersionId>(new VersionId(m_structure)), Right = a_right, SaveObjectAccessLog = new ConstantValue<bool>(false) };
+      var form = new FormDefinition { Name = "person", ActionPanelDefinition = new ActionDataPanelDefinition(), IsVisible = new EmptyValue<bool>(), DataSource = new ConstantValue<VersionId>(new VersionId(m_structure)), Right = a_right, SaveObjectAccessLog = new ConstantValue<bool>(false), BeyondFormChanges = a_changes };
       form.Controls.Add(new StringTextBoxDefinition { Name = "name", IsVisible = new EmptyValue<bool>(), DataSource = new VtsPathWrapper("NAME"), IsObligatory = new ConstantValue<bool>(true) });
-      return form;
+      var id = new VersionId(Guid.NewGuid());
+      m_versions.Save(new VersionInfo { Id = id, Name = "person", Type = "form" }, form);
+      return id;
     }
 
     private object m_viewState;
 
-    private static object Stage(Control a_page, string a_stage, params object[] a_arguments) =>
-      typeof(Control).GetMethod(a_stage, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(a_page, a_arguments);
+    private static object Stage(Control a_page, string a_stage, params object[] a_arguments)
+    {
+      try { return typeof(Control).GetMethod(a_stage, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(a_page, a_arguments); }
+      catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+    }
 
     /// <summary>
     /// The viewer showing the form for the record on a page of its own request, through init and load: a first request
     /// renders the form and keeps its view state; a postback takes that state back and the value the user typed.
     /// </summary>
-    private FormViewer Shown(FormDefinition a_form, int a_id, string a_typedName = null)
+    private FormViewer Shown(VersionId a_form, int a_id, string a_typedName = null)
     {
       HttpContext.Current = null;
       var page = new FormPage { ClientIDMode = ClientIDMode.Predictable, EnableEventValidation = false };
@@ -145,13 +166,12 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
       HttpContext.Current = context;
       var viewer = new FormViewer { ID = "fv" };
       page.Controls.Add(viewer);
-      viewer.DisplayForm(a_form, a_id);
       Stage(page, "InitRecursive", new object[] { null });
       if (a_typedName != null)
-      {
         Stage(page, "LoadViewStateRecursive", m_viewState);
+      viewer.DisplayElement(new FormNavigationData { FormId = a_form, ElementId = a_id });
+      if (a_typedName != null)
         NameBox(viewer).InnerCtl.Text = a_typedName;
-      }
       Stage(page, "LoadRecursive");
       if (a_typedName == null)
       {
@@ -196,6 +216,51 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
         Assert.True(form.Save(null));
 
         Assert.Equal("Janina", WorkflowDatabase.Scalar($"SELECT NAME FROM {DataModuleTables.GetTableName(m_structure)} WHERE ID=@p0", id));
+      });
+    }
+
+    [Fact]
+    public void RequiredFieldLeftEmpty_IsRefusedAndNothingIsSaved()
+    {
+      WithPerson("Jan", id =>
+      {
+        var formId = PersonForm();
+        Shown(formId, id);
+        var form = Shown(formId, id, "").ActualForm;
+        form.SetActualValues();
+
+        var error = Assert.Single(form.Validate(null, RequiedValidationType.Inteligentna, null, false));
+        Assert.Equal("name", error.CallingControl.Name);
+        Assert.False(form.Save(null));
+        Assert.Equal("Jan", WorkflowDatabase.Scalar($"SELECT NAME FROM {DataModuleTables.GetTableName(m_structure)} WHERE ID=@p0", id));
+      });
+    }
+
+    [Fact]
+    public void RecordChangedByAnotherUserMeanwhile_IsDetected_TheFormShowsTheirData()
+    {
+      WithPerson("Jan", id =>
+      {
+        var formId = PersonForm(a_changes: BeyondFormChangesMode.AlwaysReload);
+        Shown(formId, id);
+        WorkflowDatabase.Execute($"UPDATE {DataModuleTables.GetTableName(m_structure)} SET NAME='Piotr', MODIFIED_ON=@p0 WHERE ID=@p1", DateTime.Now, id);
+
+        var viewer = Shown(formId, id, "Janina");
+
+        Assert.Equal(new[] { "Dane zostały zmodyfikowane" }, m_warnings);
+        Assert.Equal("Piotr", viewer.ActualForm.DataAccess.Element.Get("NAME"));
+      });
+    }
+
+    [Fact]
+    public void FormGuardedByARightTheUserLacks_IsRefused()
+    {
+      var right = new VersionId(Guid.NewGuid());
+      WithPerson("Jan", id =>
+      {
+        var refused = Assert.Throws<UnauthorizedAccessException>(() => Shown(PersonForm(new ConstantValue<VersionId>(right)), id));
+
+        Assert.Equal(Localization.AccessDeniedToViewTheForm, refused.Message);
       });
     }
   }
