@@ -265,3 +265,34 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     }
   }
 }
+
+namespace RentaRel.Tests.BusinessPlatformFormsWeb
+{
+  using System.ComponentModel.Composition.Hosting;
+  using System.Linq;
+  using RentaRel.BusinessPlatform.DataModule;
+  using RentaRel.BusinessPlatform.Forms.Web;
+  using RentaRel.BusinessPlatform.Forms.Web.Contracts;
+  using RentaRel.BusinessPlatform.Forms.Web.Contracts.Implementation;
+  using RentaRel.Framework;
+  using RentaRel.Framework.Composition;
+  using RentaRel.Framework.Data.Configuration;
+  using Xunit;
+
+  public class FormsWebComponentTests
+  {
+    [Fact]
+    public void TheComponentIsFoundForTheWebElementByItsMetadata_AndRegistersTheFormServices()
+    {
+      var export = new CompositionContainer(new AssemblyCatalog(typeof(FormsWebComponent).Assembly)).GetExports<IApplicationComponent, IApplicationComponentMetadata>().Single();
+      Assert.Contains("Web", export.Metadata.Targets);
+      Assert.Equal(new[] { "Controls", "DataAccess", "Dictionaries" }, export.Metadata.Dependencies);
+
+      new DataModuleComponent().Initialize();
+      export.Value.Initialize();
+
+      Assert.IsType<FormRights>(ObjectBuilder.GetInstance<IFormRights>());
+      Assert.Equal("CONNECT_STRING", DataContextSettings.GetSettings().GetConnectionStringName("TEMP_FILE_DATA_CONTEXT"));
+    }
+  }
+}
