@@ -93,7 +93,10 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
             get
             {
                 // Only action buttons get a handler. Each one is keyed by its button id as a
-                // string so a postback can route back to this control.
+                // string so a postback can route back to this control. A list hidden for want of
+                // its right has none.
+                if (CustomListToDisplay == null)
+                    return new HandlerControlAssignment[0];
                 return CustomListToDisplay.ListDefinition.ActionPanel.Buttons.Where(x => x.IsActionButton).Select(x =>
                     new HandlerControlAssignment(x.OnClick, this, x.Id.ToString())
                ).ToArray();

@@ -134,16 +134,19 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     }
 
     /// <summary>A form of one required text field, the person's name, over the test's data structure, kept in the version server.</summary>
-    private VersionId PersonForm(DynamicValue<VersionId> a_right = null, BeyondFormChangesMode a_changes = BeyondFormChangesMode.DetectDataModification)
+    private VersionId PersonForm(DynamicValue<VersionId> a_right = null, BeyondFormChangesMode a_changes = BeyondFormChangesMode.DetectDataModification, VersionId a_list = null)
     {
       var form = new FormDefinition { Name = "person", ActionPanelDefinition = new ActionDataPanelDefinition(), IsVisible = new EmptyValue<bool>(), DataSource = new ConstantValue<VersionId>(new VersionId(m_structure)), Right = a_right, SaveObjectAccessLog = new ConstantValue<bool>(false), BeyondFormChanges = a_changes };
       form.Controls.Add(new StringTextBoxDefinition { Name = "name", IsVisible = new EmptyValue<bool>(), DataSource = new VtsPathWrapper("NAME"), IsObligatory = new ConstantValue<bool>(true) });
+      if (a_list != null)
+        form.Controls.Add(new ListWrapperDefinition { Name = "documents", Row = 1, IsVisible = new EmptyValue<bool>(), List = new ConstantValue<VersionId>(a_list) });
       var id = new VersionId(Guid.NewGuid());
       m_versions.Save(new VersionInfo { Id = id, Name = "person", Type = "form" }, form);
       return id;
     }
 
     private object m_viewState;
+    private StringWriter m_html;
 
     private static object Stage(Control a_page, string a_stage, params object[] a_arguments)
     {
@@ -178,7 +181,8 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
         Stage(page, "PreRenderRecursiveInternal");
         typeof(Page).GetMethod("OnPreRenderComplete", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { EventArgs.Empty });
         m_viewState = Stage(page, "SaveViewStateRecursive");
-        viewer.ActualForm.RenderControl(new HtmlTextWriter(new StringWriter()));
+        m_html = new StringWriter();
+        viewer.ActualForm.RenderControl(new HtmlTextWriter(m_html));
       }
       return viewer;
     }
@@ -249,6 +253,19 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
 
         Assert.Equal(new[] { "Dane zostały zmodyfikowane" }, m_warnings);
         Assert.Equal("Piotr", viewer.ActualForm.DataAccess.Element.Get("NAME"));
+      });
+    }
+
+    [Fact]
+    public void SubListGuardedByARightTheUserLacks_IsHiddenBehindItsNotice()
+    {
+      var list = new RentaRel.BusinessPlatform.Lists.ControlDefinition.ListDefinition { Id = new VersionId(Guid.NewGuid()), Right = new ConstantValue<VersionId>(new VersionId(Guid.NewGuid())) };
+      m_versions.Save(new VersionInfo { Id = list.Id, Name = "documents", Type = "list" }, list);
+      WithPerson("Jan", id =>
+      {
+        Shown(PersonForm(a_list: list.Id), id);
+
+        Assert.Contains(Localization.AccessDeniedToViewTheList, m_html.ToString());
       });
     }
 
