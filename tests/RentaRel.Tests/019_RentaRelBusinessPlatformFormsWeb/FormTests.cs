@@ -136,10 +136,10 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     /// <summary>A form of one required text field, the person's name, over the test's data structure, kept in the version server.</summary>
     private VersionId PersonForm(DynamicValue<VersionId> a_right = null, BeyondFormChangesMode a_changes = BeyondFormChangesMode.DetectDataModification, VersionId a_list = null)
     {
-      var form = new FormDefinition { Name = "person", ActionPanelDefinition = new ActionDataPanelDefinition(), IsVisible = new EmptyValue<bool>(), DataSource = new ConstantValue<VersionId>(new VersionId(m_structure)), Right = a_right, SaveObjectAccessLog = new ConstantValue<bool>(false), BeyondFormChanges = a_changes };
-      form.Controls.Add(new StringTextBoxDefinition { Name = "name", IsVisible = new EmptyValue<bool>(), DataSource = new VtsPathWrapper("NAME"), IsObligatory = new ConstantValue<bool>(true) });
+      var form = new FormDefinition { Name = "person", ActionPanelDefinition = new ActionDataPanelDefinition(), DataSource = new ConstantValue<VersionId>(new VersionId(m_structure)), Right = a_right, BeyondFormChanges = a_changes };
+      form.Controls.Add(new StringTextBoxDefinition { Name = "name", DataSource = new VtsPathWrapper("NAME"), IsObligatory = new ConstantValue<bool>(true) });
       if (a_list != null)
-        form.Controls.Add(new ListWrapperDefinition { Name = "documents", Row = 1, IsVisible = new EmptyValue<bool>(), List = new ConstantValue<VersionId>(a_list) });
+        form.Controls.Add(new ListWrapperDefinition { Name = "documents", Row = 1, List = new ConstantValue<VersionId>(a_list) });
       var id = new VersionId(Guid.NewGuid());
       m_versions.Save(new VersionInfo { Id = id, Name = "person", Type = "form" }, form);
       return id;
