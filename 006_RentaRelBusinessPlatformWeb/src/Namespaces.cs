@@ -19,3 +19,5 @@ namespace RentaRel.WorkflowStateMachine.Analysis { }
 namespace VTS2.Profiles.VBP.Base { }
 namespace RentaRel.BusinessPlatform.Lists.Controls.ListViewerParts { }
 namespace VTS2.Profiles.VBP.Base.Data { }
+namespace RentaRel.BusinessPlatform.Forms.Web.DynamicValues { }
+namespace RentaRel.BusinessPlatform.Forms.Controls { }

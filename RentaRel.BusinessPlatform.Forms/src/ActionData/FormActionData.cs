@@ -20,6 +20,11 @@ namespace RentaRel.BusinessPlatform.Forms.ActionData
   {
     public DynamicValue<string> ValidationErrorMessage { get; set; }
 
+    /// <summary>
+    /// The message shown once the form is saved (none: the default text).
+    /// </summary>
+    public DynamicValue<string> SaveSucceededMessage { get; set; }
+
     public DynamicValue<string> BlockedValidationErrorMessage { get; set; }
 
     public DynamicValue<VersionId> Right { get; set; }

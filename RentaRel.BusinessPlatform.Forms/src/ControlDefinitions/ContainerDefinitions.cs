@@ -68,6 +68,11 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
 
     public VtsSchemaMapInPlace InitialMapping { get; set; }
 
+    /// <summary>
+    /// The data structures (version ids) of the form's further data sources, which its mappings may read.
+    /// </summary>
+    public List<Guid> DataSourceIds { get; set; } = new List<Guid>();
+
     public DynamicValue<VersionId> DataSource { get; set; }
 
     public List<RelationValues> FormValidation { get; set; } = new List<RelationValues>();
