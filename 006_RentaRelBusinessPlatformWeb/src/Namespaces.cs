@@ -20,4 +20,5 @@ namespace VTS2.Profiles.VBP.Base { }
 namespace RentaRel.BusinessPlatform.Lists.Controls.ListViewerParts { }
 namespace VTS2.Profiles.VBP.Base.Data { }
 namespace RentaRel.BusinessPlatform.Forms.Web.DynamicValues { }
-namespace RentaRel.BusinessPlatform.Forms.Controls { }
+namespace RentaRel.BusinessPlatform.Forms.Controls.Utils { }
+namespace RentaRel.BusinessPlatform.Forms.Parameters { }
