@@ -97,7 +97,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
 
     public bool CompactControlsInRows { get; set; }
 
-    public DynamicValue<bool> SaveObjectAccessLog { get; set; }
+    public DynamicValue<bool> SaveObjectAccessLog { get; set; } = new EmptyValue<bool>();
 
     public BeyondFormChangesMode BeyondFormChanges { get; set; }
 
@@ -184,7 +184,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
 
     public DynamicValue<bool> LoadSubFormCondition { get; set; }
 
-    public DynamicValue<string> FormDataSource { get; set; }
+    public DynamicValue<string> FormDataSource { get; set; } = new EmptyValue<string>();
 
     public bool RenderContentOnly { get; set; }
 
@@ -245,7 +245,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     public DynamicValue<bool> ShowAddButton { get; set; }
     public DynamicValue<string> AddButtonCaption { get; set; }
     public DynamicValue<string> AddButtonTooltip { get; set; }
-    public DynamicValue<string> AddButtonStyles { get; set; }
+    public DynamicValue<string> AddButtonStyles { get; set; } = new EmptyValue<string>();
     public string AddButtonImage { get; set; }
     public Guid? AddButtonImageId { get; set; }
 
@@ -255,7 +255,7 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
     public DeleteButtonLocations DeleteButtonLocation { get; set; }
     public DynamicValue<string> DeleteButtonCaption { get; set; }
     public DynamicValue<string> DeleteButtonTooltip { get; set; }
-    public DynamicValue<string> DeleteButtonStyles { get; set; }
+    public DynamicValue<string> DeleteButtonStyles { get; set; } = new EmptyValue<string>();
     public string DeleteButtonImage { get; set; }
     public Guid? DeleteButtonImageId { get; set; }
     public ElementDeleteMode DeleteMode { get; set; }
