@@ -77,6 +77,7 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     {
       public void FillFormulaConfigurationWithCommonValues(IMainForm a_form, FormulaConfiguration a_configuration) => a_configuration.SetData("CurrentRootControl", a_form);
       public void FillFormulaConfigurationWithDataElement(IMainForm a_form, FormulaConfiguration a_configuration) { }
+      public void FillFormulaConfigurationWithCustomDataElement(RentaRel.archITekt.Core.Data.IDataElement a_element, FormulaConfiguration a_configuration) { }
     }
 
     /// <summary>The site's forms configuration: each form control class found by its definition's type, as the site's provider maps them.</summary>
