@@ -219,7 +219,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
             if (!Context.Form.Definition.UseNewDataStructures)
             {
                 var errors = Context.Form.Validate(Data, Data.ValidationType, Data.RequiedValidations,
-                    preventFlagClear: false, callingControl: Context.CallingControl);
+                    a_useInitialStructure: false, a_callingControl: Context.CallingControl);
 
                 IsAnyFailingError = errors.Any(x => x.IsFailing);
             }
@@ -271,18 +271,18 @@ namespace RentaRel.BusinessPlatform.Web.Actions
 
         /// <summary>
         /// The first action validates with events raised; later ones validate quietly.
-        /// preventFlagClear is true only for the pre-action pass.
+        /// The form validates on its initial structures only in the pre-action pass.
         /// </summary>
         public virtual ControlErrorList ValidateErrors(bool a_isPostAction, bool a_wasAnyActionHandled)
         {
             if (!a_wasAnyActionHandled)
             {
                 return Context.Form.Validate(Data, Data.ValidationType, Data.RequiedValidations,
-                    preventFlagClear: a_isPostAction == false, callingControl: Context.CallingControl);
+                    a_useInitialStructure: a_isPostAction == false, a_callingControl: Context.CallingControl);
             } 
             
             return Context.Form.ValidateWithoutRaisingEvents(Data.ValidationType, Data.RequiedValidations,
-                preventFlagClear: a_isPostAction == false, callingControl: Context.CallingControl);
+                a_useInitialStructure: a_isPostAction == false, a_callingControl: Context.CallingControl);
         }
 
         /// <summary>
