@@ -111,6 +111,18 @@ namespace RentaRel.BusinessPlatform.Forms.ControlDefinitions
       get { return m_actionsSchemaMerger; }
       set { m_actionsSchemaMerger = value; }
     }
+
+    [NonSerialized] private VTS2.Base.Data.SchemaRT.RecordSpecF m_initialSchemaExtended;
+
+    /// <summary>
+    /// The record's initial structure extended with what the form's actions add, which a record is checked against
+    /// before an action, once the form knows it.
+    /// </summary>
+    public VTS2.Base.Data.SchemaRT.RecordSpecF InitialSchemaExtended
+    {
+      get { return m_initialSchemaExtended; }
+      set { m_initialSchemaExtended = value; }
+    }
   }
 
   /// <summary>
