@@ -28,7 +28,7 @@ namespace RentaRel.Tests.IdentityProviderSite
 
     public SiteResponse Home { get; }
 
-    public void Dispose() => System.IO.Directory.Delete(m_site.Dir, true);
+    public void Dispose() => m_site.Delete();
 
     public SiteResponse Get(string a_url) => Send(a_url, null);
 
@@ -41,7 +41,7 @@ namespace RentaRel.Tests.IdentityProviderSite
       foreach (Match select in Regex.Matches(a_page.Body, "<select name=\"([^\"]*)\"(?:(?!</select>).)*?<option selected=\"selected\" value=\"([^\"]*)\"", RegexOptions.Singleline))
         form[select.Groups[1].Value] = HttpUtility.HtmlDecode(select.Groups[2].Value);
       foreach (var field in a_fields)
-        form[field.Key.StartsWith("m_logOnControl") ? field.Key : "ctl00$_mainContentPlaceHolder$" + field.Key] = field.Value;
+        form[field.Key.StartsWith("m_logOnControl") || field.Key.StartsWith("__") ? field.Key : "ctl00$_mainContentPlaceHolder$" + field.Key] = field.Value;
       string action = HttpUtility.HtmlDecode(Regex.Match(a_page.Body, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
       // A page's own form posts to its address relative to its folder.
       return Send(a_url ?? (Regex.IsMatch(action, "^(https?:|/)") ? action : m_path.Substring(0, m_path.LastIndexOf('/') + 1) + action.TrimStart('.', '/')), form);
@@ -246,6 +246,32 @@ namespace RentaRel.Tests.IdentityProviderSite
       m_browser.Post(edit, null, unit);
 
       Assert.Equal(typeId, VipBackEnd.Scalar("SELECT HU_TYPE_ID FROM HierarchyUnit WHERE HU_NAME = @p0", "Jednostka " + m_name));
+    }
+
+    [Fact]
+    public void AssignsAPersonToAUnitOfTheHierarchyTree()
+    {
+      object hierarchy = VipBackEnd.Scalar("WITH h AS (INSERT INTO HierarchyUnitHierarchy (HUH_NAME, HUH_ACTIVATED, HUH_PUBLISHED, HUH_UNIQUE_ID) VALUES (@p0, true, true, @p1) RETURNING HUH_ID), " +
+        "u AS (INSERT INTO HierarchyUnit (HU_NAME, HU_UNIQUE_ID, HU_ACTIVE, HU_PUBLISHED) VALUES (@p0 || 'A', @p1, true, true), (@p0 || 'B', @p1, true, true) RETURNING HU_ID, HU_NAME), " +
+        "r AS (INSERT INTO HierarchyUnitRelation (HUR_HIERARCHY_ID, HUR_SLAVE) SELECT HUH_ID, HU_ID FROM h, u WHERE HU_NAME = @p0 || 'A' RETURNING HUR_SLAVE) " +
+        "INSERT INTO HierarchyUnitRelation (HUR_HIERARCHY_ID, HUR_MASTER, HUR_SLAVE) SELECT HUH_ID, HUR_SLAVE, HU_ID FROM h, r, u WHERE HU_NAME = @p0 || 'B' RETURNING HUR_HIERARCHY_ID", m_name, Guid.NewGuid());
+      object person = VipBackEnd.Scalar("WITH a AS (INSERT INTO Account (ACC_NAME, ACC_IS_ACTIVE) VALUES (@p0, true) RETURNING ACC_ID) " +
+        "INSERT INTO AccountUser (ACCUSR_ID, ACCUSR_FIRST_NAME, ACCUSR_SURNAME) SELECT ACC_ID, 'Jan', 'Nowak' FROM a RETURNING ACCUSR_ID", m_name);
+      const string NAV = "m_navigator$ctl01$";
+      SiteResponse found = m_browser.Post(m_browser.Get("Pages/Hierarchy/WorkPlace/Default.aspx"), null, new Dictionary<string, string>
+        { { NAV + "Hierarchia$m_searchPanel$m_criteriaTemplateContainer$m_Name", m_name }, { NAV + "Hierarchia$m_searchPanel$m_searchButton", "Szukaj" } });
+      SiteResponse edit = m_browser.Post(found, null, new Dictionary<string, string>
+        { { NAV + "Hierarchia$m_searchPanel$m_resultGrid$sel", hierarchy.ToString() }, { NAV + "Hierarchia$m_searchPanel$m_selectedItemToolbarContainer$m_choose", "Wybierz" } });
+      // The unit B, a subordinate of A, shows in the tree expanded from A; selecting it posts back to the step.
+      string unitB = Regex.Match(edit.Body, "m_Tree&#39;,&#39;([^&]*)&#39;\\)\">\\(\\) " + m_name + "B").Groups[1].Value;
+      SiteResponse selected = m_browser.Post(edit, null, new Dictionary<string, string> { { "__EVENTTARGET", "ctl00$_mainContentPlaceHolder$" + NAV + "WorkPlaceEdit$m_Tree" }, { "__EVENTARGUMENT", unitB } });
+      SiteResponse persons = m_browser.Post(m_browser.Post(selected, null, new Dictionary<string, string> { { NAV + "WorkPlaceEdit$ctl05", "Dodaj" } }), null, new Dictionary<string, string>
+        { { NAV + "PersonSearch$m_searchPanel$m_criteriaTemplateContainer$m_login", m_name }, { NAV + "PersonSearch$m_searchPanel$m_searchButton", "Szukaj" } });
+
+      m_browser.Post(persons, null, new Dictionary<string, string>
+        { { NAV + "PersonSearch$m_searchPanel$m_resultGrid$sel", person.ToString() }, { NAV + "PersonSearch$m_searchPanel$m_selectedItemToolbarContainer$m_choose", "Przypisz" } });
+
+      Assert.Equal(m_name + "B", VipBackEnd.Scalar("SELECT HU_NAME FROM HierarchyPersonWorkPlace JOIN HierarchyUnitRelation ON HUR_ID = HPW_UNIT_RELATION_ID JOIN HierarchyUnit ON HU_ID = HUR_SLAVE WHERE HPW_PERSON_ID = @p0", person));
     }
   }
 }

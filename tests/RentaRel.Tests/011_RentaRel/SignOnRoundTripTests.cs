@@ -45,6 +45,16 @@ namespace RentaRel.Tests.IdentityProviderSite
                                                        .Replace(" sessionIDManagerType=\"Xsp4.ReusingSessionIDManager, xsp4\"", ""));
       Host = (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", Dir);
     }
+
+    /// <summary>
+    /// The site's folder goes, its domain stays: ASP.NET's watchers would unload the domain, and on Mono 6.8 an
+    /// unloaded domain that ran code can crash the test host natively later (see WcfServicesSite.Dispose).
+    /// </summary>
+    public void Delete()
+    {
+      Host.DisableWatchers();
+      Directory.Delete(Dir, true);
+    }
   }
 
   public class SignOnRoundTripTests : IDisposable
@@ -52,7 +62,7 @@ namespace RentaRel.Tests.IdentityProviderSite
     private readonly IdentityProviderSite m_site = new IdentityProviderSite();
     private string m_cookie;
 
-    public void Dispose() => Directory.Delete(m_site.Dir, true);
+    public void Dispose() => m_site.Delete();
 
     private SiteResponse Send(string a_url, IDictionary<string, string> a_form)
     {

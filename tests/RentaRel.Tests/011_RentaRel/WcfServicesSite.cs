@@ -52,10 +52,9 @@ namespace RentaRel.Tests.IdentityProviderSite
       Run((a_context, a_argument) =>
       {
         Sm_hosts.ForEach(a_host => a_host.Abort());
-        typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory").GetMethod("DisableWatchers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         return "";
       }, null);
-      Directory.Delete(Site.Dir, true);
+      Site.Delete();
     }
 
     private string Run(Func<HttpContext, string, string> a_code, string a_argument)

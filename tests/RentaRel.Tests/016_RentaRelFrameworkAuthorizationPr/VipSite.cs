@@ -222,6 +222,10 @@ namespace RentaRel.Tests.VipImpl
       return Request("Run.test", a_cookie, null, null);
     }
 
+    /// <summary>Turns off ASP.NET's watchers of the site's files, which unload the domain when they change.</summary>
+    public void DisableWatchers() =>
+      typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory").GetMethod("DisableWatchers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+
     public string MemoryLog()
     {
       var target = NLog.LogManager.Configuration.FindTargetByName<NLog.Targets.MemoryTarget>("memory");

@@ -161,7 +161,8 @@ namespace RentaRel.Framework.Web.Navigation.QueryNavigator
     protected override void OnPreRender(EventArgs e)
     {
       base.OnPreRender(e);
-      SaveState();
+      // Once the steps' own PreRender has put their last values in their state.
+      Page.PreRenderComplete += (a_sender, a_e) => SaveState();
     }
 
     #region Moving
