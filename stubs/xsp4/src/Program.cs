@@ -209,7 +209,8 @@ namespace Xsp4 {
       m_pathInfo = string.Empty;
       var segments = a_request.Path.Split('/');
       for (var index = 1; index < segments.Length - 1; index++) {
-        if (AppHost.HandlerPaths.Contains(segments[index], StringComparer.OrdinalIgnoreCase)) {
+        // ... or a file of the site (a page's methods: Page.aspx/Method).
+        if (AppHost.HandlerPaths.Contains(segments[index], StringComparer.OrdinalIgnoreCase) || File.Exists(MapPath(string.Join("/", segments.Take(index + 1))))) {
           m_filePath = string.Join("/", segments.Take(index + 1));
           m_pathInfo = "/" + string.Join("/", segments.Skip(index + 1));
           break;
