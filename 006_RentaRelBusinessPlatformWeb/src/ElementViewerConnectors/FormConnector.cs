@@ -183,8 +183,8 @@ namespace RentaRel.BusinessPlatform.Web.ElementViewerConnectors
       formExecutionContext.FormElementId = m_viewer.ActualForm.DataAccess?.Element?.Id;
 
       formExecutionContext.Button = a_e.Button;
-      // With no calling control, the form itself is reported as the caller.
-      formExecutionContext.CallingControl = a_e.CallingControl != null ? a_e.CallingControl : m_viewer.ActualForm;
+      // With no calling control (or one outside the form's controls), the form itself is reported as the caller.
+      formExecutionContext.CallingControl = a_e.CallingControl as WebBaseControl ?? m_viewer.ActualForm;
 
       // Only action handlers carry a reload kind. Other handlers get the enum's default.
       formExecutionContext.ReloadKind = a_e.Handler is ActionDynamicHandler ? (a_e.Handler as ActionDynamicHandler).ReloadKind : default(ReloadKinds);

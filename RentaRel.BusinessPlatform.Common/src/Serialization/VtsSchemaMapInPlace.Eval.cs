@@ -23,8 +23,7 @@ namespace RentaRel.BusinessPlatform.Common.Serialization
       if (a_record == null || WrappedMap == null)
         return a_record;
       a_threadData.InputRecord = a_record;
-      a_threadData.SmipRunner = new SchemaMapInPlace.Runner(WrappedMap, a_threadData, null);
-      return WrappedMap.EvalData(a_threadData);
+      return new SchemaMapInPlace.Runner(WrappedMap, a_threadData, null).EvalData(a_threadData);
     }
 
     /// <summary>
@@ -44,11 +43,9 @@ namespace RentaRel.BusinessPlatform.Common.Serialization
 
       public IThreadContext ThreadContext => DummyThreadContext.Instance;
 
-      public SchemaMapInPlace.Runner SmipRunner { get; set; }
+      public SchemaMapInPlace.Runner SmipRunner => null;
 
       public ErrorDescrs Errors { get; } = ErrorDescrs.Create(null);
-
-      public DataRecord NestingCtx { get; set; }
 
       public object GetService(Type a_serviceType) => ThreadContext.GetService(a_serviceType);
 

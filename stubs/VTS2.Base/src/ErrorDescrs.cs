@@ -1,9 +1,9 @@
-// Stands in for VTS2.Base.ErrorDescrs, the list of processing errors a VTS2 thread collects.
+// Stands in for VTS2.Base.Data.ErrorDescrs, the list of processing errors a VTS2 thread collects.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace VTS2.Base {
+namespace VTS2.Base.Data {
   /// <summary>
   /// Processing errors; each one added is also passed to a handler.
   /// </summary>

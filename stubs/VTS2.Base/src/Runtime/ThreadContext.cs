@@ -22,6 +22,15 @@ namespace VTS2.Base.Runtime {
     ClientParams GetClientParams(string a_dataSourceName, string a_environment);
   }
 
+  /// <summary>
+  /// A context that holds the record a VTS2 run reads and the errors it reports.
+  /// </summary>
+  public interface IDataAwareContext {
+    Data.DataRecord InputRecord { get; set; }
+
+    Data.ErrorDescrs Errors { get; }
+  }
+
   public class DummyThreadContext : IThreadContext {
     /// <summary>
     /// The shared instance.

@@ -7,14 +7,17 @@ namespace VTS2.Base.Utilities {
   /// </summary>
   public static class ServiceExtensions {
     /// <summary>
-    /// The service of type <paramref name="a_serviceType"/> from <paramref name="a_provider"/>,
-    /// or the provider itself when it is of that type.
+    /// The service of type <paramref name="a_serviceType"/> from the first of <paramref name="a_providers"/> that
+    /// gives one (a provider of that type gives itself); null when none does.
     /// </summary>
-    public static object GetServiceH(this Type a_serviceType, IServiceProvider a_provider) {
-      if (a_provider == null) {
-        return null;
+    public static object GetServiceH(this Type a_serviceType, params IServiceProvider[] a_providers) {
+      foreach (var provider in a_providers) {
+        var service = provider == null ? null : a_serviceType.IsInstanceOfType(provider) ? provider : provider.GetService(a_serviceType);
+        if (service != null) {
+          return service;
+        }
       }
-      return a_serviceType.IsInstanceOfType(a_provider) ? a_provider : a_provider.GetService(a_serviceType);
+      return null;
     }
   }
 }

@@ -286,7 +286,7 @@ namespace VTS2.Core.Blocks {
 
     public SchemaMapInPlace.Runner SmipRunner { get; set; }
 
-    public Base.ErrorDescrs Errors { get; } = Base.ErrorDescrs.Create(_ => { });
+    public ErrorDescrs Errors { get; } = ErrorDescrs.Create(_ => { });
 
     public DataRecord NestingCtx { get; set; }
 

@@ -190,11 +190,9 @@ namespace VTS2.Base.Data.Map {
 
       IThreadContext ThreadContext { get; }
 
-      Runner SmipRunner { get; set; }
+      Runner SmipRunner { get; }
 
       ErrorDescrs Errors { get; }
-
-      DataRecord NestingCtx { get; set; }
     }
 
     /// <summary>

@@ -12,6 +12,14 @@ namespace VTS2.Base.Data.Types {
     /// <paramref name="a_value"/> as a value of this type (text is parsed).
     /// </summary>
     public object GetVtsTypedObject(object a_value) => Convert(a_value);
+
+    /// <summary>
+    /// <paramref name="a_value"/> as the platform's data structures keep values of this type (binary data as bytes).
+    /// </summary>
+    public object GetMetadataCompliantTypedObject(object a_value) {
+      var value = Convert(a_value);
+      return value is Vts2BinaryInstance binary ? binary.Value : value;
+    }
   }
 
   /// <summary>
