@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Reflection;
+using System.Web.UI;
+using RentaRel.BusinessPlatform.Common.ActionFramework;
+using RentaRel.BusinessPlatform.Common.DynamicValues;
+using RentaRel.BusinessPlatform.Common.Navigation;
+using RentaRel.BusinessPlatform.Common.Navigation.Interfaces;
+using RentaRel.BusinessPlatform.Common.Web.Controls;
+using RentaRel.BusinessPlatform.Common.Web.Interfaces;
+using RentaRel.BusinessPlatform.DataModule;
+using RentaRel.BusinessPlatform.DataModule.DataAccess;
+using RentaRel.BusinessPlatform.DataModule.DataAccess.Impl;
+using RentaRel.BusinessPlatform.Guts.Security.User;
+using RentaRel.BusinessPlatform.Lists.ActionData;
+using RentaRel.BusinessPlatform.Lists.ControlDefinition;
+using RentaRel.BusinessPlatform.Web.Actions;
+using RentaRel.BusinessPlatform.Web.Actions.ExecutionContext;
+using RentaRel.Framework;
+using RentaRel.Framework.Data;
+using RentaRel.Framework.UserMessages;
+using RentaRel.Framework.UserMessages.Common;
+using RentaRel.Tests.BusinessPlatformMenu;
+using RentaRel.Tests.RentaRelBusinessPlatformWorkflow;
+using RentaRel.Tests.RentaRelFrameworkMvc;
+using RentaRel.VersionServer;
+using Xunit;
+
+namespace RentaRel.Tests.BusinessPlatformWeb {
+  /// <summary>The list actions of the site, each prepared for its data as a list's button runs it, on records of a data structure's table (PostgreSQL).</summary>
+  [Collection("ObjectBuilder")]
+  public class ListRecordActionsTests : IMessageManager {
+    private readonly List<string> m_shown = new List<string>();
+    public UserMessageResult ShowError(string a_text) => Show(a_text);
+    public UserMessageResult ShowWarning(string a_text) => Show(a_text);
+    public UserMessageResult ShowShield(string a_text) => Show(a_text);
+    public UserMessageResult ShowInfo(string a_text) => Show(a_text);
+    public UserMessageResult ShowQuestion(string a_text) => Show(a_text);
+    private UserMessageResult Show(string a_text) { m_shown.Add(a_text); return UserMessageResult.Ok; }
+
+    /// <summary>The documents page the list is on.</summary>
+    private sealed class ListPage : Page, IVbpBasePage {
+      public NameValueCollection QueryString => Request.QueryString;
+      public PopupKind PopupKind => PopupKind.None;
+      public UserMessagesControl UserMessages => null;
+      public EventArgNavigation CurrentNavigationData { get; set; }
+      public bool IsDesignMode => false;
+      public bool PageRefreshDetected => false;
+      public IUserInfo UserInfo => null;
+      public bool IsAsynchronous { get; set; }
+      public Guid NavigationElementId => Guid.Empty;
+    }
+
+    private readonly Guid m_structure = Guid.NewGuid();
+    private readonly InMemoryVersionServer m_versions = new InMemoryVersionServer();
+    private readonly ListDefinition m_list = new ListDefinition { Id = new VersionId(Guid.NewGuid()) };
+
+    public ListRecordActionsTests() {
+      Fakes.Register();
+      ObjectBuilder.RegisterType<IDataContextManager, SimpleDataContextManager>(DataContext.DefaultName);
+      ObjectBuilder.RegisterType<IDataContextFactory, NpgsqlDataContextFactory>(DataContext.DefaultName);
+      ObjectBuilder.RegisterType<IDataAccess, TableDataAccess>();
+      ObjectBuilder.RegisterInstance<IMessageManager>(this);
+      ObjectBuilder.RegisterInstance<IVersionServerContent>(m_versions);
+      m_versions.Save(new VersionInfo { Id = m_list.Id, Name = "people", Type = "list" }, m_list);
+    }
+
+    /// <summary>Runs the action of the data on the list's selected records, on the page of a new request.</summary>
+    private void Run(BaseListActionData a_data, params object[] a_selected) {
+      var page = new ListPage();
+      var request = TestWeb.NewRequest("http://localhost/Pages/Documents.aspx");
+      typeof(Page).GetField("_context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, request);
+      typeof(Page).GetField("_request", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, request.Request);
+      var context = new ListExecutionContext { CurrentPage = page, SelectedElements = a_selected, CurrentListGuid = m_list.Id };
+      ((IAction)new ActionManagerHelper().PrepareAction(a_data, context)).Execute();
+    }
+
+    /// <summary>Runs the test on people records (NAME) of the structure's own table.</summary>
+    private void WithPeople(Action<string, int[]> a_test) {
+      var table = DataModuleTables.GetTableName(m_structure);
+      WorkflowDatabase.Execute($"CREATE TABLE {table} (ID SERIAL PRIMARY KEY, NAME TEXT)");
+      try {
+        var ids = new[] { "Jan", "Piotr", "Ewa" }.Select(n => Convert.ToInt32(WorkflowDatabase.Scalar($"INSERT INTO {table} (NAME) VALUES (@p0) RETURNING ID", n))).ToArray();
+        using (SimpleDataContextManager.CreateScoped())
+          a_test(table, ids);
+      } finally {
+        System.Web.HttpContext.Current = null;
+        WorkflowDatabase.Execute($"DROP TABLE {table}");
+      }
+    }
+
+    [Fact]
+    public void DeleteRemovesEachSelectedRecordAndTellsOfOneMissing() {
+      WithPeople((table, ids) => {
+        Run(new DeleteActionData {
+          Version = new ConstantValue<VersionId>(new VersionId(m_structure)),
+          ElementDeletedMessage = new ConstantValue<string>("deleted"), ElementsDeletedMessage = new ConstantValue<string>("all deleted")
+        }, ids[0], ids[1].ToString(), 999);
+
+        Assert.Equal(new[] { "Nie znaleziono elementu o i d 999", "all deleted" }, m_shown);
+        Assert.Equal("Ewa", WorkflowDatabase.Scalar($"SELECT string_agg(NAME, ',') FROM {table}"));
+      });
+    }
+  }
+}
