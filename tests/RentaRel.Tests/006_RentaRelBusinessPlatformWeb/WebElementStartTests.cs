@@ -1,0 +1,41 @@
+using System.ComponentModel.Composition.Hosting;
+using System.Linq;
+using RentaRel.BusinessPlatform.DataModule;
+using RentaRel.BusinessPlatform.Forms.Web;
+using RentaRel.BusinessPlatform.Forms.Web.Contracts;
+using RentaRel.BusinessPlatform.Forms.Web.Contracts.Implementation;
+using RentaRel.BusinessPlatform.Lists.Web;
+using RentaRel.BusinessPlatform.Menu.Web;
+using RentaRel.BusinessPlatform.Menu.Web.Public;
+using RentaRel.BusinessPlatform.Menu.Web.Public.Implementation;
+using RentaRel.BusinessPlatform.TransformationServicesPlugin.Web;
+using RentaRel.BusinessPlatform.Web.Actions;
+using RentaRel.Framework;
+using RentaRel.Framework.Composition;
+using RentaRel.Framework.Composition.Configuration;
+using VTS2.Base.Data.Dictionaries;
+using Xunit;
+
+namespace RentaRel.Tests.BusinessPlatformWeb {
+  [Collection("ObjectBuilder")]
+  public class WebElementStartTests {
+    [Fact]
+    public void TheWebElementsComponentsOfTheSitesPartsAreFoundByTheirMetadataAndStarted() {
+      var parts = new AggregateCatalog(new[] {
+        typeof(ActionManagerHelper), typeof(VtsWebComponent), typeof(ListsWebComponent), typeof(MenuWebComponent), typeof(FormsWebComponent),
+        typeof(BusinessPlatform.Forms.ControlsComponent), typeof(DataModuleComponent), typeof(BusinessPlatform.DictionaryProvider.DictionariesComponent)
+      }.Select(t => new AssemblyCatalog(t.Assembly)));
+      Tests.BusinessPlatformMenu.Fakes.Register();
+      ApplicationConfigurator.Initialize(parts);
+      try {
+        ApplicationComponentManager.InitializeComponents("Web");
+
+        Assert.IsType<SpecialPagesAccess>(ObjectBuilder.GetInstance<ISpecialPagesAccess>());
+        Assert.IsType<FormRights>(ObjectBuilder.GetInstance<IFormRights>());
+        Assert.IsType<VTS2.Profiles.VDS.QuavazoDictionaryLoaderFactory>(ObjectBuilder.GetInstance<IDictionaryLoaderFactory>());
+      } finally {
+        ApplicationConfigurator.CleanUp();
+      }
+    }
+  }
+}
