@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Web.UI;
 using RentaRel.BusinessPlatform.Common.ActionFramework;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
+using RentaRel.BusinessPlatform.Common.Web.ActionFramework;
 using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Common.Navigation.Interfaces;
 using RentaRel.BusinessPlatform.Common.Web.Controls;
@@ -15,11 +16,17 @@ using RentaRel.BusinessPlatform.DataModule.DataAccess;
 using RentaRel.BusinessPlatform.DataModule.DataAccess.Impl;
 using RentaRel.BusinessPlatform.Guts.Security.User;
 using RentaRel.BusinessPlatform.Lists.ActionData;
+using RentaRel.BusinessPlatform.Lists.Columns;
 using RentaRel.BusinessPlatform.Lists.ControlDefinition;
+using RentaRel.BusinessPlatform.Lists.Export;
+using RentaRel.BusinessPlatform.Lists.Export.Output;
+using RentaRel.BusinessPlatform.Lists.Sql;
+using RentaRel.BusinessPlatform.Lists.Web.CustomControls;
 using RentaRel.BusinessPlatform.Web.Actions;
 using RentaRel.BusinessPlatform.Web.Actions.ExecutionContext;
 using RentaRel.Framework;
 using RentaRel.Framework.Data;
+using RentaRel.Framework.Data.ADO;
 using RentaRel.Framework.UserMessages;
 using RentaRel.Framework.UserMessages.Common;
 using RentaRel.Tests.BusinessPlatformMenu;
@@ -64,16 +71,22 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
       ObjectBuilder.RegisterType<IDataAccess, TableDataAccess>();
       ObjectBuilder.RegisterInstance<IMessageManager>(this);
       ObjectBuilder.RegisterInstance<IVersionServerContent>(m_versions);
+      ObjectBuilder.RegisterType<IActionManagerHelper, ActionManagerHelper>();
       m_versions.Save(new VersionInfo { Id = m_list.Id, Name = "people", Type = "list" }, m_list);
     }
 
-    /// <summary>Runs the action of the data on the list's selected records, on the page of a new request.</summary>
-    private void Run(BaseListActionData a_data, params object[] a_selected) {
-      var page = new ListPage();
+    /// <summary>The documents page of a new request.</summary>
+    private static ListPage NewPage() {
+      var page = new ListPage { AppRelativeVirtualPath = "~/Pages/Documents.aspx" };
       var request = TestWeb.NewRequest("http://localhost/Pages/Documents.aspx");
       typeof(Page).GetField("_context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, request);
       typeof(Page).GetField("_request", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, request.Request);
-      var context = new ListExecutionContext { CurrentPage = page, SelectedElements = a_selected, CurrentListGuid = m_list.Id };
+      return page;
+    }
+
+    /// <summary>Runs the action of the data on the list's selected records, on the page (of a new request when none).</summary>
+    private void Run(BaseListActionData a_data, object[] a_selected, Page a_page = null, List a_list = null) {
+      var context = new ListExecutionContext { CurrentPage = a_page ?? NewPage(), ListViewer = a_list, SelectedElements = a_selected, CurrentListGuid = m_list.Id };
       ((IAction)new ActionManagerHelper().PrepareAction(a_data, context)).Execute();
     }
 
@@ -97,11 +110,43 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
         Run(new DeleteActionData {
           Version = new ConstantValue<VersionId>(new VersionId(m_structure)),
           ElementDeletedMessage = new ConstantValue<string>("deleted"), ElementsDeletedMessage = new ConstantValue<string>("all deleted")
-        }, ids[0], ids[1].ToString(), 999);
+        }, new object[] { ids[0], ids[1].ToString(), 999 });
 
         Assert.Equal(new[] { "Nie znaleziono elementu o i d 999", "all deleted" }, m_shown);
         Assert.Equal("Ewa", WorkflowDatabase.Scalar($"SELECT string_agg(NAME, ',') FROM {table}"));
       });
+    }
+
+    [Fact]
+    public void CompositeRunsItsActionsOnTheSelection() {
+      WithPeople((table, ids) => {
+        var delete = new DeleteActionData { Version = new ConstantValue<VersionId>(new VersionId(m_structure)), ElementDeletedMessage = new ConstantValue<string>("deleted") };
+        Run(new CompositeActionData { ActionList = { delete } }, new object[] { ids[2] });
+
+        Assert.Equal(new[] { "deleted" }, m_shown);
+        Assert.Equal("Jan,Piotr", WorkflowDatabase.Scalar($"SELECT string_agg(NAME, ',' ORDER BY ID) FROM {table}"));
+      });
+    }
+  
+    [Fact]
+    public void ExportListPutsTheListsRowsInAFileOfTheSession() {
+      var lists = new BusinessPlatformListsWeb.ListTests();
+      var listId = lists.People();
+      ObjectBuilder.GetInstance<IVersionServerContent>().GetValidContent<ListDefinition>(listId).ConfigList.Columns.Add(new VisualColumnDefinition { ColumnName = "NAME", HeaderText = new ConstantValue<string>("Name") });
+      ObjectBuilder.RegisterInstance<IMessageManager>(this);
+      TestWeb.Security(a_encrypt: false);
+      using (SimpleDataContextManager.CreateScoped()) {
+        DataContext.Current(SqlDataLoader.LIST_CONTEXT_NAME).ExecuteNonQuery("CREATE TEMP TABLE list_people (\"ID\" int, \"NAME\" varchar(40)); INSERT INTO list_people VALUES (1, 'Jan'), (2, 'Ewa'), (3, 'Hanna')");
+        var page = NewPage();
+        var list = new List { ID = "people", ListId = listId, ParentId = 0, ListInitializedManually = true, ShowActionDataPanel = false };
+        page.Controls.Add(list);
+        list.InitializeList(null);
+
+        Run(new ExportListActionData { ExportRange = ExportListActionData.ExportRanges.All, OutputFormat = new ConstantValue<OutputFileAbstract>(new CsvOutputFile()) }, new object[0], page, list);
+
+        var file = (FileDetails)page.Session["list.csv"];
+        Assert.Equal(new[] { "Name", "Jan", "Ewa", "Hanna" }, file.Encoding.GetString(file.Content).Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries));
+      }
     }
   }
 }

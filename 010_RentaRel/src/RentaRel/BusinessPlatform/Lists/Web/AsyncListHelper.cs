@@ -13,12 +13,13 @@ namespace RentaRel.BusinessPlatform.Lists {
   /// </summary>
   public static class AsyncListHelper {
     /// <summary>
-    /// The page (counted from 1) of the list's records; the count of all of them comes out.
+    /// The page (counted from 1) of the list's records, all of them while the definition allows no paging (as the
+    /// export of all rows asks); the count of all of them comes out.
     /// </summary>
     public static DataTable ExecuteList(Guid a_listId, string a_controlId, int a_page, out int a_itemsCount) {
       var definition = ListDefinition.LoadFromVersionServerCache(new VersionId(a_listId));
       var loader = (SqlDataLoader)definition.DataLoaderDefinition.LoaderInstance;
-      return loader.LoadData(a_page, definition.PageSize, definition.DefaultSort, out a_itemsCount);
+      return loader.LoadData(a_page, definition.AllowPaging ? definition.PageSize : 0, definition.DefaultSort, out a_itemsCount);
     }
 
     /// <summary>
