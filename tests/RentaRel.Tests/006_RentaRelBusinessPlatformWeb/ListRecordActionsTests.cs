@@ -9,6 +9,7 @@ using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Web.ActionFramework;
 using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Common.Navigation.Interfaces;
+using RentaRel.BusinessPlatform.Common.Navigation.Parameters;
 using RentaRel.BusinessPlatform.Common.Web.Controls;
 using RentaRel.BusinessPlatform.Common.Web.Interfaces;
 using RentaRel.BusinessPlatform.DataModule;
@@ -90,6 +91,9 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
       ((IAction)new ActionManagerHelper().PrepareAction(a_data, context)).Execute();
     }
 
+    /// <summary>Where the last request was redirected.</summary>
+    private static string Redirected => System.Web.HttpContext.Current.Response.RedirectLocation;
+
     /// <summary>Runs the test on people records (NAME) of the structure's own table.</summary>
     private void WithPeople(Action<string, int[]> a_test) {
       var table = DataModuleTables.GetTableName(m_structure);
@@ -147,6 +151,29 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
         var file = (FileDetails)page.Session["list.csv"];
         Assert.Equal(new[] { "Name", "Jan", "Ewa", "Hanna" }, file.Encoding.GetString(file.Content).Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries));
       }
+    }
+  
+    [Fact]
+    public void NavigationActionsOpenTheRecordsFormOrAListAndAddElementOpensTheFormOnANewRecord() {
+      var form = new VersionId(Guid.NewGuid());
+      WithPeople((table, ids) => {
+        Run(new NavigateToFormActionData {
+          Form = new ConstantValue<VersionId>(form), DestinationElementId = new ConstantValue<int>(ids[1]), Mode = new ConstantValue<DisplayMode>(DisplayMode.Edit), Parameters = new Parameters(), FormOpenType = FormOpenType.Popup
+        }, new object[] { ids[0] });
+        Assert.Equal($"/form?FormId={form}&ElId={ids[1]}", Redirected);
+        Run(new NavigateToListActionData {
+          List = new ConstantValue<VersionId>(m_list.Id), ActionFilter = new ConstantValue<string>(""), Parameters = new Parameters(), FormOpenType = FormOpenType.Popup
+        }, new object[0]);
+        Assert.Equal($"/list?ListId={m_list.Id}", Redirected);
+
+        Run(new AddElementActionData {
+          Form = new ConstantValue<VersionId>(form), CreateElement = true, CreateElementStructure = new ConstantValue<VersionId>(new VersionId(m_structure)), Parameters = new Parameters(), FormOpenType = FormOpenType.Popup
+        }, new object[0]);
+
+        var newId = Convert.ToInt32(WorkflowDatabase.Scalar($"SELECT MAX(ID) FROM {table}"));
+        Assert.Equal($"/form?FormId={form}&ElId={newId}", Redirected);
+        Assert.True(newId > ids[2]);
+      });
     }
   }
 }
