@@ -176,6 +176,8 @@ namespace RentaRel.Tests.IdentityProviderSite
 
       Assert.Equal("Zapisywanie powiodło się", AdminBrowser.Messages(saved));
       Assert.Equal("String", VipBackEnd.Scalar("SELECT AT_KIND FROM AttributeTemplate JOIN AttributeType ON AT_ID = ATPL_TYPE_ID JOIN AttributeObjectType ON AOT_ID = ATPL_OBJECT_TYPE_ID WHERE AOT_OBJECT_TYPE = @p0 AND ATPL_NAME = 'Kolor'", type));
+      // The type grid shows its first page only: the next run's type must be on it.
+      VipBackEnd.Execute("DELETE FROM AttributeObjectType WHERE AOT_OBJECT_TYPE = @p0", type);
     }
 
     [Fact]
