@@ -25,6 +25,9 @@ using RentaRel.BusinessPlatform.Lists.Sql;
 using RentaRel.BusinessPlatform.Lists.Web.CustomControls;
 using RentaRel.BusinessPlatform.Web.Actions;
 using RentaRel.BusinessPlatform.Web.Actions.ExecutionContext;
+using RentaRel.BusinessPlatform.Web.ElementViewerConnectors;
+using RentaRel.BusinessPlatform.Web.Navigation;
+using RentaRel.BusinessPlatform.Common.Navigation.Data;
 using RentaRel.Framework;
 using RentaRel.Framework.Data;
 using RentaRel.Framework.Data.ADO;
@@ -50,6 +53,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
 
     /// <summary>The documents page the list is on.</summary>
     private sealed class ListPage : Page, IVbpBasePage {
+      public override void VerifyRenderingInServerForm(Control a_control) { }
       public NameValueCollection QueryString => Request.QueryString;
       public PopupKind PopupKind => PopupKind.None;
       public UserMessagesControl UserMessages => null;
@@ -78,7 +82,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
 
     /// <summary>The documents page of a new request.</summary>
     private static ListPage NewPage() {
-      var page = new ListPage { AppRelativeVirtualPath = "~/Pages/Documents.aspx" };
+      var page = new ListPage { AppRelativeVirtualPath = "~/Pages/Documents.aspx", EnableEventValidation = false };
       var request = TestWeb.NewRequest("http://localhost/Pages/Documents.aspx");
       typeof(Page).GetField("_context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, request);
       typeof(Page).GetField("_request", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, request.Request);
@@ -174,6 +178,27 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
         Assert.Equal($"/form?FormId={form}&ElId={newId}", Redirected);
         Assert.True(newId > ids[2]);
       });
+    }
+  
+    [Fact]
+    public void DocumentsListViewerShowsTheListOfItsNavigationData() {
+      new ListActionsTests();
+      var listId = new BusinessPlatformListsWeb.ListTests().People();
+      ObjectBuilder.RegisterType<IElementViewerConnector<List, ListNavigationData>, ListConnector>();
+      using (SimpleDataContextManager.CreateScoped()) {
+        DataContext.Current(SqlDataLoader.LIST_CONTEXT_NAME).ExecuteNonQuery("CREATE TEMP TABLE list_people (\"ID\" int, \"NAME\" varchar(40)); INSERT INTO list_people VALUES (1, 'Jan')");
+        var page = NewPage();
+        var viewer = new NavigableListViewer { ID = "lv", DisplayInfo = new ListNavigationData { ListId = listId } };
+        page.Controls.Add(viewer);
+        foreach (var stage in new[] { "InitRecursive", "LoadRecursive", "PreRenderRecursiveInternal" })
+          typeof(Control).GetMethod(stage, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, stage == "InitRecursive" ? new object[] { null } : new object[0]);
+
+        Assert.Equal(listId, viewer.View.ListId);
+        Assert.IsType<ListConnector>(viewer.View.ContextProvider);
+        var html = new System.IO.StringWriter();
+        viewer.RenderControl(new HtmlTextWriter(html));
+        Assert.Contains("k-grid-wrapper", html.ToString());
+      }
     }
   }
 }
