@@ -8,6 +8,8 @@ using RentaRel.BusinessPlatform.Lists.Web.CustomControls;
 using RentaRel.BusinessPlatform.Lists.Web.Interfaces;
 using RentaRel.BusinessPlatform.Web.Actions.ExecutionContext;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
+using RentaRel.BusinessPlatform.Core;
+using RentaRel.Framework.Composition.ServiceLocation;
 
 namespace RentaRel.BusinessPlatform.Web.ElementViewerConnectors
 {
@@ -15,6 +17,8 @@ namespace RentaRel.BusinessPlatform.Web.ElementViewerConnectors
   /// Wires a standalone list's events to its configured actions. Form-related context is always
   /// null here.
   /// </summary>
+  [ApplicationServiceExport]
+  [PlatformServiceMetadata(PlatformElementType.Web, typeof(IElementViewerConnector<List, ListNavigationData>))]
   public class ListConnector : IElementViewerConnector<List, ListNavigationData>, IDynamicContextProvider
   {
     #region Private

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Reflection;
 using System.Web.UI;
@@ -29,6 +30,8 @@ using RentaRel.BusinessPlatform.Web.ElementViewerConnectors;
 using RentaRel.BusinessPlatform.Web.Navigation;
 using RentaRel.BusinessPlatform.Common.Navigation.Data;
 using RentaRel.Framework;
+using RentaRel.Framework.Composition.Configuration;
+using RentaRel.Framework.Composition.ServiceLocation;
 using RentaRel.Framework.Data;
 using RentaRel.Framework.Data.ADO;
 using RentaRel.Framework.UserMessages;
@@ -184,7 +187,9 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
     public void DocumentsListViewerShowsTheListOfItsNavigationData() {
       new ListActionsTests();
       var listId = new BusinessPlatformListsWeb.ListTests().People();
-      ObjectBuilder.RegisterType<IElementViewerConnector<List, ListNavigationData>, ListConnector>();
+      ApplicationConfigurator.Initialize(new TypeCatalog(typeof(ListConnector)));
+      ApplicationServicesManager.Configure("Web");
+      ApplicationConfigurator.CleanUp();
       using (SimpleDataContextManager.CreateScoped()) {
         DataContext.Current(SqlDataLoader.LIST_CONTEXT_NAME).ExecuteNonQuery("CREATE TEMP TABLE list_people (\"ID\" int, \"NAME\" varchar(40)); INSERT INTO list_people VALUES (1, 'Jan')");
         var page = NewPage();
