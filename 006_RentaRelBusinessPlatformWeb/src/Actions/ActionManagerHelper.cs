@@ -40,7 +40,8 @@ namespace RentaRel.BusinessPlatform.Web.Actions
             var actionType = ActionTypes.GetOrAdd(a_data.GetType(), a_dataType => AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a_assembly => !a_assembly.IsDynamic).SelectMany(TypesOf)
                 .Single(a_type => !a_type.IsAbstract && !a_type.ContainsGenericParameters && DataTypeOf(a_type) == a_dataType));
-            var action = (IAction)Activator.CreateInstance(actionType);
+            // Built by the container: the workflow actions take their services in their constructors.
+            var action = (IAction)RentaRel.Framework.ObjectBuilder.GetInstance(actionType);
             action.Data = a_data;
             return action;
         }

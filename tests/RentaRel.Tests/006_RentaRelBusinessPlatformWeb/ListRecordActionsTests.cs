@@ -205,5 +205,32 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
         Assert.Contains("k-grid-wrapper", html.ToString());
       }
     }
+  
+    /// <summary>The workflow services (a running instance's ticket; the user actions sent) or, for another interface, nothing.</summary>
+    private sealed class Workflows : System.Runtime.Remoting.Proxies.RealProxy {
+      public readonly List<string> Sent = new List<string>();
+      public Workflows(Type a_type) : base(a_type) { }
+      public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage a_message) {
+        var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)a_message;
+        if (call.MethodName == "GetActionTicket")
+          return new System.Runtime.Remoting.Messaging.ReturnMessage(new WorkflowStateMachine.Ticket("Accept", "w1"), new object[] { call.Args[0], null, WorkflowStateMachine.ExecutionStatus.Running }, 3, null, call);
+        if (call.MethodName == "SendUserAction")
+          Sent.Add(call.Args[0] + " " + call.Args[3] + " " + call.Args[4]);
+        return new System.Runtime.Remoting.Messaging.ReturnMessage(null, null, 0, null, call);
+      }
+    }
+
+    [Fact]
+    public void RunWorkflowSendsTheUserActionToTheSelectedInstance() {
+      var workflows = new Workflows(typeof(BusinessPlatform.Workflow.Activation.IWorkflowUserAction));
+      ObjectBuilder.RegisterInstance((BusinessPlatform.Workflow.Activation.IWorkflowUserAction)workflows.GetTransparentProxy());
+      ObjectBuilder.RegisterInstance((BusinessPlatform.Workflow.Activities.Services.IWorkflowInstanceInformation)new Workflows(typeof(BusinessPlatform.Workflow.Activities.Services.IWorkflowInstanceInformation)).GetTransparentProxy());
+      var instance = Guid.NewGuid();
+
+      Run(new RunWorkflowActionData { ActionType = RunWorkflowType.IdenpendentFromSelection, ActionCode = new ConstantValue<string>("Accept"), Message = new ConstantValue<string>("sent") }, new object[] { instance.ToString() });
+
+      Assert.Equal(new[] { instance + " Accept u1" }, workflows.Sent);
+      Assert.Equal(new[] { "sent" }, m_shown);
+    }
   }
 }
