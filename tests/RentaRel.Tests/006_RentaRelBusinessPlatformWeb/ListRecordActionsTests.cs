@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Reflection;
 using System.Web.UI;
@@ -25,7 +26,12 @@ using RentaRel.BusinessPlatform.Lists.Sql;
 using RentaRel.BusinessPlatform.Lists.Web.CustomControls;
 using RentaRel.BusinessPlatform.Web.Actions;
 using RentaRel.BusinessPlatform.Web.Actions.ExecutionContext;
+using RentaRel.BusinessPlatform.Web.ElementViewerConnectors;
+using RentaRel.BusinessPlatform.Web.Navigation;
+using RentaRel.BusinessPlatform.Common.Navigation.Data;
 using RentaRel.Framework;
+using RentaRel.Framework.Composition.Configuration;
+using RentaRel.Framework.Composition.ServiceLocation;
 using RentaRel.Framework.Data;
 using RentaRel.Framework.Data.ADO;
 using RentaRel.Framework.UserMessages;
@@ -50,6 +56,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
 
     /// <summary>The documents page the list is on.</summary>
     private sealed class ListPage : Page, IVbpBasePage {
+      public override void VerifyRenderingInServerForm(Control a_control) { }
       public NameValueCollection QueryString => Request.QueryString;
       public PopupKind PopupKind => PopupKind.None;
       public UserMessagesControl UserMessages => null;
@@ -78,7 +85,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
 
     /// <summary>The documents page of a new request.</summary>
     private static ListPage NewPage() {
-      var page = new ListPage { AppRelativeVirtualPath = "~/Pages/Documents.aspx" };
+      var page = new ListPage { AppRelativeVirtualPath = "~/Pages/Documents.aspx", EnableEventValidation = false };
       var request = TestWeb.NewRequest("http://localhost/Pages/Documents.aspx");
       typeof(Page).GetField("_context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, request);
       typeof(Page).GetField("_request", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, request.Request);
@@ -174,6 +181,56 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
         Assert.Equal($"/form?FormId={form}&ElId={newId}", Redirected);
         Assert.True(newId > ids[2]);
       });
+    }
+  
+    [Fact]
+    public void DocumentsListViewerShowsTheListOfItsNavigationData() {
+      new ListActionsTests();
+      var listId = new BusinessPlatformListsWeb.ListTests().People();
+      ApplicationConfigurator.Initialize(new TypeCatalog(typeof(ListConnector)));
+      ApplicationServicesManager.Configure("Web");
+      ApplicationConfigurator.CleanUp();
+      using (SimpleDataContextManager.CreateScoped()) {
+        DataContext.Current(SqlDataLoader.LIST_CONTEXT_NAME).ExecuteNonQuery("CREATE TEMP TABLE list_people (\"ID\" int, \"NAME\" varchar(40)); INSERT INTO list_people VALUES (1, 'Jan')");
+        var page = NewPage();
+        var viewer = new NavigableListViewer { ID = "lv", DisplayInfo = new ListNavigationData { ListId = listId } };
+        page.Controls.Add(viewer);
+        foreach (var stage in new[] { "InitRecursive", "LoadRecursive", "PreRenderRecursiveInternal" })
+          typeof(Control).GetMethod(stage, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, stage == "InitRecursive" ? new object[] { null } : new object[0]);
+
+        Assert.Equal(listId, viewer.View.ListId);
+        Assert.IsType<ListConnector>(viewer.View.ContextProvider);
+        var html = new System.IO.StringWriter();
+        viewer.RenderControl(new HtmlTextWriter(html));
+        Assert.Contains("k-grid-wrapper", html.ToString());
+      }
+    }
+  
+    /// <summary>The workflow services (a running instance's ticket; the user actions sent) or, for another interface, nothing.</summary>
+    private sealed class Workflows : System.Runtime.Remoting.Proxies.RealProxy {
+      public readonly List<string> Sent = new List<string>();
+      public Workflows(Type a_type) : base(a_type) { }
+      public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage a_message) {
+        var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)a_message;
+        if (call.MethodName == "GetActionTicket")
+          return new System.Runtime.Remoting.Messaging.ReturnMessage(new WorkflowStateMachine.Ticket("Accept", "w1"), new object[] { call.Args[0], null, WorkflowStateMachine.ExecutionStatus.Running }, 3, null, call);
+        if (call.MethodName == "SendUserAction")
+          Sent.Add(call.Args[0] + " " + call.Args[3] + " " + call.Args[4]);
+        return new System.Runtime.Remoting.Messaging.ReturnMessage(null, null, 0, null, call);
+      }
+    }
+
+    [Fact]
+    public void RunWorkflowSendsTheUserActionToTheSelectedInstance() {
+      var workflows = new Workflows(typeof(BusinessPlatform.Workflow.Activation.IWorkflowUserAction));
+      ObjectBuilder.RegisterInstance((BusinessPlatform.Workflow.Activation.IWorkflowUserAction)workflows.GetTransparentProxy());
+      ObjectBuilder.RegisterInstance((BusinessPlatform.Workflow.Activities.Services.IWorkflowInstanceInformation)new Workflows(typeof(BusinessPlatform.Workflow.Activities.Services.IWorkflowInstanceInformation)).GetTransparentProxy());
+      var instance = Guid.NewGuid();
+
+      Run(new RunWorkflowActionData { ActionType = RunWorkflowType.IdenpendentFromSelection, ActionCode = new ConstantValue<string>("Accept"), Message = new ConstantValue<string>("sent") }, new object[] { instance.ToString() });
+
+      Assert.Equal(new[] { instance + " Accept u1" }, workflows.Sent);
+      Assert.Equal(new[] { "sent" }, m_shown);
     }
   }
 }
