@@ -34,6 +34,9 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
         Assert.IsType<FormRights>(ObjectBuilder.GetInstance<IFormRights>());
         Assert.IsType<VTS2.Profiles.VDS.QuavazoDictionaryLoaderFactory>(ObjectBuilder.GetInstance<IDictionaryLoaderFactory>());
       } finally {
+        // FormsWeb's tear-down empties TEMP_FILE on the site's CONNECT_STRING, which the tests' config lacks; the
+        // failing component is already off the stack, so the rest is torn down by the second call.
+        try { ApplicationComponentManager.TearDownComponents(); } catch (ApplicationComponentException) { ApplicationComponentManager.TearDownComponents(); }
         ApplicationConfigurator.CleanUp();
       }
     }
