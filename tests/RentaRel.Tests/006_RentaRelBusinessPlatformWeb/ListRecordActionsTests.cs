@@ -30,6 +30,7 @@ using RentaRel.BusinessPlatform.Web.ElementViewerConnectors;
 using RentaRel.BusinessPlatform.Web.Navigation;
 using RentaRel.BusinessPlatform.Common.Navigation.Data;
 using RentaRel.Framework;
+using RentaRel.Tests.BusinessPlatformFormsWeb;
 using RentaRel.Framework.Composition.Configuration;
 using RentaRel.Framework.Composition.ServiceLocation;
 using RentaRel.Framework.Data;
@@ -54,20 +55,6 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
     public UserMessageResult ShowQuestion(string a_text) => Show(a_text);
     private UserMessageResult Show(string a_text) { m_shown.Add(a_text); return UserMessageResult.Ok; }
 
-    /// <summary>The documents page the list is on.</summary>
-    private sealed class ListPage : Page, IVbpBasePage {
-      public override void VerifyRenderingInServerForm(Control a_control) { }
-      public NameValueCollection QueryString => Request.QueryString;
-      public PopupKind PopupKind => PopupKind.None;
-      public UserMessagesControl UserMessages => null;
-      public EventArgNavigation CurrentNavigationData { get; set; }
-      public bool IsDesignMode => false;
-      public bool PageRefreshDetected => false;
-      public IUserInfo UserInfo => null;
-      public bool IsAsynchronous { get; set; }
-      public Guid NavigationElementId => Guid.Empty;
-    }
-
     private readonly Guid m_structure = Guid.NewGuid();
     private readonly InMemoryVersionServer m_versions = new InMemoryVersionServer();
     private readonly ListDefinition m_list = new ListDefinition { Id = new VersionId(Guid.NewGuid()) };
@@ -84,8 +71,8 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
     }
 
     /// <summary>The documents page of a new request.</summary>
-    private static ListPage NewPage() {
-      var page = new ListPage { AppRelativeVirtualPath = "~/Pages/Documents.aspx", EnableEventValidation = false };
+    private static DocumentsPage NewPage() {
+      var page = new DocumentsPage { AppRelativeVirtualPath = "~/Pages/Documents.aspx", EnableEventValidation = false };
       var request = TestWeb.NewRequest("http://localhost/Pages/Documents.aspx");
       typeof(Page).GetField("_context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, request);
       typeof(Page).GetField("_request", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, request.Request);

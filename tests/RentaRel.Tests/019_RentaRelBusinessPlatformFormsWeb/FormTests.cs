@@ -95,21 +95,6 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
       protected override CssStyleConfigurationSection Section { get; } = new CssStyleConfigurationSection();
     }
 
-    /// <summary>The site's documents page hosting the viewer (not in design mode).</summary>
-    private sealed class FormPage : Page, IVbpBasePage
-    {
-      public override void VerifyRenderingInServerForm(Control a_control) { }
-      public NameValueCollection QueryString => Request.QueryString;
-      public PopupKind PopupKind => PopupKind.None;
-      public UserMessagesControl UserMessages => null;
-      public EventArgNavigation CurrentNavigationData { get; set; }
-      public bool IsDesignMode => false;
-      public bool PageRefreshDetected => false;
-      public IUserInfo UserInfo => null;
-      public bool IsAsynchronous { get; set; }
-      public Guid NavigationElementId => Guid.Empty;
-    }
-
     private readonly Fakes m_fakes = Fakes.Register();
     private readonly Guid m_structure = Guid.NewGuid();
     private readonly InMemoryVersionServer m_versions = new InMemoryVersionServer();
@@ -162,7 +147,7 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     private FormViewer Shown(VersionId a_form, int a_id, string a_typedName = null)
     {
       HttpContext.Current = null;
-      var page = new FormPage { ClientIDMode = ClientIDMode.Predictable, EnableEventValidation = false };
+      var page = new DocumentsPage { ClientIDMode = ClientIDMode.Predictable, EnableEventValidation = false };
       var context = new HttpContext(new SimpleWorkerRequest("/", AppDomain.CurrentDomain.BaseDirectory, "Pages/Documents.aspx", "", new StringWriter()));
       SessionStateUtility.AddHttpSessionStateToContext(context, m_session);
       typeof(Page).GetField("_context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, context);
