@@ -15,7 +15,7 @@ namespace RentaRel.Tests.IdentityProviderSite
 
         SiteResponse home = browser.Get("Default.aspx");
 
-        Assert.EndsWith("/LogOn.aspx", home.Location);
+        Assert.EndsWith("/VIP.SignOn", home.Location);
         Assert.DoesNotContain("VIP Administrator", home.Body);
       }
     }
