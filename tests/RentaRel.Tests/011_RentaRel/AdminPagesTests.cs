@@ -32,6 +32,9 @@ namespace RentaRel.Tests.IdentityProviderSite
 
     public SiteResponse Get(string a_url) => Send(a_url, null);
 
+    /// <summary>Calls a page's method (Page.aspx/Method) with a JSON body, as ASP.NET AJAX's client script does.</summary>
+    public SiteResponse PostJson(string a_url, string a_json) => m_site.Host.Request(a_url, m_cookie, null, null, a_json);
+
     /// <summary>Posts the page's form with its hidden fields and the given ones (names after the content prefix).</summary>
     public SiteResponse Post(SiteResponse a_page, string a_url, IDictionary<string, string> a_fields)
     {

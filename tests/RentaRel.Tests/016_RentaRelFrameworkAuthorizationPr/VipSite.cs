@@ -199,10 +199,11 @@ namespace RentaRel.Tests.VipImpl
 
     public override object InitializeLifetimeService() => null;
 
-    public SiteResponse Request(string a_page, string a_cookie, IDictionary<string, string> a_form, IDictionary<string, string> a_headers)
+    /// <param name="a_json">A JSON body posted instead of a form (a page's method).</param>
+    public SiteResponse Request(string a_page, string a_cookie, IDictionary<string, string> a_form, IDictionary<string, string> a_headers, string a_json = null)
     {
       var output = new StringWriter();
-      var request = new TestWorkerRequest(a_page, a_cookie, a_form, a_headers, output);
+      var request = new TestWorkerRequest(a_page, a_cookie, a_form, a_headers, output, a_json);
       HttpRuntime.ProcessRequest(request);
       if(!request.Done.WaitOne(TimeSpan.FromSeconds(30)))
       {
@@ -309,7 +310,9 @@ namespace RentaRel.Tests.VipImpl
     private readonly byte[] m_body;
     private readonly IDictionary<string, string> m_headers;
 
-    public TestWorkerRequest(string a_page, string a_cookie, IDictionary<string, string> a_form, IDictionary<string, string> a_headers, TextWriter a_output)
+    private readonly bool m_json;
+
+    public TestWorkerRequest(string a_page, string a_cookie, IDictionary<string, string> a_form, IDictionary<string, string> a_headers, TextWriter a_output, string a_json = null)
       : base(a_page.Split('?')[0], a_page.Contains("?") ? a_page.Substring(a_page.IndexOf('?') + 1) : string.Empty, a_output)
     {
       m_cookie = a_cookie;
@@ -319,16 +322,21 @@ namespace RentaRel.Tests.VipImpl
       {
         m_body = Encoding.ASCII.GetBytes(string.Join("&", a_form.Select(a_f => HttpUtility.UrlEncode(a_f.Key) + "=" + HttpUtility.UrlEncode(a_f.Value))));
       }
+      m_json = a_json != null;
+      m_body = m_json ? Encoding.UTF8.GetBytes(a_json) : m_body;
     }
 
     // The page's path as a whole (SimpleWorkerRequest takes all after its first segment for path info).
     public override string GetUriPath() => HttpRuntime.AppDomainAppVirtualPath.TrimEnd('/') + "/" + m_path;
 
-    public override string GetFilePath() => GetUriPath();
+    // A page's method (Page.aspx/Method): what follows the page is its path info.
+    private string PageFile => m_path.Contains(".aspx/") ? m_path.Substring(0, m_path.IndexOf(".aspx/") + 5) : m_path;
 
-    public override string GetPathInfo() => string.Empty;
+    public override string GetFilePath() => HttpRuntime.AppDomainAppVirtualPath.TrimEnd('/') + "/" + PageFile;
 
-    public override string GetFilePathTranslated() => Path.Combine(HttpRuntime.AppDomainAppPath, m_path);
+    public override string GetPathInfo() => m_path.Substring(PageFile.Length);
+
+    public override string GetFilePathTranslated() => Path.Combine(HttpRuntime.AppDomainAppPath, PageFile);
 
     public ManualResetEvent Done { get; } = new ManualResetEvent(false);
     public int Status { get; private set; }
@@ -345,7 +353,7 @@ namespace RentaRel.Tests.VipImpl
       }
       if(m_body != null && a_index == HeaderContentType)
       {
-        return "application/x-www-form-urlencoded";
+        return m_json ? "application/json; charset=utf-8" : "application/x-www-form-urlencoded";
       }
       if(m_body != null && a_index == HeaderContentLength)
       {
