@@ -144,7 +144,7 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     /// The viewer showing the form for the record on a page of its own request, through init and load: a first request
     /// renders the form and keeps its view state; a postback takes that state back and the value the user typed.
     /// </summary>
-    private FormViewer Shown(VersionId a_form, int a_id, string a_typedName = null)
+    internal FormViewer Shown(VersionId a_form, int a_id, string a_typedName = null)
     {
       HttpContext.Current = null;
       var page = new DocumentsPage { ClientIDMode = ClientIDMode.Predictable, EnableEventValidation = false };

@@ -186,6 +186,8 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ExecutionContext
 			    a_srvType == typeof(VTS2.Base.Runtime.INameResolver) ? VtsNameResolverDataContext.Get() : base.GetService(a_srvType);
 	    }
     
+    [RentaRel.Framework.Composition.ServiceLocation.ApplicationServiceExport]
+    [RentaRel.BusinessPlatform.Core.PlatformServiceMetadata(RentaRel.BusinessPlatform.Core.PlatformElementType.Web, typeof(IFormContextFactory))]
     public class FormExecutionContextFactory : IFormContextFactory
     {
         public DynamicContext CreateFormContext(object a_callingControl, object a_form)
