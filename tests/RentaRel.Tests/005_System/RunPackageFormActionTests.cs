@@ -36,9 +36,9 @@ namespace RentaRel.Tests.TransformationServicesPluginWeb {
     public UserMessageResult ShowQuestion(string a_text) => Show(a_text);
     private UserMessageResult Show(string a_text) { m_shown.Add(a_text); return UserMessageResult.Ok; }
 
-    private static readonly XElement Order = XElement.Parse(@"<Record Name=""ORDER""><Field Name=""Id"" Type=""Long"" /><Field Name=""NET"" Type=""Decimal"" /><Field Name=""GROSS"" Type=""Decimal"" /></Record>");
+    private static readonly XElement Order = XElement.Parse(@"<Record Name=""ORDER""><Field Name=""Id"" Type=""Long"" /><Field Name=""NET"" Type=""Decimal"" /><Field Name=""GROSS"" Type=""Decimal"" /><Field Name=""VAT"" Type=""Decimal"" /></Record>");
 
-    /// <summary>Runs the package computing the order's GROSS with <paramref name="a_formula"/> on the order form's record (NET 100 by its initial mapping); gives the record.</summary>
+    /// <summary>Runs the package computing the order's GROSS with <paramref name="a_formula"/> on the order form's record (NET 100 by its initial mapping), the action's output map putting VAT beside it; gives the record.</summary>
     private DataRecord RunOn(string a_formula) {
       var forms = new FormTests();
       ObjectBuilder.RegisterInstance<IMessageManager>(this);
@@ -64,10 +64,14 @@ namespace RentaRel.Tests.TransformationServicesPluginWeb {
       package.Link(arguments.Output, map.Input);
       package.Link(map.Output, output.Input);
 
+      var back = new SchemaMapInPlace(order.Schema);
+      back.AddOperation(new ResolveFieldValueOperation { SchemaPath = new SchemaPath("VAT"), AnnotationsToSet = { new AExpression("GROSS - NET") } });
+
       using (RentaRel.Framework.Data.SimpleDataContextManager.CreateScoped()) {
         var viewer = forms.Shown(formId, 7);
         var data = new RunPackageFormActionData {
           InputParametersRoot = new VtsPathWrapper("", order, order), SubPackage = package, _pkgFacade = { OutputRec = order }, StartedMessage = new ConstantValue<string>("started"),
+          OutputMapInPlace = new VtsSchemaMapInPlace { WrappedMap = back },
           FinishStatuses = {
             new FinishStatusInfoDv { StatusName = "OK", LevelMin = 0, LevelMax = 1, Message = new ConstantValue<string>("computed") },
             new FinishStatusInfoDv { StatusName = "ERROR", LevelMin = 2, Message = new ConstantValue<string>("failed") }
@@ -84,6 +88,7 @@ namespace RentaRel.Tests.TransformationServicesPluginWeb {
       var record = RunOn("NET * 1.23");
 
       Assert.Equal(123m, record.Get("GROSS"));
+      Assert.Equal(23m, record.Get("VAT"));
       Assert.Equal(new[] { "started", "computed" }, m_shown);
     }
 
