@@ -23,9 +23,11 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
     public void TheWebElementsComponentsOfTheSitesPartsAreFoundByTheirMetadataAndStarted() {
       var parts = new AggregateCatalog(new[] {
         typeof(ActionManagerHelper), typeof(VtsWebComponent), typeof(ListsWebComponent), typeof(MenuWebComponent), typeof(FormsWebComponent),
-        typeof(BusinessPlatform.Forms.ControlsComponent), typeof(DataModuleComponent), typeof(BusinessPlatform.DictionaryProvider.DictionariesComponent)
+        typeof(BusinessPlatform.Forms.ControlsComponent), typeof(DataModuleComponent), typeof(BusinessPlatform.DictionaryProvider.DictionariesComponent),
+        typeof(BusinessPlatform.Lists.ListsServiceContractComponent), typeof(BusinessPlatform.Common.Web.CommonWebComponent)
       }.Select(t => new AssemblyCatalog(t.Assembly)));
       Tests.BusinessPlatformMenu.Fakes.Register();
+      ObjectBuilder.RegisterType<Framework.Data.IDataContextManager, Framework.Data.SimpleDataContextManager>(BusinessPlatform.Lists.Sql.SqlDataLoader.LIST_CONTEXT_NAME);
       ApplicationConfigurator.Initialize(parts);
       try {
         ApplicationComponentManager.InitializeComponents("Web");
@@ -33,6 +35,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
         Assert.IsType<SpecialPagesAccess>(ObjectBuilder.GetInstance<ISpecialPagesAccess>());
         Assert.IsType<FormRights>(ObjectBuilder.GetInstance<IFormRights>());
         Assert.IsType<VTS2.Profiles.VDS.QuavazoDictionaryLoaderFactory>(ObjectBuilder.GetInstance<IDictionaryLoaderFactory>());
+        Assert.IsType<Framework.Data.Web.WebDataContextManager>(ObjectBuilder.GetInstance<Framework.Data.IDataContextManager>(BusinessPlatform.Lists.Sql.SqlDataLoader.LIST_CONTEXT_NAME));
       } finally {
         // FormsWeb's tear-down empties TEMP_FILE on the site's CONNECT_STRING, which the tests' config lacks; the
         // failing component is already off the stack, so the rest is torn down by the second call.

@@ -14,7 +14,7 @@ using RentaRel.VersionServer.Impl.Config;
 
 namespace RentaRel.BusinessPlatform.Lists.Web
 {
-  [PlatformComponentMetadata(PlatformModule.BusinessPlatform, PlatformElementType.Service, ApplicationComponentSource.Unknown, PlatformModule.ListsServiceContract, PlatformModule.CommonWeb)]
+  [PlatformComponentMetadata(PlatformModule.BusinessPlatform, PlatformElementType.WebComponent, ApplicationComponentSource.Unknown, PlatformModule.ListsServiceContract, PlatformModule.CommonWeb)]
   public sealed class ListsWebComponent : IApplicationComponent
   {
     public void Initialize()
