@@ -6,6 +6,7 @@ using RentaRel.BusinessPlatform.Application.Contracts;
 using RentaRel.BusinessPlatform.Core;
 using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
 using RentaRel.BusinessPlatform.Forms.Validation.Exceptions;
+using RentaRel.Framework.Composition.ServiceLocation;
 
 namespace RentaRel.BusinessPlatform.Application.Impl
 {
@@ -14,6 +15,7 @@ namespace RentaRel.BusinessPlatform.Application.Impl
   /// characters (0 a digit, 9 an optional digit, L a letter, A a letter or digit, &amp; any character, Z the
   /// IDENTITY masks' Latin letter; any other character stands for itself), a pattern under "Pattern:NAME".
   /// </summary>
+  [ApplicationServiceExport]
   [PlatformServiceMetadata(PlatformElementType.Web, typeof(IDataValidator))]
   public class DataValidator : IDataValidator
   {

@@ -1,15 +1,24 @@
+using System.ComponentModel.Composition.Hosting;
+using RentaRel.BusinessPlatform.Application.Contracts;
 using RentaRel.BusinessPlatform.Application.Impl;
 using RentaRel.BusinessPlatform.Forms.Validation.Exceptions;
+using RentaRel.Framework;
+using RentaRel.Framework.Composition.Configuration;
+using RentaRel.Framework.Composition.ServiceLocation;
 using Xunit;
 
 namespace RentaRel.Tests.BusinessPlatformFormsWeb
 {
+  [Collection("ObjectBuilder")]
   public class DataValidatorTests
   {
     [Fact]
-    public void AMaskedBoxsValueNotFittingItsConfiguredMaskIsRefused()
+    public void TheWebElementsValidatorRefusesAMaskedBoxsValueNotFittingItsConfiguredMask()
     {
-      var validator = new DataValidator();
+      ApplicationConfigurator.Initialize(new TypeCatalog(typeof(DataValidator)));
+      ApplicationServicesManager.Configure("Web");
+      ApplicationConfigurator.CleanUp();
+      var validator = ObjectBuilder.GetInstance<IDataValidator>();
 
       validator.ValidateFieldValue(null, "IDENTITY", "ABC123456", false);
       validator.ValidateFieldValue(null, "ZIP", "123", true);
