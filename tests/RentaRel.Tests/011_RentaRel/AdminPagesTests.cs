@@ -181,15 +181,43 @@ namespace RentaRel.Tests.IdentityProviderSite
     }
 
     [Fact]
-    public void TheNewUserWizardCreatesTheAccountOfItsFirstStep()
+    public void TheNewUserWizardCreatesAnActiveUserWithAProfileItsRoleAndUnit()
     {
-      const string STEP = "m_navigator$ctl01$MainAccountData$", DATA = STEP + "ctl02$";
+      // An application with a role and a unit hierarchy of one unit: the wizard asks for both.
+      object app = VipBackEnd.Scalar("WITH a AS (INSERT INTO RoleModuleApplication (APP_NAME, APP_ACTIVE, APP_PUBLISHED) VALUES (@p0, true, true) RETURNING APP_ID), " +
+        "h AS (INSERT INTO HierarchyUnitHierarchy (HUH_NAME, HUH_ACTIVATED, HUH_PUBLISHED, HUH_UNIQUE_ID) VALUES (@p0, true, true, @p1) RETURNING HUH_ID), " +
+        "u AS (INSERT INTO HierarchyUnit (HU_NAME, HU_UNIQUE_ID, HU_ACTIVE, HU_PUBLISHED) VALUES (@p0 || 'U', @p1, true, true) RETURNING HU_ID), " +
+        "r AS (INSERT INTO HierarchyUnitRelation (HUR_HIERARCHY_ID, HUR_SLAVE) SELECT HUH_ID, HU_ID FROM h, u), " +
+        "ha AS (INSERT INTO HierarchyUnitHierarchyApplication (HUHA_APP_ID, HUHA_HIERARCHY_ID) SELECT APP_ID, HUH_ID FROM a, h), " +
+        "ro AS (INSERT INTO RoleModuleRole (ROL_NAME, ROL_SYMBOL, ROL_IS_ACTIVE, ROL_TYPE) VALUES (@p0, @p0, true, 'R') RETURNING ROLE_ID) " +
+        "INSERT INTO RoleModuleRole2Application (R2A_ROLE_ID, R2A_APP_ID) SELECT ROLE_ID, APP_ID FROM ro, a RETURNING R2A_APP_ID", m_name, Guid.NewGuid());
+      SiteResponse Step(SiteResponse a_page, string a_step, string a_button, params string[] a_fields)
+      {
+        var form = new Dictionary<string, string> { { "m_navigator$ctl01$" + a_step + "$" + a_button, "x" } };
+        for (int i = 0; i < a_fields.Length; i += 2)
+          form["m_navigator$ctl01$" + a_step + "$" + a_fields[i]] = a_fields[i + 1];
+        return m_browser.Post(a_page, null, form);
+      }
 
-      SiteResponse next = m_browser.Post(m_browser.Get("Pages/Wizard/NewUserWizard.aspx"), null, new Dictionary<string, string>
-        { { DATA + "m_AccFirstNameTB", "Anna" }, { DATA + "m_AccSurnameTB", "Nowak" }, { DATA + "m_AccLoginNameTB", m_name }, { DATA + "m_AccIdentTB", m_name }, { DATA + "m_AccCityTB", "Gdańsk" }, { STEP + "m_NextButton", "Dalej" } });
+      SiteResponse page = Step(m_browser.Get("Pages/Wizard/NewUserWizard.aspx"), "MainAccountData", "m_NextButton",
+        "ctl02$m_AccFirstNameTB", "Anna", "ctl02$m_AccSurnameTB", "Nowak", "ctl02$m_AccLoginNameTB", m_name, "ctl02$m_AccIdentTB", m_name, "ctl02$m_AccCityTB", "Gdańsk");
+      page = Step(Step(page, "UserAttribute", "m_NextButton"), "UserPassword", "m_NextButton",
+        "ctl02$m_NewPasswordTB", "Nowe-haslo-7", "ctl02$m_ConfirmedPasswordTB", "Nowe-haslo-7", "ctl02$m_ExpirationDate", DateTime.Today.AddMonths(6).ToString("yyyy-MM-dd"));
+      page = Step(Step(page, "UserApplication", "ctl02$m_AddToAppButton", "ctl02$m_NotAssociatedAppsGrid$sel", app.ToString()), "UserApplication", "m_NextButton");
+      page = Step(page, "NewUserProfile", "m_NextButton", "ctl02$m_AppCb", app.ToString(), "ctl02$m_ProfNameTb", "Profil " + m_name, "ctl02$m_ProfDateActiveFrom", DateTime.Today.ToString("yyyy-MM-dd"));
+      // The application's only role is offered; included, it leads on to the application's unit tree.
+      string role = Regex.Match(page.Body, "m_ExcludedRolesGrid\\$sel\" value=\"(\\d+)\"").Groups[1].Value;
+      page = Step(Step(page, "RoleToProfile", "ctl02$m_IncludeRoleButton", "ctl02$m_ExcludedRolesGrid$sel", role), "RoleToProfile", "m_NextButton");
+      string unit = Regex.Match(page.Body, "m_Tree&#39;,&#39;([^&]*)&#39;\\)\">" + m_name + "U").Groups[1].Value;
+      page = m_browser.Post(page, null, new Dictionary<string, string> { { "__EVENTTARGET", "ctl00$_mainContentPlaceHolder$m_navigator$ctl01$UnitToProfile$ctl02$m_tree$m_Tree" }, { "__EVENTARGUMENT", unit } });
+      Assert.Equal("Przypisanie jednostki dla konta zostało zapisane", AdminBrowser.Messages(page = Step(page, "UnitToProfile", "ctl02$ctl04")));
+      page = Step(page, "UnitToProfile", "m_NextButton");
 
-      Assert.Contains("m_navigator$ctl01$UserAttribute$m_NextButton", next.Body);
-      Assert.Equal("Anna", VipBackEnd.Scalar("SELECT ACCUSR_FIRST_NAME FROM Account JOIN AccountUser ON ACCUSR_ID = ACC_ID WHERE ACC_NAME = @p0", m_name));
+      Assert.Contains("Profil " + m_name, page.Body);
+      Assert.Equal("/Default.aspx", Step(page, "FinishWizard", "m_FinishButton").Location);
+      Assert.Equal("Anna|" + m_name + "|" + m_name + "U", VipBackEnd.Scalar("SELECT ACCUSR_FIRST_NAME || '|' || ROL_SYMBOL || '|' || HU_NAME FROM Account JOIN AccountUser ON ACCUSR_ID = ACC_ID " +
+        "JOIN AccountPasswordAuthentication ON ACCPWD_ACC_ID = ACC_ID JOIN RoleModuleProfile ON PROF_ACC_ID = ACC_ID JOIN RoleModuleProfile2Role ON P2R_PROF_ID = PROF_ID JOIN RoleModuleRole ON ROLE_ID = P2R_ROLE_ID " +
+        "JOIN Profile2UnitProfile2Unit ON P2U_PV_ID = PROF_ID JOIN HierarchyUnit ON HU_ID = P2U_UV_ID WHERE ACC_NAME = @p0 AND ACC_IS_ACTIVE AND PROF_APP_ID = @p1", m_name, app));
     }
 
     [Fact]
@@ -204,6 +232,26 @@ namespace RentaRel.Tests.IdentityProviderSite
       Assert.Equal("Hierarchie osób zostały wyeksportowane.", AdminBrowser.Messages(exported));
       Assert.Contains("1,,VIP,Administrator,admin,", System.IO.File.ReadAllText(file));
       System.IO.File.Delete(file);
+    }
+
+    [Fact]
+    public void ImportsAUnitHierarchyFromTheFileGiven()
+    {
+      const string PANEL = "HierarchyImportExportNavigationControl1$ctl00$HierarchyImportExportPanel$";
+      string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), m_name + ".csv");
+      var type = Guid.NewGuid();
+      // A unit type, two units of it, a hierarchy and its relations: A at the top, B under A (ids as in the exporting database).
+      System.IO.File.WriteAllLines(file, new[] { $"{type},Typ {m_name},{m_name.Substring(0, 8)},opis,True",
+        $"11,{m_name}A,,{m_name}A,,Kraków,Długa,1,30-001,True,True,{type},{Guid.NewGuid()},0", $"12,{m_name}B,,{m_name}B,,Kraków,Długa,2,30-001,True,True,{type},{Guid.NewGuid()},0",
+        $"5,{m_name},True,True", "5,,11", "5,11,12" });
+
+      SiteResponse imported = m_browser.Post(m_browser.Get("Pages/Hierarchy/HierarchyImportExport/Default.aspx"), null,
+        new Dictionary<string, string> { { PANEL + "ctl06", file }, { PANEL + "ctl07", "Import" } });
+
+      System.IO.File.Delete(file);
+      Assert.Equal("Hierarchie jednostek zostały zaimportowane.", AdminBrowser.Messages(imported));
+      Assert.Equal($"Typ {m_name}:{m_name}A>{m_name}B", VipBackEnd.Scalar("SELECT HUT_NAME || ':' || m.HU_NAME || '>' || s.HU_NAME FROM HierarchyUnitHierarchy " +
+        "JOIN HierarchyUnitRelation ON HUR_HIERARCHY_ID = HUH_ID JOIN HierarchyUnit m ON m.HU_ID = HUR_MASTER JOIN HierarchyUnit s ON s.HU_ID = HUR_SLAVE JOIN HierarchyUnitType ON HUT_ID = s.HU_TYPE_ID WHERE HUH_NAME = @p0", m_name));
     }
 
     [Fact]
