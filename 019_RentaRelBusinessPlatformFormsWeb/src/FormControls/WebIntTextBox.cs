@@ -51,7 +51,8 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 
         private IFieldSpec AssociatedProperty
         {
-            get { return ((DataBoundControlDefinition) Definition).BoundField; }
+            // Bound on first use to the field its data source names in the record's data structure.
+            get { return Definition.BoundField ?? (Definition.BoundField = DataAccess.GetAssociatedSchemaObject<IFieldSpec>(this, ParentContainer)); }
         }
 
         /// <summary>

@@ -96,7 +96,7 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     }
 
     private readonly Fakes m_fakes = Fakes.Register();
-    private readonly Guid m_structure = Guid.NewGuid();
+    internal readonly Guid m_structure = Guid.NewGuid();
     private readonly InMemoryVersionServer m_versions = new InMemoryVersionServer();
     private readonly HttpSessionStateContainer m_session = new HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
       new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
@@ -119,11 +119,12 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
       ObjectBuilder.RegisterInstance<IFormsWebConfiguration>(configuration);
     }
 
-    /// <summary>A form of one required text field, the person's name, over the test's data structure, kept in the version server.</summary>
-    private VersionId PersonForm(DynamicValue<VersionId> a_right = null, BeyondFormChangesMode a_changes = BeyondFormChangesMode.DetectDataModification, VersionId a_list = null)
+    /// <summary>A form of the person's required name and their age, over the test's data structure, kept in the version server.</summary>
+    internal VersionId PersonForm(DynamicValue<VersionId> a_right = null, BeyondFormChangesMode a_changes = BeyondFormChangesMode.DetectDataModification, VersionId a_list = null)
     {
       var form = new FormDefinition { Name = "person", ActionPanelDefinition = new ActionDataPanelDefinition(), DataSource = new ConstantValue<VersionId>(new VersionId(m_structure)), Right = a_right, BeyondFormChanges = a_changes };
       form.Controls.Add(new StringTextBoxDefinition { Name = "name", DataSource = new VtsPathWrapper("NAME"), IsObligatory = new ConstantValue<bool>(true) });
+      form.Controls.Add(new IntTextBoxDefinition { Name = "age", Row = 2, DataSource = new VtsPathWrapper("AGE") });
       if (a_list != null)
         form.Controls.Add(new ListWrapperDefinition { Name = "documents", Row = 1, List = new ConstantValue<VersionId>(a_list) });
       var id = new VersionId(Guid.NewGuid());
@@ -134,7 +135,7 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     private object m_viewState;
     private StringWriter m_html;
 
-    private static object Stage(Control a_page, string a_stage, params object[] a_arguments)
+    internal static object Stage(Control a_page, string a_stage, params object[] a_arguments)
     {
       try { return typeof(Control).GetMethod(a_stage, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(a_page, a_arguments); }
       catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
@@ -144,15 +145,9 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     /// The viewer showing the form for the record on a page of its own request, through init and load: a first request
     /// renders the form and keeps its view state; a postback takes that state back and the value the user typed.
     /// </summary>
-    private FormViewer Shown(VersionId a_form, int a_id, string a_typedName = null)
+    private FormViewer Shown(VersionId a_form, int a_id, string a_typedName = null, string a_typedAge = null)
     {
-      HttpContext.Current = null;
-      var page = new DocumentsPage { ClientIDMode = ClientIDMode.Predictable, EnableEventValidation = false };
-      var context = new HttpContext(new SimpleWorkerRequest("/", AppDomain.CurrentDomain.BaseDirectory, "Pages/Documents.aspx", "", new StringWriter()));
-      SessionStateUtility.AddHttpSessionStateToContext(context, m_session);
-      typeof(Page).GetField("_context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, context);
-      typeof(Page).GetField("_request", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, context.Request);
-      HttpContext.Current = context;
+      var page = NewPage();
       var viewer = new FormViewer { ID = "fv" };
       page.Controls.Add(viewer);
       Stage(page, "InitRecursive", new object[] { null });
@@ -161,6 +156,8 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
       viewer.DisplayElement(new FormNavigationData { FormId = a_form, ElementId = a_id });
       if (a_typedName != null)
         NameBox(viewer).InnerCtl.Text = a_typedName;
+      if (a_typedAge != null)
+        viewer.ActualForm.FormControls.OfType<WebIntTextBox>().Single().InnerCtl.Text = a_typedAge;
       Stage(page, "LoadRecursive");
       if (a_typedName == null)
       {
@@ -173,11 +170,24 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
       return viewer;
     }
 
-    /// <summary>Runs the test on a person record (NAME, with the audit fields) of the structure's own table.</summary>
-    private void WithPerson(string a_name, Action<int> a_test)
+    /// <summary>The documents page of a new request of the test's session.</summary>
+    internal DocumentsPage NewPage()
+    {
+      HttpContext.Current = null;
+      var page = new DocumentsPage { ClientIDMode = ClientIDMode.Predictable, EnableEventValidation = false };
+      var context = new HttpContext(new SimpleWorkerRequest("/", AppDomain.CurrentDomain.BaseDirectory, "Pages/Documents.aspx", "", new StringWriter()));
+      SessionStateUtility.AddHttpSessionStateToContext(context, m_session);
+      typeof(Page).GetField("_context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, context);
+      typeof(Page).GetField("_request", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, context.Request);
+      HttpContext.Current = context;
+      return page;
+    }
+
+    /// <summary>Runs the test on a person record (NAME, AGE, with the audit fields) of the structure's own table.</summary>
+    internal void WithPerson(string a_name, Action<int> a_test)
     {
       var table = DataModuleTables.GetTableName(m_structure);
-      WorkflowDatabase.Execute($"CREATE TABLE {table} (ID SERIAL PRIMARY KEY, NAME TEXT, MODIFIED_ON TIMESTAMP, MODIFIED_BY TEXT)");
+      WorkflowDatabase.Execute($"CREATE TABLE {table} (ID SERIAL PRIMARY KEY, NAME TEXT, AGE INT, MODIFIED_ON TIMESTAMP, MODIFIED_BY TEXT)");
       try
       {
         var id = Convert.ToInt32(WorkflowDatabase.Scalar($"INSERT INTO {table} (NAME, MODIFIED_ON) VALUES (@p0, @p1) RETURNING ID", a_name, DateTime.Now.AddDays(-1)));
@@ -191,7 +201,7 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
       }
     }
 
-    private static WebStringTextBox NameBox(FormViewer a_viewer) => a_viewer.ActualForm.FormControls.OfType<WebStringTextBox>().Single();
+    internal static WebStringTextBox NameBox(FormViewer a_viewer) => a_viewer.ActualForm.FormControls.OfType<WebStringTextBox>().Single();
 
     [Fact]
     public void FormShowsTheRecord_AChangedFieldIsValidatedAndSaved()
@@ -200,12 +210,12 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
       {
         Assert.Equal("Jan", Shown(PersonForm(), id).ActualForm.DataAccess.Element.Get("NAME"));
 
-        var form = Shown(PersonForm(), id, "Janina").ActualForm;
+        var form = Shown(PersonForm(), id, "Janina", "42").ActualForm;
         form.SetActualValues();
         Assert.Empty(form.Validate(null, RequiedValidationType.Inteligentna, null, false));
         Assert.True(form.Save(null));
 
-        Assert.Equal("Janina", WorkflowDatabase.Scalar($"SELECT NAME FROM {DataModuleTables.GetTableName(m_structure)} WHERE ID=@p0", id));
+        Assert.Equal("Janina 42", WorkflowDatabase.Scalar($"SELECT NAME || ' ' || AGE FROM {DataModuleTables.GetTableName(m_structure)} WHERE ID=@p0", id));
       });
     }
 
