@@ -115,11 +115,11 @@ namespace RentaRel.BusinessPlatform.DataModule
     }
 
     /// <summary>
-    /// Links the stored element with the id to the list: a new entry of the list standing for it.
+    /// Links the stored element with the id to the list (<see cref="TableDataList"/>), at once.
     /// </summary>
     public static void AddById(IDataList a_list, int a_id, IDataAccess a_dataAccess)
     {
-      a_list.AddNew().Set("ID", a_id);
+      ((TableDataList)a_list).Add(a_id);
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ namespace RentaRel.BusinessPlatform.DataModule
   /// <summary>
   /// A data element kept in the table of its data structure: one column a field (the dots of a nested field's path
   /// written as underscores), ID its id; MODIFIED_ON and MODIFIED_BY, where the table has them, its audit fields.
+  /// A path naming no column is a list of the element where its table is there (<see cref="TableDataList"/>).
   /// </summary>
   public sealed class TableDataElement : IDataComplex
   {
@@ -17,8 +18,12 @@ namespace RentaRel.BusinessPlatform.DataModule
 
     private readonly Dictionary<string, object> m_values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
-    public TableDataElement(Guid a_structureVersionId, Dictionary<string, Type> a_columnTypes)
+    private readonly string m_table;
+
+    /// <param name="a_table">The table the element is kept in, when not its structure's own (an entry of a list).</param>
+    public TableDataElement(Guid a_structureVersionId, Dictionary<string, Type> a_columnTypes, string a_table = null)
     {
+      m_table = a_table;
       StructureVersionId = a_structureVersionId;
       ColumnTypes = a_columnTypes;
       RecordSpec = new TableRecordSpec(a_columnTypes) { StructureVersionId = a_structureVersionId };
@@ -35,11 +40,13 @@ namespace RentaRel.BusinessPlatform.DataModule
 
     public int Id => m_values.TryGetValue(IdColumn, out var id) && id != null ? Convert.ToInt32(id) : 0;
 
-    public object EntityObject => DataModuleTables.GetTableName(StructureVersionId);
+    public object EntityObject => m_table ?? DataModuleTables.GetTableName(StructureVersionId);
 
     public object Get(string a_path)
     {
-      return m_values.TryGetValue(Column(a_path), out var value) ? value : null;
+      if (m_values.TryGetValue(Column(a_path), out var value) || ColumnTypes.ContainsKey(Column(a_path)))
+        return value;
+      return TableDataList.Of(this, Column(a_path));
     }
 
     public void Set(string a_path, object a_value)

@@ -79,9 +79,9 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
       return page;
     }
 
-    /// <summary>Runs the action of the data on the list's selected records, on the page (of a new request when none).</summary>
-    private void Run(BaseListActionData a_data, object[] a_selected, Page a_page = null, List a_list = null) {
-      var context = new ListExecutionContext { CurrentPage = a_page ?? NewPage(), ListViewer = a_list, SelectedElements = a_selected, CurrentListGuid = m_list.Id };
+    /// <summary>Runs the action of the data on the list's selected records (of the parent's, for a list on its form), on the page (of a new request when none).</summary>
+    private void Run(BaseListActionData a_data, object[] a_selected, Page a_page = null, List a_list = null, object a_parentId = null) {
+      var context = new ListExecutionContext { CurrentPage = a_page ?? NewPage(), ListViewer = a_list, SelectedElements = a_selected, CurrentListGuid = m_list.Id, ParentId = a_parentId };
       ((IAction)new ActionManagerHelper().PrepareAction(a_data, context)).Execute();
     }
 
@@ -98,7 +98,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
           a_test(table, ids);
       } finally {
         System.Web.HttpContext.Current = null;
-        WorkflowDatabase.Execute($"DROP TABLE {table}");
+        WorkflowDatabase.Execute($"DROP TABLE IF EXISTS {table}_RELATIVES; DROP TABLE {table}");
       }
     }
 
@@ -112,6 +112,28 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
 
         Assert.Equal(new[] { "Nie znaleziono elementu o i d 999", "all deleted" }, m_shown);
         Assert.Equal("Ewa", WorkflowDatabase.Scalar($"SELECT string_agg(NAME, ',') FROM {table}"));
+      });
+    }
+
+    [Fact]
+    public void LinkAndUnlinkPutRecordsInAndOutOfTheListOfTheFormsRecord() {
+      WithPeople((table, ids) => {
+        WorkflowDatabase.Execute($"CREATE TABLE {table}_RELATIVES (PARENT_ID INT, ID INT)");
+        new BusinessPlatformListsWeb.ListTests();
+        ObjectBuilder.RegisterInstance<IMessageManager>(this);
+        ObjectBuilder.RegisterInstance<IVersionServerContent>(m_versions);
+        var person = new ConstantValue<VersionId>(new VersionId(m_structure));
+        var page = NewPage();
+        var list = new List { ID = "relatives", ListId = m_list.Id };
+        page.Controls.Add(list);
+        list.AddToViewstate("REL_GUID", "chosen");
+        page.Session["chosen"] = new[] { ids[1].ToString(), ids[2].ToString() };
+
+        Run(new LinkElementActionData { ParentElementVersion = person, ListDataSource = "PERSON.RELATIVES", ElementsLinkedMessage = new ConstantValue<string>("linked") }, new object[0], page, list, ids[0]);
+        Run(new UnlinkElementActionData { ParentElementVersion = person, ListDataSource = "PERSON.RELATIVES", ElementUnlinkedMessage = new ConstantValue<string>("unlinked") }, new object[] { ids[1] }, a_parentId: ids[0]);
+
+        Assert.Equal(new[] { "linked", "unlinked" }, m_shown);
+        Assert.Equal(ids[2].ToString(), WorkflowDatabase.Scalar($"SELECT string_agg(ID::text, ',') FROM {table}_RELATIVES WHERE PARENT_ID=@p0", ids[0]));
       });
     }
 
