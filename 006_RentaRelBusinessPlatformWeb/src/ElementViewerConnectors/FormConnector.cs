@@ -21,6 +21,8 @@ using RentaRel.BusinessPlatform.Application.Contracts;
 using RentaRel.BusinessPlatform.Web.Actions;
 using RentaRel.BusinessPlatform.Common.ActionFramework;
 using RentaRel.BusinessPlatform.Lists.Web.CustomControls;
+using RentaRel.BusinessPlatform.Core;
+using RentaRel.Framework.Composition.ServiceLocation;
 
 namespace RentaRel.BusinessPlatform.Web.ElementViewerConnectors
 {
@@ -28,6 +30,8 @@ namespace RentaRel.BusinessPlatform.Web.ElementViewerConnectors
   /// Wires a form viewer's validation, save, relation, action and list events to messages,
   /// navigation data and configured actions.
   /// </summary>
+  [ApplicationServiceExport]
+  [PlatformServiceMetadata(PlatformElementType.Web, typeof(IElementViewerConnector<FormViewer, FormNavigationData>))]
   public class FormConnector : IElementViewerConnector<FormViewer, FormNavigationData>, IMessageContainer, IDynamicContextProvider
   {
     #region Private

@@ -161,13 +161,19 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
       Stage(page, "LoadRecursive");
       if (a_typedName == null)
       {
-        Stage(page, "PreRenderRecursiveInternal");
-        typeof(Page).GetMethod("OnPreRenderComplete", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { EventArgs.Empty });
-        m_viewState = Stage(page, "SaveViewStateRecursive");
+        m_viewState = PreRendered(page);
         m_html = new StringWriter();
         viewer.ActualForm.RenderControl(new HtmlTextWriter(m_html));
       }
       return viewer;
+    }
+
+    /// <summary>Pre-renders the page of a first request, giving the view state it keeps for its postback.</summary>
+    internal static object PreRendered(Page a_page)
+    {
+      Stage(a_page, "PreRenderRecursiveInternal");
+      typeof(Page).GetMethod("OnPreRenderComplete", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(a_page, new object[] { EventArgs.Empty });
+      return Stage(a_page, "SaveViewStateRecursive");
     }
 
     /// <summary>The documents page of a new request of the test's session.</summary>

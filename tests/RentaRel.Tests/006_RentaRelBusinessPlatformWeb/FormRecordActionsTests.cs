@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
+using RentaRel.BusinessPlatform.Common.ActionFramework;
+using RentaRel.BusinessPlatform.Common.DynamicValues;
+using RentaRel.BusinessPlatform.Common.Navigation;
+using RentaRel.BusinessPlatform.Common.Navigation.Data;
+using RentaRel.BusinessPlatform.Common.Navigation.Parameters;
+using RentaRel.BusinessPlatform.Common.Web.ActionFramework;
+using RentaRel.BusinessPlatform.DataModule;
+using RentaRel.BusinessPlatform.Forms.ActionData;
+using RentaRel.BusinessPlatform.Forms.ControlDefinitions;
+using RentaRel.BusinessPlatform.Forms.Web.Contracts;
+using RentaRel.BusinessPlatform.Forms.Web.Contracts.Implementation;
+using RentaRel.BusinessPlatform.Web.Actions;
+using RentaRel.BusinessPlatform.Web.ElementViewerConnectors;
+using RentaRel.BusinessPlatform.Web.Navigation;
+using RentaRel.Framework;
+using RentaRel.Framework.Composition.Configuration;
+using RentaRel.Framework.Composition.ServiceLocation;
+using RentaRel.Framework.UserMessages;
+using RentaRel.Framework.UserMessages.Common;
+using RentaRel.Tests.BusinessPlatformFormsWeb;
+using RentaRel.Tests.RentaRelBusinessPlatformWorkflow;
+using RentaRel.VersionServer;
+using Xunit;
+
+namespace RentaRel.Tests.BusinessPlatformWeb {
+  /// <summary>
+  /// A person's form shown through Documents' form viewer (with its FormConnector) on a record of a data structure's
+  /// table (PostgreSQL), and the form actions its action panel's buttons run on the record.
+  /// </summary>
+  [Collection("003 web")]
+  public class FormRecordActionsTests : IMessageManager {
+    private readonly List<string> m_shown = new List<string>();
+    public UserMessageResult ShowError(string a_text) => Show(a_text);
+    public UserMessageResult ShowWarning(string a_text) => Show(a_text);
+    public UserMessageResult ShowShield(string a_text) => Show(a_text);
+    public UserMessageResult ShowInfo(string a_text) => Show(a_text);
+    public UserMessageResult ShowQuestion(string a_text) => Show(a_text);
+    private UserMessageResult Show(string a_text) { m_shown.Add(a_text); return UserMessageResult.Ok; }
+
+    private readonly FormTests m_forms;
+    private object m_viewState;
+
+    public FormRecordActionsTests() {
+      new ListActionsTests();
+      ApplicationConfigurator.Initialize(new TypeCatalog(typeof(FormConnector)));
+      ApplicationServicesManager.Configure("Web");
+      ApplicationConfigurator.CleanUp();
+      m_forms = new FormTests();
+      ObjectBuilder.RegisterInstance<IMessageManager>(this);
+      ObjectBuilder.RegisterType<IFormMessagePresenter, SimpleFormMessagePresenter>();
+      ObjectBuilder.RegisterType<IActionManagerHelper, ActionManagerHelper>();
+    }
+
+    /// <summary>
+    /// Documents' form viewer showing the form for the record: a first request keeps its view state, a postback takes it
+    /// back, the name typed.
+    /// </summary>
+    private NavigableFormViewer Shown(VersionId a_form, int a_id, string a_typedName = null) {
+      var page = m_forms.NewPage();
+      var viewer = new NavigableFormViewer { ID = "nfv", DisplayInfo = new FormNavigationData { FormId = a_form, ElementId = a_id, FormMode = DisplayMode.Normal } };
+      page.Controls.Add(viewer);
+      FormTests.Stage(page, "InitRecursive", new object[] { null });
+      if (a_typedName != null)
+        FormTests.Stage(page, "LoadViewStateRecursive", m_viewState);
+      FormTests.Stage(page, "LoadRecursive");
+      if (a_typedName != null)
+        FormTests.NameBox(viewer.View).InnerCtl.Text = a_typedName;
+      else
+        m_viewState = FormTests.PreRendered(page);
+      return viewer;
+    }
+
+    /// <summary>On a postback of the person's form with the name typed, clicks its action panel's button running the action.</summary>
+    private void Click(ButtonActionData a_action, int a_id, string a_typedName) {
+      var form = m_forms.PersonForm();
+      ObjectBuilder.GetInstance<IVersionServerContent>().GetValidContent<FormDefinition>(form).ActionPanelDefinition.Buttons.Add(
+        new ActionDataButtonDefinition { Id = Guid.NewGuid(), Name = new ConstantValue<string>("Run"), OnClick = new ActionDynamicHandler { ActionData = a_action } });
+      Shown(form, a_id);
+      var viewer = Shown(form, a_id, a_typedName);
+      ((IPostBackEventHandler)Find<ActionDataButton>(viewer).Single()).RaisePostBackEvent(null);
+    }
+
+    private static IEnumerable<T> Find<T>(Control a_control) =>
+      a_control.Controls.Cast<Control>().SelectMany(c => (c is T found ? new[] { found } : new T[0]).Concat(Find<T>(c)));
+
+    private string Stored(int a_id) => (string)WorkflowDatabase.Scalar($"SELECT NAME FROM {DataModuleTables.GetTableName(m_forms.m_structure)} WHERE ID=@p0", a_id);
+
+    private static string Redirected => HttpContext.Current.Response.RedirectLocation;
+
+    [Fact]
+    public void DocumentsFormViewerShowsTheFormOfItsNavigationData() {
+      m_forms.WithPerson("Jan", id => {
+        var viewer = Shown(m_forms.PersonForm(), id);
+
+        Assert.IsType<FormConnector>(viewer.View.ContextProvider);
+        Assert.Equal("Jan", viewer.View.ActualForm.DataAccess.Element.Get("NAME"));
+        var html = new StringWriter();
+        viewer.View.ActualForm.RenderControl(new HtmlTextWriter(html));
+        Assert.Contains("value=\"Jan\"", html.ToString());
+      });
+    }
+
+    [Fact]
+    public void SaveStoresTheTypedValueAndTellsSo() {
+      m_forms.WithPerson("Jan", id => {
+        Click(new SaveActionData { Save = true, SaveSucceededMessage = new ConstantValue<string>("saved") }, id, "Janina");
+
+        Assert.Equal("Janina", Stored(id));
+        Assert.Equal(new[] { "saved" }, m_shown);
+      });
+    }
+
+    [Fact]
+    public void ValidateChecksTheTypedValuesAndSavesNothing() {
+      m_forms.WithPerson("Jan", id => {
+        Click(new ValidateFormActionData { Save = true }, id, "Janina");
+
+        Assert.Equal("Jan", Stored(id));
+        Assert.Empty(m_shown);
+      });
+    }
+
+    [Fact]
+    public void NavigateOpensAFormOnTheFormsRecord() {
+      var other = new VersionId(Guid.NewGuid());
+      m_forms.WithPerson("Jan", id => {
+        Click(new NavigateToFormActionData { Form = new ConstantValue<VersionId>(other), Mode = new ConstantValue<DisplayMode>(DisplayMode.Edit), Parameters = new Parameters(), FormOpenType = FormOpenType.Popup }, id, "Jan");
+
+        Assert.Equal($"/form?FormId={other}&ElId={id}", Redirected);
+      });
+    }
+
+    [Fact]
+    public void CompositeSavesThenNavigates() {
+      var other = new VersionId(Guid.NewGuid());
+      m_forms.WithPerson("Jan", id => {
+        var navigate = new NavigateToFormActionData { Id = Guid.NewGuid(), Form = new ConstantValue<VersionId>(other), Mode = new ConstantValue<DisplayMode>(DisplayMode.Edit), Parameters = new Parameters(), FormOpenType = FormOpenType.Popup };
+        Click(new CompositeActionData { ActionList = { new SaveActionData { Id = Guid.NewGuid(), Save = true }, navigate } }, id, "Janina");
+
+        Assert.Equal("Janina", Stored(id));
+        Assert.Equal($"/form?FormId={other}&ElId={id}", Redirected);
+      });
+    }
+  }
+}
