@@ -3,12 +3,16 @@ using RentaRel.BusinessPlatform.Common.Web.Controls;
 using RentaRel.BusinessPlatform.Common.Web.Interfaces;
 using RentaRel.BusinessPlatform.Web.Workflow;
 using RentaRel.BusinessPlatform.Workflow.Navigation;
+using RentaRel.BusinessPlatform.Core;
+using RentaRel.Framework.Composition.ServiceLocation;
 
 namespace RentaRel.BusinessPlatform.Web.ElementViewerConnectors
 {
     /// <summary>
     /// Łącznik
     /// </summary>
+    [ApplicationServiceExport]
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IElementViewerConnector<WorkflowViewer, WorkflowNavigationData>))]
     public class WorkflowConnector : IElementViewerConnector<WorkflowViewer, WorkflowNavigationData>
     {
         /// <summary>

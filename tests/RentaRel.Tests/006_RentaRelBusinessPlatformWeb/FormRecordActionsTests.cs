@@ -19,6 +19,9 @@ using RentaRel.BusinessPlatform.Forms.Web.Contracts.Implementation;
 using RentaRel.BusinessPlatform.Web.Actions;
 using RentaRel.BusinessPlatform.Web.ElementViewerConnectors;
 using RentaRel.BusinessPlatform.Web.Navigation;
+using RentaRel.BusinessPlatform.Workflow.Activation;
+using RentaRel.BusinessPlatform.Workflow.Navigation;
+using RentaRel.WorkflowStateMachine;
 using RentaRel.Framework;
 using RentaRel.Framework.Composition.Configuration;
 using RentaRel.Framework.Composition.ServiceLocation;
@@ -77,15 +80,22 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
       return viewer;
     }
 
-    /// <summary>On a postback of the person's form with the name typed, clicks its action panel's button running the action.</summary>
-    private void Click(ButtonActionData a_action, int a_id, string a_typedName) {
+    /// <summary>The person's form with an action panel button running the action.</summary>
+    private VersionId FormWith(ButtonActionData a_action) {
       var form = m_forms.PersonForm();
       ObjectBuilder.GetInstance<IVersionServerContent>().GetValidContent<FormDefinition>(form).ActionPanelDefinition.Buttons.Add(
         new ActionDataButtonDefinition { Id = Guid.NewGuid(), Name = new ConstantValue<string>("Run"), OnClick = new ActionDynamicHandler { ActionData = a_action } });
-      Shown(form, a_id);
-      var viewer = Shown(form, a_id, a_typedName);
-      ((IPostBackEventHandler)Find<ActionDataButton>(viewer).Single()).RaisePostBackEvent(null);
+      return form;
     }
+
+    /// <summary>On a postback of the person's form with the name typed, clicks its action panel's button running the action.</summary>
+    private void Click(ButtonActionData a_action, int a_id, string a_typedName) {
+      var form = FormWith(a_action);
+      Shown(form, a_id);
+      Click(Shown(form, a_id, a_typedName));
+    }
+
+    private static void Click(Control a_viewer) => ((IPostBackEventHandler)Find<ActionDataButton>(a_viewer).Single()).RaisePostBackEvent(null);
 
     private static IEnumerable<T> Find<T>(Control a_control) =>
       a_control.Controls.Cast<Control>().SelectMany(c => (c is T found ? new[] { found } : new T[0]).Concat(Find<T>(c)));
@@ -134,6 +144,31 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
         Click(new NavigateToFormActionData { Form = new ConstantValue<VersionId>(other), Mode = new ConstantValue<DisplayMode>(DisplayMode.Edit), Parameters = new Parameters(), FormOpenType = FormOpenType.Popup }, id, "Jan");
 
         Assert.Equal($"/form?FormId={other}&ElId={id}", Redirected);
+      });
+    }
+
+    [Fact]
+    public void RunWorkflowSendsTheUserActionOfTheWorkflowStepItsFormIsShownIn() {
+      var workflows = new ListRecordActionsTests.Workflows(typeof(IWorkflowUserAction)) { Status = ExecutionStatus.OK };
+      ObjectBuilder.RegisterInstance((IWorkflowUserAction)workflows.GetTransparentProxy());
+      ApplicationConfigurator.Initialize(new TypeCatalog(typeof(WorkflowConnector)));
+      ApplicationServicesManager.Configure("Web");
+      ApplicationConfigurator.CleanUp();
+      var instance = Guid.NewGuid();
+      m_forms.WithPerson("Jan", id => {
+        var form = FormWith(new RunWorkflowActionData { ActionCode = new ConstantValue<string>("Accept"), ActionText = new ConstantValue<string>("sent") });
+        var page = m_forms.NewPage();
+        var viewer = new NavigableWorkflowViewer { ID = "wv", DisplayInfo = new WorkflowNavigationData { InstanceId = instance,
+          WorkflowState = new SlimStateRepresentation { CurrentOperation = "Accept", CurrentWorkerStamp = "w1" },
+          CurrentFormInformation = new FormNavigationData { FormId = form, ElementId = id, FormMode = DisplayMode.Normal } } };
+        page.Controls.Add(viewer);
+        FormTests.Stage(page, "InitRecursive", new object[] { null });
+        FormTests.Stage(page, "LoadRecursive");
+
+        Click(viewer);
+
+        Assert.Equal(new[] { instance + " Accept u1" }, workflows.Sent);
+        Assert.Equal(new[] { "sent" }, m_shown);
       });
     }
 

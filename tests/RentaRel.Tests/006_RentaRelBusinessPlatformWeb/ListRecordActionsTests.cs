@@ -216,13 +216,14 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
     }
   
     /// <summary>The workflow services (a running instance's ticket; the user actions sent) or, for another interface, nothing.</summary>
-    private sealed class Workflows : System.Runtime.Remoting.Proxies.RealProxy {
+    internal sealed class Workflows : System.Runtime.Remoting.Proxies.RealProxy {
       public readonly List<string> Sent = new List<string>();
+      public WorkflowStateMachine.ExecutionStatus Status = WorkflowStateMachine.ExecutionStatus.Running;
       public Workflows(Type a_type) : base(a_type) { }
       public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage a_message) {
         var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)a_message;
         if (call.MethodName == "GetActionTicket")
-          return new System.Runtime.Remoting.Messaging.ReturnMessage(new WorkflowStateMachine.Ticket("Accept", "w1"), new object[] { call.Args[0], null, WorkflowStateMachine.ExecutionStatus.Running }, 3, null, call);
+          return new System.Runtime.Remoting.Messaging.ReturnMessage(new WorkflowStateMachine.Ticket("Accept", "w1"), new object[] { call.Args[0], null, Status }, 3, null, call);
         if (call.MethodName == "SendUserAction")
           Sent.Add(call.Args[0] + " " + call.Args[3] + " " + call.Args[4]);
         return new System.Runtime.Remoting.Messaging.ReturnMessage(null, null, 0, null, call);
