@@ -61,13 +61,16 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
       ObjectBuilder.RegisterType<IActionManagerHelper, ActionManagerHelper>();
     }
 
+    /// <summary>The person's form on the record.</summary>
+    private static FormNavigationData Person(VersionId a_form, int a_id) => new FormNavigationData { FormId = a_form, ElementId = a_id, FormMode = DisplayMode.Normal };
+
     /// <summary>
-    /// Documents' form viewer showing the form for the record: a first request keeps its view state, a postback takes it
-    /// back, the name typed.
+    /// Documents' form viewer showing the form of its navigation data: a first request keeps its view state, a postback
+    /// takes it back, the name typed.
     /// </summary>
-    private NavigableFormViewer Shown(VersionId a_form, int a_id, string a_typedName = null) {
+    private NavigableFormViewer Shown(FormNavigationData a_data, string a_typedName = null) {
       var page = m_forms.NewPage();
-      var viewer = new NavigableFormViewer { ID = "nfv", DisplayInfo = new FormNavigationData { FormId = a_form, ElementId = a_id, FormMode = DisplayMode.Normal } };
+      var viewer = new NavigableFormViewer { ID = "nfv", DisplayInfo = a_data };
       page.Controls.Add(viewer);
       FormTests.Stage(page, "InitRecursive", new object[] { null });
       if (a_typedName != null)
@@ -88,11 +91,12 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
       return form;
     }
 
-    /// <summary>On a postback of the person's form with the name typed, clicks its action panel's button running the action.</summary>
-    private void Click(ButtonActionData a_action, int a_id, string a_typedName) {
-      var form = FormWith(a_action);
-      Shown(form, a_id);
-      Click(Shown(form, a_id, a_typedName));
+    /// <summary>On a postback of the person's form (on the record) with the name typed, clicks its action panel's button running the action.</summary>
+    private void Click(ButtonActionData a_action, int a_id, string a_typedName, FormNavigationData a_data = null) {
+      var data = a_data ?? Person(null, a_id);
+      data.FormId = FormWith(a_action);
+      Shown(data);
+      Click(Shown(data, a_typedName));
     }
 
     private static void Click(Control a_viewer) => ((IPostBackEventHandler)Find<ActionDataButton>(a_viewer).Single()).RaisePostBackEvent(null);
@@ -107,7 +111,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
     [Fact]
     public void DocumentsFormViewerShowsTheFormOfItsNavigationData() {
       m_forms.WithPerson("Jan", id => {
-        var viewer = Shown(m_forms.PersonForm(), id);
+        var viewer = Shown(Person(m_forms.PersonForm(), id));
 
         Assert.IsType<FormConnector>(viewer.View.ContextProvider);
         Assert.Equal("Jan", viewer.View.ActualForm.DataAccess.Element.Get("NAME"));
@@ -124,6 +128,19 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
 
         Assert.Equal("Janina", Stored(id));
         Assert.Equal(new[] { "saved" }, m_shown);
+      });
+    }
+
+    [Fact]
+    public void AddedRecordsFormSavesTheNewRecordLinkedToItsParent() {
+      m_forms.WithPerson("Jan", id => {
+        var added = Person(null, 0);
+        added.PrecedentElementId = id;
+        added.PrecedentElementStructureVersion = new VersionId(m_forms.m_structure);
+        added.PrecedentElementRelationPath = "PARENT_ID";
+        Click(new SaveActionData { Save = true }, 0, "Ewa", added);
+
+        Assert.Equal(id, WorkflowDatabase.Scalar($"SELECT PARENT_ID FROM {DataModuleTables.GetTableName(m_forms.m_structure)} WHERE NAME='Ewa'"));
       });
     }
 

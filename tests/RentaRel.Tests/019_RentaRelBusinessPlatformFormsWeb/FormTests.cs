@@ -189,11 +189,11 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
       return page;
     }
 
-    /// <summary>Runs the test on a person record (NAME, AGE, with the audit fields) of the structure's own table.</summary>
+    /// <summary>Runs the test on a person record (NAME, AGE, PARENT_ID, with the audit fields) of the structure's own table.</summary>
     internal void WithPerson(string a_name, Action<int> a_test)
     {
       var table = DataModuleTables.GetTableName(m_structure);
-      WorkflowDatabase.Execute($"CREATE TABLE {table} (ID SERIAL PRIMARY KEY, NAME TEXT, AGE INT, MODIFIED_ON TIMESTAMP, MODIFIED_BY TEXT)");
+      WorkflowDatabase.Execute($"CREATE TABLE {table} (ID SERIAL PRIMARY KEY, NAME TEXT, AGE INT, PARENT_ID INT, MODIFIED_ON TIMESTAMP, MODIFIED_BY TEXT)");
       try
       {
         var id = Convert.ToInt32(WorkflowDatabase.Scalar($"INSERT INTO {table} (NAME, MODIFIED_ON) VALUES (@p0, @p1) RETURNING ID", a_name, DateTime.Now.AddDays(-1)));
