@@ -7,10 +7,10 @@ using RentaRel.VersionServer.Impl.Integration;
 
 namespace RentaRel.BusinessPlatform.BusinessServices {
   /// <summary>
-  /// The business services module in the services layer: the version server holding the applications' definitions
-  /// (connection string CONNECT_STRING_VERSION_SERVER), read through its cache.
+  /// The business services module in the services layer and the web applications: the version server holding the
+  /// applications' definitions (connection string CONNECT_STRING_VERSION_SERVER), read through its cache.
   /// </summary>
-  [PlatformComponentMetadata(PlatformModule.BusinessServices, PlatformElementType.ServicesLayer, ApplicationComponentSource.Application)]
+  [PlatformComponentMetadata(PlatformModule.BusinessServices, PlatformElementType.ServicesLayer | PlatformElementType.Web, ApplicationComponentSource.Application)]
   public sealed class BusinessServicesComponent : IApplicationComponent {
     private const string VersionServerConnectionString = "CONNECT_STRING_VERSION_SERVER";
 

@@ -17,7 +17,8 @@ namespace RentaRel.BusinessPlatform.Web.Actions
     /// </summary>
     [ApplicationServiceExport]
     [PlatformServiceMetadata(PlatformElementType.Web, typeof(IActionManagerHelper))]
-    public class ActionManagerHelper : IActionManagerHelper
+    [PlatformServiceMetadata(PlatformElementType.Web, typeof(IActionManager))]
+    public class ActionManagerHelper : IActionManagerHelper, IActionManager
     {
         private static readonly ConcurrentDictionary<Type, Type> ActionTypes = new ConcurrentDictionary<Type, Type>();
 
@@ -73,5 +74,10 @@ namespace RentaRel.BusinessPlatform.Web.Actions
             action.GetType().GetProperty("Context").SetValue(action, a_context);
             return action;
         }
+
+        /// <summary>
+        /// Runs the action of the data in the context, as an action handler does (a list's action panel postback).
+        /// </summary>
+        public void Execute(ActionData a_data, DynamicContext a_context) => ((IAction)PrepareAction(a_data, a_context)).Execute();
     }
 }

@@ -1,8 +1,10 @@
 using RentaRel.BusinessPlatform.Common.DynamicValues;
+using RentaRel.BusinessPlatform.Core;
 using RentaRel.BusinessPlatform.DataModule;
 using RentaRel.BusinessPlatform.Forms.ControlInterfaces;
 using RentaRel.BusinessPlatform.Forms.ControlInterfaces.AdditionalInterfaces;
 using RentaRel.BusinessPlatform.Forms.Web.FormControls;
+using RentaRel.Framework.Composition.ServiceLocation;
 using RentaRel.Framework.Formula;
 
 namespace RentaRel.BusinessPlatform.Web.Formula
@@ -10,6 +12,8 @@ namespace RentaRel.BusinessPlatform.Web.Formula
    /// <summary>
    /// Fills formula settings with the current form and its data elements.
    /// </summary>
+   [ApplicationServiceExport]
+   [PlatformServiceMetadata(PlatformElementType.Web, typeof(IFormulaConfigurationFiller))]
    public class FormsFormulaConfigurationFiller : IFormulaConfigurationFiller
    {
       #region Methods

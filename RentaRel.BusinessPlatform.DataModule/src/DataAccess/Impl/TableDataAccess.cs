@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using RentaRel.archITekt.Core.Data;
+using RentaRel.BusinessPlatform.Core;
 using RentaRel.BusinessPlatform.Guts.Security.User;
 using RentaRel.Framework;
+using RentaRel.Framework.Composition.ServiceLocation;
 using RentaRel.Framework.Data;
 using RentaRel.Framework.Data.ADO;
 
@@ -14,7 +16,10 @@ namespace RentaRel.BusinessPlatform.DataModule.DataAccess.Impl
   /// Writes data elements to the tables of their data structures (<see cref="DataModuleTables"/>) through the
   /// default data context: a new element is inserted and gets its id, a stored one is updated, and the audit
   /// fields (MODIFIED_ON, MODIFIED_BY) of a table that has them are set on each write.
+  /// The web applications' data access: a new one for every resolve.
   /// </summary>
+  [ApplicationServiceExport]
+  [PlatformServiceMetadata(PlatformElementType.Web, typeof(IDataAccess))]
   public class TableDataAccess : IDataAccess
   {
     private readonly List<TableDataElement> m_saved = new List<TableDataElement>();
