@@ -148,6 +148,32 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
     }
   
     [Fact]
+    public void ActionPanelPostbackRunsTheButtonsActionThroughTheWebElementsActionManager() {
+      var listId = new BusinessPlatformListsWeb.ListTests().People();
+      var button = new ActionDataButtonDefinition { Id = Guid.NewGuid(), OnClick = new ActionDynamicHandler { ActionData = new NavigateToListActionData {
+        List = new ConstantValue<VersionId>(m_list.Id), ActionFilter = new ConstantValue<string>(""), Parameters = new Parameters(), FormOpenType = FormOpenType.Popup } } };
+      ObjectBuilder.GetInstance<IVersionServerContent>().GetValidContent<ListDefinition>(listId).ActionPanel.Buttons.Add(button);
+      ApplicationConfigurator.Initialize(new TypeCatalog(typeof(ListConnector), typeof(ActionManagerHelper)));
+      ApplicationServicesManager.Configure("Web");
+      ApplicationConfigurator.CleanUp();
+      TestWeb.Security(a_encrypt: false);
+      using (SimpleDataContextManager.CreateScoped()) {
+        DataContext.Current(SqlDataLoader.LIST_CONTEXT_NAME).ExecuteNonQuery("CREATE TEMP TABLE list_people (\"ID\" int, \"NAME\" varchar(40))");
+        var page = NewPage();
+        var list = new List { ID = "people", ListId = listId, ParentId = 0, ListInitializedManually = true, ShowActionDataPanel = false };
+        var navigation = new UCBaseControl();
+        page.Controls.Add(navigation);
+        page.Controls.Add(list);
+        ObjectBuilder.GetInstance<IElementViewerConnector<List, ListNavigationData>>().ConnectElement(list, navigation, null);
+        list.InitializeList(null);
+
+        list.RaisePostBackEvent(button.Id.ToString());
+
+        Assert.Equal($"/list?ListId={m_list.Id}", Redirected);
+      }
+    }
+
+    [Fact]
     public void NavigationActionsOpenTheRecordsFormOrAListAndAddElementOpensTheFormOnANewRecord() {
       var form = new VersionId(Guid.NewGuid());
       WithPeople((table, ids) => {
