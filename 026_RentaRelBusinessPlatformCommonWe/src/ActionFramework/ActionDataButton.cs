@@ -131,8 +131,8 @@ namespace RentaRel.BusinessPlatform.Common.Web.ActionFramework
         {
             set
             {
-                // Throws KeyNotFoundException for any mode other than Normal or ReadOnly, since
-                // only those two states are registered.
+                // Only Normal and ReadOnly (with their aliases) have states; Preview throws
+                // KeyNotFoundException.
                 this.m_asCurrentState = m_dicStates[value];
             }
         }

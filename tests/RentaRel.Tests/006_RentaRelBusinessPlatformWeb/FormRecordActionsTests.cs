@@ -61,8 +61,8 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
       ObjectBuilder.RegisterType<IActionManagerHelper, ActionManagerHelper>();
     }
 
-    /// <summary>The person's form on the record.</summary>
-    private static FormNavigationData Person(VersionId a_form, int a_id) => new FormNavigationData { FormId = a_form, ElementId = a_id, FormMode = DisplayMode.Normal };
+    /// <summary>The person's form on the record, with no mode (as a Documents address without Mode gives).</summary>
+    private static FormNavigationData Person(VersionId a_form, int a_id) => new FormNavigationData { FormId = a_form, ElementId = a_id };
 
     /// <summary>
     /// Documents' form viewer showing the form of its navigation data: a first request keeps its view state, a postback
@@ -177,7 +177,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
         var page = m_forms.NewPage();
         var viewer = new NavigableWorkflowViewer { ID = "wv", DisplayInfo = new WorkflowNavigationData { InstanceId = instance,
           WorkflowState = new SlimStateRepresentation { CurrentOperation = "Accept", CurrentWorkerStamp = "w1" },
-          CurrentFormInformation = new FormNavigationData { FormId = form, ElementId = id, FormMode = DisplayMode.Normal } } };
+          CurrentFormInformation = new FormNavigationData { FormId = form, ElementId = id } } };
         page.Controls.Add(viewer);
         FormTests.Stage(page, "InitRecursive", new object[] { null });
         FormTests.Stage(page, "LoadRecursive");
