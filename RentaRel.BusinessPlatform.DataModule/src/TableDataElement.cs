@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using RentaRel.archITekt.Core.Data;
+using RentaRel.Framework.Data;
+using RentaRel.Framework.Data.ADO;
 
 namespace RentaRel.BusinessPlatform.DataModule
 {
@@ -26,7 +29,7 @@ namespace RentaRel.BusinessPlatform.DataModule
       m_table = a_table;
       StructureVersionId = a_structureVersionId;
       ColumnTypes = a_columnTypes;
-      RecordSpec = new TableRecordSpec(a_columnTypes) { StructureVersionId = a_structureVersionId };
+      RecordSpec = new TableRecordSpec(a_columnTypes, (string)EntityObject) { StructureVersionId = a_structureVersionId };
     }
 
     public Guid StructureVersionId { get; }
@@ -63,9 +66,9 @@ namespace RentaRel.BusinessPlatform.DataModule
 
     private sealed class TableRecordSpec : IRecordSpec, IStructureRecordSpec
     {
-      public TableRecordSpec(Dictionary<string, Type> a_columnTypes)
+      public TableRecordSpec(Dictionary<string, Type> a_columnTypes, string a_table)
       {
-        ChildFields = a_columnTypes.Select(c => (IFieldSpec)new ColumnFieldSpec(c.Key, c.Value)).ToList();
+        ChildFields = a_columnTypes.Select(c => (IFieldSpec)new ColumnFieldSpec(c.Key, c.Value, a_table)).ToList();
       }
 
       public IEnumerable<IFieldSpec> ChildFields { get; }
@@ -82,10 +85,11 @@ namespace RentaRel.BusinessPlatform.DataModule
 
     private sealed class ColumnFieldSpec : IFieldSpec
     {
-      public ColumnFieldSpec(string a_name, Type a_type)
+      public ColumnFieldSpec(string a_name, Type a_type, string a_table)
       {
         Name = a_name;
-        Type = a_type == typeof(string) ? new TextType() : a_type == typeof(DateTime) ? new DateTimeType() : a_type == typeof(int) ? (IFieldType)new IntType() : new OtherType(a_type);
+        Type = a_type == typeof(string) ? new TextType() : a_type == typeof(DateTime) ? new DateTimeType() : a_type == typeof(int) ? (IFieldType)new IntType()
+          : a_type == typeof(decimal) ? new DecimalType(a_table, a_name) : new OtherType(a_type);
       }
 
       public string Name { get; }
@@ -126,6 +130,28 @@ namespace RentaRel.BusinessPlatform.DataModule
       }
 
       public int ByteLength => sizeof(int);
+    }
+
+    /// <summary>
+    /// A numeric column: its declared precision and scale, read once asked for (0 and 0 when it declares none).
+    /// </summary>
+    private sealed class DecimalType : OtherType, IFieldTypeDecimal
+    {
+      private readonly Lazy<int[]> m_declared;
+
+      public DecimalType(string a_table, string a_column) : base(typeof(decimal))
+      {
+        m_declared = new Lazy<int[]>(() =>
+        {
+          using (var reader = DataContext.Current().ExecuteReader("SELECT NUMERIC_PRECISION, NUMERIC_SCALE FROM INFORMATION_SCHEMA.COLUMNS WHERE UPPER(TABLE_NAME)=@T AND UPPER(COLUMN_NAME)=@C",
+            new ADOParameter("@T", a_table.ToUpperInvariant(), DbType.String), new ADOParameter("@C", a_column.ToUpperInvariant(), DbType.String)))
+            return reader.Read() ? new[] { reader.IsDBNull(0) ? 0 : Convert.ToInt32(reader.GetValue(0)), reader.IsDBNull(1) ? 0 : Convert.ToInt32(reader.GetValue(1)) } : new[] { 0, 0 };
+        });
+      }
+
+      public int Precision => m_declared.Value[0];
+
+      public int Scale => m_declared.Value[1];
     }
 
     private sealed class DateTimeType : OtherType, IFieldTypeDateTime

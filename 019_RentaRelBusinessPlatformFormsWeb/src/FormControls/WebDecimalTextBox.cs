@@ -43,6 +43,9 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
             get { return (DecimalTextBoxDefinition)base.Definition; }
         }
 
+        // Bound on first use to the field its data source names in the record's data structure.
+        private IFieldSpec BoundField => Definition.BoundField ?? (Definition.BoundField = DataAccess.GetAssociatedSchemaObject<IFieldSpec>(this, ParentContainer));
+
         public int Precision
         {
             get
@@ -50,7 +53,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                 // A cached value wins. AdjustInnerCtlToValue may have overwritten it from the
                 // displayed value.
                 if (_originalPrecision.HasValue) return _originalPrecision.Value;
-                var fieldSpec = Definition.BoundField;
+                var fieldSpec = BoundField;
                 if (fieldSpec.Type is IFieldTypeInt fieldTypeInt)
                 {
                     // Integer columns map to the most decimal digits that always fit the type,
@@ -87,7 +90,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
             {
                 if (!_originalScale.HasValue)
                 {
-                    var fieldSpec = Definition.BoundField;
+                    var fieldSpec = BoundField;
                     if (fieldSpec.Type is IFieldTypeInt)
                     {
                         // Integer columns have no fractional digits.

@@ -125,6 +125,7 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
       var form = new FormDefinition { Name = "person", ActionPanelDefinition = new ActionDataPanelDefinition(), DataSource = new ConstantValue<VersionId>(new VersionId(m_structure)), Right = a_right, BeyondFormChanges = a_changes };
       form.Controls.Add(new StringTextBoxDefinition { Name = "name", DataSource = new VtsPathWrapper("NAME"), IsObligatory = new ConstantValue<bool>(true) });
       form.Controls.Add(new IntTextBoxDefinition { Name = "age", Row = 2, DataSource = new VtsPathWrapper("AGE") });
+      form.Controls.Add(new DecimalTextBoxDefinition { Name = "wage", Row = 3, DataSource = new VtsPathWrapper("WAGE") });
       if (a_list != null)
         form.Controls.Add(new ListWrapperDefinition { Name = "documents", Row = 1, List = new ConstantValue<VersionId>(a_list) });
       var id = new VersionId(Guid.NewGuid());
@@ -145,7 +146,7 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     /// The viewer showing the form for the record on a page of its own request, through init and load: a first request
     /// renders the form and keeps its view state; a postback takes that state back and the value the user typed.
     /// </summary>
-    internal FormViewer Shown(VersionId a_form, int a_id, string a_typedName = null, string a_typedAge = null)
+    internal FormViewer Shown(VersionId a_form, int a_id, string a_typedName = null, string a_typedAge = null, string a_typedWage = null)
     {
       var page = NewPage();
       var viewer = new FormViewer { ID = "fv" };
@@ -158,6 +159,8 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
         NameBox(viewer).InnerCtl.Text = a_typedName;
       if (a_typedAge != null)
         viewer.ActualForm.FormControls.OfType<WebIntTextBox>().Single().InnerCtl.Text = a_typedAge;
+      if (a_typedWage != null)
+        viewer.ActualForm.FormControls.OfType<WebDecimalTextBox>().Single().InnerCtl.Text = a_typedWage;
       Stage(page, "LoadRecursive");
       if (a_typedName == null)
       {
@@ -193,7 +196,7 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     internal void WithPerson(string a_name, Action<int> a_test)
     {
       var table = DataModuleTables.GetTableName(m_structure);
-      WorkflowDatabase.Execute($"CREATE TABLE {table} (ID SERIAL PRIMARY KEY, NAME TEXT, AGE INT, PARENT_ID INT, MODIFIED_ON TIMESTAMP, MODIFIED_BY TEXT)");
+      WorkflowDatabase.Execute($"CREATE TABLE {table} (ID SERIAL PRIMARY KEY, NAME TEXT, AGE INT, WAGE NUMERIC(8,2), PARENT_ID INT, MODIFIED_ON TIMESTAMP, MODIFIED_BY TEXT)");
       try
       {
         var id = Convert.ToInt32(WorkflowDatabase.Scalar($"INSERT INTO {table} (NAME, MODIFIED_ON) VALUES (@p0, @p1) RETURNING ID", a_name, DateTime.Now.AddDays(-1)));
@@ -216,12 +219,12 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
       {
         Assert.Equal("Jan", Shown(PersonForm(), id).ActualForm.DataAccess.Element.Get("NAME"));
 
-        var form = Shown(PersonForm(), id, "Janina", "42").ActualForm;
+        var form = Shown(PersonForm(), id, "Janina", "42", 1234.5m.ToString(System.Globalization.CultureInfo.CurrentUICulture)).ActualForm;
         form.SetActualValues();
         Assert.Empty(form.Validate(null, RequiedValidationType.Inteligentna, null, false));
         Assert.True(form.Save(null));
 
-        Assert.Equal("Janina 42", WorkflowDatabase.Scalar($"SELECT NAME || ' ' || AGE FROM {DataModuleTables.GetTableName(m_structure)} WHERE ID=@p0", id));
+        Assert.Equal("Janina 42 1234.50", WorkflowDatabase.Scalar($"SELECT NAME || ' ' || AGE || ' ' || WAGE FROM {DataModuleTables.GetTableName(m_structure)} WHERE ID=@p0", id));
       });
     }
 
