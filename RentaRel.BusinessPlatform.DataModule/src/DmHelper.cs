@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using RentaRel.archITekt.Core.Data;
 using RentaRel.BusinessPlatform.DataModule.DataAccess;
+using RentaRel.BusinessPlatform.DataModule.DataAccess.Impl;
 using RentaRel.Framework.Data;
 using RentaRel.Framework.Data.ADO;
 
@@ -83,9 +84,6 @@ namespace RentaRel.BusinessPlatform.DataModule
     }
 
     /// <summary>
-    /// Links an element to another: the field at the relation path takes the other element's id.
-    /// </summary>
-    /// <summary>
     /// The data structure version elements of <paramref name="a_recordSpec"/> are kept in; empty for none.
     /// </summary>
     public static Guid GetVersionId(IRecordSpec a_recordSpec)
@@ -136,10 +134,18 @@ namespace RentaRel.BusinessPlatform.DataModule
       throw new KeyNotFoundException("The list holds no element " + a_id + ".");
     }
 
+    /// <summary>
+    /// Links an element to another: the field at the relation path takes the other element's id; a new element so
+    /// linked is stored by the next commit in the data context (<see cref="TableDataAccess.Linked"/>).
+    /// </summary>
     public static void Link(IDataElement a_element, IDataElement a_linkedElement, string a_relationPath)
     {
       if (!string.IsNullOrEmpty(a_relationPath) && a_linkedElement != null)
+      {
         a_element.Set(a_relationPath, a_linkedElement.Id);
+        if (a_element is TableDataElement element && element.Id <= 0)
+          TableDataAccess.Linked.GetOrCreateValue(DataContext.Current()).Add(element);
+      }
     }
 
     private static IDataElement ReadElement(Guid a_structureVersionId, string a_table, int a_id)

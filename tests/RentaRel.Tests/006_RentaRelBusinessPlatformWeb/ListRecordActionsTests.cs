@@ -91,7 +91,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
     /// <summary>Runs the test on people records (NAME) of the structure's own table.</summary>
     private void WithPeople(Action<string, int[]> a_test) {
       var table = DataModuleTables.GetTableName(m_structure);
-      WorkflowDatabase.Execute($"CREATE TABLE {table} (ID SERIAL PRIMARY KEY, NAME TEXT)");
+      WorkflowDatabase.Execute($"CREATE TABLE {table} (ID SERIAL PRIMARY KEY, NAME TEXT, PARENT_ID INT)");
       try {
         var ids = new[] { "Jan", "Piotr", "Ewa" }.Select(n => Convert.ToInt32(WorkflowDatabase.Scalar($"INSERT INTO {table} (NAME) VALUES (@p0) RETURNING ID", n))).ToArray();
         using (SimpleDataContextManager.CreateScoped())
@@ -170,7 +170,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
     }
   
     [Fact]
-    public void NavigationActionsOpenTheRecordsFormOrAListAndAddElementOpensTheFormOnANewRecord() {
+    public void NavigationActionsOpenTheRecordsFormOrAListAndAddElementOpensTheFormOnANewRecord_StoredLinkedToTheListsParent() {
       var form = new VersionId(Guid.NewGuid());
       WithPeople((table, ids) => {
         Run(new NavigateToFormActionData {
@@ -189,6 +189,13 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
         var newId = Convert.ToInt32(WorkflowDatabase.Scalar($"SELECT MAX(ID) FROM {table}"));
         Assert.Equal($"/form?FormId={form}&ElId={newId}", Redirected);
         Assert.True(newId > ids[2]);
+
+        Run(new AddElementActionData {
+          Form = new ConstantValue<VersionId>(form), CreateElement = true, CreateElementStructure = new ConstantValue<VersionId>(new VersionId(m_structure)), Parameters = new Parameters(), FormOpenType = FormOpenType.Popup,
+          DsVersion = new ConstantValue<VersionId>(new VersionId(m_structure)), PrecedentElementRelationPath = "PARENT_ID"
+        }, new object[0], a_parentId: ids[0]);
+        var childId = (int)WorkflowDatabase.Scalar($"SELECT ID FROM {table} WHERE PARENT_ID=@p0", ids[0]);
+        Assert.Contains($"ElId={childId}", Redirected);
       });
     }
   

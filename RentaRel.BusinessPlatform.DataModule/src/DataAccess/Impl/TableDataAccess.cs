@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using RentaRel.archITekt.Core.Data;
 using RentaRel.BusinessPlatform.Guts.Security.User;
 using RentaRel.Framework;
@@ -19,6 +20,11 @@ namespace RentaRel.BusinessPlatform.DataModule.DataAccess.Impl
   {
     private readonly List<TableDataElement> m_saved = new List<TableDataElement>();
     private readonly List<TableDataElement> m_deleted = new List<TableDataElement>();
+
+    /// <summary>
+    /// New elements linked to another (<see cref="DmHelper.Link"/>), per data context: its next commit stores them.
+    /// </summary>
+    internal static readonly ConditionalWeakTable<IDataContext, List<TableDataElement>> Linked = new ConditionalWeakTable<IDataContext, List<TableDataElement>>();
 
     public bool AutoCommit { get; set; } = true;
 
@@ -41,6 +47,8 @@ namespace RentaRel.BusinessPlatform.DataModule.DataAccess.Impl
     public void Commit()
     {
       var context = DataContext.Current();
+      if (Linked.TryGetValue(context, out var linked) && Linked.Remove(context))
+        m_saved.AddRange(linked.Where(e => !m_saved.Contains(e)));
       foreach (var element in m_saved)
       {
         SetAudit(element);
