@@ -38,14 +38,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
   /// table (PostgreSQL), and the form actions its action panel's buttons run on the record.
   /// </summary>
   [Collection("003 web")]
-  public class FormRecordActionsTests : IMessageManager {
-    private readonly List<string> m_shown = new List<string>();
-    public UserMessageResult ShowError(string a_text) => Show(a_text);
-    public UserMessageResult ShowWarning(string a_text) => Show(a_text);
-    public UserMessageResult ShowShield(string a_text) => Show(a_text);
-    public UserMessageResult ShowInfo(string a_text) => Show(a_text);
-    public UserMessageResult ShowQuestion(string a_text) => Show(a_text);
-    private UserMessageResult Show(string a_text) { m_shown.Add(a_text); return UserMessageResult.Ok; }
+  public class FormRecordActionsTests : ShownMessages {
 
     private readonly FormTests m_forms;
     private object m_viewState;

@@ -46,14 +46,7 @@ using Xunit;
 namespace RentaRel.Tests.BusinessPlatformWeb {
   /// <summary>The list actions of the site, each prepared for its data as a list's button runs it, on records of a data structure's table (PostgreSQL).</summary>
   [Collection("ObjectBuilder")]
-  public class ListRecordActionsTests : IMessageManager {
-    private readonly List<string> m_shown = new List<string>();
-    public UserMessageResult ShowError(string a_text) => Show(a_text);
-    public UserMessageResult ShowWarning(string a_text) => Show(a_text);
-    public UserMessageResult ShowShield(string a_text) => Show(a_text);
-    public UserMessageResult ShowInfo(string a_text) => Show(a_text);
-    public UserMessageResult ShowQuestion(string a_text) => Show(a_text);
-    private UserMessageResult Show(string a_text) { m_shown.Add(a_text); return UserMessageResult.Ok; }
+  public class ListRecordActionsTests : ShownMessages {
 
     private readonly Guid m_structure = Guid.NewGuid();
     private readonly InMemoryVersionServer m_versions = new InMemoryVersionServer();
