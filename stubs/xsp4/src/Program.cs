@@ -201,6 +201,9 @@ namespace Xsp4 {
     private readonly List<string[]> m_responseHeaders = new List<string[]>();
     private int m_status = 200;
     private string m_statusDescription = "OK";
+    private bool m_chunked;
+    private int m_chunkLeft;
+    private string m_chunkLine = string.Empty;
 
     public WorkerRequest(RequestData a_request) {
       m_request = a_request;
@@ -265,14 +268,40 @@ namespace Xsp4 {
         return;
       m_headersSent = true;
       m_request.SetStatus(m_status, m_statusDescription);
-      foreach (var header in m_responseHeaders)
+      foreach (var header in m_responseHeaders) {
+        m_chunked |= string.Equals(header[0], "Transfer-Encoding", StringComparison.OrdinalIgnoreCase) && header[1] == "chunked";
         m_request.AddHeader(header[0], header[1]);
+      }
     }
 
     public override void SendResponseFromMemory(byte[] a_data, int a_length) {
       SendHeaders();
-      if (a_length > 0)
+      if (m_chunked)
+        Unchunk(a_data, a_length);
+      else if (a_length > 0)
         m_request.Write(a_length == a_data.Length ? a_data : a_data.Take(a_length).ToArray(), a_length);
+    }
+
+    /// <summary>
+    /// Over HTTP/1.1 Mono's ASP.NET frames each flush as a chunk itself; the listener frames the body again, so the
+    /// site's framing (size lines and the line ends after each chunk) is taken off here.
+    /// </summary>
+    private void Unchunk(byte[] a_data, int a_length) {
+      for (var index = 0; index < a_length;) {
+        if (m_chunkLeft > 0) {
+          var count = Math.Min(m_chunkLeft, a_length - index);
+          m_request.Write(a_data.Skip(index).Take(count).ToArray(), count);
+          m_chunkLeft -= count;
+          index += count;
+        }
+        else if (a_data[index++] != '\n')
+          m_chunkLine += (char)a_data[index - 1];
+        else {
+          if (m_chunkLine.Trim().Length > 0)
+            m_chunkLeft = Convert.ToInt32(m_chunkLine.Trim(), 16);
+          m_chunkLine = string.Empty;
+        }
+      }
     }
 
     public override void SendResponseFromFile(string a_filename, long a_offset, long a_length) {
