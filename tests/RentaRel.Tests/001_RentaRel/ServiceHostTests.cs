@@ -50,6 +50,9 @@ namespace RentaRel.Tests.ServiceHost
           Assert.True(host.WaitForOutput("RentaRel_ServiceHost started.", 90), host.Output);
           // The menu configuration provider MEF found beside the host, built over its SpecialPages section.
           Assert.Contains("[Server] Registering configuration 'RentaRel.BusinessPlatform.Menu.Configuration.IMenuConfiguration' using 'RentaRel.BusinessPlatform.Services.Host.Configuration.MenuServicesConfigurationProvider'", host.Output);
+          // The fixed authentication and localization providers of the host (issue 22).
+          Assert.Contains("[Server] Registering configuration 'RentaRel.BusinessPlatform.Authorization.Configuration.IAuthenticationConfiguration' using 'RentaRel.BusinessPlatform.Services.Host.Configuration.AuthenticationServicesConfigurationProvider'", host.Output);
+          Assert.Contains("[Server] Registering configuration 'RentaRel.BusinessPlatform.Application.Contracts.Configuration.IApplicationLocalizationLanguageConfiguration' using 'RentaRel.BusinessPlatform.Web.Configuration.ApplicationLocalizationLanguageServicesConfigurationProvider'", host.Output);
           Assert.True(WaitForNodeStatus(nodeName, "OK"), host.Output);
 
           // 023 beside the host: its load-balancing broker listens on NLBHost's port, and its process monitor answers
