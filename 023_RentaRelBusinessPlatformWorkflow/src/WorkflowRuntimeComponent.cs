@@ -77,7 +77,10 @@ namespace RentaRel.BusinessPlatform.Workflow.Services
 						[Tuple.Create(WorkflowInvokeType.InProc, "wsm")] = new WorkflowInProcActivator(ObjectBuilder.GetInstance<IWorkflowActivationRequestPersister>("wsm"), ObjectBuilder.GetInstance<IWorkflowCreateService>("wsm")),
 						[Tuple.Create(WorkflowInvokeType.InProc, "msm")] = new WorkflowInProcActivator(ObjectBuilder.GetInstance<IWorkflowActivationRequestPersister>("msm"), ObjectBuilder.GetInstance<IWorkflowCreateService>("msm")),
 						[Tuple.Create(WorkflowInvokeType.Remote, "wsm")] = ObjectBuilder.GetInstance<WorkflowRemoteActivator>(),
-						[Tuple.Create(WorkflowInvokeType.Remote, "msm")] = ObjectBuilder.GetInstance<WorkflowRemoteActivator>()
+						[Tuple.Create(WorkflowInvokeType.Remote, "msm")] = ObjectBuilder.GetInstance<WorkflowRemoteActivator>(),
+						// The runtime's own activations (an error handling workflow's) run here, as in-proc ones.
+						[Tuple.Create(WorkflowInvokeType.Default, "wsm")] = new WorkflowInProcActivator(ObjectBuilder.GetInstance<IWorkflowActivationRequestPersister>("wsm"), ObjectBuilder.GetInstance<IWorkflowCreateService>("wsm")),
+						[Tuple.Create(WorkflowInvokeType.Default, "msm")] = new WorkflowInProcActivator(ObjectBuilder.GetInstance<IWorkflowActivationRequestPersister>("msm"), ObjectBuilder.GetInstance<IWorkflowCreateService>("msm"))
 					}));
 
 			// Unkeyed resolves of the state-machine factory, the persister and the invoker default

@@ -1,16 +1,23 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.ComponentModel.Composition.Hosting;
 using System.Configuration;
 using System.Linq;
 using System.Reflection;
+using RentaRel.BusinessPlatform.Core;
+using RentaRel.BusinessPlatform.DataModule.DataAccess.Impl;
+using RentaRel.BusinessPlatform.Guts.Security.User;
 using RentaRel.BusinessPlatform.Workflow.Activation;
+using RentaRel.BusinessPlatform.Workflow.Activities;
+using RentaRel.BusinessPlatform.Workflow.Activities.Services;
 using RentaRel.BusinessPlatform.Workflow.Host.Runtime;
 using RentaRel.BusinessPlatform.Workflow.Runtime;
 using RentaRel.BusinessPlatform.Workflow.Services.Activation;
 using RentaRel.BusinessPlatform.Workflow.Services.Activation.Messages;
 using RentaRel.BusinessPlatform.Workflow.Services.Activities.Messages;
 using RentaRel.BusinessPlatform.Workflow.Services.Configuration;
+using RentaRel.BusinessPlatform.Workflow.Services.Exceptions;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.Clients;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.Messages;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.Services;
@@ -18,8 +25,13 @@ using RentaRel.BusinessPlatform.Workflow.Services.NLB.Services.Tasks;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.WorkerDevices;
 using RentaRel.BusinessPlatform.Workflow.Services.Operations.Messages;
 using RentaRel.Framework;
+using RentaRel.Framework.Composition.Configuration;
+using RentaRel.Framework.Composition.ServiceLocation;
 using RentaRel.Framework.Data;
 using RentaRel.Tests.RentaRelBusinessPlatformWorkflow;
+using RentaRel.VersionServer;
+using RentaRel.WorkflowStateMachine;
+using RentaRel.WorkflowStateMachine.Exceptions;
 using Topshelf;
 using Xunit;
 
@@ -299,6 +311,66 @@ namespace RentaRel.Tests.WorkflowHost
         finally
         {
           host.Clean(instanceId);
+        }
+      }
+    }
+
+    [Fact]
+    public void AFailingInstanceStartsItsExceptionHandlingWorkflowWithTheException() => IsolatedDomain.Run(ExceptionHandlingIn);
+
+    private static void ExceptionHandlingIn()
+    {
+      using (var host = new WorkflowTestHost())
+      {
+        // The host's services stage over the data module: its data access factory.
+        ApplicationConfigurator.Initialize(new AssemblyCatalog(typeof(TableDataAccessFactory).Assembly));
+        ApplicationServicesManager.Configure(PlatformElementType.Service.ToString());
+        // The user the handler is started for (nothing registers one in the workflow host: as the services layer's Guts).
+        ObjectBuilder.RegisterFactory<IUserInfo>(c => ObjectBuilder.GetInstance<IUserManager>().GetCurrentUserInfo());
+
+        // The approval definition names a handler, whose inputs are mapped from the exception.
+        var handlerVersion = Guid.NewGuid();
+        var versionServer = (InMemoryVersionServer)ObjectBuilder.GetInstance<IVersionServerService>();
+        versionServer.Save(new VersionInfo { Id = new VersionId(handlerVersion), Name = "Handler", Type = "wsm", Path = "/Tests" },
+          "<WorkflowDefinition Name='Handler' StartState='Handling'><Variables><Variable Access='In' Name='ExceptionMessage' /><Variable Access='In' Name='ExceptionType' /></Variables>" +
+          "<States><State Name='Handling'><Action Code='done' Target='Done' /></State><State Name='Done' /></States></WorkflowDefinition>");
+        versionServer.Save(new VersionInfo { Id = new VersionId(host.VersionId), Name = "Approval", Type = "wsm", Path = "/Tests" }, WorkflowTestHost.Definition
+          .Replace("<WorkflowDefinition ", "<WorkflowDefinition Type='" + typeof(ExtendedWorkflowDefinition).AssemblyQualifiedName + "' HandleExceptionWorkflow='" + handlerVersion + "' ")
+          .Replace("</WorkflowDefinition>", "<HandleExceptionWorkflowInputMappings><Mapping SourceDataSource='Handler' Source='ExceptionMessage' Target='ExceptionMessage' />" +
+            "<Mapping SourceDataSource='Handler' Source='ExceptionType' Target='ExceptionType' /></HandleExceptionWorkflowInputMappings></WorkflowDefinition>"));
+        var instanceId = Guid.NewGuid();
+        var handlerId = Guid.Empty;
+        try
+        {
+          using (SimpleDataContextManager.CreateScoped())
+            ObjectBuilder.GetInstance<IWorkflowActivator>().Activate(new WorkflowActivationParameters(instanceId, host.VersionId, "u1",
+              WorkflowInvokeType.InProc, Priority.Normal, null));
+          WaitForState(instanceId, "Waiting");
+
+          // An action the state does not have fails the instance's step.
+          Exception failure;
+          using (SimpleDataContextManager.CreateScoped())
+          {
+            var userAction = ObjectBuilder.GetInstance<IWorkflowUserAction>();
+            failure = Record.Exception(() => userAction.SendUserAction(instanceId, WorkflowInvokeType.InProc, userAction.GetActionTicket(instanceId), "archive", "u1").Value);
+          }
+
+          while (failure != null && !(failure is WorkflowExceptionHandledException))
+            failure = failure.InnerException;
+          handlerId = Assert.IsType<WorkflowExceptionHandledException>(failure).HandlerInstanceId;
+          WaitForState(handlerId, "Handling");
+          IStateRepresentation handler;
+          using (SimpleDataContextManager.CreateScoped())
+            handler = ObjectBuilder.GetInstance<IWorkflowInstanceInformation>().GetWorkflowState(handlerId);
+          var variables = handler.GetVariables().CurrentScopeVariables.ToDictionary(v => v.Key.Name, v => v.Value);
+          Assert.Contains("archive", (string)variables["ExceptionMessage"]);
+          Assert.Equal(typeof(InvalidTriggerException).AssemblyQualifiedName, variables["ExceptionType"]);
+        }
+        finally
+        {
+          host.Clean(instanceId);
+          host.Clean(handlerId);
+          WorkflowDatabase.Execute("DELETE FROM WORKFLOW_DEFINITION_SNAPSHOT WHERE WDS_VERSION_ID=@p0", handlerVersion);
         }
       }
     }
