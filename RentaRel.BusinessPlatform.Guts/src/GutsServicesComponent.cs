@@ -6,9 +6,9 @@ using RentaRel.Framework.Composition;
 
 namespace RentaRel.BusinessPlatform.Guts {
   /// <summary>
-  /// The Guts module in the services layer: the users the services work for.
+  /// The Guts module in the services layer and the workflow host: the users the services and the workflows work for.
   /// </summary>
-  [PlatformComponentMetadata(PlatformModule.Guts, PlatformElementType.ServicesLayer, ApplicationComponentSource.Application)]
+  [PlatformComponentMetadata(PlatformModule.Guts, PlatformElementType.ServicesLayer | PlatformElementType.Service, ApplicationComponentSource.Application)]
   public sealed class GutsServicesComponent : IApplicationComponent {
     public void Initialize() {
       ObjectBuilder.RegisterType<IUserManager, CallUserManager>(Scope.Singleton);

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using RentaRel.BusinessPlatform.Core;
 using RentaRel.BusinessPlatform.DataModule.DataAccess.Impl;
+using RentaRel.BusinessPlatform.Guts;
 using RentaRel.BusinessPlatform.Guts.Security.User;
 using RentaRel.BusinessPlatform.Workflow.Activation;
 using RentaRel.BusinessPlatform.Workflow.Activities;
@@ -25,6 +26,7 @@ using RentaRel.BusinessPlatform.Workflow.Services.NLB.Services.Tasks;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.WorkerDevices;
 using RentaRel.BusinessPlatform.Workflow.Services.Operations.Messages;
 using RentaRel.Framework;
+using RentaRel.Framework.Composition;
 using RentaRel.Framework.Composition.Configuration;
 using RentaRel.Framework.Composition.ServiceLocation;
 using RentaRel.Framework.Data;
@@ -322,11 +324,14 @@ namespace RentaRel.Tests.WorkflowHost
     {
       using (var host = new WorkflowTestHost())
       {
-        // The host's services stage over the data module: its data access factory.
-        ApplicationConfigurator.Initialize(new AssemblyCatalog(typeof(TableDataAccessFactory).Assembly));
+        // The host's services and components stages over the data module and Guts: its data access factory, and the
+        // user the handler is started for.
+        ApplicationConfigurator.Initialize(new AggregateCatalog(new AssemblyCatalog(typeof(TableDataAccessFactory).Assembly),
+          new AssemblyCatalog(typeof(GutsServicesComponent).Assembly)));
         ApplicationServicesManager.Configure(PlatformElementType.Service.ToString());
-        // The user the handler is started for (nothing registers one in the workflow host: as the services layer's Guts).
-        ObjectBuilder.RegisterFactory<IUserInfo>(c => ObjectBuilder.GetInstance<IUserManager>().GetCurrentUserInfo());
+        ApplicationComponentManager.InitializeComponents(PlatformElementType.Service.ToString());
+        // The caller's user, as a signed-in request has it.
+        ObjectBuilder.GetInstance<IUserManager>().EstablishUserInfo(new UserInfo { ID = "u1" });
 
         // The approval definition names a handler, whose inputs are mapped from the exception.
         var handlerVersion = Guid.NewGuid();
