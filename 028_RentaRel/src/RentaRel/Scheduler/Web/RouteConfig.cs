@@ -33,6 +33,9 @@ namespace RentaRel.Scheduler.Web
                     RouteFormatter = RouteMapSettings.RouteFormatterFunc
                 }
             );
+            // The framework's root controllers after the site's own: redirects to them (home, forbidden)
+            // find their routes through MvcNamespaces.RootNamespaces, which this sets.
+            RegisterRoutesBase(routes);
         }
     }
 
