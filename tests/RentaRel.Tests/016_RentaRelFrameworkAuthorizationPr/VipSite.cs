@@ -400,9 +400,10 @@ namespace RentaRel.Tests.VipImpl
       {
         Location = a_value;
       }
+      // All cookies the response sets, as "name=value; name=value".
       if(string.Equals(a_name, "Set-Cookie", StringComparison.OrdinalIgnoreCase))
       {
-        Cookie = a_value.Split(';')[0];
+        Cookie = Cookie == null ? a_value.Split(';')[0] : Cookie + "; " + a_value.Split(';')[0];
       }
     }
   }
