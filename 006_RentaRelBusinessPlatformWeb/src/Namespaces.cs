@@ -22,3 +22,7 @@ namespace VTS2.Profiles.VBP.Base.Data { }
 namespace RentaRel.BusinessPlatform.Forms.Web.DynamicValues { }
 namespace RentaRel.BusinessPlatform.Forms.Controls.Utils { }
 namespace RentaRel.BusinessPlatform.Forms.Parameters { }
+namespace RentaRel.BusinessPlatform.Application.Core.Extensions { }
+namespace RentaRel.BusinessPlatform.Common.DataAccess { }
+namespace RentaRel.BusinessPlatform.Common.DataAccess.DataElements { }
+namespace RentaRel.archITekt.Core.Api.Shared.DataTypes { }

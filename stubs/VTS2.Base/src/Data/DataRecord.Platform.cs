@@ -73,6 +73,11 @@ namespace VTS2.Base.Data {
     }
 
     /// <summary>
+    /// Sets the value of <paramref name="a_field"/>, converted (text parsed) to the field's type.
+    /// </summary>
+    public void SetParsing(FieldSpecF a_field, object a_value) => this[a_field] = a_field.Type.Convert(a_value);
+
+    /// <summary>
     /// Adds <paramref name="a_child"/> (shaped by a child record of this record's schema) after the records of its child.
     /// </summary>
     public DataRecord AppendChild(DataRecord a_child) {

@@ -485,6 +485,11 @@ namespace VTS2.Base.Data {
     public IEnumerable<TBso> NonTechnical => m_items.Where(i => !i.IsTechnical);
 
     /// <summary>
+    /// Gets the elements not marked as errors.
+    /// </summary>
+    public IEnumerable<TBso> NonErrorBso => m_items.Where(i => !i.IsErrorBso);
+
+    /// <summary>
     /// Gets the element at <paramref name="a_index"/>.
     /// </summary>
     public TBso this[int a_index] => m_items[a_index];
