@@ -40,7 +40,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
   [Collection("003 web")]
   public class FormRecordActionsTests : ShownMessages {
 
-    private readonly FormTests m_forms;
+    internal readonly FormTests m_forms;
     private object m_viewState;
 
     public FormRecordActionsTests() {
@@ -59,9 +59,9 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
 
     /// <summary>
     /// Documents' form viewer showing the form of its navigation data: a first request keeps its view state, a postback
-    /// takes it back, the name typed.
+    /// takes it back, the name (and wage) typed.
     /// </summary>
-    private NavigableFormViewer Shown(FormNavigationData a_data, string a_typedName = null) {
+    private NavigableFormViewer Shown(FormNavigationData a_data, string a_typedName = null, string a_typedWage = null) {
       var page = m_forms.NewPage();
       var viewer = new NavigableFormViewer { ID = "nfv", DisplayInfo = a_data };
       page.Controls.Add(viewer);
@@ -71,7 +71,9 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
       FormTests.Stage(page, "LoadRecursive");
       if (a_typedName != null)
         FormTests.NameBox(viewer.View).InnerCtl.Text = a_typedName;
-      else
+      if (a_typedWage != null)
+        viewer.View.ActualForm.FormControls.OfType<BusinessPlatform.Forms.Web.FormControls.WebDecimalTextBox>().Single().InnerCtl.Text = a_typedWage;
+      if (a_typedName == null)
         m_viewState = FormTests.PreRendered(page);
       return viewer;
     }
@@ -84,12 +86,14 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
       return form;
     }
 
-    /// <summary>On a postback of the person's form (on the record) with the name typed, clicks its action panel's button running the action.</summary>
-    private void Click(ButtonActionData a_action, int a_id, string a_typedName, FormNavigationData a_data = null) {
+    /// <summary>On a postback of the person's form (on the record) with the name (and wage) typed, clicks its action panel's button running the action; gives the viewer.</summary>
+    internal NavigableFormViewer Click(ButtonActionData a_action, int a_id, string a_typedName, FormNavigationData a_data = null, string a_typedWage = null) {
       var data = a_data ?? Person(null, a_id);
       data.FormId = FormWith(a_action);
       Shown(data);
-      Click(Shown(data, a_typedName));
+      var viewer = Shown(data, a_typedName, a_typedWage);
+      Click(viewer);
+      return viewer;
     }
 
     private static void Click(Control a_viewer) => ((IPostBackEventHandler)Find<ActionDataButton>(a_viewer).Single()).RaisePostBackEvent(null);

@@ -71,6 +71,20 @@ namespace RentaRel.Tests.ArchitektSdoCore
 
     public const string NetDeclared = @"<Aggregate Name=""Net"" Type=""Decimal"" Input=""\Agregaty\Discount, \Amount"" />";
 
+    /// <summary>
+    /// User C# code "GrossPrice" (Gross = Amount * 1.23), reading no other aggregate: kept in the
+    /// version server only, for the business platform's run-model action.
+    /// </summary>
+    public const string GrossPriceCode = @"namespace Demo.Agregaty
+{
+    public partial class GrossPrice
+    {
+        public virtual decimal Gross => Input.Amount * 1.23m;
+    }
+}";
+
+    public const string GrossDeclared = @"<Aggregate Name=""Gross"" Type=""Decimal"" Input=""\Amount"" />";
+
     public const string Group = @"<SdoGroupDefinition type=""RentaRel.archITekt.Sdo.Core:RentaRel.archITekt.Sdo.Core.Data.SdoGroupDefinition"" DataSpace=""Demo"">
   <Aggregates><String>\Agregaty\Discount</String><String>\Agregaty\Net</String></Aggregates>
 </SdoGroupDefinition>";
@@ -86,19 +100,34 @@ namespace RentaRel.Tests.ArchitektSdoCore
       var system = Create(Sm_files, out _);
       // SDO blocks find their builder through a process-wide holder, set up once by the engine
       // started as a host starts it: over the version server, which holds the same files.
-      var server = new InMemoryVersionServer(new TestUser { Name = "designer" });
-      foreach (var file in Sm_files)
+      foreach (var file in Sm_files.Concat(new[] { new KeyValuePair<string, string>("GrossPrice.sdo", CSharpFile(GrossPriceCode, GrossDeclared)) }))
       {
-        server.Save(new VersionInfo(new VersionId(Guid.NewGuid()), Path.GetExtension(file.Key).TrimStart('.'), "/", Path.GetFileNameWithoutExtension(file.Key)), file.Value);
+        Ids[file.Key] = new VersionId(Guid.NewGuid());
+        Server.Save(new VersionInfo(Ids[file.Key], Path.GetExtension(file.Key).TrimStart('.'), "/", Path.GetFileNameWithoutExtension(file.Key)), file.Value);
       }
-      ObjectBuilder.RegisterInstance<IVersionServerBrowser>(server);
-      ObjectBuilder.RegisterInstance<IVersionServerContent>(server);
-      ObjectBuilder.RegisterInstance<IVersionServerEvents>(server);
-      ObjectBuilder.RegisterInstance<IVersionServerContextManager>(new TestUser { Name = "designer" });
+      RegisterServer();
       Module.Init();
       VtsBlockRuntimeDependencies.AggregateDescriptionSource.ReadAllAsync().Wait();
       return system;
     });
+
+    /// <summary>
+    /// The version server of the shared system's engine, and the ids of the standard files in it.
+    /// </summary>
+    public static readonly InMemoryVersionServer Server = new InMemoryVersionServer(new TestUser { Name = "designer" });
+
+    public static readonly Dictionary<string, VersionId> Ids = new Dictionary<string, VersionId>();
+
+    /// <summary>
+    /// Makes <see cref="Server"/> the platform's version server.
+    /// </summary>
+    public static void RegisterServer()
+    {
+      ObjectBuilder.RegisterInstance<IVersionServerBrowser>(Server);
+      ObjectBuilder.RegisterInstance<IVersionServerContent>(Server);
+      ObjectBuilder.RegisterInstance<IVersionServerEvents>(Server);
+      ObjectBuilder.RegisterInstance<IVersionServerContextManager>(new TestUser { Name = "designer" });
+    }
 
     /// <summary>
     /// The shared system over the standard files; SDO blocks of any package run with it.

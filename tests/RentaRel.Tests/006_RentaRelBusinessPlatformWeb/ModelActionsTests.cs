@@ -1,0 +1,80 @@
+using System;
+using MappingsMechanismBLL.Mappings;
+using RentaRel.BusinessPlatform.DataModule;
+using RentaRel.BusinessPlatform.ModelDesignerPlugin.ActionData.Form;
+using RentaRel.BusinessPlatform.ModelDesignerPlugin.Helpers;
+using RentaRel.Tests.ArchitektSdoCore;
+using RentaRel.Tests.RentaRelBusinessPlatformWorkflow;
+using RentaRel.VersionServer;
+using RentaRel.VersionServer.Exceptions;
+using Xunit;
+
+namespace RentaRel.Tests.BusinessPlatformWeb {
+  /// <summary>
+  /// The run-model and run-decision-table actions of a person's form (on a record of PostgreSQL, its name the customer's
+  /// segment, its wage the amount) run the SDO files of the test data space (013) kept in the version server: the
+  /// decision table "Discount" (10% for segment A) and the user C# model "GrossPrice" (amount and 23%); the result is
+  /// written back as the wage.
+  /// </summary>
+  [Collection("003 web")]
+  public class ModelActionsTests {
+    private readonly FormRecordActionsTests m_actions;
+
+    public ModelActionsTests() {
+      // The site's modeler is made once, over the version server of the SDO engine (started once a process).
+      var _ = SdoTestSpace.Shared;
+      SdoTestSpace.RegisterServer();
+      ModelerHelper.GetModelerFacadeInstance();
+      m_actions = new FormRecordActionsTests();
+    }
+
+    /// <summary>The action's mappings: the person's name and wage as the segment and amount, the result as the wage.</summary>
+    private ModelActionData Data(ModelActionData a_data, string a_result) {
+      var model = (a_data as ExecuteModelActionData)?.ModelId ?? ((ExecuteTableActionData)a_data).TableId;
+      var person = m_actions.m_forms.m_structure.ToString();
+      a_data.MappingsBefore = new MappingsCollectionList { new MappingsCollection {
+        new Mapping { SourceDataSource = person, Source = "NAME", Target = "Segment" }, new Mapping { SourceDataSource = person, Source = "WAGE", Target = "Amount" } } };
+      a_data.MappingsAfter = new MappingsCollectionList { new MappingsCollection { new Mapping { SourceDataSource = model.ToString(), Source = a_result, Target = "WAGE" } } };
+      return a_data;
+    }
+
+    /// <summary>Clicks the action on the form of the person A, 200 typed as the wage; gives the form's and the stored wage.</summary>
+    private Tuple<object, object> Run(ModelActionData a_data) {
+      Tuple<object, object> wages = null;
+      m_actions.m_forms.WithPerson("A", id => {
+        var viewer = m_actions.Click(a_data, id, "A", a_typedWage: "200");
+        wages = Tuple.Create(viewer.View.ActualForm.DataAccess.Element.Get("WAGE"),
+          WorkflowDatabase.Scalar($"SELECT WAGE FROM {DataModuleTables.GetTableName(m_actions.m_forms.m_structure)} WHERE ID=@p0", id));
+      });
+      return wages;
+    }
+
+    [Fact]
+    public void DecisionTableOnDemandWritesItsResultIntoTheFormsRecord() {
+      var wages = Run(Data(new ExecuteTableActionData { TableId = SdoTestSpace.Ids["Discount.sdo"] }, @"Agregaty\Discount"));
+
+      Assert.Equal(20m, Convert.ToDecimal(wages.Item1));
+      Assert.Equal(DBNull.Value, wages.Item2);
+    }
+
+    [Fact]
+    public void DecisionTableWithSaveRunsOnlyWhileTheRecordIsSaved() {
+      var wages = Run(Data(new ExecuteTableActionData { TableId = SdoTestSpace.Ids["Discount.sdo"], Save = true }, @"Agregaty\Discount"));
+
+      Assert.Equal(20m, Convert.ToDecimal(wages.Item1));
+      Assert.Equal(20m, wages.Item2);
+    }
+
+    [Fact]
+    public void ModelOnDemandWritesItsResultIntoTheFormsRecord() {
+      var wages = Run(Data(new ExecuteModelActionData { ModelId = SdoTestSpace.Ids["GrossPrice.sdo"] }, @"Agregaty\Gross"));
+
+      Assert.Equal(246m, Convert.ToDecimal(wages.Item1));
+    }
+
+    [Fact]
+    public void ATableIdNamingNothing_IsRefusedByTheVersionServer() {
+      Assert.Throws<VersionNotExistsException>(() => Run(Data(new ExecuteTableActionData { TableId = new VersionId(Guid.NewGuid()) }, @"Agregaty\Discount")));
+    }
+  }
+}
