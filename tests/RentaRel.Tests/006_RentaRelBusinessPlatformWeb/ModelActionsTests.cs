@@ -1,12 +1,23 @@
 using System;
+using System.ComponentModel.Composition.Hosting;
 using MappingsMechanismBLL.Mappings;
+using RentaRel.BusinessPlatform.Common.ActionFramework;
+using RentaRel.BusinessPlatform.Common.Serialization;
 using RentaRel.BusinessPlatform.DataModule;
+using RentaRel.BusinessPlatform.Forms.ControlDefinitions;
+using RentaRel.BusinessPlatform.Web.Actions.ExecutionContext;
+using RentaRel.Framework;
+using RentaRel.Framework.Composition.Configuration;
+using RentaRel.Framework.Composition.ServiceLocation;
 using RentaRel.BusinessPlatform.ModelDesignerPlugin.ActionData.Form;
 using RentaRel.BusinessPlatform.ModelDesignerPlugin.Helpers;
 using RentaRel.Tests.ArchitektSdoCore;
 using RentaRel.Tests.RentaRelBusinessPlatformWorkflow;
 using RentaRel.VersionServer;
 using RentaRel.VersionServer.Exceptions;
+using VTS2.Base.Data;
+using VTS2.Base.Data.Map;
+using VTS2.Base.Data.Map.Operations;
 using Xunit;
 
 namespace RentaRel.Tests.BusinessPlatformWeb {
@@ -14,7 +25,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
   /// The run-model and run-decision-table actions of a person's form (on a record of PostgreSQL, its name the customer's
   /// segment, its wage the amount) run the SDO files of the test data space (013) kept in the version server: the
   /// decision table "Discount" (10% for segment A) and the user C# model "GrossPrice" (amount and 23%); the result is
-  /// written back as the wage.
+  /// written back as the wage; on a form of new data structures the model computes in the form's record itself.
   /// </summary>
   [Collection("003 web")]
   public class ModelActionsTests {
@@ -70,6 +81,30 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
       var wages = Run(Data(new ExecuteModelActionData { ModelId = SdoTestSpace.Ids["GrossPrice.sdo"] }, @"Agregaty\Gross"));
 
       Assert.Equal(246m, Convert.ToDecimal(wages.Item1));
+    }
+
+    [Fact]
+    public void ModelOnAFormOfNewDataStructuresComputesInTheFormsRecord() {
+      ApplicationConfigurator.Initialize(new TypeCatalog(typeof(FormExecutionContextFactory)));
+      ApplicationServicesManager.Configure("Web");
+      ApplicationConfigurator.CleanUp();
+      var space = SdoTestSpace.Shared.Resolver.SpaceCatalog.Get("Demo").LoadSchema().Clone().RootRecord;
+      var initial = new SchemaMapInPlace(space.Schema);
+      initial.AddOperation(new ResolveFieldValueOperation { SchemaPath = new SchemaPath("Amount"), AnnotationsToSet = { new AConst("200") } });
+      var form = new FormDefinition {
+        Name = "order", UseNewDataStructures = true, ActionPanelDefinition = new ActionDataPanelDefinition(), DeclaredDataStructure = new VtsSchemaSpec { WrappedSchemaSpec = space.Schema },
+        InitialMapping = new VtsSchemaMapInPlace { WrappedMap = initial }, InitialMappingsRecordSpec = space, InitialSchemaExtended = space
+      };
+      var formId = new VersionId(Guid.NewGuid());
+      ((InMemoryVersionServer)ObjectBuilder.GetInstance<IVersionServerContent>()).Save(new VersionInfo { Id = formId, Name = "order", Type = "form" }, form);
+
+      using (RentaRel.Framework.Data.SimpleDataContextManager.CreateScoped()) {
+        var viewer = m_actions.m_forms.Shown(formId, 7);
+        var data = new ExecuteModelActionData { MappingSource = SdoTestSpace.Ids["GrossPrice.sdo"], InputParametersRoot = new VtsPathWrapper("", space, space), OutputStruct = space };
+        new ActionDynamicHandler { ActionData = data }.Invoke(new FormExecutionContext { CurrentPage = viewer.Page, Form = viewer.ActualForm, CallingControl = viewer.ActualForm });
+
+        Assert.Equal(246m, ((DataRecord)viewer.ActualForm.DataAccess.Element).Get(@"Agregaty\Gross"));
+      }
     }
 
     [Fact]
