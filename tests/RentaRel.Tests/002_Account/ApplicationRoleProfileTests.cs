@@ -29,7 +29,7 @@ namespace RentaRel.Tests.Account
       VipBackEnd.Execute("DELETE FROM AccountVersion WHERE VER_PARENT_ID IN (SELECT ACC_ID FROM Account WHERE ACC_NAME = @p0)", m_name);
       VipBackEnd.Execute("DELETE FROM Account WHERE ACC_NAME = @p0", m_name);
       VipBackEnd.Execute("DELETE FROM RoleModuleRole WHERE ROL_SYMBOL LIKE @p0", m_name + "%");
-      VipBackEnd.Execute("DELETE FROM RoleModuleApplication WHERE APP_NAME = @p0", m_name);
+      VipBackEnd.Execute("DELETE FROM RoleModuleApplication WHERE APP_NAME LIKE @p0", m_name + "%");
       VipBackEnd.Execute("DELETE FROM HierarchyUnitRelation WHERE HUR_HIERARCHY_ID IN (SELECT HUH_ID FROM HierarchyUnitHierarchy WHERE HUH_NAME = @p0)", m_name);
       VipBackEnd.Execute("DELETE FROM HierarchyUnitHierarchy WHERE HUH_NAME = @p0", m_name);
       VipBackEnd.Execute("DELETE FROM HierarchyUnit WHERE HU_PRIMARY_ID = @p0; DELETE FROM HierarchyUnitType WHERE HUT_SYMBOL = @p0", m_name);
@@ -64,6 +64,27 @@ namespace RentaRel.Tests.Account
       }
       using (SimpleDataContextManager.CreateScoped())
         Assert.Empty(bindings.GetAccountsForUnitInApplication_WCF(unitId, appId));
+    }
+
+    [Fact]
+    public void ApplicationsActivatedForAnAccountAreNotListedOnAnyPage()
+    {
+      int accountId;
+      int[] appIds;
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var apps = ObjectBuilder.GetInstance<global::Application.ServiceLayer.IApplicationServices>();
+        appIds = new[] { m_name, m_name + "-2" }.Select(a_app => apps.CreateNewApplication(a_app, "Aplikacja").Id).ToArray();
+        foreach (var id in appIds) { apps.ActivateApplication(id); apps.PublishApplication(id); }
+        accountId = ObjectBuilder.GetInstance<IUserAccountServiceLayer>()
+          .CreateNewAccount(m_name, "Nowak", "Jan", "P" + m_name, "S" + m_name, "Kraków", "30-001", "Długa", "1", "123", "jan@example.com").Id;
+      }
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var accountApps = ObjectBuilder.GetInstance<IApplicationServiceLayer>();
+        foreach (var id in appIds) accountApps.ActivateAccountInApplication(accountId, id);
+        Assert.Empty(accountApps.GetAppsNotActivatedForAccount(accountId, appIds, 0, 1, "Name", true, out _));
+      }
     }
 
     [Fact]

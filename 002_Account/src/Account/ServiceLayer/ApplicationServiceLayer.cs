@@ -59,7 +59,7 @@ namespace Account.ServiceLayer
                                                                out Int32 a_total)
         {
             Int32[] activedApps = m_applicationRepository.FindApplications(null, a_userId, null, null, null,
-                                                                        a_start, a_records, a_strSortBy, a_bAscending, out a_total).Select(x => x.Id).ToArray();
+                                                                        null, null, null, null, out a_total).Select(x => x.Id).ToArray();
 
             return
                 m_applicationRepository.FindApplications(null, null, null, activedApps, a_filterByApps, a_start, a_records,
