@@ -30,7 +30,8 @@ namespace Account.ServiceLayer.Listeners
 
         public Task<bool> OnPreUpdateAsync(PreUpdateEvent a_event, CancellationToken a_cancellationToken)
         {
-            return new Task<bool>(() => OnPreUpdate(a_event), a_cancellationToken);
+            a_cancellationToken.ThrowIfCancellationRequested();
+            return Task.FromResult(OnPreUpdate(a_event));
         }
 
         public void OnPostInsert(PostInsertEvent @event)
@@ -43,7 +44,9 @@ namespace Account.ServiceLayer.Listeners
 
         public Task OnPostInsertAsync(PostInsertEvent a_event, CancellationToken a_cancellationToken)
         {
-            return new Task(() => OnPostInsert(a_event), a_cancellationToken);
+            a_cancellationToken.ThrowIfCancellationRequested();
+            OnPostInsert(a_event);
+            return Task.CompletedTask;
         }
         
         private static void SavePassword(IAuthenticationProvider a_Authentication)
