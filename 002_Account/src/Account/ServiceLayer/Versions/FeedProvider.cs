@@ -27,21 +27,24 @@ namespace Account.ServiceLayer.Versions
         private List<IVersionProvider> m_accountProviders = new List<IVersionProvider>();
 
         /// <summary>
-        /// Providers are resolved in the constructor, so the container registrations made in
-        /// Initialize must already exist when this object is created.
+        /// Providers are resolved on first use, so the container registrations made in
+        /// Initialize need not exist when this object is created.
         /// </summary>
         public FeedProvider()
         {
-            this.m_accountProviders.Add(ObjectBuilder.GetInstance<IUserAccountServiceLayer>());    
-            this.m_accountProviders.Add(ObjectBuilder.GetInstance<ISystemAccountServiceLayer>());   
         }
 
         /// <summary>
         /// Items from user accounts come before items from system accounts, following the provider
-        /// order set in the constructor.
+        /// order set on first use.
         /// </summary>
         public IEnumerable<SyndicationItem> GetItems(DateTime a_startTime)
         {
+            if (this.m_accountProviders.Count == 0)
+            {
+                this.m_accountProviders.Add(ObjectBuilder.GetInstance<IUserAccountServiceLayer>());    
+                this.m_accountProviders.Add(ObjectBuilder.GetInstance<ISystemAccountServiceLayer>());   
+            }
             List<SyndicationItem> items = new List<SyndicationItem>();
             foreach(IVersionProvider provider in this.m_accountProviders)
             {
