@@ -67,6 +67,20 @@ namespace RentaRel.Tests.Account
     }
 
     [Fact]
+    public void ChangedApplicationDescriptionIsStored()
+    {
+      var apps = ObjectBuilder.GetInstance<global::Application.ServiceLayer.IApplicationServices>();
+      int appId;
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        appId = apps.CreateNewApplication(m_name, "Aplikacja").Id;
+        apps.UpdateApplication(appId, m_name, "Nowy opis");
+      }
+      using (SimpleDataContextManager.CreateScoped())
+        Assert.Equal("Nowy opis", apps.GetById(appId).Description);
+    }
+
+    [Fact]
     public void ApplicationsActivatedForAnAccountAreNotListedOnAnyPage()
     {
       int accountId;

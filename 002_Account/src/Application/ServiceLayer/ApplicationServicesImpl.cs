@@ -170,6 +170,7 @@ namespace Application.ServiceLayer
                 {
                     // Name and description are trimmed here as they are on creation.
                     l_application.Rename(a_name.Trim(), a_description.Trim());
+                    l_tran.Commit();
                     DomainEvents.ActionSuccess.Raise();                    
                     return new ApplicationDT(l_application);
                 }
