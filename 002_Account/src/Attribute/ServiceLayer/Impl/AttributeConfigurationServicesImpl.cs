@@ -92,7 +92,7 @@ namespace Attribute.ServiceLayer.Impl {
 
 		[PrincipalPermission(SecurityAction.Demand, Role = "VIP_ATTR_EDT")]
 		public IEnumerable<AttributeObjectTypeDT> GetAttributeObjects(Guid? a_objectType, string a_description, int a_start, int a_records, string a_order, bool? a_orderBy, out int a_total) {
-			var _AttributeObjects = m_configurationRep.GetAttributesObjects(a_objectType, null, null, a_start, a_records, a_order, a_orderBy, out a_total);
+			var _AttributeObjects = m_configurationRep.GetAttributesObjects(a_objectType, null, a_description, a_start, a_records, a_order, a_orderBy, out a_total);
 			return _AttributeObjects.Select(o => new AttributeObjectTypeDT(o)).ToList();
 		}
 
