@@ -18,12 +18,12 @@ namespace Attribute.ServiceLayer.Utils
         /// <returns>True jeśli typy są zgodne, false w przypadku braku zgodności.</returns>
         public static bool Compare(AttributeTypeFactory.Type a_type1, AttributeType a_type2)
         {
-            // Choice has no case here, so a Choice type never compares as compatible, and neither
-            // does any other pairing.
+            // Each factory type is compatible only with its matching attribute type.
             return (a_type2 is BoolAttributeType && a_type1 == AttributeTypeFactory.Type.Bool)
                    || (a_type2 is StringAttributeType && a_type1 == AttributeTypeFactory.Type.String)
                    || (a_type2 is IntAttributeType && a_type1 == AttributeTypeFactory.Type.Int)
-                   || (a_type2 is DecimalAttributeType && a_type1 == AttributeTypeFactory.Type.Decimal);
+                   || (a_type2 is DecimalAttributeType && a_type1 == AttributeTypeFactory.Type.Decimal)
+                   || (a_type2 is ChoiceAttributeType && a_type1 == AttributeTypeFactory.Type.Choice);
         }
     }
 }
