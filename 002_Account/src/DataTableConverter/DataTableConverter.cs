@@ -45,7 +45,9 @@ namespace DataTableConverter
                     var temp = prop;
                     // Nested columns get only the immediate parent's name as prefix, so deeper
                     // levels must match the names produced by CreateColumns.
-                    FillRow(prop.PropertyType.GetProperties(), prop.GetValue(item, null), a_row, prop.Name, Array.FindAll(a_recursiveProperties, new Predicate<string>(o => o != temp.Name)));
+                    var nested = prop.GetValue(item, null);
+                    if (nested != null)
+                        FillRow(prop.PropertyType.GetProperties(), nested, a_row, prop.Name, Array.FindAll(a_recursiveProperties, new Predicate<string>(o => o != temp.Name)));
                 }
                 else
                 {
