@@ -229,6 +229,8 @@ namespace Hierarchy.ServiceLayer.Impl
             return m_unitRelation.GetUnitsForMarkHierarchies<UnitRelation>(a_hierarchyId, a_arrHierarchies).Select(x => new UnitRelationDT(x)).ToList();
         }
 
+        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "VIP_HUNT_LCL_EDT")]
+        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "VIP_HUNT_EDT")]
         public HierarchyDT AddNewItemToHierarchy(int a_id, int? a_masterItemId, int a_slaveItemId)
         {
             return ChangeElementInHierarchy(a_id, a_masterItemId, a_slaveItemId);
@@ -241,6 +243,8 @@ namespace Hierarchy.ServiceLayer.Impl
             return ChangeElementInHierarchy(a_id, a_newMasterItemId, a_slaveItemId);
         }
 
+        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "VIP_HUNT_LCL_EDT")]
+        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "VIP_HUNT_EDT")]
         public bool RemoveItemFromHierarchy(int a_id, int a_removedItemId)
         {
             using (ITransaction transaction = DataContext.Current().BeginTransaction())
