@@ -30,9 +30,10 @@ namespace Hierarchy.ServiceLayer.Impl
         }
 
         /// <summary>
-        /// No role check here, unlike lookup and removal; the new hierarchy is inserted and
+        /// Requires the edit role, like removal; the new hierarchy is inserted and
         /// committed before the DTO is built, so the DTO carries the persisted id.
         /// </summary>
+        [PrincipalPermission(SecurityAction.Demand, Role = "VIP_HPER_EDT")]
         public override HierarchyDT CreateNewHierarchy(string a_name)
         {
             BaseServiceLayer.TraceInformation();
