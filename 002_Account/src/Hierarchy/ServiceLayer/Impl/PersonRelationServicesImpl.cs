@@ -110,8 +110,8 @@ namespace Hierarchy.ServiceLayer.Impl
         }
 
         /// <summary>
-        /// Imports one relation under its source id, creating a missing hierarchy on the fly; the
-        /// returned items are those generated for missing hierarchies.
+        /// Imports one relation under its source id; when its hierarchy or a person is missing, the
+        /// relation is not saved and the returned items are those generated for the missing objects.
         /// </summary>
         private static IEnumerable<SyndicationItem> SaveVersion(RelationDT<PersonDT> a_relationDt, Operation a_operation)
         {
@@ -143,31 +143,35 @@ namespace Hierarchy.ServiceLayer.Impl
                             master = DataContext.Current().GetById<Person>(a_relationDt.Master.Id);
                             if (master == null)
                             {
-                                // The feed item returned here is discarded and master stays null,
-                                // so the relation is saved without its master if the person was
-                                // not local.
-                                PersonService.GetSyndicationItem(Operation.Insert, typeof(PersonInfoDT),
+                                // The feed item for the unknown person is returned to the caller
+                                // and the relation is not saved this time.
+                                retItems.Add(PersonService.GetSyndicationItem(Operation.Insert, typeof(PersonInfoDT),
                                                                  new PersonInfoDT(a_relationDt.Master.Id,
-                                                                                  a_relationDt.Master.PrimaryId));
+                                                                                  a_relationDt.Master.PrimaryId)));
                             }
                         }
 
                         var slave = DataContext.Current().GetById<Person>(a_relationDt.Slave.Id);
                         if (slave == null)
                         {
-                            // Same as for the master: slave stays null when the person is unknown
-                            // locally, and its feed item is discarded.
-                            PersonService.GetSyndicationItem(Operation.Insert, typeof(PersonInfoDT),
+                            // Same as for the master: the feed item for the unknown person is
+                            // returned and the relation is not saved this time.
+                            retItems.Add(PersonService.GetSyndicationItem(Operation.Insert, typeof(PersonInfoDT),
                                                              new PersonInfoDT(a_relationDt.Slave.Id,
-                                                                              a_relationDt.Slave.PrimaryId));
+                                                                              a_relationDt.Slave.PrimaryId)));
                         }
                         var hierarchy = DataContext.Current().GetById<Hierarchy<Person>>(a_relationDt.Hierarchy.Id);
                         if (hierarchy == null)
                         {
-                            // Only this feed item is returned to the caller; hierarchy itself
-                            // stays null for this save.
+                            // Only this feed item is returned to the caller; the relation is not
+                            // saved this time.
                             retItems.Add(HierarchyServices.GetSyndicationItem(Operation.Insert, typeof(Hierarchy<Person>),
                                                                               a_relationDt.Hierarchy));
+                        }
+
+                        if (retItems.Count > 0)
+                        {
+                            return retItems.AsEnumerable();
                         }
 
 
