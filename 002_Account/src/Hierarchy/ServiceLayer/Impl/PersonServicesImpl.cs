@@ -213,8 +213,13 @@ namespace Hierarchy.ServiceLayer.Impl
 			using (var trans = DataContext.Current().BeginTransaction())
 			{
 				var person = DataContext.Current().GetById<Person>(a_personID);
-				// GetById can return null for an unknown id, and person is used here without a
-				// check.
+				// GetById can return null for an unknown id; then the Error event is raised and
+				// the transaction is disposed without a commit.
+				if (person == null)
+				{
+					DomainEvents.Error.Raise();
+					return;
+				}
 				var workplaces = person.GetWorkplaces(a_hierarchyID, a_slaveUnitID).GetEnumerator();
 
 				// Only the first matching workplace is removed; if the person has several for the
