@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.ServiceModel.Syndication;
 using global::Hierarchy.ServiceLayer;
 using RentaRel.Framework;
 using RentaRel.Framework.Data;
@@ -48,6 +49,22 @@ namespace RentaRel.Tests.Account
       Assert.Null(PathOf(hierarchy.Id, sub.Id));
       Assert.False(hierarchies.RemoveItemFromHierarchy(hierarchy.Id, sub.Id));
       }
+    }
+
+    [Fact]
+    public void UnitHierarchyDeletedInTheFeedIsRemoved()
+    {
+      var start = DateTime.UtcNow.AddMinutes(-1);
+      int id;
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var hierarchies = ObjectBuilder.GetInstance<IHierarchyServices<global::Hierarchy.DomainModel.Unit>>();
+        var feed = (History.ServiceLayer.Versions.IVersionProvider)hierarchies;
+        id = hierarchies.CreateNewHierarchy("Usunięta").Id;
+        var item = feed.GetModifiedObjects(start).Single(a_item => ((XmlSyndicationContent)a_item.Content).ReadContent<HierarchyDT>().Id == id);
+        feed.ProcessVersion((XmlSyndicationContent)item.Content, History.DomainModel.Operation.Delete);
+      }
+      Assert.Equal(0L, VipBackEnd.Scalar("SELECT COUNT(*) FROM HierarchyUnitHierarchy WHERE HUH_ID = @p0", id));
     }
 
     [Fact]

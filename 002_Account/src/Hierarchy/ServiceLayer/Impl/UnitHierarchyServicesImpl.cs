@@ -224,7 +224,7 @@ namespace Hierarchy.ServiceLayer.Impl
                             ids1.Add(guid.Id);
                         }
                         DataContext.Current().DeleteByIds<Relation<Unit>>(ids1);
-                        DataContext.Current().DeleteById<Hierarchy<Person>>(a_hierarchyDt.Id);
+                        DataContext.Current().DeleteById<Hierarchy<Unit>>(a_hierarchyDt.Id);
                     }
                     break;
             }
