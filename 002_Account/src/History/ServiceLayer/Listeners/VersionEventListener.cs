@@ -32,17 +32,23 @@ namespace History.ServiceLayer.Listeners
 
         public Task OnPostUpdateAsync(PostUpdateEvent a_event, System.Threading.CancellationToken a_cancellationToken)
         {
-            return new Task(() => OnPostUpdate(a_event), a_cancellationToken);
+            a_cancellationToken.ThrowIfCancellationRequested();
+            OnPostUpdate(a_event);
+            return Task.CompletedTask;
         }
 
         public Task OnPostInsertAsync(PostInsertEvent a_event, System.Threading.CancellationToken a_cancellationToken)
         {
-            return new Task(() => OnPostInsert(a_event), a_cancellationToken);
+            a_cancellationToken.ThrowIfCancellationRequested();
+            OnPostInsert(a_event);
+            return Task.CompletedTask;
         }
 
         public Task OnPostDeleteAsync(PostDeleteEvent a_event, System.Threading.CancellationToken a_cancellationToken)
         {
-            return new Task(() => OnPostDelete(a_event), a_cancellationToken);
+            a_cancellationToken.ThrowIfCancellationRequested();
+            OnPostDelete(a_event);
+            return Task.CompletedTask;
         }
 
         private static void SaveEntityVersion(System.Type a_entityType, System.Object a_id, Operation a_operation)
