@@ -28,13 +28,13 @@ namespace ProfileToHierarchy.ServiceLayer.Listeners
             var clone = collection.StoredSnapshot as ICollection;
             var storedCollection = clone.Cast<Profile2Unit>().ToList();
 
-            if (modifiedCollection.Count > storedCollection.Count)
+            if (modifiedCollection.Except(storedCollection).Any())
             {
                 string text =
                     $"Przypisanie profilu do jednostki: {string.Join(",", modifiedCollection.Except(storedCollection).Select(r => $"'{r.Unit.Name}'"))}.";
                 SaveHistoryItem(profile, text);
             }
-            else if (storedCollection.Count > modifiedCollection.Count)
+            if (storedCollection.Except(modifiedCollection).Any())
             {
                 string text =
                     $"Usunięcie profilu z jednostki: {string.Join(",", storedCollection.Except(modifiedCollection).Select(r => $"'{r.Unit.Name}'"))}.";
