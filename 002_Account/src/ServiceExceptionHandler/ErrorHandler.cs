@@ -70,8 +70,8 @@ namespace ServiceExceptionHandler
                 if (faultObject != null)
                 {
                     faultObject.Message = error.Message;
-                    // The stack trace travels to the client in ExceptionMessage.
-                    faultObject.ExceptionMessage = error.StackTrace;
+                    // ExceptionMessage carries the fixed reason text; the stack trace stays in the server log.
+                    faultObject.ExceptionMessage = OPERATION_EXECUTION_FAIL_REASON;
 
                     // The detail is serialized as IFault, with a fixed reason text for all
                     // undeclared errors.

@@ -32,6 +32,20 @@ namespace RentaRel.Tests.Account
     }
 
     [Fact]
+    public void UndeclaredErrorSendsNoStackTrace()
+    {
+      Message fault = null;
+      Exception error;
+      try { throw new InvalidOperationException("Brak konta"); } catch (Exception e) { error = e; }
+
+      new ErrorHandler(typeof(NoFault)).ProvideFault(error, MessageVersion.Soap11, ref fault);
+
+      var detail = MessageFault.CreateFault(fault, int.MaxValue).GetReaderAtDetailContents().ReadOuterXml();
+      Assert.Contains("Brak konta", detail);
+      Assert.DoesNotContain(nameof(UndeclaredErrorSendsNoStackTrace), detail);
+    }
+
+    [Fact]
     public void DeclaredFaultPassesUnchangedAndFaultTypeMustBeAnIFault()
     {
       Message fault = null;
