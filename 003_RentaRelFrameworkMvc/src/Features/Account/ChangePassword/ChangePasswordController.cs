@@ -1,5 +1,6 @@
 namespace RentaRel.Framework.Mvc.Features.Account.ChangePassword
 {
+    using System.Linq;
     using System.Threading.Tasks;
     using System.Web;
     using System.Web.Mvc;
@@ -97,6 +98,10 @@ namespace RentaRel.Framework.Mvc.Features.Account.ChangePassword
         [NoValidateAntiForgeryToken]
         public async Task<ActionResult> Api(ChangePasswordViewModel model)
         {
+            if (!ModelState.IsValid)
+            {
+                return JsonApi(new IdentityResult(ModelState.Values.SelectMany(v => v.Errors).Select(e => e.ErrorMessage)));
+            }
             var result = await ChangePasswordBase(model);
             return JsonApi(result);
         }
