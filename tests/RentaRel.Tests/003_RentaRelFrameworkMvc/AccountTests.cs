@@ -108,6 +108,16 @@ namespace RentaRel.Tests.RentaRelFrameworkMvc
       Assert.Contains("\"hasCommonPassword\":true", json);
     }
 
+    [Fact]
+    public async Task Api_DoesNotFlagACommonPasswordOnAFailure()
+    {
+      m_alice.HasCommonPassword = true;
+
+      var json = await LogIn(NewRequest(), "alice", "wrong");
+
+      Assert.Equal("{\"status\":\"Failure\",\"errorMessage\":\"Invalid user name or password.\",\"hasCommonPassword\":false}", json);
+    }
+
     [Theory]
     [InlineData(null)]
     [InlineData("   ")]

@@ -152,9 +152,9 @@ namespace RentaRel.Framework.Mvc.Features.Account.LogIn
                 SessionHelper.AbandonSession(HttpContext);
             }
 
-            // A common password overrides the message even on success; the form post uses the flag
+            // On success a common password overrides the message; the form post uses the flag
             // to send the user to change it.
-            return (result.User?.HasCommonPassword ?? false)
+            return (result.Status == SignInStatus.Success && (result.User?.HasCommonPassword ?? false))
                 ? new LogInResult { Status = result.Status, ErrorMessage = Resources.Lang.YourPasswordIsACommonlyUsedPasswordChangeItToIncreaseTheSecurityOfYourAccount, HasCommonPassword = true }
                 : new LogInResult { Status = result.Status, ErrorMessage = result.ErrorMessage };
 
