@@ -72,8 +72,8 @@ namespace RentaRel.Framework.Mvc.Localization
                 .ToDictionary(x => x.Name, y => y.GetValue(null))
                 .ToList();
 
-            // Only double quotes are escaped: Say "hi" becomes "Say \"hi\"".
-            return "{" + string.Join(",", propertyValues.Select(p => "\"" + p.Key + "\":" + "\"" + p.Value.ToString().Replace("\"", "\\\"") + "\"")) + "}";
+            // Values are JavaScript-string encoded: Say "hi" becomes "Say \"hi\"".
+            return "{" + string.Join(",", propertyValues.Select(p => "\"" + p.Key + "\":" + "\"" + HttpUtility.JavaScriptStringEncode(p.Value.ToString()) + "\"")) + "}";
         }
 
         public static int GetCurrentLanguageIndex(this HttpRequestBase request)
