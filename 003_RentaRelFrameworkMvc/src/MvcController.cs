@@ -47,9 +47,9 @@ namespace RentaRel.Framework.Mvc
 
         protected RouteValueDictionary GetRouteValueFromQueryString()
         {
-            // A bare query key such as "?flag" appears as a null key, and ToDictionary throws on
-            // it. Repeated keys arrive already comma-joined.
-            return new RouteValueDictionary(this.HttpContext.Request.QueryString.AllKeys.ToDictionary(item => item, 
+            // A bare query key such as "?flag" appears as a null key and is skipped.
+            // Repeated keys arrive already comma-joined.
+            return new RouteValueDictionary(this.HttpContext.Request.QueryString.AllKeys.Where(item => item != null).ToDictionary(item => item, 
                 item => (object)this.HttpContext.Request.QueryString[item]));
         }
 
@@ -58,7 +58,7 @@ namespace RentaRel.Framework.Mvc
             // Allowed targets are local URLs or URLs matching a whitelist regular expression.
             // Anything else goes to the "Default" route with the current query string, or to
             // HomeController.Index when that route does not exist.
-            if (this.Url.IsLocalUrl(url) || (!string.IsNullOrEmpty(url) && SecurityMvcWebConfigurationSection.Current.RedirectWhiteList.Any<string>((Func<string, bool>)(x => Regex.IsMatch(url, x + ".*")))))
+            if (this.Url.IsLocalUrl(url) || (!string.IsNullOrEmpty(url) && SecurityMvcWebConfigurationSection.Current.RedirectWhiteList.Any<string>((Func<string, bool>)(x => Regex.IsMatch(url, "^(?:" + x + ").*")))))
                 return (ActionResult)base.Redirect(url);
             if (RouteTable.Routes["Default"] == null)
                 return this.RedirectToAction<Features.Home.HomeController>((Expression<Func<Features.Home.HomeController, ActionResult>>)(x => x.Index()));

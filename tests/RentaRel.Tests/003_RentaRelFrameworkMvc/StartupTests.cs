@@ -98,6 +98,21 @@ namespace RentaRel.Tests.RentaRelFrameworkMvc
       Assert.Throws<InvalidRootContrllerException>(() => typeof(StartupTests).GetRoute());
     }
 
+    public class RedirectingController : Framework.Mvc.MvcController
+    {
+      public ActionResult To(string a_url) => Redirect(a_url);
+    }
+
+    [Fact]
+    public void Redirect_FollowsAWhiteListedUrlOnlyFromItsStart()
+    {
+      TestWeb.Security().RedirectWhiteList = new[] { "https://good\\.example/" };
+      var controller = TestWeb.Attach(new RedirectingController(), TestWeb.NewRequest("http://localhost/"), RouteTable.Routes);
+
+      Assert.Equal("https://good.example/orders", ((RedirectResult)controller.To("https://good.example/orders")).Url);
+      Assert.IsNotType<RedirectResult>(controller.To("https://evil.example/?next=https://good.example/"));
+    }
+
     [Theory]
     [InlineData("ChangePassword", "change-password")]
     [InlineData("LogIn", "log-in")]
