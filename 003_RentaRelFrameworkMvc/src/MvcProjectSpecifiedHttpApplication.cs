@@ -15,7 +15,7 @@ namespace RentaRel.Framework.Mvc
     {
         public override void Application_Error(object sender, EventArgs e)
         {
-            foreach (Exception ex in HttpContext.Current.AllErrors.Where(x => x.GetType() == typeof(HttpUnhandledException) || x.GetType() == typeof(ApplicationException)))
+            foreach (Exception ex in HttpContext.Current.AllErrors.Where(x => x != null))
             {
                 Logger.LogError(ex.Message, ex);
             }
