@@ -46,7 +46,7 @@ namespace RentaRel.Framework.Mvc
         {
             // The ViewData dictionary is changed in place, so "btn" becomes "btn
             // arch-form-control". A second call appends the class again.
-            var htmlAttributes = (ViewData["htmlAttributes"] as IDictionary<string, object> ?? new Dictionary<string, object>());
+            var htmlAttributes = (ViewData["htmlAttributes"] as IDictionary<string, object> ?? HtmlHelper.AnonymousObjectToHtmlAttributes(ViewData["htmlAttributes"]));
 
             if (htmlAttributes.ContainsKey("class"))
             {
