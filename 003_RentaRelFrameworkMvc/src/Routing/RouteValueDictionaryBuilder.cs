@@ -112,14 +112,17 @@ namespace RentaRel.Framework.Mvc.Routing
                 return null;
             }
             string controllerName;
-            if (ControllerNames.TryGetValue(controllerType, out controllerName))
+            lock (ControllerNames)
             {
-                return controllerName;
+                if (ControllerNames.TryGetValue(controllerType, out controllerName))
+                {
+                    return controllerName;
+                }
+                controllerName = controllerType.Name.EndsWith("Controller")
+                    ? controllerType.Name.Substring(0, controllerType.Name.Length - 10)
+                    : controllerType.Name;
+                ControllerNames[controllerType] = controllerName;
             }
-            controllerName = controllerType.Name.EndsWith("Controller")
-                ? controllerType.Name.Substring(0, controllerType.Name.Length - 10)
-                : controllerType.Name;
-            ControllerNames[controllerType] = controllerName;
             return controllerName;
         }
 
