@@ -115,9 +115,9 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ExecutionContext
         }
         private IEnumerable<int> GetSelectedRows()
         {
-            // The check reads the _selectedElements field but loops over the SelectedElements
-            // property. Without a selection it falls back to ElementId.
-            if (_selectedElements != null && _selectedElements.Length > 0)
+            // The check and the loop both use the SelectedElements property. Without a selection
+            // it falls back to ElementId.
+            if (SelectedElements != null && SelectedElements.Length > 0)
             {
                 foreach (object _elementId in SelectedElements)
                     yield return GetId(_elementId);
