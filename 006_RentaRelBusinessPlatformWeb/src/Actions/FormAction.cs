@@ -204,7 +204,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
             // ValidateWithoutRaisingEvents path.
             var wasAnyActionHandled = Context.WasAnyActionHandled;
             Context.WasAnyActionHandled = true;
-            if (Context.Form.Definition.UseNewDataStructures && !wasAnyActionHandled)
+            if (Context.Form.Definition.UseNewDataStructures)
             {
                 // New data structures only: this call validates now when mappings run before
                 // validation. Otherwise ValidateOnly returns false here.
@@ -239,7 +239,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
                 }
             }
 
-            if (Context.Form.Definition.UseNewDataStructures && !wasAnyActionHandled)
+            if (Context.Form.Definition.UseNewDataStructures)
             {
                 // |= keeps a failure found by the first validation call. The post-action call
                 // queues validation on AfterMerge and returns false.
