@@ -17,11 +17,16 @@ namespace RentaRel.BusinessPlatform.Web.Actions.FormActions
     public class ExecuteModelAction : FormAction<ExecuteModelActionData>
     {
         /// <summary>
-        /// Runs the model as part of saving, regardless of the Save flag.
+        /// Runs the model as part of saving when the Save flag is set.
         /// </summary>
         protected override void OnDataSaving(object a_sender, DataSavingEventArgs a_e)
         {
             base.OnDataSaving(a_sender, a_e);
+            if (!Data.Save)
+            {
+                return;
+            }
+
             if (Context.Form.UseNewDataStructures)
             {
                 ExecuteWithNewMappings();
