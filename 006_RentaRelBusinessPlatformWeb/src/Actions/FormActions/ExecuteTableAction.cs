@@ -133,7 +133,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.FormActions
                 if (value == null)
                 {
                     var strVal=dataGroup.GetStringValue(fieldName);
-                    if (Decimal.TryParse(strVal,NumberStyles.Number, CultureInfo.InvariantCulture,out var lVal))
+                    if (Decimal.TryParse(strVal,NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture,out var lVal))
                     {
                         value = lVal;
                     }else if (Decimal.TryParse(strVal,NumberStyles.Number, CultureInfo.CurrentCulture,out lVal))
