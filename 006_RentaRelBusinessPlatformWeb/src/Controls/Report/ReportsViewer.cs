@@ -187,16 +187,16 @@ namespace RentaRel.BusinessPlatform.Web.Controls.Report
                 //Zapis standardowych parametrów raportu, nie przesyłanych przez kontrolkę
                 //Wymagane w przypadku operacji na raporcie nie generowanych przez kontrolkę
                 var params2 = new List<ReportParameter>();
-                // Keys come from the decrypted query string, but each value is read back from
-                // Request by that name.
-                foreach (string prm in UrlEncryptor.DecryptQueryString(Request.Url.PathAndQuery).Keys)
+                // Keys and values both come from the decrypted query string.
+                var decryptedQuery = UrlEncryptor.DecryptQueryString(Request.Url.PathAndQuery);
+                foreach (string prm in decryptedQuery.Keys)
                 {
                     // ReportPath chooses the report and is not a report parameter, so it is
                     // skipped.
                     if (prm.Equals("ReportPath", StringComparison.InvariantCultureIgnoreCase))
                         continue;                    
                     
-                    ReportParameter param = new ReportParameter(prm, Request[prm]);
+                    ReportParameter param = new ReportParameter(prm, decryptedQuery[prm]);
                     params2.Add(param);
                 }
                 // SetParameters is not called with an empty list, so a URL with only ReportPath
