@@ -149,9 +149,12 @@ namespace RentaRel.BusinessPlatform.Web.Controls.Rights
 
 			cell = new HtmlTableCell();
 
-			foreach (string item in m_items)
+			if (m_leftList.Items.Count == 0 && m_rightList.Items.Count == 0)
 			{
-				m_leftList.Items.Add(item);
+				foreach (string item in m_items)
+				{
+					m_leftList.Items.Add(item);
+				}
 			}
 
 			cell.Controls.Add(m_leftList);
