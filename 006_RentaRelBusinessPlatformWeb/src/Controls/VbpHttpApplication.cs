@@ -141,7 +141,7 @@ namespace RentaRel.BusinessPlatform.Web.Controls
 				{
 					// Takes the control name from the end of the exception message, e.g.
 					// 'ctl00$Name="<b>")."' gives ctl "ctl00$Name".
-					var match = Regex.Match(exc.Message, @"(?<ctl>_[^=]+)=""(?<val>.+)""\)\.$");
+					var match = Regex.Match(exc.Message, @"(?<ctl>[^=(]+)=""(?<val>.+)""\)\.$");
 					if (match.Success)
 					{
 						var controlId = match.Groups["ctl"].Value;
