@@ -354,9 +354,9 @@ namespace RentaRel.BusinessPlatform.Web.ElementViewerConnectors
 
       if (l_parentId == null)
       {
-        // Falls back to the form's element id, or 0 with no form, unless an enclosing portlet
-        // supplies its own parent.
-        l_parentId = m_viewer.ActualForm != null ? m_viewer.ActualForm.DataAccess.Element.Id : 0;
+        // Falls back to the form's element id, or 0 with no form or no element, unless an enclosing
+        // portlet supplies its own parent.
+        l_parentId = m_viewer.ActualForm != null && m_viewer.ActualForm.DataAccess.Element != null ? m_viewer.ActualForm.DataAccess.Element.Id : 0;
         Control l_control = a_listControl.Parent;
 
         // Walks up until the main form or a portlet with a parent element id other than -1. A list
