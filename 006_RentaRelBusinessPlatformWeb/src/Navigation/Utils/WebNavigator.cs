@@ -165,7 +165,7 @@ namespace RentaRel.BusinessPlatform.Web.Navigation.Utils
                                     "         }});\r\n" +
                                     "      }}).attr({{src:'{1}'}}).css('opacity', 0).appendTo(list)[0]; frame.close = function() {{\r\n" +
                                     "         this.scrolling = 'no';\r\n" +
-                                    "         $(this).animate({{opacity: 0, height: 0}}, speed, function() {{ this.src = ''; divs.find(':first').remove(); hp().fadeIn(speed); }});\r\n" +
+                                    "         $(this).animate({{opacity: 0, height: 0}}, speed, function() {{ this.src = ''; $(this).remove(); hp().fadeIn(speed); }});\r\n" +
                                     "      }}; frame.dArgs={{pW: {3}}};\r\n" +
                                     "   }} else {{\r\n" +
                                     "      alert(\"{2}\");\r\n" +
