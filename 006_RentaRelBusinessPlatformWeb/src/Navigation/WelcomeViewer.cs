@@ -30,6 +30,11 @@ namespace RentaRel.BusinessPlatform.Web.Navigation
         public void DisplayElement(EventArgNavigation navigationData)
         {
             // Dispatches on the runtime type to the generic overload, which does nothing.
+            if (navigationData == null || navigationData.GetType() == typeof(EventArgNavigation))
+            {
+                DisplayElement<EventArgNavigation>(navigationData);
+                return;
+            }
             DisplayElement((dynamic)navigationData);
         }
     }
