@@ -30,5 +30,18 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
       Assert.Equal(new[] { "Długa", "Marszałkowska" }, streets.Elements.Select(e => e.Name));
       Assert.Equal("0;7;12;20;30", streets.Elements[0].Path);
     }
+
+    [Fact]
+    public void AHintsPathKeepsAnAncestorIdThatContainsTheHintsOwnId() {
+      PoaServiceClient.Records.Clear();
+      Add(364105, 0, "Polska", PoaAddressType.UnknowName);
+      Add(17, 364105, "Mazowieckie", PoaAddressType.ProvinceName);
+      Add(7, 17, "Warszawa", PoaAddressType.CountyName);
+
+      var counties = new MpaServiceProxy().GetElementByFilter(new MpaFiltr { TypeMpa = ConvertMpaObject.GetGuidFromPoaAddresType(PoaAddressType.CountyName), Name = "" },
+        new MpaFiltr { TypeMpa = ConvertMpaObject.GetGuidFromPoaAddresType(PoaAddressType.ProvinceName), IdArray = new[] { 17 } });
+
+      Assert.Equal("0;17", Assert.Single(counties.Elements).Path);
+    }
   }
 }

@@ -109,6 +109,10 @@ namespace RentaRel.BusinessPlatform.Web.Services.Mpa
                 catch (Exception ex)
                 {
                     Logger.LogError(Resources.Lang.Web.WystapilBladPodczasPobieraniaDanychZMPAProxy, ex);
+                    if (client.State == CommunicationState.Faulted)
+                    {
+                        client.Abort();
+                    }
                     success = false;
                 }
             }
@@ -150,6 +154,10 @@ namespace RentaRel.BusinessPlatform.Web.Services.Mpa
                     // On failure the method reports false, which callers cannot tell apart from
                     // "no children".
                     Logger.LogError(Resources.Lang.Web.WystapilBladPodczasPobieraniaDanychZMPAProxy, ex);
+                    if (client.State == CommunicationState.Faulted)
+                    {
+                        client.Abort();
+                    }
                 }
             }
             return hasChildren;
@@ -188,13 +196,13 @@ namespace RentaRel.BusinessPlatform.Web.Services.Mpa
                     {
                         // Path is the idPath without trailing commas and without the element's own
                         // id, then ';'-separated. For id 12 and idPath "364105,7,12," this gives
-                        // "364105,7", then "0,7", then "0;7". Replace drops every occurrence of
-                        // the id text, including where it appears inside another id.
+                        // "364105,7", then "0,7", then "0;7". Only whole entries equal to the id
+                        // are dropped.
                         var elementMpa = new MpaObject()
                                          {
                                              Id = poaIdNamePath.id.Value,
-                                             Path = poaIdNamePath.idPath.TrimEnd(',').
-                                                                  Replace(poaIdNamePath.id.ToString(), "").
+                                             Path = string.Join(",", poaIdNamePath.idPath.TrimEnd(',').Split(',').
+                                                                  Where(s => s != poaIdNamePath.id.ToString()).ToArray()).
                                                                   TrimEnd(',').
                                                                   Replace("364105", "0").
                                                                   Replace(",", ";")
@@ -318,7 +326,7 @@ namespace RentaRel.BusinessPlatform.Web.Services.Mpa
                             // case-insensitive, trimmed name. Matched and unmatched values both
                             // extend parentPath, which becomes the Path of later unmatched
                             // entries.
-                            foreach (var element in inputElements.Where(it => it.TypeMpa != zipTypeGuid))
+                            foreach (var element in inputElements.Where(it => it.TypeMpa != zipTypeGuid && !it.Name.Trim().IsNullOrWhiteSpace()))
                             {
                                 var existObject = poompElemenst.FirstOrDefault(type => type.TypeElement == element.TypeMpa.GetPoaAddresTypeFromGuid());
                                 if (existObject != null)
@@ -486,8 +494,9 @@ namespace RentaRel.BusinessPlatform.Web.Services.Mpa
                         // For a street the parent chain is built from the locality entry, because
                         // the hint query above searches localities rather than streets. Otherwise
                         // it is built from the most specific typed element itself.
+                        var localityFiltr = queryInputVal ?? new MpaFiltr() { TypeMpa = localityType };
                         var pathParent = j == PoaAddressType.StreetName
-                                             ? CreatePathParent(queryInputVal, inputElements)
+                                             ? CreatePathParent(localityFiltr, inputElements)
                                              : CreatePathParent(filtrNoZipCode, inputElements);
                         foreach (var poaIdNamePath in poaIdNamePaths)
                         {
@@ -498,7 +507,7 @@ namespace RentaRel.BusinessPlatform.Web.Services.Mpa
                             if (poaIdNamePath.path.Equals(pathParent))
                             {
                                 findItems = true;
-                                filtrNoZipCode.Id = poaIdNamePath.id.Value;
+                                (j == PoaAddressType.StreetName ? localityFiltr : filtrNoZipCode).Id = poaIdNamePath.id.Value;
                                 break;
                             }
                         }
@@ -510,7 +519,7 @@ namespace RentaRel.BusinessPlatform.Web.Services.Mpa
                                 // The registry returns the chain up to the locality, and the
                                 // street is appended by hand with no Id. Its Path joins the ids of
                                 // all lower-typed levels in ascending type order.
-                                parentMpaElements = GetStructUpMpaFilter(queryInputVal);
+                                parentMpaElements = GetStructUpMpaFilter(localityFiltr);
                                 parentMpaElements.Add(new MpaObject()
                                                       {
                                                           BaseType = j,
@@ -547,6 +556,10 @@ namespace RentaRel.BusinessPlatform.Web.Services.Mpa
                 catch (Exception ex)
                 {
                     Logger.LogError(Resources.Lang.Web.WystapilBladPodczasPobieraniaDanychZMPAProxy, ex);
+                    if (client.State == CommunicationState.Faulted)
+                    {
+                        client.Abort();
+                    }
                     success = false;
                 }
             }
@@ -593,6 +606,10 @@ namespace RentaRel.BusinessPlatform.Web.Services.Mpa
                 catch (Exception ex)
                 {
                     Logger.LogError(Resources.Lang.Web.WystapilBladPodczasPobieraniaDanychZMPAProxy, ex);
+                    if (client.State == CommunicationState.Faulted)
+                    {
+                        client.Abort();
+                    }
                     success = false;
                 }
             }
@@ -682,9 +699,9 @@ namespace RentaRel.BusinessPlatform.Web.Services.Mpa
             var zipTypeGuid = ConvertMpaObject.GetGuidFromPoaAddresType(PoaAddressType.UnknowName);
             var currentType = item.TypeMpa.GetPoaAddresTypeFromGuid();
             // Joins the trimmed-checked names of the lower-typed levels in ascending type order
-            // with ", ", for example "A, B". Aggregate throws when no such level exists, and the
-            // caller's catch then empties the result.
-            return inputElements.Where(it => it.TypeMpa != zipTypeGuid && it.TypeMpa != item.TypeMpa && !it.Name.Trim().IsNullOrWhiteSpace() && it.TypeMpa.GetPoaAddresTypeFromGuid() < currentType).OrderBy(ord => ord.TypeMpa.GetPoaAddresTypeFromGuid()).Select(sel => sel.Name).Aggregate<string>((i, j) => i + delimeter + j);
+            // with ", ", for example "A, B". When no such level exists the result is an empty
+            // string.
+            return string.Join(delimeter, inputElements.Where(it => it.TypeMpa != zipTypeGuid && it.TypeMpa != item.TypeMpa && !it.Name.Trim().IsNullOrWhiteSpace() && it.TypeMpa.GetPoaAddresTypeFromGuid() < currentType).OrderBy(ord => ord.TypeMpa.GetPoaAddresTypeFromGuid()).Select(sel => sel.Name).ToArray());
         }
 
         private PoaServiceClient CreateClientPoa()
