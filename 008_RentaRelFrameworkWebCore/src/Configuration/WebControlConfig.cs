@@ -178,7 +178,7 @@ namespace RentaRel.Framework.Web.Core.Configuration
         /// Pobiera maksymalny rozmiar cachu w MB
         /// Default 20MB
         /// </summary>
-        [ConfigurationProperty("CacheFileMaxSize")]
+        [ConfigurationProperty("CacheFileMaxSize", DefaultValue = 20)]
         [DefaultSettingValue("20")]
         public Int32 CacheFileMaxSize
         {
