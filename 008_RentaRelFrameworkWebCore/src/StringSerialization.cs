@@ -80,7 +80,7 @@ namespace RentaRel.Framework.Web.Core
 
             if (type == typeof(long))
             {
-                return string.IsNullOrEmpty(value) ? (T)(object)0L : long.TryParse(value, NumberStyles.AllowHexSpecifier, NumberFormatInfo.InvariantInfo, out var vLong) ? (T)(object)vLong : (T)(object)long.Parse(value);
+                return string.IsNullOrEmpty(value) ? (T)(object)0L : long.TryParse(value, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out var vLong) ? (T)(object)vLong : (T)(object)long.Parse(value);
             }
             if (type == typeof(float))
             {

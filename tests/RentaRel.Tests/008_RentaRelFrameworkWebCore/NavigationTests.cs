@@ -94,6 +94,12 @@ namespace RentaRel.Tests.RentaRelFrameworkWebCore
     }
 
     [Fact]
+    public void LongsAreReadAsDecimal()
+    {
+      Assert.Equal(10L, RentaRel.Framework.Web.Core.StringSerialization.Deserialize<long>("10"));
+    }
+
+    [Fact]
     public void DatabaseStateManagerKeepsTheLastStateOfAStepUntilCleared()
     {
       using (var connection = new NpgsqlConnection(ConfigurationManagerConnection()))
