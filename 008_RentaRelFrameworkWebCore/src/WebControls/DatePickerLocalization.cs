@@ -40,6 +40,8 @@ namespace RentaRel.Framework.Web.Core.WebControls
         {
             get
             {
+                lock (Items)
+                {
                 Dictionary<string, string> options;
                 if (!Items.TryGetValue(Lang, out options) || !options.Any())
                 {
@@ -57,6 +59,7 @@ namespace RentaRel.Framework.Web.Core.WebControls
                 }
 
                 return Items[Lang];
+                }
             }
         }
 
@@ -175,12 +178,17 @@ namespace RentaRel.Framework.Web.Core.WebControls
         }
 
         /// <summary>
-        /// Returns "name:\"value\"" and stores the quoted value on first call; later calls return
-        /// the cached text and ignore the value passed in.
+        /// Returns "name:\"value\"" and, once the language entry exists, stores the quoted value on
+        /// first call; later calls return the cached text and ignore the value passed in.
         /// </summary>
         private string Format(string variableName, string value)
         {
-            return variableName + ":" + (!Items[Lang].TryGetValue(variableName, out var text) ? Items[Lang][variableName] = "\"" + value + "\"" : text);
+            lock (Items)
+            {
+                if (!Items.ContainsKey(Lang))
+                    return variableName + ":\"" + value + "\"";
+                return variableName + ":" + (!Items[Lang].TryGetValue(variableName, out var text) ? Items[Lang][variableName] = "\"" + value + "\"" : text);
+            }
         }
 
         /// <summary>
@@ -189,9 +197,14 @@ namespace RentaRel.Framework.Web.Core.WebControls
         /// </summary>
         private string Format(string variableName, IEnumerable<string> array)
         {
-            return variableName + ":" + (!Items[Lang].TryGetValue(variableName, out var text)
-                ? Items[Lang][variableName] = "[\"" + string.Join("\",\"", array.Select(HttpUtility.HtmlEncode).ToArray()) + "\"]"
-                : text);
+            lock (Items)
+            {
+                if (!Items.ContainsKey(Lang))
+                    return variableName + ":[\"" + string.Join("\",\"", array.Select(HttpUtility.HtmlEncode).ToArray()) + "\"]";
+                return variableName + ":" + (!Items[Lang].TryGetValue(variableName, out var text)
+                    ? Items[Lang][variableName] = "[\"" + string.Join("\",\"", array.Select(HttpUtility.HtmlEncode).ToArray()) + "\"]"
+                    : text);
+            }
         }
 
         /// <summary>
