@@ -87,9 +87,9 @@ namespace RentaRel.Framework.Web.Core
                 if (!bFind)
                 {
                     // The assembly version attribute is used only when no type supplied a version.
-                    if (result.Assembly.GetCustomAttributes(typeof(AssemblyVersionAttribute), false) is AssemblyVersionAttribute[] pVersion && pVersion.Length > 0)
+                    if (result.Assembly.GetName().Version is Version pVersion)
                     {
-                        result.Version = pVersion[0].Version;
+                        result.Version = pVersion.ToString();
                     }
                 }
 
