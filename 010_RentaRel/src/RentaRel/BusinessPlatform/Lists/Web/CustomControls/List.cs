@@ -1287,8 +1287,11 @@ namespace RentaRel.BusinessPlatform.Lists.Web.CustomControls
 
             InitializeList(null);
 
-            // Requires ShowActionDataPanel; with it false ActionPanel is null and this throws.
-            ActionPanel.Visible = IsPopup || navigationData.ShowActionPanel;
+            // Skipped when ShowActionDataPanel is false, since ActionPanel is then null.
+            if (ActionPanel != null)
+            {
+                ActionPanel.Visible = IsPopup || navigationData.ShowActionPanel;
+            }
         }
 
         private void PrepareList()
