@@ -483,7 +483,9 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters
         panel2.Controls.Add( ptbutton );
         panel.Controls.Add( panel2 );
         UserControl content = new UserControl();
-        panel.Controls.Add( content );
+        Panel contentContainer = new Panel { ID = tableId, ClientIDMode = ClientIDMode.Static };
+        contentContainer.Controls.Add( content );
+        panel.Controls.Add( contentContainer );
 
         RenderFilters( content, filterGroupDefinition, tableId, isHorizontalLayout );
         searchPanel.Controls.Add( panel );
