@@ -96,7 +96,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
                 Calendar = new KendoDateTimePickerControl
                 {
                     ID = "m_dpcCalendar",
-                    DateTimeType = TimePartVisible ? DateTimeType.Date : DateTimeType.DateTime
+                    DateTimeType = TimePartVisible ? DateTimeType.DateTime : DateTimeType.Date
                 };
                 Calendar.DateTimeFormat = CultureTools.GetCorrectDateTimeFormat(Common.DateTimeFormat.DateFormatWithSeconds);
             }
