@@ -39,10 +39,9 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
         }
 
         /// <summary>
-        /// Note the comparison: this is true when the mode is NoWildcards, not when wildcards are
-        /// used.
+        /// True when a wildcard mode is used, false when the mode is NoWildcards.
         /// </summary>
-        public override bool UsedWildcard => WildcardSearch == WildcardSearchMode.NoWildcards;
+        public override bool UsedWildcard => WildcardSearch != WildcardSearchMode.NoWildcards;
         public int MaximumLength { get; set; }
 
         public int MinimumLength { get; set; }
