@@ -95,6 +95,20 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
     }
 
     [Fact]
+    public void APeselBeginningIsSearchedAsAPrefixWithoutTheMasksPlaceholders()
+    {
+      var pesel = Field<PeselField>(new PeselFieldSpecificFlavour { CompareOperator = Restrict.OP.LIKE });
+      pesel.Text = "850101_____";
+      var restricts = new List<Restrict>();
+
+      pesel.ModifyQuery(restricts, new List<IColumn>());
+
+      var restrict = Assert.Single(restricts);
+      Assert.Equal("850101%", restrict.Value);
+      Assert.Equal(Restrict.OP.LIKE, restrict.Operator);
+    }
+
+    [Fact]
     public void DateIsADayRangeAndMustBeAValidDateAfter1753()
     {
       var date = Field<TypedDateField>(new DateFieldSpecificFlavour { CompareMode = Restrict.OP.AreEqual, Title = new ConstantValue<string>("Od") });

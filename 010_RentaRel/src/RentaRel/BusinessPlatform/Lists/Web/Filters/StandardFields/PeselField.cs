@@ -52,7 +52,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
         {
             get
             {
-                var input = !this.AutoRun ? Pesel.Text : this.AutoRunInput?.ToString();
+                var input = !this.AutoRun ? Pesel.Text?.Trim('_') : this.AutoRunInput?.ToString();
                 // Empty input becomes null so DoModifyQuery adds no condition.
                 return !string.IsNullOrEmpty(input) ? this.ConvertUserInput(input) : null;
             }
@@ -111,8 +111,8 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
         public override void DoModifyQuery(List<Restrict> newRestricts, List<Columns.Interfaces.IColumn> columns)
         {
             object input = this.UserInput;
-            // The cast throws if InputType converted the value to a non-string type.
-            if (!string.IsNullOrEmpty((string)input))
+            // The value may be of a non-string type if InputType converted it.
+            if (!string.IsNullOrEmpty(Convert.ToString(input)))
             {
 
                 var op = CompareOperator;
