@@ -134,11 +134,15 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
                         op = Restrict.OP.EQ;
                     }
 
-                    // Uses the original string without the appended percent sign, e.g.
+                    // Built from the original string, with its own percent sign for prefix search, e.g.
                     // "12345678901234" also matches "123456789-01234".
                     if (inputString.Length > 9)
                     {
                         input2 = inputString.Substring(0, 9) + "-" + inputString.Substring(9, inputString.Length - 9);
+                        if (inputString.Length < length)
+                        {
+                            input2 = (string)input2 + "%";
+                        }
                     }
 
                 }
