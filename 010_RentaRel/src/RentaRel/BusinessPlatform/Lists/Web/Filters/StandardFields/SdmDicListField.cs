@@ -101,7 +101,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
             {
                 if (_userInput != null)
                 {
-                    guidValue = GetSelectedValue(_userInput.ToString());
+                    guidValue = _userInput is System.Guid userGuid ? userGuid : GetSelectedValue(_userInput.ToString());
                 }
                 else if (_dictionaryControl.InnerControl.SelectedValues.Length == 1)
                 {
@@ -131,7 +131,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
             else
             {
                 if (_userInput != null)
-                    return _userInput;
+                    return _userInput is System.Guid userGuid ? GetPairForSelectedValue(GetEnabledListOptions(), userGuid).Value : _userInput;
 
                 sInputValue = GetSelectedText();
                 // With no selection and the empty option hidden, the default text is used instead.
@@ -215,10 +215,10 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
                 }
             }
 
-            // Multiselect builds one quoted IN list, e.g. ids a and b give "'a','b'". Values are
-            // joined unescaped, so a quote inside a name breaks the list.
+            // Multiselect gives one IN restriction over the selected values, each sent as its own
+            // parameter.
             newRestricts.Add(this.SpecificFlavour.Multiselect
-                ? new Restrict(this.FilterColumn, "'" + string.Join("','", _dictionaryControl.InnerControl.SelectedValues.Select(FieldValue)) + "'", Restrict.OP.IN)
+                ? new Restrict(this.FilterColumn, _dictionaryControl.InnerControl.SelectedValues.Select(FieldValue).ToArray(), Restrict.OP.IN)
                 : new Restrict(this.FilterColumn, FieldValue(_dictionaryControl.InnerControl.SelectedValue), this.CompareOperator));
 		}
 
