@@ -100,7 +100,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
                     result = _listItems.Where(item => item.Value != null && _inputControl.SelectedValues.Any(sv => sv == item.Value.ToString())).Select(item => item.Value).ToArray();
                 }
 
-                if (result == null || (result.Length == 1 && result.First().ToString() == string.Empty))
+                if (result == null || result.Length == 0 || (result.Length == 1 && result.First().ToString() == string.Empty))
                 {
                     if (!((StandardFlavourWithEmptyValue)SpecificFlavour).ShowEmptyValue)
                     {
