@@ -54,18 +54,21 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters
             // pages gets two strategies.
             string strKey = string.Format("{0}:{1}", a_strPageClientID, a_strControllerClientID);
 
-            if (m_xcciDate.m_dictStrategies.ContainsKey(strKey))
+            lock (m_xcciDate)
             {
-                // found strategy for this webpart
-                // need to test, if it has changed
-                strComputedDigest = m_xcciDate.m_dictDigests[strKey];
-
-                // TestDigest returns true only when the stored digest matches the digest of the
-                // new config; on a mismatch the strategy is rebuilt.
-                if (TestDigest(a_strXmlConfig, ref strComputedDigest))
+                if (m_xcciDate.m_dictStrategies.ContainsKey(strKey))
                 {
-                    // they are the same - return the strategy and go
-                    return m_xcciDate.m_dictStrategies[strKey];
+                    // found strategy for this webpart
+                    // need to test, if it has changed
+                    strComputedDigest = m_xcciDate.m_dictDigests[strKey];
+
+                    // TestDigest returns true only when the stored digest matches the digest of the
+                    // new config; on a mismatch the strategy is rebuilt.
+                    if (TestDigest(a_strXmlConfig, ref strComputedDigest))
+                    {
+                        // they are the same - return the strategy and go
+                        return m_xcciDate.m_dictStrategies[strKey];
+                    }
                 }
             }
 
@@ -94,29 +97,29 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters
             string strKey = string.Format("{0}:{1}", a_strPageClientID, a_strControllerClientID);
 
             // try get strategy from cache
-            if (m_xcciDate.m_dictStrategies.ContainsKey(strKey))
+            lock (m_xcciDate)
             {
-                // found strategy for this webpart
-                // need to test, if it has changed
-                // we do not verify the config file
-                return m_xcciDate.m_dictStrategies[strKey];
-            }
-            else
-            {
-                // get the definition of the strategy
-                if (ReloadConfig != null)
+                if (m_xcciDate.m_dictStrategies.ContainsKey(strKey))
                 {
-                    XmlStrategyConfigEventArgs e = new XmlStrategyConfigEventArgs();
+                    // found strategy for this webpart
+                    // need to test, if it has changed
+                    // we do not verify the config file
+                    return m_xcciDate.m_dictStrategies[strKey];
+                }
+            }
+            // get the definition of the strategy
+            if (ReloadConfig != null)
+            {
+                XmlStrategyConfigEventArgs e = new XmlStrategyConfigEventArgs();
 
-                    ReloadConfig(this, e);
+                ReloadConfig(this, e);
 
-                    // A handler that leaves XmlConfig null makes the method return null instead of
-                    // building a strategy.
-                    if (e.XmlConfig != null)
-                    {
-                        // create the unique strategy object for a webpart
-                        return CreateConfiguration(strKey, e.XmlConfig);
-                    }
+                // A handler that leaves XmlConfig null makes the method return null instead of
+                // building a strategy.
+                if (e.XmlConfig != null)
+                {
+                    // create the unique strategy object for a webpart
+                    return CreateConfiguration(strKey, e.XmlConfig);
                 }
             }
 
@@ -137,8 +140,11 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters
 
             // The indexer overwrites an existing entry, so a rebuild for the same key replaces
             // both strategy and digest.
-            m_xcciDate.m_dictStrategies[strKey] = xcs;
-            m_xcciDate.m_dictDigests[strKey] = strComputedDigest;
+            lock (m_xcciDate)
+            {
+                m_xcciDate.m_dictStrategies[strKey] = xcs;
+                m_xcciDate.m_dictDigests[strKey] = strComputedDigest;
+            }
 
             return xcs;
         }
