@@ -102,7 +102,7 @@ namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web
         {
             Int32? defProfileId = null;
 
-            if (!String.IsNullOrEmpty(InitialProfileId))
+            if (!String.IsNullOrEmpty(InitialProfileId) && m_ddlProfileLst.Items.FindByValue(InitialProfileId) != null)
                 defProfileId = Convert.ToInt32(InitialProfileId);
 
             IProtocolGenerate responseGenerator = new SAMLResponseGenerator(AppId, AccountName, defProfileId, ObjectBuilder.GetInstance<ICertificateProvider>());
