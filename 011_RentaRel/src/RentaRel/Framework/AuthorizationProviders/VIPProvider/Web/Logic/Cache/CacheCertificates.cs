@@ -58,22 +58,28 @@ namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.Logic.Cache
 
         public X509Certificate2 GetCertifiacteForRequestByApplication(Uri a_appUri)
         {
+            string match = null;
             foreach (string key in this.m_requestCert.Keys)
             {
-                if (a_appUri.ToString().Contains(key))
-                    return this.m_requestCert[key];
+                if (a_appUri.ToString().StartsWith(key, StringComparison.Ordinal) && (match == null || key.Length > match.Length))
+                    match = key;
             }
+            if (match != null)
+                return this.m_requestCert[match];
             // An unmatched address raises SecurityException rather than returning null.
             throw new SecurityException(string.Format("Nie można znaleść certyfikatu obsługi żądania dla aplikacji o adresie: {0}", a_appUri.ToString()));
         }
 
         public X509Certificate2 GetCertifiacteForResponseByApplication(Uri a_appUri)
         {
+            string match = null;
             foreach (string key in this.m_responseCert.Keys)
             {
-                if (a_appUri.ToString().Contains(key))
-                    return this.m_responseCert[key];
+                if (a_appUri.ToString().StartsWith(key, StringComparison.Ordinal) && (match == null || key.Length > match.Length))
+                    match = key;
             }
+            if (match != null)
+                return this.m_responseCert[match];
             throw new SecurityException(string.Format("Nie można znaleść certyfikatu odpowiedzi dla aplikacji o adresie: {0}", a_appUri.ToString()));
         }
     }
