@@ -38,13 +38,17 @@ namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.Logic.Tokens
 
             RequestSimpleToken requestToken = new RequestSimpleToken();
 
-            while (a_xr.Read())
+            a_xr.Read();
+            while (!a_xr.EOF)
             {
                 if (a_xr.LocalName == "AppUrl" && a_xr.IsStartElement())
                     requestToken.IssuedBy = new Uri(a_xr.ReadElementContentAsString());
 
-                if (a_xr.LocalName == "RelayState" && a_xr.IsStartElement())
+                else if (a_xr.LocalName == "RelayState" && a_xr.IsStartElement())
                     requestToken.RelayState = a_xr.ReadElementContentAsString();
+
+                else
+                    a_xr.Read();
             }
 
             return requestToken;
