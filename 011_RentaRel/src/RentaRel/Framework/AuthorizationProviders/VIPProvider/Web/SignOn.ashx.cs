@@ -152,7 +152,8 @@ namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web
         private static void InitChangeUnit(String a_appUrl, String a_appId, String a_appThemeName,String a_initialProfileId)
         {
             HttpContext.Current.Server.Transfer(string.Format("ChangeUnit.aspx?AppUrl={0}&AppId={1}&AppTheme={2}&InitialProfileId={3}",
-                                                 a_appUrl, a_appId, a_appThemeName, a_initialProfileId));
+                                                 HttpUtility.UrlEncode(a_appUrl), HttpUtility.UrlEncode(a_appId),
+                                                 HttpUtility.UrlEncode(a_appThemeName), HttpUtility.UrlEncode(a_initialProfileId)));
         }
 
         public static void HandleRequestTokenException(String a_ErrorCode)
