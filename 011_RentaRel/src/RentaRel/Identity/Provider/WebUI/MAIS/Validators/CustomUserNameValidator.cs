@@ -14,9 +14,9 @@ namespace RentaRel.Identity.Provider.WebUI.MAIS.Validators
 			string vipUser = ConfigurationManager.AppSettings["ProviderVipUser"];
 			string vipPassword = ConfigurationManager.AppSettings["ProviderVipPassword"];
 
-			// With both settings absent every caller is refused, so a null user name and password
-			// can never match a null pair.
-			if (vipUser == null && vipPassword == null)
+			// With either setting absent every caller is refused, so a null user name or password
+			// can never match a null setting.
+			if (vipUser == null || vipPassword == null)
 			{
 				throw new SecurityTokenException("Incorrect Username or Password");
 			}
