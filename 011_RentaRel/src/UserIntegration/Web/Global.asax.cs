@@ -394,10 +394,10 @@ namespace UserIntegration.Web
                 if (exc.GetBaseException() is HttpRequestValidationException)
                 {
                     Session["ValidateRequestError"] = UserIntegrationWeb.NotAllowedContentEntranceOccured;
-                    // The request is redirected to its own URL, and the page shows the message
-                    // stored in session. A request without session state would fail on the
-                    // previous line.
-                    Response.Redirect(Request.Url.ToString());
+                    // A post is redirected to its own URL, any other request to its path without the
+                    // query string, and the page shows the message stored in session. A request
+                    // without session state would fail on the previous line.
+                    Response.Redirect(Request.HttpMethod == "POST" ? Request.Url.ToString() : Request.Url.GetLeftPart(UriPartial.Path));
                 }
                 else
                 {
