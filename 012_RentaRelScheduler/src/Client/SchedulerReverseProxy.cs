@@ -61,7 +61,7 @@ namespace RentaRel.Scheduler.Client
                 using (var response = (HttpWebResponse)request.GetResponse())
                 {
                     context.Response.ContentType = response.ContentType;
-                    if (response.ContentLength > 0)
+                    if (response.ContentLength != 0)
                     {
                         response.GetResponseStream()?.CopyTo(context.Response.OutputStream);
                     }
@@ -91,6 +91,7 @@ namespace RentaRel.Scheduler.Client
                 }
 
                 exc.Response?.GetResponseStream()?.CopyTo(context.Response.OutputStream);
+                exc.Response?.Dispose();
             }
         }
     }
