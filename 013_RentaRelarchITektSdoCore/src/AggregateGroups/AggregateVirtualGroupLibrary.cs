@@ -86,6 +86,9 @@ namespace RentaRel.archITekt.Sdo.Core.AggregateGroups {
         }
 
         _byFileNameGroups.Remove(e.Value);
+        foreach (var member in group.Aggregate.DependantAggregates) {
+          _virtualParents.GetIfPresent(member.GlobalUniqueId)?.Remove(group.Aggregate.GlobalUniqueId);
+        }
         // Runs before the group leaves the catalogue, so groups that contain this group are
         // rebuilt without it and notified.
         OnComposingAggregateRemovedInternal(group.Aggregate);
@@ -100,6 +103,10 @@ namespace RentaRel.archITekt.Sdo.Core.AggregateGroups {
       lock (_lock) {
         var group = ReadVirtualGroup(e.Value);
         _byFileNameGroups[group.Aggregate.FileName] = group;
+        var previous = _partsCatalog.GetIfPresent(group.Aggregate.GlobalUniqueId);
+        if (previous is { IsVirtualGroup: true }) {
+          group.Aggregate.DependantAggregates = previous.Aggregate.DependantAggregates;
+        }
 
         // Membership is resolved before the group enters _partsCatalog, so it is found by its own
         // id only once its member list has been rebuilt.
@@ -164,6 +171,7 @@ namespace RentaRel.archITekt.Sdo.Core.AggregateGroups {
       // while this loop runs.
       foreach (var part in (enumerable ?? Enumerable.Empty<AggregateGlobalId>()).ToList().Select(i => _partsCatalog[i])) {
         UpdateDependantAggregates(part);
+        RecalculateDescription(part.Aggregate);
 
         AggregateChanged?.Invoke(this, new RentaRel.archITekt.Sdo.Api.EventArgs<AggregateDescription>(part.Aggregate));
       }
