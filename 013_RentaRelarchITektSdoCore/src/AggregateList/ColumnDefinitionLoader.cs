@@ -25,7 +25,7 @@ namespace RentaRel.archITekt.Sdo.Core.AggregateList
                     into i
                     select new ColumnDefinition(i.Property.Name)
                            {
-                               Order = i.Display.Order,
+                               Order = i.Display.GetOrder().GetValueOrDefault(),
                                Width = i.Width,
                                IsVisible = i.Visible
                            });
