@@ -148,11 +148,20 @@ namespace RentaRel.archITekt.Sdo.Core.AggregateList.ViewModels
 
             IsReloading = true;
 
-            var items = await LoadItemsAsync();
+            ObservableCollection<TItemModel> items;
+            try
+            {
+                items = await LoadItemsAsync();
+            }
+            catch (Exception)
+            {
+                IsReloading = false;
+                return;
+            }
 
             // The old rows are unbound only after the new ones have loaded, so the list stays
-            // intact during the await. If the load throws, IsReloading stays true and reload
-            // remains disabled.
+            // intact during the await. If the load throws, the current rows stay and reload is
+            // enabled again.
             foreach (var model in Items)
             {
                 UnbindItem(model);
