@@ -44,9 +44,8 @@ namespace RentaRel.archITekt.Sdo.Core.AggregateList.ViewModels
 
 		public override int GetHashCode()
 		{
-			// The hash is the array reference's, so two equal collections usually get different
-			// hashes; dictionary or set lookups will not match them.
-			return Tags?.GetHashCode() ?? 0;
+			// The hash follows equality: the raw string, ignoring case.
+			return TagsString == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(TagsString);
 		}
 
 		public override string ToString()
