@@ -47,6 +47,8 @@ namespace RentaRel.archITekt.Sdo.Core.Analysis
       public Source(params IAggregateDescriptionSource[] sources)
       {
         _sources = sources.ToList();
+        var asyncCount = _sources.OfType<IAsyncSource>().Count();
+        _counter = asyncCount;
         foreach (var source in _sources)
         {
           source.AggregateChanged += OnAggregateChanged;
@@ -54,9 +56,8 @@ namespace RentaRel.archITekt.Sdo.Core.Analysis
 
           if (source is IAsyncSource async)
           {
-            // The count is raised for each asynchronous source before any callback can lower it to
+            // The count was raised for all asynchronous sources before any callback can lower it to
             // zero, so readiness cannot be signalled while sources are still being registered.
-            _counter += 1;
             async.RegisterOnReady(() =>
             {
               // Ready callbacks may run on other threads, so the decrement is atomic; only the
@@ -71,7 +72,7 @@ namespace RentaRel.archITekt.Sdo.Core.Analysis
         }
 
         // With no asynchronous sources no callback will ever fire, so readiness is set here.
-        if (_counter == 0)
+        if (asyncCount == 0)
         {
           _whenReady.SetAsReady();
         }
