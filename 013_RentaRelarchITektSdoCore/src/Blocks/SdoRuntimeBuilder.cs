@@ -151,7 +151,7 @@ namespace RentaRel.archITekt.Sdo.Core.Blocks
                 {
                     // Adds this step's outputs to the working schema before the next step loads.
                     // Moving this after the loop would hide upstream fields from downstream steps.
-                    loadContext.UpdateDataSpace(dataSpaceName, aggregateData);
+                    loadContext.UpdateDataSpace(aggregateData.GlobalUniqueId.DataSpace, aggregateData);
                 }
 
                 yield return loaded.WithValue(ret);
@@ -365,8 +365,7 @@ namespace RentaRel.archITekt.Sdo.Core.Blocks
             public void UpdateDataSpace(string dataSpaceName, IAggregateData aggregate)
             {
                 // Throws KeyNotFoundException if no isolated context was ever created for this
-                // name. Callers pass the root space name, which need not match the aggregate's own
-                // space.
+                // name. Callers pass the aggregate's own space name.
                 var schema = _workingSchemas[dataSpaceName];
                     
                 foreach (var output in aggregate.Outputs)
