@@ -36,9 +36,9 @@ namespace RentaRel.archITekt.Sdo.Core.Data
         [XmlIgnore]
         public IList<int> Horizontal
         {
-            // Each value must be a comma-separated list of integers; spaces are trimmed. A null or
-            // empty string throws instead of giving an empty list.
-            get => this.HorizontalIds.Split(',').Select(i => int.Parse(i.Trim())).ToList();
+            // Each value must be a comma-separated list of integers; spaces are trimmed. A null
+            // string throws; an empty string gives an empty list.
+            get => this.HorizontalIds.Length == 0 ? new List<int>() : this.HorizontalIds.Split(',').Select(i => int.Parse(i.Trim())).ToList();
             // Written without spaces, for example [3, 7] becomes "3,7", which reads back to the
             // same list.
             set => this.HorizontalIds = string.Join(",", value);
@@ -47,7 +47,7 @@ namespace RentaRel.archITekt.Sdo.Core.Data
         [XmlIgnore]
         public IList<int> Vertical
         {
-            get => this.VerticalIds.Split(',').Select(i => int.Parse(i.Trim())).ToList();
+            get => this.VerticalIds.Length == 0 ? new List<int>() : this.VerticalIds.Split(',').Select(i => int.Parse(i.Trim())).ToList();
             set => this.VerticalIds = string.Join(",", value);
         }
     }
