@@ -26,9 +26,9 @@ namespace RentaRel.archITekt.Sdo.Core.Data
 		public IList<ElementData> Elements { get; set; }
 
 		[XmlAttribute]
-		public double CellWidth { get; set; }
+		public double CellWidth { get; set; } = 200;
 		[XmlAttribute]
-		public double CellHeight { get; set; }
+		public double CellHeight { get; set; } = 50;
 
 		/// <summary>
 		/// Each read deserializes the JSON text anew, so changing the returned list does not change
@@ -59,11 +59,11 @@ namespace RentaRel.archITekt.Sdo.Core.Data
 
         
 		[XmlAttribute]
-		public double HeaderHeight { get; set; }
+		public double HeaderHeight { get; set; } = 40;
 		[XmlAttribute]
-		public double VerticalHeaderWidth { get; set; }
+		public double VerticalHeaderWidth { get; set; } = 150;
 		[XmlAttribute]
-		public double HorizontalHeaderWidth { get; set; }
+		public double HorizontalHeaderWidth { get; set; } = 150;
 
 		[XmlAttribute]
 		public string Description { get; set; }
