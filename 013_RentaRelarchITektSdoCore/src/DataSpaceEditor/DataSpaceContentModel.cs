@@ -91,7 +91,8 @@ namespace RentaRel.archITekt.Sdo.Core.DataSpaceEditor
           item.SimilarAggregates = Array.Empty<AggregateSimilarityEntry>();
       }
 
-      FindSimilarToken = null;
+      if(FindSimilarToken == token)
+        FindSimilarToken = null;
     }
 
     protected override DataSpaceAggregateItem AggregateToModel(AggregateDescription description)
