@@ -101,9 +101,10 @@ namespace RentaRel.archITekt.Sdo.Core.DataSpaceEditor {
                 return;
             }
 
-            // SingleOrDefault throws if the package has more than one output port; Validate
+            // With more than one output port no schema is shown; Validate
             // reports that case as an error.
-            OutputPortBlock outputPort = this.Package.AllPackageBlocks.OfType<OutputPortBlock>().SingleOrDefault();
+            List<OutputPortBlock> outputPorts = this.Package.AllPackageBlocks.OfType<OutputPortBlock>().Take(2).ToList();
+            OutputPortBlock outputPort = outputPorts.Count == 1 ? outputPorts[0] : null;
             // The schema is only shown when nothing is selected and an output port exists;
             // otherwise it is cleared with null.
             if (this.SelectedBlocks.Count > 0 || outputPort == null) {
