@@ -32,7 +32,7 @@ namespace RentaRel.archITekt.Sdo.Core.DataSpaces
         public ISdoSchemaElement Resolve(ISdoSchemaPath path)
         {
             // Only records resolve; a path to a field or to nothing returns null.
-            var resolved = _schemaSpec.RootRecord?.TryResolveElement(((SdoSchemaPath)path).SchemaPath) as RecordSpec;
+            var resolved = _schemaSpec?.RootRecord?.TryResolveElement(((SdoSchemaPath)path).SchemaPath) as RecordSpec;
             return resolved == null ? null : new SdoSchemaRecord(resolved);
         }
 
