@@ -579,7 +579,7 @@ namespace RentaRel.archITekt.Sdo.Core.DecisionTable
                         .Select(i => Lang.TableAnalysisInvalidTemplateValue.Replace("%value%", i.RawValue?.ToString()).Replace("%template%", i.Name));
                     // Maps each sibling value's template path to its instance for the same key
                     // combination, so "Rate" used inside template "A1" becomes "RateA1".
-                    var dependencyReplacements = templatedDependencies.ToDictionary(i => i.Path, i => new { TemplateName = i.Name, i.RuntimeType, InstantiatedPath = AggregatePath.GetFullPath(_template.Naming(i.Name, tplNames), _context.OutputPath) });
+                    var dependencyReplacements = templatedDependencies.DistinctBy(i => i.Path).ToDictionary(i => i.Path, i => new { TemplateName = i.Name, i.RuntimeType, InstantiatedPath = AggregatePath.GetFullPath(_template.Naming(i.Name, tplNames), _context.OutputPath) });
 
                     // Only formulas whose cells lie under this key combination take part in this
                     // instance.
