@@ -74,9 +74,9 @@ namespace RentaRel.archITekt.Sdo.Core.Dependencies
         {
             unchecked
             {
-                // Throws if Name or GroupName is null, although Equals accepts nulls.
-                var hashCode = Name.GetHashCode();
-                hashCode = (hashCode * 397) ^ GroupName.GetHashCode();
+                // Name or GroupName may be null, as Equals accepts nulls.
+                var hashCode = Name?.GetHashCode() ?? 0;
+                hashCode = (hashCode * 397) ^ (GroupName?.GetHashCode() ?? 0);
                 foreach (var dependency in Input)
                     hashCode = (hashCode * 397) ^ dependency.GetHashCode();
                 foreach (var dependency in Output)
