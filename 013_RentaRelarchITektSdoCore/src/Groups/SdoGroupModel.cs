@@ -174,11 +174,11 @@ namespace RentaRel.archITekt.Sdo.Core.Groups
                 var selection = _fullSelection.ToHashSet();
                 // ToDictionary throws if two items share a full path.
                 var allItems = Items.ToDictionary(i => i.Aggregate.FullPath);
-                // This only ever sets ExplicitGroupPart to true. Items dropped from the selection
-                // keep their flag until the user or OnDeselectAll clears it.
-                foreach (var item in selection.Select(i => allItems.GetIfPresent(i)).Where(i => i != null))
+                // Every loaded item's ExplicitGroupPart is set to match the selection, so items
+                // dropped from the selection lose their flag.
+                foreach (var item in Items)
                 {
-                    item.ExplicitGroupPart = true;
+                    item.ExplicitGroupPart = selection.Contains(item.Aggregate.FullPath);
                 }
                 UnknownItems = selection.Where(i => !allItems.ContainsKey(i)).ToList();
             }
