@@ -56,7 +56,8 @@ namespace RentaRel.archITekt.Sdo.Core.MetaReading
             {
                 var aggregateDescription = reader.CreateDescription();
                 descriptions.Add(aggregateDescription);
-                reader.MoveToNextElement();
+                if (aggregateDescription.OutputsXml.Count == 0)
+                    reader.MoveToNextElement();
             } while (reader.NodeType == XmlNodeType.Element && reader.Name == "Aggregate");
 
             return description;

@@ -32,6 +32,21 @@ namespace RentaRel.Tests.ArchitektSdoCore
     }
 
     [Fact]
+    public void LoadsEveryAggregateOfAFileWhoseAggregatesListTheirOutputs()
+    {
+      var system = SdoTestSpace.Create(new System.Collections.Generic.Dictionary<string, string> {
+        ["Demo.dataspace"] = SdoTestSpace.DataSpace,
+        ["Prices.sdo"] = SdoTestSpace.CSharpFile(SdoTestSpace.NetPriceCode,
+          @"<Aggregate Name=""Net"" Input=""\Amount""><AggregateOutput Name=""Net"" Type=""Decimal"" /></Aggregate><Aggregate Name=""Gross"" Type=""Decimal"" Input=""\Amount"" />")
+      }, out var folder);
+
+      var names = system.AllAggregates.ReadAll().Where(i => i.Class == AggregateClass.Aggregate).Select(i => i.Name).OrderBy(i => i).ToList();
+      Directory.Delete(folder, true);
+
+      Assert.Equal(new[] { "Gross", "Net" }, names);
+    }
+
+    [Fact]
     public void AnalysesTheChainIntoLayers()
     {
       var system = SdoTestSpace.Shared;
