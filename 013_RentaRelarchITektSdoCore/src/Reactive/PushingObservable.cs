@@ -20,7 +20,7 @@ namespace RentaRel.archITekt.Sdo.Core.Reactive
 
         public void Push(T value)
         {
-            foreach (var observer in _observers)
+            foreach (var observer in new List<IObserver<T>>(_observers))
             {
                 observer.OnNext(value);
             }

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
 using RentaRel.archITekt.Sdo.Core;
 using RentaRel.archITekt.Sdo.Core.Blocks;
 using RentaRel.archITekt.Sdo.Core.DataSpaces;
+using RentaRel.archITekt.Sdo.Core.Reactive;
 using VTS2.Base.Data;
 using VTS2.Base.Data.Types;
 using VTS2.Core.Blocks;
@@ -135,6 +137,22 @@ namespace RentaRel.Tests.ArchitektSdoCore
 
       Assert.Equal(a_multiple, SdoSchemaRules.FindMultiplicity(mount, field));
       Assert.Equal(a_mandatory, SdoSchemaRules.FindIsMandatory(mount, field));
+    }
+
+    [Fact]
+    public void PushedValueReachesEveryObserverWhenOneStopsOnIt()
+    {
+      var source = new PushingObservable<int>();
+      var first = new List<int>();
+      var all = new List<int>();
+      source.Take(1).Subscribe(first.Add);
+      source.Subscribe(all.Add);
+
+      source.Push(1);
+      source.Push(2);
+
+      Assert.Equal(new[] { 1 }, first);
+      Assert.Equal(new[] { 1, 2 }, all);
     }
 
     [Fact]
