@@ -83,7 +83,7 @@ namespace RentaRel.archITekt.Sdo.Core.Reactive
 
         public void Pulse()
         {
-            foreach (var observer in _observers)
+            foreach (var observer in new List<IObserver<T>>(_observers))
             {
                 observer.OnNext(_signalValue);
             }
