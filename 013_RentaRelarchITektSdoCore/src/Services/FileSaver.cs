@@ -60,6 +60,7 @@ namespace RentaRel.archITekt.Sdo.Core.Services
             return new FileContent
             {
                 StorageId           = fileContent.StorageId,
+                VersionStorageInfo  = fileContent.VersionStorageInfo,
                 Content             = fileContent.Content,
                 Extension           = fileContent.Extension,
                 FileNameWithoutExt  = fileContent.FileNameWithoutExt,
