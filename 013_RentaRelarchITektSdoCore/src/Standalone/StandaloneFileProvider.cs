@@ -70,7 +70,7 @@ namespace RentaRel.archITekt.Sdo.Core.Standalone
 
             public string Path => _fullPath.Substring(_basePath.Length);
             public string Name => System.IO.Path.GetFileNameWithoutExtension(_fullPath);
-            public string Type => System.IO.Path.GetExtension(_fullPath)?.Substring(1);
+            public string Type => System.IO.Path.GetExtension(_fullPath)?.TrimStart('.');
             public object StorageId => _fullPath;
             public string CreatorId => null;
             public string ModifierId => null;
@@ -81,7 +81,7 @@ namespace RentaRel.archITekt.Sdo.Core.Standalone
             return new FileContent
             {
                 Content             = File.ReadAllText(fullPath),
-                Extension           = Path.GetExtension(fullPath).Substring(1),
+                Extension           = Path.GetExtension(fullPath).TrimStart('.'),
                 FileNameWithoutExt  = Path.GetFileNameWithoutExtension(fullPath),
                 FilePath            = fullPath.Substring(_directory.Length),
                 StorageId           = fullPath,
