@@ -96,7 +96,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode.Analysis
                     // The stack holds the current call chain only, so recursive or mutually
                     // recursive methods end the walk, while a method reached by two different
                     // chains is walked again.
-                    if (!stack.Contains(mr.FullName))
+                    if (!stack.Contains(method.FullName))
                     {
                         Walk(method, stack, result);
                     }
