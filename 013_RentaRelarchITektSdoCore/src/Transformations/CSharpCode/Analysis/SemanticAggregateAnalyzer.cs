@@ -82,10 +82,10 @@ static class SemanticAggregateAnalyzer
                                           .OfType<IMethodSymbol>()
                                           .Select(i => new { Symbol = i, SyntaxReference = i.DeclaringSyntaxReferences.FirstOrDefault() })
                                           .Where(i => i.SyntaxReference is not null && i.SyntaxReference.SyntaxTree == body.SyntaxTree)
-                                          .Select(i => new { i.Symbol, Syntax = (MethodDeclarationSyntax)i.SyntaxReference!.GetSyntax() })
-                                          .Where(i => !visited.Contains(i.Symbol)))
+                                          .Select(i => new { i.Symbol, Syntax = i.SyntaxReference!.GetSyntax() as MethodDeclarationSyntax })
+                                          .Where(i => i.Syntax is not null && !visited.Contains(i.Symbol)))
             {
-                var calleeSyntax = callee.Syntax;
+                var calleeSyntax = callee.Syntax!;
                 //We need this for handling recursion
                 visited.Add(callee.Symbol);
 
