@@ -18,8 +18,12 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode
 
 		void IXmlSerializable.ReadXml(XmlReader reader)
 		{
+			int depth = reader.Depth;
 			if (reader.ReadToDescendant("Data"))
 				Data = reader.ReadElementContentAsString().Trim();
+			while (reader.Depth > depth)
+				reader.Skip();
+			reader.Read();
 		}
 
 		void IXmlSerializable.WriteXml(XmlWriter writer)
