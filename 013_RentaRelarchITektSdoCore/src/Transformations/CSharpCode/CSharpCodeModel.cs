@@ -105,11 +105,15 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode {
 
     System.Xml.Schema.XmlSchema System.Xml.Serialization.IXmlSerializable.GetSchema() => null;
     void System.Xml.Serialization.IXmlSerializable.ReadXml(System.Xml.XmlReader reader) {
+      reader.MoveToContent();
+      var wrapperDepth = reader.Depth;
       if (reader.ReadToDescendant("Code")) {
         // Trimmed because WriteXml pads the code with a newline on each side inside the CDATA
         // block, so a save and load round trip returns the same text.
         Code = reader.ReadElementContentAsString().Trim();
       }
+      while (reader.Depth > wrapperDepth && reader.Read()) { }
+      reader.Read();
     }
     void System.Xml.Serialization.IXmlSerializable.WriteXml(System.Xml.XmlWriter writer) {
       writer.WriteStartElement("Code");
@@ -342,6 +346,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode {
     }
 
     public void Dispose() {
+      _dataSpace.Value = null;
       _subscribers.Dispose();
     }
   }
