@@ -554,6 +554,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations
                 SelectedItem = null;
                 return;
             }
+            SelectedItem = null;
             _interaction.EditAggregateInfo(selected, CanEdit);
         }
 
