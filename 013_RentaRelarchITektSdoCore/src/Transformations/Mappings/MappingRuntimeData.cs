@@ -48,6 +48,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.Mappings
 		}
 		public void Dispose()
 		{
+			InnerRunner.Dispose();
 		}
 
 		internal class ThreadRunner : ISdoRunnerThread
@@ -90,7 +91,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.Mappings
 
 			public void GatherStatePostExec()
 			{
-				_innerRunnerThread.Dispose();
+				_innerRunnerThread.GatherStatePostExec();
 			}
 			public void Dispose()
 			{
