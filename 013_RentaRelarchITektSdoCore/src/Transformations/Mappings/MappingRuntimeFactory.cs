@@ -127,7 +127,7 @@ public class MappingRuntimeFactory : ISdoRtFactory
 		var innerInput = _mappings.BuildOutputSchemaOrNull(selfId, innerId, meta.OutputPath);
 		if (innerInput is not {} ii)
 		{
-			return innerLoad.WithValue(Enumerable.Empty<IAggregateData>());
+			return innerLoad.WithValue(Enumerable.Empty<IAggregateData>(), allErrorStrings);
 		}
 		
 		var innerRo = new RecordOperations { Operations = mapping.Input.ToList(), RootRecord = context.Schema.RootRecord };
@@ -171,7 +171,7 @@ public class MappingRuntimeFactory : ISdoRtFactory
 			
 			var innerType = field.ToAggregateDataType();
 			// A dependency without a declared type is only checked for presence.
-			if (dep.DataType is {} dataType && !innerType.IsAssignableFrom(dataType))
+			if (dep.DataType is {} dataType && !dataType.IsAssignableFrom(innerType))
 			{
 				yield return Lang.MappingFieldTypeMismatch.Replace("%path%", fullPath).Replace("%expected%", dep.DataType.ToString()).Replace("%actual%", innerType.ToString());
 			}
