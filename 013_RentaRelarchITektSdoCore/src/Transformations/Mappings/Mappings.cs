@@ -67,7 +67,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.Mappings
             var touchedPaths = input.Operations.Select(i => i.SchemaPath.ToString()).Distinct().ToHashSet();
             var innerOutputDependencies = _analyzer
                 .FindInputs(output.RootRecord, output.Operations)
-                .Select(i => (FieldSpec)output.RootRecord.TryResolveElement(new SchemaPath(i)))
+                .Select(i => output.RootRecord.TryResolveElement(new SchemaPath(i)) as FieldSpec)
                 .Where(i => i != null)
                 .Select(i => new AggregateDependency(i.PathFromRoot().ToString(), i.ToAggregateDataTypeOrNull()));
 
