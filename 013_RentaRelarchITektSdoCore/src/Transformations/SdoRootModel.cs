@@ -197,8 +197,8 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations
             {
                 Aggregates = dataSpaceAggregates.Aggregates.OrderBy(i => i.Name).ToList(),
                 DataSpace = DataSpace,
-                OutputPath = OutputPath.ToString(),
-                InputDataPath = InputDataPath.ToString(),
+                OutputPath = OutputPath?.ToString(),
+                InputDataPath = InputDataPath?.ToString(),
                 Preview = dataSpaceAggregates.Preview,
                 Type = dtoType.Name
             };
