@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
 
 namespace RentaRel.archITekt.Sdo.Core.Utils
@@ -21,7 +23,7 @@ namespace RentaRel.archITekt.Sdo.Core.Utils
 
 			// Fallback goes through the string form; a parse failure yields null, so this returns
 			// false rather than throwing.
-			result = DataParsing.ParseOrNull(value.ToString(), dataType);
+			result = DataParsing.ParseOrNull(Convert.ToString(value, CultureInfo.InvariantCulture), dataType);
 			return result != null;
 		}
 	}
