@@ -120,6 +120,9 @@ namespace RentaRel.archITekt.Sdo.Core.Utils
       // First throws if no field has that name.
       recordSpec.RemoveChild(recordSpec.Fields.First<FieldSpec>(i => i.Name == name));
       WorkingRecord.RemoveEmptyRecords(recordSpec);
+      // Empty records may have been detached, so their cache entries are dropped; the path is rebuilt on next use.
+      foreach (var key in this._recordLookup.Where(kv => kv.Key != "\\" && !kv.Value.Children().Any<BaseSchemaObject>()).Select(kv => kv.Key).ToList())
+        this._recordLookup.Remove(key);
       return this;
     }
 
