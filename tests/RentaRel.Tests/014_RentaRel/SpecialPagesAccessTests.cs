@@ -20,5 +20,14 @@ namespace RentaRel.Tests.MenuWeb {
       fakes.Granted.Add(Fakes.RightOf(SpecialPagesService, "RIGHTS"));
       Assert.True(access.CheckAccess("/pages/rightsmapping.aspx"));
     }
+
+    [Fact]
+    public void OverlappingSpecialPagesAreDecidedByTheLongestMatch() {
+      var fakes = Fakes.Register();
+      fakes.Pages = new[] { new SpecialPage { Url = "/Pages/Rights", Identifier = "RIGHTS" }, new SpecialPage { Url = "/Pages/RightsMapping.aspx", Identifier = "MAPPING" } };
+      fakes.Granted.Add(Fakes.RightOf(SpecialPagesService, "MAPPING"));
+
+      Assert.True(new SpecialPagesAccess(fakes).CheckAccess("/Pages/RightsMapping.aspx"));
+    }
   }
 }

@@ -21,9 +21,12 @@ namespace RentaRel.BusinessPlatform.Menu.Web.Public.Implementation
 			var urlDecoded = HttpUtility.UrlDecode(a_url);
 
 			var menuConfiguration = ObjectBuilder.GetInstance<IMenuConfiguration>();
-			// Matched by case-insensitive URL prefix on the decoded URL; SingleOrDefault throws if
-			// two special pages match.
-			var page = menuConfiguration.SpecialPages.SingleOrDefault(p => urlDecoded.StartsWith(p.Url, StringComparison.InvariantCultureIgnoreCase));
+			// Matched by case-insensitive URL prefix on the decoded URL; if several special pages
+			// match, the one with the longest URL is used.
+			var page = menuConfiguration.SpecialPages
+				.Where(p => urlDecoded.StartsWith(p.Url, StringComparison.InvariantCultureIgnoreCase))
+				.OrderByDescending(p => p.Url.Length)
+				.FirstOrDefault();
 			// URLs not listed as special pages are always allowed.
 			if (page == null)
 			{
