@@ -67,7 +67,22 @@ namespace RentaRel.Framework.AuthorizationProviders.VipImpl.Web.Response
                 
             
             SaveUser(new MockIdentity(), requestedSecurityToken);
+            if (!IsLocalUrl(relayState, a_context) && relayState != IPConfiguration.SoleInstance["firstPage"])
+                relayState = a_context.Request.ApplicationPath;
             PostBindingBuilder.Send(relayState, otherData, a_context);
+        }
+
+        private static bool IsLocalUrl(string a_url, HttpContext a_context)
+        {
+            if (string.IsNullOrEmpty(a_url))
+                return false;
+            Uri uri;
+            if (!Uri.TryCreate(a_url, UriKind.RelativeOrAbsolute, out uri))
+                return false;
+            if (!uri.IsAbsoluteUri)
+                return !a_url.StartsWith("//") && !a_url.StartsWith("/\\") && !a_url.StartsWith("\\");
+            return (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps) &&
+                string.Equals(uri.Host, a_context.Request.Url.Host, StringComparison.OrdinalIgnoreCase);
         }
 
         private static string GetNotAuthorizeURL(int a_nCode)

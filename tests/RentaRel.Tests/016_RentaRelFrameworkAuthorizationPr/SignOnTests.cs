@@ -60,6 +60,16 @@ namespace RentaRel.Tests.VipImpl
     }
 
     [Fact]
+    public void SignedResponseWithoutRelayState_GoesToTheApplicationsRoot()
+    {
+      var browser = new Browser(m_site);
+
+      SiteResponse response = browser.PostBinding("VIP.SignOn", new Dictionary<string, string> { { "SAMLResponse", m_site.SignedToken(VipSite.USER_CLAIMS) } });
+
+      Assert.Equal("/app", response.FormAction);
+    }
+
+    [Fact]
     public void ChangedResponse_IsRefusedAndNobodySignsOn()
     {
       var browser = new Browser(m_site);
