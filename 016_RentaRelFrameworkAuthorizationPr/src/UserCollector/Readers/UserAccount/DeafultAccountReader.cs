@@ -16,9 +16,9 @@ namespace RentaRel.Framework.AuthorizationProviders.VipImpl.Web.UserCollector.Re
         /// <param name="a_accValues">attributes</param>
         public void Init(IEnumerable<string> a_accValues)
         {
-            Name = a_accValues.ToList().Find(x => x.StartsWith("Name" + "|", StringComparison.CurrentCulture)).Split('|')[1];
-            Surname = a_accValues.ToList().Find(x => x.StartsWith("Surname" + "|", StringComparison.CurrentCulture)).Split('|')[1];
-            FirstName = a_accValues.ToList().Find(x => x.StartsWith("FirstName" + "|", StringComparison.CurrentCulture)).Split('|')[1];
+            Name = a_accValues.ToList().Find(x => x.StartsWith("Name" + "|", StringComparison.CurrentCulture))?.Split('|')[1];
+            Surname = a_accValues.ToList().Find(x => x.StartsWith("Surname" + "|", StringComparison.CurrentCulture))?.Split('|')[1];
+            FirstName = a_accValues.ToList().Find(x => x.StartsWith("FirstName" + "|", StringComparison.CurrentCulture))?.Split('|')[1];
         }
 
         #endregion
