@@ -228,6 +228,7 @@ namespace VExceptionHandler
 
 			Type t = this.GetType();
 			Page.ClientScript.RegisterHiddenField ( this.ClientID + "hdCMP", CreateInfoDetails());
+			Page.ClientScript.RegisterHiddenField ( this.ClientID + "hdEID", this.ExceptionId.ToString());
 			Page.ClientScript.RegisterHiddenField ( "INFO", "");
 			Page.ClientScript.RegisterClientScriptBlock(t, this.ClientID + "JS", GenerateJS());
 
@@ -282,7 +283,7 @@ namespace VExceptionHandler
 			if (this.ExceptionToReport == null && Page.Application["LastException"] != null)
 			{
 				this.ExceptionToReport = Page.Application["LastException"] as Exception;
-				this.ExceptionId = Guid.NewGuid();
+				this.ExceptionId = Page.IsPostBack && Guid.TryParse(Page.Request.Form[this.ClientID + "hdEID"], out var postedId) ? postedId : Guid.NewGuid();
 			}
 	       
 			m_btStore = new Button();
