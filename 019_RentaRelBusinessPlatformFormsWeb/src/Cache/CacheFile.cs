@@ -137,9 +137,8 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Cache
 
 		private static String Hash(byte[] input)
 		{
-			// Only the first 8000 bytes are hashed, so files sharing those bytes get the same name
-			// and the later upload is not stored.
-			byte[] hashBytes = new SHA1Managed().ComputeHash(input.Take(8000).ToArray());
+			// The whole content is hashed, so only identical content gets the same name.
+			byte[] hashBytes = new SHA1Managed().ComputeHash(input);
 
 			return String.Join<String>("", hashBytes.Select<byte, string>(b => b.ToString("x2")).ToArray<string>());
 		}

@@ -237,5 +237,21 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
         Assert.Equal("skan.png", cache[control].FileName);
       }
     }
+
+    [Fact]
+    public void TempFiles_TwoUploadsAlikeInTheirFirstBytes_EachKeepsItsOwnContent()
+    {
+      var control = Guid.NewGuid();
+      var first = new byte[9000];
+      var second = new byte[9000];
+      second[8999] = 1;
+      NewRequest("/MultipleFileUpload.ashx");
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        new CacheFile(control, "a.bin", new MemoryStream(first));
+
+        Assert.Equal(second, new CacheFile(control, "b.bin", new MemoryStream(second)).GetFile());
+      }
+    }
   }
 }
