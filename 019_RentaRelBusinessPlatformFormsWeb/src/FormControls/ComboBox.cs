@@ -76,8 +76,8 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 
         /// <summary>
         /// An element that is not a category is replaced by its parent category's id and the method
-        /// recurses. The recursion passes that category id, not the original element, to
-        /// SelectValue.
+        /// recurses. The recursion passes that category id to SelectValue, after which the
+        /// original element is selected.
         /// </summary>
         protected override void FillListItems(Guid a_elementId, bool a_bNotSavedElement)
         {
@@ -112,6 +112,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                     Guid categoryId = Form.DictionaryViewCache.GetCategoryIdByElId(dicStructure, collectionName,
                         a_elementId);
                     FillListItems(categoryId, false);
+                    InnerCtl.SelectValue(a_elementId);
                     return;
                 }
 
