@@ -91,14 +91,14 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         protected override void DisplayValue(object value)
         {
             var valueToDisplay = value;
-            if (ConvertToFraction)
+            if (ConvertToFraction && valueToDisplay != null)
             {
                 // Multiplies the stored fraction by 100 for display, then drops the last two
                 // characters of its text form along with any trailing separator. This assumes the
                 // product's text ends in two surplus digits; text of two characters or fewer shows
                 // as "0".
                 var percent = 100;
-                var result = ((decimal?) valueToDisplay * percent).ToString();
+                var result = (((decimal?) valueToDisplay + 0.00m) * percent).ToString();
                 valueToDisplay = result.Length > 2 ? result.Substring(0, result.Length - 2).Trim(',','.') : "0";
             }
             if (valueToDisplay != null)

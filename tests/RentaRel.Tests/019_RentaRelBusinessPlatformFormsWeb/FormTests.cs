@@ -229,6 +229,17 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     }
 
     [Fact]
+    public void AnEmptyPercentField_IsShownEmpty_NotAsZero()
+    {
+      var form = new FormDefinition { Name = "rate", ActionPanelDefinition = new ActionDataPanelDefinition(), DataSource = new ConstantValue<VersionId>(new VersionId(m_structure)) };
+      form.Controls.Add(new PercentTextBoxDefinition { Name = "rate", DataSource = new VtsPathWrapper("WAGE"), ConvertToFraction = true });
+      var formId = new VersionId(Guid.NewGuid());
+      m_versions.Save(new VersionInfo { Id = formId, Name = "rate", Type = "form" }, form);
+      WithPerson("Jan", id =>
+        Assert.Equal("", Shown(formId, id).ActualForm.FormControls.OfType<PercentTextBox>().Single().InnerCtl.Text));
+    }
+
+    [Fact]
     public void RequiredFieldLeftEmpty_IsRefusedAndNothingIsSaved()
     {
       WithPerson("Jan", id =>
