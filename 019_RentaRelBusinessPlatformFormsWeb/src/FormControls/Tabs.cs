@@ -94,9 +94,9 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         public TabPage TabPage { get; set; }
         public bool Display
         {
-            // This returns true when a display style is set, which is the hidden state produced by
-            // the setter.
-            get { return Style[HtmlTextWriterStyle.Display] != null; }
+            // This returns true when no display style is set; the setter sets one only to hide the
+            // button.
+            get { return Style[HtmlTextWriterStyle.Display] == null; }
             set
             {
                 if (value)
