@@ -216,7 +216,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                 if ((ToolTipDynamic is ConstantValue<string> && !string.IsNullOrEmpty(((ConstantValue<string>)ToolTipDynamic).Constant)) ||
                     (ToolTipDynamic is LocalizedConstantValue && !string.IsNullOrEmpty(((LocalizedConstantValue)ToolTipDynamic).LocalizedEntryId.Id.ToString())))
                 {
-                    return ToolTipDynamic?.ToString();
+                    return ToolTipDynamic.GetValue(this);
                 }
             }
 
