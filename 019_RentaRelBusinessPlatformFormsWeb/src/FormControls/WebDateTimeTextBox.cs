@@ -98,6 +98,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         #region Constructor
         public WebDateTimeTextBox(): base (new DateTimeSelectorDefinition())
         {
+            m_timeFormat = new DateFormat(Format);
         }
         public WebDateTimeTextBox(DateTimeSelectorDefinition a_boBaseControl)
             : base(a_boBaseControl)
