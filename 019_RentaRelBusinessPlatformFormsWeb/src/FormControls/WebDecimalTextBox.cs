@@ -249,7 +249,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                 // walidacja wartości z uwzględnieniem skali
                 if (vbpType == null || isVbpTypeMapping || Precision != 0 || Scale != 0)
                 {
-                    var decimalInfo = new DecimalInfo((decimal)FieldCurrentValue);
+                    var decimalInfo = new DecimalInfo(Convert.ToDecimal(FieldCurrentValue));
 
                     // Compares significant digits only, so 2.50m stored as 2.500 still fits a
                     // scale of 2. With Precision 5 and scale 2, the value 1234.5 has 4 integer
