@@ -48,9 +48,8 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                 {
                     if (ControlsOnContainer.Select(x => x.GetType().Name).Distinct().Count() == ControlsOnContainer.Count)
                     {
-                        _controlUniqueId =
-                            ControlsOnContainer.SingleOrDefault(x => !(x is WebValidationControl || x is Label))
-                                ?.ValidClientId;
+                        var fields = ControlsOnContainer.Where(x => !(x is WebValidationControl || x is Label)).ToList();
+                        _controlUniqueId = fields.Count == 1 ? fields[0].ValidClientId : null;
                     }
                 }
 
