@@ -242,7 +242,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
             // computed text entirely, including its HTML encoding.
             Configuration.SetData("CurrentControl", this);
 
-            (InnerControl as ITextControl).Text = Format != null ? Format.CalculateValue(Configuration).Value?.ToString() : computedAsString;
+            (InnerControl as ITextControl).Text = Format != null ? Format.CalculateValue(Configuration)?.Value?.ToString() : computedAsString;
         }
 
         /// <summary>
