@@ -290,7 +290,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 			// consumed operations are skipped so none is applied twice.
 			foreach (ListOperation operation in lstOperations)
 			{
-				if (operation.OperationSaved || operation.OperationConsumed)
+				if (bdeList == null || operation.OperationSaved || operation.OperationConsumed)
 					continue;
 
 				if (operation.OperationType == ListOperationType.ADD)
@@ -689,11 +689,13 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 		{
 			var operations = GetListOperationInfo();
 
-			// One delete per current element is recorded, with index and real position both equal
-			// to its place. For example, with 3 elements the operations are (0,0), (1,1) and
-			// (2,2). Only then is the list cleared. No delete event is raised here.
+			// One delete per current element is recorded, with real position equal to its place.
+			// With the new data structures the index equals the place too, so with 3 elements the
+			// operations are (0,0), (1,1) and (2,2). With the old structures each replayed delete
+			// removes the element, so the index is always 0. Only then is the list cleared. No
+			// delete event is raised here.
 			operations.AddRange(Enumerable.Range(0, ListElement.Count).Select(a_index =>
-				new ListOperation(ListOperationType.DELETE) { ElementIndex = a_index, ElementRealPosition = a_index, OperationNew = true }));
+				new ListOperation(ListOperationType.DELETE) { ElementIndex = Form.UseNewDataStructures ? a_index : 0, ElementRealPosition = a_index, OperationNew = true }));
 
 			ListElement.Clear();
 			SetListOperationInfo(operations);
