@@ -162,11 +162,13 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
             
             long valueAsI;
             
-            // Only long, int and byte are widened to long; any other type, such as short, throws.
+            // Only long, int, short and byte are widened to long; any other type throws.
             if (Value is long)
                 valueAsI = (long) Value;
             else if (Value is int)
                 valueAsI = (int) Value;
+            else if (Value is short)
+                valueAsI = (short) Value;
             else if (Value is byte)
                 valueAsI = (byte) Value;
             else
