@@ -348,7 +348,8 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 				// The option text is HTML-encoded when built, and the posted value is decoded here
 				// before it is compared with the stored keys.
 				String value = HttpUtility.HtmlDecode(InnerCtl.SelectedValue);
-				if (m_previousOptions != null && InnerCtl.Enabled && m_previousOptions.Any() && m_previousOptions.Exists(pair => pair.Key == value))
+				var previousOptions = m_previousOptions ?? (IsAsynchronous && InnerCtl.Enabled ? GetOptions() : null);
+				if (previousOptions != null && InnerCtl.Enabled && previousOptions.Any() && previousOptions.Exists(pair => pair.Key == value))
 				{
 					base.Save();
 					return;
@@ -383,9 +384,9 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 
 		/// <summary>
 		/// Turns a stored value into the option key format. Dictionary elements map to their
-		/// dictionary id and other data elements to their Id. Decimals are formatted with "0.#", so
-		/// 5.00m becomes "5" and 2.5m stays "2.5", which lets them match keys produced from list
-		/// rows.
+		/// dictionary id and other data elements to their Id. Decimals are formatted without
+		/// trailing zeros, so 5.00m becomes "5" and 2.25m stays "2.25", which lets them match keys
+		/// produced from list rows.
 		/// </summary>
 		private static string ConvertValueToString(object value)
 		{
@@ -398,7 +399,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 			if (value is decimal)
 			{
 				decimal numericValue = (decimal) value;
-				return numericValue.ToString("0.#");
+				return numericValue.ToString("0.############################");
 			}
 
 			return value?.ToString();
@@ -465,8 +466,8 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 
 		/// <summary>
 		/// Persists the options rendered this request so the next postback can validate the posted
-		/// value against them. In asynchronous mode GetOptions never runs, so null is stored and
-		/// Save will not save any selection.
+		/// value against them. In asynchronous mode GetOptions does not run at render, so null is
+		/// stored and Save loads the options itself.
 		/// </summary>
 		protected override object SaveViewState()
 		{
