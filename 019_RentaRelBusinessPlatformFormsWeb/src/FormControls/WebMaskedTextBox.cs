@@ -64,9 +64,8 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 
         protected internal override bool ValidateControl( ControlValidationCtx a_controlValidationCtx )
         {
-            // Format checks run only for a non-empty value and when the required check did not
-            // report Ok; base validation always runs afterwards.
-            if (!string.IsNullOrEmpty(Value as string) && a_controlValidationCtx.RvtValidation != RequiedValidationType.Ok)
+            // Format checks run for any non-empty value; base validation always runs afterwards.
+            if (!string.IsNullOrEmpty(Value as string))
             {
                 Form.Validator.ValidateFieldValue(this, Validation, Value, AllowShorter);
             }
