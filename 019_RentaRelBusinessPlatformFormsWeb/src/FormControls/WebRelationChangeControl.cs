@@ -284,7 +284,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                     index.RecordSpec.IsDictionary)
                 {
                     var valueFieldName = index.Get("DictionaryItem.Name");
-                    text = !string.IsNullOrEmpty(valueFieldName.ToString()) ?
+                    text = !string.IsNullOrEmpty(valueFieldName?.ToString()) ?
                         valueFieldName.ToString() : index.ToString();
                 }
                 else
