@@ -461,15 +461,16 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                 {
                     ActionData = new ChangeRelationElementActionData()
                     {
-                        Right = Right
+                        Right = Right,
+                        Save = CauseSave
                     }
                 },
                 IconId = DeleteButtonImageId,
                 ToolTip = DeleteButtonTooltip
             };
 
-            // Only the change action carries the Save flag. The delete button's action data never
-            // sets it.
+            // The change action gets the Save flag here. The delete button's action data takes it
+            // from CauseSave when created.
             if (CauseSave)
             {
                 changeRelationActionData.Save = true;
