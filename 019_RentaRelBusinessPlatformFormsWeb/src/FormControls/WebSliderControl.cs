@@ -54,14 +54,14 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                     return null;
                 }
 
-                // Both ',' and '.' become the current culture's decimal separator, so "12.5" and
+                // Both ',' and '.' become the current UI culture's decimal separator, so "12.5" and
                 // "12,5" parse alike. Text with a thousands separator ends up with two separators
                 // and will not parse.
-                char decimalSeparator = Convert.ToChar(System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+                char decimalSeparator = Convert.ToChar(System.Globalization.CultureInfo.CurrentUICulture.NumberFormat.NumberDecimalSeparator);
                 string normalizedText = InnerCtl.Text.Replace(',', decimalSeparator).Replace('.', decimalSeparator);
 
-                // The conversion uses the current UI culture, while the separator above comes from
-                // the current culture. The two must agree for fractions to parse.
+                // The conversion uses the current UI culture, as does the separator above, so
+                // fractions parse.
                 object correctValue = Convert.ChangeType(normalizedText, DestinationType ?? typeof(int), System.Globalization.CultureInfo.CurrentUICulture.NumberFormat);
                 // With DecimalPercent the slider shows a percentage and the field stores a
                 // fraction: text "25" gives 0.25. The cast needs DestinationType to be Decimal,
@@ -182,6 +182,10 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                 // The related text box holds a percentage. Spaces and underscores, which may come
                 // from a display mask, are stripped, and the value is divided by 100 before
                 // saving: "12 5" becomes 125, which saves as 1.25.
+                if (value == null)
+                {
+                    return null;
+                }
                 return Convert.ChangeType(decimal.Parse(value.ToString().Replace(" ", string.Empty).Replace("_", string.Empty)) / 100, typeof(T));
             }
             else
