@@ -264,7 +264,14 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
             {
                 // RenderContentOnly writes just the list and skips the container's own wrapper
                 // markup.
-                CustomListToDisplay.RenderControl(a_writer);
+                if (CustomListToDisplay == null)
+                {
+                    new System.Web.UI.WebControls.Label { Text = Localization.AccessDeniedToViewTheList }.RenderControl(a_writer);
+                }
+                else
+                {
+                    CustomListToDisplay.RenderControl(a_writer);
+                }
             }
             else
             {
@@ -309,7 +316,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 
 		private void InitListPreview()
 		{
-			if (!IsPreviewSwitchOn)
+			if (!IsPreviewSwitchOn || CustomListToDisplay == null)
 			{
 				return;
 			}
