@@ -163,7 +163,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                 { nameof(_definition.VersionServerLink), () => _definition.VersionServerLink?.GetValue(this)?.Id },
                 { nameof(_definition.MainText), () => _definition.MainText?.GetValue(this) },
                 { nameof(_definition.InfoText), () => _definition.InfoText?.GetValue(this) },
-                { nameof(_definition.Icon), () => _definition.Icon.DataSource },
+                { nameof(_definition.Icon), () => _definition.Icon?.DataSource },
                 { nameof(_definition.IconId), () => _definition.IconId },
                 { nameof(_definition.IconName), () => _definition.IconName.DataSource },
                 { nameof(_definition.IconWidth), () => _definition.IconWidth?.GetValue(this) },
