@@ -70,13 +70,13 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                 var path = Newtonsoft.Json.JsonConvert.DeserializeObject<Collection<string>>(this._innerControl.Value);
                 if (path == null)
                     return null;
-                // For a root node the parent is the form's element; deeper nodes use the previous
+                // A root node is reloaded through a root request; deeper nodes use the previous
                 // id in the path. With ["7","12"] the parent is "7" at level 1.
                 var parentID = path.Count == 1 ? this.ParentControl.Form.DataAccess.Element.Id.ToString() : path.ElementAt(path.Count - 2);
                 var id = path.Last();
                 // The node is rebuilt by reloading its siblings and matching the id;
                 // SingleOrDefault throws if two siblings share the id.
-                var node = this.Refresh(false, parentID, path.Count - 1).SingleOrDefault(x => (string)x.Id == id);
+                var node = this.Refresh(path.Count == 1, parentID, path.Count - 1).SingleOrDefault(x => (string)x.Id == id);
                 if (node != null)
                     node.Path = new List<string>(path.Count > 1 ? path.Take(path.Count - 1) : new string[0]);
                 return node;
@@ -129,7 +129,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                             FormId = ParentControl.Form.FormVersion
                         }),
                         dataType = "jsonp",
-                        parameterMap = new JRaw("function() { return { ClientID: \"" + this.ClientID + "\", Level: $(\"#" + this.ClientID + "\").data(\"level\") || 0 }; }")
+                        parameterMap = new JRaw("function(data) { var p = { ClientID: \"" + this.ClientID + "\", Level: $(\"#" + this.ClientID + "\").data(\"level\") || 0 }; if (data && data.id !== undefined && data.id !== null) { p.id = data.id; } return p; }")
                     },
                     schema = new JRaw("function(data) { return data; }")
                 }) + ")"));
