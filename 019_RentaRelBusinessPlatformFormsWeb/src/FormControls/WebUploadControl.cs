@@ -611,7 +611,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 				';',
 				',',
 				' '
-			});
+			}, StringSplitOptions.RemoveEmptyEntries);
 		}
 
 		private string GetTooltipText()
@@ -632,7 +632,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 			{
 				tooltipBuilder.AppendFormat(RentaRel.BusinessPlatform.Application.Contracts.Localization.AllowedExtensions0, this.FileExtensions);
 			}
-			return string.Format(tooltipBuilder.ToString(), new object[0]);
+			return tooltipBuilder.ToString();
 		}
 
 		public void SetStyle(string a_style)
