@@ -90,10 +90,14 @@ namespace RentaRel.BusinessPlatform.Forms.Web
         public static bool IsChanged(WebMainForm form, HttpSessionState a_session, out bool a_sameUser)
         {
             a_sameUser = IsSameUser(form);
-            // This value is the fallback; when the key is cached, TryGetModificationDate
-            // overwrites it with the stored date.
+            // This value is the fallback; when the key is cached, the stored date
+            // overwrites it.
             var storedDate = GetModificationDate(form);
-            FormDataSession.GetFromSession(a_session).TryGetModificationDate(form.UniqueEntryIdKey, out storedDate);
+            DateTime cachedDate;
+            if (FormDataSession.GetFromSession(a_session).TryGetModificationDate(form.UniqueEntryIdKey, out cachedDate))
+            {
+                storedDate = cachedDate;
+            }
             // Compares to the second, e.g. 10:15:30.120 and 10:15:30.870 count as unchanged, so
             // precision lost on a database round trip raises no warning.
             return TrimMilliseconds(storedDate) != TrimMilliseconds(GetModificationDate(form));
