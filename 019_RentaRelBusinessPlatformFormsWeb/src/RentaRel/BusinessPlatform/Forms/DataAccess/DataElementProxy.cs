@@ -132,7 +132,7 @@ namespace RentaRel.BusinessPlatform.Forms.DataAccess
                 // The initial resolver is tried first. A path that fits neither the initial
                 // resolver nor the after-mapping resolver is not supported and throws, which
                 // surfaces as FormDataAccessException.
-                if (ElementDR.TargetRecord.HasCommonProto(a_dataSource.InitialResolver.OriginRec.TargetRecord))
+                if (a_dataSource.InitialResolver != null && ElementDR.TargetRecord.HasCommonProto(a_dataSource.InitialResolver.OriginRec.TargetRecord))
                 {
                     usedResolver = a_dataSource.InitialResolver;
                 }
