@@ -9,6 +9,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.UtilControls.MultipleFileUploader
     public static class FormCache
     {
         private static readonly System.Collections.Generic.Dictionary<System.Guid, TempFileCache> Caches = new System.Collections.Generic.Dictionary<System.Guid, TempFileCache>();
+        private static readonly object CachesLock = new object();
 
         public static void AddFile(System.Guid a_instanceId, System.Guid a_fileId, string a_fileName, System.IO.Stream a_inputStream)
         {
@@ -23,22 +24,28 @@ namespace RentaRel.BusinessPlatform.Forms.Web.UtilControls.MultipleFileUploader
         /// </summary>
         public static TempFileCache GetCache(System.Guid a_instanceId, System.Func<bool> a_func = null)
         {
-            if (Caches.TryGetValue(a_instanceId, out var cache))
+            lock (CachesLock)
             {
+                if (Caches.TryGetValue(a_instanceId, out var cache))
+                {
+                    return cache;
+                }
+
+                cache = new TempFileCache(a_func ?? new System.Func<bool>(() => { return true; }));
+                cache.Load(a_instanceId);
+                Caches.Add(a_instanceId, cache);
                 return cache;
             }
-
-            cache = new TempFileCache(a_func ?? new System.Func<bool>(() => { return true; }));
-            cache.Load(a_instanceId);
-            Caches.Add(a_instanceId, cache);
-            return cache;
         } // Get Cache
 
         public static void RemoveCache(System.Guid a_instanceId)
         {
-            if (Caches.TryGetValue(a_instanceId, out var cache))
+            lock (CachesLock)
             {
-                RemoveCache(a_instanceId, cache);
+                if (Caches.TryGetValue(a_instanceId, out var cache))
+                {
+                    RemoveCache(a_instanceId, cache);
+                }
             }
         } // Remove Cache
 
