@@ -142,36 +142,46 @@ namespace RentaRel.BusinessPlatform.Forms.Web.UtilControls.MultipleFileUploader
         internal static byte[] ConvertTiffToJpeg(byte[] tiffContent)
         {
             var frames = GetTiffFrames(tiffContent);
-            var height = frames.Sum(img => img.Height);
-
-            using (var tiffFile = new Bitmap(frames.Max(img => img.Width), height))
+            try
             {
-                void DrawImages()
+                var height = frames.Sum(img => img.Height);
+
+                using (var tiffFile = new Bitmap(frames.Max(img => img.Width), height))
                 {
-                    using (var graphics = Graphics.FromImage(tiffFile))
+                    void DrawImages()
                     {
-                        graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-                        var y = 0;
-
-                        foreach (var image in frames)
+                        using (var graphics = Graphics.FromImage(tiffFile))
                         {
-                            graphics.DrawImage(image, new Point(0, y));
-                            y += image.Height;
-                        }
+                            graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                            var y = 0;
 
-                        graphics.Save();
+                            foreach (var image in frames)
+                            {
+                                graphics.DrawImage(image, new Point(0, y));
+                                y += image.Height;
+                            }
+
+                            graphics.Save();
+                        }
+                    }
+
+                    DrawImages();
+
+                    using (var jpegFile = new MemoryStream())
+                    {
+                        using (var encoderParameters = new EncoderParameters(1) { Param = { [0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 50L) } })
+                        {
+                            tiffFile.Save(jpegFile, GetImageCodecInfo(ImageFormat.Jpeg), encoderParameters);
+                            return jpegFile.ToArray();
+                        }
                     }
                 }
-
-                DrawImages();
-
-                using (var jpegFile = new MemoryStream())
+            }
+            finally
+            {
+                foreach (var frame in frames)
                 {
-                    using (var encoderParameters = new EncoderParameters(1) { Param = { [0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 50L) } })
-                    {
-                        tiffFile.Save(jpegFile, GetImageCodecInfo(ImageFormat.Jpeg), encoderParameters);
-                        return jpegFile.ToArray();
-                    }
+                    frame.Dispose();
                 }
             }
         }
