@@ -21,8 +21,8 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Utility
             // A missing session key, too few parts or a non-numeric id throws here.
             var tmp = HttpContext.Current.Session[a_contextId].ToString().Split(',');
             ElementId = Int32.Parse(tmp[3]);
-            PathToFile = tmp[1];
-            PathToFilename = tmp[2];
+            PathToFile = UnescapeField(tmp[1]);
+            PathToFilename = UnescapeField(tmp[2]);
             // Only the text before the first ':' is parsed as a Guid, so the version text may
             // carry more after a colon.
             var tmp2 = tmp[0].Split(':');
@@ -31,7 +31,17 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Utility
 
         public override string ToString()
         {
-            return string.Format("{0},{1},{2},{3}", StructureVersion, PathToFile, PathToFilename, ElementId);
+            return string.Format("{0},{1},{2},{3}", StructureVersion, EscapeField(PathToFile), EscapeField(PathToFilename), ElementId);
+        }
+
+        private static string EscapeField(string a_value)
+        {
+            return a_value == null ? null : a_value.Replace("%", "%25").Replace(",", "%2C");
+        }
+
+        private static string UnescapeField(string a_value)
+        {
+            return a_value.Replace("%2C", ",").Replace("%25", "%");
         }
     }
 }
