@@ -32,7 +32,7 @@ namespace RentaRel.Framework.Collections
         {
             get
             {
-                // Count and Peek lock on m_queue, not on m_locker, so they are not serialized
+                // Count locks on m_queue, not on m_locker, so it is not serialized
                 // against Enqueue or Dequeue.
                 lock (m_queue)
                 {
@@ -156,10 +156,15 @@ namespace RentaRel.Framework.Collections
 
         public T Peek()
         {
-            lock (m_queue)
+            m_locker.Lock();
+            try
             {
                 // Throws InvalidOperationException when the queue is empty.
                 return m_queue.Peek();
+            }
+            finally
+            {
+                m_locker.Unlock();
             }
         }
     }
