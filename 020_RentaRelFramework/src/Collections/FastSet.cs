@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Runtime.Serialization;
 
 namespace RentaRel.Framework.Collections
 {
@@ -34,6 +35,16 @@ namespace RentaRel.Framework.Collections
 		/// <param name="a_capacity"></param>
 		public FastSet( int a_capacity )
 			: base( a_capacity )
+		{
+		}
+
+		/// <summary>
+		/// Konstruktor
+		/// </summary>
+		/// <param name="a_info"></param>
+		/// <param name="a_context"></param>
+		protected FastSet( SerializationInfo a_info, StreamingContext a_context )
+			: base( a_info, a_context )
 		{
 		}
 
