@@ -133,11 +133,21 @@ namespace RentaRel.Framework.Collections
 		public bool Remove(T a_item)
 		{
 			Object a_key = GetKey(a_item);
-			if(a_key != null)
+			bool removed = arl.Remove(a_item);
+			T indexed;
+			if (removed && a_key != null && m_dicIndex.TryGetValue(a_key, out indexed)
+				&& EqualityComparer<T>.Default.Equals(indexed, a_item))
 			{
 				m_dicIndex.Remove(a_key);
+				foreach (T item in arl)
+				{
+					if (Object.Equals(GetKey(item), a_key))
+					{
+						Index(item);
+					}
+				}
 			}
-			return arl.Remove(a_item);
+			return removed;
 		}
 
 		private void Index(T a_item)

@@ -34,6 +34,35 @@ namespace RentaRel.Tests.RentaRelFramework
     }
 
     [Fact]
+    public void EditableStreamShiftsLaterEditByLengthChangeOfEarlierEdit()
+    {
+      var stream = new EditableStream(new MemoryStream(Encoding.ASCII.GetBytes("Hello World")));
+
+      stream.EditAt(6, 5, Encoding.ASCII.GetBytes("There!"));
+      stream.EditAt(0, 5, Encoding.ASCII.GetBytes("Hi"));
+      var view = new byte[stream.Length];
+      stream.Position = 0;
+      stream.Read(view, 0, view.Length);
+
+      Assert.Equal("Hi There!", Encoding.ASCII.GetString(view));
+    }
+
+    [Fact]
+    public void IndexedCollectionKeepsIndexOfRemainingItemWithSameKey()
+    {
+      var items = new IndexedCollection<Tuple<string, int>>();
+      items.Index("Item1");
+      var first = Tuple.Create("k", 1);
+      var second = Tuple.Create("k", 2);
+      items.Add(first);
+      items.Add(second);
+
+      items.Remove(first);
+
+      Assert.Same(second, items["k"]);
+    }
+
+    [Fact]
     public void KeyValueSectionFileIsReadPerSection()
     {
       var sections = KeyValueConfig.ReadFromSectionFile(new StringReader("[s1]\n# comment\nb=T\nn = 5\n[s2]\nx = y = z"));
