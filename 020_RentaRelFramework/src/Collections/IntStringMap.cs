@@ -97,12 +97,16 @@ namespace RentaRel.Framework.Collections
 		public void Remove(int a_key)
 		{
 			int nBucketIndex = a_key >> m_bucketBitsCount;
-			if (m_map[nBucketIndex] == null)
+			if (m_map[nBucketIndex] == null || m_map[nBucketIndex][a_key & m_bucketMask] == null)
 			{
 				return;
 			}
 
 			m_map[nBucketIndex][a_key & m_bucketMask] = null;
+
+			int nPos = Array.IndexOf(m_order, a_key, 0, m_count);
+			Array.Copy(m_order, nPos + 1, m_order, nPos, m_count - nPos - 1);
+			m_count--;
 		}
 
 		/// <summary>
