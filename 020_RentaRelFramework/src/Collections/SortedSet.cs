@@ -61,7 +61,7 @@ namespace RentaRel.Framework.Collections
                 return ((ArrayList)objO).Contains(a_value);
             }
             
-            return true;
+            return objO.Equals(a_value);
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace RentaRel.Framework.Collections
 
             }
 
-            return objO;
+            return objO.Equals(a_value) ? objO : null;
         }
 
         /// <summary>
@@ -184,10 +184,10 @@ namespace RentaRel.Framework.Collections
                     }
                 }
             }
-            else
+            else if (objO.Equals(a_value))
             {
-                // The slot holds a single item of equal rank. It is removed without checking
-                // Equals, unlike the list branch.
+                // The slot holds a single item of equal rank. It is removed only when it is
+                // Equals to the value, like the list branch.
                 m_sortedList.Remove(a_value);
                 m_count--;
                 return objO;
