@@ -38,11 +38,14 @@ namespace RentaRel.Framework.ComponentModel
     [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods")]
     public object? GetService(Type a_type)
     {
-      // This read happens outside the lock while writes take it, so reads can race with writers on
-      // the plain Dictionary.
-      if (m_services.TryGetValue(a_type, out object? l_service))
+      // This read takes the same lock as writers, so it cannot race with them on the plain
+      // Dictionary.
+      lock (m_services)
       {
-        return l_service;
+        if (m_services.TryGetValue(a_type, out object? l_service))
+        {
+          return l_service;
+        }
       }
 
       if (m_bUseDefault)
@@ -149,8 +152,13 @@ namespace RentaRel.Framework.ComponentModel
     /// Removes the specified service type from the service container.
     /// </summary>
     /// <param name="serviceType">The type of service to remove.</param>
-    public void RemoveService(Type serviceType) =>
-      m_services.Remove(serviceType);
+    public void RemoveService(Type serviceType)
+    {
+      lock (m_services)
+      {
+        m_services.Remove(serviceType);
+      }
+    }
 
     /// <summary>
     /// Removes the specified service type from the service container,
