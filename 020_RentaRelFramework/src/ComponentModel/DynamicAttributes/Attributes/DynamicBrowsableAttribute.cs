@@ -63,7 +63,7 @@ namespace RentaRel.Framework.ComponentModel.DynamicAttributes.Attributes
             {
                 // When no compare values are given, the property is visible if the value is
                 // non-null, or if it is null when Negate is set.
-                if ((a_value == null) == Negate)
+                if ((a_value != null) == Negate)
                     return BrowsableAttribute.No;
 
                 return BrowsableAttribute.Yes;
