@@ -172,7 +172,13 @@ namespace RentaRel.Framework.ComponentModel.DynamicAttributes
 
                 ProcessAttributes(_instance, descriptor, processed);
 
-                if (ShouldHideMember(processed, attributes))
+                var effective = new Dictionary<object, Attribute>();
+                foreach (Attribute staticAttribute in descriptor.Attributes)
+                    effective[staticAttribute.TypeId] = staticAttribute;
+                foreach (var pair in processed)
+                    effective[pair.Key] = pair.Value;
+
+                if (ShouldHideMember(effective, attributes))
                     continue;
 
                 // A property with no dynamic results is reused as is. Otherwise a copy is made
@@ -226,7 +232,7 @@ namespace RentaRel.Framework.ComponentModel.DynamicAttributes
         {
             Attribute attribute;
 
-            // When no dynamic result exists for this attribute type, the member passes only if the
+            // When no dynamic or static attribute exists for this attribute type, the member passes only if the
             // filter is the default, e.g. Browsable(true).
             if (!attributes.TryGetValue(filterAttribute.TypeId, out attribute))
                 return !filterAttribute.IsDefaultAttribute();
