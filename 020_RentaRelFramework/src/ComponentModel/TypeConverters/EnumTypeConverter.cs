@@ -30,7 +30,10 @@ namespace RentaRel.Framework.ComponentModel.TypeConverters
         {
             // GetField looks up the member by its ToString() name. A combined flags value or an
             // undefined number has no such field, so GetField returns null.
-            DescriptionAttribute[] descriptions = (DescriptionAttribute[])a_value.GetType().GetField(a_value.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false);
+            FieldInfo field = a_value.GetType().GetField(a_value.ToString());
+            if (field == null)
+                return a_value.ToString();
+            DescriptionAttribute[] descriptions = (DescriptionAttribute[])field.GetCustomAttributes(typeof(DescriptionAttribute), false);
             if (descriptions.Length == 0)
                 return a_value.ToString();
             else
