@@ -19,6 +19,7 @@ namespace RentaRel.Framework.Composition
         public static ApplicationLifecycleManager Instance => Sm_instance;
 
         private bool m_isInitialized;
+        private volatile bool m_isConfigured;
         /// <summary>
         /// Only the first call configures. Later calls return, even with another target, until
         /// Teardown resets the flag. The flag is checked again inside the lock so that concurrent
@@ -26,7 +27,7 @@ namespace RentaRel.Framework.Composition
         /// </summary>
         public void Initialize(string a_target)
         {
-            if (m_isInitialized)
+            if (m_isConfigured)
                 return;
 
             lock (Instance)
@@ -41,6 +42,7 @@ namespace RentaRel.Framework.Composition
                 ApplicationServicesManager.Configure(a_target);
 
                 ApplicationComponentManager.InitializeComponents(a_target);
+                m_isConfigured = true;
             }
         }
 
@@ -48,6 +50,7 @@ namespace RentaRel.Framework.Composition
         {
             ApplicationComponentManager.TearDownComponents();
             ApplicationConfigurator.CleanUp();
+            m_isConfigured = false;
             m_isInitialized = false;
         }
     }
