@@ -59,15 +59,18 @@ namespace RentaRel.Framework.Environment
         // The root name defaults to the type name, and an XmlRoot attribute's ElementName
         // overrides it. For example, [XmlRoot("bar")] on Foo wraps the XML as <bar>…</bar>.
         var l_rootname = a_type.Name;
+        string l_rootns = null;
         var l_attrs = a_type.GetCustomAttributes(true);
         foreach (var attr in l_attrs)
         {
           if (attr is XmlRootAttribute rootAttr)
           {
-            l_rootname  = rootAttr.ElementName;
+            if (!string.IsNullOrEmpty(rootAttr.ElementName))
+              l_rootname  = rootAttr.ElementName;
+            l_rootns = rootAttr.Namespace;
           }
         }
-        name = "<"+l_rootname+">" + a_innerXml + "</"+l_rootname+">";
+        name = "<"+l_rootname+(string.IsNullOrEmpty(l_rootns) ? "" : " xmlns=\""+l_rootns+"\"")+">" + a_innerXml + "</"+l_rootname+">";
       }
       else
       {
