@@ -258,11 +258,17 @@ namespace RentaRel.Framework.Environment.Configuration
             // After CleanupXmlDoc the replaced documents are rebuilt from OrgInlinedConfig. If
             // that was cleared as well, LoadAndReplaceXml reloads the template from disk.
             if(inlinedXmlInit == null)
+            {
                 inlinedXmlInit = InitialSources.LoadAndReplaceXml(OrgInlinedConfig);
+                ReplaceConfigValuesByXml(InitialSources, inlinedXmlInit.Root, true);
+            }
 
-            var inlinedXmlCurr = 
-                CurrentSources.ReplacedConfig ??
-                CurrentSources.LoadAndReplaceXml(OrgInlinedConfig);
+            var inlinedXmlCurr = CurrentSources.ReplacedConfig;
+            if (inlinedXmlCurr == null)
+            {
+                inlinedXmlCurr = CurrentSources.LoadAndReplaceXml(OrgInlinedConfig);
+                ReplaceConfigValuesByXml(CurrentSources, inlinedXmlCurr.Root, true);
+            }
 
             // AreEqual returns null when the trees match. Otherwise the path of the first
             // differing node is reported.
