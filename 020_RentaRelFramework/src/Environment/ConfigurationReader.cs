@@ -57,7 +57,7 @@ namespace RentaRel.Framework.Environment
         iterator.Current.MoveToAttribute("key","");
         if (iterator.Current.Value == a_appSettingsKey)
         {
-          iterator.Current.MoveToNextAttribute();
+          iterator.Current.MoveToParent();
           iterator.Current.MoveToAttribute("value", "");
           return iterator.Current.Value;
         }
