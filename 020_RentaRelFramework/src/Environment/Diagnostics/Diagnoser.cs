@@ -105,8 +105,8 @@ namespace RentaRel.Framework.Environment.Diagnostics
 
         tasks.AddRange(
           diagnosables.Where(d => d != null).Select(
-            diagnosable => Task.Factory.StartNew(
-              (obj) => ((IDiagnosable)(obj)).Diagnose(), diagnosable)));
+            diagnosable => Task.Factory.StartNew<IEnumerable<DiagnosticResult>>(
+              (obj) => ((IDiagnosable)(obj)).Diagnose().ToList(), diagnosable)));
       }
 
       var allResults = new List<DiagnosticResult>();
