@@ -64,9 +64,15 @@ namespace RentaRel.Framework.Environment.Diagnostics.Impl
         public IEnumerable<DiagnosticResult> Diagnose()
         {
             var diagnosticResults = new List<DiagnosticResult>();
-            // Returns null when no entry has this name; CheckProvider and Check then fail when
-            // they read its members.
+            // Returns null when no entry has this name; that case is reported as an error result.
             ConnectionStringSettings csSettings = ConfigurationManager.ConnectionStrings[ m_connectionStringName ];
+
+            if ( csSettings == null )
+            {
+                diagnosticResults.Add(
+                    DiagnosticResult.Error( "Brak connection stringa w konfiguracji. ConnectionString: '{0}'", m_connectionStringName ) );
+                return diagnosticResults;
+            }
 
             if ( m_checkProvider )
             {
