@@ -66,12 +66,14 @@ namespace RentaRel.Framework.Environment
         {
             foreach (PropertyInfo info in this.m_properties)
             {
-                // Missing values keep the property's current value; a registry type that does not
-                // match the property's type makes SetValue throw.
+                // Missing values keep the property's current value; a stored value of another
+                // type is converted to the property's type.
                 object def = this.m_keyBase.GetValue(info.Name);
 
                 if (def == null)
                     def = info.GetValue(this, null);
+                else if (!info.PropertyType.IsInstanceOfType(def))
+                    def = Convert.ChangeType(def, info.PropertyType);
 
                 info.SetValue(this, def, null);
             }
