@@ -53,7 +53,7 @@ namespace RentaRel.Framework.Environment
       // speed from the given moment.
       Sm_fakeToReal = DateTimeApp.Now - a_newFakeTime;
       if (Sm_constTime != DateTime.MinValue)
-        Sm_constTime = DateTimeApp.Now;
+        Sm_constTime = a_newFakeTime;
     }
 
     public static bool Running
