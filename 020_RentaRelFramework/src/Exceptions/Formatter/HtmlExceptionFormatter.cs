@@ -10,6 +10,14 @@ namespace RentaRel.Framework.Exceptions.Formatter
 {
   public class HtmlExceptionFormatter : TextExceptionFormatter
   {
+    // Per-instance token that marker tags carry, so text inside the exception cannot form one.
+    private readonly string m_marker = Guid.NewGuid().ToString( "N" );
+
+    private string Tag( string a_name )
+    {
+      return "<" + m_marker + a_name + ">";
+    }
+
     public HtmlExceptionFormatter( Exception a_exception )
       : base( a_exception )
     {
@@ -22,29 +30,29 @@ namespace RentaRel.Framework.Exceptions.Formatter
 
     protected  override string FormatTitle( Exception a_exceptionToFormat )
     {
-      return "<b>" + base.FormatTitle( a_exceptionToFormat ) + "</b>";
+      return Tag( "b" ) + base.FormatTitle( a_exceptionToFormat ) + Tag( "/b" );
     }
     protected  override string FormatMessage( string a_message )
     {
-      return "<u>" + base.FormatMessage( a_message ) + "</u>";
+      return Tag( "u" ) + base.FormatMessage( a_message ) + Tag( "/u" );
     }
     protected  override string FormatExceptionType(Type a_exceptionType )
     {
-      return "<u>" + base.FormatExceptionType( a_exceptionType ) + "</u>";
+      return Tag( "u" ) + base.FormatExceptionType( a_exceptionType ) + Tag( "/u" );
     }
     protected  override string FormatInnerSummary( Exception a_exceptionToFormat, int a_level )
     {
-      return "<b>" + base.FormatInnerSummary( a_exceptionToFormat, a_level ) + "</b>";
+      return Tag( "b" ) + base.FormatInnerSummary( a_exceptionToFormat, a_level ) + Tag( "/b" );
     }
     protected  override string FormatStackTrace( string a_stackTrace )
     {
-      return "<i><small>" + base.FormatStackTrace( a_stackTrace ) + "</small></i>";
+      return Tag( "i" ) + Tag( "small" ) + base.FormatStackTrace( a_stackTrace ) + Tag( "/small" ) + Tag( "/i" );
     }
     protected  override string FormatLink( string a_link )
     {
-      // Marker form <a><href>link</href>link</a>; ToString rewrites it to <a target='_blank'
+      // Marker form a, href, link, /href, link, /a (see Tag); ToString rewrites it to <a target='_blank'
       // href='link'>link</a>.
-      return "<a><href>" + base.FormatLink( a_link ) + "</href>" + base.FormatLink( a_link ) + "</a>";
+      return Tag( "a" ) + Tag( "href" ) + base.FormatLink( a_link ) + Tag( "/href" ) + base.FormatLink( a_link ) + Tag( "/a" );
     }
 
     protected  override string FormatSeparator( string a_line )
@@ -60,9 +68,9 @@ namespace RentaRel.Framework.Exceptions.Formatter
     {
       // These tags are written straight to the writer, so they are encoded with everything else
       // and restored in ToString.
-      Writer.Write( "<small>" );
+      Writer.Write( Tag( "small" ) );
       base.WriteAssemblies( a_assemblies );
-      Writer.Write( "</small>" );
+      Writer.Write( Tag( "/small" ) );
     }
 
     public override string ToString()
@@ -70,18 +78,18 @@ namespace RentaRel.Framework.Exceptions.Formatter
       // The whole text is HTML-encoded first. After that, only the marker tags listed below are
       // turned back into markup.
       var l_text = new StringBuilder(HttpUtility.HtmlEncode(base.ToString()));
-      l_text.Replace( "&lt;b&gt;", "<b>" );
-      l_text.Replace( "&lt;/b&gt;", "</b>" );
-      l_text.Replace( "&lt;i&gt;", "<i>" );
-      l_text.Replace( "&lt;/i&gt;", "</i>" );
-      l_text.Replace( "&lt;u&gt;", "<u>" );
-      l_text.Replace( "&lt;/u&gt;", "</u>" );
-      l_text.Replace( "&lt;small&gt;", "<small>" );
-      l_text.Replace( "&lt;/small&gt;", "</small>" );
-      l_text.Replace( "&lt;a&gt;", "<a target='_blank' " );
-      l_text.Replace( "&lt;/a&gt;", "</a>" );
-      l_text.Replace( "&lt;href&gt;", "href='" );
-      l_text.Replace( "&lt;/href&gt;", "'>" );
+      l_text.Replace( HttpUtility.HtmlEncode( Tag( "b" ) ), "<b>" );
+      l_text.Replace( HttpUtility.HtmlEncode( Tag( "/b" ) ), "</b>" );
+      l_text.Replace( HttpUtility.HtmlEncode( Tag( "i" ) ), "<i>" );
+      l_text.Replace( HttpUtility.HtmlEncode( Tag( "/i" ) ), "</i>" );
+      l_text.Replace( HttpUtility.HtmlEncode( Tag( "u" ) ), "<u>" );
+      l_text.Replace( HttpUtility.HtmlEncode( Tag( "/u" ) ), "</u>" );
+      l_text.Replace( HttpUtility.HtmlEncode( Tag( "small" ) ), "<small>" );
+      l_text.Replace( HttpUtility.HtmlEncode( Tag( "/small" ) ), "</small>" );
+      l_text.Replace( HttpUtility.HtmlEncode( Tag( "a" ) ), "<a target='_blank' " );
+      l_text.Replace( HttpUtility.HtmlEncode( Tag( "/a" ) ), "</a>" );
+      l_text.Replace( HttpUtility.HtmlEncode( Tag( "href" ) ), "href='" );
+      l_text.Replace( HttpUtility.HtmlEncode( Tag( "/href" ) ), "'>" );
       // Separators emit "&mdash;", which encoding turns into "&amp;mdash;". This replacement
       // restores the entity.
       l_text.Replace( "&amp;mdash;", "&mdash;" );
