@@ -189,12 +189,12 @@ namespace RentaRel.Framework.IO
 				OperationsOut.Sort(Sm_outputComparer);
 				// przesuń offset output wszystkożernych operacji out
 				int nGreater, nIndex;
-				// Every op located after the new one shifts by its inserted length. Ops at the
+				// Every op located after the new one shifts by its length change. Ops at the
 				// same output offset are not shifted, because the search returns the last equal
 				// index as nIndex.
 				FindOutputOp(a_editOp.OutputOffset, out nIndex, out nGreater);
 				for (int i = nIndex+1; i < OperationsOut.Count; i++)
-					((EditOp)OperationsOut[i]).OutputOffset += a_editOp.OutputLength;
+					((EditOp)OperationsOut[i]).OutputOffset += a_editOp.Delta;
 			}
 		}
 
@@ -219,6 +219,7 @@ namespace RentaRel.Framework.IO
 			}
 			if (a_after >= OperationsOut.Count)
 				return false;
+			editOp = OperationsOut[a_after] as EditOp;
 			// This is the distance from the new op's start to the following op's start in output
 			// coordinates. A merge happens only when the new op's removal reaches that start,
 			// meaning the distance is at most InputLength.
@@ -264,11 +265,7 @@ namespace RentaRel.Framework.IO
 				else
 				{
 					//wstaw string z parametru przed istniejący
-					byte[] newString  = new byte[a_editOp.newString.Length+editOp.newString.Length];
-					System.Array.Copy(a_editOp.newString, newString, a_editOp.newString.Length);
-					System.Array.Copy(editOp.newString, 0, newString,
-						a_editOp.newString.Length, editOp.newString.Length);
-					editOp.newString = newString;
+					editOp.newString = ConcatArrays(a_editOp.newString, editOp.newString);
 				}
 				if (editOp.InputOffset + editOp.InputLength > m_stream.Length)
 					editOp.InputLength = (int)(m_stream.Length - editOp.InputOffset);
@@ -312,6 +309,7 @@ namespace RentaRel.Framework.IO
 			}
 			if (a_before < 0)
 				return false;
+			editOp = OperationsOut[a_before] as EditOp;
 			// Measures the new op's position inside the preceding op's inserted data. It merges
 			// only when it starts within that data or right at its end.
 			int moveFromEnd = (int)(a_editOp.OutputOffset - editOp.OutputOffset);
@@ -813,6 +811,7 @@ namespace RentaRel.Framework.IO
 						byte[] s = new byte[eop.newString.Length - deficit];
 						System.Array.Copy(eop.newString, s, s.Length);
 						eop.newString = s;
+						eop.CalcOutputLen();
 					}
 				}
 				// przy wyciąciu należy dopisać operację ucięcia input
@@ -830,7 +829,18 @@ namespace RentaRel.Framework.IO
 				else
 				{
 					EditOp eop1 = OperationsOut[OperationsOut.Count - 1] as EditOp;
-					eop1.InputLength = (int)(StreamLengthIn - eop1.InputOffset);
+					long outEnd = eop1.OutputOffset + eop1.OutputLength;
+					if (outEnd < a_value)
+					{
+						EditOp eop2 = new EditOp();
+						eop2.OutputOffset = a_value;
+						eop2.InputOffset = eop1.InputOffset + eop1.InputLength + a_value - outEnd;
+						eop2.InputLength = (int)(StreamLengthIn - eop2.InputOffset);
+						m_operationsIn.Add(eop2);
+						OperationsOut.Add(eop2);
+					}
+					else
+						eop1.InputLength = (int)(StreamLengthIn - eop1.InputOffset);
 				}
 			}
 			else if (a_value > StreamLengthOut)
