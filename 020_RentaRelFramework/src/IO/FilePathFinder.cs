@@ -27,9 +27,8 @@ namespace RentaRel.Framework.IO
 		public void GetFileNamesFromDirectory(string a_directory, 
 			ArrayList a_fileList, bool a_recursive, string a_filter)
 		{
-			// A path with no directory part, such as a drive root, gives an empty or null
-			// directory name. Such a path is skipped silently, or throws when the name is null.
-			if (Path.GetDirectoryName(a_directory).Length != 0)
+			// An empty path is skipped silently.
+			if (a_directory.Length != 0)
 			{
 				DirectoryInfo	dirInfo	= new DirectoryInfo(a_directory);
 				GetFilePathsFromDirectory(dirInfo, a_fileList, a_recursive, a_filter);
@@ -39,7 +38,7 @@ namespace RentaRel.Framework.IO
 		public void GetFileNamesFromDirectory(string a_directory, 
 			ArrayList a_fileList)
 		{
-			if (Path.GetDirectoryName(a_directory).Length != 0)
+			if (a_directory.Length != 0)
 			{
 				DirectoryInfo	dirInfo	= new DirectoryInfo(a_directory);
 				// An empty filter becomes "*" later. Passing null would throw.
