@@ -66,6 +66,24 @@ namespace RentaRel.Framework.IO
 
         private static readonly Regex Sm_rgxWhitespace = new Regex(@"\s");
 
+        private static readonly Dictionary<string, XmlSerializer> Sm_serializers = new Dictionary<string, XmlSerializer>();
+
+        private static XmlSerializer GetSerializer(Type a_type, Type[] a_extraTypes)
+        {
+            string key = a_type.AssemblyQualifiedName + "|" +
+                string.Join("|", a_extraTypes.Select(t => t.AssemblyQualifiedName).ToArray());
+            lock (Sm_serializers)
+            {
+                XmlSerializer serializer;
+                if (!Sm_serializers.TryGetValue(key, out serializer))
+                {
+                    serializer = new XmlSerializer(a_type, a_extraTypes);
+                    Sm_serializers[key] = serializer;
+                }
+                return serializer;
+            }
+        }
+
         public GetKeyDelegate GetKey;
         public readonly IServiceContainer Services = new DictionaryServiceContainer();
 
@@ -91,7 +109,7 @@ namespace RentaRel.Framework.IO
             if (serializationCtx.WhatToDo == ActionEnum.Skip)
                 return;
             XmlSerializer xmlSerializer = (this.ExtraSerializationTypes == null) ?
-                new XmlSerializer(typeof(TContent)) : new XmlSerializer(typeof(TContent), this.ExtraSerializationTypes);
+                new XmlSerializer(typeof(TContent)) : GetSerializer(typeof(TContent), this.ExtraSerializationTypes);
             //
             // Serializujemy do napisu. Generalnie ma tak być już zawsze
             //
@@ -176,15 +194,24 @@ namespace RentaRel.Framework.IO
                 return default(TContent);
             }
             XmlSerializer xmlSerializer = (ExtraSerializationTypes == null) ?
-                new XmlSerializer(typeof(TContent)) : new XmlSerializer(typeof(TContent), ExtraSerializationTypes);
+                new XmlSerializer(typeof(TContent)) : GetSerializer(typeof(TContent), ExtraSerializationTypes);
             if (serializationCtx.WhatToDo == ActionEnum.OpenText)
             {
+                if (a_reader.IsEmptyElement)
+                {
+                    a_reader.Read();
+                    return default(TContent);
+                }
                 a_reader.Read();
                 while (a_reader.NodeType != XmlNodeType.Element)
                 {
-                    a_reader.Read();
                     if (a_reader.Depth <= startDepth)
+                    {
+                        if (a_reader.NodeType == XmlNodeType.EndElement && a_reader.Depth == startDepth)
+                            a_reader.Read();
                         return default(TContent);
+                    }
+                    a_reader.Read();
                 }
                 object result = xmlSerializer.Deserialize(a_reader);
                 a_reader.ReadEndElement();
