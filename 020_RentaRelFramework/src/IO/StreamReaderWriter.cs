@@ -32,11 +32,11 @@ namespace RentaRel.Framework.IO
 			if (a_size > 0)
 			{
 				int reads = 0, capacity = 0;
-				while (capacity != a_data.Length)
+				while (capacity != a_size)
 				{	if (a_stream == null)
 						throw new System.ArgumentNullException("a_stream");
-					reads = a_stream.Read(a_data, capacity, a_data.Length - capacity);
-					if (!a_forceRead && reads == 0)
+					reads = a_stream.Read(a_data, capacity, a_size - capacity);
+					if (reads == 0)
 						break;
 					capacity += reads;
 				}
