@@ -230,7 +230,7 @@ int end = -1;
 
 if(i <= a_str.Length - 1)
 {
-end = a_str.IndexOf('\n', i + 1);
+end = a_str.IndexOf('\n', i);
 }
 
 if(end < 0)
@@ -240,7 +240,7 @@ end = a_str.Length - 1; // last character
 else
 {
 end--; // pozycja \n
-if(a_str[end] == '\r')
+if(end >= i && a_str[end] == '\r')
 {
 end--; // pozycja \r
 }
