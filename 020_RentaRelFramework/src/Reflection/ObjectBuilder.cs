@@ -65,6 +65,11 @@ namespace RentaRel.Framework.Reflection
         private static readonly ConcurrentDictionary<Tuple<Type, ConstructorInfo>, Delegate> Sm_delegateConstructorInfoCache = new ConcurrentDictionary<Tuple<Type, ConstructorInfo>, Delegate>();
 
         /// <summary>
+        /// Cache pomiedzy typem obiektu i jego konstruktorem (wywołanie z parametrami)
+        /// </summary>
+        private static readonly ConcurrentDictionary<Tuple<Type, ConstructorInfo>, Delegate> Sm_delegateParametrizedConstructorInfoCache = new ConcurrentDictionary<Tuple<Type, ConstructorInfo>, Delegate>();
+
+        /// <summary>
         /// Cache pomiedzy wywoływanym typem i property tego typu - pobieranie wartosci property
         /// </summary>
         private static readonly ConcurrentDictionary<Tuple<Type, PropertyInfo>, Delegate> Sm_delegatePropertyInfoCache = new ConcurrentDictionary<Tuple<Type, PropertyInfo>, Delegate>();
@@ -94,6 +99,7 @@ namespace RentaRel.Framework.Reflection
             Sm_delegateStringGetterCache.Clear();
             Sm_delegateStringSetterCache.Clear();
             Sm_delegateConstructorInfoCache.Clear();
+            Sm_delegateParametrizedConstructorInfoCache.Clear();
             Sm_delegatePropertyInfoCache.Clear();
             Sm_delegateFieldInfoCache.Clear();
             Sm_delegateFieldInfoSetterCache.Clear();
@@ -177,7 +183,7 @@ namespace RentaRel.Framework.Reflection
 
             // The cache key is the resolved ConstructorInfo, so different argument lists that
             // resolve to the same constructor share one handler.
-            return (ParametrizedInstantiateObjectHandler)Sm_delegateConstructorInfoCache.GetOrAdd(
+            return (ParametrizedInstantiateObjectHandler)Sm_delegateParametrizedConstructorInfoCache.GetOrAdd(
                 Tuple.Create(a_type, constructorInfo),
                 key =>
                     {
@@ -290,7 +296,7 @@ namespace RentaRel.Framework.Reflection
                         ilGenerator.Emit(OpCodes.Castclass, a_propertyInfo.DeclaringType);
                     }
 
-                    ilGenerator.Emit(OpCodes.Call, metodaInfo);
+                    ilGenerator.Emit(metodaInfo.IsVirtual && !a_propertyInfo.DeclaringType.IsValueType ? OpCodes.Callvirt : OpCodes.Call, metodaInfo);
                     BoxIfNeeded(metodaInfo.ReturnType, ilGenerator);
                     ilGenerator.Emit(OpCodes.Ret);
 
@@ -326,7 +332,7 @@ namespace RentaRel.Framework.Reflection
                     // The setter's single parameter decides whether the incoming value is unboxed.
                     // A null value for a value-type property throws NullReferenceException.
                     UnboxIfNeeded(setMethod.GetParameters()[0].ParameterType, ilGenerator);
-                    ilGenerator.Emit(OpCodes.Call, setMethod);
+                    ilGenerator.Emit(setMethod.IsVirtual ? OpCodes.Callvirt : OpCodes.Call, setMethod);
                     ilGenerator.Emit(OpCodes.Ret);
 
                     return dynamicMethod.CreateDelegate(typeof(SetHandler));
@@ -378,7 +384,7 @@ namespace RentaRel.Framework.Reflection
                         ilGenerator.Emit(OpCodes.Castclass, property.DeclaringType);
                     }
 
-                    ilGenerator.Emit(OpCodes.Call, method);
+                    ilGenerator.Emit(method.IsVirtual && !property.DeclaringType.IsValueType ? OpCodes.Callvirt : OpCodes.Call, method);
                     BoxIfNeeded(method.ReturnType, ilGenerator);
                     ilGenerator.Emit(OpCodes.Ret);
 
@@ -445,7 +451,7 @@ namespace RentaRel.Framework.Reflection
                     ilGenerator.Emit(OpCodes.Ldarg_0);
                     ilGenerator.Emit(OpCodes.Ldarg_1);
                     UnboxIfNeeded(metodaInfo.GetParameters()[0].ParameterType, ilGenerator);
-                    ilGenerator.Emit(OpCodes.Call, metodaInfo);
+                    ilGenerator.Emit(metodaInfo.IsVirtual ? OpCodes.Callvirt : OpCodes.Call, metodaInfo);
                     ilGenerator.Emit(OpCodes.Ret);
 
                     return dynamicMethod.CreateDelegate(typeof(SetHandler));
@@ -549,10 +555,10 @@ namespace RentaRel.Framework.Reflection
                         }
                     }
 
-                    // Methods marked final cannot be overridden, so a direct call is used. All
-                    // other methods go through callvirt, which dispatches to the runtime override
-                    // and throws NullReferenceException on a null target.
-                    if (a_methodInfo.IsFinal)
+                    // Methods marked final cannot be overridden, so a direct call is used, as it is
+                    // for static methods. All other methods go through callvirt, which dispatches
+                    // to the runtime override and throws NullReferenceException on a null target.
+                    if (a_methodInfo.IsFinal || a_methodInfo.IsStatic)
                     {
                         ilGenerator.Emit(OpCodes.Call, a_methodInfo);
                     }
