@@ -409,14 +409,14 @@ namespace RentaRel.Framework.ReflectionUtilities
                     // subdirectory setting.
                     if (pair.Key == a_directoryPath)
                         return true;
-                    if (a_directoryPath.StartsWith(pair.Key, StringComparison.Ordinal))
+                    if (a_directoryPath.StartsWith(pair.Key.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
                     {
                         // A parent counts as covering this directory only if that parent includes
                         // subdirectories.
                         if (pair.Value.SubdirectoriesIncluded)
                             parentDirList.Add(pair.Key);
                     }
-                    else if (pair.Key.StartsWith(a_directoryPath, StringComparison.Ordinal)
+                    else if (pair.Key.StartsWith(a_directoryPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal)
                             & a_monitorSubdirectories)
                         kyesToRemove.Add(pair.Key);
                 }
@@ -550,7 +550,18 @@ namespace RentaRel.Framework.ReflectionUtilities
                 // Loading from a byte array means the file is not held open, so the watcher can
                 // still see later rewrites of the same file. Each call gives a new Assembly
                 // instance, even for bytes that were loaded before.
-                assembly = Assembly.Load(File.ReadAllBytes(a_assemblyPath));
+                try
+                {
+                    assembly = Assembly.Load(File.ReadAllBytes(a_assemblyPath));
+                }
+                catch (BadImageFormatException)
+                {
+                    return null;
+                }
+                catch (IOException)
+                {
+                    return null;
+                }
                 AddAssemblyToCache(assembly);
 
                 AssemblyName assemblyName = assembly.GetName();
@@ -561,6 +572,7 @@ namespace RentaRel.Framework.ReflectionUtilities
                     if (!m_assembliesPaths.ContainsKey(assemblyName.Name))
                         m_assembliesPaths.Add(assemblyName.Name, fileInfo.FullName);
                 }
+                return assembly;
 
             }
             return null;
