@@ -262,6 +262,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls {
                         // plain fill.
                         Guid g2 = this.Form.DictionaryViewCache.GetCategoryIdByElId(gVersion, strDataSource, a_guid);
                         this.FillListItems(g2);
+                        InnerCtl.SelectValue(a_guid);
                         return;
                     }
 
