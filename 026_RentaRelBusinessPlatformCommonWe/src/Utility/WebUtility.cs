@@ -65,15 +65,10 @@ namespace RentaRel.BusinessPlatform.Common.Web.Utility
                         ac.ReleaseContentFolder = ((IReleaseContentFolder)Activator.CreateInstance(t)).ReleaseContentFolder;
                     }
                 }
-                // The AssemblyVersionAttribute is read only when no IResourceVersion type was
-                // found; with neither, Version keeps its default.
+                // The assembly's version is read only when no IResourceVersion type was found.
                 if (!wasResourceVersion)
                 {
-                    var av = (AssemblyVersionAttribute[])ac.Assembly.GetCustomAttributes(typeof(AssemblyVersionAttribute), false);
-                    if (av.Length > 0)
-                    {
-                        ac.Version = av[0].Version;
-                    }
+                    ac.Version = ac.Assembly.GetName().Version.ToString();
                 }
 
                 // CodeBase is a file URI, so stripping the scheme prefix leaves a local path, for
