@@ -25,6 +25,7 @@ namespace Hierarchy.ServiceLayer.Impl
         { 
         }
 
+        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "VIP_HUNT_EDT")]
         public override HierarchyDT CreateNewHierarchy(string a_name)
         {
             TraceInformation();
