@@ -13,7 +13,7 @@ namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.Logic.Bindin
 
 /// <summary>
 /// Reads a posted SAMLRequest: its signature must match the application's request certificate.
-/// The application is the certForAppSettings entry whose start URL the address contains; its id is
+/// The application is the certForAppSettings entry with the longest start URL the address begins with; its id is
 /// that of the registered application of the same name.
 /// </summary>
 public class PostRequestParser
@@ -37,7 +37,8 @@ public class PostRequestParser
 
 	public static string GetApplicationId(string a_appUrl)
 	{
-		var app = CertificatesForApplicationManager.CertForAppSettings.FirstOrDefault(a_x => a_appUrl.Contains(a_x.AppStartUri.ToString()));
+		var app = CertificatesForApplicationManager.CertForAppSettings.Where(a_x => a_appUrl.StartsWith(a_x.AppStartUri.ToString(), StringComparison.Ordinal))
+			.OrderByDescending(a_x => a_x.AppStartUri.ToString().Length).FirstOrDefault();
 		if (app == null)
 			throw new SecurityException("Unknown application: " + a_appUrl);
 		using (SimpleDataContextManager.CreateScoped())
