@@ -54,6 +54,12 @@ namespace Account.Services.Contracts.AccountService
         public bool Success { get; set; }
 
         [DataMember]
-        public List<string> ErrorMessages { get; } = new List<string>();
+        public List<string> ErrorMessages { get; private set; } = new List<string>();
+
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            ErrorMessages = new List<string>();
+        }
     }
 }
