@@ -132,9 +132,9 @@ namespace RentaRel.Framework.ReflectionUtilities
 				}
 			}
 
-			// Methods not marked final are reached with callvirt, which also null-checks the
-			// target.
-			if (a_method.IsFinal)
+			// Methods not marked final or static are reached with callvirt, which also null-checks
+			// the target.
+			if (a_method.IsFinal || a_method.IsStatic)
 			{
 				ilGen.Emit(OpCodes.Call, a_method);
 			}
