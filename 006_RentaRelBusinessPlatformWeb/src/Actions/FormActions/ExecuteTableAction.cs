@@ -32,6 +32,11 @@ namespace RentaRel.BusinessPlatform.Web.Actions.FormActions
         protected override void OnDataSaving(object a_sender, DataSavingEventArgs a_e)
         {
             base.OnDataSaving(a_sender, a_e);
+            if (!Data.Save)
+            {
+                return;
+            }
+
             if (Context.Form.UseNewDataStructures)
             {
                 ExecuteWithNewMappings();
