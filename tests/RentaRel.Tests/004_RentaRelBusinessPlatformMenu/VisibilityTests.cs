@@ -50,6 +50,7 @@ namespace RentaRel.Tests.BusinessPlatformMenu {
     public void ListItemFollowsTheRightOfTheListDefinition() {
       var server = new InMemoryVersionServer();
       ObjectBuilder.RegisterInstance<IVersionServerService>(server);
+      ObjectBuilder.RegisterInstance<IVersionServerBrowser>(server);
       var guarded = new VersionId(Guid.NewGuid());
       var open = new VersionId(Guid.NewGuid());
       var right = Guid.NewGuid();

@@ -51,6 +51,7 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
       var versionServer = new InMemoryVersionServer();
       versionServer.Save(new VersionInfo { Id = new VersionId(VersionId), Name = "Approval", Type = "wsm", Path = "/Tests" }, Definition);
       ObjectBuilder.RegisterInstance<IVersionServerService>(versionServer);
+      ObjectBuilder.RegisterInstance<IVersionServerBrowser>(versionServer);
       ObjectBuilder.RegisterInstance<IVersionServerContent>(versionServer);
       ObjectBuilder.RegisterInstance<IUserManager>(new ThreadUserManager());
       ObjectBuilder.RegisterInstance<IWorkflowRuntimeConfiguration>(new TestRuntimeConfiguration());

@@ -18,6 +18,7 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
       var id = Guid.NewGuid();
       server.Save(new VersionInfo { Id = new VersionId(id), Name = "logo", Type = "png", Path = "/Images" }, new byte[] { 1, 2, 3 });
       ObjectBuilder.RegisterInstance<IVersionServerService>(server);
+      ObjectBuilder.RegisterInstance<IVersionServerBrowser>(server);
 
       Assert.Equal("~/Images/UserDynamicImages/" + id + ".png?v=5289df73", WebUtility.GetVirtualPathForImageId(id));
     }

@@ -34,6 +34,7 @@ namespace RentaRel.Tests.BusinessPlatformDictionaryProvider
         .SetAnnotation(new AEdmxRec { NavProperty = new EdmxNavProperty { DictionaryStructureId = dictionary.Id, DictionaryCollectionId = dictionary.Id } });
       var server = new InMemoryVersionServer();
       ObjectBuilder.RegisterInstance<IVersionServerService>(server);
+      ObjectBuilder.RegisterInstance<IVersionServerBrowser>(server);
       var version = Guid.NewGuid();
       server.Save(new VersionInfo { Id = new VersionId(version), Name = "Doc", Type = "structure" }, new VtsSchemaSpec { WrappedSchemaSpec = schema });
       var cache = new DictionaryViewCache();
