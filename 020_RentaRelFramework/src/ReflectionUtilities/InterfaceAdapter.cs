@@ -14,8 +14,8 @@ namespace RentaRel.Framework.ReflectionUtilities
 	public class InterfaceAdapter 
 	{
 		/// <summary>
-		/// Cache of prototype adapters keyed by GetTypeSignature; the object-based Create overloads
-		/// return a shallow copy so the shared prototype is never bound to a target.
+		/// Cache of prototype adapters keyed by GetTypeSignature; every Create overload returns a
+		/// shallow copy so the shared prototype is never bound to a target.
 		/// </summary>
 		private static Hashtable Sm_hshReadyAdapters = new Hashtable();
 		
@@ -28,7 +28,7 @@ namespace RentaRel.Framework.ReflectionUtilities
 		public static InterfaceAdapter Create(Type a_neededInterface, Type a_implementationType)
 		{
 			CheckParams(a_neededInterface, a_implementationType);
-			return CreateOrCache(a_neededInterface, a_implementationType, null);
+			return (InterfaceAdapter)(CreateOrCache(a_neededInterface, a_implementationType, null).MemberwiseClone());
 		}
 
 		public static InterfaceAdapter Create(Type a_neededInterface, object a_implementation)
@@ -47,7 +47,7 @@ namespace RentaRel.Framework.ReflectionUtilities
 		public static InterfaceAdapter Create(Type a_neededInterface, Type a_implementationType, IDictionary a_methodMapping)
 		{
 			CheckParams(a_neededInterface, a_implementationType);
-			return CreateOrCache(a_neededInterface, a_implementationType, a_methodMapping);
+			return (InterfaceAdapter)(CreateOrCache(a_neededInterface, a_implementationType, a_methodMapping).MemberwiseClone());
 		}
 
 		public static InterfaceAdapter Create(Type a_neededInterface, object a_implementation, IDictionary a_methodMapping)
@@ -110,6 +110,14 @@ namespace RentaRel.Framework.ReflectionUtilities
 			foreach (MethodInfo interfaceMethod in a_neededInterface.GetMethods())
 			{
 				GenerateMethod(typeBuilder, interfaceMethod, a_implementation, a_customMethodMapping);
+			}
+
+			foreach (Type baseInterface in a_neededInterface.GetInterfaces())
+			{
+				foreach (MethodInfo interfaceMethod in baseInterface.GetMethods())
+				{
+					GenerateMethod(typeBuilder, interfaceMethod, a_implementation, a_customMethodMapping);
+				}
 			}
 
 			return Activator.CreateInstance(typeBuilder.CreateType()) as InterfaceAdapter;
@@ -258,8 +266,18 @@ namespace RentaRel.Framework.ReflectionUtilities
 						break;
 					}
 
-					MethodInfo ifMi = a_interfaceNeeded.GetMethod(strIfMethodName);
-					MethodInfo impMi = a_implementation.GetMethod(strImpMethodName);
+					MethodInfo ifMi;
+					MethodInfo impMi;
+					try
+					{
+						ifMi = a_interfaceNeeded.GetMethod(strIfMethodName);
+						impMi = a_implementation.GetMethod(strImpMethodName);
+					}
+					catch (AmbiguousMatchException)
+					{
+						strbld.Append("_" + strIfMethodName + "_" + strImpMethodName);
+						continue;
+					}
 					
 					if (ifMi == null || impMi == null)
 					{
