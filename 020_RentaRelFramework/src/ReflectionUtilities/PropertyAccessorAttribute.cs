@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 using RentaRel.Framework.ReflectionUtilities;
 
@@ -13,7 +14,7 @@ namespace RentaRel.Framework.ReflectionUtilities
 		/// Bound accessor lists are cached per object instance, so the cache keeps every object
 		/// passed to GetAccessors alive, and the lookup and add are not locked.
 		/// </summary>
-		private static Hashtable Sm_objectBoundAttributes = new Hashtable();
+		private static Hashtable Sm_objectBoundAttributes = new Hashtable(new ReferenceComparer());
 
 		public Type PropertyType { get; set; }
 		public string PropertyName { get; private set; }
@@ -151,7 +152,7 @@ namespace RentaRel.Framework.ReflectionUtilities
 			MethodInfo getMi = a_obj.GetType().GetMethod("get_" + a_propertyName);
 			MethodInfo setMi = a_obj.GetType().GetMethod("set_" + a_propertyName);
 
-			// Clone copies only PropertyType, so derived attributes must override Clone to keep
+			// Clone copies only PropertyType and PropertyName, so derived attributes must override Clone to keep
 			// their own state.
 			PropertyAccessorAttribute ret = Clone() as PropertyAccessorAttribute;
 			ret.BindToObject(setMi, getMi, a_obj);
@@ -224,7 +225,20 @@ namespace RentaRel.Framework.ReflectionUtilities
 
 		public virtual object Clone()
 		{
-			return new PropertyAccessorAttribute() { PropertyType = PropertyType };
+			return new PropertyAccessorAttribute() { PropertyType = PropertyType, PropertyName = PropertyName };
+		}
+
+		private class ReferenceComparer : IEqualityComparer
+		{
+			public new bool Equals(object a_x, object a_y)
+			{
+				return ReferenceEquals(a_x, a_y);
+			}
+
+			public int GetHashCode(object a_obj)
+			{
+				return RuntimeHelpers.GetHashCode(a_obj);
+			}
 		}
 	}
 }
