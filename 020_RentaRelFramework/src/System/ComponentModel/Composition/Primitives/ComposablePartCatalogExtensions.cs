@@ -119,29 +119,42 @@ namespace System.ComponentModel.Composition.Primitives
 					isDisposalRequired,
 					new Lazy<IEnumerable<ImportDefinition>>( () => GetImportDefinitions( type ) ),
 					new Lazy<IEnumerable<ExportDefinition>>( () => GetExportDefinitions( type, a_part.Exports ) ),
-					new Lazy<IDictionary<string, object?>>( () => new Dictionary<string, object?>() ),
+					new Lazy<IDictionary<string, object?>>( () => AttributedModelServices.CreatePartDefinition( type, null ).Metadata ),
 					null
 				);
 			}
 
 			/// <summary>
-			/// Parts rebuilt from JSON declare no imports; the JSON format stores only exports.
+			/// The JSON format stores only exports, so imports are read from the type's attributes.
 			/// </summary>
 			private static IEnumerable<ImportDefinition> GetImportDefinitions( Type a_type )
 			{
-				return Enumerable.Empty<ImportDefinition>();
+				return AttributedModelServices.CreatePartDefinition( a_type, null ).ImportDefinitions;
 			}
 
 			private static IEnumerable<ExportDefinition> GetExportDefinitions( Type a_type, IEnumerable<Export>? a_exports )
 			{
-				ReflectionModel.LazyMemberInfo lazyMember = new ReflectionModel.LazyMemberInfo( a_type );
-				return a_exports!.Select( e => ReflectionModel.ReflectionModelServices.CreateExportDefinition( lazyMember, e.ContractName, new Lazy<IDictionary<string, object?>>( () => GetMetadata( e ) ), null ) );
+				ExportDefinition[] reflectedExports = AttributedModelServices.CreatePartDefinition( a_type, null ).ExportDefinitions.ToArray();
+				return a_exports!.SelectMany( e => reflectedExports
+					.Where( d => d.ContractName == e.ContractName )
+					.Select( d => ReflectionModel.ReflectionModelServices.CreateExportDefinition(
+						ReflectionModel.ReflectionModelServices.GetExportingMember( d ),
+						e.ContractName,
+						new Lazy<IDictionary<string, object?>>( () =>
+						{
+							IDictionary<string, object?> metadata = GetMetadata( e );
+							if ( d.Metadata.TryGetValue( CompositionConstants.ExportTypeIdentityMetadataName, out object? typeIdentity ) )
+								metadata[CompositionConstants.ExportTypeIdentityMetadataName] = typeIdentity;
+							return metadata;
+						} ),
+						null ) ) );
 			}
 
 			private static IDictionary<string, object?> GetMetadata( Export a_export )
 			{
 				// The type identity entry was dropped on export and is re-added here with the
-				// contract name as its value.
+				// contract name as its value; GetExportDefinitions puts the exporting member's own
+				// type identity in its place.
 				Dictionary<string, object?> metadata = a_export.Metadata
 					.Select( UnformatEntry )
 					.ToDictionary( e => e.Key, e => e.Value );
