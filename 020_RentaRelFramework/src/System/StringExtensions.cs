@@ -99,8 +99,9 @@ namespace System
         /// </summary>
         public static bool IsValidUrl(this string a_text)
         {
-            // This is not anchored, so any text that contains a URL anywhere matches.
-            var expression = new Regex(@"http(s)?://([\w-]+\.)+[\w-]+(/[\w- ./?%&=]*)?");
+            // This is anchored, so the whole text must be a URL: a port, path, query or fragment
+            // may follow the host, but no whitespace.
+            var expression = new Regex(@"^http(s)?://([\w-]+\.)+[\w-]+(:\d+)?([/?#]\S*)?$");
             return expression.IsMatch(a_text);
         }
 
