@@ -104,20 +104,46 @@ namespace RentaRel.Framework.Threading
 
                 m_qWaitingMonitors.Enqueue( oMonitor );
 
+                bool bSignalled = false;
+
                 try
                 {
                     lock (oMonitor)
                     {
                         m_oParentLock.Unlock();
-                        // Returns false when the time runs out. The parent lock is taken back in
-                        // both cases.
-                        return Monitor.Wait( oMonitor, a_nMilliseconds );
+                        // Returns false when the time runs out before a Signal reaches this
+                        // waiter. The parent lock is taken back in both cases.
+                        bSignalled = Monitor.Wait( oMonitor, a_nMilliseconds );
                     }
                 }
                 finally
                 {
                     m_oParentLock.Lock();
+
+                    // A monitor still queued was never signalled; a dequeued one was.
+                    if (!RemoveWaitingMonitor( oMonitor ))
+                        bSignalled = true;
                 }
+
+                return bSignalled;
+            }
+
+            private bool RemoveWaitingMonitor(object a_oMonitor)
+            {
+                int nCount = m_qWaitingMonitors.Count;
+                bool bFound = false;
+
+                for (int i = 0; i < nCount; i++)
+                {
+                    var oObject = m_qWaitingMonitors.Dequeue();
+
+                    if (ReferenceEquals( oObject, a_oMonitor ))
+                        bFound = true;
+                    else
+                        m_qWaitingMonitors.Enqueue( oObject );
+                }
+
+                return bFound;
             }
 
             public virtual void Signal()
