@@ -44,10 +44,13 @@ namespace RentaRel.Framework.Threading
         {
             Dictionary<string, long> stats = new Dictionary<string, long>();
 
-            foreach (var element in m_dicConditions)
+            lock (m_oMonitor)
             {
-                // Values are milliseconds of accumulated waiting per condition name.
-                stats.Add( element.Key, element.Value.AwaitTime );
+                foreach (var element in m_dicConditions)
+                {
+                    // Values are milliseconds of accumulated waiting per condition name.
+                    stats.Add( element.Key, element.Value.AwaitTime );
+                }
             }          
 
             return stats;
