@@ -147,8 +147,11 @@ namespace RentaRel.Framework.Utilities.Builders
 			else if (a_oLhs is Boolean[])
 				this.Append((Boolean[]) a_oLhs, (Boolean[]) a_oRhs);
 			// object[]
-			else
+			else if (a_oLhs is Object[])
 				this.Append((Object[]) a_oLhs, (Object[]) a_oRhs);
+			// any other array, including value-type and multidimensional arrays
+			else
+				this.AppendArray((Array) a_oLhs, (Array) a_oRhs);
 
 			return this;
 		}
@@ -192,6 +195,25 @@ namespace RentaRel.Framework.Utilities.Builders
 			}
 
 			return this;
+		}
+
+		/// <summary>
+		/// Compares two arrays of the same type element by element, dimension sizes first.
+		/// </summary>
+		private void AppendArray(Array a_arrLhs, Array a_arrRhs)
+		{
+			for (int dim = 0; dim < a_arrLhs.Rank && this.m_equals; dim++)
+			{
+				if (a_arrLhs.GetLength(dim) != a_arrRhs.GetLength(dim))
+					this.m_equals = false;
+			}
+			System.Collections.IEnumerator rhs = a_arrRhs.GetEnumerator();
+			foreach (object lhs in a_arrLhs)
+			{
+				if (!this.m_equals || !rhs.MoveNext())
+					break;
+				this.Append(lhs, rhs.Current);
+			}
 		}
 
 		#endregion
