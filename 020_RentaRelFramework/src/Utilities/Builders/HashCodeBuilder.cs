@@ -138,12 +138,14 @@ namespace RentaRel.Framework.Utilities.Builders
         {
             // Convert.ToInt64 rounds to the nearest integer, so the fraction is lost: 2.4 and 2.0
             // give the same hash.
-            return Append(Convert.ToInt64(a_value));
+            if (a_value >= long.MinValue && a_value < long.MaxValue)
+                return Append(Convert.ToInt64(a_value));
+            return Append(a_value.GetHashCode());
         }
 
         public HashCodeBuilder Append(float a_value)
         {
-            m_total = m_total*m_constant + Convert.ToInt32(a_value);
+            m_total = m_total*m_constant + ((double)a_value >= int.MinValue && (double)a_value < int.MaxValue ? Convert.ToInt32(a_value) : a_value.GetHashCode());
             return this;
         }
 
