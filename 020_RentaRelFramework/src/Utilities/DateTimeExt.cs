@@ -194,7 +194,7 @@ namespace RentaRel.Framework.Utilities
 
     /// <summary>
     /// a_begin is day 1, 11 or 21 of a_date's month. The third decade ends on the last day of the
-    /// month. Example: 21 Feb 2023 + 1 month - 1 day = 28 Feb 2023.
+    /// month. Example: 1 Feb 2023 + 1 month - 1 day = 28 Feb 2023.
     /// </summary>
     public static void GetDecadeRange(DateTime a_date, out DateTime a_begin, out DateTime a_end)
     {                        
@@ -212,7 +212,7 @@ namespace RentaRel.Framework.Utilities
       }
       if(a_begin.Day >= 21)
       {
-        a_end = a_begin.AddMonths(1);
+        a_end = a_begin.AddDays(-20).AddMonths(1);
         a_end = a_end.AddDays(-1);
       }
       else
