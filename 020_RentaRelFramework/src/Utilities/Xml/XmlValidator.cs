@@ -109,7 +109,7 @@ namespace RentaRel.Framework.Utilities.Xml
 				// Moving to the root element first lets the schema check run before the body is
 				// read.
 				reader.MoveToContent();
-				if(a_schemaFileName != null && reader.SchemaInfo == null)
+				if(a_schemaFileName != null && (reader.SchemaInfo == null || reader.SchemaInfo.SchemaElement == null))
 					throw new XmlSchemaException("Brak definicji schemy xml.");
 
 				// Reading to the end is what drives validation; with no ValidationEventHandler
@@ -163,7 +163,7 @@ namespace RentaRel.Framework.Utilities.Xml
 				using(XmlReader reader = XmlReader.Create(a_xml, settings))
 				{
 					reader.MoveToContent();
-					if(a_schema != null && reader.SchemaInfo == null)
+					if(a_schema != null && (reader.SchemaInfo == null || reader.SchemaInfo.SchemaElement == null))
 						throw new XmlSchemaException("Brak definicji schemy xml.");
 					try
 					{
@@ -171,6 +171,10 @@ namespace RentaRel.Framework.Utilities.Xml
 						{ }
 					}
 					catch(XmlException ex)
+					{
+						result = ex.Message;
+					}
+					catch(XmlSchemaException ex)
 					{
 						result = ex.Message;
 					}
