@@ -297,7 +297,7 @@ namespace RentaRel.Framework.Validation
             // pattern: xxxxxxxx
             if ((!string.IsNullOrEmpty(a_ean)) && Regex.IsMatch(a_ean, @"^\d{8}$"))
 			{
-				int[] weights = {1, 3, 1, 3, 1, 3, 1, 0};
+				int[] weights = {3, 1, 3, 1, 3, 1, 3, 0};
 				int[] digits = new int[8];
 
 				int addup = 0;
