@@ -102,12 +102,10 @@ namespace RentaRel.Framework.Validation.Format {
     /// <returns>Stringowa reprezentacja obiektu rozszerzanego</returns>
     public static string FormatNumberWithSpaces(this decimal a_value, int a_digits)
     {
-      int old = Sm_formatNumberWithSpaces.NumberDecimalDigits;
-      // This temporarily changes a shared static format. Two threads calling this at the same time
-      // can each see the other's digit count.
-      Sm_formatNumberWithSpaces.NumberDecimalDigits = a_digits;
-      string result = a_value.ToString("N", Sm_formatNumberWithSpaces);
-      Sm_formatNumberWithSpaces.NumberDecimalDigits = old;
+      NumberFormatInfo format = (NumberFormatInfo)Sm_formatNumberWithSpaces.Clone();
+      // The digit count is set on a private copy, so the shared static format is never changed.
+      format.NumberDecimalDigits = a_digits;
+      string result = a_value.ToString("N", format);
       return result;
     }
     /// <summary>
