@@ -33,7 +33,7 @@ namespace RentaRel.Framework.Validation {
       // decimal digits with no sign.
       if (!a_number.IsNatural()) throw new ArgumentException("Wartość a_number nie jest reprezentacją liczby.");
       if (a_modulo == 0) throw new DivideByZeroException("Wartość a_modulo nie może być równa 0.");
-      // Blocks are one digit shorter than int.MaxValue, so every chunk fits in an int even after a
+      // Blocks are one digit shorter than int.MaxValue, so every chunk fits in a long even after a
       // remainder is put in front of it. On this platform int.MaxValue has 10 digits, so blocks
       // are 9 digits wide.
       int blockWidth = int.MaxValue.ToString().Length - 1;
@@ -42,16 +42,16 @@ namespace RentaRel.Framework.Validation {
       {
         string substr1 = a_number.Substring(0, blockWidth);
         string substr2 = a_number.Substring(blockWidth);
-        remainder = int.Parse(substr1) % a_modulo;
-        // The remainder is put back in front of the unread digits, so the rest of the number still
+        remainder = (int)(long.Parse(remainder.ToString() + substr1) % a_modulo);
+        // The remainder is put in front of the next block, so the rest of the number still
         // counts from the right place. Example with modulo 7: 1234567890123 gives 123456789 % 7 =
         // 1, then "10123" is processed next.
-        a_number = remainder != 0 ? remainder.ToString() + substr2 : substr2;
+        a_number = substr2;
       }
-      // An input made only of leading blocks that each leave remainder 0 shrinks to an empty
-      // string; the remainder from the last block is then kept.
+      // The digits left after the loop are read with the remainder from the last block in
+      // front of them.
       if (a_number.Length > 0)
-        remainder = int.Parse(a_number) % a_modulo;
+        remainder = (int)(long.Parse(remainder.ToString() + a_number) % a_modulo);
       return remainder;
     }
     /// <summary>
