@@ -18,10 +18,9 @@ namespace RentaRel.Framework.Menu
             string strSerializedData = File.ReadAllText(a_param);
             Menu oResult = Serializer.Deserialize(strSerializedData);
 
-            // The return value of FilterData is discarded, so a filter only takes effect if it
-            // edits the collection it is given.
+            // The collection returned by FilterData replaces the menu items.
             if (RenderConstraint != null)
-                RenderConstraint.FilterData(oResult.Items);
+                oResult.Items = RenderConstraint.FilterData(oResult.Items);
 
             return oResult;
         }

@@ -8,13 +8,13 @@ namespace RentaRel.Framework.Menu
     public abstract class Menu
     {
         /// <summary>
-        /// The collection is created once in the constructor and cannot be replaced from outside,
-        /// so loaders and filters change menu contents by editing it in place.
+        /// The collection is created once in the constructor and cannot be replaced from outside
+        /// this assembly; the file loader puts the render constraint's filtered collection in its place.
         /// </summary>
         public Collection<IMenuItem> Items
         {
             get;
-            private set;
+            internal set;
         }
 
         protected Menu()

@@ -72,6 +72,14 @@ namespace RentaRel.Tests.FrameworkMenu
             Assert.Equal(a_strExpected, Texts(NewCache("NoCache", oConstraint).GetMenu(strFile).Items));
         }
 
+        [Fact]
+        public void RenderConstraint_ReturnedCollectionBecomesTheItems()
+        {
+            string strFile = Write("d.menu", "A\nB");
+
+            Assert.Equal("A", Texts(NewCache("NoCache", new KeepAConstraint()).GetMenu(strFile).Items));
+        }
+
         /// <summary>
         /// Builds the pieces as configuration names them: FileLoader with a serializer, and a cache.
         /// </summary>
@@ -159,6 +167,16 @@ namespace RentaRel.Tests.FrameworkMenu
         {
             a_data.Remove(a_data.First(a_item => a_item.Text == "B"));
             return a_data;
+        }
+
+        public object Context { get; set; }
+    }
+
+    public class KeepAConstraint : IMenuRenderConstraint
+    {
+        public Collection<IMenuItem> FilterData(Collection<IMenuItem> a_data)
+        {
+            return new Collection<IMenuItem>(a_data.Where(a_item => a_item.Text == "A").ToList());
         }
 
         public object Context { get; set; }
