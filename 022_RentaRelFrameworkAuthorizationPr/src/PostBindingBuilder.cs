@@ -34,9 +34,11 @@ namespace RentaRel.Framework.AuthorizationProviders.VipCommunication.Web
             Uri l_uri;
             if (!String.IsNullOrEmpty(l_scheme) && Uri.TryCreate(a_destinationUrl, UriKind.Absolute, out l_uri))
             {
-                if (l_uri.Scheme == Uri.UriSchemeHttp || l_uri.Scheme == Uri.UriSchemeHttps)
+                if ((l_uri.Scheme == Uri.UriSchemeHttp || l_uri.Scheme == Uri.UriSchemeHttps)
+                    && (String.Equals(l_scheme, Uri.UriSchemeHttp, StringComparison.OrdinalIgnoreCase)
+                        || String.Equals(l_scheme, Uri.UriSchemeHttps, StringComparison.OrdinalIgnoreCase)))
                 {
-                    a_destinationUrl = l_uri.AbsoluteUri.Replace(l_uri.Scheme, l_scheme);
+                    a_destinationUrl = l_scheme.ToLowerInvariant() + l_uri.AbsoluteUri.Substring(l_uri.Scheme.Length);
                 }
             }
             BuildPage(a_destinationUrl, a_dataToSend, a_context);
