@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
+using RentaRel.BusinessPlatform.Guts.Security.User;
 using RentaRel.BusinessPlatform.Workflow.Activation;
+using RentaRel.BusinessPlatform.Workflow.Services.Activation;
 using RentaRel.Framework;
 using RentaRel.Framework.Data;
 using RentaRel.WorkflowStateMachine;
 using RentaRel.WorkflowStateMachine.Exceptions;
+using RentaRel.WorkflowStateMachine.Impl.Persistence;
 using Xunit;
 
 namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
@@ -101,6 +105,34 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
           var e = Assert.Throws<ArgumentException>(() =>
             ObjectBuilder.GetInstance<IWorkflowUserAction>().SendUserAction(unknown, WorkflowInvokeType.InProc, null, "approve", "u1").Value);
           Assert.Contains(unknown.ToString(), e.Message);
+        }
+      }
+    }
+
+    [Fact]
+    public void ExpiredActivationsOfAnOwnerAreOnlyThatOwnersOwn() => IsolatedDomain.Run(ExpiredActivationsOfAnOwnerAreOnlyThatOwnersOwnIn);
+
+    private static void ExpiredActivationsOfAnOwnerAreOnlyThatOwnersOwnIn()
+    {
+      using (var host = new WorkflowTestHost())
+      {
+        // Two pending requests: one of a worker that has left, one of a worker still in the network.
+        Guid gone = Guid.NewGuid(), live = Guid.NewGuid(), goneRequest = Guid.NewGuid(), liveRequest = Guid.NewGuid();
+        try
+        {
+          WorkflowDatabase.Execute("INSERT INTO WORKFLOW_COMPONENT (WC_NAME,WC_OWNER_ID,WC_TIMESTAMP,WC_COMPONENT_TYPE) VALUES (@p0,@p1,now(),1)", live.ToString(), live);
+          WorkflowDatabase.Execute("INSERT INTO WORKFLOW_ACTIVATION_REQUEST (WAR_INSTANCE_ID,WAR_VERSION_ID,WAR_OWNER_ID,WAR_INVOKE_TYPE) VALUES (@p0,@p2,@p1,0),(@p3,@p2,@p4,0)",
+            goneRequest, gone, host.VersionId, liveRequest, live);
+
+          var persister = new ExtendedWorkflowActivationRequestPersister(new TestWorkerConfiguration(), null, null, new DefaultStateDataSerializer(),
+            ObjectBuilder.GetInstance<IUserManager>());
+          using (SimpleDataContextManager.CreateScoped())
+            Assert.Equal(new[] { goneRequest }, persister.GetExpired(gone).Select(p => p.InstanceId).Where(id => id == goneRequest || id == liveRequest).ToArray());
+        }
+        finally
+        {
+          WorkflowDatabase.Execute("DELETE FROM WORKFLOW_ACTIVATION_REQUEST WHERE WAR_INSTANCE_ID IN (@p0,@p1)", goneRequest, liveRequest);
+          WorkflowDatabase.Execute("DELETE FROM WORKFLOW_COMPONENT WHERE WC_OWNER_ID=@p0", live);
         }
       }
     }
