@@ -106,6 +106,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activation
           catch (WorkflowExceptionHandledException)
           {
             // exception handled
+            return new Lazy<IStateRepresentation>(() => m_instanceInformationService.TryGetWorkflowState(a_activationParameters.InstanceId));
           }
           catch (Exception e)
           {
