@@ -47,9 +47,9 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activities.Services.Wcf.Se
             {
                 case SuppressionMode.SuppressSync:
                     // The removed sync method's extra attributes and comments are moved onto the
-                    // Begin method so they are not lost.
-                    if (TryRemoveMemberMethod(declaringType.Members, context.SyncMethod))
-                        CopyMethodProperties(context.BeginMethod, context.SyncMethod);
+                    // Begin method, or the task method when there is no Begin method, so they are not lost.
+                    if (TryRemoveMemberMethod(declaringType.Members, context.SyncMethod) && (context.BeginMethod ?? context.TaskMethod) != null)
+                        CopyMethodProperties(context.BeginMethod ?? context.TaskMethod, context.SyncMethod);
                     break;
                 case SuppressionMode.SuppressTask:
                     if (TryRemoveMemberMethod(declaringType.Members, context.TaskMethod))
