@@ -446,7 +446,8 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activities.Services.Wcf
                 // quotes, e.g. "\"C:\\a.wsdl\"|C:\\b" gives C:\a.wsdl and C:\b.
                 foreach (var currentInput in wsdlSource
                     .Split(new[] {"|", "\n"}, StringSplitOptions.RemoveEmptyEntries)
-                    .Select(i => i.Trim('\"', '\'')))
+                    .Select(i => i.Trim().Trim('\"', '\''))
+                    .Where(i => i.Length > 0))
                 {
                     if (System.IO.Directory.Exists(currentInput))
                     {
