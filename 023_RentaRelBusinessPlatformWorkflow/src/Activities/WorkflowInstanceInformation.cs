@@ -93,9 +93,9 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activities
             var parameters = a_instanceIds.Select(e => new ADOParameter(String.Format("p{0}", ++counter), e, DbType.Guid)).ToArray();
             var results = new Dictionary<Guid, ExecutionStatus>(a_instanceIds.Length);
             var commandText = String.Format(Sm_getInstancesStatusCommand, String.Join(",", from e in parameters select "@" + e.Name));
-            // Status lookup by id reads the WORKFLOW_TRACKING context, while the data-element
-            // lookups below read WORKFLOW_PERSISTENCE.
-            using (var reader = DataContext.Current("WORKFLOW_TRACKING").ExecuteReader(commandText, parameters))
+            // Status lookup by id reads the WORKFLOW_PERSISTENCE context, like the data-element
+            // lookups below.
+            using (var reader = DataContext.Current("WORKFLOW_PERSISTENCE").ExecuteReader(commandText, parameters))
             {
                 while (reader.Read())
                 {
