@@ -128,11 +128,15 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activities
             var versionId = a_subWorkflowInvokeActivity.WorkflowVersionId.GetValue(null);
             var subWorkflowDefinition = m_definitionSerializer.Deserialize(a_definitions[versionId.Id]);
 
+            // An invoke nested inside a composite activity is replaced within that composite.
+            var nestedOwner = FindContainer(a_parentWorkflow.Activities, a_subWorkflowInvokeActivity);
+            var container = nestedOwner ?? (CompositeActivity) a_parentWorkflow;
+
             // The embedded block keeps the invoke activity's name, so references to that name stay
             // valid.
             var subWorkflow = new ExtendedWorkflowActivity(a_subWorkflowInvokeActivity.Name, subWorkflowDefinition.Name)
             {
-                Owner = a_owner ?? a_parentWorkflow,
+                Owner = nestedOwner ?? a_owner ?? a_parentWorkflow,
                 DisplayName = a_subWorkflowInvokeActivity.DisplayName
             };
 
@@ -145,27 +149,27 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activities
 
             // Routes into and out of the invoke are moved onto the block's ports before the invoke
             // is removed. Otherwise they would be left pointing at ports that no longer exist.
-            foreach (var route in a_parentWorkflow.Routes.Where(route => route.To == a_subWorkflowInvokeActivity.InputPort).ToArray())
+            foreach (var route in container.Routes.Where(route => route.To == a_subWorkflowInvokeActivity.InputPort).ToArray())
             {
                 route.To = subWorkflow.InputPort;
             }
 
-            foreach (var route in a_parentWorkflow.Routes.Where(route => route.From == a_subWorkflowInvokeActivity.OutputPort).ToArray())
+            foreach (var route in container.Routes.Where(route => route.From == a_subWorkflowInvokeActivity.OutputPort).ToArray())
             {
                 route.From = subWorkflow.OutputPort;
             }
 
-            foreach (var route in a_parentWorkflow.Routes.Where(route => route.From == a_subWorkflowInvokeActivity.ExceptionPort).ToArray())
+            foreach (var route in container.Routes.Where(route => route.From == a_subWorkflowInvokeActivity.ExceptionPort).ToArray())
             {
                 route.From = subWorkflow.ExceptionPort;
             }
 
-            a_parentWorkflow.Activities.Remove(a_subWorkflowInvokeActivity);
-            a_parentWorkflow.Activities.Add(subWorkflow);
+            container.Activities.Remove(a_subWorkflowInvokeActivity);
+            container.Activities.Add(subWorkflow);
 
             // Error routing is inherited. Once any enclosing level routes exceptions, every nested
             // block routes its exceptions outward too.
-            var hasParentExceptionHandling = a_hasOwnerExceptionHandling || a_parentWorkflow.Routes.Any(route => route.From == subWorkflow.ExceptionPort);
+            var hasParentExceptionHandling = a_hasOwnerExceptionHandling || container.Routes.Any(route => route.From == subWorkflow.ExceptionPort);
 
             // Nested invokes are expanded inside the callee first, so the activities moved below
             // are already flat.
@@ -280,6 +284,28 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activities
                     subWorkflow.Routes.Add(new Route(port, subWorkflow.InternalExceptionExitPort));
                 }
             }
+        }
+
+        /// <summary>
+        /// Returns the nested composite that directly holds the activity, or null if it is not nested.
+        /// </summary>
+        private static CompositeActivity FindContainer(IEnumerable<Activity> a_activities, Activity a_activity)
+        {
+            foreach (var composite in a_activities.OfType<CompositeActivity>())
+            {
+                if (composite.Activities.Contains(a_activity))
+                {
+                    return composite;
+                }
+
+                var found = FindContainer(composite.Activities, a_activity);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+
+            return null;
         }
 
         /// <summary>
