@@ -64,9 +64,10 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Communication
 					ValidateStartWorkflowData(workflowData);
 				}
 
-				var result = new System.Collections.Generic.List<Guid>(a_data.Length);
-				foreach (var startData in a_data.OrderBy(x => x.HighPriority))
+				var result = new Guid[a_data.Length];
+				foreach (int index in Enumerable.Range(0, a_data.Length).OrderByDescending(i => a_data[i].HighPriority))
 				{
+					var startData = a_data[index];
 					Guid instanceId = Guid.NewGuid();
 
 					Priority priority = startData.HighPriority ? Priority.Normal : Priority.Low;
@@ -75,7 +76,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Communication
 						new WorkflowActivationParameters(instanceId, startData.VersionId, a_userId, WorkflowInvokeType.Message, priority, startData.Parameters);
 					m_workflowActivator.ActivateAsync(parameters);
 
-					result.Add(instanceId);
+					result[index] = instanceId;
 				}
 
 				return result.ToArray();

@@ -41,9 +41,9 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
           new StartWorkflowData { VersionId = host.VersionId }
         }, "u1");
 
-        // Sent and answered lowest first: a high priority start goes as normal, the others as low.
-        Assert.Equal(new[] { Priority.Low, Priority.Normal }, ids.Select(id => ActivationTask(host, id).Priority).ToArray());
-        var first = (WorkflowActivationRequestMessage)ActivationTask(host, ids[1]).Object;
+        // Answered in the order of the starts: a high priority start goes as normal, the others as low.
+        Assert.Equal(new[] { Priority.Normal, Priority.Low }, ids.Select(id => ActivationTask(host, id).Priority).ToArray());
+        var first = (WorkflowActivationRequestMessage)ActivationTask(host, ids[0]).Object;
         Assert.Equal(host.VersionId, first.Parameters.VersionId);
         Assert.Equal("u1", first.Parameters.UserId);
         Assert.Equal(1, first.Parameters.Data["Amount"]);
