@@ -59,19 +59,20 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Diagnostics
         public void Stop()
         {
             // The flag is cleared before the event is signalled, so the woken loop sees false and
-            // exits. The event is never reset, so later waits return at once.
+            // exits. The event is reset when monitoring is started again.
             m_enabled = false;
             m_resetEvent.Set();
         }
 
         private void StartMonitoringThread()
         {
+            // The flag is set and the event reset before the task starts, so a Stop call made
+            // before the task runs is not overwritten.
+            m_resetEvent.Reset();
+            m_enabled = true;
+
             Task.Run(() =>
             {
-                // The flag is set inside the task. A Stop call made before the task starts can
-                // therefore be overwritten, and the loop would keep running without waiting.
-                m_enabled = true;
-
                 // Targets are polled at most once every 10 seconds, unless Stop signals the event
                 // sooner.
                 var timeout = TimeSpan.FromSeconds(10);
