@@ -4,6 +4,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Exceptions
 {
     using System.Runtime.Serialization;
 
+    [Serializable]
     public sealed class WorkflowExceptionHandledException : WorkflowRuntimeServiceException
     {
         public Guid HandlerInstanceId { get; private set; }        
