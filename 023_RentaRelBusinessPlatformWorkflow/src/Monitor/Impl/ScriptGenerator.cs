@@ -104,7 +104,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Monitor.Impl
             a_writer.Write("SET @WorkflowDefinition=N'");
             // Quotes are doubled for the N'...' literal. "$(" is split into separate concatenated
             // literals so sqlcmd does not treat it as a variable reference.
-            a_writer.Write(def.Replace("'", "''").Replace("$(", "'+'$'+'("));
+            a_writer.Write(def.Replace("'", "''").Replace("$(", "'+N'$'+N'("));
             a_writer.WriteLine("'");
             a_writer.WriteLine();
             a_writer.WriteLine("EXEC dbo.InsertWorkflowSnapshot @VersionId,@WorkflowDefinition,@TypeId OUTPUT");
