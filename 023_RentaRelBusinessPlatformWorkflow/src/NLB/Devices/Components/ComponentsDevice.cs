@@ -230,9 +230,10 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB.Devices.Components
             public void Handle(Envelope envelope)
             {
                 var taskMessage = (TaskMessage) envelope.Message;
-                // A sender listed in both maps gets the task recorded twice, once as a worker and
-                // once as a customer.
-                if (_workers.ContainsKey(envelope.FirstAddress.GetString()))
+                // A sender listed in both maps gets the task recorded once, as a customer, since a
+                // task it sends is not work handed to it.
+                if (_workers.ContainsKey(envelope.FirstAddress.GetString()) &&
+                    !_customers.ContainsKey(envelope.FirstAddress.GetString()))
                 {
                     _workers[envelope.FirstAddress.GetString()].Add(taskMessage);
                 }
