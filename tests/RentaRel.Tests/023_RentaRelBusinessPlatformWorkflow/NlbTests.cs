@@ -1,11 +1,19 @@
 using System;
+using System.Linq;
 using System.Threading;
+using RentaRel.BusinessPlatform.Core.Infrastructure.Communication.Messages;
+using RentaRel.BusinessPlatform.Core.Infrastructure.Devices.ServicesHost;
+using RentaRel.BusinessPlatform.Core.Infrastructure.Services;
 using RentaRel.BusinessPlatform.Core.Infrastructure.ZmqExtensions;
+using RentaRel.BusinessPlatform.Workflow.Activation;
+using RentaRel.BusinessPlatform.Workflow.Services.Diagnostics;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.Clients;
+using RentaRel.BusinessPlatform.Workflow.Services.NLB.Devices;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.Messages;
 using RentaRel.BusinessPlatform.Workflow.Services.NLB.WorkerDevices;
 using RentaRel.Framework;
 using Xunit;
+using ZeroMQ;
 
 namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
 {
@@ -79,6 +87,37 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
         // With a one-second interval and liveness 3 the silent worker is dropped within about four seconds.
         Thread.Sleep(5000);
         Assert.False(network.HeartBeatService.UpdateComponentTimer(address));
+      }
+    }
+
+    [Fact]
+    public void WorkerIsGivenNoMoreTasksThanItsFreeSlots() => IsolatedDomain.Run(WorkerIsGivenNoMoreTasksThanItsFreeSlotsIn);
+
+    private static void WorkerIsGivenNoMoreTasksThanItsFreeSlotsIn()
+    {
+      var context = ZmqContext.Create();
+      using (var broker = new ServicesHostBroker(context, new TestServicesHostConfiguration("tcp://127.0.0.1:19311")))
+      using (var queue = new PriorityQueueDevice(context, broker, new DiagnosticService()))
+      {
+        broker.Start();
+        queue.Start();
+        using (var worker = queue.CreateSocketConnection())
+        {
+          worker.SendEnvelope(new Envelope(new RegisterComponentMessage
+          {
+            ComponentInfo = new ComponentInfo { Name = worker.Identity.GetString(), ComponentType = ComponentType.Worker }
+          }));
+          for (var i = 0; i < 3; i++)
+            worker.SendEnvelope(new Envelope(new TaskMessage { Object = "ping", Priority = Priority.Normal, WorkflowInstanceId = Guid.NewGuid() }));
+          for (var i = 0; i < 50 && queue.Tasks.Count() < 3; i++)
+            Thread.Sleep(100);
+
+          // One free slot: one task goes to the worker, the other two wait.
+          worker.SendEnvelope(new Envelope(new TaskRequestMessage { AvailableSlots = 1 }));
+          for (var i = 0; i < 50 && queue.Tasks.Count() == 3; i++)
+            Thread.Sleep(100);
+          Assert.Equal(2, queue.Tasks.Count());
+        }
       }
     }
 

@@ -256,10 +256,9 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB.Devices
                 // held back.
                 foreach (var taskMessage in _tasks)
                 {
-                    // A task goes to this worker only while it reports free slots; the slot count
-                    // is not decremented here, so any positive value lets every takeable task
-                    // through until the first blocked one.
-                    if (taskRequestMessage.AvailableSlots > 0 && CanTakeRequest(workerAddress, taskMessage))
+                    // A task goes to this worker only while the tasks already chosen are fewer
+                    // than the free slots it reports.
+                    if (taskRequestMessage.AvailableSlots > messages.Count && CanTakeRequest(workerAddress, taskMessage))
                     {
                         messages.Add(taskMessage);
                         continue;
