@@ -25,6 +25,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB
     public class NLBWebComponent : NLBBaseComponent
     {
         private DiagnosticService _diagnosticService;
+        private IEnvironment _environment;
 
         public override void Initialize()
         {
@@ -62,7 +63,8 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB
             // resolve every registered device.
             ApplicationComponentManager.ComponentsInitialized += (s, e) =>
                 {
-                    ObjectBuilder.GetInstance<IEnvironment>().StartDevices();
+                    _environment = ObjectBuilder.GetInstance<IEnvironment>();
+                    _environment.StartDevices();
                     _diagnosticService.Start();
                 };
         }
@@ -74,7 +76,10 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB
             if (!string.IsNullOrEmpty(ObjectBuilder.GetInstance<IComponentConfiguration>().ServicesHostAddress))
             {
                 _diagnosticService.Stop();
-                ObjectBuilder.GetInstance<IEnvironment>().StopDevices();
+                if (_environment != null)
+                {
+                    _environment.StopDevices();
+                }
                 DisposeObject(ObjectBuilder.GetInstance<HeartBeatDevice>());
                 DisposeObject(ObjectBuilder.GetInstance<ComponentDiagnosticDevice>());
             }
