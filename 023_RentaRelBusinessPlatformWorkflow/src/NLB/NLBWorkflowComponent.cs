@@ -49,15 +49,15 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB
             // The task collection service counts free slots and holds tasks already received, for
             // WorkerDevice.
             ObjectBuilder.RegisterType<ITaskCollectionService, TaskCollectionService>(Scope.Prototype);
-            ObjectBuilder.RegisterType<ComponentAvailabilityThread, ComponentAvailabilityThread>(Scope.Prototype);
+            ObjectBuilder.RegisterType<ComponentAvailabilityThread, ComponentAvailabilityThread>(Scope.Singleton);
             ObjectBuilder.RegisterType<IComponentInfoService, WorkerInfoService>(Scope.Prototype);
             ObjectBuilder.RegisterType<IActivityTimeoutService, ActivityTimeoutService>(Scope.Prototype);
             ObjectBuilder.RegisterType<ITaskMessageReportService, TaskMessageReportService>(Scope.Prototype);
             ObjectBuilder.RegisterType<ITaskMessageHandlerService, TaskMessageHandlerService>(Scope.Prototype);
             ObjectBuilder.RegisterType<ITaskCloseService, TaskCloseService>(Scope.Prototype);
-            ObjectBuilder.RegisterType<WorkerDevice, WorkerDevice>(Scope.Prototype);
-            ObjectBuilder.RegisterType<HeartBeatDevice, HeartBeatDevice>(Scope.Prototype);
-            ObjectBuilder.RegisterType<ComponentDiagnosticDevice, ComponentDiagnosticDevice>(Scope.Prototype);
+            ObjectBuilder.RegisterType<WorkerDevice, WorkerDevice>(Scope.Singleton);
+            ObjectBuilder.RegisterType<HeartBeatDevice, HeartBeatDevice>(Scope.Singleton);
+            ObjectBuilder.RegisterType<ComponentDiagnosticDevice, ComponentDiagnosticDevice>(Scope.Singleton);
             // WorkerEnvironment is built from the devices registered above, so they must be
             // registered before it is resolved.
             ObjectBuilder.RegisterType<IEnvironment, WorkerEnvironment>(Scope.Prototype);
