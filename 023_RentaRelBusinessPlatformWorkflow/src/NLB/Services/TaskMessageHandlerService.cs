@@ -72,14 +72,14 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB.Services
                 {
                     // If the lock fails, another owner holds the task or it is in another state;
                     // either way this host drops it from its collection.
-                    if (taskLock.Status != TaskStatus.Locked)
+                    if (taskLock != null && taskLock.Status != TaskStatus.Locked)
                     {
 
                         Logger.LogWarning(WorkflowServices.NieUdaloSieZalozycLockANaWybranymTaskuTaskJestWStatusie0, taskLock.Status);
                     }
                     else
                     {
-                        Logger.LogWarning(WorkflowServices.NieUdaloSieZalozycLockANaWybranymTaskuTaskJestZalockowanyPrzez01, taskLock.OwnerId, taskLock.OwnedUntil);
+                        Logger.LogWarning(WorkflowServices.NieUdaloSieZalozycLockANaWybranymTaskuTaskJestZalockowanyPrzez01, taskLock?.OwnerId, taskLock?.OwnedUntil);
                     }
 
                     m_collectionService.RemoveTask(a_message);
