@@ -64,9 +64,19 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB.Services.Tasks
             var isOwned = m_taskLockService.TryLock(a_message.Id, a_socket.Identity.GetString(), out taskLock);
             if (!isOwned)
             {
-                // The wait lasts until OwnedUntil; the shown code does not cover the case where
-                // that moment has already passed.
-                var receivedEnvelope = a_socket.ReceiveEnvelope(taskLock.OwnedUntil.Value - DateTime.UtcNow);
+                // The wait lasts until OwnedUntil; a missing or already passed moment counts as a timeout.
+                if (taskLock == null || !taskLock.OwnedUntil.HasValue)
+                {
+                    throw new TimeoutMessageException(a_message);
+                }
+
+                var waitSpan = taskLock.OwnedUntil.Value - DateTime.UtcNow;
+                if (waitSpan <= TimeSpan.Zero)
+                {
+                    throw new TimeoutMessageException(a_message);
+                }
+
+                var receivedEnvelope = a_socket.ReceiveEnvelope(waitSpan);
                 if (receivedEnvelope == null)
                 {
                     throw new TimeoutMessageException(a_message);
