@@ -102,7 +102,8 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB.Services
 					// Sent entries older than five minutes are dropped so they can be picked up
 					// again from the database if they are still due.
 					foreach (var entry in m_timeouts.Where(e => e.Value == null && e.Key.Created < expiryDate).ToArray())
-						m_timeouts.TryRemove(entry.Key, out _);
+						if (m_timeouts.TryRemove(entry.Key, out _))
+							m_prevDatabaseExpireTime = null;
 
 					foreach (var entry in m_instancesPersistedProvider.RetrieveExpiredWorkflows(m_databaseExpireTime, m_prevDatabaseExpireTime))
 						m_timeouts.TryAdd(entry.Key, new WorkflowInstanceTimeout(entry.Value, TimeoutSource.Persisted));
