@@ -133,8 +133,8 @@ namespace RentaRel.WorkflowStateMachine
 
         /// <summary>
         /// Returns the id of the started handler instance, or null when no handler is configured or
-        /// its version id is empty. Errors while starting are logged and swallowed, but the id
-        /// assigned before the failure is still returned.
+        /// its version id is empty. Errors while starting are logged and swallowed; null is returned
+        /// when the handler was not activated.
         /// </summary>
         private static Guid? StartExceptionHandlingWorkflow(IWorkflow a_parent, Guid a_parentInstanceId, WorkflowSnapshot a_parentSnapshot, WorkflowOperationException a_exception)
         {
@@ -145,6 +145,7 @@ namespace RentaRel.WorkflowStateMachine
             VersionId handlingWorkflowVersionId = null;
 
             Guid? handlerInstanceId = null;
+            var activated = false;
 
             try
             {
@@ -180,6 +181,7 @@ namespace RentaRel.WorkflowStateMachine
 
                 var activator = ObjectBuilder.GetInstance<IWorkflowActivator>();
                 activator.Activate(activationParameters);
+                activated = true;
 
                 // The parent is marked as exception-handled only after activation succeeds; if
                 // activation throws, this step is skipped.
@@ -188,6 +190,8 @@ namespace RentaRel.WorkflowStateMachine
             catch (Exception e)
             {
                 Logger.LogError(WorkflowServices.NieUdaloSieUruchomicProcesuObslugiBleduDlaInstacji0IdSnapshotu1ProcesObslugiBledu2OIdInstancji3, e, a_parentInstanceId, a_parentSnapshot.Id, handlingWorkflowVersionId?.Id, handlerInstanceId);
+                if (!activated)
+                    return null;
             }
 
             return handlerInstanceId;
