@@ -85,9 +85,11 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Runtime
                 {
                     using (WorkflowLoggingContext.CreateOrAttach(a_instanceId))
                     {
+                        var loaded = false;
                         try
                         {
                             var instance = LoadWorkflow(a_instanceId);
+                            loaded = true;
 
                             // The user scope covers only the action, so loading and unloading run
                             // outside it.
@@ -106,9 +108,12 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Runtime
                         }
                         finally
                         {
-                            // Runs even when loading throws, in which case no lock was taken by
-                            // this call and the release may not succeed.
-                            UnloadWorkflow(a_instanceId);
+                            // Unloads only when loading succeeded, so the release matches a lock
+                            // taken by this call.
+                            if (loaded)
+                            {
+                                UnloadWorkflow(a_instanceId);
+                            }
                         }
                     }
                 }
