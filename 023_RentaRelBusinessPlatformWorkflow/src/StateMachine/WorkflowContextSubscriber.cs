@@ -29,7 +29,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.StateMachine
             a_machine.BeforeOperation += SetContext;
             a_machine.AfterOperation += ResetContext;
             a_machine.OperationException += ResetContext;
-            a_machine.StateChanged += ResetContext;
+            a_machine.StateChanged += SetContext;
         }
 
         #endregion
