@@ -1,6 +1,7 @@
 namespace RentaRel.BusinessPlatform.Common.Web.Breadcrumbs
 {
     using System.Collections.Generic;
+    using System.Web;
     using System.Web.UI;
     using System.Web.UI.WebControls;
 
@@ -117,7 +118,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Breadcrumbs
             if (!string.IsNullOrEmpty(link) && _page.Request.RawUrl != link)
             {
                 _page.Form.Action = link;
-                JsArgumentsHelper.AddSimpleJs(_page, $"ArchITect.Breadcrumbs.replaceAddress('{link}')");                
+                JsArgumentsHelper.AddSimpleJs(_page, $"ArchITect.Breadcrumbs.replaceAddress('{HttpUtility.JavaScriptStringEncode(link)}')");                
             }            
         }
 
