@@ -27,7 +27,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls
                 var generator = new StringBuilder();
                 generator.AppendFormat(
     @"<script type=""text/javascript"">$(document).ready(function() {{$.ajax({{cache: false,  type: ""POST"", url: ""{0}"", data: {{ {1}: screen.availHeight , {2}: screen.availWidth }} }}) }} );;</script>",
-                    HttpContext.Current.Request.Path, AVAILABLE_HEIGHT_NAME, AVAILABLE_WIDTH_NAME);
+                    HttpUtility.JavaScriptStringEncode(HttpContext.Current.Request.Path), AVAILABLE_HEIGHT_NAME, AVAILABLE_WIDTH_NAME);
 
                 a_oPage.ClientScript.RegisterStartupScript(a_oPage.GetType(), CLIENT_INFO_SESSION, generator.ToString());
             }
