@@ -204,13 +204,13 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls
             if (a_waitForDocument)
                 result.Append("$(function(){");
                   
-            // The confirmation text, title and action data are inserted without escaping, so a
-            // single quote in them ends the string early.
-            result.AppendFormat("QUAVAZO.Utility.GetTopWindow().Web.Dialog.Confirm('{0}', '{1}', {{'{2}': function() {{ QUAVAZO.Utility.GetTopWindow().Web.Dialog.Hide(); }},'OK': function() {{ QUAVAZO.Utility.GetTopWindow().Web.Dialog.Hide(); ", a_confirmationText, a_titleText, "Anuluj");
+            // The confirmation text, title and action data are escaped for a single-quoted
+            // JavaScript string.
+            result.AppendFormat("QUAVAZO.Utility.GetTopWindow().Web.Dialog.Confirm('{0}', '{1}', {{'{2}': function() {{ QUAVAZO.Utility.GetTopWindow().Web.Dialog.Hide(); }},'OK': function() {{ QUAVAZO.Utility.GetTopWindow().Web.Dialog.Hide(); ", HttpUtility.JavaScriptStringEncode(a_confirmationText), HttpUtility.JavaScriptStringEncode(a_titleText), "Anuluj");
             if(!string.IsNullOrEmpty(a_additionalJs))
                 result.Append(a_additionalJs);
       
-            result.AppendFormat(" Dialog.FireAction('{0}', '{1}'); }}}}, 'Anuluj');", (a_actionId ?? string.Empty), a_actionData);
+            result.AppendFormat(" Dialog.FireAction('{0}', '{1}'); }}}}, 'Anuluj');", (a_actionId ?? string.Empty), HttpUtility.JavaScriptStringEncode(a_actionData));
 
             // The return statement is placed inside the document-ready wrapper when both flags are
             // set.
