@@ -103,8 +103,9 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls
             base.Render(writer);
             writer.Write("</div></div>");
             writer.Write("<script language=\"javascript\" type=\"text/javascript\">");
-            // wnd is a global variable, so a second panel on the same page overwrites it, and the
-            // show and hide closures of earlier panels then act on the last window.
+            writer.Write("(function(){");
+            // wnd is local to this function, so each panel on the same page keeps its own window
+            // in its show, hide and setUrl closures.
             writer.WriteLine(@"var wnd = $(""#{0}"").kendoWindow({1}).data('kendoWindow');", ClientID, options);
             writer.WriteLine("wnd.center();");
             writer.Write("var modalWindow = document.getElementById('{0}');", ClientID);
@@ -122,6 +123,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls
             writer.Write("modalWindow.setUrl = function(url){");
             writer.WriteLine("wnd.options.url = url;");
             writer.Write("}");
+            writer.Write(";})();");
             writer.Write("</script>");
         }
     }
