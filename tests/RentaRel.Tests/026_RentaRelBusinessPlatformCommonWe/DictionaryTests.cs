@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RentaRel.BusinessPlatform.Common.Web.Controls.WebControls;
 using RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrappers;
 using RentaRel.Framework;
 using RentaRel.Framework.Dictionaries;
@@ -106,6 +107,19 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
       Assert.Equal(new[] { "Van", "Cart" }, tree(path));
       Assert.Equal(new[] { "Van" }, tree(null));
       Assert.Equal(m_old.Id, DictionaryControlDataAccess.GetDicObjectIdFromPath(path));
+    }
+
+    [Fact]
+    public void ComboBox_PassesItsInvalidItemMessageToTheDropDownItRenders()
+    {
+      var page = new System.Web.UI.Page();
+      var combo = new DictionaryComboBoxControl { ID = "cars" };
+      combo.InvalidItemMessage = "Not on the list";
+      page.Controls.Add(combo);
+
+      typeof(System.Web.UI.Control).GetMethod("PreRenderRecursiveInternal", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, null);
+
+      Assert.Equal("Not on the list", combo.InnerControl.InvalidItemMessage);
     }
 
     [Fact]

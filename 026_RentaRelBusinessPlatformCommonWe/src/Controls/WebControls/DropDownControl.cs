@@ -15,6 +15,12 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls
 			this.InvalidItemMessage = parentControl.InvalidItemMessage;
 		}
 
+		protected override void OnPreRender(EventArgs e)
+		{
+			this.InvalidItemMessage = ParentControl.InvalidItemMessage;
+			base.OnPreRender(e);
+		}
+
 		protected virtual void AddCustomAttributes(ListItem listItem, string itemValue, string itemText)
 		{
 			listItem.Attributes.Add("title", itemText);
