@@ -60,7 +60,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
 				{
 					var javaScript = "var cb = document.getElementById('" + webControl.ClientID + "'); " +
 									"cb && (cb.onfocus=function(){ " + customEvent.JavaScript + " });";
-					ClientScriptProxy.Current.RegisterStartupScript(webControl, webControl.GetType(), "OnFocus", javaScript, true);
+					ClientScriptProxy.Current.RegisterStartupScript(webControl, webControl.GetType(), "OnFocus_" + webControl.ClientID, javaScript, true);
 					webControl.Attributes["onclick"] += customEvent.JavaScript;
 				}
 				else
