@@ -38,8 +38,11 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
         public object[] CurrentSelectedElement {
             get {
                 // A missing or "null" JSON value deserializes to null, which reads as an empty
-                // array; a present value is always wrapped as a single-element array.
+                // array; a JSON array yields its items, and any other present value is wrapped as
+                // a single-element array.
                 var element = DeserializeFromJson<object>(_currentElementField.Value);
+                if (element is JArray array)
+                    return array.ToObject<object[]>();
 
                 return element == null ? new object[0] : new[] { element };
             }
