@@ -124,5 +124,21 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
       date.Typed = "1700-01-01";
       Assert.Equal(new[] { string.Format(Localization.AnErrorOccurredInField0DateMustBeEarlierThan01011753, "Od") }, Errors(date));
     }
+
+    [Fact]
+    public void AnEmptiedDateNoLongerFilters()
+    {
+      var date = Field<TypedDateField>(new DateFieldSpecificFlavour { CompareMode = Restrict.OP.AreGreaterThanOrEqual });
+      date.Typed = "2012-05-23";
+      var restricts = new List<Restrict>();
+      date.ModifyQuery(restricts, new List<IColumn>());
+      Assert.Single(restricts);
+
+      date.Typed = "";
+      restricts.Clear();
+      date.ModifyQuery(restricts, new List<IColumn>());
+
+      Assert.Empty(restricts);
+    }
   }
 }

@@ -25,7 +25,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
     private DateTime? _selectedDate;
 
     /// <summary>
-    /// Text wins when it parses; when it does not, the last parsed value is returned, not null.
+    /// Text wins when it parses; empty text gives null; otherwise the last parsed value is returned.
     /// </summary>
     public DateTime? SelectedDate
     {
@@ -35,6 +35,10 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
         if (DateTime.TryParse(Text, out dateTime))
         {
           _selectedDate = dateTime;
+        }
+        else if (string.IsNullOrEmpty(Text))
+        {
+          _selectedDate = null;
         }
         return _selectedDate;
       }
