@@ -131,7 +131,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
     {
       // Example: two dates are written as the two formatted dates joined by " --- ", the form
       // Parse reads back.
-      return From.ToString(DateFormat) + Glue + To.ToString(DateFormat);
+      return IsEmpty ? string.Empty : From.ToString(DateFormat) + Glue + To.ToString(DateFormat);
     }
     [JsonIgnore]
     public bool IsEmpty => From == DateTime.MinValue && To == DateTime.MaxValue;
