@@ -88,8 +88,8 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
                     var c = (ControlArguments ?? new Dictionary<string, object>()).Union(Arguments)
                     .Distinct(new ArgumentsComparer()).ToDictionary(x => x.Key, x => x.Value);
                     if(ReadOnly) {
-                        // Add throws if an "enable" key is already present.
-                        c.Add("enable", false);
+                        // Read-only always sends enable false, replacing any existing value.
+                        c["enable"] = false;
                     }
                     var config = PrepareArguments(c);
                     Utility.JsArgumentsHelper.AddJsControl(Page, InitializationJavaScriptFunction, ClientID, SerializeToJson(config, OwnJsonSerializerSettings));
@@ -130,6 +130,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebControls.KendoWrapper
                 Arguments[Change] = new JRaw(Arguments.ContainsKey(Change)
                     ? $"function(){{({Arguments[Change]}).apply(this, arguments); {funct}}}"
                     : $"function(){{{funct}}}");
+                OnClientChangeScripts.Clear();
                 return;
             }
 
