@@ -261,13 +261,19 @@ namespace RentaRel.Identity.Provider.WebControls.Account {
             if(acc == null) {
                 return;
             }
-            m_infoHeaderTable = InfoHeaderBuilder.GetHeaderTableNew(
+            Table header = InfoHeaderBuilder.GetHeaderTableNew(
                 new Dictionary<string, string> {
                     { Resources.PolishResources.FirstName + ":", acc.FirstName },
                     { Resources.PolishResources.Surname + ":", acc.Surname },
                     { Resources.PolishResources.AccountLoginName + ":", acc.Name },
                     { Resources.PolishResources.PrimaryId + ":", acc.PrimaryId }
                 });
+            int index = ChildControlsCreated ? Controls.IndexOf(m_infoHeaderTable) : -1;
+            if(index >= 0) {
+                Controls.RemoveAt(index);
+                Controls.AddAt(index, header);
+            }
+            m_infoHeaderTable = header;
         }
 
         /// <summary>
@@ -334,8 +340,8 @@ namespace RentaRel.Identity.Provider.WebControls.Account {
                 DataTable result = DataTableConverter.DataTableConverter.ConvertToDataTable(AppService.GetAppsNotActivatedForAccount(
                                                                             AccountId,
                                                                             ConstraintApplications,
-                                                                            null,
-                                                                            null,
+                                                                            (a_nRowPosition - 1) * a_nPageSize,
+                                                                            a_nPageSize,
                                                                             a_strSortBy,
                                                                             a_strSortOrder.Equals("asc", StringComparison.OrdinalIgnoreCase),
                                                                             out a_nAllItemCount),

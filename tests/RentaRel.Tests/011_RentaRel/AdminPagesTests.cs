@@ -105,6 +105,25 @@ namespace RentaRel.Tests.IdentityProviderSite
     }
 
     [Fact]
+    public void TheAccountEditShowsTheAccountOverItsTabsAndOnePageOfTheApplicationsNotActivated()
+    {
+      // More applications than the grid's page of 5.
+      VipBackEnd.Execute("INSERT INTO RoleModuleApplication (APP_NAME, APP_ACTIVE, APP_PUBLISHED) SELECT @p0 || g, true, true FROM generate_series(1, 6) g", m_name);
+      object account = VipBackEnd.Scalar("WITH a AS (INSERT INTO Account (ACC_NAME, ACC_IS_ACTIVE) VALUES (@p0, true) RETURNING ACC_ID), " +
+        "u AS (INSERT INTO AccountUser (ACCUSR_ID, ACCUSR_FIRST_NAME, ACCUSR_SURNAME) SELECT ACC_ID, 'Jan', 'Nowak' FROM a) SELECT ACC_ID FROM a", m_name);
+      const string PANEL = "m_navigator$ctl01$UserAccountSearch$m_searchPanel$";
+      SiteResponse found = m_browser.Post(m_browser.Get("Pages/Account/UserAccounts.aspx"), null, new Dictionary<string, string>
+        { { PANEL + "m_criteriaTemplateContainer$m_AccLoginNameTB", m_name }, { PANEL + "m_searchButton", "Szukaj" } });
+
+      SiteResponse edit = m_browser.Post(found, null, new Dictionary<string, string> { { PANEL + "m_resultGrid$sel", account.ToString() }, { PANEL + "m_selectedItemToolbarContainer$m_EditButton", "Edytuj" } });
+
+      VipBackEnd.Execute("DELETE FROM RoleModuleApplication WHERE APP_NAME LIKE @p0 || '_'", m_name);
+      // The account's header heads the applications tab and the password tab.
+      Assert.Equal(2, Regex.Matches(edit.Body, "CSS_TextInfo\">Nowak<").Count);
+      Assert.Equal(5, Regex.Matches(edit.Body, "m_NotAssociatedAppsGrid\\$sel\"").Count);
+    }
+
+    [Fact]
     public void CreatesARole()
     {
       const string EDIT = "m_RoleNavigator$ctl01$RoleEdit$ctl02$ctl02$";
