@@ -305,10 +305,13 @@ namespace RentaRel.Identity.Provider.WebControls.Account.LoginPasswordControls
                 {PolishResources.AccountLoginName + ":", acc.Name},
                 {PolishResources.PrimaryId + ":", acc.PrimaryId}
             };
-            // This replaces the field with a new table, but the table added to Controls in
-            // CreateMyChildControls stays in the tree. The header shown is the one that was
-            // present when the controls were built.
-            m_infoHeaderTable = InfoHeaderBuilder.GetHeaderTableNew(leftCellData);
+            // This replaces the header table in Controls, at the same position, with a new
+            // table built from the account data.
+            var newHeaderTable = InfoHeaderBuilder.GetHeaderTableNew(leftCellData);
+            var headerIndex = Controls.IndexOf(m_infoHeaderTable);
+            Controls.Remove(m_infoHeaderTable);
+            Controls.AddAt(headerIndex, newHeaderTable);
+            m_infoHeaderTable = newHeaderTable;
         }
 
         private void RefreshControls()
