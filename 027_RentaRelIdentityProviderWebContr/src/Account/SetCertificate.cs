@@ -132,12 +132,20 @@ namespace RentaRel.Identity.Provider.WebControls.Account {
             if(acc == null) {
                 return;
             }
+            Table oldTable = m_infoHeaderTable;
             m_infoHeaderTable = InfoHeaderBuilder.GetHeaderTableNew(new Dictionary<string, string> {
                 {Resources.PolishResources.AccountLoginName + ":", acc.Name},
                 {Resources.PolishResources.SystemName + ":", acc.SystemName},
                 {Resources.PolishResources.ContactPersonName + ":", acc.ContactFirstName + " " + acc.ContactSurname},
                 {Resources.PolishResources.PhoneNumber + ":", acc.ContactPhoneNumber}
             });
+            if(ChildControlsCreated) {
+                int index = Controls.IndexOf(oldTable);
+                if(index >= 0) {
+                    Controls.RemoveAt(index);
+                    Controls.AddAt(index, m_infoHeaderTable);
+                }
+            }
         }
     }
 }
