@@ -328,15 +328,19 @@ namespace RentaRel.Identity.Provider.WebControls.Account {
                 m_confirm.ElementID = m_RemoveButton.ClientID;
                 // The error and success handlers are registered only for the duration of this
                 // removal, so messages from other removals never reach this control.
+                bool removed = false;
                 using (DomainEvents.RemoveAccountError.Register(RemoveError))
                 {
-                    using (DomainEvents.RemoveAccountSuccess.Register(RemoveSuccess)) 
+                    using (DomainEvents.RemoveAccountSuccess.Register(() => { removed = true; RemoveSuccess(); })) 
                     {
-                        // Attributes are removed before the account while the selected ID is still
-                        // available; clearing the selection afterwards keeps a deleted row from
-                        // staying selected.
-                        DeleteAttributes();
+                        // Attributes are removed only after the account was removed, while the
+                        // selected ID is still available; clearing the selection afterwards keeps
+                        // a deleted row from staying selected.
                         AccService.RmoveUserAccount(Convert.ToInt32(m_searchPanel.ResultGrid.SelectedValues[0]));
+                        if (removed)
+                        {
+                            DeleteAttributes();
+                        }
                         m_searchPanel.ResultGrid.SelectedValues.Clear();
                     }
                 }
