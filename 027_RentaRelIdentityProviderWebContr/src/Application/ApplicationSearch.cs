@@ -295,6 +295,7 @@ namespace RentaRel.Identity.Provider.WebControls.Application
             }
             else
             {
+                this.m_Active.Enabled = true;
                 this.m_Active.SelectedValue = this.ControlState.ActiveSelectedValue;
             }
             this.m_Public.AddOptionDefault("-1", PolishResources.All);
