@@ -32,8 +32,7 @@ namespace RentaRel.Identity.Provider.WebControls.Application
 
         /// <summary>
         /// Application Ids the current user is constrained to, cached after the first successful
-        /// read. When the user is not a UserInfo, this stays null, so any .Length call on it
-        /// throws.
+        /// read. When the user is not a UserInfo, this stays null.
         /// </summary>
         protected int[] Applications
         {
@@ -66,7 +65,7 @@ namespace RentaRel.Identity.Provider.WebControls.Application
         private QueryArgNavigation CreateAgrument4FirstControl()
         {
             var t_arg = new QueryArgNavigation();
-            if (Applications.Length == 1)
+            if (Applications != null && Applications.Length == 1)
             {
                 t_arg.Params.Add("ID", Applications[0].ToString());
                 t_arg.Params.Add("ApplicationEditable", "true");
@@ -88,7 +87,7 @@ namespace RentaRel.Identity.Provider.WebControls.Application
                 t_Cell.Controls.Add(_navigator);
                 // The list step is added only when the user does not have exactly one application.
                 // With one, the details step becomes the first step.
-                if (this.Applications.Length != 1)
+                if (this.Applications == null || this.Applications.Length != 1)
                 {
                     this._navigator.NavigateControls.Add(
                             new VipNavigateControl<ApplicationSearch>(
