@@ -225,8 +225,7 @@ namespace RentaRel.Identity.Provider.WebControls.Attribute.Attribute
 
             // ReloadAttribute is not kept in view state, so it is true only when InitControl ran
             // on the first request or a click handler set it during this postback; otherwise
-            // m_currentAttribute stays null and the form keeps the values posted back by the
-            // browser.
+            // FillForm leaves the form with the values posted back by the browser.
             if (ReloadAttribute)
             {
                 if (ObjectType.HasValue)
@@ -246,6 +245,11 @@ namespace RentaRel.Identity.Provider.WebControls.Attribute.Attribute
             // m_currentAttribute being loaded first.
             FillForm();
             BindData();
+            if (m_currentAttribute == null && ObjectType.HasValue && AttributeId.HasValue)
+            {
+                int total;
+                m_currentAttribute = GetAttributes(out total);
+            }
             SetButtonsVisibility();
             RegisterChangeTypeOptions();
         }
