@@ -45,7 +45,9 @@ namespace RentaRel.Identity.Provider.WebControls.Attribute.AttributeConfiguratio
                     m_guidDescription = new Dictionary<Guid, string>();
                     foreach (XmlNode node in mappings.ChildNodes)
                     {
-                        // Every child node needs type and guid attributes. A repeated type or guid
+                        if (node.NodeType != XmlNodeType.Element)
+                            continue;
+                        // Every child element needs type and guid attributes. A repeated type or guid
                         // makes Add throw, and the error is rethrown as
                         // AttributeControlConfigException. A missing description is stored as an
                         // empty string.
