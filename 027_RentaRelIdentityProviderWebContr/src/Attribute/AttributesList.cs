@@ -560,18 +560,16 @@ namespace RentaRel.Identity.Provider.WebControls.Attribute
         /// <returns>kontrolka</returns>
         private Control FindControl(string a_id)
         {
-            // The search starts from the page rather than from this control. Any other control on
-            // the page whose ID equals an attribute name can be picked up instead.
-            var control = Page.FindControl(a_id);
-            if (control == null)
+            // The search covers only the controls created by this list, so controls elsewhere on
+            // the page with the same ID are not picked up.
+            EnsureChildControls();
+            Control control = null;
+            foreach (Control child in Controls)
             {
-                foreach (Control child in Page.Controls)
+                control = RecursivelyFindControl(child, a_id);
+                if (control != null)
                 {
-                    control = RecursivelyFindControl(child, a_id);
-                    if (control != null)
-                    {
-                        break;
-                    }
+                    break;
                 }
             }
             return control;
@@ -585,10 +583,10 @@ namespace RentaRel.Identity.Provider.WebControls.Attribute
         /// <returns>kontrolka</returns>
         private static Control RecursivelyFindControl(Control a_control, string a_id)
         {
-            // Control.FindControl only searches within the naming container. Descending into each
-            // child reaches controls nested in other naming containers. The first match in
-            // depth-first order is returned.
-            var control = a_control.FindControl(a_id);
+            // IDs are compared directly so that the search never leaves the given subtree.
+            // Descending into each child reaches controls nested in other naming containers. The
+            // first match in depth-first order is returned.
+            var control = a_control.ID == a_id ? a_control : null;
             if (control == null)
             {
                 foreach (Control child in a_control.Controls)
