@@ -229,8 +229,8 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase
             base.OnPreRender(e);
 
             // This runs after every Load handler and every click handler, so it sees the state a
-            // click has just changed. It only ever sets buttons visible, and it ignores ReadOnly,
-            // so in read-only mode it overrides the hiding done by the Load handlers.
+            // click has just changed. It only ever sets buttons visible, and it does nothing in
+            // read-only mode, so the hiding done by the Load handlers stays in effect.
             SetButonVisibility();
 
             // The dialogs are bound to ClientIDs only at PreRender, once the controls have their
@@ -265,7 +265,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase
 
         private void SetButonVisibility()
         {
-            if (EditedHierarchyId.HasValue && EditedHierarchy != null)
+            if (EditedHierarchyId.HasValue && !ReadOnly && EditedHierarchy != null)
             {
                 m_addRelation.Visible = true;
                 m_changeParent.Visible = true;
@@ -803,10 +803,10 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase
                 else
                 {
                     m_hierarchy = HierarchyService.CreateNewHierarchy(m_name.Text.Trim());
-                    // EditedHierarchy returns the m_hierarchy that was just created, without
-                    // another load. If creation returned null, accessing Id throws here before the
-                    // error message is set.
-                    EditedHierarchyId = EditedHierarchy.Id;
+                    // The ID is taken from the m_hierarchy that was just created, without another
+                    // load. If creation returned null, the ID stays unset and the error message is
+                    // set below.
+                    EditedHierarchyId = m_hierarchy?.Id;
                 }
 
                 var editSucceed = m_hierarchy != null;
