@@ -439,6 +439,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyBase
             else
             {
                 m_Activated.SelectedValue = ControlState.Activated;
+                m_Activated.Enabled = true;
             }
             
             m_Published.AddOptionDefault("-1", PolishResources.All);
