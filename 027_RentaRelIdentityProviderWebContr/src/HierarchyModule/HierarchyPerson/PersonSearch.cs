@@ -490,6 +490,11 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyPerson
         }
         void m_addPerson_Click(object sender, EventArgs e)
         {
+            if (!HierarchyId.HasValue)
+            {
+                Error();
+                return;
+            }
             if (m_searchPanel.IsRowSelected())
             {
                 Hierarchy.ServiceLayer.HierarchyDT hierarchyItem = null;
