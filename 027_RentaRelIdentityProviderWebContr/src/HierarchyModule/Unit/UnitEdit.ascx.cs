@@ -847,7 +847,8 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.Unit
                     m_city.Text, m_street.Text, m_street_no.Text, this.m_ZIPCode.Text, new Guid(m_unitType.SelectedValue));
                 // Stores the new ID in ViewState so later postbacks treat the unit as existing and
                 // pass its ID to history, merged units and attributes.
-                EditedUnitID = EditedUnit.Id;
+                if (null != EditedUnit)
+                    EditedUnitID = EditedUnit.Id;
             }
             
             // A null result from the service counts as a failed save.
