@@ -306,7 +306,6 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.WorkPlace
             m_buttonsTableCell.Controls.Add(m_back);
 
             m_back.Text = PolishResources.Back;
-            m_back.Click += m_back_Click;
             m_back.CssClass = ButtonStyle;
             m_buttonsTableCell.Controls.Add(m_back);
 
