@@ -253,7 +253,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegrati
                 // leaves the application label unset rather than showing None.
                 if (int.TryParse(TextHtmlEncoder.HtmlEncodeForLabel(a_NavigationArg.Params["AppId"]), out appId))
                 {
-                    m_ApplicationName.Text = GetApplicationName(appId);
+                    m_ApplicationName.Text = TextHtmlEncoder.HtmlEncodeForLabel(GetApplicationName(appId));
                 }
             }
 
@@ -264,7 +264,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegrati
                 // with no matching hierarchy shows None.
                 if (int.TryParse(TextHtmlEncoder.HtmlEncodeForLabel(a_NavigationArg.Params["EditedHierarchyId"]), out hierarchyId))
                 {
-                    m_hierarchyName.Text = GetHierarchyName(hierarchyId);
+                    m_hierarchyName.Text = TextHtmlEncoder.HtmlEncodeForLabel(GetHierarchyName(hierarchyId));
                 }
             }
         }
