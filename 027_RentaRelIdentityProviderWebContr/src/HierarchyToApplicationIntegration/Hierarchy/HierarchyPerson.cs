@@ -23,9 +23,9 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegrati
 			{
 				var data = new QueryArgNavigation();
 				data.Key = "HierarchyPersonView";
-                // The command differs from the key here, unlike the unit search where both are the
+                // The command matches the key here, as in the unit search where both are the
                 // view.
-                data.CommandName = "HierarchyPersonEdit";
+                data.CommandName = "HierarchyPersonView";
 				data.Params.Add("HierarchyId", m_searchPanel.ResultGrid.SelectedValues[0]);
                 data.Params.Add("ApplicationName", m_ApplicationName.Text);
 				MoveNext(data);
