@@ -28,7 +28,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegrati
         private int[] m_applications;
         /// <summary>
         /// Loaded lazily and then cached per instance. Stays null when the current user is not a
-        /// UserInfo, and in that case .Length on it throws.
+        /// UserInfo.
         /// </summary>
         protected int[] Applications
         {
@@ -89,7 +89,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegrati
             var argNav = new QueryArgNavigation();
             // With exactly one allowed application, the first screen opens that application
             // directly in read-only mode ("Show").
-            if (Applications.Length == 1)
+            if (Applications != null && Applications.Length == 1)
             {
                 argNav.Params.Add("ApplicationID", Applications[0].ToString());
                 argNav.Params.Add("Show", "");
@@ -113,7 +113,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegrati
 
             // The application list is skipped when there is only one application, so the first
             // control becomes the edit screen.
-            if (Applications.Length != 1)
+            if (Applications == null || Applications.Length != 1)
             {
                 _navigator.NavigateControls.Add(new VipNavigateControl<ApplicationSearch>(PolishResources.AppListNavigator));
             }
