@@ -252,6 +252,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyTree
             m_structure.Height = new Unit(150);
             m_structure.Text = PolishResources.HierarchyStructure;
             rowSecond.Cells.Add(m_structure);
+            table.Rows.Add(rowSecond);
 
 
             var rowThird = new TableRow();
@@ -279,10 +280,10 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyTree
                 // levels arrive when a node is expanded.
                 if (a_bSource)
                 {
-                    if (Hierarchy != null)
+                    if (Hierarchy != null && Hierarchy.Roots != null)
                     {
-                        // Roots may be null when TreeEmpty was raised, and enumerating it then
-                        // throws.
+                        // Roots may be null when TreeEmpty was raised, and then no items are
+                        // listed.
                         foreach (var d in Hierarchy.Roots)
                         {
                             var item = new TreeViewControlItem();
