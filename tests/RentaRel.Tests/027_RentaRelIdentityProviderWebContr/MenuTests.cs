@@ -41,6 +41,19 @@ namespace RentaRel.Tests.RentaRelIdentityProviderWebContr
     }
 
     [Fact]
+    public void TopLevelItemWithoutChildrenIsKeptUnderItsText()
+    {
+      var items = new Dictionary<string, Collection<WebMenuItem>>();
+      var redirects = new Dictionary<Guid, PageRedirectElement>();
+
+      new TextMenuProvider { Text = Menu.Replace("</WebMenuItems>", "<WebMenuItem><Text>Pomoc</Text><Url>http://127.0.0.1/Help.aspx</Url></WebMenuItem></WebMenuItems>") }
+        .LoadMenuItems(ref items, ref redirects);
+
+      Assert.Equal("Pomoc", Assert.Single(items["Pomoc"]).ApplicationName);
+      Assert.Equal(2, redirects.Count);
+    }
+
+    [Fact]
     public void MenuOutsideTheSchemaIsRefused()
     {
       var items = new Dictionary<string, Collection<WebMenuItem>>();

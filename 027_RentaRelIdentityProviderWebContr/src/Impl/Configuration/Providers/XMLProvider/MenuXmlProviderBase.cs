@@ -109,9 +109,10 @@ namespace RentaRel.Identity.Provider.WebControls.Impl.Configuration.Providers.XM
             WebMenuItem lWebMenuItem;
             if (WebMenuItemContent.Element(MenuXMLConsts.WebMenuItem.ChildItems) == null) {
 
-                // Leaf items get no ApplicationName here; it is set later when redirect keys are
-                // populated.
+                // Leaf items also take their text as application name; nested ones get the
+                // top-level name later when redirect keys are populated.
                 lWebMenuItem = new WebMenuItem(lText, null, lTooltip, lUrl, lHandlerAddress, lRolesColl);
+                lWebMenuItem.ApplicationName = lText;
             }
             else {
 
@@ -124,8 +125,7 @@ namespace RentaRel.Identity.Provider.WebControls.Impl.Configuration.Providers.XM
                 }
 
                 lWebMenuItem = new WebMenuItem(lText, lChildMenuItems, lTooltip, lUrl, lHandlerAddress, lRolesColl);
-                // Only items with a ChildItems element take their text as application name; a
-                // top-level item without one yields a null key and the dictionary Add throws.
+                // Items with a ChildItems element also take their text as application name.
                 lWebMenuItem.ApplicationName = lText;
             }
             return lWebMenuItem;
