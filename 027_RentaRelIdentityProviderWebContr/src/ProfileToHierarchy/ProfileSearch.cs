@@ -303,7 +303,7 @@ namespace RentaRel.Identity.Provider.WebControls.ProfileToHierarchy
         }
         protected override void OnLoad(EventArgs e)
         {
-            // BindData reads AccountId.Value, so it throws if the page was reached without a
+            // BindData leaves the account labels empty if the page was reached without a
             // parseable AccountId.
             BindData();
             base.OnLoad(e);
@@ -392,6 +392,9 @@ namespace RentaRel.Identity.Provider.WebControls.ProfileToHierarchy
         private void BindData()
         {
             EnsureChildControls();
+
+            if (AccountId == null)
+                return;
 
             // The service result is used without a null check.
             AccountDT account = AccountService.GetAccountById(AccountId.Value);
