@@ -170,7 +170,10 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Profile
             base.CreateChildControls();
 
             //Create script manager to support AJAX
-            this.Controls.Add(new ScriptManager { ID = "m_scriptManager" });
+            if (this.Page == null || ScriptManager.GetCurrent(this.Page) == null)
+            {
+                this.Controls.Add(new ScriptManager { ID = "m_scriptManager" });
+            }
 
             //Create searchbox
             this.m_searchPanel = new SearchPanel
