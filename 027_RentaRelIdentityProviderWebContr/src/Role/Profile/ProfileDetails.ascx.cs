@@ -437,6 +437,7 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Profile
                     ProfileService.Update(ProfileId, m_ProfNameTb.Text, m_ProfDescTb.Text, profileType, m_ProfDateActiveFrom.SelectedDate.Value, m_ProfDateActiveTo.SelectedDate);
                     // SaveExistUserProfile must be assigned by the host before a save, or invoking
                     // it throws NullReferenceException.
+                    AppId = ProfileService.GetById(ProfileId).Application.Id;
                     SaveExistUserProfile(ProfileId, AppId);
                 }
                 else
@@ -592,8 +593,8 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Profile
                     return;
                 }
 
-                // AppId is set from the stored profile, so the edit branch of SaveData passes the
-                // profile's real application to SaveExistUserProfile.
+                // AppId is set from the stored profile on the first request. The edit branch of
+                // SaveData reads it again from the stored profile before SaveExistUserProfile.
                 AppId = p.Application.Id;
                 m_AppNameLb.Text = p.Application.Name;
                 m_ProfNameTb.Text = p.Name;
