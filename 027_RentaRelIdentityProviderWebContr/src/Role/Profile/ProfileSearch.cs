@@ -227,9 +227,14 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Profile
             RegisterChangeRolesScript();
             CheckAccountWithApplication();
 
-            // The show button is always hidden, so from the selected-row toolbar only edit can be
-            // used.
-            m_showButton.Visible = false;
+            // The show button is hidden on an editable screen, so from the selected-row toolbar only
+            // edit can be used. On a read-only screen only show is offered, and new is hidden.
+            m_showButton.Visible = !Editable;
+            m_editButton.Visible = Editable;
+            if ( !Editable )
+            {
+                m_newButton.Visible = false;
+            }
         }
 
         protected override void LoadState()
