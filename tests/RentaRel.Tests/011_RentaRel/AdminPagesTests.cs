@@ -137,6 +137,21 @@ namespace RentaRel.Tests.IdentityProviderSite
     }
 
     [Fact]
+    public void ARoleEditRefusedKeepsWhatTheUserEntered()
+    {
+      const string EDIT = "m_RoleNavigator$ctl01$RoleEdit$ctl02$ctl02$";
+      SiteResponse edit = m_browser.Post(m_browser.Get("Pages/Role/DefaultRole.aspx"), null,
+        new Dictionary<string, string> { { "m_RoleNavigator$ctl01$RoleSearch$m_searchPanel$m_toolbarContainer$m_newButton", "Nowa rola" } });
+      edit = m_browser.Post(edit, null, new Dictionary<string, string> { { EDIT + "m_roleNameTb", "Rola " + m_name }, { EDIT + "m_roleSymbolTb", m_name }, { EDIT + "m_saveButton", "Zapisz" } });
+
+      // The stored role renamed without a symbol: refused, and the new name stays in its box.
+      SiteResponse refused = m_browser.Post(edit, null, new Dictionary<string, string> { { EDIT + "m_roleNameTb", "Nowa " + m_name }, { EDIT + "m_roleSymbolTb", "" }, { EDIT + "m_saveButton", "Zapisz" } });
+
+      Assert.Contains("value=\"Nowa " + m_name + "\"", refused.Body);
+      Assert.Equal("Rola " + m_name, VipBackEnd.Scalar("SELECT ROL_NAME FROM RoleModuleRole WHERE ROL_SYMBOL = @p0", m_name));
+    }
+
+    [Fact]
     public void CreatesAndPublishesAUnitType()
     {
       const string TYPE = "UnitTypeNavControl1$ctl01$UnitTypeEdit$";

@@ -428,9 +428,12 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Role
                 return;
             }
 
-            m_roleNameTb.Text = role.Name;
-            m_roleSymbolTb.Text = role.Symbol;
-            m_roleDescTb.Text = role.Description;
+            if (!Page.IsPostBack)
+            {
+                m_roleNameTb.Text = role.Name;
+                m_roleSymbolTb.Text = role.Symbol;
+                m_roleDescTb.Text = role.Description;
+            }
             m_roleIsActiveValueInfo.CssClass = role.IsActive ? "CSS_YES" : "CSS_NO";
             m_roleIsActiveValueInfo.Text = role.IsActive ? PolishResources.Yes : PolishResources.No;
 
