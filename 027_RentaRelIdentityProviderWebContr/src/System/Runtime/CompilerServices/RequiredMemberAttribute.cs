@@ -3,7 +3,7 @@ namespace System.Runtime.CompilerServices;
 /// <summary>
 /// Specifies that a type has required members or that a member is required.
 /// </summary>
-[AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Interface, AllowMultiple = true, Inherited = false)]
+[AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Interface | AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = true, Inherited = false)]
 internal sealed class RequiredMemberAttribute : Attribute
 {
     /// <summary>
