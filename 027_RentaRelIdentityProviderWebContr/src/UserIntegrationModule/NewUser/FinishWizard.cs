@@ -213,7 +213,7 @@ namespace RentaRel.Identity.Provider.WebControls.UserIntegrationModule.NewUser
         /// </summary>
         void FinishButtonClick(object a_sender, EventArgs a_e)
         {
-            string url = HttpContext.Current.Request.ApplicationPath + "/Default.aspx";
+            string url = HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/Default.aspx";
 
             HttpContext.Current.Response.Redirect(url);
         }
