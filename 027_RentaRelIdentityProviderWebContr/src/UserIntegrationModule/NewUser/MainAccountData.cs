@@ -147,9 +147,9 @@ namespace RentaRel.Identity.Provider.WebControls.UserIntegrationModule.NewUser
         /// </summary>
         private void SaveNewUserAccount(int a_id)
         {
-            AccountId = a_id;
-            if (AccountId > 0)
+            if (a_id > 0)
             {
+                AccountId = a_id;
                 // The account is saved into ControlState before navigating, so a later return to
                 // this step with no parameters can restore it.
                 ControlState.AccountId = AccountId;
