@@ -361,4 +361,47 @@ namespace RentaRel.Tests.IdentityProviderSite
       Assert.Equal(m_name + "B", VipBackEnd.Scalar("SELECT HU_NAME FROM HierarchyPersonWorkPlace JOIN HierarchyUnitRelation ON HUR_ID = HPW_UNIT_RELATION_ID JOIN HierarchyUnit ON HU_ID = HUR_SLAVE WHERE HPW_PERSON_ID = @p0", person));
     }
   }
+
+  /// <summary>
+  /// The new-user wizard in a session of its own: its first step takes back the account it last saved in the session.
+  /// </summary>
+  public class NewUserWizardTests : IClassFixture<AdminBrowser>, IDisposable
+  {
+    private readonly AdminBrowser m_browser;
+    private readonly string m_name = "h" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+    public NewUserWizardTests(AdminBrowser a_browser)
+    {
+      m_browser = a_browser;
+    }
+
+    // The wizard's application grid shows its first page (by name) only: the applications go from it.
+    public void Dispose() => VipBackEnd.Execute("UPDATE RoleModuleApplication SET APP_PUBLISHED = false WHERE APP_NAME LIKE '0' || @p0 || '_'", m_name);
+
+    [Fact]
+    public void KeepsTheProfileWhenAnotherApplicationIsAddedBeforeIt()
+    {
+      // Two applications: the profile is made in the second; going back, the first is added too.
+      var apps = VipBackEnd.Scalar("WITH a AS (INSERT INTO RoleModuleApplication (APP_NAME, APP_ACTIVE, APP_PUBLISHED) " +
+        "VALUES ('0' || @p0 || 'A', true, true), ('0' || @p0 || 'B', true, true) RETURNING APP_ID) SELECT string_agg(APP_ID::text, ',' ORDER BY APP_ID) FROM a", m_name).ToString().Split(',');
+      SiteResponse Step(SiteResponse a_page, string a_step, string a_button, params string[] a_fields)
+      {
+        var form = new Dictionary<string, string> { { "m_navigator$ctl01$" + a_step + "$" + a_button, "x" } };
+        for (int i = 0; i < a_fields.Length; i += 2)
+          form["m_navigator$ctl01$" + a_step + "$" + a_fields[i]] = a_fields[i + 1];
+        return m_browser.Post(a_page, null, form);
+      }
+
+      SiteResponse page = Step(m_browser.Get("Pages/Wizard/NewUserWizard.aspx"), "MainAccountData", "m_NextButton",
+        "ctl02$m_AccFirstNameTB", "Ewa", "ctl02$m_AccSurnameTB", "Nowak", "ctl02$m_AccLoginNameTB", m_name, "ctl02$m_AccIdentTB", m_name, "ctl02$m_AccCityTB", "Gdańsk");
+      page = Step(Step(page, "UserAttribute", "m_NextButton"), "UserPassword", "m_NextButton",
+        "ctl02$m_NewPasswordTB", "Nowe-haslo-7", "ctl02$m_ConfirmedPasswordTB", "Nowe-haslo-7", "ctl02$m_ExpirationDate", DateTime.Today.AddMonths(6).ToString("yyyy-MM-dd"));
+      page = Step(Step(page, "UserApplication", "ctl02$m_AddToAppButton", "ctl02$m_NotAssociatedAppsGrid$sel", apps[1]), "UserApplication", "m_NextButton");
+      page = Step(page, "NewUserProfile", "m_NextButton", "ctl02$m_AppCb", apps[1], "ctl02$m_ProfNameTb", "Profil " + m_name, "ctl02$m_ProfDateActiveFrom", DateTime.Today.ToString("yyyy-MM-dd"));
+      page = Step(Step(page, "RoleToProfile", "m_returnButton"), "NewUserProfile", "m_returnButton");
+      Step(Step(page, "UserApplication", "ctl02$m_AddToAppButton", "ctl02$m_NotAssociatedAppsGrid$sel", apps[0]), "UserApplication", "m_NextButton");
+
+      Assert.Equal(1L, VipBackEnd.Scalar("SELECT count(*) FROM RoleModuleProfile JOIN Account ON ACC_ID = PROF_ACC_ID WHERE ACC_NAME = @p0 AND PROF_APP_ID = @p1", m_name, int.Parse(apps[1])));
+    }
+  }
 }

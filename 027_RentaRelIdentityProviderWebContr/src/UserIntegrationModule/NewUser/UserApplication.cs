@@ -201,14 +201,16 @@ namespace RentaRel.Identity.Provider.WebControls.UserIntegrationModule.NewUser
             // navigation.
             if (AccountId >= 0)
             {
-                // A page size of 1 is enough, because only the total count and the first page are
-                // needed.
+                // A page size of 1 is enough for the total count; the full list is fetched below
+                // when a profile has to be checked.
                 var applications = AppService.GetApplicationsForUser(AccountId, null, 0, 1, "", null, out count);
                 if (count > 0)
                 {
                     ProfileDT profile = ProfileId > 0 ? ProfileService.GetById(ProfileId) : null;
-                    // This check looks only at the single application returned by the page of size
-                    // 1. If the profile's application is not that one, the profile is deleted.
+                    if (profile != null && count > 1)
+                        applications = AppService.GetApplicationsForUser(AccountId, null, 0, count, "", null, out count);
+                    // This check looks at all applications of the account. If the profile's
+                    // application is not among them, the profile is deleted.
                     if (profile != null && !applications.Any(app => app.Id == profile.Application.Id))
                     {
                         // The profile is removed on the server and the id is reset, so later steps
