@@ -176,9 +176,9 @@ namespace RentaRel.Identity.Provider.WebControls.UserIntegrationModule.NewUser
         /// </summary>        
         private void NextButtonClick(object a_sender, EventArgs a_e)
         {
-            // Navigation happens only when the save succeeds. Save is called without a null check,
-            // so the loaded control must exist.
-            if (m_accAttributeCtrl.Save())
+            // Navigation happens only when the save succeeds. Without a loaded control there is
+            // nothing to save.
+            if (m_accAttributeCtrl == null || m_accAttributeCtrl.Save())
             {
                 QueryArgNavigation nav = new QueryArgNavigation();
                 nav.Params.Add("Id", this.AccountId.ToString());
