@@ -4,6 +4,7 @@ namespace RentaRel.Scheduler.Web.Diagnostics.Security
   using System.Collections.Generic;
   using System.Linq;
   using System.Reflection;
+  using System.Threading.Tasks;
   using System.Web.Mvc;
 
   using Framework.Mvc.Filters.Attributes;
@@ -29,7 +30,7 @@ namespace RentaRel.Scheduler.Web.Diagnostics.Security
         && !controllerType.IsDefined(typeof(AuthorizeAttribute), true)
         && !controllerType.IsDefined(typeof(NonActionAttribute), true))
         {
-          actionList.AddRange(Array.FindAll(controllerType.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance), methodInfo => typeof(ActionResult).IsAssignableFrom(methodInfo.ReturnType))
+          actionList.AddRange(Array.FindAll(controllerType.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance), ReturnsActionResult)
           .Where(a =>
             a.GetCustomAttribute<NonActionAttribute>(true) == null
             && a.GetCustomAttribute<PermissionsAttribute>(true) == null
@@ -63,7 +64,7 @@ namespace RentaRel.Scheduler.Web.Diagnostics.Security
           && !controllerType.IsDefined(typeof(NonActionAttribute), true)
           )
         {
-          actionList.AddRange(Array.FindAll(controllerType.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance), methodInfo => typeof(ActionResult).IsAssignableFrom(methodInfo.ReturnType))
+          actionList.AddRange(Array.FindAll(controllerType.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance), ReturnsActionResult)
           .Where(a =>
             a.GetCustomAttribute<NonActionAttribute>(true) == null
             &&
@@ -92,7 +93,7 @@ namespace RentaRel.Scheduler.Web.Diagnostics.Security
 
       foreach (var controllerType in ControllerTypes)
       {
-        actionList.AddRange(Array.FindAll(controllerType.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance), methodInfo => typeof(ActionResult).IsAssignableFrom(methodInfo.ReturnType))
+        actionList.AddRange(Array.FindAll(controllerType.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance), ReturnsActionResult)
           .Where(a =>
             a.GetCustomAttribute<HttpPostAttribute>(true) != null
             &&
@@ -112,6 +113,16 @@ namespace RentaRel.Scheduler.Web.Diagnostics.Security
       }
 
       return true;
+    }
+
+    private static bool ReturnsActionResult(MethodInfo methodInfo)
+    {
+      var returnType = methodInfo.ReturnType;
+      if (returnType.IsGenericType && returnType.GetGenericTypeDefinition() == typeof(Task<>))
+      {
+        returnType = returnType.GetGenericArguments()[0];
+      }
+      return typeof(ActionResult).IsAssignableFrom(returnType);
     }
     #endregion
 
