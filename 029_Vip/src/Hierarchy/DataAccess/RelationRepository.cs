@@ -61,7 +61,7 @@ namespace Hierarchy.DataAccess
 			else
 			{
 				// A missing master is matched as a NULL master, meaning a top-level relation.
-				criteria.Add(Restrictions.Eq("Master.Id", null));
+				criteria.Add(Restrictions.IsNull("Master.Id"));
 			}
 
 			return criteria.UniqueResult<T>();
