@@ -102,6 +102,31 @@ namespace RentaRel.Tests.Account
     }
 
     [Fact]
+    public void AccountInTwoFilteredApplicationsIsFoundOnce()
+    {
+      int accountId;
+      int[] appIds;
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var apps = ObjectBuilder.GetInstance<global::Application.ServiceLayer.IApplicationServices>();
+        appIds = new[] { m_name, m_name + "-2" }.Select(a_app => apps.CreateNewApplication(a_app, "Aplikacja").Id).ToArray();
+        foreach (var id in appIds) { apps.ActivateApplication(id); apps.PublishApplication(id); }
+        accountId = ObjectBuilder.GetInstance<IUserAccountServiceLayer>()
+          .CreateNewAccount(m_name, "Nowak", "Jan", "P" + m_name, "S" + m_name, "Kraków", "30-001", "Długa", "1", "123", "jan@example.com").Id;
+      }
+      using (SimpleDataContextManager.CreateScoped())
+        foreach (var id in appIds) ObjectBuilder.GetInstance<IApplicationServiceLayer>().ActivateAccountInApplication(accountId, id);
+
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var found = new Vip.DataAccess.Repositores.AccountRepository().FindByParameters(null, null, "P" + m_name, null, appIds, null, null, null, null, null, out var total);
+        Assert.Equal(new[] { accountId }, found.Select(a_account => a_account.Id));
+        Assert.Equal(1, total);
+        Assert.Equal(new[] { accountId }, ObjectBuilder.GetInstance<IAccountServices>().Find(null, m_name, null, null, null, appIds, null, null, null, null, null, out _).Select(a_account => a_account.Id));
+      }
+    }
+
+    [Fact]
     public void ApplicationWithRolesAndProfileIsAssignedToAnAccount()
     {
       int appId, accountId, profileId, roleId, groupId;

@@ -103,7 +103,11 @@ namespace Vip.DataAccess.Repositores
          }
          if (a_filterByApps != null && a_filterByApps.Length > 0)
          {
-            criteria.CreateCriteria("Applications").Add(Restrictions.In("Id", a_filterByApps));
+            DetachedCriteria appFilter = DetachedCriteria.For<UserAccount>("appAcc")
+               .CreateAlias("appAcc.Applications", "app")
+               .Add(Restrictions.In("app.Id", a_filterByApps))
+               .SetProjection(Projections.Property("appAcc.Id"));
+            criteria.Add(Subqueries.PropertyIn("Id", appFilter));
          }
          if (a_accountId.HasValue)
          {
@@ -181,7 +185,11 @@ namespace Vip.DataAccess.Repositores
          }
          if (a_filterByApps != null && a_filterByApps.Length != 0)
          {
-            criteria.CreateCriteria("Applications").Add(Restrictions.In("Id", a_filterByApps));
+            DetachedCriteria appFilter = DetachedCriteria.For<UserAccount>("appAcc")
+               .CreateAlias("appAcc.Applications", "app")
+               .Add(Restrictions.In("app.Id", a_filterByApps))
+               .SetProjection(Projections.Property("appAcc.Id"));
+            criteria.Add(Subqueries.PropertyIn("Id", appFilter));
          }
          if (a_accountId.HasValue)
          {
