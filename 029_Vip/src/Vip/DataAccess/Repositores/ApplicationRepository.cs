@@ -91,15 +91,17 @@ namespace Vip.DataAccess.Repositores
             {
                 criteria.Add(Restrictions.Eq("Id", a_appId.Value));
             }
+            ICriteria accountsCriteria = null;
             if (a_userId.HasValue)
             {
-                // If both a user id and a user name are given, each adds its own join to Accounts,
-                // so the two conditions do not have to hold for the same account.
-                criteria.CreateCriteria("Accounts").Add(Restrictions.Eq("Id", a_userId.Value));
+                // If both a user id and a user name are given, they share one join to Accounts,
+                // so the two conditions must hold for the same account.
+                accountsCriteria = criteria.CreateCriteria("Accounts");
+                accountsCriteria.Add(Restrictions.Eq("Id", a_userId.Value));
             }
             if (!string.IsNullOrEmpty(a_userName))
             {
-                criteria.CreateCriteria("Accounts").Add(Restrictions.Eq("Name", a_userName));
+                (accountsCriteria ?? criteria.CreateCriteria("Accounts")).Add(Restrictions.Eq("Name", a_userName));
             }
             if (appsNotInActive != null && appsNotInActive.Length > 0)
             {
