@@ -127,6 +127,22 @@ namespace RentaRel.Tests.Account
     }
 
     [Fact]
+    public void PrimaryProfileLyingInsideThePeriodCountsAsAnotherOne()
+    {
+      int appId, accountId;
+      var profiles = ObjectBuilder.GetInstance<IProfileServices>();
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        appId = ObjectBuilder.GetInstance<global::Application.ServiceLayer.IApplicationServices>().CreateNewApplication(m_name, "Aplikacja").Id;
+        accountId = ObjectBuilder.GetInstance<IUserAccountServiceLayer>()
+          .CreateNewAccount(m_name, "Nowak", "Jan", "P" + m_name, "S" + m_name, "Kraków", "30-001", "Długa", "1", "123", "jan@example.com").Id;
+        profiles.CreateNew("Profil", "Opis", ProfileType.Primary, DateTime.Today.AddDays(10), DateTime.Today.AddDays(20), appId, accountId);
+      }
+      using (SimpleDataContextManager.CreateScoped())
+        Assert.True(profiles.AccountHasOtherPrimaryProfileForAppInPeriod(DateTime.Today, DateTime.Today.AddDays(30), appId, 0, accountId));
+    }
+
+    [Fact]
     public void ApplicationWithRolesAndProfileIsAssignedToAnAccount()
     {
       int appId, accountId, profileId, roleId, groupId;

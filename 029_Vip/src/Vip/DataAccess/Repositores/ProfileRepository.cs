@@ -390,17 +390,16 @@ namespace Vip.DataAccess.Repositores
             a_dateFrom = a_dateFrom.HasValue ? a_dateFrom : DateTime.MinValue;
 
             AbstractCriterion if1From = Restrictions.And(
-                Restrictions.Or(Restrictions.Le("ActiveFrom", a_dateFrom), Restrictions.IsNull("ActiveFrom")),
+                Restrictions.Or(Restrictions.Le("ActiveFrom", a_dateTo), Restrictions.IsNull("ActiveFrom")),
                 Restrictions.Or(Restrictions.Ge("ActiveTo", a_dateFrom), Restrictions.IsNull("ActiveTo")));
 
             AbstractCriterion if1To = Restrictions.And(
                 Restrictions.Or(Restrictions.Le("ActiveFrom", a_dateTo), Restrictions.IsNull("ActiveFrom")),
                 Restrictions.Or(Restrictions.Ge("ActiveTo", a_dateTo), Restrictions.IsNull("ActiveTo")));
 
-            // A profile passes when its active period covers either end of the requested range.
-            // With ActiveFrom 1 Jan, ActiveTo 31 Jan and a range of 10 to 20 Jan, both ends fall
-            // inside, so it matches; a profile lying wholly inside the range, such as 12 to 15
-            // Jan, covers neither end and does not match.
+            // A profile passes when its active period overlaps the requested range in any way.
+            // With ActiveFrom 1 Jan, ActiveTo 31 Jan and a range of 10 to 20 Jan, it matches; a
+            // profile lying wholly inside the range, such as 12 to 15 Jan, matches as well.
             criteria.Add(Restrictions.Or(if1To, if1From));
         }
 
