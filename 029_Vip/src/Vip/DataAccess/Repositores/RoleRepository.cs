@@ -412,6 +412,7 @@ namespace Vip.DataAccess.Repositores
             // The single positional parameter is the group id used in the anchor part of the
             // recursion.
             q.SetParameter(0, a_roleID);
+            q.AddEntity(typeof(Role));
 
             return q.List<Role>();
         }
@@ -464,11 +465,14 @@ namespace Vip.DataAccess.Repositores
                     criteria.Add(Restrictions.Eq("Type", Convert.ToChar(ROLE_TYPE.ROLE)));
             }
 
-            // The application filter is applied only for a non-empty array. It joins the role's
-            // applications and keeps roles linked to any of the given ids.
+            // The application filter is applied only for a non-empty array. It keeps roles linked
+            // to any of the given ids, each role once.
             if (a_filterByApps != null && a_filterByApps.Length > 0)
             {
-                criteria.CreateCriteria("ActiveInApplications").Add(Restrictions.In("Id", a_filterByApps));
+                criteria.Add(Subqueries.PropertyIn("Id", DetachedCriteria.For(typeof(Role))
+                    .CreateAlias("ActiveInApplications", "activeInApp")
+                    .Add(Restrictions.In("activeInApp.Id", a_filterByApps))
+                    .SetProjection(Projections.Id())));
             }
 
             return criteria;
