@@ -109,11 +109,13 @@ namespace RentaRel.Framework.Serialization
 
 			if (typeName[pos] == '[')
 			{
-				// Takes '[', ']' and ',' characters in any order as the array suffix; they are not
-				// checked for balance.
-				for (var ch = typeName[pos]; (ch == '[') || (ch == ']') || (ch == ','); ch = typeName[pos])
+				// Takes '[' and ']' characters, and ',' only after an open '[', as the array suffix;
+				// they are not checked for balance.
+				var inBrackets = false;
+				for (var ch = typeName[pos]; (ch == '[') || (ch == ']') || ((ch == ',') && inBrackets); ch = typeName[pos])
 				{
 					ret.Array += ch.ToString();
+					inBrackets = ch != ']';
 					pos++;
 
 					if (typeName.Length <= pos) return ret;

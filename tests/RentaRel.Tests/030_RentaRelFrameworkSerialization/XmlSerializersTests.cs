@@ -189,6 +189,7 @@ namespace RentaRel.Tests.FrameworkSerialization
     [InlineData(typeof(Entry[]))]
     [InlineData(typeof(Dictionary<string, int?>))]
     [InlineData(typeof(KeyValuePair<int, RoleEntry>))]
+    [InlineData(typeof(Dictionary<int[], string>))]
     public void TypeNames_WrittenShortAreReadBack_AndAssemblyQualifiedOnesStillRead(Type a_type)
     {
       string name = XmlSerializersConfiguration.GetTypeName(a_type);
