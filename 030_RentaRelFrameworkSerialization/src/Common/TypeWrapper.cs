@@ -40,7 +40,7 @@ namespace RentaRel.Framework.Serialization.Common
 
         public IEnumerable<FieldInfoWrapper> GetFields()
         {
-            return this.GetFields(BindingFlags.Default);
+            return this.GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace RentaRel.Framework.Serialization.Common
 
         public IEnumerable<PropertyInfoWrapper> GetProperties()
         {
-            return this.GetProperties(BindingFlags.Default);
+            return this.GetProperties(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace RentaRel.Framework.Serialization.Common
 
         public IEnumerable<MethodInfoWrapper> GetMethods()
         {
-            return this.GetMethods(BindingFlags.Default);
+            return this.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public);
         }
 
         /// <summary>
