@@ -103,8 +103,8 @@ namespace RentaRel.Framework.Serialization
         }
 
         /// <summary>
-        /// Int32 zero covers bool, char and the smaller integer types; only double, float and long
-        /// need their own constant width.
+        /// Int32 zero covers bool, char and the smaller integer types; only double, float, long and
+        /// ulong need their own constant width.
         /// </summary>
         public static FluentILGenerator EmitLoadDefaultPrimitive(this FluentILGenerator a_gen, Type a_type)
         {
@@ -115,7 +115,7 @@ namespace RentaRel.Framework.Serialization
                 a_gen.Emit(OpCodes.Ldc_R8, (double)0);
             else if (a_type == typeof(float))
                 a_gen.Emit(OpCodes.Ldc_R4, (float)0);
-            else if (a_type == typeof(long))
+            else if (a_type == typeof(long) || a_type == typeof(ulong))
                 a_gen.Emit(OpCodes.Ldc_I8, (long)0);
             else
                 a_gen.Emit(OpCodes.Ldc_I4, 0);
