@@ -20,8 +20,8 @@ namespace RentaRel.Framework.Serialization.PlugIns.Common
             a_ctx.ILGenerator.Emit(OpCodes.Call, Sm_binaryWriter[typeof(string)]);
             a_ctx.EmitLoadWriter();
             a_ctx.EmitLoadValue();
-            // The lookup throws KeyNotFoundException at emit time for any type not in the table,
-            // although CanHandle accepts every member.
+            // CanHandle accepts only types in the table, so the lookup finds a write method for
+            // every handled member.
             a_ctx.ILGenerator.Emit(OpCodes.Call, Sm_binaryWriter[a_ctx.SerializedType]);
         }
 
@@ -32,15 +32,31 @@ namespace RentaRel.Framework.Serialization.PlugIns.Common
 
         public bool CanHandle(MemberInfoWrapper a_serializedMember, Type a_serializedType, ICustomAttributeProvider a_attributeProvider)
         {
-            return true;
+            return Sm_binaryWriter.ContainsKey(a_serializedType);
         }
 
         public void Init(IExtensionContainer a_extensionContainer)
         {
         }
+
+        private static void WriteDateTime(BinaryWriter a_writer, DateTime a_value)
+        {
+            a_writer.Write(a_value.ToBinary());
+        }
+
+        private static void WriteTimeSpan(BinaryWriter a_writer, TimeSpan a_value)
+        {
+            a_writer.Write(a_value.Ticks);
+        }
+
+        private static void WriteGuid(BinaryWriter a_writer, Guid a_value)
+        {
+            a_writer.Write(a_value.ToByteArray());
+        }
         /// <summary>
-        /// Maps each supported value type to the matching BinaryWriter.Write overload so the
-        /// emitted call is bound without overload resolution at run time.
+        /// Maps each supported value type to the matching BinaryWriter.Write overload, or to a
+        /// private helper that writes it through one, so the emitted call is bound without
+        /// overload resolution at run time.
         /// </summary>
         private static readonly Dictionary<Type, MethodInfo> Sm_binaryWriter = new Dictionary<Type, MethodInfo>
 		{
@@ -151,26 +167,17 @@ namespace RentaRel.Framework.Serialization.PlugIns.Common
 
 			{
 				typeof(DateTime),
-				typeof(BinaryWriter).GetInstanceMethod("Write", new Type[]
-				{
-					typeof(DateTime)
-				})
+				typeof(BinarySerializationProvider).GetMethod("WriteDateTime", BindingFlags.NonPublic | BindingFlags.Static)
 			},
 
 			{
 				typeof(TimeSpan),
-				typeof(BinaryWriter).GetInstanceMethod("Write", new Type[]
-				{
-					typeof(TimeSpan)
-				})
+				typeof(BinarySerializationProvider).GetMethod("WriteTimeSpan", BindingFlags.NonPublic | BindingFlags.Static)
 			},
 
 			{
 				typeof(Guid),
-				typeof(BinaryWriter).GetInstanceMethod("Write", new Type[]
-				{
-					typeof(Guid)
-				})
+				typeof(BinarySerializationProvider).GetMethod("WriteGuid", BindingFlags.NonPublic | BindingFlags.Static)
 			},
 
 			{
