@@ -72,6 +72,13 @@ namespace RentaRel.Tests.FrameworkSerialization
     public string After { get; set; }
   }
 
+  public struct Span
+  {
+    public int From { get; set; }
+    public int To { get; set; }
+    public bool ShouldSerializeFrom() { return From != 0; }
+  }
+
   public class GridHolder { public int[,] Grid { get; set; } = new int[1, 1]; }
 
   public class QueueHolder { public Queue Items { get; set; } = new Queue(); }
@@ -147,6 +154,15 @@ namespace RentaRel.Tests.FrameworkSerialization
 
       Assert.Equal(a_value, back.Value);
       Assert.Equal(a_value as string, back.Text);
+    }
+
+    [Fact]
+    public void StructWithShouldSerialize_RoundTrips()
+    {
+      Span back = RoundTrip<Span>(new Span { From = 0, To = 2 });
+
+      Assert.Equal(0, back.From);
+      Assert.Equal(2, back.To);
     }
 
     [Fact]

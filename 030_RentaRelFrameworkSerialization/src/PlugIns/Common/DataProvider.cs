@@ -104,9 +104,20 @@ namespace RentaRel.Framework.Serialization.PlugIns.Common
                     a_ctx.SerializedMember.Name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 
                 if (methodInfo != null)
-                    a_ctx.EmitLoadObject(objectType).
-                        Emit(OpCodes.Call, methodInfo).
-                        Emit(OpCodes.Brfalse, skipSerializationProcessing);
+                {
+                    a_ctx.EmitLoadObject(objectType);
+
+                    if (objectType.IsValueType)
+                    {
+                        var shouldSerializeLocal = a_ctx.ILGenerator.DeclareLocal(objectType);
+
+                        a_ctx.ILGenerator.Emit(OpCodes.Stloc, shouldSerializeLocal);
+                        a_ctx.ILGenerator.Emit(OpCodes.Ldloca, shouldSerializeLocal);
+                    }
+
+                    a_ctx.ILGenerator.Emit(OpCodes.Call, methodInfo);
+                    a_ctx.ILGenerator.Emit(OpCodes.Brfalse, skipSerializationProcessing);
+                }
 
                 // For a value-type owner the getter needs an address, so the value is stored in a
                 // fresh local and its address is loaded instead.
