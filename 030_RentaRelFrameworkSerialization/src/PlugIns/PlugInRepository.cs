@@ -173,20 +173,20 @@ namespace RentaRel.Framework.Serialization.PlugIns
 
       /// <summary>
       /// Copies the lists so that registrations made after this call do not reach the returned
-      /// repository. The definition objects themselves and the compile-time plug-in instances are
-      /// shared between builds, not copied.
+      /// repository. Run-time definitions are copied per build; the compile-time definition objects
+      /// and the compile-time plug-in instances are shared between builds, not copied.
       /// </summary>
       public PlugInRepository Build(IExtensionContainer a_extensionContainer)
       {
         PlugInRepository plugInRepository = new PlugInRepository(a_extensionContainer);
 
         plugInRepository.m_compileTimeConstructorProviderDefs = new List<CompileTimeConstructorPlugInDef>(m_compileTimeConstructorProviderDefs);
-        plugInRepository.m_runTimeConstructorProviderDefs = new List<RunTimeConstructorPlugInDef>(m_runTimeConstructorProviderDefs);
+        plugInRepository.m_runTimeConstructorProviderDefs = m_runTimeConstructorProviderDefs.ConvertAll(a_d => new RunTimeConstructorPlugInDef(a_d.CreationMethod));
 
         plugInRepository.m_compileTimeDataProviderDefs = new List<CompileTimePlugInDef<IDataProviderCT>>(m_compileTimeDataProviderDefs);
 
         plugInRepository.m_compileTimeSerializationProviderDefs = new List<CompileTimePlugInDef<ISerializationProviderCT>>(m_compileTimeSerializationProviderDefs);
-        plugInRepository.m_runTimeSerializationProviderDefs = new List<RunTimePlugInDef<ISerializationProviderRT>>(m_runTimeSerializationProviderDefs);
+        plugInRepository.m_runTimeSerializationProviderDefs = m_runTimeSerializationProviderDefs.ConvertAll(a_d => new RunTimePlugInDef<ISerializationProviderRT>(a_d));
 
         // The order provider and the type manager are cloned, so each built repository gets its
         // own instance. Both are optional at build time.
@@ -279,6 +279,13 @@ namespace RentaRel.Framework.Serialization.PlugIns
         }
         SupportedActivity = a_activity;
         MemberFilter = a_memberFilterCallback;
+      }
+
+      public RunTimePlugInDef(RunTimePlugInDef<T> a_ref)
+      {
+        CreationMethod = a_ref.CreationMethod;
+        SupportedActivity = a_ref.SupportedActivity;
+        MemberFilter = a_ref.MemberFilter;
       }
     }
     private sealed class SerializationOrderPlugInDef
