@@ -29,18 +29,20 @@ namespace RentaRel.Framework.Serialization.PlugIns.Xml
 		this
 		ICustomAttributeProvider a_attributeProvider)
 		{
-			// Order defaults to -1 in System.Xml, so only attributes with an explicit positive
+			// Order defaults to -1 in System.Xml, so only attributes with an explicit non-negative
 			// Order are returned.
-			return a_attributeProvider.GetCustomAttributes<XmlElementAttribute>(false).FirstOrDefault(a_attr => a_attr.Order > 0);
+			return a_attributeProvider.GetCustomAttributes<XmlElementAttribute>(false).FirstOrDefault(a_attr => a_attr.Order >= 0);
 		}
 		internal static XmlArrayAttribute GetXmlArrayAttributeWithOrder(
 		this
 		ICustomAttributeProvider a_attributeProvider)
 		{
-			return a_attributeProvider.GetCustomAttributes<XmlArrayAttribute>(false).FirstOrDefault(a_attr => a_attr.Order > 0);
+			// Order defaults to -1 here as well, so an explicit Order of zero is returned.
+			return a_attributeProvider.GetCustomAttributes<XmlArrayAttribute>(false).FirstOrDefault(a_attr => a_attr.Order >= 0);
 		}
 		/// <summary>
-		/// Order must be positive here too; attributes that leave Order unset are ignored.
+		/// Order must be positive here, because this attribute's Order defaults to zero;
+		/// attributes that leave Order unset are ignored.
 		/// </summary>
 		internal static XmlCommaArrayAttribute GetXmlComaArrayAttributeWithOrder(
 		this
