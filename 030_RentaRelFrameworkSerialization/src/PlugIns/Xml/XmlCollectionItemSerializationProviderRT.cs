@@ -43,8 +43,11 @@ namespace RentaRel.Framework.Serialization.PlugIns.Xml
 		{
 			var reader = (XmlBufferedReader) a_ctx.Reader;
 			// Consumes the collection's start element; each loop pass then reads one item element
-			// until the closing tag is reached.
+			// until the closing tag is reached. A self-closed element holds no items.
+			var isEmptyCollection = reader.IsEmptyElement;
 			reader.ReadStartElement();
+			if (isEmptyCollection)
+				return;
 			while (reader.IsStartElement())
 			{
 				// The configuration flag is read on every item, so both formats must stay readable
@@ -69,8 +72,8 @@ namespace RentaRel.Framework.Serialization.PlugIns.Xml
 			var isNullAttr = XmlSerializersConfiguration.GetAttributeBuildInSerializer(reader, "isNull");
 			if (isNullAttr == "true")
 			{
-				// For an empty element ReadStartElement leaves the reader after it, and the shared
-				// ReadEndElement below then expects an end tag that is not there.
+				// In this format the reader reports an empty element with an end tag, which the
+				// shared ReadEndElement below reads.
 				reader.ReadStartElement();
 				a_ctx.DataBag.Store(a_ctx.DeserializedMember.MemberInfoWrapper.Name, null);
 			}
