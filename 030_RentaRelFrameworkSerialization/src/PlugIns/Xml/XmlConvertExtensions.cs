@@ -199,21 +199,19 @@ namespace RentaRel.Framework.Serialization.PlugIns.Xml
 		}
 
 		/// <summary>
-		/// Unlike the other nullable parsers, an empty string is not mapped to null and makes
-		/// Enum.Parse throw.
+		/// Like the other nullable parsers, an empty string is mapped to null.
 		/// </summary>
 		internal static T? ToNullableEnum<T>(string a_str) where T : struct
 		{
-			return new T?((T) Enum.Parse(typeof (T), a_str));
+			return string.IsNullOrEmpty(a_str) ? (T?) null : new T?((T) Enum.Parse(typeof (T), a_str));
 		}
 
 		/// <summary>
-		/// An empty string throws here as well, even though the nullable writer produces one for
-		/// null.
+		/// An empty string, which the nullable writer produces for null, is read back as null.
 		/// </summary>
 		internal static object ToNullableUntypedEnum(Type a_enumType, string a_str)
 		{
-			return Enum.Parse(a_enumType, a_str);
+			return string.IsNullOrEmpty(a_str) ? null : Enum.Parse(a_enumType, a_str);
 		}
 
 		internal static DateTime ToDateTime(string a_str)
