@@ -223,7 +223,7 @@ namespace RentaRel.Framework.Serialization.Serialization
                 
                 a_ctx.SetSerializedValueVariableIndex(valueVarResolver.LocalIndex);
                 
-                a_ctx.ILGenerator.Emit(OpCodes.Stloc, valueVarResolver.LocalIndex);
+                a_ctx.ILGenerator.Emit(OpCodes.Stloc, valueVarResolver);
             }
             
             else
@@ -232,7 +232,7 @@ namespace RentaRel.Framework.Serialization.Serialization
                 
                 a_ctx.SetSerializedValueVariableIndex(valueVarResolver.LocalIndex);
                 
-                a_ctx.ILGenerator.Emit(OpCodes.Stloc, valueVarResolver.LocalIndex);
+                a_ctx.ILGenerator.Emit(OpCodes.Stloc, valueVarResolver);
             }
 
             ISerializationProviderCT provider = m_compileTimePlugInRepository.GetSerializationProvider(
