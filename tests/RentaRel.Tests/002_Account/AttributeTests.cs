@@ -101,6 +101,18 @@ namespace RentaRel.Tests.Account
     }
 
     [Fact]
+    public void OptionalChoiceGivenNoValueKeepsItsChoice()
+    {
+      using (SimpleDataContextManager.CreateScoped())
+        ObjectBuilder.GetInstance<IAttributeConfigurationServices>().AddAttribute(m_objectType, "Piętro", "", true, false, AttributeTypeFactory.Type.Choice, "wybór", "", null, null, "parter|I");
+
+      Assert.Empty(Set("Piętro", "I"));
+      Assert.Empty(Set("Piętro", null));
+      using (SimpleDataContextManager.CreateScoped())
+        Assert.Equal("I", ObjectBuilder.GetInstance<IAttributeServices>().GetAttributes(m_objectType, "7", true, null).Single().Item.Value);
+    }
+
+    [Fact]
     public void LayoutOfTheObjectTypeIsStoredThenReplaced()
     {
       var column = new Column();

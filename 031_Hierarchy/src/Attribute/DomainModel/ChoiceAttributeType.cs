@@ -24,11 +24,12 @@ namespace Attribute.DomainModel
         }
 
         /// <summary>
-        /// Empty input that is not required passes and leaves the old choice in place.
+        /// A null input that is not required passes and leaves the old choice in place; an empty
+        /// one clears it.
         /// </summary>
         public override void SetValue(object a_value, AttributeData a_data, IList<DomainEvent> a_result, bool a_required)
         {
-            if (ValidateValue(a_value, a_result, a_required))
+            if (ValidateValue(a_value, a_result, a_required) && a_value != null)
                 a_data.ChoiceValue = a_value.ToString();
         }
 
