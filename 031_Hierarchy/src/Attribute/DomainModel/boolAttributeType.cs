@@ -28,7 +28,7 @@ namespace Attribute.DomainModel
             if (ValidateValue(a_value, a_result, a_required))
             {
                 bool newValue;
-                if (bool.TryParse(a_value.ToString(), out newValue))
+                if (a_value != null && bool.TryParse(a_value.ToString(), out newValue))
                     a_data.BoolValue = newValue;
             }
         }
