@@ -32,7 +32,7 @@ namespace Attribute.DomainModel
             if (ValidateValue(a_value, a_result, a_required))
             {
                 decimal newValue;
-                if (decimal.TryParse(a_value.ToString(), out newValue))
+                if (a_value != null && decimal.TryParse(a_value.ToString(), out newValue))
                     a_data.DecimalValue = newValue;
             }
         }
