@@ -32,7 +32,7 @@ namespace Attribute.DomainModel
             if (ValidateValue(a_value, a_result, a_required))
             {
                 int newValue;
-                if (int.TryParse(a_value.ToString(), out newValue))
+                if (a_value != null && int.TryParse(a_value.ToString(), out newValue))
                     a_data.IntValue = newValue;
             }
         }
