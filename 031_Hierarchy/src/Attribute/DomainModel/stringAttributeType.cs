@@ -31,7 +31,7 @@ namespace Attribute.DomainModel
         public override void SetValue(object a_value, AttributeData a_data, IList<DomainEvent> a_result, bool a_required)
         {
             if (ValidateValue(a_value, a_result, a_required))
-                a_data.StringValue = a_value.ToString();
+                a_data.StringValue = a_value != null ? a_value.ToString() : null;
         }
 
         /// <summary>
