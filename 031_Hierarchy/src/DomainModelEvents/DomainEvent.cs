@@ -22,6 +22,8 @@ namespace DomainModelEvents
         [ThreadStatic]
         private List<Action> _actions;
 
+        private readonly object _sync = new object();
+
         public void SetCallback(Action callback)
         {
             _messageAction = callback;
@@ -62,17 +64,26 @@ namespace DomainModelEvents
         /// </summary>
         public IDisposable Register(Action callback)
         {
-            actions.Add(callback);
+            lock (_sync)
+            {
+                actions.Add(callback);
+            }
 
-            return new DomainEventRegistrationRemover(() => actions.Remove(callback));
+            return new DomainEventRegistrationRemover(() => { lock (_sync) { actions.Remove(callback); } });
         }
         /// <summary>
-        /// Runs the registered callbacks synchronously and in order; a callback that registers or
-        /// removes one during the loop makes the enumeration throw.
+        /// Runs the callbacks registered when the call starts synchronously and in order; callbacks
+        /// registered or removed during the loop take effect on the next call.
         /// </summary>
         public void Raise()
         {
-            foreach (var action in actions)
+            Action[] snapshot;
+            lock (_sync)
+            {
+                snapshot = actions.ToArray();
+            }
+
+            foreach (var action in snapshot)
             {
                 action.Invoke();
             }
