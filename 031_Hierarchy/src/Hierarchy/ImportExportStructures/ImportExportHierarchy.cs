@@ -172,7 +172,7 @@ namespace Hierarchy.ImportExportStructures
             if (null == (object)a_hierarchy1 || null == (object)a_hierarchy2)
             {
 
-                return true;
+                return (null == (object)a_hierarchy1 && null == (object)a_hierarchy2);
             }
 
             return (a_hierarchy1.Name == a_hierarchy2.Name);
@@ -183,7 +183,7 @@ namespace Hierarchy.ImportExportStructures
             if ((null == (object)a_hierarchy1) || (null == (object)a_hierarchy2))
             {
 
-                return true;
+                return !((null == (object)a_hierarchy1) && (null == (object)a_hierarchy2));
             }
 
             return !(a_hierarchy1 == a_hierarchy2);
@@ -203,10 +203,6 @@ namespace Hierarchy.ImportExportStructures
         {
             int hash = 17;
             hash = hash * 23 + this.Name.GetHashCode();
-            hash = hash * 23 + (this.Active == null ? 0 : this.Active.GetHashCode());
-            hash = hash * 23 + (this.Published == null ? 0 : this.Published.GetHashCode());
-            hash = hash * 23 + (int)this.NewID;
-            hash = hash * 23 + (int)this.OldID;
 
             return hash;
         }
