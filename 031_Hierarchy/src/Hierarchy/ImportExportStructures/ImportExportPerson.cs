@@ -192,7 +192,7 @@ namespace Hierarchy.ImportExportStructures
         {
             if (null == (object)a_person1 || null == (object)a_person2)
             {
-                return true;
+                return ((object)a_person1 == (object)a_person2);
             }
 
             return ((a_person1.Login == a_person2.Login) &&
@@ -201,13 +201,11 @@ namespace Hierarchy.ImportExportStructures
         }
 
         /// <summary>
-        /// Returns true whenever either side is null.
+        /// Returns true when only one side is null.
         /// </summary>
         public static bool operator !=(ImportExportPerson a_person1, ImportExportPerson a_person2)
         {
-            return ((null == (object)a_person1) ||
-                    (null == (object)a_person2) ||
-                    !(a_person1 == a_person2));
+            return !(a_person1 == a_person2);
         }
 
         public override bool Equals(object other)
@@ -217,17 +215,13 @@ namespace Hierarchy.ImportExportStructures
         }
 
         /// <summary>
-        /// Includes every field, including both ids and IsRemoved; a null string field throws here.
+        /// Includes only the fields used by equality; a null string field throws here.
         /// </summary>
         public override int GetHashCode()
         {
             int hash = 17;
-            hash = hash * 23 + (int)this.NewID;
-            hash = hash * 23 + (int)this.OldID;
-            hash = hash * 23 + this.PrimaryId.GetHashCode();
             hash = hash * 23 + this.FirstName.GetHashCode();
             hash = hash * 23 + this.LastName.GetHashCode();
-            hash = hash * 23 + this.IsRemoved.GetHashCode();
             hash = hash * 23 + this.Login.GetHashCode();
 
             return hash;
