@@ -144,7 +144,7 @@ namespace Hierarchy.ImportExportStructures
             if ((null == (object)a_relation1) ||
                 (null == (object)a_relation2))
             {
-                return true;
+                return ((object)a_relation1 == (object)a_relation2);
             }
             return ((a_relation1.Master == a_relation2.Master) && (a_relation1.Slave == a_relation2.Slave) && (a_relation1.HierarchyID == a_relation2.HierarchyID));
         }
