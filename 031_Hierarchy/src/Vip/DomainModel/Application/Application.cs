@@ -26,6 +26,7 @@ namespace Vip.DomainModel.Application
         {
             Name = a_name;
             Description = a_description;
+            UnitHierarchyList = new List<UnitHierarchy>();
         }
 
         public virtual void Rename(string a_name, string a_description)
