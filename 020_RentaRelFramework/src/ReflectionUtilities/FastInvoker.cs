@@ -193,9 +193,10 @@ namespace RentaRel.Framework.ReflectionUtilities
 		}
 
 		/// <summary>
-		/// Builds a cache key such as "VI_Ns.Type_Method_R_VR" for an instance virtual method
-		/// returning a reference and taking a value and a reference parameter; parameter types
-		/// themselves are left out, so overloads with the same shape share a key.
+		/// Builds a cache key such as "VI_Ns.Type_Method_RSystem.String_VSystem.Int32RSystem.String"
+		/// for an instance virtual method returning a reference and taking a value and a reference
+		/// parameter; the return type, type arguments and parameter types are included, so
+		/// overloads get distinct keys.
 		/// </summary>
 		private static string GetMethodSignature(MethodInfo a_methodInfo)
 		{
@@ -223,6 +224,11 @@ namespace RentaRel.Framework.ReflectionUtilities
 					sbMethSignature.Append('V');
 				else
 					sbMethSignature.Append('R');
+			// The return type and type arguments tell apart conversion operators and generic
+			// method instances that take the same parameters.
+			sbMethSignature.Append(a_methodInfo.ReturnType.ToString());
+			foreach (Type typeArgument in a_methodInfo.GetGenericArguments())
+				sbMethSignature.Append(typeArgument.ToString());
 			
 			sbMethSignature.Append('_');
 
@@ -232,6 +238,7 @@ namespace RentaRel.Framework.ReflectionUtilities
 					sbMethSignature.Append('V');
 				else
 					sbMethSignature.Append('R');
+				sbMethSignature.Append(parameterInfo.ParameterType.ToString());
 			}
 
 			return sbMethSignature.ToString();
