@@ -37,12 +37,12 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB
             _diagnosticService = new DiagnosticService();
             ObjectBuilder.RegisterType<IComponentInfoService, ClientInfoService>(Scope.Prototype);
             ObjectBuilder.RegisterInstance<IDiagnosticService>(_diagnosticService);
-            ObjectBuilder.RegisterType<ComponentAvailabilityThread, ComponentAvailabilityThread>(Scope.Prototype);
+            ObjectBuilder.RegisterType<ComponentAvailabilityThread, ComponentAvailabilityThread>(Scope.Singleton);
             ObjectBuilder.RegisterType<IEnvironment, ClientEnvironment>(Scope.Prototype);
             ObjectBuilder.RegisterType<IActivityTimeoutService, ActivityTimeoutService>(Scope.Prototype);
             ObjectBuilder.RegisterType<IComponentsDiagnosticInfoProvider, NLB.Services.ComponentsDiagnosticInfoProvider>(Scope.Prototype);
-            ObjectBuilder.RegisterType<HeartBeatDevice, HeartBeatDevice>(Scope.Prototype);
-            ObjectBuilder.RegisterType<ComponentDiagnosticDevice, ComponentDiagnosticDevice>(Scope.Prototype);
+            ObjectBuilder.RegisterType<HeartBeatDevice, HeartBeatDevice>(Scope.Singleton);
+            ObjectBuilder.RegisterType<ComponentDiagnosticDevice, ComponentDiagnosticDevice>(Scope.Singleton);
 
             var configuration = ObjectBuilder.GetInstance<IComponentConfiguration>();
             // Without a services host address the client registers its types but starts no devices
