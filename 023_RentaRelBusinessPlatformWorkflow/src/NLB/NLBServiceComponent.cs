@@ -57,13 +57,13 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB
             m_diagnosticService = new DiagnosticService();
             ObjectBuilder.RegisterInstance<IDiagnosticService>(m_diagnosticService);
             ObjectBuilder.RegisterType<IResponseReceivedNotificationService, ResponseReceivedNotificationService>(Scope.Prototype);
-            ObjectBuilder.RegisterType<PriorityQueueDevice, PriorityQueueDevice>(Scope.Prototype);
-            ObjectBuilder.RegisterType<ComponentsDevice, ComponentsDevice>(Scope.Prototype);
-            ObjectBuilder.RegisterType<TimerExpiredDevice, TimerExpiredDevice>(Scope.Prototype);
-            ObjectBuilder.RegisterType<HeartBeatComponentsDevice, HeartBeatComponentsDevice>(Scope.Prototype);
-            ObjectBuilder.RegisterType<DiagnosticDevice, DiagnosticDevice>(Scope.Prototype);
-            ObjectBuilder.RegisterType<TaskMessageDevice, TaskMessageDevice>(Scope.Prototype);
-            ObjectBuilder.RegisterType<ServicesHostDiagnosticDevice, ServicesHostDiagnosticDevice>(Scope.Prototype);
+            ObjectBuilder.RegisterType<PriorityQueueDevice, PriorityQueueDevice>(Scope.Singleton);
+            ObjectBuilder.RegisterType<ComponentsDevice, ComponentsDevice>(Scope.Singleton);
+            ObjectBuilder.RegisterType<TimerExpiredDevice, TimerExpiredDevice>(Scope.Singleton);
+            ObjectBuilder.RegisterType<HeartBeatComponentsDevice, HeartBeatComponentsDevice>(Scope.Singleton);
+            ObjectBuilder.RegisterType<DiagnosticDevice, DiagnosticDevice>(Scope.Singleton);
+            ObjectBuilder.RegisterType<TaskMessageDevice, TaskMessageDevice>(Scope.Singleton);
+            ObjectBuilder.RegisterType<ServicesHostDiagnosticDevice, ServicesHostDiagnosticDevice>(Scope.Singleton);
             // Created here but started only after every component has initialized, so the devices
             // and services it resolves are already registered.
             m_nlbEnvironmentService = new NLBEnvironmentService();
