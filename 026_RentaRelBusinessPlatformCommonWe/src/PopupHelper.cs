@@ -86,9 +86,7 @@ namespace RentaRel.BusinessPlatform.Common.Web
             // object literal.
             Action<string, object> fn = (a_input, a_params) => options.Add(string.Format(a_input, a_params));
 
-            // The URL is inserted inside single quotes without JavaScript encoding, so it must not
-            // contain a quote character.
-            fn("url: '{0}'", a_url);
+            fn("url: '{0}'", HttpUtility.JavaScriptStringEncode(a_url));
             fn("width: {0}", PopupArgs.GetPopupWidth(a_popupArgs.WindowWidth));
             fn("height: {0}", PopupArgs.GetPopupHeight(a_popupArgs.WindowHeight));
             fn("modal: {0}", "true");
