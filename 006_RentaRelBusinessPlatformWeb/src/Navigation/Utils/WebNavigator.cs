@@ -96,7 +96,7 @@ namespace RentaRel.BusinessPlatform.Web.Navigation.Utils
          }
          else
          {
-            sb.AppendFormat("window.showModalDialog('{0}'", NavigationManager.GenerateElementLink(a_navigationData, m_popupKind));
+            sb.AppendFormat("window.showModalDialog('{0}'", HttpUtility.JavaScriptStringEncode(NavigationManager.GenerateElementLink(a_navigationData, m_popupKind)));
             sb.AppendFormat(",{0}", args);
             sb.AppendFormat(",'dialogWidth:{0}px;dialogHeight:{1}px;resizable:{2}');", a_popupArgs.WindowWidth, a_popupArgs.WindowHeight, "no");
          }
@@ -114,7 +114,7 @@ namespace RentaRel.BusinessPlatform.Web.Navigation.Utils
          // Uses the kind left by an earlier pop-up call, or the default value if none was made on
          // this instance.
          var link = NavigationManager.GenerateElementLink(a_navigationData, m_popupKind);
-         var script = "window.open('" + link + "','_blank', '');";
+         var script = "window.open('" + HttpUtility.JavaScriptStringEncode(link) + "','_blank', '');";
          JsArgumentsHelper.AddSimpleJs((System.Web.UI.Page)HttpContext.Current.CurrentHandler, script);
       }
 
@@ -175,7 +175,7 @@ namespace RentaRel.BusinessPlatform.Web.Navigation.Utils
          return
             string.Format(speedFormat,
                PopupHelper.GetClientId(a_clientButtonId),
-               GenerateElementLinkWithoutHeader(a_navigationData, a_popupKind),
+               HttpUtility.JavaScriptStringEncode(GenerateElementLinkWithoutHeader(a_navigationData, a_popupKind)),
                HttpUtility.HtmlEncode(RentaRel.BusinessPlatform.Web.Resources.Lang.Web.NieMoznaOdnalezcListy),
                PopupHelper.GetPopupWindowArguments(a_popupArgs, a_clientButtonId, false),
                a_context.Request.UserAgent != null && a_context.Request.UserAgent.Contains("MSIE 7.") ? "$('#m_n_CC1_ActionPanel0>.CSS_NewButton', getDoc(iframe).body).css('display', 'inline');" : string.Empty);
