@@ -1053,7 +1053,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.CustomControls
                         function =
                             handler.ActionData.AmIStaticConfirmation()
                                 ? "function(e) { e.preventDefault(); Web.Dialog.Confirm('" +
-                                    handler.ActionData.ConfirmationText.GetValue(this) +
+                                    System.Web.HttpUtility.JavaScriptStringEncode(handler.ActionData.ConfirmationText.GetValue(this)) +
                                     "', '" + Localization.ConfirmationOfTheOperation +
                                     "', {'" + Localization.Cancel + "':Web.Dialog.Hide," +
                                     "'" + Localization.Ok + "':function(){Web.Dialog.Hide();ArchGrids.InvokeAction(e);}})}"
