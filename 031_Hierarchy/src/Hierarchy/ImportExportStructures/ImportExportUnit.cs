@@ -386,7 +386,7 @@ namespace Hierarchy.ImportExportStructures
         {
             if ((null == (object)a_unit1) || (null == (object)a_unit2))
             {
-                return true;
+                return ((object)a_unit1 == (object)a_unit2);
             }
 
             return ((a_unit1.Name == a_unit2.Name) &&
@@ -396,12 +396,6 @@ namespace Hierarchy.ImportExportStructures
 
         public static bool operator !=(ImportExportUnit a_unit1, ImportExportUnit a_unit2)
         {
-            if ((null == (object)a_unit1) ||
-                (null == (object)a_unit2))
-            {
-                return true;
-            }
-
             return !(a_unit1 == a_unit2);
         }
 
@@ -412,26 +406,14 @@ namespace Hierarchy.ImportExportStructures
         }
 
         /// <summary>
-        /// Hashes all fields; any null string field or a null UnitType throws here.
+        /// Hashes the fields used by equality; a null Name or UnitType throws here.
         /// </summary>
         public override int GetHashCode()
         {
             int hash = 17;
             hash = hash * 23 + this.Name.GetHashCode();
-            hash = hash * 23 + this.Description.GetHashCode();
-            hash = hash * 23 + this.Ident.GetHashCode();
-            hash = hash * 23 + this.SecondIdent.GetHashCode();
-            hash = hash * 23 + this.City.GetHashCode();
-            hash = hash * 23 + this.Street.GetHashCode();
-            hash = hash * 23 + this.StreetNo.GetHashCode();
-            hash = hash * 23 + this.ZipCode.GetHashCode();
-            hash = hash * 23 + this.Active.GetHashCode();
-            hash = hash * 23 + this.Published.GetHashCode();
             hash = hash * 23 + this.UnitType.GetHashCode();
             hash = hash * 23 + this.UniqueID.GetHashCode();
-            hash = hash * 23 + (int)this.MergedTo;
-            hash = hash * 23 + (int)this.OldID;
-            hash = hash * 23 + (int)this.NewID;
 
             return hash;
         }
