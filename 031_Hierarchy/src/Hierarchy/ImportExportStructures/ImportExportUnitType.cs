@@ -133,18 +133,13 @@ namespace Hierarchy.ImportExportStructures
         }
 
         /// <summary>
-        /// Uses more fields than equality, so equal types can hash differently; a null Description,
-        /// Name or Symbol throws here.
+        /// Uses the fields of equality; a null Description or Name throws here.
         /// </summary>
         public override int GetHashCode()
         {
             int hash = 17;
             hash = hash * 23 + Description.GetHashCode();
             hash = hash * 23 + Name.GetHashCode();
-            hash = hash * 23 + Symbol.GetHashCode();
-            hash = hash * 23 + Published.GetHashCode();
-            hash = hash * 23 + OldID.GetHashCode();
-            hash = hash * 23 + NewID.GetHashCode();
  
             return hash;
         }
