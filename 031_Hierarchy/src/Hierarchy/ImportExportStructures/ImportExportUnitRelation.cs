@@ -116,8 +116,7 @@ namespace Hierarchy.ImportExportStructures
         }
 
         /// <summary>
-        /// Unlike equality, this mixes in OldID and NewID, so two equal relations with different
-        /// ids can hash differently.
+        /// Like equality, this leaves out OldID and NewID.
         /// </summary>
         public override int GetHashCode()
         {
@@ -125,8 +124,6 @@ namespace Hierarchy.ImportExportStructures
             hash = hash * 23 + ((object)Master != null ? Master.GetHashCode() : 0);
             hash = hash * 23 + Slave.GetHashCode();
             hash = hash * 23 + HierarchyID.GetHashCode();
-            hash = hash * 23 + OldID.GetHashCode();
-            hash = hash * 23 + NewID.GetHashCode();
  
             return hash;
         }
