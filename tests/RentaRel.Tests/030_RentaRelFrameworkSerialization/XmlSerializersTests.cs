@@ -79,6 +79,8 @@ namespace RentaRel.Tests.FrameworkSerialization
     public bool ShouldSerializeFrom() { return From != 0; }
   }
 
+  public class Flagged { [XmlAttribute] public Priority? Level { get; set; } }
+
   public class GridHolder { public int[,] Grid { get; set; } = new int[1, 1]; }
 
   public class QueueHolder { public Queue Items { get; set; } = new Queue(); }
@@ -163,6 +165,13 @@ namespace RentaRel.Tests.FrameworkSerialization
 
       Assert.Equal(0, back.From);
       Assert.Equal(2, back.To);
+    }
+
+    [Fact]
+    public void NullableEnumAttribute_RoundTripsNullAndValue()
+    {
+      Assert.Null(RoundTrip<Flagged>(new Flagged()).Level);
+      Assert.Equal(Priority.High, RoundTrip<Flagged>(new Flagged { Level = Priority.High }).Level);
     }
 
     [Fact]

@@ -71,6 +71,11 @@ namespace RentaRel.Framework.Serialization.PlugIns.Xml
 					// If the context has no type, attr.Type is used; attr is non-null here only
 					// when CanHandle accepted this member.
 					Type serializedType =  a_ctx.SerializedType ?? attr.Type;
+					// A Nullable member is read through its nullable converter, which maps the
+					// empty text written for null back to null.
+					Type memberType = a_ctx.TypeMenager.GetSerializedType(a_ctx.SerializedMember, a_ctx.AttributeProvider);
+					if(memberType != null && Nullable.GetUnderlyingType(memberType) != null)
+						serializedType = memberType;
 					if(GetConvertFromString(serializedType, out convert))// searching in XmlAtributes
 					{
 						a_ctx.ILGenerator.Emit(OpCodes.Ldloc, attrValue);
