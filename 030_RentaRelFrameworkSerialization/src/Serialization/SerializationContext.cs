@@ -198,7 +198,7 @@ namespace RentaRel.Framework.Serialization.Serialization
 
     public void EmitLoadValue()
     {
-      ILGenerator.Emit (OpCodes.Ldloc, m_serializedValueVariableIndex);
+      ILGenerator.Emit (OpCodes.Ldloc, (short)m_serializedValueVariableIndex);
     }
 
     /// <summary>
@@ -207,7 +207,7 @@ namespace RentaRel.Framework.Serialization.Serialization
     /// </summary>
     public void EmitLoadValueA()
     {
-      ILGenerator.Emit (OpCodes.Ldloca, m_serializedValueVariableIndex);
+      ILGenerator.Emit (OpCodes.Ldloca, (short)m_serializedValueVariableIndex);
     }
   }
 }
