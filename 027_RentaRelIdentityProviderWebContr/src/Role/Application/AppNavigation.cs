@@ -20,7 +20,7 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Application
 			get
 			{
 				// Resolved once per control instance and cached; stays null when the current user
-				// is not a UserInfo, so callers reading Length would throw in that case.
+				// is not a UserInfo.
 				if(m_applications == null)
 				{
 					UserInfo user = AuthorizationProviderFactory.CurrentUser as UserInfo;
@@ -47,7 +47,7 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Application
 		private RentaRel.Framework.Web.Core.Navigation.QueryArgNavigation CreateAgrument4FirstControl()
 		{
 			RentaRel.Framework.Web.Core.Navigation.QueryArgNavigation arg = new RentaRel.Framework.Web.Core.Navigation.QueryArgNavigation();
-			if( Applications.Length == 1 )
+			if( Applications != null && Applications.Length == 1 )
 			{
 				arg.Params.Add( "Id", Applications[0].ToString() );
 				arg.Params.Add( "Editable", "true" );
@@ -72,7 +72,7 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Application
 			// The application list is added only when the user is not limited to a single
 			// application; otherwise the roles page becomes the first page, matching the argument
 			// built above.
-			if( Applications.Length != 1 )
+			if( Applications == null || Applications.Length != 1 )
 				m_navigator.NavigateControls.Add( new VipNavigateControl<AppSearch>( Resources.PolishResources.AppListNavigator ));
 				
 			// Set before the roles page is added so that data kept for earlier pages is dropped
