@@ -415,7 +415,8 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.UnitType
                 EditedUnitType = HierarchyUnitTypeService.CreateNewUnitType(m_name.Text, m_symbol.Text, m_description.Text);
                 // Keeping the new id switches the form into edit mode, so the next save updates
                 // this record rather than making another one.
-                EditedUnitTypeId = EditedUnitType.Id;
+                if (EditedUnitType != null)
+                    EditedUnitTypeId = EditedUnitType.Id;
             }
             // A null result from the service is reported as an error, using the message from
             // validation.
