@@ -205,7 +205,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegrati
         {
             if (Hierarchy != null)
             {
-                m_HierarchyName.Text = this.Hierarchy.Name;
+                m_HierarchyName.Text = TextHtmlEncoder.HtmlEncodeForLabel(this.Hierarchy.Name);
             }
         }
 
