@@ -470,7 +470,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyModule.HierarchyPerson
                 {
                     var hierarchyDT = hierarchyService.GetHierarchyById(HierarchyId.Value);
 
-                	m_HierarchyName.Text = hierarchyDT.Name;
+                	m_HierarchyName.Text = TextHtmlEncoder.HtmlEncodeForLabel(hierarchyDT.Name);
                 }
                 else
                 {
