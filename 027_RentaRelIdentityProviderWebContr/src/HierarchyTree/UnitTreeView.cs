@@ -173,7 +173,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyTree
         {
             if (Hierarchy != null)
             {
-                m_name.Text = Hierarchy.Name;
+                m_name.Text = TextHtmlEncoder.HtmlEncodeForLabel(Hierarchy.Name);
 
                 // The stored path is applied only when the tree has no selection yet, so a choice
                 // made by the user on postback is not overwritten.
