@@ -596,7 +596,7 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Profile
                 // AppId is set from the stored profile on the first request. The edit branch of
                 // SaveData reads it again from the stored profile before SaveExistUserProfile.
                 AppId = p.Application.Id;
-                m_AppNameLb.Text = p.Application.Name;
+                m_AppNameLb.Text = TextHtmlEncoder.HtmlEncodeForLabel(p.Application.Name);
                 m_ProfNameTb.Text = p.Name;
                 m_ProfDescTb.Text = p.Description;
                 m_ProfDateActiveFrom.SelectedDate = p.ActiveFrom;
