@@ -492,7 +492,7 @@ namespace RentaRel.Identity.Provider.WebControls.HierarchyToApplicationIntegrati
         {
             if (EditedApplication != null)
             {
-                m_name.Text = EditedApplication.Name;
+                m_name.Text = TextHtmlEncoder.HtmlEncodeForLabel(EditedApplication.Name);
             }
         }
 
