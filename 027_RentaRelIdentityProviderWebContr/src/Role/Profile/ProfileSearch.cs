@@ -125,11 +125,14 @@ namespace RentaRel.Identity.Provider.WebControls.Role.Profile
             base.CreateChildControls();
 
             // The roles list sits in an update panel and is refreshed through partial rendering,
-            // which needs a ScriptManager on the page.
-            Controls.Add(new ScriptManager
-                         {
-                                 ID = "m_scriptManager"
-                         });
+            // which needs a ScriptManager on the page; a page may hold only one.
+            if ( Page == null || ScriptManager.GetCurrent(Page) == null )
+            {
+                Controls.Add(new ScriptManager
+                             {
+                                     ID = "m_scriptManager"
+                             });
+            }
 
             m_searchPanel = new SearchPanel
                             {
