@@ -68,7 +68,7 @@ namespace RentaRel.Identity.Provider.WebControls.Common
                     {
                         if (!keys.Contains(item))
                         {
-                            HttpContext.Current.Response.Redirect(HttpContext.Current.Request.ApplicationPath + "/Pages/RightUnavailable.aspx");
+                            HttpContext.Current.Response.Redirect(HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/Pages/RightUnavailable.aspx");
                             return;
                         }
                     }
