@@ -16,7 +16,7 @@ namespace Role.Web.Pages
             if (AuthorizationProviderFactory.CurrentUser == null)
             {
                 // Without a current user the request is sent to the RightUnavailable page.
-                HttpContext.Current.Response.Redirect(HttpContext.Current.Request.ApplicationPath + "/Pages/RightUnavailable.aspx");
+                HttpContext.Current.Response.Redirect(HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/Pages/RightUnavailable.aspx");
             }
 
         }
