@@ -25,7 +25,7 @@ namespace UserIntegration.Web
 
             context.Server.ClearError();
             HttpRequest request = context.Request;
-            string applicationPath = request.ApplicationPath;
+            string applicationPath = request.ApplicationPath.TrimEnd('/');
             string relativeUrl = VirtualPathUtility.ToAppRelative(request.RawUrl).Substring(2);
             context.Response.Redirect(applicationPath + "/Vip.SignOn?RelayState=" + HttpUtility.UrlEncode(relativeUrl));
         }
