@@ -226,7 +226,7 @@ namespace RentaRel.Framework.Mvc.Features.Account.LogIn
             {
                 // Set before the success check so RedirectToApp sends the signed-in user to the
                 // change page instead of the page requested.
-                model.RedirectTo = $"{Request.ApplicationPath}/account/change-password";
+                model.RedirectTo = $"{Request.ApplicationPath.TrimEnd('/')}/account/change-password";
             }
 
             if (result.Status == SignInStatus.Success)
