@@ -80,19 +80,22 @@ namespace RentaRel.Tests.Account
         Assert.Equal("Nowy opis", apps.GetById(appId).Description);
     }
 
-    [Fact]
-    public void ApplicationsActivatedForAnAccountAreNotListedOnAnyPage()
+    private int CreateAccountBesideTwoPublishedApplications(out int[] a_appIds)
     {
-      int accountId;
-      int[] appIds;
       using (SimpleDataContextManager.CreateScoped())
       {
         var apps = ObjectBuilder.GetInstance<global::Application.ServiceLayer.IApplicationServices>();
-        appIds = new[] { m_name, m_name + "-2" }.Select(a_app => apps.CreateNewApplication(a_app, "Aplikacja").Id).ToArray();
-        foreach (var id in appIds) { apps.ActivateApplication(id); apps.PublishApplication(id); }
-        accountId = ObjectBuilder.GetInstance<IUserAccountServiceLayer>()
+        a_appIds = new[] { m_name, m_name + "-2" }.Select(a_app => apps.CreateNewApplication(a_app, "Aplikacja").Id).ToArray();
+        foreach (var id in a_appIds) { apps.ActivateApplication(id); apps.PublishApplication(id); }
+        return ObjectBuilder.GetInstance<IUserAccountServiceLayer>()
           .CreateNewAccount(m_name, "Nowak", "Jan", "P" + m_name, "S" + m_name, "Kraków", "30-001", "Długa", "1", "123", "jan@example.com").Id;
       }
+    }
+
+    [Fact]
+    public void ApplicationsActivatedForAnAccountAreNotListedOnAnyPage()
+    {
+      int accountId = CreateAccountBesideTwoPublishedApplications(out int[] appIds);
       using (SimpleDataContextManager.CreateScoped())
       {
         var accountApps = ObjectBuilder.GetInstance<IApplicationServiceLayer>();
@@ -104,16 +107,7 @@ namespace RentaRel.Tests.Account
     [Fact]
     public void AccountInTwoFilteredApplicationsIsFoundOnce()
     {
-      int accountId;
-      int[] appIds;
-      using (SimpleDataContextManager.CreateScoped())
-      {
-        var apps = ObjectBuilder.GetInstance<global::Application.ServiceLayer.IApplicationServices>();
-        appIds = new[] { m_name, m_name + "-2" }.Select(a_app => apps.CreateNewApplication(a_app, "Aplikacja").Id).ToArray();
-        foreach (var id in appIds) { apps.ActivateApplication(id); apps.PublishApplication(id); }
-        accountId = ObjectBuilder.GetInstance<IUserAccountServiceLayer>()
-          .CreateNewAccount(m_name, "Nowak", "Jan", "P" + m_name, "S" + m_name, "Kraków", "30-001", "Długa", "1", "123", "jan@example.com").Id;
-      }
+      int accountId = CreateAccountBesideTwoPublishedApplications(out int[] appIds);
       using (SimpleDataContextManager.CreateScoped())
         foreach (var id in appIds) ObjectBuilder.GetInstance<IApplicationServiceLayer>().ActivateAccountInApplication(accountId, id);
 
