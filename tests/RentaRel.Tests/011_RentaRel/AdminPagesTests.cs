@@ -50,6 +50,15 @@ namespace RentaRel.Tests.IdentityProviderSite
       return Send(a_url ?? (Regex.IsMatch(action, "^(https?:|/)") ? action : m_path.Substring(0, m_path.LastIndexOf('/') + 1) + action.TrimStart('.', '/')), form);
     }
 
+    /// <summary>Posts a step of the new-user wizard: its button and fields (names after the step's prefix, then values).</summary>
+    public SiteResponse WizardStep(SiteResponse a_page, string a_step, string a_button, params string[] a_fields)
+    {
+      var form = new Dictionary<string, string> { { "m_navigator$ctl01$" + a_step + "$" + a_button, "x" } };
+      for (int i = 0; i < a_fields.Length; i += 2)
+        form["m_navigator$ctl01$" + a_step + "$" + a_fields[i]] = a_fields[i + 1];
+      return Post(a_page, null, form);
+    }
+
     private string m_path;
 
     private SiteResponse Send(string a_url, IDictionary<string, string> a_form)
@@ -228,13 +237,7 @@ namespace RentaRel.Tests.IdentityProviderSite
         "ha AS (INSERT INTO HierarchyUnitHierarchyApplication (HUHA_APP_ID, HUHA_HIERARCHY_ID) SELECT APP_ID, HUH_ID FROM a, h), " +
         "ro AS (INSERT INTO RoleModuleRole (ROL_NAME, ROL_SYMBOL, ROL_IS_ACTIVE, ROL_TYPE) VALUES (@p0, @p0, true, 'R') RETURNING ROLE_ID) " +
         "INSERT INTO RoleModuleRole2Application (R2A_ROLE_ID, R2A_APP_ID) SELECT ROLE_ID, APP_ID FROM ro, a RETURNING R2A_APP_ID", m_name, Guid.NewGuid());
-      SiteResponse Step(SiteResponse a_page, string a_step, string a_button, params string[] a_fields)
-      {
-        var form = new Dictionary<string, string> { { "m_navigator$ctl01$" + a_step + "$" + a_button, "x" } };
-        for (int i = 0; i < a_fields.Length; i += 2)
-          form["m_navigator$ctl01$" + a_step + "$" + a_fields[i]] = a_fields[i + 1];
-        return m_browser.Post(a_page, null, form);
-      }
+      SiteResponse Step(SiteResponse a_page, string a_step, string a_button, params string[] a_fields) => m_browser.WizardStep(a_page, a_step, a_button, a_fields);
 
       SiteResponse page = Step(m_browser.Get("Pages/Wizard/NewUserWizard.aspx"), "MainAccountData", "m_NextButton",
         "ctl02$m_AccFirstNameTB", "Anna", "ctl02$m_AccSurnameTB", "Nowak", "ctl02$m_AccLoginNameTB", m_name, "ctl02$m_AccIdentTB", m_name, "ctl02$m_AccCityTB", "Gdańsk");
@@ -384,13 +387,7 @@ namespace RentaRel.Tests.IdentityProviderSite
       // Two applications: the profile is made in the second; going back, the first is added too.
       var apps = VipBackEnd.Scalar("WITH a AS (INSERT INTO RoleModuleApplication (APP_NAME, APP_ACTIVE, APP_PUBLISHED) " +
         "VALUES ('0' || @p0 || 'A', true, true), ('0' || @p0 || 'B', true, true) RETURNING APP_ID) SELECT string_agg(APP_ID::text, ',' ORDER BY APP_ID) FROM a", m_name).ToString().Split(',');
-      SiteResponse Step(SiteResponse a_page, string a_step, string a_button, params string[] a_fields)
-      {
-        var form = new Dictionary<string, string> { { "m_navigator$ctl01$" + a_step + "$" + a_button, "x" } };
-        for (int i = 0; i < a_fields.Length; i += 2)
-          form["m_navigator$ctl01$" + a_step + "$" + a_fields[i]] = a_fields[i + 1];
-        return m_browser.Post(a_page, null, form);
-      }
+      SiteResponse Step(SiteResponse a_page, string a_step, string a_button, params string[] a_fields) => m_browser.WizardStep(a_page, a_step, a_button, a_fields);
 
       SiteResponse page = Step(m_browser.Get("Pages/Wizard/NewUserWizard.aspx"), "MainAccountData", "m_NextButton",
         "ctl02$m_AccFirstNameTB", "Ewa", "ctl02$m_AccSurnameTB", "Nowak", "ctl02$m_AccLoginNameTB", m_name, "ctl02$m_AccIdentTB", m_name, "ctl02$m_AccCityTB", "Gdańsk");
