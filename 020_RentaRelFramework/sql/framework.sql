@@ -1,4 +1,4 @@
--- RentaRel.Framework (020): tables read and written through ADO.NET (DbProviderFactories).
+-- RentaRel.Framework: tables read and written through ADO.NET (DbProviderFactories).
 -- PostgreSQL. Idempotent: safe to run again on an existing database.
 
 -- Central key/value configuration store, read by ConfigReplacer (connection string VSFE.CONFIG_DB).
