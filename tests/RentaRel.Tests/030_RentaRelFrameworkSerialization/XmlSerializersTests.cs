@@ -88,28 +88,28 @@ namespace RentaRel.Tests.FrameworkSerialization
   public class XmlSerializersTests
   {
     [Fact]
-    public void ObjectGraph_RoundTripsThroughPlugIns_InTheFormsOf004And013()
+    public void ObjectGraph_RoundTripsThroughPlugIns_InTheFormsOfBusinessPlatformMenuAndSdoCore()
     {
       Entry graph = new Entry {
         Code = "root", Limit = 5, Level = Priority.High, When = new DateTime(2021, 3, 4, 5, 6, 7, DateTimeKind.Utc), Extra = 42,
         Children = new List<Entry> { new RoleEntry { Code = "r", Role = "admin" }, new Entry { Code = "e" } }
       };
 
-      // 004 MenuSerializer: own wrapper element; declaration and root are read by hand
+      // RentaRel.BusinessPlatform.Menu's MenuSerializer: own wrapper element; declaration and root are read by hand
       string menuXml = Write(a_w => { a_w.WriteStartElement("Menu"); XmlSerializers.Default.Serialize(graph, a_w); a_w.WriteEndElement(); });
       using (XmlReader reader = Read(menuXml)) {
         reader.Read(); reader.Read();
         AssertGraph(XmlSerializers.Default.Deserialize<Entry>(reader));
       }
 
-      // 013 Xml: element that names its type, read back through the "type" attribute
+      // RentaRel.archITekt.Sdo.Core's Xml: element that names its type, read back through the "type" attribute
       string typedXml = Write(a_w => XmlSerializers.NetCompliant.SerializeWithType(graph, a_w));
       using (XmlReader reader = Read(typedXml)) {
         reader.MoveToContent();
         AssertGraph((Entry)XmlSerializers.NetCompliant.Deserialize(reader, XmlSerializersConfiguration.GetType(reader.GetAttribute("type"))));
       }
 
-      // 004 older definitions: the typed element under another root
+      // RentaRel.BusinessPlatform.Menu's older definitions: the typed element under another root
       string oldXml = Write(a_w => { a_w.WriteStartElement("Definition"); XmlSerializers.Default.SerializeWithType(graph, a_w); a_w.WriteEndElement(); });
       using (XmlReader reader = Read(oldXml)) {
         reader.Read(); reader.Read(); reader.Read();
