@@ -251,7 +251,7 @@ namespace RentaRel.Framework.Validation
                             {
                                 // Letters map to two-digit numbers, A=10 up to Z=35, so the output
                                 // is longer than the input.
-                                int val = ch - 'A' + (int)10;
+                                int val = ch - 'A' + 10;
                                 writer.Write(val);
                             }
                         }
