@@ -39,7 +39,7 @@ public static class UserInfoExtensions
     public static int? GetUserUnit(this UserInfo a_userInfo, int a_app)
     {
         var UserProfile = ObjectBuilder.GetInstance<global::ProfileToHierarchy.ServiceLayer.Interfaces.IProfileServices>()
-            .GetPrimaryAccountProfile(a_userInfo.AccountInfo.Name, a_app) as ProfileDT;
+            .GetPrimaryAccountProfile(a_userInfo.AccountInfo.Name, a_app);
         // Null when there is no primary profile or it has no unit link or unit.
         if(UserProfile != null && UserProfile.Profile2Unit != null && UserProfile.Profile2Unit.Unit != null)
         {

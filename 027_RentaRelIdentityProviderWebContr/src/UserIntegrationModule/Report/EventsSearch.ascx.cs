@@ -117,7 +117,7 @@ namespace RentaRel.Identity.Provider.WebControls.UserIntegrationModule.Report
         /// </summary>
         protected override void LoadState()
         {
-            ((TextBoxControl)m_identifier).Text = ControlState.Identifier;
+            m_identifier.Text = ControlState.Identifier;
             m_login.Text = ControlState.AccountName;
             m_dateFrom.SelectedDate = ControlState.DateFrom;
             m_dateTo.SelectedDate = ControlState.DateTo;
@@ -156,7 +156,7 @@ namespace RentaRel.Identity.Provider.WebControls.UserIntegrationModule.Report
         /// </summary>
         protected override void SaveState()
         {
-            ControlState.Identifier = ((TextBoxControl)m_identifier).Text;
+            ControlState.Identifier = m_identifier.Text;
             ControlState.AccountName = m_login.Text;
             ControlState.DateFrom = m_dateFrom.SelectedDate;
             ControlState.DateTo = m_dateTo.SelectedDate;
