@@ -26,12 +26,12 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode
 			// writers.
 			if (parameters.Usage != CompiledSchemaUsage.DesignTime)
 			{
-				proxyWriter = (IProxyWriter)RunTimeProxyWriter.Instance;
+				proxyWriter = RunTimeProxyWriter.Instance;
 				partialWriter = RuntimePartialWriter.Instance;
 			}
 			else
 			{
-				proxyWriter = (IProxyWriter)DesignTimeProxyWriter.Instance;
+				proxyWriter = DesignTimeProxyWriter.Instance;
 				partialWriter = DesignTimePartialWriter.Instance;
 			}
 
@@ -182,7 +182,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.CSharpCode
 				new[] {
 					new AggregateOutputDescription(info.Name, type.Value)
 				},
-				info.Dependencies.Select(i => new AggregateDependency((string)i)),
+				info.Dependencies.Select(i => new AggregateDependency(i)),
 				path.ToString(),
 				info.Summary
 				);
