@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
+using RentaRel.archITekt.Sdo.Core.DecisionTable;
 using RentaRel.Framework.Serialization.PlugIns.Xml;
 
 namespace RentaRel.archITekt.Sdo.Core.Data
@@ -26,9 +27,9 @@ namespace RentaRel.archITekt.Sdo.Core.Data
 		public IList<ElementData> Elements { get; set; }
 
 		[XmlAttribute]
-		public double CellWidth { get; set; } = 200;
+		public double CellWidth { get; set; } = TableDefaults.CellWidth;
 		[XmlAttribute]
-		public double CellHeight { get; set; } = 50;
+		public double CellHeight { get; set; } = TableDefaults.CellHeight;
 
 		/// <summary>
 		/// Each read deserializes the JSON text anew, so changing the returned list does not change
@@ -59,11 +60,11 @@ namespace RentaRel.archITekt.Sdo.Core.Data
 
         
 		[XmlAttribute]
-		public double HeaderHeight { get; set; } = 40;
+		public double HeaderHeight { get; set; } = TableDefaults.HeaderHeight;
 		[XmlAttribute]
-		public double VerticalHeaderWidth { get; set; } = 150;
+		public double VerticalHeaderWidth { get; set; } = TableDefaults.VerticalHeaderWidth;
 		[XmlAttribute]
-		public double HorizontalHeaderWidth { get; set; } = 150;
+		public double HorizontalHeaderWidth { get; set; } = TableDefaults.HorizontalHeaderWidth;
 
 		[XmlAttribute]
 		public string Description { get; set; }
@@ -72,11 +73,11 @@ namespace RentaRel.archITekt.Sdo.Core.Data
 		/// Defaults are 200 for CellWidth, 50 for CellHeight, 40 for HeaderHeight and 150 for both
 		/// header widths; a value within 0.01 of its default is omitted.
 		/// </summary>
-		public bool ShouldSerializeCellWidth() => Math.Abs(CellWidth - 200) > 0.01;
-		public bool ShouldSerializeCellHeight() => Math.Abs(CellHeight - 50) > 0.01;
-		public bool ShouldSerializeHeaderHeight() => Math.Abs(HeaderHeight - 40) > 0.01;
-		public bool ShouldSerializeVerticalHeaderWidth() => Math.Abs(VerticalHeaderWidth - 150) > 0.01;
-		public bool ShouldSerializeHorizontalHeaderWidth() => Math.Abs(HorizontalHeaderWidth - 150) > 0.01;
+		public bool ShouldSerializeCellWidth() => Math.Abs(CellWidth - TableDefaults.CellWidth) > 0.01;
+		public bool ShouldSerializeCellHeight() => Math.Abs(CellHeight - TableDefaults.CellHeight) > 0.01;
+		public bool ShouldSerializeHeaderHeight() => Math.Abs(HeaderHeight - TableDefaults.HeaderHeight) > 0.01;
+		public bool ShouldSerializeVerticalHeaderWidth() => Math.Abs(VerticalHeaderWidth - TableDefaults.VerticalHeaderWidth) > 0.01;
+		public bool ShouldSerializeHorizontalHeaderWidth() => Math.Abs(HorizontalHeaderWidth - TableDefaults.HorizontalHeaderWidth) > 0.01;
 		public bool ShouldSerializeDescription() => !string.IsNullOrEmpty(Description);
 		[XmlIgnore]
 		public AggregateDataTypeInfo? TableDataType { get; set; }

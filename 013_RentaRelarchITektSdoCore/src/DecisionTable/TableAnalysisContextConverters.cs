@@ -18,8 +18,8 @@ namespace RentaRel.archITekt.Sdo.Core.DecisionTable
             {
                 Dimensions = new[]
                 {
-                    new TableDimension(0, model.TopKeyNames, model.TopKeys),
-                    new TableDimension(1, model.LeftKeyNames, model.LeftKeys),
+                    new TableDimension(DimensionIds.Top, model.TopKeyNames, model.TopKeys),
+                    new TableDimension(DimensionIds.Left, model.LeftKeyNames, model.LeftKeys),
                 },
                 Items = values.ToList(),
                 TableName = tableName,

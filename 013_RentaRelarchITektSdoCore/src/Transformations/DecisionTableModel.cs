@@ -46,13 +46,13 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations
         private string _aggregateDescription;
         private AggregateDataTypeInfo? _tableDataType;
         private AggregateDataTypeInfo? _inferredTableDataType;
-        private double _cellWidth = 200;
-        private double _cellHeight = 50;
-        private double _minCellWidth = 100;
-        private double _minCellHeight = 47;
-        private double _headerHeight = 40;
-        private double _verticalHeaderWidth = 150;
-        private double _horizontalHeaderWidth = 150;
+        private double _cellWidth = TableDefaults.CellWidth;
+        private double _cellHeight = TableDefaults.CellHeight;
+        private double _minCellWidth = TableDefaults.MinCellWidth;
+        private double _minCellHeight = TableDefaults.MinCellHeight;
+        private double _headerHeight = TableDefaults.HeaderHeight;
+        private double _verticalHeaderWidth = TableDefaults.VerticalHeaderWidth;
+        private double _horizontalHeaderWidth = TableDefaults.HorizontalHeaderWidth;
         private double _Zoom = 1;
         private bool _dataReady;
 
@@ -198,11 +198,11 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations
             Items.AddRange(data.Elements.Select(i => i.ToDecisionValue(decisionKeys)).FilterDuplicates());
             // A zero or negative stored size falls back to the default, e.g. a stored CellWidth of
             // 0 becomes 200.
-            CellWidth = MathUtils.FirstPositive(data.CellWidth, 200);
-            CellHeight = MathUtils.FirstPositive(data.CellHeight, 50);
-            HeaderHeight = MathUtils.FirstPositive(data.HeaderHeight, 40);
-            VerticalHeaderWidth = MathUtils.FirstPositive(data.VerticalHeaderWidth, 150);
-            HorizontalHeaderWidth = MathUtils.FirstPositive(data.HorizontalHeaderWidth, 150);
+            CellWidth = MathUtils.FirstPositive(data.CellWidth, TableDefaults.CellWidth);
+            CellHeight = MathUtils.FirstPositive(data.CellHeight, TableDefaults.CellHeight);
+            HeaderHeight = MathUtils.FirstPositive(data.HeaderHeight, TableDefaults.HeaderHeight);
+            VerticalHeaderWidth = MathUtils.FirstPositive(data.VerticalHeaderWidth, TableDefaults.VerticalHeaderWidth);
+            HorizontalHeaderWidth = MathUtils.FirstPositive(data.HorizontalHeaderWidth, TableDefaults.HorizontalHeaderWidth);
             TableDataType = data.TableDataType;
             AggregateDescription = data.Description;
             // IsMultiOutput is derived from the headers instead of being stored, so it always
