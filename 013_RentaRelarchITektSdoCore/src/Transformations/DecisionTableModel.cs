@@ -114,19 +114,15 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations
             // Each signal is throttled and marshalled back to the synchronization context of the
             // creating thread, so bursts of edits collapse into one run and the handlers touch
             // bound collections on that thread.
-            var a1 = _autoAnalysisSignal.Throttle(TimeSpan.FromMilliseconds(100)).ObserveOn(SynchronizationContext.Current).Subscribe(i => RunAnalysis(true));
-            _rxDisposables.Add(a1);
-            var a2 = _showDependenciesSignal.Throttle(TimeSpan.FromMilliseconds(150)).ObserveOn(SynchronizationContext.Current).Subscribe(i => ShowAllDependencies());
-            _rxDisposables.Add(a2);
-            var a3 = _updateKeysSignal.Throttle(TimeSpan.FromMilliseconds(50)).ObserveOn(SynchronizationContext.Current).Subscribe(i => UpdateKeyTypes());
-            _rxDisposables.Add(a3);
+            _rxDisposables.Add(_autoAnalysisSignal.Throttle(TimeSpan.FromMilliseconds(100)).ObserveOn(SynchronizationContext.Current).Subscribe(i => RunAnalysis(true)));
+            _rxDisposables.Add(_showDependenciesSignal.Throttle(TimeSpan.FromMilliseconds(150)).ObserveOn(SynchronizationContext.Current).Subscribe(i => ShowAllDependencies()));
+            _rxDisposables.Add(_updateKeysSignal.Throttle(TimeSpan.FromMilliseconds(50)).ObserveOn(SynchronizationContext.Current).Subscribe(i => UpdateKeyTypes()));
 
             // Changing either selection collection re-runs the dependency view; 250 ms of quiet is
             // needed first, so a sweep of the selection triggers one analysis.
             var model = ReactiveSource.FromNotifier(this);
             var triggers = model.Property(i => i.SelectedItems).Select(i => true).Merge(model.Property(i => i.SelectedKeys).Select(i => true));
-            var a4 = triggers.Throttle(TimeSpan.FromMilliseconds(250)).ObserveOn(SynchronizationContext.Current).Subscribe(i => DisplayDependencies());
-            _rxDisposables.Add(a4);
+            _rxDisposables.Add(triggers.Throttle(TimeSpan.FromMilliseconds(250)).ObserveOn(SynchronizationContext.Current).Subscribe(i => DisplayDependencies()));
         }
 
         private SwitchableCallback SetupChangeDetection()

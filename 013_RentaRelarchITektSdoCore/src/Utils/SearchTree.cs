@@ -203,9 +203,7 @@ namespace RentaRel.archITekt.Sdo.Core.Utils
       IEnumerable<AddressNodeDefinition<TSearchContext>> address,
       IEnumerable<SearchEntry<TMatchValue>> paths)
     {
-      var list1 = address.ToList();
-      var paths1 = paths.ToList();
-      return new SearchTree<TSearchContext, TMatchValue, IReadOnlyCollection<TMatchValue>>(list1, paths1,
+      return new SearchTree<TSearchContext, TMatchValue, IReadOnlyCollection<TMatchValue>>(address.ToList(), paths.ToList(),
         i => i.ToList());
     }
 
@@ -216,9 +214,7 @@ namespace RentaRel.archITekt.Sdo.Core.Utils
       IEnumerable<SearchEntry<TMatchValue>> paths,
       Func<IEnumerable<TMatchValue>, TMatchContainer> matchBuilder)
     {
-      var list1 = address.ToList();
-      var paths1 = paths.ToList();
-      return new SearchTree<TSearchContext, TMatchValue, TMatchContainer>(list1, paths1, matchBuilder);
+      return new SearchTree<TSearchContext, TMatchValue, TMatchContainer>(address.ToList(), paths.ToList(), matchBuilder);
     }
   }
 
