@@ -24,7 +24,7 @@ namespace RentaRel.archITekt.Sdo.Core
                 meta.OutputPath = "\\Agregaty";
             }
 
-            var desc2 = new SdoDescription(meta.DataSpace)
+            var sdoDescription = new SdoDescription(meta.DataSpace)
             {
                 FullFilePath = fullName,
                 OutputPath = new SchemaPath(!string.IsNullOrEmpty(meta.OutputPath) ? meta.OutputPath : "\\Agregaty"),
@@ -38,7 +38,7 @@ namespace RentaRel.archITekt.Sdo.Core
                 Suggested = dataSpaceLoader(suggestedSpace)
             };
             return new SdoRootModel(dataSpaces,
-                desc2,
+                sdoDescription,
                 modelLoader.Invoke(desc.Value));
         }
 
@@ -59,13 +59,13 @@ namespace RentaRel.archITekt.Sdo.Core
         {
             var space = dataSpaceLoader.Invoke(dataSpace);
             var schemaRoot = space.LoadSchema().RootRecord;
-            var ok1 = schemaRoot.TryResolveElement(new SchemaPath(@"\Agregaty")) != null;
-            var ok2 = schemaRoot.TryResolveElement(new SchemaPath(@"\")) != null;
+            var hasAggregatesRecord = schemaRoot.TryResolveElement(new SchemaPath(@"\Agregaty")) != null;
+            var hasRootRecord = schemaRoot.TryResolveElement(new SchemaPath(@"\")) != null;
             var desc = new SdoDescription(dataSpace)
             {
                 FullFilePath = fullName,
-                OutputPath = ok1 ? new SchemaPath(@"\Agregaty") : SchemaPath.Root,
-                InputDataPath = ok2 ? new SchemaPath(@"\") : SchemaPath.Root,
+                OutputPath = hasAggregatesRecord ? new SchemaPath(@"\Agregaty") : SchemaPath.Root,
+                InputDataPath = hasRootRecord ? new SchemaPath(@"\") : SchemaPath.Root,
             };
             return desc;
         }

@@ -66,7 +66,7 @@ namespace RentaRel.archITekt.Sdo.Core.Analysis
                                          AggregateDataTypeInfo.NonMandatoryString;
             // Without a type or resolved field references, schema paths named in the text are used
             // instead, rooted at the root path.
-            IEnumerable<string> input1 =
+            IEnumerable<string> inputRefs =
             typInfo == null || potentialRefs.Count <= 0
                 ? (IEnumerable<string>) FindPlainRefs(formulaExpression, input.RootPath)
                 : potentialRefs.Where(i => !IgnorableTrees.Contains(i.TreeName))
@@ -91,7 +91,7 @@ namespace RentaRel.archITekt.Sdo.Core.Analysis
             return new AnalysisResult(formulaExpression.SemanticTree.Write(new WriterSettings()
                                                                            {
                                                                                SpaceOnCharClassChange = false
-                                                                           }), input1, templateRefs, type,
+                                                                           }), inputRefs, templateRefs, type,
                 errors);
         }
 

@@ -109,15 +109,15 @@ namespace RentaRel.archITekt.Sdo.Core.Blocks
             {
                 RuntimeStep runtimeStep = step.Step;
 
-                IEnumerable<DataRecord> enumerable = runtimeStep.InputDataResolver.ResolveRecords(sdoRoot);
+                IEnumerable<DataRecord> inputRecords = runtimeStep.InputDataResolver.ResolveRecords(sdoRoot);
 
-                foreach (DataRecord item in enumerable)
+                foreach (DataRecord inputRecord in inputRecords)
                 {
-                    IEnumerable<DataRecord> enumerable1 = runtimeStep.OutputResolver.ResolveRecords(item);
+                    IEnumerable<DataRecord> outputRecords = runtimeStep.OutputResolver.ResolveRecords(inputRecord);
 
-                    foreach (DataRecord item2 in enumerable1)
+                    foreach (DataRecord outputRecord in outputRecords)
                     {
-                        step.ThreadRunner.Execute(item, item2, ctx);
+                        step.ThreadRunner.Execute(inputRecord, outputRecord, ctx);
                     }
                 }
             }
