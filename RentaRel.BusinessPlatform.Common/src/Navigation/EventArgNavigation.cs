@@ -2,7 +2,7 @@ using System;
 
 namespace RentaRel.BusinessPlatform.Common.Navigation {
   /// <summary>
-  /// The business platform's navigation data: the framework's navigation event data (008), whose
+  /// The business platform's navigation data: the framework's navigation event data (RentaRel.Framework.Web.Core), whose
   /// string serialization and state round trip it keeps.
   /// </summary>
   [Serializable]

@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace RentaRel.BusinessPlatform.Common.Navigation.PageNavigation {
   /// <summary>
-  /// The saved state of a navigation step: the framework's control state (008).
+  /// The saved state of a navigation step: the framework's control state (RentaRel.Framework.Web.Core).
   /// </summary>
   [Serializable]
   public class ControlState : RentaRel.Framework.Web.Core.Navigation.PageNavigator.ControlState {

@@ -2,7 +2,7 @@ namespace RentaRel.BusinessPlatform.Common.Navigation.PageNavigation {
   public delegate void NavigationEventHandler(object sender, EventArgNavigation e);
 
   /// <summary>
-  /// A step of the control navigator, as the framework's <c>ICBaseControl</c> (008) over the
+  /// A step of the control navigator, as the framework's <c>ICBaseControl</c> (RentaRel.Framework.Web.Core) over the
   /// platform's navigation data.
   /// </summary>
   public interface ICBaseControl {
