@@ -5,7 +5,7 @@ using Xunit;
 namespace RentaRel.Tests.BusinessPlatformFormsWeb
 {
   /// <summary>
-  /// 019's yes/no drop-down of a form: the posted value becomes the field's value.
+  /// RentaRel.BusinessPlatform.Forms.Web's yes/no drop-down of a form: the posted value becomes the field's value.
   /// </summary>
   public class BoolDropDownListTests
   {

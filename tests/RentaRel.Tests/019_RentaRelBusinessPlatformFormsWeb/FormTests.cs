@@ -52,8 +52,9 @@ using Xunit;
 namespace RentaRel.Tests.BusinessPlatformFormsWeb
 {
   /// <summary>
-  /// 019's form viewer showing a form built from its definition for a record of a data structure's table in the
-  /// business database (PostgreSQL), as the business platform web site's documents page runs it after its licence check.
+  /// RentaRel.BusinessPlatform.Forms.Web's form viewer showing a form built from its definition for a record of a data
+  /// structure's table in the business database (PostgreSQL), as the business platform web site's documents page runs it
+  /// after its licence check.
   /// </summary>
   [Collection("003 web")]
   public class FormTests : IMessageManager

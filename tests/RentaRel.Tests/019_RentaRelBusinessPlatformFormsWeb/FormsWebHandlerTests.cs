@@ -22,8 +22,8 @@ using Xunit;
 namespace RentaRel.Tests.BusinessPlatformFormsWeb
 {
   /// <summary>
-  /// 019's file handlers and temporary file store, as the business platform web site runs them after its licence
-  /// check: a signed-in user, the business database on PostgreSQL.
+  /// RentaRel.BusinessPlatform.Forms.Web's file handlers and temporary file store, as the business platform web site runs
+  /// them after its licence check: a signed-in user, the business database on PostgreSQL.
   /// </summary>
   [Collection("003 web")]
   public class FormsWebHandlerTests
