@@ -141,7 +141,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
                         input2 = inputString.Substring(0, 9) + "-" + inputString.Substring(9, inputString.Length - 9);
                         if (inputString.Length < length)
                         {
-                            input2 = (string)input2 + "%";
+                            input2 = input2 + "%";
                         }
                     }
 
