@@ -176,13 +176,11 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
     protected override void FillControlCollection()
     {
       base.FillControlCollection();
-      Row row1 = new Row();
-      Cell cell1 = new Cell();
-      cell1.Controls.Add((Control) this.m_ccControl);
-      Cell cell2 = cell1;
-      row1.Cells.Add(cell2);
-      Row row2 = row1;
-      this.m_tbContentTable.Rows.Add(row2);
+      Row row = new Row();
+      Cell cell = new Cell();
+      cell.Controls.Add(this.m_ccControl);
+      row.Cells.Add(cell);
+      this.m_tbContentTable.Rows.Add(row);
     }
 
     /// <summary>
@@ -282,19 +280,18 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         VersionId versionId2 = this.rcDefinition.DataSource.GetValue((IDynamicValueContext) this.ParentContainer);
         if (this.FormDataSource.IsNullOrEmpty() && versionId1 != versionId2 && this.ParentSubForm == null)
           throw new FormControlException(string.Format(FormsWeb.FormularzIPodformularzMuszaBycNaTakiejSamejStrukturzeDanych01, (object) versionId1, (object) versionId2), (IBaseControl) this);
-        IDataElement dataElement1;
+        IDataElement embeddingElement;
         if (!string.IsNullOrEmpty(this.ComputedFormDataSource?.DataSource) && this.ComputedFormDataSource?.DataSource != ".")
-          dataElement1 = this.DataAccess.GetDescendant<IDataElement>((IBaseControl) this, this.ComputedFormDataSource, this.ParentContainer);
+          embeddingElement = this.DataAccess.GetDescendant<IDataElement>((IBaseControl) this, this.ComputedFormDataSource, this.ParentContainer);
         else
-          dataElement1 = this.DataAccess.Element;
-        IDataElement dataElement2 = dataElement1;
-        IDataElement dataElement3 = (IDataElement) null;
+          embeddingElement = this.DataAccess.Element;
+        IDataElement subFormElement = null;
         if (this.rcDefinition.UseNewDataStructures)
         {
           // Under new data structures, a missing target record on an element that is not yet
           // persisted (Id of 0 or less) is created as a child record. Its "Id" field is filled
           // with the parent's Id when that field is scalar.
-          if (dataElement2 == null && this.DataAccess.Element.Id <= 0)
+          if (embeddingElement == null && this.DataAccess.Element.Id <= 0)
           {
             if (this.DataAccess.Element is DataRecord element)
             {
@@ -305,7 +302,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
               if (child.PathFromRoot().TrimStart(initialMapping.PathFromRoot().Length).Equals(this.ComputedFormDataSource.Path, false))
               {
                 DataRecord dataRecord = new DataRecord(child);
-                dataElement2 = element.AppendChild(dataRecord);
+                embeddingElement = element.AppendChild(dataRecord);
                 FieldSpecF field = child.Fields["Id"];
                 if (field != null && field.Type is Vts2TypeScalar)
                   dataRecord[field.Idx] = field.Type.GetVtsTypedObject((object) this.DataAccess.Element.Id);
@@ -314,25 +311,25 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                 throw new NotSupportedException();
             }
           }
-          DataRecord embeddingDataRecord = (DataRecord) dataElement2;
+          DataRecord embeddingDataRecord = (DataRecord) embeddingElement;
           // A non-constant form maps from a copy of the record, so the initial mapping does not
           // alter the parent's record directly.
           if (this.Definition.ConstForm == null)
             embeddingDataRecord = embeddingDataRecord?.CloneSingleSibling();
-          dataElement3 = this.rcDefinition.InitialMapping.EvalData((IFormsMappingThreadData) this.Form.DynamicContext, embeddingDataRecord);
+          subFormElement = this.rcDefinition.InitialMapping.EvalData((IFormsMappingThreadData) this.Form.DynamicContext, embeddingDataRecord);
         }
         else
-          dataElement3 = dataElement2;
-        if (dataElement3 != null && this.m_ivSubFormDataSource != (VersionId) null)
-          this.Configuration.SetData((object) this.m_ivSubFormDataSource.Id, (object) dataElement3);
+          subFormElement = embeddingElement;
+        if (subFormElement != null && this.m_ivSubFormDataSource != (VersionId) null)
+          this.Configuration.SetData((object) this.m_ivSubFormDataSource.Id, (object) subFormElement);
         // Without view rights, a label saying access is denied replaces the subform. The subform
         // is then never bound to data or added to SubFormsValidation.
         if (ObjectBuilder.GetInstance<IFormRights>().HasRights(this.rcDefinition, this.Form.DisplayMode, this.Form))
         {
-          webPortlet.SetDataProxy(dataElement3);
-          if (dataElement3 != null)
+          webPortlet.SetDataProxy(subFormElement);
+          if (subFormElement != null)
           {
-            webPortlet.ParentElement = dataElement3;
+            webPortlet.ParentElement = subFormElement;
             webPortlet.ParentElementID = webPortlet.ParentElement.Id;
           }
           this.Form.SubFormsValidation.Add((WebBaseControl) this, this.rcDefinition.FormValidation);
