@@ -1,4 +1,4 @@
--- 019 (forms web): temporary store of files uploaded on forms (TempFile, CacheFile), context TEMP_FILE_DATA_CONTEXT.
+-- RentaRel.BusinessPlatform.Forms.Web: temporary store of files uploaded on forms (TempFile, CacheFile), context TEMP_FILE_DATA_CONTEXT.
 CREATE TABLE IF NOT EXISTS TEMP_FILE (
   T_ID SERIAL PRIMARY KEY,
   T_FORM_ENTRY_ID UUID NULL,
