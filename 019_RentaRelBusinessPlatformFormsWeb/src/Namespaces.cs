@@ -1,4 +1,4 @@
-// Namespaces the form core's files import and (so far) take no types from; the parts that own them add their types beside.
+// Namespaces the form core's files import and take no types from; the projects that own them add their types beside.
 namespace RentaRel.BusinessPlatform.Application.Contracts.DynamicValues { }
 namespace RentaRel.BusinessPlatform.Application.Contracts.Rights { }
 namespace RentaRel.BusinessPlatform.Common.Constants { }
