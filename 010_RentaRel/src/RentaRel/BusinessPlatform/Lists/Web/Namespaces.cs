@@ -1,4 +1,4 @@
-// Namespaces the files of this part import without naming a type from them.
+// Namespaces the files of this project import without naming a type from them.
 namespace RentaRel.BusinessPlatform.Lists.Web.DynamicValues { }
 namespace RentaRel.BusinessPlatform.Lists.Web.Log { }
 namespace RentaRel.BusinessPlatform.Lists.UserColumn { }
