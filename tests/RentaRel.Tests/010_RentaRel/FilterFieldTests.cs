@@ -37,7 +37,7 @@ namespace RentaRel.Tests.BusinessPlatformListsWeb
       public string Typed { set => Calendar.Text = value; }
     }
 
-    /// <summary>The part's own text (its resources are internal).</summary>
+    /// <summary>RentaRel.BusinessPlatform.Lists.Web's own text (its resources are internal).</summary>
     private static string Text(string a_key) =>
       new System.Resources.ResourceManager("RentaRel.BusinessPlatform.Lists.Web.Resources.Lang.ListsWeb", typeof(ListsWebComponent).Assembly).GetString(a_key);
 
