@@ -1,7 +1,7 @@
--- Workflow module (023 RentaRel.BusinessPlatform.Workflow.Services, 015 workflow host): the tables, views and
+-- Workflow module (RentaRel.BusinessPlatform.Workflow.Services, RentaRel.BusinessPlatform.Workflow.Host): the tables, views and
 -- procedures its code uses, in PostgreSQL's dialect. Loaded into the business database (CONNECT_STRING).
 -- The instance, monitor and tracking tables are written by the workflow state machine stand-in
--- (stubs/RentaRel.WorkflowStateMachine); the activation request, worker task and component tables by 023's own SQL,
+-- (stubs/RentaRel.WorkflowStateMachine); the activation request, worker task and component tables by the services' own SQL,
 -- of which the statements written for SQL Server (MERGE, WITH (ROWLOCK), IF EXISTS ... ELSE, INSERT without INTO,
 -- SYSUTCDATETIME) do not run here.
 
@@ -144,7 +144,7 @@ AS $$
    ORDER BY t.WT_TRACKING_ID
 $$ LANGUAGE sql STABLE;
 
--- The operators' operations on instances (023 Operations/Handlers). Statuses are ExecutionStatus values: 1 waiting,
+-- The operators' operations on instances (the services' Operations/Handlers). Statuses are ExecutionStatus values: 1 waiting,
 -- 2 stepping, 4 forked, 16 completed, 32 error, 64 exception, 128 ended by hand.
 
 -- Ends an instance that waits or runs (0); 2 when there is no such instance, nothing when it is past stopping.

@@ -11,7 +11,7 @@ using RentaRel.Framework.Data.ADO;
 namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
 {
   /// <summary>
-  /// The business database on PostgreSQL with the workflow schema (023's sql/workflow.sql) loaded.
+  /// The business database on PostgreSQL with the workflow schema (RentaRel.BusinessPlatform.Workflow.Services' sql/workflow.sql) loaded.
   /// </summary>
   internal static class WorkflowDatabase
   {

@@ -23,7 +23,7 @@ using ZeroMQ;
 namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
 {
   /// <summary>
-  /// A workflow runtime wired as the workflow host (015's WorkflowComponent) wires it, on the business database in
+  /// A workflow runtime wired as the workflow host (RentaRel.BusinessPlatform.Workflow.Host's WorkflowComponent) wires it, on the business database in
   /// PostgreSQL, with an approval definition in the version server. What the worker reports to its component broker
   /// is kept in <see cref="Reports"/>.
   /// </summary>
@@ -58,7 +58,7 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformWorkflow
       ObjectBuilder.RegisterType<IWorkflowServicesRuntimeConfiguration, WorkflowServicesRuntimeConfiguration>(Scope.Singleton);
       ObjectBuilder.RegisterFactory<IWorkflowServicesConfiguration>(c => ObjectBuilder.GetInstance<IWorkflowServicesRuntimeConfiguration>());
 
-      // The host's own component (015 WorkflowComponent, over 023's WorkflowRuntimeComponent).
+      // The host's own component (RentaRel.BusinessPlatform.Workflow.Host's WorkflowComponent, over RentaRel.BusinessPlatform.Workflow.Services' WorkflowRuntimeComponent).
       var component = (IApplicationComponent)Activator.CreateInstance(
         Type.GetType("RentaRel.BusinessPlatform.Workflow.Host.WorkflowComponent, RentaRel.BusinessPlatform.Workflow.Host", true), true);
       component.Initialize();
