@@ -40,7 +40,7 @@ using Xunit;
 namespace RentaRel.Tests.WorkflowHost
 {
   /// <summary>
-  /// The workflow host (015): its start stops at the licence check; behind the check, the task message handlers it
+  /// The workflow host (RentaRel.BusinessPlatform.Workflow.Host): its start stops at the licence check; behind the check, the task message handlers it
   /// registers run the worker's tasks on the workflow runtime, and its runtime limits follow the per-core rule.
   /// </summary>
   [Collection("ObjectBuilder")]
