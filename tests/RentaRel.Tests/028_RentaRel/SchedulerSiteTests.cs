@@ -11,7 +11,7 @@ using Xunit;
 namespace RentaRel.Tests.SchedulerWeb
 {
   /// <summary>
-  /// The scheduler site (028's Web.config, Global.asax and users) run by ASP.NET's own hosting over a copy in a folder
+  /// The scheduler site (RentaRel.Scheduler.Web's Web.config, Global.asax and users) run by ASP.NET's own hosting over a copy in a folder
   /// of its own, with the test binaries as its bin.
   /// </summary>
   public sealed class SchedulerSite : IDisposable
@@ -50,7 +50,7 @@ namespace RentaRel.Tests.SchedulerWeb
   }
 
   /// <summary>
-  /// 003's log-in and change-password pages as the scheduler site routes them, asked for as a browser does.
+  /// RentaRel.Framework.Mvc's log-in and change-password pages as the scheduler site routes them, asked for as a browser does.
   /// </summary>
   public class SchedulerSiteTests : IClassFixture<SchedulerSite>
   {
