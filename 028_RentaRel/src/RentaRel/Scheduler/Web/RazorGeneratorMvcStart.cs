@@ -16,12 +16,12 @@ namespace RentaRel.Scheduler.Web
     {
       // UsePhysicalViewsIfNewer is only on for local requests, so an edited view file on disk wins
       // over its precompiled copy there.
-      PrecompiledMvcEngine engine1 = new PrecompiledMvcEngine(typeof (RazorGeneratorMvcStart).Assembly){ UsePhysicalViewsIfNewer = System.Web.HttpContext.Current != null && System.Web.HttpContext.Current.Request.IsLocal };
+      PrecompiledMvcEngine engine = new PrecompiledMvcEngine(typeof (RazorGeneratorMvcStart).Assembly){ UsePhysicalViewsIfNewer = System.Web.HttpContext.Current != null && System.Web.HttpContext.Current.Request.IsLocal };
       // Inserting at index 0 makes precompiled views resolve before any other view engine.
-      ViewEngines.Engines.Insert(0, engine1);
+      ViewEngines.Engines.Insert(0, engine);
       // Registering as a virtual path factory lets pages and layouts outside MVC view lookup also
       // load from the assembly.
-      VirtualPathFactoryManager.RegisterVirtualPathFactory(engine1);
+      VirtualPathFactoryManager.RegisterVirtualPathFactory(engine);
 
     }
   }
