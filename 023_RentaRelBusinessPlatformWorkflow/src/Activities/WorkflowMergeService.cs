@@ -130,7 +130,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activities
 
             // An invoke nested inside a composite activity is replaced within that composite.
             var nestedOwner = FindContainer(a_parentWorkflow.Activities, a_subWorkflowInvokeActivity);
-            var container = nestedOwner ?? (CompositeActivity) a_parentWorkflow;
+            var container = nestedOwner ?? a_parentWorkflow;
 
             // The embedded block keeps the invoke activity's name, so references to that name stay
             // valid.
