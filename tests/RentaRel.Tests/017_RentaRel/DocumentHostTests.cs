@@ -119,7 +119,7 @@ namespace RentaRel.Tests.DocumentServicesHost
         {
             // The converter's relative paths resolve against the current directory, which lacks the program's
             // Conversion folder here, so the pool cannot start.
-            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "vds017-" + Guid.NewGuid().ToString("N"))).FullName;
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "vds-" + Guid.NewGuid().ToString("N"))).FullName;
             try
             {
                 Assert.Null(HostedDocumentService.InFolder(folder, () => HostedDocumentService.CallHost(
