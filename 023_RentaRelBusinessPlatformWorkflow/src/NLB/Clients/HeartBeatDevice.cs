@@ -31,12 +31,12 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.NLB.Clients
 
 			// One handler instance serves both HbResponseMessage and TaskResponseMessage, so
 			// either reply counts as a sign of life.
-			var hbRequestMessageHandler = new HbResponseMessageHandler(_heartBeatService);
+			var hbResponseMessageHandler = new HbResponseMessageHandler(_heartBeatService);
 
 			RegisterHandlerForMessage(typeof(ComponentRegisteredMessage), new ComponentRegisteredMessageHandler(_heartBeatService));
 			RegisterHandlerForMessage(typeof(HbRequestMessage), new HeartBeatRequestMessageHandler(_broker, _heartBeatService));
-			RegisterHandlerForMessage(typeof(HbResponseMessage), hbRequestMessageHandler);
-			RegisterHandlerForMessage(typeof(TaskResponseMessage), hbRequestMessageHandler);
+			RegisterHandlerForMessage(typeof(HbResponseMessage), hbResponseMessageHandler);
+			RegisterHandlerForMessage(typeof(TaskResponseMessage), hbResponseMessageHandler);
 
 			// The frontend subscription must list the same four message types as the handlers
 			// above, or those messages never reach this device.
