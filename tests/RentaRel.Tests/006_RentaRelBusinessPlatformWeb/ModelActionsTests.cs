@@ -23,9 +23,10 @@ using Xunit;
 namespace RentaRel.Tests.BusinessPlatformWeb {
   /// <summary>
   /// The run-model and run-decision-table actions of a person's form (on a record of PostgreSQL, its name the customer's
-  /// segment, its wage the amount) run the SDO files of the test data space (013) kept in the version server: the
-  /// decision table "Discount" (10% for segment A) and the user C# model "GrossPrice" (amount and 23%); the result is
-  /// written back as the wage; on a form of new data structures the model computes in the form's record itself.
+  /// segment, its wage the amount) run the SDO files of RentaRel.archITekt.Sdo.Core's test data space kept in the
+  /// version server: the decision table "Discount" (10% for segment A) and the user C# model "GrossPrice" (amount and
+  /// 23%); the result is written back as the wage; on a form of new data structures the model computes in the form's
+  /// record itself.
   /// </summary>
   [Collection("003 web")]
   public class ModelActionsTests {
