@@ -25,7 +25,10 @@ using VTS2.Core.Blocks.Transform;
 using Xunit;
 
 namespace RentaRel.Tests.TransformationServicesPluginWeb {
-  /// <summary>005's run-package action on the record of a form shown by 019's viewer, run as the site's form connector runs a form's action.</summary>
+  /// <summary>
+  /// RentaRel.BusinessPlatform.TransformationServicesPlugin.Web's run-package action on the record of a form shown by
+  /// RentaRel.BusinessPlatform.Forms.Web's viewer, run as the site's form connector runs a form's action.
+  /// </summary>
   [Collection("003 web")]
   public class RunPackageFormActionTests : IMessageManager {
     private readonly List<string> m_shown = new List<string>();
