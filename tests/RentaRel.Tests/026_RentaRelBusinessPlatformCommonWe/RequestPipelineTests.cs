@@ -45,7 +45,7 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
     public string SessionCookieName => "ASP.NET_SessionId";
   }
 
-  [Collection("026 web")]
+  [Collection("RentaRel.BusinessPlatform.Common.Web web")]
   public class RequestPipelineTests
   {
     private const string Fault = "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><soap:Fault>"
