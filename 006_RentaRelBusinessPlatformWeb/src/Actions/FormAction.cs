@@ -123,7 +123,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
             // Flags the container before base.Execute so the full refresh applies to this request.
             if (Data.RefreshData == RefreshDataSourceType.FullRefresh)
             {
-                ((WebBaseContainer)Context.FormViewer.ActualForm).IsForced = true;
+                Context.FormViewer.ActualForm.IsForced = true;
             }
             
             base.Execute();

@@ -113,7 +113,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions
                 }
                 else if (Data.RefreshData is RefreshDataSourceType.FullRefresh)
                 {
-                    ((WebBaseContainer)Context.Form).IsForced = true;
+                    Context.Form.IsForced = true;
                 }
             }
             Data.ActionExecuted = true;

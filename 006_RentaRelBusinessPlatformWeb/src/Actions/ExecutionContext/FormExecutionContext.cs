@@ -198,7 +198,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.ExecutionContext
 	        return new FormExecutionContext()
 			{
 				CallingControl = _callingControl,
-				CurrentPage = ((Control)_callingControl).Page,
+				CurrentPage = _callingControl.Page,
 				Form = a_form as WebMainForm,
 				FormElementId = _formElement,
 				ElementId = _formElement,

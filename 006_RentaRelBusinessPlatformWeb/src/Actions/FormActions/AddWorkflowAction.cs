@@ -82,7 +82,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.FormActions
 
             if (Context.Form.UseNewDataStructures && Data.DoOutputMappings)
             {
-                ((WebBaseControl)Context.Form).DataAccess.Refresh(Context.Form);
+                Context.Form.DataAccess.Refresh(Context.Form);
                 var outputRecord = ((DataRecord)Context.CallingControl.DataAccess.Element).ResolveRecord(Data.InputParametersRoot.InitialResolver);
                 // The output record's schema is forced to the output structure before output
                 // parameters are applied to it.
@@ -122,7 +122,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.FormActions
 
         protected override DataRecord DoMappings(VtsSchemaMapInPlace mapping, DataRecord record, bool isOutputMapping)
         {
-            ((WebBaseControl)Context.Form).DataAccess.SaveElement();
+            Context.Form.DataAccess.SaveElement();
             return base.DoMappings(mapping, record, isOutputMapping);
         }
     }

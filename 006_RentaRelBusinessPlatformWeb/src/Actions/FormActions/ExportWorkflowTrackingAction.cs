@@ -140,7 +140,7 @@ namespace RentaRel.BusinessPlatform.Web.Actions.FormActions
             // The half-second delay lets the current response finish rendering before the browser
             // navigates to the download.
             var script = $"setTimeout(function(){{location.href='{UrlEncryptor.EncryptUrl(url)}';}},500);";
-            ClientScriptProxy.Current.RegisterClientScriptBlock((Control) Context.CallingControl, Context.CallingControl.GetType(),
+            ClientScriptProxy.Current.RegisterClientScriptBlock(Context.CallingControl, Context.CallingControl.GetType(),
                                                                 "DownloadWorkflowTrackingFile", script, true);
         }
 

@@ -69,7 +69,7 @@ namespace RentaRel.BusinessPlatform.Web.Controls.Diagnostic
             {
                 // Any failure to resolve a builder is treated as "no diagnostics for this type"
                 // rather than an error.
-                diagnosticInfoBuilder = (IDiagnosticInfoBuilder<T>)ObjectBuilder.GetInstance<IDiagnosticInfoBuilder<T>>();
+                diagnosticInfoBuilder = ObjectBuilder.GetInstance<IDiagnosticInfoBuilder<T>>();
             }
             catch
             {
