@@ -279,9 +279,9 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls
                         var postData = string.Join(Environment.NewLine,
                             HttpContext.Current.Request.Form.AllKeys.Select(key => "\t\t" + key + "=" + HttpContext.Current.Request.Form[key])
                                 .ToArray());
-                        var tmp2 = new string('#', 132);
+                        var separatorLine = new string('#', 132);
                         Logger.LogFatal(
-                            new StringBuilder(tmp2)
+                            new StringBuilder(separatorLine)
                                 .AppendLine()
                                 .Append("Wyjątek: ")
                                 .AppendLine(e.ToString())
@@ -298,7 +298,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls
                                 .AppendLine(HttpContext.Current.Request.Url.AbsoluteUri)
                                 .AppendLine("\tPost data: ")
                                 .AppendLine(postData)
-                                .AppendLine(tmp2).ToString());
+                                .AppendLine(separatorLine).ToString());
                     }else
                     throw;
                 }
@@ -365,10 +365,10 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls
                 foreach (DictionaryEntry de in registeredHiddenField)
                 {
                     if (de.Key == null || de.Value == null) continue;
-                    var tmp = new HiddenField();
-                    tmp.Key = de.Key.ToString();
-                    tmp.Value = de.Value.ToString();
-                    array.Add(tmp);
+                    var hiddenField = new HiddenField();
+                    hiddenField.Key = de.Key.ToString();
+                    hiddenField.Value = de.Value.ToString();
+                    array.Add(hiddenField);
 
                 }
             _hiddenFields.Append(array.ToJson(true));
