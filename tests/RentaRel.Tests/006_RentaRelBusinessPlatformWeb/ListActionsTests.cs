@@ -107,8 +107,8 @@ namespace RentaRel.Tests.BusinessPlatformWeb
       try
       {
         configurator.Configure("Web");
-        var bool_ = ObjectBuilder.GetInstance<IListsConfiguration>().TypeReferenceTemplates.Single(t => t.Name == "BoolField");
-        Assert.Equal((typeof(BoolFieldSpecificFlavour), typeof(BoolField)), (bool_.Type, bool_.CreatedType));
+        var boolFieldTemplate = ObjectBuilder.GetInstance<IListsConfiguration>().TypeReferenceTemplates.Single(t => t.Name == "BoolField");
+        Assert.Equal((typeof(BoolFieldSpecificFlavour), typeof(BoolField)), (boolFieldTemplate.Type, boolFieldTemplate.CreatedType));
       }
       finally
       {
