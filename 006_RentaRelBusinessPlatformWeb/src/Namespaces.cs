@@ -1,4 +1,4 @@
-// Namespaces the files of this part import without naming a type from them.
+// Namespaces the files of this project import without naming a type from them.
 namespace RentaRel.BusinessPlatform.Guts.Settings { }
 namespace RentaRel.BusinessPlatform.Core.Resources { }
 namespace RentaRel.BusinessPlatform.Web.Actions.Messages { }

@@ -12,7 +12,7 @@ using RentaRel.Framework.Composition.ServiceLocation;
 namespace RentaRel.BusinessPlatform.Web.Actions
 {
     /// <summary>
-    /// Maps action data to the action of this part that runs it: the action class deriving from
+    /// Maps action data to the action of this project that runs it: the action class deriving from
     /// BaseWebAction&lt;TData, TContext&gt; for the data's type (exported under that base).
     /// </summary>
     [ApplicationServiceExport]
