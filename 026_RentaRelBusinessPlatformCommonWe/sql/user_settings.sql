@@ -1,4 +1,4 @@
--- RentaRel.BusinessPlatform.Common.Web (026): per-user UI settings (UserSettings), one JSON value per user and element.
+-- RentaRel.BusinessPlatform.Common.Web: per-user UI settings (UserSettings), one JSON value per user and element.
 -- PostgreSQL. Idempotent: safe to run again on an existing database. UserSettings itself speaks T-SQL (MERGE ... WITH
 -- (HOLDLOCK)) through SqlClient parameters, so it runs on SQL Server only.
 CREATE TABLE IF NOT EXISTS USER_SETTINGS (
