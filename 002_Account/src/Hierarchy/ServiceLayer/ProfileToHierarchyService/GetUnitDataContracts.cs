@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 
 namespace Hierarchy.ServiceLayer.ProfileToHierarchyService
 {
-    // The client side of the GetUnitForProfile and GetUnitForUser messages of 011's ProfileToHierarchy service.
+    // The client side of the GetUnitForProfile and GetUnitForUser messages of RentaRel.Identity.Provider.WebUI's ProfileToHierarchy service.
 
     [DataContract(Name = "GetUnitForProfileRequest", Namespace = "http://schemas.datacontract.org/2004/07/ProfileToHierarchy.Services.GetUnitForProfile")]
     [Serializable]
