@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 namespace Role.Services.Contracts.ProfileService
 {
     /// <summary>
-    /// Result code of the profile operations (the client copy is 024's ProfileServiceReference.ProfileResult).
+    /// Result code of the profile operations (the client copy is RentaRel.Framework.AuthorizationProviders.VIPClaimProvider's ProfileServiceReference.ProfileResult).
     /// </summary>
     [DataContract]
     public enum ProfileResult

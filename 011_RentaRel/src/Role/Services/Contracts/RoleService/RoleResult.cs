@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 namespace Role.Services.Contracts.RoleService
 {
     /// <summary>
-    /// Result code of the role operations (the client copy is 024's RoleServiceReference.RoleResult).
+    /// Result code of the role operations (the client copy is RentaRel.Framework.AuthorizationProviders.VIPClaimProvider's RoleServiceReference.RoleResult).
     /// </summary>
     [DataContract]
     public enum RoleResult
