@@ -17,7 +17,7 @@ using AttributeEvents = Attribute.DomainModel.Events.DomainEvents;
 namespace RentaRel.Tests.Account
 {
   /// <summary>
-  /// Custom attributes through 002's services on PostgreSQL: a definition for an object type, values of an
+  /// Custom attributes through RentaRel.Identity.Provider.ServiceLayer's services on PostgreSQL: a definition for an object type, values of an
   /// object, the history of a changed value, and the values the rules refuse.
   /// </summary>
   public class AttributeTests : IDisposable

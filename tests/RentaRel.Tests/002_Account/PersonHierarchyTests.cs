@@ -11,7 +11,7 @@ using Xunit;
 namespace RentaRel.Tests.Account
 {
   /// <summary>
-  /// The person hierarchy and workplaces through 002's services on PostgreSQL: user accounts are the persons.
+  /// The person hierarchy and workplaces through RentaRel.Identity.Provider.ServiceLayer's services on PostgreSQL: user accounts are the persons.
   /// </summary>
   [Collection("VipDatabase")]
   public class PersonHierarchyTests : IDisposable

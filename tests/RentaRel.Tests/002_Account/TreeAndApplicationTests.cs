@@ -10,7 +10,7 @@ using Integration = HierarchyToApplicationIntegration;
 namespace RentaRel.Tests.Account
 {
   /// <summary>
-  /// The read-only unit tree for the UI and the binding of a hierarchy to an application, through 002's services
+  /// The read-only unit tree for the UI and the binding of a hierarchy to an application, through RentaRel.Identity.Provider.ServiceLayer's services
   /// on PostgreSQL.
   /// </summary>
   [Collection("VipDatabase")]

@@ -10,7 +10,7 @@ using Xunit;
 namespace RentaRel.Tests.Account
 {
   /// <summary>
-  /// The unit hierarchy through 002's services on PostgreSQL: add, move, remove (with the stored paths
+  /// The unit hierarchy through RentaRel.Identity.Provider.ServiceLayer's services on PostgreSQL: add, move, remove (with the stored paths
   /// kept by UpdateUnitHierarchyPaths), and export/import of the units file.
   /// </summary>
   [Collection("VipDatabase")]

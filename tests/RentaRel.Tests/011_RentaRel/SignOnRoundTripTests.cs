@@ -17,7 +17,7 @@ using Xunit;
 namespace RentaRel.Tests.IdentityProviderSite
 {
   /// <summary>
-  /// The identity provider site (011's markup, Web.config and Global.asax, certificates made by its make-certs.sh)
+  /// The identity provider site (RentaRel.Identity.Provider.WebUI's markup, Web.config and Global.asax, certificates made by its make-certs.sh)
   /// run by ASP.NET's own hosting over a copy in a folder of its own, its first administrator from the shipped seed.
   /// </summary>
   public sealed class IdentityProviderSite
