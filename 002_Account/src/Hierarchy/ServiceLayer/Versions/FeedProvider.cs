@@ -105,15 +105,13 @@ namespace Hierarchy.ServiceLayer.Versions
             ObjectBuilder.RegisterType<IUnitHierarchyRelationServices, UnitHierarchyRelationServicesImpl>();
             ObjectBuilder.RegisterType<IPersonRelationServices, PersonRelationServicesImpl>();
 
-            // Each resolved service is cast to IVersionProvider. The cast throws
-            // InvalidCastException if an implementation does not implement it.
-            m_hierarchyProviders.Add((IVersionProvider)ObjectBuilder.GetInstance<IUnitServices>());
-            m_hierarchyProviders.Add((IVersionProvider)ObjectBuilder.GetInstance<IUnitRelationServices>());
-            m_hierarchyProviders.Add((IVersionProvider)ObjectBuilder.GetInstance<IHierarchyServices<Unit>>());
-            m_hierarchyProviders.Add((IVersionProvider)ObjectBuilder.GetInstance<IUnitHierarchyRelationServices>());
-            m_hierarchyProviders.Add((IVersionProvider)ObjectBuilder.GetInstance<IUnitTypeServices>());
-            m_hierarchyProviders.Add((IVersionProvider)ObjectBuilder.GetInstance<IPersonRelationServices>());
-            m_hierarchyProviders.Add((IVersionProvider)ObjectBuilder.GetInstance<IHierarchyServices<Person>>());
+            m_hierarchyProviders.Add(ObjectBuilder.GetInstance<IUnitServices>());
+            m_hierarchyProviders.Add(ObjectBuilder.GetInstance<IUnitRelationServices>());
+            m_hierarchyProviders.Add(ObjectBuilder.GetInstance<IHierarchyServices<Unit>>());
+            m_hierarchyProviders.Add(ObjectBuilder.GetInstance<IUnitHierarchyRelationServices>());
+            m_hierarchyProviders.Add(ObjectBuilder.GetInstance<IUnitTypeServices>());
+            m_hierarchyProviders.Add(ObjectBuilder.GetInstance<IPersonRelationServices>());
+            m_hierarchyProviders.Add(ObjectBuilder.GetInstance<IHierarchyServices<Person>>());
         }
         #endregion Visible members
 
