@@ -467,7 +467,7 @@ namespace Hierarchy.ServiceLayer.Impl
 
                 while (currentHierarchy.Master != null)
                 {
-                    currentHierarchy = (TC)currentHierarchy.Master.Superiors.Where(x => x.Hierarchy.Id == a_id).Cast<TC>().FirstOrDefault();
+                    currentHierarchy = currentHierarchy.Master.Superiors.Where(x => x.Hierarchy.Id == a_id).Cast<TC>().FirstOrDefault();
                     treePath.Insert(0, String.Format("{0}|", TreeUtils.FormatUnit(currentHierarchy.Slave.Id)));
                 }
             }

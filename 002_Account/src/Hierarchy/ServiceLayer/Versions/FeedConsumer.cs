@@ -114,27 +114,27 @@ namespace Hierarchy.ServiceLayer.Versions
 
       // Map modified entity type to service type
       m_supportedObjects.Add(typeof (UnitType).FullName,
-        (IVersionProvider)ObjectBuilder.GetInstance<IUnitTypeServices>());
+        ObjectBuilder.GetInstance<IUnitTypeServices>());
 
       // Keys are type full names; adding the same type twice throws, so Initialize must run only
       // once per instance.
       m_supportedObjects.Add(typeof (Unit).FullName,
-        (IVersionProvider)ObjectBuilder.GetInstance<IUnitServices>());
+        ObjectBuilder.GetInstance<IUnitServices>());
 
       m_supportedObjects.Add(typeof (Hierarchy<Person>).FullName,
-        (IVersionProvider)ObjectBuilder.GetInstance<IHierarchyServices<Person>>());
+        ObjectBuilder.GetInstance<IHierarchyServices<Person>>());
       
       m_supportedObjects.Add(typeof (UnitHierarchy).FullName,
-        (IVersionProvider)ObjectBuilder.GetInstance<IHierarchyServices<Unit>>());
+        ObjectBuilder.GetInstance<IHierarchyServices<Unit>>());
 
       m_supportedObjects.Add(typeof (UnitRelation).FullName,
-        (IVersionProvider)ObjectBuilder.GetInstance<IUnitRelationServices>());
+        ObjectBuilder.GetInstance<IUnitRelationServices>());
 
       m_supportedObjects.Add(typeof (Relation<Person>).FullName,
-        (IVersionProvider)ObjectBuilder.GetInstance<IPersonRelationServices>());
+        ObjectBuilder.GetInstance<IPersonRelationServices>());
 
       m_supportedObjects.Add(typeof (HierarchyRelation<Unit>).FullName,
-        (IVersionProvider)ObjectBuilder.GetInstance<IUnitHierarchyRelationServices>());
+        ObjectBuilder.GetInstance<IUnitHierarchyRelationServices>());
 
     }
   }
