@@ -42,12 +42,11 @@ namespace DataTableConverter
                 if (Array.IndexOf(a_recursiveProperties, prop.Name) >= 0)
                 {
                     //drążymy g³êbiej
-                    var temp = prop;
                     // Nested columns get only the immediate parent's name as prefix, so deeper
                     // levels must match the names produced by CreateColumns.
                     var nested = prop.GetValue(item, null);
                     if (nested != null)
-                        FillRow(prop.PropertyType.GetProperties(), nested, a_row, prop.Name, Array.FindAll(a_recursiveProperties, new Predicate<string>(o => o != temp.Name)));
+                        FillRow(prop.PropertyType.GetProperties(), nested, a_row, prop.Name, Array.FindAll(a_recursiveProperties, new Predicate<string>(o => o != prop.Name)));
                 }
                 else
                 {
@@ -65,8 +64,7 @@ namespace DataTableConverter
                 if (Array.IndexOf(a_recursiveProperties, prop.Name) >= 0)
                 {
                     //drążymy g³êbiej
-                    var temp = prop;
-                    CreateColumns(dt, prop.PropertyType.GetProperties(), prop.Name, Array.FindAll(a_recursiveProperties, new Predicate<string>(o => o != temp.Name)));
+                    CreateColumns(dt, prop.PropertyType.GetProperties(), prop.Name, Array.FindAll(a_recursiveProperties, new Predicate<string>(o => o != prop.Name)));
                 }
                 else
                 {
