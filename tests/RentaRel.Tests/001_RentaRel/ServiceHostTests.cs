@@ -21,7 +21,7 @@ using Xunit;
 namespace RentaRel.Tests.ServiceHost
 {
   /// <summary>
-  /// The service host (001) run as the program runs: the built RentaRel.ServiceHost.exe under Mono, in its own output
+  /// The service host run as the program runs: the built RentaRel.ServiceHost.exe under Mono, in its own output
   /// folder, on the PostgreSQL database of its App.config.
   /// </summary>
   [Collection("RentaRel.Framework composition")]
@@ -50,12 +50,12 @@ namespace RentaRel.Tests.ServiceHost
           Assert.True(host.WaitForOutput("RentaRel_ServiceHost started.", 90), host.Output);
           // The menu configuration provider MEF found beside the host, built over its SpecialPages section.
           Assert.Contains("[Server] Registering configuration 'RentaRel.BusinessPlatform.Menu.Configuration.IMenuConfiguration' using 'RentaRel.BusinessPlatform.Services.Host.Configuration.MenuServicesConfigurationProvider'", host.Output);
-          // The fixed authentication and localization providers of the host (issue 22).
+          // The fixed authentication and localization providers of the host.
           Assert.Contains("[Server] Registering configuration 'RentaRel.BusinessPlatform.Authorization.Configuration.IAuthenticationConfiguration' using 'RentaRel.BusinessPlatform.Services.Host.Configuration.AuthenticationServicesConfigurationProvider'", host.Output);
           Assert.Contains("[Server] Registering configuration 'RentaRel.BusinessPlatform.Application.Contracts.Configuration.IApplicationLocalizationLanguageConfiguration' using 'RentaRel.BusinessPlatform.Web.Configuration.ApplicationLocalizationLanguageServicesConfigurationProvider'", host.Output);
           Assert.True(WaitForNodeStatus(nodeName, "OK"), host.Output);
 
-          // 023 beside the host: its load-balancing broker listens on NLBHost's port, and its process monitor answers
+          // RentaRel.BusinessPlatform.Workflow.Services beside the host: its load-balancing broker listens on NLBHost's port, and its process monitor answers
           // over WCF from the business database.
           var config = XDocument.Load(Path.Combine(Sm_hostDir, "RentaRel.ServiceHost.exe.config")).Root;
           using (var broker = new System.Net.Sockets.TcpClient())
