@@ -20,7 +20,7 @@ namespace RentaRel.Tests.RentaRelFrameworkMvc
 
     private static readonly Lazy<Host> Sm_host = new Lazy<Host>(() =>
     {
-      var siteFolder = Path.Combine(Path.GetTempPath(), $"rentarel-003-{Guid.NewGuid():N}");
+      var siteFolder = Path.Combine(Path.GetTempPath(), $"rentarel-framework-mvc-{Guid.NewGuid():N}");
       Directory.CreateDirectory(siteFolder);
       File.WriteAllText(Path.Combine(siteFolder, "Web.config"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>"
         + "<add key=\"SystemTimeZone\" value=\"Local\" />"
