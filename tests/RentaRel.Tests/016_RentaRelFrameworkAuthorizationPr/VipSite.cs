@@ -47,7 +47,7 @@ namespace RentaRel.Tests.VipImpl
     {
       Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "vipsite-" + Guid.NewGuid().ToString("N"))).FullName;
       string bin = Directory.CreateDirectory(Path.Combine(Dir, "bin")).FullName;
-      // The relying site has no OWIN start-up: the OWIN host that 003 brings stays out of its bin.
+      // The relying site has no OWIN start-up: the OWIN host that RentaRel.Framework.Mvc brings stays out of its bin.
       foreach(string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll").Where(a_file => !a_file.EndsWith("Microsoft.Owin.Host.SystemWeb.dll")))
       {
         File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
