@@ -89,10 +89,10 @@ namespace RentaRel.Framework.Mvc
         {
             Assembly asembly = BuildManager.GetGlobalAsaxType().BaseType?.Assembly;
             return (asembly == null
-                    ? (ProjectSpecifiedHttpApplication)null
-                    : asembly.GetTypes().Where<Type>((Func<Type, bool>)(x => x.IsClass &&
-                                                                             typeof(ProjectSpecifiedHttpApplication).IsAssignableFrom(x))).Select<Type, object>((
-                        Func<Type, object>)(Activator.CreateInstance)).Cast<ProjectSpecifiedHttpApplication>()
+                    ? null
+                    : asembly.GetTypes().Where<Type>(x => x.IsClass &&
+                                                                             typeof(ProjectSpecifiedHttpApplication).IsAssignableFrom(x)).Select<Type, object>(
+                        Activator.CreateInstance).Cast<ProjectSpecifiedHttpApplication>()
                     .SingleOrDefault<ProjectSpecifiedHttpApplication>()) ?? new MvcProjectSpecifiedHttpApplication();
         }
 
@@ -102,7 +102,7 @@ namespace RentaRel.Framework.Mvc
             AreaRegistration.RegisterAllAreas();
             // Framing is instead limited by frame-ancestors in the Content-Security-Policy header.
             AntiForgeryConfig.SuppressXFrameOptionsHeader = true;
-            ApplicationCache.SetCacheRepositoryProvider((Func<ICache>)WebCacheRepositoryProvider.ProvideRepositoryInstance);
+            ApplicationCache.SetCacheRepositoryProvider(WebCacheRepositoryProvider.ProvideRepositoryInstance);
             // The project hook runs last, so it can rely on the path provider, areas and cache
             // provider already being registered.
             this.m_projectSpecifiedHttpApplication.Application_Start(sender, e);
@@ -124,12 +124,12 @@ namespace RentaRel.Framework.Mvc
                 {
                     // A cookie matches when its name contains any configured entry, ignoring case.
                     // For example "auth" matches "MyAuthCookie".
-                    if (SecurityMvcWebConfigurationSection.Current.SecureCookies.Any<string>((Func<string, bool>)(x =>
+                    if (SecurityMvcWebConfigurationSection.Current.SecureCookies.Any<string>(x =>
                             {
                                 string lower1 = this.Response.Cookies[num].Name.ToLower();
                                 string lower2 = x.ToLower();
                                 return lower1.Contains(lower2);
-                            })))
+                            }))
                     {
                         this.Response.Cookies[num].Path = HostingEnvironment.ApplicationVirtualPath;
                         this.Response.Cookies[num].HttpOnly = true;
@@ -238,7 +238,7 @@ namespace RentaRel.Framework.Mvc
             StringBuilder dump = new StringBuilder();
             using (StringWriter stringWriter = new StringWriter(dump))
             {
-                using (HtmlTextWriter htmlTextWriter = new HtmlTextWriter((TextWriter)stringWriter))
+                using (HtmlTextWriter htmlTextWriter = new HtmlTextWriter(stringWriter))
                 {
                     using (HtmlGenericControl pre = new HtmlGenericControl("pre"))
                     {
@@ -272,7 +272,7 @@ namespace RentaRel.Framework.Mvc
 
             this.Session.Clear();
             if (FormsAuthentication.IsEnabled)
-                LanguageUtils.IgnoreErrors((Action)FormsAuthentication.SignOut);
+                LanguageUtils.IgnoreErrors(FormsAuthentication.SignOut);
         }
 
         public virtual bool CustomExceptionHandling()

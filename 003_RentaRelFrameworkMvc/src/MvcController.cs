@@ -58,10 +58,10 @@ namespace RentaRel.Framework.Mvc
             // Allowed targets are local URLs or URLs matching a whitelist regular expression.
             // Anything else goes to the "Default" route with the current query string, or to
             // HomeController.Index when that route does not exist.
-            if (this.Url.IsLocalUrl(url) || (!string.IsNullOrEmpty(url) && SecurityMvcWebConfigurationSection.Current.RedirectWhiteList.Any<string>((Func<string, bool>)(x => Regex.IsMatch(url, "^(?:" + x + ").*")))))
-                return (ActionResult)base.Redirect(url);
+            if (this.Url.IsLocalUrl(url) || (!string.IsNullOrEmpty(url) && SecurityMvcWebConfigurationSection.Current.RedirectWhiteList.Any<string>(x => Regex.IsMatch(url, "^(?:" + x + ").*"))))
+                return base.Redirect(url);
             if (RouteTable.Routes["Default"] == null)
-                return this.RedirectToAction<Features.Home.HomeController>((Expression<Func<Features.Home.HomeController, ActionResult>>)(x => x.Index()));
+                return this.RedirectToAction<Features.Home.HomeController>(x => x.Index());
             return this.RedirectToRoute("Default", this.GetRouteValueFromQueryString());
         }
 
