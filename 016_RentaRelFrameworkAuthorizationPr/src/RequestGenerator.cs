@@ -52,7 +52,7 @@ namespace RentaRel.Framework.AuthorizationProviders.VipImpl.Web
 				baseRedirectUrl = protocol + "://" + host + ":" + port + fullUrlPath;
 			}
 
-			((IBindingBuilder)new SAMLPostRequestBuilder(_generator, IPConfiguration.SoleInstance["firstPage"], baseRedirectUrl))
+			new SAMLPostRequestBuilder(_generator, IPConfiguration.SoleInstance["firstPage"], baseRedirectUrl)
 				.Send(a_context);
 		}
 		#endregion
