@@ -23,7 +23,7 @@ namespace RentaRel.Framework.Mvc.Configs
                 return;
             }
 
-            var obj = assembly
+            var types = assembly
                 .GetTypes()
                 .Where(x => x.IsClass && typeof(I).IsAssignableFrom(x))
                 .ToList()
@@ -31,11 +31,11 @@ namespace RentaRel.Framework.Mvc.Configs
                             ? ((OrderAttribute)x.GetCustomAttributes(typeof(OrderAttribute), false).First()).RunOrder
                             : 1);
 
-            foreach (var type in obj) {
-                var obj2 = ObjectBuilder.GetInstance(type);
+            foreach (var type in types) {
+                var instance = ObjectBuilder.GetInstance(type);
                 // Each type must have a public method with this name whose parameters match the
                 // given arguments, or Invoke throws.
-                type.GetMethod(methodName).Invoke(obj2, parameters);
+                type.GetMethod(methodName).Invoke(instance, parameters);
             }
         }
     }
