@@ -140,8 +140,7 @@ namespace RentaRel.Framework.Mvc
                                                             SecurityMvcWebConfigurationSection.Current.CookieSecureOption == CookieSecureOption.SameAsRequest &&
                                                             this.Request.Url.Scheme.Equals("https", StringComparison.OrdinalIgnoreCase);
                     }
-                    int num1 = num;
-                    num = num1 + 1;
+                    num++;
                 }
             }
             // Runs after the framework hardening, so project code can still override cookie and
