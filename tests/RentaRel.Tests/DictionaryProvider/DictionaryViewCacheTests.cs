@@ -4,7 +4,7 @@ using RentaRel.BusinessPlatform.Common.Serialization;
 using RentaRel.BusinessPlatform.DictionaryProvider;
 using RentaRel.BusinessPlatform.Forms.ControlDefinitions;
 using RentaRel.Framework;
-using RentaRel.Tests.RentaRelBusinessPlatformCommonWe;
+using RentaRel.Tests.RentaRelBusinessPlatformCommonWeb;
 using RentaRel.VersionServer;
 using VTS2.Base.Data;
 using VTS2.Profiles.VBP.Data;

@@ -10,7 +10,7 @@ using RentaRel.Framework;
 using RentaRel.Framework.Formula;
 using Xunit;
 
-namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
+namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWeb
 {
   public class SaveActionData : ButtonActionData, IAccessibilityConfigurableActionData
   {

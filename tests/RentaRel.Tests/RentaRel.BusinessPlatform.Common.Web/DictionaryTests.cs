@@ -8,7 +8,7 @@ using RentaRel.Framework.Dictionaries;
 using RentaRel.Framework.Dictionaries.Enums;
 using Xunit;
 
-namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
+namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWeb
 {
   /// <summary>
   /// A dictionary held in memory, as a host's loader would give it.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using RentaRel.BusinessPlatform.Common.Web.Controls.WebServiceProxy;
 using Xunit;
 
-namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
+namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWeb
 {
   [JsonService(Name = "Orders", Namespace = "Shop")]
   public class OrdersJsonService
@@ -88,7 +88,7 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
 
     [Theory]
     [InlineData("No.Such.Type, NoAssembly", "Typ No.Such.Type, NoAssembly nie został znaleziony.")]
-    [InlineData(null, "Klasa RentaRel.Tests.RentaRelBusinessPlatformCommonWe.NotAJsonService nie jest serwisem JSON")]
+    [InlineData(null, "Klasa RentaRel.Tests.RentaRelBusinessPlatformCommonWeb.NotAJsonService nie jest serwisem JSON")]
     public void Handler_RefusesWhatIsNotAJsonService(string a_classpath, string a_message)
     {
       var exception = Assert.Throws<ArgumentException>(() => new JsonWsHandler(a_classpath ?? typeof(NotAJsonService).AssemblyQualifiedName));

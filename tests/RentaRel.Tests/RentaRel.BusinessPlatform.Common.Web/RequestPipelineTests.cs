@@ -12,7 +12,7 @@ using RentaRel.BusinessPlatform.Common.Web.Security;
 using RentaRel.Framework;
 using Xunit;
 
-namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
+namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWeb
 {
   /// <summary>
   /// The web layer's security settings as the site's configuration would give them.

@@ -2,7 +2,7 @@ using RentaRel.BusinessPlatform.Guts.Security.User;
 using RentaRel.Framework;
 using Xunit;
 
-namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
+namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWeb
 {
   /// <summary>
   /// Per-user UI settings. Reading and writing them speaks T-SQL to SQL Server, so only the path without a user

@@ -4,7 +4,7 @@ using RentaRel.Framework;
 using RentaRel.VersionServer;
 using Xunit;
 
-namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
+namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWeb
 {
   /// <summary>
   /// The user images kept in the version server, as the site links them.

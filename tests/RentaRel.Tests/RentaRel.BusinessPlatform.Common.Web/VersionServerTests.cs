@@ -9,7 +9,7 @@ using RentaRel.Tests.RentaRelFrameworkMvc;
 using RentaRel.VersionServer;
 using Xunit;
 
-namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWe
+namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWeb
 {
   /// <summary>
   /// The JSON call as the proxy control on a page serves it, and a user's image served from the version server.

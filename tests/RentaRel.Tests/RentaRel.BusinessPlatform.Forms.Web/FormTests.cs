@@ -56,7 +56,7 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
   /// structure's table in the business database (PostgreSQL), as the business platform web site's documents page runs it
   /// after its licence check.
   /// </summary>
-  [Collection("003 web")]
+  [Collection("RentaRel.Framework.Mvc web")]
   public class FormTests : IMessageManager
   {
     private readonly List<string> m_warnings = new List<string>();

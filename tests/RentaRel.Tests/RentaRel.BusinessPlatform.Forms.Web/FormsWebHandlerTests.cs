@@ -25,7 +25,7 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
   /// RentaRel.BusinessPlatform.Forms.Web's file handlers and temporary file store, as the business platform web site runs
   /// them after its licence check: a signed-in user, the business database on PostgreSQL.
   /// </summary>
-  [Collection("003 web")]
+  [Collection("RentaRel.Framework.Mvc web")]
   public class FormsWebHandlerTests
   {
     private readonly StringWriter m_output = new StringWriter();

@@ -29,7 +29,7 @@ namespace RentaRel.Tests.TransformationServicesPluginWeb {
   /// RentaRel.BusinessPlatform.TransformationServicesPlugin.Web's run-package action on the record of a form shown by
   /// RentaRel.BusinessPlatform.Forms.Web's viewer, run as the site's form connector runs a form's action.
   /// </summary>
-  [Collection("003 web")]
+  [Collection("RentaRel.Framework.Mvc web")]
   public class RunPackageFormActionTests : IMessageManager {
     private readonly List<string> m_shown = new List<string>();
     public UserMessageResult ShowError(string a_text) => Show("error: " + a_text);

@@ -37,7 +37,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
   /// A person's form shown through Documents' form viewer (with its FormConnector) on a record of a data structure's
   /// table (PostgreSQL), and the form actions its action panel's buttons run on the record.
   /// </summary>
-  [Collection("003 web")]
+  [Collection("RentaRel.Framework.Mvc web")]
   public class FormRecordActionsTests : ShownMessages {
 
     internal readonly FormTests m_forms;

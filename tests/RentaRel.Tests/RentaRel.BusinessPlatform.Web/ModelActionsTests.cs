@@ -28,7 +28,7 @@ namespace RentaRel.Tests.BusinessPlatformWeb {
   /// 23%); the result is written back as the wage; on a form of new data structures the model computes in the form's
   /// record itself.
   /// </summary>
-  [Collection("003 web")]
+  [Collection("RentaRel.Framework.Mvc web")]
   public class ModelActionsTests {
     private readonly FormRecordActionsTests m_actions;
 

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace RentaRel.Tests.RentaRelFrameworkMvc
 {
-  [Collection("003 web")]
+  [Collection("RentaRel.Framework.Mvc web")]
   public class AccountTests
   {
     private const string Password = "Correct-horse-7";

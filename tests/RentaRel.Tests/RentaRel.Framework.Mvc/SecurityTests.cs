@@ -11,7 +11,7 @@ using Xunit;
 
 namespace RentaRel.Tests.RentaRelFrameworkMvc
 {
-  [Collection("003 web")]
+  [Collection("RentaRel.Framework.Mvc web")]
   public class SecurityTests
   {
     #region Query-string encryption

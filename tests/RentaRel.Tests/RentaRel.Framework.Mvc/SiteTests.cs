@@ -35,7 +35,7 @@ namespace RentaRel.Tests.RentaRelFrameworkMvc
   {
   }
 
-  [Collection("003 web")]
+  [Collection("RentaRel.Framework.Mvc web")]
   public class SiteTests
   {
     public sealed class SessionHandler : IHttpHandler, IRequiresSessionState

@@ -30,7 +30,7 @@ namespace RentaRel.Tests.RentaRelFrameworkMvc
     }
   }
 
-  [Collection("003 web")]
+  [Collection("RentaRel.Framework.Mvc web")]
   public class StartupTests : IClassFixture<RegisteredSite>
   {
     private sealed class FakeRequest : HttpRequestBase

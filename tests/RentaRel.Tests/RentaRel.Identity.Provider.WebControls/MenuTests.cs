@@ -7,7 +7,7 @@ using RentaRel.Identity.Provider.WebControls.Impl.Configuration.Providers.XMLPro
 using RentaRel.Identity.Provider.WebControls.Impl.Exceptions;
 using Xunit;
 
-namespace RentaRel.Tests.RentaRelIdentityProviderWebContr
+namespace RentaRel.Tests.RentaRelIdentityProviderWebControls
 {
   /// <summary>
   /// The portal menu as the XML provider builds it, from the text the site keeps in its global resource.
