@@ -22,7 +22,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Logging
         {
             // Pushes null rather than popping the scope, so later log lines on this thread show an
             // empty webContext.
-            NLog.ScopeContext.PushProperty("webContext", (object)null);
+            NLog.ScopeContext.PushProperty("webContext", null);
         }
 
         public void Dispose()

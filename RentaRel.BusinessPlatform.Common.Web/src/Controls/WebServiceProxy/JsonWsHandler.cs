@@ -124,7 +124,7 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls.WebServiceProxy
         /// </summary>
         /// <param name="a_strClasspath"> typ obsługującej klasy serwisu json'owego.</param>
         /// <param name="a_oServantInstance">Instancja obiektu obsługującego. W przypadku braku przekazania wartości - instancja obsługująca nie jest automatycznie tworzona.</param>
-        public JsonWsHandler(string a_strClasspath, object a_oServantInstance) : this(a_strClasspath, (object[]) null)
+        public JsonWsHandler(string a_strClasspath, object a_oServantInstance) : this(a_strClasspath, null)
         {
             // Runs after the chained constructor has validated the class and skipped creating an
             // instance.
