@@ -90,12 +90,12 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Cache
 
         public byte[] GetFileData(int a_fileId)
         {
-            return DataContext.Current(TEMP_FILE_DATA_CONTEXT).ExecuteScalar<byte[]>(Sm_getFileDataById, new ADOParameter($"@{TempFileSchema.Id}", (object)a_fileId, DbType.Int32));
+            return DataContext.Current(TEMP_FILE_DATA_CONTEXT).ExecuteScalar<byte[]>(Sm_getFileDataById, new ADOParameter($"@{TempFileSchema.Id}", a_fileId, DbType.Int32));
         }
 
         public byte[] GetFileData(Guid a_controlInstanceId)
         {
-            return DataContext.Current(TEMP_FILE_DATA_CONTEXT).ExecuteScalar<byte[]>(Sm_getFileDataByControlInstanceId, new ADOParameter($"@{TempFileSchema.ControlInstanceId}", (object)a_controlInstanceId, DbType.Guid));
+            return DataContext.Current(TEMP_FILE_DATA_CONTEXT).ExecuteScalar<byte[]>(Sm_getFileDataByControlInstanceId, new ADOParameter($"@{TempFileSchema.ControlInstanceId}", a_controlInstanceId, DbType.Guid));
         }
 
         /// <summary>

@@ -277,7 +277,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         {
             // Only a control that was rendered, partially rendered and editable, with a data
             // source, holds a value that can be written back.
-            return WasEnabled != ReadOnlyMode.True && WasRendered && WasPartialRendered && (object) DataSource != null;
+            return WasEnabled != ReadOnlyMode.True && WasRendered && WasPartialRendered && DataSource != null;
         }
 
         public bool ShouldBeValidated()

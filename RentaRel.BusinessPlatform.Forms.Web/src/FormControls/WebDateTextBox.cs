@@ -122,7 +122,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
             InnerCtl.ShowCalendarButton = ShowCalendarButton && (!HideInReadOnlyMode || ComputedControlReadOnlyMode != Common.Enums.ReadOnlyMode.ReadOnly);
             if (!Description.IsNullOrEmptyOrDefault())
             {
-                InnerCtl.ToolTip = Description.GetValue((Common.DynamicValues.IDynamicValueContext)this);
+                InnerCtl.ToolTip = Description.GetValue(this);
             }
         }
 
@@ -179,10 +179,10 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
             var rec = base.GetCtlTreeRecord(a_referencedPaths);
             FillCtlTree(rec, a_referencedPaths, new System.Collections.Generic.Dictionary<string, Func<object>>
             {
-                { nameof(YearFrom), () => (object)YearFrom },
-                { nameof(YearTo), () => (object)YearTo },
-                { nameof(ShowCalendarButton), () => (object)ShowCalendarButton },
-                { nameof(HideInReadOnlyMode), () => (object)HideInReadOnlyMode },
+                { nameof(YearFrom), () => YearFrom },
+                { nameof(YearTo), () => YearTo },
+                { nameof(ShowCalendarButton), () => ShowCalendarButton },
+                { nameof(HideInReadOnlyMode), () => HideInReadOnlyMode },
             });
             return rec;
         }

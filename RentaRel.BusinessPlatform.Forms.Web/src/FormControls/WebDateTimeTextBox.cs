@@ -283,7 +283,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
             FillCtlTree(rec, a_referencedPaths, new Dictionary<string, Func<object>>
             {
                 { nameof(Format), () => DateTimeSelectorDefinition.ConvertFormJsDateTimeFormatToCShartaDateTimeFormat(Format) },
-                { nameof(HideInReadOnlyMode), () => (object)HideInReadOnlyMode },
+                { nameof(HideInReadOnlyMode), () => HideInReadOnlyMode },
             });
             return rec;
         }

@@ -656,7 +656,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         {
             // SingleOrDefault throws if more than one assignment targets the same control.
             var assignment = HandlerAssignments.SingleOrDefault(a_assignment => a_assignment.Control == a_control);
-            return assignment?.ActionHandler as ActionDynamicHandler;
+            return assignment?.ActionHandler;
         }
 
         private string ConfirmationScript()

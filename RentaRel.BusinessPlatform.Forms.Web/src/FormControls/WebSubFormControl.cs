@@ -213,7 +213,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
     {
       this.Form.DataValidationCompleted += new EventHandler<RentaRel.BusinessPlatform.Forms.Web.EventArguments.DataValidatedEventArgs>(this.FormOnDataValidationCompleted);
       this.Form.DataSettingCompleted += new EventHandler<RentaRel.BusinessPlatform.Forms.Web.EventArguments.DataValidatedEventArgs>(this.FormOnDataSettingCompleted);
-      this.Configuration.SetData((object) "CurrentControl", (object) this);
+      this.Configuration.SetData((object) "CurrentControl", this);
       this._loadSubFormFunctionSet = !DynamicValue.IsNullOrEmpty<bool>(this.LoadSubFormCondition);
       if (this._loadSubFormFunctionSet)
       {
@@ -240,17 +240,17 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
           IRecordSpec recordSpec;
           if (!this.Form.UseNewDataStructures)
           {
-            recordSpec = (IRecordSpec) null;
+            recordSpec = null;
           }
           else
           {
             RecordSpec recordSpec1 = (RecordSpec) ((ControlDefinition) this.Definition).InitialMappingsRecordSpec;
             // A data source of "." or an empty one means the subform binds to the same record spec
             // as this control's initial mappings.
-            RecordSpec recordSpec2 = !string.IsNullOrEmpty(this.ComputedFormDataSource?.DataSource) ? (this.ComputedFormDataSource?.DataSource == "." ? recordSpec1 : (RecordSpec) this.ComputedFormDataSource.ResolveElement((IRecordSpec) recordSpec1)) : recordSpec1;
-            recordSpec = (IRecordSpec) recordSpec2.FData.WrapInNewSchema(true, (SchemaSpec) null).RootRecord;
+            RecordSpec recordSpec2 = !string.IsNullOrEmpty(this.ComputedFormDataSource?.DataSource) ? (this.ComputedFormDataSource?.DataSource == "." ? recordSpec1 : (RecordSpec) this.ComputedFormDataSource.ResolveElement(recordSpec1)) : recordSpec1;
+            recordSpec = recordSpec2.FData.WrapInNewSchema(true, null).RootRecord;
           }
-          entry = this.Definition.GetFromFormsCache(this.ComputedSubFormId, (IntegrityContext) null, recordSpec, false, false);
+          entry = this.Definition.GetFromFormsCache(this.ComputedSubFormId, null, recordSpec, false, false);
           IntegrityCheck integrityCheck;
           // The cache entry is shared between requests, so the deep integrity check on its
           // definition runs under a lock on that entry.
@@ -279,10 +279,10 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         VersionId versionId1 = this.Form.DataSource.GetValue((IDynamicValueContext) this.ParentContainer);
         VersionId versionId2 = this.rcDefinition.DataSource.GetValue((IDynamicValueContext) this.ParentContainer);
         if (this.FormDataSource.IsNullOrEmpty() && versionId1 != versionId2 && this.ParentSubForm == null)
-          throw new FormControlException(string.Format(FormsWeb.FormularzIPodformularzMuszaBycNaTakiejSamejStrukturzeDanych01, (object) versionId1, (object) versionId2), (IBaseControl) this);
+          throw new FormControlException(string.Format(FormsWeb.FormularzIPodformularzMuszaBycNaTakiejSamejStrukturzeDanych01, versionId1, versionId2), this);
         IDataElement embeddingElement;
         if (!string.IsNullOrEmpty(this.ComputedFormDataSource?.DataSource) && this.ComputedFormDataSource?.DataSource != ".")
-          embeddingElement = this.DataAccess.GetDescendant<IDataElement>((IBaseControl) this, this.ComputedFormDataSource, this.ParentContainer);
+          embeddingElement = this.DataAccess.GetDescendant<IDataElement>(this, this.ComputedFormDataSource, this.ParentContainer);
         else
           embeddingElement = this.DataAccess.Element;
         IDataElement subFormElement = null;
@@ -320,7 +320,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         }
         else
           subFormElement = embeddingElement;
-        if (subFormElement != null && this.m_ivSubFormDataSource != (VersionId) null)
+        if (subFormElement != null && this.m_ivSubFormDataSource != null)
           this.Configuration.SetData((object) this.m_ivSubFormDataSource.Id, (object) subFormElement);
         // Without view rights, a label saying access is denied replaces the subform. The subform
         // is then never bound to data or added to SubFormsValidation.
@@ -332,17 +332,17 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
             webPortlet.ParentElement = subFormElement;
             webPortlet.ParentElementID = webPortlet.ParentElement.Id;
           }
-          this.Form.SubFormsValidation.Add((WebBaseControl) this, this.rcDefinition.FormValidation);
-          this.m_ccControl = (WebBaseControl) webPortlet;
+          this.Form.SubFormsValidation.Add(this, this.rcDefinition.FormValidation);
+          this.m_ccControl = webPortlet;
         }
         else
         {
           LabelDefinition labelDefinition = new LabelDefinition()
           {
             Name = ((IBaseControl) this.rcDefinition).Name,
-            LabelText = (DynamicValue<string>) new ConstantValue<string>(RentaRel.BusinessPlatform.Application.Contracts.Localization.AccessDeniedToViewTheForm)
+            LabelText = new ConstantValue<string>(RentaRel.BusinessPlatform.Application.Contracts.Localization.AccessDeniedToViewTheForm)
           };
-          this.m_ccControl = (WebBaseControl) new Label(labelDefinition)
+          this.m_ccControl = new Label(labelDefinition)
           {
             ParentContainer = this
           };
@@ -381,7 +381,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
       if (Logger.IsDebugEnabled())
       {
         stopwatch.Stop();
-        Logger.LogDebug(string.Format(FormsWeb.GeneracjaObiektowWebZDefinicjiFormularza0, (object) stopwatch.ElapsedMilliseconds), Array.Empty<object>());
+        Logger.LogDebug(string.Format(FormsWeb.GeneracjaObiektowWebZDefinicjiFormularza0, stopwatch.ElapsedMilliseconds), Array.Empty<object>());
       }
       return subForm;
     }
@@ -410,7 +410,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
       // the descendant element, resolved again, because the data may have changed since OnInit.
       if (!string.IsNullOrEmpty(this.ComputedFormDataSource?.DataSource) && this.m_ccControl is WebPortlet ccControl && (object) ccControl.DataAccess == (object) this.Form.DataAccess)
       {
-        IDataElement descendant = this.DataAccess.GetDescendant<IDataElement>((IBaseControl) this, this.ComputedFormDataSource, this.ParentContainer);
+        IDataElement descendant = this.DataAccess.GetDescendant<IDataElement>(this, this.ComputedFormDataSource, this.ParentContainer);
         if (descendant != null)
         {
           ccControl.ParentElementID = descendant.Id;
@@ -435,7 +435,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
       // The key includes the subform id, so several instances of the same subform register their
       // page script only once.
       string key = "StartupScripts" + this.ComputedSubFormId?.ToString();
-      if (ClientScriptProxy.Current.IsClientScriptBlockRegistered((Control) this, this.GetType(), key))
+      if (ClientScriptProxy.Current.IsClientScriptBlockRegistered(this, this.GetType(), key))
         return;
       StringBuilder builder = new StringBuilder();
       if (!string.IsNullOrEmpty(javaScriptOnPage))
@@ -445,12 +445,12 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         builder.Append(javaScriptOnPage.EndsWith(";") ? string.Empty : ";");
         builder.Append("\n");
       }
-      ClientScriptProxy.Current.RegisterStartupScript((Control) this, this.GetType(), key, Builder.DocumentReadyWrap(builder.ToString()), true);
+      ClientScriptProxy.Current.RegisterStartupScript(this, this.GetType(), key, Builder.DocumentReadyWrap(builder.ToString()), true);
     }
 
-    protected override void SetControlVisibility() => FormControlUtility.SetControlVisibility(this.ControlHidingMode, (WebBaseControl) this, (WebControl) this);
+    protected override void SetControlVisibility() => FormControlUtility.SetControlVisibility(this.ControlHidingMode, this, this);
 
-    public override void ComputeControlReadOnlyMode() => this.ComputedControlReadOnlyMode = new ReadOnlyMode?(this.ControlDisplayMode == DisplayMode.Preview ? ReadOnlyMode.ReadOnly : DynamicValue.GetValueOrDefault<ReadOnlyMode>(this.IsReadOnly, (IDynamicValueContext) new VirtualValueContext(this), ReadOnlyMode.None));
+    public override void ComputeControlReadOnlyMode() => this.ComputedControlReadOnlyMode = new ReadOnlyMode?(this.ControlDisplayMode == DisplayMode.Preview ? ReadOnlyMode.ReadOnly : DynamicValue.GetValueOrDefault<ReadOnlyMode>(this.IsReadOnly, new VirtualValueContext(this), ReadOnlyMode.None));
 
     public override void ComputeControlVisibility()
     {
@@ -458,7 +458,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         return;
       // When no visibility condition is set, the control is visible. The value is computed only
       // once per control.
-      this.ComputedControlVisibility = new bool?(DynamicValue.IsNullOrEmpty<bool>(this.IsVisible) || this.IsVisible.GetValue((IDynamicValueContext) new VirtualValueContext(this)));
+      this.ComputedControlVisibility = new bool?(DynamicValue.IsNullOrEmpty<bool>(this.IsVisible) || this.IsVisible.GetValue(new VirtualValueContext(this)));
     }
 
     protected override void Render(HtmlTextWriter a_writer)
@@ -495,7 +495,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
     {
       for (WebSubFormControl a_control = this; a_control != null; a_control = a_control.ParentContainer != null ? a_control.ParentContainer.ParentSubForm : (WebSubFormControl) null)
       {
-        if (WebSubFormControl.GetPrecedentFormVersionId((WebBaseControl) a_control) == this.ComputedSubFormId.Id)
+        if (WebSubFormControl.GetPrecedentFormVersionId(a_control) == this.ComputedSubFormId.Id)
           return true;
       }
       return false;
@@ -527,7 +527,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         if (this.m_loadSubForm != flag)
           dictionary.Add(this.TransferedSubFormLoad, flag.ToString());
       }
-      if (!this.TransferedComputedFormId.HasValue && this.ComputedSubFormId != (VersionId) null)
+      if (!this.TransferedComputedFormId.HasValue && this.ComputedSubFormId != null)
       {
         VersionId versionId = FormControlUtility.ComputeVersionId(this.FormId, (WebBaseControl) this.ParentContainer);
         if (!this.ComputedSubFormId.Equals(versionId))
@@ -535,7 +535,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
       }
       if (!dictionary.Any<KeyValuePair<string, string>>())
         return;
-      RequestHelper.UpdatePostData(this.Form.FormContainer.CurrentFormNumber, (IDictionary<string, string>) dictionary, clearPostEvent);
+      RequestHelper.UpdatePostData(this.Form.FormContainer.CurrentFormNumber, dictionary, clearPostEvent);
     }
 
     protected override DataRecord GetCtlTreeRecord(HashSet<string> a_referencedPaths)

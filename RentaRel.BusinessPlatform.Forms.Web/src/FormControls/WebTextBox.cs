@@ -170,7 +170,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         {
             // The cast assumes the inner control derives from StylableControl; any other type
             // gives null and the next line throws.
-            StylableControl ctl = this.InnerCtl as StylableControl;
+            StylableControl ctl = this.InnerCtl;
             ctl.AddClass(new [] { a_style });
 
             // The parent type is passed down so the inner control can style itself by the kind of
@@ -184,7 +184,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         /// <param name="a_state">Control state</param>
         public virtual void SetStateDependentStyle(ControlState a_state)
         {
-            StylableControl ctl = this.InnerCtl as StylableControl;
+            StylableControl ctl = this.InnerCtl;
             // States not listed here add no class, so the control keeps its current styling.
             switch (a_state)
             {

@@ -573,7 +573,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
 		private bool? GetButtonVisibility(DynamicValue<bool> a_visibility)
 		{
 			// null leaves button visibility to the inner control's own default.
-			if ((object)a_visibility == null || a_visibility is EmptyValue<bool>)
+			if (a_visibility == null || a_visibility is EmptyValue<bool>)
 			{
 				return null;
 			}

@@ -86,7 +86,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Handlers
 
             // For download or preview, the result is null after binary content was written, and
             // non-null only when a message explains why nothing was sent.
-            string fileId = a_decodedUrl["FileId"] as String;
+            string fileId = a_decodedUrl["FileId"];
             if (!String.IsNullOrEmpty(fileId))
             {
                 // A FileId that is present but not a valid GUID throws here and is reported

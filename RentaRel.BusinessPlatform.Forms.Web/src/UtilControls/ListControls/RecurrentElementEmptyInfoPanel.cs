@@ -24,7 +24,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.UtilControls.ListControls
 
     public RecurrentElementEmptyInfoPanel(WebHorizontalListControl a_list) : base(a_list)
     {
-      var emptyListMessage = a_list.EmptyListMessage.GetValueOrDefault((IDynamicValueContext)a_list, Localization.None);
+      var emptyListMessage = a_list.EmptyListMessage.GetValueOrDefault(a_list, Localization.None);
       Controls.Add(new Label
       {
         Text = HttpUtility.HtmlEncode(emptyListMessage),

@@ -65,7 +65,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.UtilControls.ListControls
       // CurrentControl must be set before the dynamic values below are evaluated, so that formulas
       // see this entry and not the list.
       FormulaValueContext.Configuration.SetData("CurrentControl", FormulaValueContext);
-      ShowDeleteButton = MyList.ShowDeleteButton.GetValueOrDefault((IDynamicValueContext)FormulaValueContext, false);
+      ShowDeleteButton = MyList.ShowDeleteButton.GetValueOrDefault(FormulaValueContext, false);
       MyRecurrentElement.CssClass = string.Join(" ", MyRecurrentElement.CssClass, "a-repeatable-element");
       switch (MyList.DeleteButtonLocation)
       {
@@ -111,7 +111,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.UtilControls.ListControls
       base.OnPreRender(a_e);
       // Read after base pre-render; the delete button reads it later at PreRenderComplete, and a
       // missing value allows removal.
-      CanRemove = MyList.CanRemoveElement.GetValueOrDefault((IDynamicValueContext)FormulaValueContext, true);
+      CanRemove = MyList.CanRemoveElement.GetValueOrDefault(FormulaValueContext, true);
     }
   }
 }

@@ -61,7 +61,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.UtilControls.ListControls.Buttons
 
       Panel.MyList.ComputeWithCurrentControl(Panel.MyList.Configuration, () =>
       {
-        ViewState["Text"] = Panel.MyList.AddButtonCaption.GetValueOrDefault((IDynamicValueContext)Panel.MyList);
+        ViewState["Text"] = Panel.MyList.AddButtonCaption.GetValueOrDefault(Panel.MyList);
         // The tooltip order matters: for an unsaved displayed element, the save-first message wins
         // over the one-entry-limit message.
         ToolTip =
@@ -69,7 +69,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.UtilControls.ListControls.Buttons
             FormsWeb.ZapiszElementByMocDodawacElementyListy :
             !shouldBeEnabled ?
               FormsWeb.ListaJestJednoElementowaNieMoznaDodacKolejnegoElementu :
-              Panel.MyList.AddButtonTooltip.GetValueOrDefault((IDynamicValueContext)Panel.MyList);
+              Panel.MyList.AddButtonTooltip.GetValueOrDefault(Panel.MyList);
 
       });
       base.Render(a_writer);
