@@ -63,7 +63,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters
 
     public void InstantiateDefaultEndTemplate()
     {
-      this.Controls.Add((Control) new LiteralControl("</div></div>"));
+      this.Controls.Add(new LiteralControl("</div></div>"));
     }
 
     private class DefaultStartTemplate : LiteralControl

@@ -512,7 +512,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters
       List<StandardField> list = _filtersAndGroups[filterGroupDefinition.Id].Where( ( StandardField x ) => x.IsVisible ).ToList();
       // Example: 7 visible fields in 3 columns gives 3 rows and 12/3 = 4 grid units per field. A
       // column number that does not divide 12 rounds down, and 0 divides by zero.
-      int num = (int)Math.Ceiling( (double)list.Count / (double)columnNumber );
+      int num = (int)Math.Ceiling( list.Count / (double)columnNumber );
       int columns = 12 / columnNumber;
       int num2 = 0;
 

@@ -29,7 +29,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Handlers
       a_context.Response.Write(NavigationManager.GenerateElementLink<FormNavigationData>(new FormNavigationData()
       {
         FormId = navigationData.FormId,
-        ElementId = (object) id,
+        ElementId = id,
         SimplePageMode = true,
         Async = navigationData.Async,
         FormMode = navigationData.Mode,

@@ -110,7 +110,7 @@ namespace RentaRel.BusinessPlatform.Lists.Web.Filters.StandardFields
 
     public override Dictionary<string, object> JsonValue => new Dictionary<string, object>()
     {
-      ["value"] = (object) ZipCode.JavaScriptValue
+      ["value"] = ZipCode.JavaScriptValue
     };
 
     public override void SetValue(Filter filter)
