@@ -30,7 +30,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activities
 		{
 			// No workflow object is passed; the persistence service is selected by instance id
 			// alone.
-			IExtendedPersistenceService svc = m_servicesConfiguration.PersistenceService((IWorkflow)null, a_instanceId);
+			IExtendedPersistenceService svc = m_servicesConfiguration.PersistenceService(null, a_instanceId);
 			try
 			{
 				return svc.GetTicket();
@@ -45,7 +45,7 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.Activities
 
 		public virtual Ticket GetActionTicket(Guid a_instanceId, out string a_userId, out ExecutionStatus a_workflowStatus)
 		{
-			IExtendedPersistenceService svc = m_servicesConfiguration.PersistenceService((IWorkflow)null, a_instanceId);
+			IExtendedPersistenceService svc = m_servicesConfiguration.PersistenceService(null, a_instanceId);
 			try
 			{
 				// The third output of GetTicket is discarded here.

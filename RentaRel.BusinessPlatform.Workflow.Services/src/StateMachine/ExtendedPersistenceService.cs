@@ -213,11 +213,11 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.StateMachine
 
             ADOPersistenceParameter[] commandParameters =
             {
-                new ADOPersistenceParameter("WorkflowInstanceId", (object) InstanceId, DbType.Guid),
-                new ADOPersistenceParameter("WorkerStamp", (object) a_ticket.WorkerStamp, DbType.String),
-                new ADOPersistenceParameter("CurrentState", (object) a_ticket.Operation, DbType.AnsiString),
-                new ADOPersistenceParameter("DecisionMakerId", (object) a_decisionMakerId, DbType.AnsiString),
-                new ADOPersistenceParameter("UserId", (object) a_userId, DbType.AnsiString),
+                new ADOPersistenceParameter("WorkflowInstanceId", InstanceId, DbType.Guid),
+                new ADOPersistenceParameter("WorkerStamp", a_ticket.WorkerStamp, DbType.String),
+                new ADOPersistenceParameter("CurrentState", a_ticket.Operation, DbType.AnsiString),
+                new ADOPersistenceParameter("DecisionMakerId", a_decisionMakerId, DbType.AnsiString),
+                new ADOPersistenceParameter("UserId", a_userId, DbType.AnsiString),
                 new ADOPersistenceParameter("Reassign", (object) a_reassign ?? DBNull.Value, DbType.Boolean)
             };
 
@@ -241,10 +241,10 @@ namespace RentaRel.BusinessPlatform.Workflow.Services.StateMachine
 
             ADOPersistenceParameter[] commandParameters =
             {
-                new ADOPersistenceParameter("WorkflowInstanceId", (object) InstanceId, DbType.Guid),
-                new ADOPersistenceParameter("WorkerStamp", (object) a_ticket.WorkerStamp, DbType.String),
-                new ADOPersistenceParameter("CurrentState", (object) a_ticket.Operation, DbType.AnsiString),
-                new ADOPersistenceParameter("DecisionMakerId", (object) a_decisionMakerId, DbType.AnsiString)
+                new ADOPersistenceParameter("WorkflowInstanceId", InstanceId, DbType.Guid),
+                new ADOPersistenceParameter("WorkerStamp", a_ticket.WorkerStamp, DbType.String),
+                new ADOPersistenceParameter("CurrentState", a_ticket.Operation, DbType.AnsiString),
+                new ADOPersistenceParameter("DecisionMakerId", a_decisionMakerId, DbType.AnsiString)
             };
 
             // Any non-empty value returned by the procedure counts as success; null or an empty
