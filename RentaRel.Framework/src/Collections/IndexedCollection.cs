@@ -59,7 +59,7 @@ namespace RentaRel.Framework.Collections
 		/// <returns></returns>
 		public T GetAt(int a_index)
 		{
-			return (T)arl[a_index];
+			return arl[a_index];
 		}
 
 		/// <summary>
@@ -98,12 +98,12 @@ namespace RentaRel.Framework.Collections
 		public IEnumerator<T> GetEnumerator()
 		{
 			// Enumeration throws InvalidOperationException if the list changes meanwhile.
-			return (IEnumerator<T>)arl.GetEnumerator();
+			return arl.GetEnumerator();
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 		{
-			return (System.Collections.IEnumerator)arl.GetEnumerator();
+			return arl.GetEnumerator();
 		}
 
 		public void Add(T a_item)

@@ -101,7 +101,7 @@ namespace RentaRel.Framework.Collections
 		{
 			if (m_it.MoveNext())
 			{
-				a_sec = (Section)m_it.Current;
+				a_sec = m_it.Current;
 				m_position++;
 				return true;
 			}
@@ -319,12 +319,12 @@ namespace RentaRel.Framework.Collections
 
 		public IEnumerator<Section> GetEnumerator()
 		{
-			return (IEnumerator<Section>)m_listSections.GetEnumerator();
+			return m_listSections.GetEnumerator();
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 		{
-			return (System.Collections.IEnumerator)m_listSections.GetEnumerator();
+			return m_listSections.GetEnumerator();
 		}
 	}
 }

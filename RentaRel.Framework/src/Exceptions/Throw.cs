@@ -77,7 +77,7 @@ namespace RentaRel.Framework.Exceptions
       public static void IfDifferentRank(Array a_array, int a_rank)
       {
          // A null name leaves the quoted name in the message empty.
-         Throw.IfDifferentRank(a_array, (string)null, a_rank);
+         Throw.IfDifferentRank(a_array, null, a_rank);
       }
 
       [DebuggerHidden]
@@ -86,14 +86,14 @@ namespace RentaRel.Framework.Exceptions
          // This is an exact type match. A derived type or an interface implementation fails here.
          // For example, a string checked against typeof(object) throws. A null value or a null
          // a_type is not treated as a mismatch.
-         if (a_value != null && !(a_type == (Type) null) && a_value.GetType() != a_type)
-            throw new ArgumentException(string.Format("Argument '{0}' must be of type {1}.", (object) a_name, (object) a_type.Name), a_name);
+         if (a_value != null && !(a_type == null) && a_value.GetType() != a_type)
+            throw new ArgumentException(string.Format("Argument '{0}' must be of type {1}.", a_name, a_type.Name), a_name);
       }
 
       [DebuggerHidden]
       public static void IfDifferentType(object a_value, Type a_type)
       {
-         Throw.IfDifferentType(a_value, (string)null, a_type);
+         Throw.IfDifferentType(a_value, null, a_type);
       }
 
       [DebuggerHidden]
@@ -102,74 +102,74 @@ namespace RentaRel.Framework.Exceptions
          // Unlike IfDifferentType, derived types and implemented interfaces pass. For example, a
          // string checked against typeof(object) or typeof(IComparable) does not throw. A null
          // value or a null a_type also passes.
-         if (a_value != null && !(a_type == (Type) null) && !a_type.IsAssignableFrom(a_value.GetType()))
-            throw new ArgumentException(string.Format("Argument '{0}' must be compatible with type {1}.", (object) a_name, (object) a_type.Name), a_name);
+         if (a_value != null && !(a_type == null) && !a_type.IsAssignableFrom(a_value.GetType()))
+            throw new ArgumentException(string.Format("Argument '{0}' must be compatible with type {1}.", a_name, a_type.Name), a_name);
       }
 
       [DebuggerHidden]
       public static void IfIncompatibleType(object a_value, Type a_type)
       {
-         Throw.IfIncompatibleType(a_value, (string)null, a_type);
+         Throw.IfIncompatibleType(a_value, null, a_type);
       }
 
       [DebuggerHidden]
       public static void IfInvalidEnumValue(int a_value, string a_name, Type a_enumType)
       {
-         Throw.IfInvalidEnumValueCore((object) a_value, a_name, a_enumType);
+         Throw.IfInvalidEnumValueCore(a_value, a_name, a_enumType);
       }
 
       [DebuggerHidden]
       public static void IfInvalidEnumValue(int a_value, Type a_enumType)
       {
-         Throw.IfInvalidEnumValue(a_value, (string)null, a_enumType);
+         Throw.IfInvalidEnumValue(a_value, null, a_enumType);
       }
 
       [DebuggerHidden]
       public static void IfInvalidEnumValue(string a_value, string a_name, Type a_enumType)
       {
-         Throw.IfInvalidEnumValueCore((object) a_value, a_name, a_enumType);
+         Throw.IfInvalidEnumValueCore(a_value, a_name, a_enumType);
       }
 
       [DebuggerHidden]
       public static void IfInvalidEnumValue(string a_value, Type a_enumType)
       {
-         Throw.IfInvalidEnumValue(a_value, (string)null, a_enumType);
+         Throw.IfInvalidEnumValue(a_value, null, a_enumType);
       }
 
       [DebuggerHidden]
       public static void IfInvalidEnumValue(byte a_value, string a_name, Type a_enumType)
       {
-         Throw.IfInvalidEnumValueCore((object) a_value, a_name, a_enumType);
+         Throw.IfInvalidEnumValueCore(a_value, a_name, a_enumType);
       }
 
       [DebuggerHidden]
       public static void IfInvalidEnumValue(byte a_value, Type a_enumType)
       {
-         Throw.IfInvalidEnumValue(a_value, (string)null, a_enumType);
+         Throw.IfInvalidEnumValue(a_value, null, a_enumType);
       }
 
       [DebuggerHidden]
       public static void IfInvalidEnumValue(short a_value, string a_name, Type a_enumType)
       {
-         Throw.IfInvalidEnumValueCore((object) a_value, a_name, a_enumType);
+         Throw.IfInvalidEnumValueCore(a_value, a_name, a_enumType);
       }
 
       [DebuggerHidden]
       public static void IfInvalidEnumValue(short a_value, Type a_enumType)
       {
-         Throw.IfInvalidEnumValue(a_value, (string)null, a_enumType);
+         Throw.IfInvalidEnumValue(a_value, null, a_enumType);
       }
 
       [DebuggerHidden]
       public static void IfInvalidEnumValue(long a_value, string a_name, Type a_enumType)
       {
-         Throw.IfInvalidEnumValueCore((object) a_value, a_name, a_enumType);
+         Throw.IfInvalidEnumValueCore(a_value, a_name, a_enumType);
       }
 
       [DebuggerHidden]
       public static void IfInvalidEnumValue(long a_value, Type a_enumType)
       {
-         Throw.IfInvalidEnumValue(a_value, (string)null, a_enumType);
+         Throw.IfInvalidEnumValue(a_value, null, a_enumType);
       }
 
       /// <summary>
@@ -187,7 +187,7 @@ namespace RentaRel.Framework.Exceptions
          // underlying type. For example, a long checked against an int-based enum raises
          // ArgumentException from IsDefined instead of InvalidEnumArgumentException. String names
          // are matched exactly, including case.
-         if (a_value != null && !(a_enumType.GetType() == (Type) null) && a_enumType.IsEnum && (!flag && !Enum.IsDefined(a_enumType, a_value)))
+         if (a_value != null && !(a_enumType.GetType() == null) && a_enumType.IsEnum && (!flag && !Enum.IsDefined(a_enumType, a_value)))
          {
             // InvalidEnumArgumentException only carries an int for the bad value, and a name
             // string has no such number, so 0 is reported in its place.
@@ -218,7 +218,7 @@ namespace RentaRel.Framework.Exceptions
       [DebuggerHidden]
       public static void IfNullOrEmpty(ICollection a_col)
       {
-         Throw.IfNullOrEmpty(a_col, (string)null);
+         Throw.IfNullOrEmpty(a_col, null);
       }
 
       [DebuggerHidden]
@@ -233,7 +233,7 @@ namespace RentaRel.Framework.Exceptions
       [DebuggerHidden]
       public static void IfNullOrEmpty(string a_value)
       {
-         Throw.IfNullOrEmpty(a_value, (string)null);
+         Throw.IfNullOrEmpty(a_value, null);
       }
 
       [DebuggerHidden]
@@ -255,7 +255,7 @@ namespace RentaRel.Framework.Exceptions
       [DebuggerHidden]
       public static void IfNull(object a_value)
       {
-         Throw.IfNull(a_value, (string)null);
+         Throw.IfNull(a_value, null);
       }
 
       [DebuggerHidden]
@@ -263,97 +263,97 @@ namespace RentaRel.Framework.Exceptions
       {
          // The value and bounds are boxed as the same type, so the CompareTo calls in the core
          // compare like with like.
-         Throw.IfOutOfRangeCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeCore(a_value, a_name, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(int a_value, int a_minValue, int a_maxValue)
       {
-         Throw.IfOutOfRange(a_value, (string)null, a_minValue, a_maxValue);
+         Throw.IfOutOfRange(a_value, null, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(byte a_value, string a_name, byte a_minValue, byte a_maxValue)
       {
-         Throw.IfOutOfRangeCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeCore(a_value, a_name, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(byte a_value, byte a_minValue, byte a_maxValue)
       {
-         Throw.IfOutOfRange(a_value, (string)null, a_minValue, a_maxValue);
+         Throw.IfOutOfRange(a_value, null, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(char a_value, string a_name, char a_minValue, char a_maxValue)
       {
-         Throw.IfOutOfRangeCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeCore(a_value, a_name, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(char a_value, char a_minValue, char a_maxValue)
       {
-         Throw.IfOutOfRange(a_value, (string)null, a_minValue, a_maxValue);
+         Throw.IfOutOfRange(a_value, null, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(decimal a_value, string a_name, decimal a_minValue, decimal a_maxValue)
       {
-         Throw.IfOutOfRangeCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeCore(a_value, a_name, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(decimal a_value, decimal a_minValue, decimal a_maxValue)
       {
-         Throw.IfOutOfRange(a_value, (string)null, a_minValue, a_maxValue);
+         Throw.IfOutOfRange(a_value, null, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(double a_value, string a_name, double a_minValue, double a_maxValue)
       {
-         Throw.IfOutOfRangeCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeCore(a_value, a_name, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(double a_value, double a_minValue, double a_maxValue)
       {
-         Throw.IfOutOfRange(a_value, (string)null, a_minValue, a_maxValue);
+         Throw.IfOutOfRange(a_value, null, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(float a_value, string a_name, float a_minValue, float a_maxValue)
       {
-         Throw.IfOutOfRangeCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeCore(a_value, a_name, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(float a_value, float a_minValue, float a_maxValue)
       {
-         Throw.IfOutOfRange(a_value, (string)null, a_minValue, a_maxValue);
+         Throw.IfOutOfRange(a_value, null, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(short a_value, string a_name, short a_minValue, short a_maxValue)
       {
-         Throw.IfOutOfRangeCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeCore(a_value, a_name, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(short a_value, short a_minValue, short a_maxValue)
       {
-         Throw.IfOutOfRange(a_value, (string)null, a_minValue, a_maxValue);
+         Throw.IfOutOfRange(a_value, null, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(long a_value, string a_name, long a_minValue, long a_maxValue)
       {
-         Throw.IfOutOfRangeCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeCore(a_value, a_name, a_minValue, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRange(long a_value, long a_minValue, long a_maxValue)
       {
-         Throw.IfOutOfRange(a_value, (string)null, a_minValue, a_maxValue);
+         Throw.IfOutOfRange(a_value, null, a_minValue, a_maxValue);
       }
 
       /// <summary>
@@ -367,104 +367,104 @@ namespace RentaRel.Framework.Exceptions
          // Both ends are inclusive. With min 1 and max 10, both 1 and 10 pass, while 0 and 11
          // throw. If min is above max, every value throws. For double and float, CompareTo ranks
          // NaN below every number, so a NaN value fails the lower test and throws.
-         if (a_value.CompareTo((object) a_minValue) < 0 || 0 < a_value.CompareTo((object) a_maxValue))
-            throw new ArgumentOutOfRangeException(a_name, (object) a_value, string.Format("Argument '{0}' must be greater than or equal to {1} and less than or equal to {2}.", (object) a_name, (object) a_minValue, (object) a_maxValue));
+         if (a_value.CompareTo(a_minValue) < 0 || 0 < a_value.CompareTo(a_maxValue))
+            throw new ArgumentOutOfRangeException(a_name, a_value, string.Format("Argument '{0}' must be greater than or equal to {1} and less than or equal to {2}.", a_name, a_minValue, a_maxValue));
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(int a_value, string a_name, int a_lowerBound, int a_upperBound)
       {
-         Throw.IfOutOfRangeExclusiveCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeExclusiveCore(a_value, a_name, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(int a_value, int a_lowerBound, int a_upperBound)
       {
-         Throw.IfOutOfRangeExclusive(a_value, (string)null, a_lowerBound, a_upperBound);
+         Throw.IfOutOfRangeExclusive(a_value, null, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(byte a_value, string a_name, byte a_lowerBound, byte a_upperBound)
       {
-         Throw.IfOutOfRangeExclusiveCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeExclusiveCore(a_value, a_name, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(byte a_value, byte a_lowerBound, byte a_upperBound)
       {
-         Throw.IfOutOfRangeExclusive(a_value, (string)null, a_lowerBound, a_upperBound);
+         Throw.IfOutOfRangeExclusive(a_value, null, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(char a_value, string a_name, char a_lowerBound, char a_upperBound)
       {
-         Throw.IfOutOfRangeExclusiveCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeExclusiveCore(a_value, a_name, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(char a_value, char a_lowerBound, char a_upperBound)
       {
-         Throw.IfOutOfRangeExclusive(a_value, (string)null, a_lowerBound, a_upperBound);
+         Throw.IfOutOfRangeExclusive(a_value, null, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(decimal a_value, string a_name, decimal a_lowerBound, decimal a_upperBound)
       {
-         Throw.IfOutOfRangeExclusiveCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeExclusiveCore(a_value, a_name, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(decimal a_value, decimal a_lowerBound, decimal a_upperBound)
       {
-         Throw.IfOutOfRangeExclusive(a_value, (string)null, a_lowerBound, a_upperBound);
+         Throw.IfOutOfRangeExclusive(a_value, null, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(double a_value, string a_name, double a_lowerBound, double a_upperBound)
       {
-         Throw.IfOutOfRangeExclusiveCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeExclusiveCore(a_value, a_name, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(double a_value, double a_lowerBound, double a_upperBound)
       {
-         Throw.IfOutOfRangeExclusive(a_value, (string)null, a_lowerBound, a_upperBound);
+         Throw.IfOutOfRangeExclusive(a_value, null, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(float a_value, string a_name, float a_lowerBound, float a_upperBound)
       {
-         Throw.IfOutOfRangeExclusiveCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeExclusiveCore(a_value, a_name, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(float a_value, float a_lowerBound, float a_upperBound)
       {
-         Throw.IfOutOfRangeExclusive(a_value, (string)null, a_lowerBound, a_upperBound);
+         Throw.IfOutOfRangeExclusive(a_value, null, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(short a_value, string a_name, short a_lowerBound, short a_upperBound)
       {
-         Throw.IfOutOfRangeExclusiveCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeExclusiveCore(a_value, a_name, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(short a_value, short a_lowerBound, short a_upperBound)
       {
-         Throw.IfOutOfRangeExclusive(a_value, (string)null, a_lowerBound, a_upperBound);
+         Throw.IfOutOfRangeExclusive(a_value, null, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(long a_value, string a_name, long a_lowerBound, long a_upperBound)
       {
-         Throw.IfOutOfRangeExclusiveCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeExclusiveCore(a_value, a_name, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeExclusive(long a_value, long a_lowerBound, long a_upperBound)
       {
-         Throw.IfOutOfRangeExclusive(a_value, (string)null, a_lowerBound, a_upperBound);
+         Throw.IfOutOfRangeExclusive(a_value, null, a_lowerBound, a_upperBound);
       }
 
       [DebuggerHidden]
@@ -472,104 +472,104 @@ namespace RentaRel.Framework.Exceptions
       {
          // Both ends are exclusive. With bounds 0 and 10, only 1 through 9 pass, and 0 and 10
          // throw. For int bounds 4 and 5, no value passes at all.
-         if (a_value.CompareTo((object) a_lowerBound) <= 0 || 0 <= a_value.CompareTo((object) a_upperBound))
-            throw new ArgumentOutOfRangeException(a_name, (object) a_value, string.Format("Argument {0} must be greater than {1} and less than {2}.", (object) a_name, (object) a_lowerBound, (object) a_upperBound));
+         if (a_value.CompareTo(a_lowerBound) <= 0 || 0 <= a_value.CompareTo(a_upperBound))
+            throw new ArgumentOutOfRangeException(a_name, a_value, string.Format("Argument {0} must be greater than {1} and less than {2}.", a_name, a_lowerBound, a_upperBound));
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(int a_value, string a_name, int a_lowerBound, int a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMaxCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeIncludeMaxCore(a_value, a_name, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(int a_value, int a_lowerBound, int a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMax(a_value, (string)null, a_lowerBound, a_maxValue);
+         Throw.IfOutOfRangeIncludeMax(a_value, null, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(byte a_value, string a_name, byte a_lowerBound, byte a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMaxCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeIncludeMaxCore(a_value, a_name, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(byte a_value, byte a_lowerBound, byte a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMax(a_value, (string)null, a_lowerBound, a_maxValue);
+         Throw.IfOutOfRangeIncludeMax(a_value, null, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(char a_value, string a_name, char a_lowerBound, char a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMaxCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeIncludeMaxCore(a_value, a_name, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(char a_value, char a_lowerBound, char a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMax(a_value, (string)null, a_lowerBound, a_maxValue);
+         Throw.IfOutOfRangeIncludeMax(a_value, null, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(decimal a_value, string a_name, decimal a_lowerBound, decimal a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMaxCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeIncludeMaxCore(a_value, a_name, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(decimal a_value, decimal a_lowerBound, decimal a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMax(a_value, (string)null, a_lowerBound, a_maxValue);
+         Throw.IfOutOfRangeIncludeMax(a_value, null, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(double a_value, string a_name, double a_lowerBound, double a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMaxCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeIncludeMaxCore(a_value, a_name, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(double a_value, double a_lowerBound, double a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMax(a_value, (string)null, a_lowerBound, a_maxValue);
+         Throw.IfOutOfRangeIncludeMax(a_value, null, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(float a_value, string a_name, float a_lowerBound, float a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMaxCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeIncludeMaxCore(a_value, a_name, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(float a_value, float a_lowerBound, float a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMax(a_value, (string)null, a_lowerBound, a_maxValue);
+         Throw.IfOutOfRangeIncludeMax(a_value, null, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(short a_value, string a_name, short a_lowerBound, short a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMaxCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeIncludeMaxCore(a_value, a_name, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(short a_value, short a_lowerBound, short a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMax(a_value, (string)null, a_lowerBound, a_maxValue);
+         Throw.IfOutOfRangeIncludeMax(a_value, null, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(long a_value, string a_name, long a_lowerBound, long a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMaxCore((IComparable) a_value, a_name, (ValueType) a_lowerBound, (ValueType) a_maxValue);
+         Throw.IfOutOfRangeIncludeMaxCore(a_value, a_name, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMax(long a_value, long a_lowerBound, long a_maxValue)
       {
-         Throw.IfOutOfRangeIncludeMax(a_value, (string)null, a_lowerBound, a_maxValue);
+         Throw.IfOutOfRangeIncludeMax(a_value, null, a_lowerBound, a_maxValue);
       }
 
       [DebuggerHidden]
@@ -577,104 +577,104 @@ namespace RentaRel.Framework.Exceptions
       {
          // The lower end is exclusive and the upper end inclusive. With 0 and 10, values 1 through
          // 10 pass and 0 throws.
-         if (a_value.CompareTo((object) a_lowerBound) <= 0 || 0 < a_value.CompareTo((object) a_maxValue))
-            throw new ArgumentOutOfRangeException(a_name, (object) a_value, string.Format("Argument {0} must be greater than {1} and less than or equal to {2}.", (object) a_name, (object) a_lowerBound, (object) a_maxValue));
+         if (a_value.CompareTo(a_lowerBound) <= 0 || 0 < a_value.CompareTo(a_maxValue))
+            throw new ArgumentOutOfRangeException(a_name, a_value, string.Format("Argument {0} must be greater than {1} and less than or equal to {2}.", a_name, a_lowerBound, a_maxValue));
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(int a_value, string a_name, int a_minValue, int a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMinCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeIncludeMinCore(a_value, a_name, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(int a_value, int a_minValue, int a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMin(a_value, (string)null, a_minValue, a_upperBound);
+         Throw.IfOutOfRangeIncludeMin(a_value, null, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(byte a_value, string a_name, byte a_minValue, byte a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMinCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeIncludeMinCore(a_value, a_name, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(byte a_value, byte a_minValue, byte a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMin(a_value, (string)null, a_minValue, a_upperBound);
+         Throw.IfOutOfRangeIncludeMin(a_value, null, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(char a_value, string a_name, char a_minValue, char a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMinCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeIncludeMinCore(a_value, a_name, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(char a_value, char a_minValue, char a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMin(a_value, (string)null, a_minValue, a_upperBound);
+         Throw.IfOutOfRangeIncludeMin(a_value, null, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(decimal a_value, string a_name, decimal a_minValue, decimal a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMinCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeIncludeMinCore(a_value, a_name, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(decimal a_value, decimal a_minValue, decimal a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMin(a_value, (string)null, a_minValue, a_upperBound);
+         Throw.IfOutOfRangeIncludeMin(a_value, null, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(double a_value, string a_name, double a_minValue, double a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMinCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeIncludeMinCore(a_value, a_name, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(double a_value, double a_minValue, double a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMin(a_value, (string)null, a_minValue, a_upperBound);
+         Throw.IfOutOfRangeIncludeMin(a_value, null, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(float a_value, string a_name, float a_minValue, float a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMinCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeIncludeMinCore(a_value, a_name, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(float a_value, float a_minValue, float a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMin(a_value, (string)null, a_minValue, a_upperBound);
+         Throw.IfOutOfRangeIncludeMin(a_value, null, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(short a_value, string a_name, short a_minValue, short a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMinCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeIncludeMinCore(a_value, a_name, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(short a_value, short a_minValue, short a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMin(a_value, (string)null, a_minValue, a_upperBound);
+         Throw.IfOutOfRangeIncludeMin(a_value, null, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(long a_value, string a_name, long a_minValue, long a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMinCore((IComparable) a_value, a_name, (ValueType) a_minValue, (ValueType) a_upperBound);
+         Throw.IfOutOfRangeIncludeMinCore(a_value, a_name, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
       public static void IfOutOfRangeIncludeMin(long a_value, long a_minValue, long a_upperBound)
       {
-         Throw.IfOutOfRangeIncludeMin(a_value, (string)null, a_minValue, a_upperBound);
+         Throw.IfOutOfRangeIncludeMin(a_value, null, a_minValue, a_upperBound);
       }
 
       [DebuggerHidden]
@@ -682,8 +682,8 @@ namespace RentaRel.Framework.Exceptions
       {
          // The lower end is inclusive and the upper end exclusive. With 0 and 10, values 0 through
          // 9 pass and 10 throws.
-         if (a_value.CompareTo((object) a_minValue) < 0 || 0 <= a_value.CompareTo((object) a_upperBound))
-            throw new ArgumentOutOfRangeException(a_name, (object) a_value, string.Format("Argument {0} must be greater than or equal to {1} and less than {2}.", (object) a_name, (object) a_minValue, (object) a_upperBound));
+         if (a_value.CompareTo(a_minValue) < 0 || 0 <= a_value.CompareTo(a_upperBound))
+            throw new ArgumentOutOfRangeException(a_name, a_value, string.Format("Argument {0} must be greater than or equal to {1} and less than {2}.", a_name, a_minValue, a_upperBound));
       }
    }
 }

@@ -84,7 +84,7 @@ namespace RentaRel.Framework.Validation {
     public static decimal Round( decimal a_value, int a_precision )
     {
       // a_precision must stay small enough that 10^a_precision fits in an int.
-      decimal mul = (decimal)SuMath.IntPow(10, a_precision);
+      decimal mul = SuMath.IntPow(10, a_precision);
       decimal valueWith2House = a_value * mul;
       decimal floor = Math.Floor(valueWith2House);
       // Halves are rounded up toward positive infinity. Example: Round(2.345m, 2) is 234.5, which

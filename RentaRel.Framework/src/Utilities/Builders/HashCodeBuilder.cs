@@ -116,7 +116,7 @@ namespace RentaRel.Framework.Utilities.Builders
             // elements add their own GetHashCode.
             foreach (T element in a_arrArray)
             {
-                Append((object)element);
+                Append(element);
             }
 
             return this;
@@ -181,49 +181,49 @@ namespace RentaRel.Framework.Utilities.Builders
                 // equal contents hash alike rather than by reference.
                 if(a_value is long[] longArray)
                 {
-                    return Append((IEnumerable<long>)longArray);
+                    return Append(longArray);
                 }
 
                 if (a_value is int[] intArray)
                 {
-                    return Append((IEnumerable<int>)intArray);
+                    return Append(intArray);
                 }
 
                 if (a_value is short[] shortArray)
                 {
-                    return Append((IEnumerable<short>)shortArray);
+                    return Append(shortArray);
                 }
 
                 if (a_value is char[] charArray)
                 {
-                    return Append((IEnumerable<char>)charArray);
+                    return Append(charArray);
                 }
 
                 if (a_value is byte[] byteArray)
                 {
-                    return Append((IEnumerable<byte>)byteArray);
+                    return Append(byteArray);
                 }
 
                 if (a_value is double[] doubleArray)
                 {
-                    return Append((IEnumerable<double>)doubleArray);
+                    return Append(doubleArray);
                 }
 
                 if (a_value is float[] floatArray)
                 {
-                    return Append((IEnumerable<float>)floatArray);
+                    return Append(floatArray);
                 }
 
                 if (a_value is bool[] boolArray)
                 {
-                    return Append((IEnumerable<bool>)boolArray);
+                    return Append(boolArray);
                 }
 
                 // Reference-type arrays such as string[] also match object[] through array
                 // covariance.
                 if (a_value is object[] objectArray) // the rest are undifferentiable so call to object version
                 {
-                    return Append((IEnumerable<object>)objectArray);
+                    return Append(objectArray);
                 }
                 else
                 {
