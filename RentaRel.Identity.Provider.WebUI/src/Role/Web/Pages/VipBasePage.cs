@@ -27,7 +27,7 @@ namespace Role.Web.Pages
             // see this user.
             if (AuthorizationProviderFactory.CurrentUser != null)
             {
-                    Thread.CurrentPrincipal = AuthorizationProviderFactory.CurrentUser as UserInfo as IPrincipal;               
+                    Thread.CurrentPrincipal = AuthorizationProviderFactory.CurrentUser as UserInfo;               
             }
         }
     }

@@ -17,7 +17,7 @@ namespace UserIntegration.Web.PageHandlers
 			context.Response.Cache.SetCacheability(HttpCacheability.NoCache);
 
 			Session = context.Session;
-			var appId = (string)context.Request.QueryString["AppId"];
+			var appId = context.Request.QueryString["AppId"];
 
 			var appKey = new Guid(appId);
 
