@@ -27,17 +27,17 @@ namespace RentaRel.archITekt.Sdo.Core
 
         SdoTransformBase ISdoTypeDefinition.LoadEmptyModel(ISdoResolver resolver)
         {
-            return (SdoTransformBase)this.LoadEmptyModel(resolver);
+            return this.LoadEmptyModel(resolver);
         }
 
         SdoTransformBase ISdoTypeDefinition.LoadModelFromDto(object dto, ISdoResolver resolver)
         {
-            return (SdoTransformBase)this.LoadModelFromDto((TDto)dto, resolver);
+            return this.LoadModelFromDto((TDto)dto, resolver);
         }
 
         ISdoRtFactory ISdoTypeDefinition.BuildRuntimeFactory(ISdoRuntimeResolver resolver)
         {
-            return (ISdoRtFactory)this.BuildRuntimeFactory(resolver);
+            return this.BuildRuntimeFactory(resolver);
         }
 
         object ISdoTypeDefinition.SaveToDto(object model)

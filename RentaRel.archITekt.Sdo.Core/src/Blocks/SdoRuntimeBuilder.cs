@@ -49,7 +49,7 @@ namespace RentaRel.archITekt.Sdo.Core.Blocks
             //***************************
             // Load all SDOs from persistence storage
             //***************************
-            var byStorageIdDto = executionPlan.All.Select(i => (object) i.StorageId).Distinct()
+            var byStorageIdDto = executionPlan.All.Select(i => i.StorageId).Distinct()
                 .ToDictionary(i => i, i => _sdoLoader.LoadOrNull(i));
 
             // Each failed storage id is reported under the name of the first plan entry that uses

@@ -23,7 +23,7 @@ namespace RentaRel.archITekt.Sdo.Core.DataSpaces
 
             var description = SdoLoader.LoadFromDescription(_fileProvider.LoadContent(storageId));
             // The cast throws if the loaded meta is not an ISdoMetaContext.
-            return new RuntimeTransformationDescription {Value = description.Value, Meta = (ISdoMetaContext)description.Meta};
+            return new RuntimeTransformationDescription {Value = description.Value, Meta = description.Meta};
         }
     }
 

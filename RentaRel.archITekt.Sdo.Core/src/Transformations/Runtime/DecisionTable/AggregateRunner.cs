@@ -55,7 +55,7 @@ namespace RentaRel.archITekt.Sdo.Core.Transformations.Runtime.DecisionTable
             var aggregateOutputName = parameters.OutputName;
             // The output field is resolved before the two factories split, so both report a
             // missing field the same way.
-            var outputField = (FieldSpec?)parameters.Context.OutputSchema.Fields[aggregateOutputName] ?? throw new InvalidOperationException($"Aggregate output field '{parameters.OutputName}' missing.");
+            var outputField = parameters.Context.OutputSchema.Fields[aggregateOutputName] ?? throw new InvalidOperationException($"Aggregate output field '{parameters.OutputName}' missing.");
 
             // A single formula that still carries a key binding goes through dimension matching.
             // Records whose keys don't match it will then fail instead of always running it.
