@@ -99,7 +99,7 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWeb
     [Fact]
     public void Handler_RefusesAServantOfAnotherType()
     {
-      Assert.Throws<ArgumentException>(() => new JsonWsHandler(typeof(OrdersJsonService).AssemblyQualifiedName, (object)new NotAJsonService()));
+      Assert.Throws<ArgumentException>(() => new JsonWsHandler(typeof(OrdersJsonService).AssemblyQualifiedName, new NotAJsonService()));
     }
   }
 }

@@ -45,7 +45,7 @@ namespace RentaRel.Tests.FrameworkMenu
         {
             var oStrategy = new PathStrategy { DefaultFile = Write("default.menu", "Home") };
 
-            Assert.Equal("Home", Texts(oStrategy.LoadMenu(NewCache("DictionaryCache", null), (object)42).Items));
+            Assert.Equal("Home", Texts(oStrategy.LoadMenu(NewCache("DictionaryCache", null), 42).Items));
         }
 
         [Fact]

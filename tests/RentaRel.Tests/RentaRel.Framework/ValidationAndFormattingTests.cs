@@ -31,7 +31,7 @@ namespace RentaRel.Tests.RentaRelFramework
         a_kind == "REGON" ? CheckIdentyficator.CheckRegon :
         a_kind == "ID" ? CheckIdentyficator.CheckIdentityCard :
         a_kind == "IBAN" ? CheckBank.CheckIbanPl :
-        (Func<string, bool>)CheckBank.CheckNrb;
+        CheckBank.CheckNrb;
 
       Assert.Equal(a_valid, check(a_value));
     }

@@ -85,7 +85,7 @@ namespace RentaRel.Tests.Account
       VipBackEnd.Execute("DELETE FROM HistoryItem WHERE HI_OBJECT_ID = @p0; DELETE FROM AccountVersion WHERE VER_PARENT_ID = @p0; DELETE FROM Account WHERE ACC_ID = @p0", account.Id);
 
       using (SimpleDataContextManager.CreateScoped())
-        ObjectBuilder.GetInstance<IUserAccountServiceLayer>().ProcessVersion((XmlSyndicationContent)SyndicationContent.CreateXmlContent(account), History.DomainModel.Operation.Created);
+        ObjectBuilder.GetInstance<IUserAccountServiceLayer>().ProcessVersion(SyndicationContent.CreateXmlContent(account), History.DomainModel.Operation.Created);
       Assert.Equal("Kraków", VipBackEnd.Scalar("SELECT ADR_CITY FROM Account JOIN AccountUser ON ACCUSR_ID = ACC_ID JOIN AccountAddress ON ADR_ID = ACCUSR_ADDRESS_ID WHERE ACC_NAME = @p0", m_name));
     }
   }
