@@ -84,8 +84,8 @@ namespace RentaRel.Scheduler.Client
                 Logger.LogError($"Błąd przy wywołaniu usługi {requestUrl}. Headers: {responseHeaders},\nContent Length: {responseContentLength}", exc);
                 if (exc.Response?.ContentType?.Contains("application/json") != true) //Only for non-json
                 {
-                    context.Response.Write($"<b>Exception</b>\n<pre>{HttpUtility.HtmlEncode(exc.ToString())}</pre>\n");
-                    context.Response.Write($"<b>Headers</b>\n<pre>{HttpUtility.HtmlEncode(responseHeaders)}</pre>\n");
+                    //Exception text and headers stay in the log; the user sees only the kind of failure
+                    context.Response.Write($"<b>Exception</b>\n<pre>{exc.Status}</pre>\n");
                     context.Response.Write(
                         $"<b>Content</b>\n<pre>Content Length = {responseContentLength}\nContent Starts from new line</pre>\n");
                 }

@@ -33,7 +33,7 @@ namespace RentaRel.Tests.RentaRelScheduler
           var bytes = Encoding.UTF8.GetBytes(Answer);
           // As the service does, a token asked for with another secret key is refused.
           context.Response.StatusCode = LastPath == "POST /api/token" && !LastBody.Contains("\"SecretKey\":\"" + SecretKey + "\"") ? 401 : Status;
-          context.Response.ContentType = "application/json";
+          context.Response.ContentType = ContentType;
           context.Response.ContentLength64 = bytes.Length;
           context.Response.OutputStream.Write(bytes, 0, bytes.Length);
           context.Response.Close();
@@ -43,6 +43,7 @@ namespace RentaRel.Tests.RentaRelScheduler
 
     public int Status = 200;
     public string Answer = "\"token\"";
+    public string ContentType = "application/json";
     public string LastBody;
     public string LastPath;
     public string LastCookie;

@@ -64,6 +64,32 @@ namespace RentaRel.Tests.RentaRelScheduler
     }
 
     [Fact]
+    public void ReverseProxy_ANonJsonFailureKeepsItsStatusAndAnswerButShowsNoExceptionOrHeaders()
+    {
+      m_service.Status = 502;
+      m_service.Answer = "Bad gateway";
+      m_service.ContentType = "text/plain";
+      var output = new StringWriter();
+      var context = TestWeb.NewRequest("http://localhost/");
+      context = new HttpContext(new SimpleWorkerRequest("scheduler-rest-proxy", "", output));
+
+      try
+      {
+        new SchedulerReverseProxy().ProcessRequest(context);
+        context.Response.Flush();
+      }
+      finally
+      {
+        m_service.ContentType = "application/json";
+      }
+
+      Assert.Equal(502, context.Response.StatusCode);
+      Assert.EndsWith("Bad gateway", output.ToString());
+      Assert.DoesNotContain("WebException", output.ToString());
+      Assert.DoesNotContain("text/plain", output.ToString());
+    }
+
+    [Fact]
     public async Task GetTokenAsync_AnUnreachableServiceIsServiceUnavailable()
     {
       await Assert.ThrowsAsync<ServiceUnavailableException>(() => new SchedulerClientApi("http://127.0.0.1:1").GetTokenAsync(Body()));
