@@ -214,6 +214,7 @@ namespace RentaRel.Framework.Mvc
             }
             catch (Exception ex)
             {
+                Logger.LogFatal(Lang.ApplicationError, ex);
                 // An ErrorLevel above 1 writes the exception text to the response. Otherwise the
                 // static 500 page is served.
                 if (((int)SecurityMvcWebConfigurationSection.Current.ErrorLevel) > 1)
@@ -224,7 +225,6 @@ namespace RentaRel.Framework.Mvc
                 {
                     Server.Transfer("~/ErrorPages/500.html");
                 }
-                Logger.LogFatal(Lang.ApplicationError, ex);
             }
         }
 

@@ -29,6 +29,8 @@ namespace RentaRel.Tests.RentaRelFrameworkMvc
     public static int Started;
 
     public override void Application_Start(object sender, EventArgs e) => Started++;
+
+    public override void Application_Error(object sender, EventArgs e) => throw new InvalidOperationException("project handler failed");
   }
 
   public class TestMvcApplication : MvcApplicationBase
@@ -70,6 +72,33 @@ namespace RentaRel.Tests.RentaRelFrameworkMvc
         var theme = context.Response.Cookies["theme"];
         return $"started={TestProjectApplication.Started} auth={auth.HttpOnly}/{auth.Secure} theme={theme.HttpOnly}/{theme.Secure} csp={context.Response.Headers["Content-Security-Policy"]}";
       }
+    }
+
+    /// <summary>
+    /// An error on a site at the default error level, whose project error handler fails too.
+    /// </summary>
+    public sealed class ErrorScenario : IScenario
+    {
+      public string Run()
+      {
+        var target = new MemoryTarget { Layout = "${level}|${exception:format=message}" };
+        LogManager.Setup().LoadConfiguration(a_builder => a_builder.ForLogger(NLog.LogLevel.Fatal).WriteTo(target));
+        TestWeb.Security();
+        TestWeb.SetGlobalAsaxType(typeof(TestGlobalAsax));
+        var application = new TestMvcApplication();
+        typeof(HttpApplication).GetField("context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(application, TestWeb.NewRequest("http://localhost/orders"));
+
+        // The test host has no handler for the 500 page, so the transfer throws here.
+        Record.Exception(() => application.Application_Error(application, EventArgs.Empty));
+
+        return string.Join("\n", target.Logs);
+      }
+    }
+
+    [Fact]
+    public void Application_LogsTheErrorBeforeServingThe500Page()
+    {
+      Assert.Equal("Fatal|project handler failed", IsolatedConfig.Run<ErrorScenario>());
     }
 
     [Fact]
