@@ -98,9 +98,9 @@ namespace RentaRel.archITekt.Sdo.Core.DataSpaces
 
 		private void LoadFull()
 		{
-			var items = _library.ReadAll().Where(i => i.DataSpace == _dataSpace).ToList();
 			try
 			{
+				var items = _library.ReadAll().Where(i => i.DataSpace == _dataSpace).ToList();
 				lock (_lock)
 				{
 					foreach (var item in items)

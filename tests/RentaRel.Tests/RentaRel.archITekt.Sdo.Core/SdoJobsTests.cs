@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
+using RentaRel.archITekt.Sdo.Api;
 using RentaRel.archITekt.Sdo.Api.Aggregates;
 using RentaRel.archITekt.Sdo.Core;
+using RentaRel.archITekt.Sdo.Core.DataSpaces;
 using RentaRel.archITekt.Sdo.Core.Transformations;
 using Xunit;
 
@@ -95,6 +99,29 @@ namespace RentaRel.Tests.ArchitektSdoCore
       {
         SynchronizationContext.SetSynchronizationContext(previous);
       }
+    }
+
+    [Fact]
+    public void GivesTheDataSpaceSchemaWhenTheCatalogueFailedToLoad()
+    {
+      var source = new AggregatesDataSource(new UnreadableCatalogue(), "Demo");
+
+      Assert.True(Task.Run(() => source.LoadSchema()).Wait(TimeSpan.FromSeconds(10)));
+    }
+
+    /// <summary>
+    /// A catalogue loaded in the background whose folder cannot be read.
+    /// </summary>
+    private sealed class UnreadableCatalogue : IAggregateDescriptionSource, IAsyncSource
+    {
+      public event EventHandler<EventArgs<AggregateDescription>> AggregateChanged { add { } remove { } }
+      public event EventHandler<EventArgs<AggregateDescription>> AggregateRemoved { add { } remove { } }
+      public IEnumerable<AggregateDescription> ReadAll() => throw new IOException("The catalogue folder cannot be read.");
+      public Task<IEnumerable<AggregateDescription>> ReadAllAsync() => Task.Run(ReadAll);
+      public AggregateDescription ReadOrNull(AggregateGlobalId a_id) => null;
+      public void StartProcessing() { }
+      public void RegisterOnReady(Action a_action) => Task.Run(a_action);
+      public void Dispose() { }
     }
 
     /// <summary>
