@@ -36,9 +36,9 @@ namespace RentaRel.archITekt.Sdo.Core.DataSpaces
 
             context.HostContext = HostContext.Instance;
 
-            var root = GetRootRecord(context);
-            // Schemas are processed after the root is taken and before it is cloned.
+            // Schemas are processed before the root is taken and cloned.
             context.ProcessSchemas(default(CancellationToken), true);
+            var root = GetRootRecord(context);
             _source.Refresh(CloneSchema(root), new PackageExpressionGroupProvider(context));
 
             return this;
