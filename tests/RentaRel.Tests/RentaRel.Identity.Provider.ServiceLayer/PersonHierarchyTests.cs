@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Account.ServiceLayer;
 using global::Hierarchy.DomainModel;
+using global::Hierarchy.ImportExportStructures;
 using global::Hierarchy.ServiceLayer;
 using RentaRel.Framework;
 using RentaRel.Framework.Data;
@@ -96,6 +97,35 @@ namespace RentaRel.Tests.Account
         using (SimpleDataContextManager.CreateScoped())
           Assert.True(ObjectBuilder.GetInstance<IImportExportServices>().ImportPersonalHierarchies(file, out var message), message);
         Assert.Equal(boss + "|" + worker, PathOf(worker));
+      }
+      finally
+      {
+        File.Delete(file);
+      }
+    }
+
+    [Fact]
+    public void ImportFindsARelationThatIsAlreadyThere()
+    {
+      var file = Path.GetTempFileName();
+      try
+      {
+        using (SimpleDataContextManager.CreateScoped())
+        {
+          var (boss, worker, hierarchy) = CreateHierarchy();
+          var relation = new ImportExportPersonRelation { HierarchyID = hierarchy };
+          relation.Master.OldID = boss;
+          relation.Slave.OldID = worker;
+          File.WriteAllLines(file, new[] {
+            new ImportExportPerson { OldID = boss, PrimaryId = "P" + m_name, FirstName = "Jan", LastName = "Nowak" }.WriteEntityData(),
+            new ImportExportPerson { OldID = worker, PrimaryId = "Q" + m_name, FirstName = "Ewa", LastName = "Lis" }.WriteEntityData(),
+            new ImportExportHierarchy(m_name, false, false, hierarchy).WriteEntityData(),
+            relation.WriteEntityData() });
+
+          var import = ObjectBuilder.GetInstance<IImportExportServices>();
+          Assert.True(import.ImportPersonalHierarchies(file, out var message), message);
+          Assert.True(import.IsPersonRelationInDB(relation));
+        }
       }
       finally
       {

@@ -175,13 +175,13 @@ namespace Hierarchy.ServiceLayer.Impl {
 		}
 
 		public bool IsPersonRelationInDB(ImportExportPersonRelation a_ieprPersonalRelation) {
-			int nCount = 0;
+			Relation<Person> relation;
 			if (a_ieprPersonalRelation.Master.OldID == 0) {
-				PersonRelationService.GetPersonRelationByParameters((int)m_personHierarchiesDictionary[a_ieprPersonalRelation.HierarchyID], null, (int)m_personDictionary[a_ieprPersonalRelation.Slave.OldID]);
+				relation = PersonRelationService.GetPersonRelationByParameters((int)m_personHierarchiesDictionary[a_ieprPersonalRelation.HierarchyID], null, (int)m_personDictionary[a_ieprPersonalRelation.Slave.OldID]);
 			} else {
-				PersonRelationService.GetPersonRelationByParameters((int)m_personHierarchiesDictionary[a_ieprPersonalRelation.HierarchyID], (int)m_personDictionary[a_ieprPersonalRelation.Master.OldID], (int)m_personDictionary[a_ieprPersonalRelation.Slave.OldID]);
+				relation = PersonRelationService.GetPersonRelationByParameters((int)m_personHierarchiesDictionary[a_ieprPersonalRelation.HierarchyID], (int)m_personDictionary[a_ieprPersonalRelation.Master.OldID], (int)m_personDictionary[a_ieprPersonalRelation.Slave.OldID]);
 			}
-			if (nCount > 0) {
+			if (relation != null) {
 				return true;
 			}
 			return false;
