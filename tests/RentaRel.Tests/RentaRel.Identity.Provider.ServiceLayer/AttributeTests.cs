@@ -113,6 +113,25 @@ namespace RentaRel.Tests.Account
     }
 
     [Fact]
+    public void ValuesOfADeletedObjectAreRemoved()
+    {
+      using (SimpleDataContextManager.CreateScoped())
+        ObjectBuilder.GetInstance<IAttributeConfigurationServices>().AddAttribute(m_objectType, "Pokój", "", true, false, AttributeTypeFactory.Type.Int, "liczba", "", null, null, null);
+      Assert.Empty(Set("Pokój", "101"));
+
+      int itemId;
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var attributes = ObjectBuilder.GetInstance<IAttributeServices>();
+        itemId = attributes.GetAttributes(m_objectType, "7", true, null).Single().Item.Id;
+        attributes.DeleteAttributes_WCF(m_objectType, "7");
+      }
+      VipBackEnd.Execute("DELETE FROM HistoryItem WHERE HI_OBJECT_TYPE = 'Attribute.DomainModel.AttributeItem' AND HI_OBJECT_ID = @p0", itemId);
+      using (SimpleDataContextManager.CreateScoped())
+        Assert.Null(ObjectBuilder.GetInstance<IAttributeServices>().GetAttributes(m_objectType, "7", true, null).Single().Item);
+    }
+
+    [Fact]
     public void LayoutOfTheObjectTypeIsStoredThenReplaced()
     {
       var column = new Column();

@@ -133,13 +133,14 @@ namespace Attribute.ServiceLayer.Impl
 
     private void DeleteAttributes_INT(Guid a_objectType,string a_objectId)
     {            
-      using (DataContext.Current().ContinueTransaction())
+      using (var transaction = DataContext.Current().ContinueTransaction())
       {
         IList<AttributeItem> attributeItems= m_attributeRep.GetAttributesItem(a_objectType, a_objectId);
         foreach (AttributeItem attributeItem in attributeItems)
         {
           DataContext.Current().DeleteById<AttributeItem>(true,attributeItem.Id);
         }
+        transaction.Commit();
       }
     }
 
