@@ -48,6 +48,16 @@ namespace RentaRel.Tests.Hierarchy
       Assert.True(password.Authenticate("Nowe-Haslo-2025!"));
     }
 
+    [Fact]
+    public void AResetGivesEachAccountANewPasswordOfItsOwn()
+    {
+      var first = new PasswordAuthentication();
+      string password = first.ResetPassword();
+
+      Assert.NotEqual(password, new PasswordAuthentication().ResetPassword());
+      Assert.True(first.Authenticate(password));
+    }
+
     [Theory]
     [InlineData("Dział", "D", true)]
     [InlineData("", "D", false)]

@@ -12,10 +12,9 @@ namespace Vip.DomainModel.Account
         {
             RechargeMistakesLimit();
             RechargeLoginsAfterExpLimit();
-            SetNewPassword(DEFAULT_PASSWORD);
+            SetNewPassword(NewRandomPassword());
         }
 
-        private const string DEFAULT_PASSWORD = "haslo";
         private const int HASH_SIZE_IN_BITS_FOR_SHA256 = 256; //256 bits = 32 bytes
         private const int LOGINS_AFTER_EXPIRATIONS_LIMIT = 4;
         private const int MAX_SALT_SIZE = 8; //not including 8
@@ -74,10 +73,11 @@ namespace Vip.DomainModel.Account
 
         public virtual string ResetPassword()
         {
-            SetNewPassword(DEFAULT_PASSWORD);
+            var password = NewRandomPassword();
+            SetNewPassword(password);
             RechargeLoginsAfterExpLimit();
             RechargeMistakesLimit();
-            return DEFAULT_PASSWORD;
+            return password;
         }
 
         public virtual void Update(string a_password, DateTime a_expirationDate)
@@ -147,6 +147,13 @@ namespace Vip.DomainModel.Account
                 hashAndSalt[hash.Length + i] = a_saltBytes[i];
             }
             return Convert.ToBase64String(hashAndSalt);
+        }
+
+        private static string NewRandomPassword()
+        {
+            var passwordBytes = new byte[12];
+            new RNGCryptoServiceProvider().GetBytes(passwordBytes);
+            return Convert.ToBase64String(passwordBytes);
         }
 
         private void RechargeLoginsAfterExpLimit()
