@@ -98,5 +98,21 @@ namespace RentaRel.Tests.IdentityProviderSite
       // The admin pages, the identity provider's own relying application, take the user in and go on to the first page.
       Assert.EndsWith("/Default.aspx", Action(Send(Action(answer), Inputs(answer.Body))));
     }
+
+    [Fact]
+    public void TheLogOnPageSendsNoAssertionOfAnApplicationToTheAddressOfAnother()
+    {
+      string name = "h" + Guid.NewGuid().ToString("N").Substring(0, 8);
+      object app = VipBackEnd.Scalar("INSERT INTO RoleModuleApplication (APP_NAME, APP_ACTIVE, APP_PUBLISHED) VALUES (@p0, true, true) RETURNING APP_ID", name);
+      SiteResponse logOn = Send("LogOn.aspx?AppId=" + app + "&AppUrl=" + HttpUtility.UrlEncode("http://127.0.0.1/"), null);
+      Dictionary<string, string> credentials = Inputs(logOn.Body);
+      credentials["m_logOnControl$UserName"] = "admin";
+      credentials["m_logOnControl$Password"] = "Vip-admin-1";
+
+      SiteResponse answer = Send(Action(logOn), credentials);
+
+      VipBackEnd.Execute("DELETE FROM RoleModuleApplication WHERE APP_NAME = @p0", name);
+      Assert.DoesNotContain("SAMLResponse", answer.Body);
+    }
   }
 }

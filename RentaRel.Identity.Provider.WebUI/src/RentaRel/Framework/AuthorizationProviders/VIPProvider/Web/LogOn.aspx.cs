@@ -6,6 +6,8 @@ using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using RentaRel.Framework.AuthorizationProviders.Impl.Web.CommonControls;
+using RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.Logic.Binding.Post;
+using RentaRel.Framework.AuthorizationProviders.VIPProvider.Web.Logic.Errors;
 using RentaRel.Identity.Provider.WebControls.Utility;
 using RentaRel.Identity.Provider.WebUI.MAIS.Providers.Lang;
 using RentaRel.Identity.Provider.WebUI.Resources;
@@ -35,6 +37,10 @@ namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web
             AppId = Convert.ToInt32(Request.QueryString["AppId"]);
 
             AppUrl = new Uri(Request.QueryString["AppUrl"]);
+
+            // The signed response goes only to an address registered for the application.
+            if (PostRequestParser.GetApplicationId(AppUrl.ToString()) != AppId.ToString())
+                throw new RequestTokenException(ErrorCodes.SAMLRequestTokenHasInvalidAddress);
 
             RelayState = Request.QueryString["RelayState"];
 
