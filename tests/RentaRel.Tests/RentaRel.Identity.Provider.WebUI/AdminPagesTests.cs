@@ -227,6 +227,18 @@ namespace RentaRel.Tests.IdentityProviderSite
     }
 
     [Fact]
+    public void TheChangeUnitPageSendsNoAssertionOfAnApplicationToTheAddressOfAnother()
+    {
+      object app = VipBackEnd.Scalar("INSERT INTO RoleModuleApplication (APP_NAME, APP_ACTIVE, APP_PUBLISHED) VALUES (@p0, true, true) RETURNING APP_ID", m_name);
+      SiteResponse page = m_browser.Get("ChangeUnit.aspx?AppId=" + app + "&AppUrl=" + HttpUtility.UrlEncode("http://127.0.0.1/"));
+
+      SiteResponse answer = m_browser.Post(page, null, new Dictionary<string, string> { { "__EVENTTARGET", "m_btBack" } });
+
+      VipBackEnd.Execute("DELETE FROM RoleModuleApplication WHERE APP_NAME = @p0", m_name);
+      Assert.DoesNotContain("SAMLResponse", answer.Body);
+    }
+
+    [Fact]
     public void TheNewUserWizardCreatesAnActiveUserWithAProfileItsRoleAndUnit()
     {
       // An application with a role and a unit hierarchy of one unit: the wizard asks for both.

@@ -46,6 +46,10 @@ namespace RentaRel.Framework.AuthorizationProviders.VIPProvider.Web
 
             AppUrl = new Uri(Request.QueryString["AppUrl"]);
 
+            // The signed response goes only to an address registered for the application.
+            if (PostRequestParser.GetApplicationId(AppUrl.ToString()) != AppId.ToString())
+                throw new RequestTokenException(ErrorCodes.SAMLRequestTokenHasInvalidAddress);
+
             RelayState = System.Web.VirtualPathUtility.ToAbsolute("~/");
 
             InitialProfileId = Request.QueryString["InitialProfileId"];
