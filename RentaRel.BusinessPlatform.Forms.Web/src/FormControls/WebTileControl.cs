@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Newtonsoft.Json.Linq;
@@ -135,7 +136,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         }
 
         /// <summary>
-        /// Text is added as a literal without encoding, so markup in the value renders as HTML.
+        /// Text is added as a literal HTML-encoded, so markup in the value shows as text.
         /// </summary>
         private void AddControl(DynamicValue<string> dynamicValue, string style = null)
         {
@@ -144,7 +145,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
                 string controlText = dynamicValue.GetValue(this);
                 _contentPanel.Controls.Add(new Panel()
                 {
-                    Controls = { new LiteralControl(controlText) },
+                    Controls = { new LiteralControl(HttpUtility.HtmlEncode(controlText)) },
                     CssClass =  style
                 });
             }

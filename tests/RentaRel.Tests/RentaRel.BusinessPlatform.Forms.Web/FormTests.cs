@@ -241,6 +241,20 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     }
 
     [Fact]
+    public void ATilesText_IsShownAsItIs()
+    {
+      var form = new FormDefinition { Name = "tile", ActionPanelDefinition = new ActionDataPanelDefinition(), DataSource = new ConstantValue<VersionId>(new VersionId(m_structure)) };
+      form.Controls.Add(new TileControlDefinition { Name = "tile", MainText = new ConstantValue<string>("Kowalski & Syn") });
+      var formId = new VersionId(Guid.NewGuid());
+      m_versions.Save(new VersionInfo { Id = formId, Name = "tile", Type = "form" }, form);
+      WithPerson("Jan", id =>
+      {
+        Shown(formId, id);
+        Assert.Contains("Kowalski &amp; Syn", m_html.ToString());
+      });
+    }
+
+    [Fact]
     public void RequiredFieldLeftEmpty_IsRefusedAndNothingIsSaved()
     {
       WithPerson("Jan", id =>
