@@ -261,9 +261,10 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
             context.SetUseNewDataStructures(this.Form.UseNewDataStructures);
             integrityCheck = ((ControlDefinition) entry.Definition).Check(context);
           }
-          // The check results are added to the entry's stored ValidationResult, so results
-          // accumulate on the cached entry across loads.
-          IntegrityCheck validationResult = entry.ValidationResult;
+          // The check results are joined to a copy of the entry's stored ValidationResult, so the
+          // cached entry, shared between requests, is left as it was read.
+          IntegrityCheck validationResult = new IntegrityCheck();
+          validationResult.AddRange(entry.ValidationResult);
           validationResult.AddRange(integrityCheck);
           if (validationResult.Status >= IntegrityStatus.Error)
             throw new FormValidationException(validationResult.Status, FormsWeb.WystapilBladPodczasWalidacjiDefinicjiFormularza, validationResult.CheckItems.Where<IntegrityCheckItem>((Func<IntegrityCheckItem, bool>) (i => (IntegrityStatus)i.Status >= IntegrityStatus.Error)).Select<IntegrityCheckItem, string>((Func<IntegrityCheckItem, string>) (i => i.Message)));
