@@ -51,11 +51,12 @@ namespace RentaRel.BusinessPlatform.Forms.Web.Handlers
             #region Warunki wstepne
 
             // With img=true, the handler writes an HTML page whose img tag points back to this
-            // same URL without the flag. Response.End stops processing here, so the second request
-            // streams the bytes.
+            // same address, its query without the flag and encrypted again. Response.End stops
+            // processing here, so the second request streams the bytes.
             if(query["img"] == "true")
             {
-                ReturnImage(context, string.Concat(context.Request.Url.PathAndQuery.Replace("&img=true", "")));
+                query.Remove("img");
+                ReturnImage(context, (context.Request.Url.AbsolutePath + "?" + query).EncryptUrl());
             }
 
             if (null == element)

@@ -109,6 +109,20 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     }
 
     [Fact]
+    public void BinaryDataPreview_AnImagesPageLeadsToTheImage()
+    {
+      WithRecord("logo.png", new byte[] { 0x89, 0x50, 0x4E, 0x47 }, (structure, id) =>
+      {
+        Run(new BinaryDataPreview(), UrlEncryptor.EncryptUrl($"/logo.png?StructureId={structure}&ElementId={id}&BlobDataSource=DOC.DATA&img=true"));
+        var src = HttpUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Match(m_output.ToString(), "src=\"([^\"]*)\"").Groups[1].Value);
+        m_output.GetStringBuilder().Clear();
+        Run(new BinaryDataPreview(), src);
+
+        Assert.DoesNotContain("<img", m_output.ToString());
+      });
+    }
+
+    [Fact]
     public void BinaryDataPreview_AnUnsupportedFormatGetsAWellFormedWarning()
     {
       WithRecord("logo.svg", Encoding.ASCII.GetBytes("<svg/>"), (structure, id) =>
