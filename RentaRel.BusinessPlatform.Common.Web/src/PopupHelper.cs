@@ -49,6 +49,10 @@ namespace RentaRel.BusinessPlatform.Common.Web
             {
                 ObjectsToRefresh.AutoComplete, 
                 "w.__doPostBack('{4}', 'RO', {{ k: 'CAC' }});"
+            },
+            {
+                ObjectsToRefresh.Object,
+                "w.__doPostBack('{4}', 'RO', {{ k: 'AP' }});"
             }
         };
 

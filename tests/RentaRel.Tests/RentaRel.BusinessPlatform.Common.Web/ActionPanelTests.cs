@@ -94,6 +94,14 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWeb
     }
 
     [Fact]
+    public void AnObjectReloadAfterAPopupPostsBackToTheButtonThatOpenedIt()
+    {
+      var script = RentaRel.BusinessPlatform.Common.Web.PopupHelper.GetRefreshFunction(RentaRel.BusinessPlatform.Common.Web.PopupHelper.ReloadKindMappings(ReloadKinds.Object), "ctl00$save");
+
+      Assert.EndsWith("w.__doPostBack('ctl00$save', 'RO', { k: 'AP' });", script);
+    }
+
+    [Fact]
     public void ContextOffersThePageBeforeTheServiceProvider()
     {
       var page = new Page();
