@@ -53,6 +53,10 @@ namespace RentaRel.BusinessPlatform.Common.Web
             {
                 ObjectsToRefresh.Object,
                 "w.__doPostBack('{4}', 'RO', {{ k: 'AP' }});"
+            },
+            {
+                ObjectsToRefresh.Form,
+                "w.__doPostBack('{4}', 'RO', {{ k: 'F' }});"
             }
         };
 

@@ -102,6 +102,14 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWeb
     }
 
     [Fact]
+    public void AFormRefreshAfterARelationChangePostsBackTheForm()
+    {
+      var script = RentaRel.BusinessPlatform.Common.Web.PopupHelper.GetRefreshFunction(RentaRel.BusinessPlatform.Common.Navigation.Interfaces.ObjectsToRefresh.Form, "ctl00$change");
+
+      Assert.EndsWith("w.__doPostBack('ctl00$change', 'RO', { k: 'F' });", script);
+    }
+
+    [Fact]
     public void ContextOffersThePageBeforeTheServiceProvider()
     {
       var page = new Page();
