@@ -11,7 +11,8 @@ namespace RentaRel.Framework.Environment
     /// </summary>
     public string GetCodeBaseDir()
     {
-      return System.IO.Path.GetDirectoryName(GetType().Assembly.CodeBase.Replace("file:///", string.Empty));
+      // A Windows code base is "file:///C:/..."; elsewhere the path after "file://" starts with "/".
+      return System.IO.Path.GetDirectoryName(GetType().Assembly.CodeBase.Replace("file:///", System.IO.Path.DirectorySeparatorChar == '/' ? "/" : string.Empty));
     }
     /// <summary>
     /// This nested holder means CreateInstance runs on the first read of Instance, not on any other
@@ -70,8 +71,8 @@ namespace RentaRel.Framework.Environment
           mainAssemblyName = assembly.FullName;
           foreach (var type in types)
           {
-            // The first App subclass in assembly load order is used.
-            if (type.IsClass && type.IsSubclassOf(typeof(App)))
+            // The first App subclass in assembly load order without SingletonFor is used.
+            if (type.IsClass && type.IsSubclassOf(typeof(App)) && !type.IsDefined(typeof(SingletonForAttribute), false))
             {
               // singleton z metody GetInstance
               {

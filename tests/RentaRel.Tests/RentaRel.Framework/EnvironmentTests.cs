@@ -41,6 +41,23 @@ namespace RentaRel.Tests.RentaRelFramework
       Assert.Contains("Parametr RR020_MISSING nie został odnaleziony w konfiguracji.", formatter.FormattedDiagnostic);
     }
 
+    [SingletonFor]
+    public class TestApp : App { }
+
+    public class MainApp : App { }
+
+    [Fact]
+    public void AppInstanceIsTheImplementationWithoutSingletonFor()
+    {
+      Assert.IsType<MainApp>(App.Instance);
+    }
+
+    [Fact]
+    public void AppCodeBaseDirIsTheFolderOfItsAssembly()
+    {
+      Assert.Equal(System.IO.Path.GetDirectoryName(typeof(MainApp).Assembly.Location), App.Instance.GetCodeBaseDir());
+    }
+
     [Fact]
     public void ApplicationClockRunsInConfiguredZone()
     {
