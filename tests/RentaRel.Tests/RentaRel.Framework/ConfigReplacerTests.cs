@@ -86,6 +86,21 @@ namespace RentaRel.Tests.RentaRelFramework
     }
 
     [Fact]
+    public void IniChangeIsAppliedAfterSaveAndRestart()
+    {
+      var replacer = Load("[common]", "URL=http://db1/");
+      replacer.Replace();
+      replacer.Save();
+
+      var restarted = Load("[common]", "URL=http://db2/");
+      restarted.Replace();
+      var merged = new StringWriter();
+      restarted.Save(merged);
+
+      Assert.Contains("value=\"http://db2/\"", merged.ToString());
+    }
+
+    [Fact]
     public void IniKeysInSecuritySectionAreSensitive()
     {
       var replacer = Load("[common]", "A=1", "[security]", "B=2");

@@ -501,9 +501,11 @@ namespace RentaRel.Framework.Environment.Configuration
             // With no path given, the AppDomain's own configuration file is used.
             m_orgConfigFilePath = a_appConfigPath ?? (string)AppDomain.CurrentDomain.GetData("APP_CONFIG_FILE");
             m_orgConfigDir = Path.GetDirectoryName(m_orgConfigFilePath);
-            // The template path is the configuration path itself. Save's template-copy branch
-            // therefore runs only if that file no longer exists.
-            m_orgTemplateConfigPath = m_orgConfigFilePath;
+            // Save keeps the original configuration beside it as the template before writing the
+            // merged values over it. Until then the configuration file itself is the template.
+            m_orgTemplateConfigPath = m_orgConfigFilePath + ".template";
+            if (!File.Exists(m_orgTemplateConfigPath))
+                m_orgTemplateConfigPath = m_orgConfigFilePath;
 
             m_logger.Log(LogEventArgs.SeverityEn.WARNING, "Reading config template from " + m_orgTemplateConfigPath);
             OrgInlinedConfig = LoadAndInlineXmlConfig(m_orgTemplateConfigPath);
@@ -912,8 +914,9 @@ namespace RentaRel.Framework.Environment.Configuration
                 }
             }
 
-            if (!File.Exists(m_orgTemplateConfigPath))
+            if (m_orgTemplateConfigPath == m_orgConfigFilePath)
             {
+                m_orgTemplateConfigPath = m_orgConfigFilePath + ".template";
                 m_logger.Log(LogEventArgs.SeverityEn.WARNING, "Saving the original config file as a template for future merging operations: " + m_orgTemplateConfigPath);
                 File.Copy(m_orgConfigFilePath, m_orgTemplateConfigPath);
                 var rawDoc = XDocument.Load(m_orgTemplateConfigPath, LoadOptions.PreserveWhitespace);
@@ -1361,6 +1364,15 @@ namespace RentaRel.Framework.Environment.Configuration
         /// </summary>
         public static void ResetConfigurationManager()
         {
+            // Mono has none of the fields below: it keeps the parsed file in its configuration
+            // system's "cfg" field, which is cleared instead.
+            var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic)?.GetValue(null);
+            var cachedConfigFI = configSystem?.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (cachedConfigFI != null)
+            {
+                cachedConfigFI.SetValue(configSystem, null);
+                return;
+            }
             // These private fields belong to the .NET Framework System.Configuration
             // implementation. Setting them to 0 and null forces a full reload of the configuration
             // file.
