@@ -36,11 +36,11 @@ namespace RentaRel.Tests.Account
     }
 
     /// <summary>Two user accounts, the second under the first in a person hierarchy.</summary>
-    private (int Boss, int Worker, int Hierarchy) CreateHierarchy()
+    private (int Boss, int Worker, int Hierarchy) CreateHierarchy(string a_workerLastName = "Lis")
     {
       var users = ObjectBuilder.GetInstance<IUserAccountServiceLayer>();
       var boss = users.CreateNewAccount(m_name + "-b", "Nowak", "Jan", "P" + m_name, "S" + m_name, "Kraków", "30-001", "Długa", "1", "1", "jan@example.com").Id;
-      var worker = users.CreateNewAccount(m_name + "-w", "Lis", "Ewa", "Q" + m_name, "T" + m_name, "Kraków", "30-001", "Długa", "1", "1", "ewa@example.com").Id;
+      var worker = users.CreateNewAccount(m_name + "-w", a_workerLastName, "Ewa", "Q" + m_name, "T" + m_name, "Kraków", "30-001", "Długa", "1", "1", "ewa@example.com").Id;
       var persons = ObjectBuilder.GetInstance<IHierarchyServices<Person>>();
       var hierarchy = persons.CreateNewHierarchy(m_name).Id;
       persons.AddNewItemToHierarchy(hierarchy, null, boss);
@@ -79,8 +79,10 @@ namespace RentaRel.Tests.Account
       }
     }
 
-    [Fact]
-    public void ExportedPersonHierarchyIsImportedBack()
+    [Theory]
+    [InlineData("Lis")]
+    [InlineData("Lis, z domu Nowak")]
+    public void ExportedPersonHierarchyIsImportedBack(string a_workerLastName)
     {
       var file = Path.GetTempFileName();
       int boss, worker;
@@ -88,7 +90,7 @@ namespace RentaRel.Tests.Account
       {
         using (SimpleDataContextManager.CreateScoped())
         {
-          (boss, worker, _) = CreateHierarchy();
+          (boss, worker, _) = CreateHierarchy(a_workerLastName);
           Assert.True(ObjectBuilder.GetInstance<IImportExportServices>().ExportPersonalHierarchies(file, out _));
         }
         VipBackEnd.Execute("DELETE FROM HierarchyPersonRelation WHERE HPR_HIERARCHY_ID IN (SELECT HPH_ID FROM HierarchyPersonHierarchy WHERE HPH_NAME = @p0); " +

@@ -35,6 +35,23 @@ namespace Hierarchy.ImportExportStructures
         }
 
         /// <summary>
+        /// Writes each comma (DataSeparator) inside a text field as "\u002C", so the field stays one field
+        /// when the line is split on import; for example "Lis, Ewa" becomes "Lis\u002C Ewa".
+        /// </summary>
+        protected static string EscapeSeparator(string a_str)
+        {
+            return a_str?.Replace(",", "\\u002C");
+        }
+
+        /// <summary>
+        /// Reverses EscapeSeparator on one field of the split line.
+        /// </summary>
+        protected static string RemoveSeparatorEscape(string a_str)
+        {
+            return a_str.Replace("\\u002C", ",");
+        }
+
+        /// <summary>
         /// Treats any exception from the Guid constructor, including one for null, as "not a GUID".
         /// </summary>
         public static bool IsStringGUID(string a_strString)

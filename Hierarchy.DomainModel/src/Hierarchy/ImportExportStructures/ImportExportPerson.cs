@@ -133,8 +133,8 @@ namespace Hierarchy.ImportExportStructures
         }
 
         /// <summary>
-        /// Field order must match ReadEntityData and ValidateEntityData. A comma inside any text
-        /// field would shift every later field.
+        /// Field order must match ReadEntityData and ValidateEntityData. A comma inside a text
+        /// field is escaped, so it does not shift the later fields.
         /// </summary>
         public string WriteEntityData()
         {
@@ -143,16 +143,16 @@ namespace Hierarchy.ImportExportStructures
             sbBuilder.Append(this.OldID); //Set ID
 
             sbBuilder.Append(DataSeparator);
-            sbBuilder.Append(this.PrimaryId); //Set primary id
+            sbBuilder.Append(EscapeSeparator(this.PrimaryId)); //Set primary id
 
             sbBuilder.Append(DataSeparator);
-            sbBuilder.Append(this.FirstName); //Set first name
+            sbBuilder.Append(EscapeSeparator(this.FirstName)); //Set first name
 
             sbBuilder.Append(DataSeparator);
-            sbBuilder.Append(this.LastName); //Set last name
+            sbBuilder.Append(EscapeSeparator(this.LastName)); //Set last name
 
             sbBuilder.Append(DataSeparator);
-            sbBuilder.Append(this.Login); //Set login
+            sbBuilder.Append(EscapeSeparator(this.Login)); //Set login
 
             sbBuilder.Append(DataSeparator);
             sbBuilder.Append(this.IsRemoved); //Set IsRemoved property
@@ -164,8 +164,8 @@ namespace Hierarchy.ImportExportStructures
         }
 
         /// <summary>
-        /// Text fields are taken exactly as they are, with no trimming or removal of escape
-        /// sequences.
+        /// Text fields are taken as they are, with no trimming; only escaped commas are turned back
+        /// into commas.
         /// </summary>
         public static ImportExportPerson ReadEntityData(object[] a_oData)
         {
@@ -174,10 +174,10 @@ namespace Hierarchy.ImportExportStructures
 
             //From entities text file, created by ORM tool, read data about person and fill info into ImportExportPerson entity.
             importPerson.OldID = int.Parse(a_oData[0].ToString());
-            importPerson.PrimaryId = a_oData[1].ToString();
-            importPerson.FirstName = a_oData[2].ToString();
-            importPerson.LastName = a_oData[3].ToString();
-            importPerson.Login = a_oData[4].ToString();
+            importPerson.PrimaryId = RemoveSeparatorEscape(a_oData[1].ToString());
+            importPerson.FirstName = RemoveSeparatorEscape(a_oData[2].ToString());
+            importPerson.LastName = RemoveSeparatorEscape(a_oData[3].ToString());
+            importPerson.Login = RemoveSeparatorEscape(a_oData[4].ToString());
             importPerson.IsRemoved = bool.Parse(a_oData[5].ToString());
 
             return importPerson;
