@@ -131,7 +131,7 @@ namespace Hierarchy.ImportExportStructures
             sbBuilder.Append(this.OldID); //Set ID
 
             sbBuilder.Append(DataSeparator);
-            sbBuilder.Append(this.Name); //Set name
+            sbBuilder.Append(EscapeSeparator(this.Name)); //Set name
 
             sbBuilder.Append(DataSeparator);
             sbBuilder.Append(this.Published); //Set published property
@@ -156,7 +156,7 @@ namespace Hierarchy.ImportExportStructures
 
             //From entities text file, created by ORM tool, read data about hierarchy and fill info into ImportExportHierarchy entity.
             importHierarchy.OldID = int.Parse(a_oData[0].ToString());
-            importHierarchy.Name = a_oData[1].ToString();
+            importHierarchy.Name = RemoveSeparatorEscape(a_oData[1].ToString());
             importHierarchy.Published = bool.Parse(a_oData[2].ToString());
             importHierarchy.Active = bool.Parse(a_oData[3].ToString());
 
