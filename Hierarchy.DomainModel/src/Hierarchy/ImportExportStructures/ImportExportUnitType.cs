@@ -80,11 +80,11 @@ namespace Hierarchy.ImportExportStructures
 
             sb.Append(m_gOriginalIDInExportedDB);
             sb.Append(ImportExportBase.DataSeparator);
-            sb.Append(Name);
+            sb.Append(EscapeSeparator(Name));
             sb.Append(ImportExportBase.DataSeparator);
-            sb.Append(m_strSymbol);
+            sb.Append(EscapeSeparator(m_strSymbol));
             sb.Append(ImportExportBase.DataSeparator);
-            sb.Append(Description);
+            sb.Append(EscapeSeparator(Description));
             sb.Append(ImportExportBase.DataSeparator);
             // Written with bool.ToString, giving "True" or "False", which bool.Parse reads back.
             sb.Append(Published);
@@ -98,9 +98,9 @@ namespace Hierarchy.ImportExportStructures
 
             // Validate the row first; the Guid constructor throws on text that is not a GUID.
             unitType.m_gOriginalIDInExportedDB = new Guid(a_oData[0].ToString());
-            unitType.Name = a_oData[1].ToString();
-            unitType.m_strSymbol = a_oData[2].ToString();
-            unitType.Description = a_oData[3].ToString();
+            unitType.Name = RemoveSeparatorEscape(a_oData[1].ToString());
+            unitType.m_strSymbol = RemoveSeparatorEscape(a_oData[2].ToString());
+            unitType.Description = RemoveSeparatorEscape(a_oData[3].ToString());
             unitType.Published = bool.Parse(a_oData[4].ToString());
             
             return unitType;
