@@ -67,17 +67,19 @@ namespace RentaRel.Tests.Account
       Assert.Equal(0L, VipBackEnd.Scalar("SELECT COUNT(*) FROM HierarchyUnitHierarchy WHERE HUH_ID = @p0", id));
     }
 
-    [Fact]
-    public void ExportedUnitsFileIsImportedBack()
+    [Theory]
+    [InlineData("")]
+    [InlineData(", północ")]
+    public void ExportedUnitsFileIsImportedBack(string a_suffix)
     {
       var file = Path.GetTempFileName();
       using (SimpleDataContextManager.CreateScoped()) {
-      var type = ObjectBuilder.GetInstance<IUnitTypeServices>().CreateNewUnitType("Oddział", "OD", "oddział");
+      var type = ObjectBuilder.GetInstance<IUnitTypeServices>().CreateNewUnitType("Oddział", "OD", "oddział" + a_suffix);
       var units = ObjectBuilder.GetInstance<IUnitServices>();
       var top = units.CreateNewUnit("Centrala", null, "C1", null, "Gdańsk", "Długa", "1", "80-000", type.Id);
-      var sub = units.CreateNewUnit("Filia", null, "F1", null, "Gdańsk", "Długa", "2", "80-000", type.Id);
+      var sub = units.CreateNewUnit("Filia", "filia" + a_suffix, "F1", null, "Gdańsk", "Długa", "2", "80-000", type.Id);
       var hierarchies = ObjectBuilder.GetInstance<IHierarchyServices<global::Hierarchy.DomainModel.Unit>>();
-      var hierarchy = hierarchies.CreateNewHierarchy("Sieć");
+      var hierarchy = hierarchies.CreateNewHierarchy("Sieć" + a_suffix);
       hierarchies.AddNewItemToHierarchy(hierarchy.Id, null, top.Id);
       hierarchies.AddNewItemToHierarchy(hierarchy.Id, top.Id, sub.Id);
       Assert.True(ObjectBuilder.GetInstance<IImportExportServices>().ExportUnits(file, out _));
@@ -96,7 +98,7 @@ namespace RentaRel.Tests.Account
 
       var newTop = (int)VipBackEnd.Scalar("SELECT HU_ID FROM HierarchyUnit WHERE HU_NAME = 'Centrala'");
       var newSub = (int)VipBackEnd.Scalar("SELECT HU_ID FROM HierarchyUnit WHERE HU_NAME = 'Filia'");
-      var newHierarchy = (int)VipBackEnd.Scalar("SELECT HUH_ID FROM HierarchyUnitHierarchy WHERE HUH_NAME = 'Sieć'");
+      var newHierarchy = (int)VipBackEnd.Scalar("SELECT HUH_ID FROM HierarchyUnitHierarchy WHERE HUH_NAME = @p0", "Sieć" + a_suffix);
       Assert.Equal(newTop + "|" + newSub, PathOf(newHierarchy, newSub));
       Assert.Equal("OD", VipBackEnd.Scalar("SELECT HUT_SYMBOL FROM HierarchyUnit JOIN HierarchyUnitType ON HUT_ID = HU_TYPE_ID WHERE HU_ID = @p0", newSub));
     }

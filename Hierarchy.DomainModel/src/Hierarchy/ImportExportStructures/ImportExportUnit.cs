@@ -307,28 +307,28 @@ namespace Hierarchy.ImportExportStructures
             sbBuilder.Append(this.OldID); //Set ID
 
             sbBuilder.Append(DataSeparator);
-            sbBuilder.Append(Name); //Set name
+            sbBuilder.Append(EscapeSeparator(Name)); //Set name
 
             sbBuilder.Append(DataSeparator);
-            sbBuilder.Append(Description); //Set description
+            sbBuilder.Append(EscapeSeparator(Description)); //Set description
 
             sbBuilder.Append(DataSeparator);
-            sbBuilder.Append(Ident); //Set identifier
+            sbBuilder.Append(EscapeSeparator(Ident)); //Set identifier
 
             sbBuilder.Append(DataSeparator);
-            sbBuilder.Append(SecondIdent); //Set second identifier
+            sbBuilder.Append(EscapeSeparator(SecondIdent)); //Set second identifier
 
             sbBuilder.Append(DataSeparator);
-            sbBuilder.Append(City); //Set city property
+            sbBuilder.Append(EscapeSeparator(City)); //Set city property
 
             sbBuilder.Append(DataSeparator);
-            sbBuilder.Append(Street); //Set street property
+            sbBuilder.Append(EscapeSeparator(Street)); //Set street property
 
             sbBuilder.Append(DataSeparator);
-            sbBuilder.Append(StreetNo); //Set streetNo property
+            sbBuilder.Append(EscapeSeparator(StreetNo)); //Set streetNo property
 
             sbBuilder.Append(DataSeparator);
-            sbBuilder.Append(this.m_strZipCode); //Set zipcode property
+            sbBuilder.Append(EscapeSeparator(this.m_strZipCode)); //Set zipcode property
 
             sbBuilder.Append(DataSeparator);
             sbBuilder.Append(Active); //Set active property
@@ -360,14 +360,14 @@ namespace Hierarchy.ImportExportStructures
             ImportExportUnit importUnit = new ImportExportUnit();
 
             importUnit.OldID = int.Parse(a_oData[0].ToString());
-            importUnit.Name = a_oData[1].ToString();
-            importUnit.Description = a_oData[2].ToString();
-            importUnit.Ident = a_oData[3].ToString();
-            importUnit.SecondIdent = a_oData[4].ToString();
-            importUnit.City = a_oData[5].ToString();
-            importUnit.Street = a_oData[6].ToString();
-            importUnit.StreetNo = a_oData[7].ToString();
-            importUnit.m_strZipCode = a_oData[8].ToString();
+            importUnit.Name = RemoveSeparatorEscape(a_oData[1].ToString());
+            importUnit.Description = RemoveSeparatorEscape(a_oData[2].ToString());
+            importUnit.Ident = RemoveSeparatorEscape(a_oData[3].ToString());
+            importUnit.SecondIdent = RemoveSeparatorEscape(a_oData[4].ToString());
+            importUnit.City = RemoveSeparatorEscape(a_oData[5].ToString());
+            importUnit.Street = RemoveSeparatorEscape(a_oData[6].ToString());
+            importUnit.StreetNo = RemoveSeparatorEscape(a_oData[7].ToString());
+            importUnit.m_strZipCode = RemoveSeparatorEscape(a_oData[8].ToString());
             importUnit.Active = bool.Parse(a_oData[9].ToString());
             importUnit.m_bPublished = bool.Parse(a_oData[10].ToString());
             importUnit.UnitType = new ImportExportUnitType();
