@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using Hierarchy.DomainModel;
+using Hierarchy.ImportExportStructures;
 using RentaRel.Framework.Environment;
 using RentaRel.Tests.Account;
 using Vip.DomainModel.Account;
@@ -65,6 +67,13 @@ namespace RentaRel.Tests.Hierarchy
     public void UnitTypeNeedsNameAndSymbol(string a_name, string a_symbol, bool a_valid)
     {
       Assert.Equal(a_valid, new UnitType(Guid.NewGuid(), a_name, "opis", a_symbol).Validate(false));
+    }
+
+    [Fact]
+    public void ARootPersonRelationWithNoMasterGoesIntoAHashSet()
+    {
+      var root = new ImportExportPersonRelation { Master = null, HierarchyID = 1 };
+      Assert.Contains(root, new HashSet<ImportExportPersonRelation> { root });
     }
 
     [Fact]

@@ -161,12 +161,12 @@ namespace Hierarchy.ImportExportStructures
         }
 
         /// <summary>
-        /// Calls Master.GetHashCode, so a null Master throws here.
+        /// A null Master, as in a root relation, adds 0 instead of its hash.
         /// </summary>
         public override int GetHashCode()
         {
             int hash = 17;
-            hash = hash * 23 + this.Master.GetHashCode();
+            hash = hash * 23 + (null != (object)this.Master ? this.Master.GetHashCode() : 0);
             hash = hash * 23 + this.Slave.GetHashCode();
             hash = hash * 23 + (int)this.HierarchyID;
 
