@@ -845,8 +845,11 @@ namespace RentaRel.Framework.IO
 			}
 			else if (a_value > StreamLengthOut)
 			{
-				// Growing the stream adds an empty marker op at the current end, with no data.
+				// Growing the stream adds an op at the current end that inserts zero bytes up to the
+				// new length.
 				EditOp eop = new EditOp();
+				eop.newString    = new byte[a_value - StreamLengthOut];
+				eop.CalcOutputLen();
 				eop.OutputOffset = StreamLengthOut;
 				eop.InputOffset  = StreamLengthIn;
 				m_operationsIn.Add(eop);

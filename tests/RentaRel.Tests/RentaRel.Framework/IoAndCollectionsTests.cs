@@ -48,6 +48,20 @@ namespace RentaRel.Tests.RentaRelFramework
     }
 
     [Fact]
+    public void EditableStreamGrowsWithZeroBytesToLengthSetPastItsEnd()
+    {
+      var stream = new EditableStream(new MemoryStream(Encoding.ASCII.GetBytes("Hi")));
+
+      stream.SetLength(4);
+      var view = new byte[4];
+      stream.Position = 0;
+      stream.Read(view, 0, view.Length);
+
+      Assert.Equal(4, stream.Length);
+      Assert.Equal(new byte[] { (byte)'H', (byte)'i', 0, 0 }, view);
+    }
+
+    [Fact]
     public void IndexedCollectionKeepsIndexOfRemainingItemWithSameKey()
     {
       var items = new IndexedCollection<Tuple<string, int>>();
