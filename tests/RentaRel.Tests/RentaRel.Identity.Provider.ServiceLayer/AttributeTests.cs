@@ -101,6 +101,21 @@ namespace RentaRel.Tests.Account
     }
 
     [Fact]
+    public void DefinitionDeletedInTheFeedIsRemoved()
+    {
+      var start = DateTime.UtcNow.AddMinutes(-1);
+      using (SimpleDataContextManager.CreateScoped())
+        ObjectBuilder.GetInstance<IAttributeConfigurationServices>().AddAttribute(m_objectType, "Pokój", "", true, false, AttributeTypeFactory.Type.Int, "liczba", "", null, null, null);
+      using (SimpleDataContextManager.CreateScoped())
+      {
+        var feed = (IVersionProvider)ObjectBuilder.GetInstance<IAttributeServices>();
+        var item = feed.GetModifiedObjects(start).Single(a_item => a_item.Title.Text == typeof(AttributeTemplate).FullName && ((XmlSyndicationContent)a_item.Content).ReadContent<AttributeTemplateDT>().Name == "Pokój");
+        feed.ProcessVersion((XmlSyndicationContent)item.Content, History.DomainModel.Operation.Delete);
+      }
+      Assert.Equal(0L, VipBackEnd.Scalar("SELECT COUNT(*) FROM AttributeTemplate JOIN AttributeObjectType ON AOT_ID = ATPL_OBJECT_TYPE_ID WHERE AOT_OBJECT_TYPE = @p0", m_objectType));
+    }
+
+    [Fact]
     public void OptionalChoiceGivenNoValueKeepsItsChoice()
     {
       using (SimpleDataContextManager.CreateScoped())

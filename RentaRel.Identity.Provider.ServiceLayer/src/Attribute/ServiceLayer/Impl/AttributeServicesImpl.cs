@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Security.Permissions;
 using System.ServiceModel;
 using System.ServiceModel.Syndication;
+using System.Xml;
 using Attribute.DomainModel;
 using Attribute.DomainModel.Events;
 using Attribute.DomainModel.IRepositories;
@@ -343,8 +345,14 @@ namespace Attribute.ServiceLayer.Impl
 
     public IEnumerable<SyndicationItem> ProcessVersion(XmlSyndicationContent a_content, Operation a_operation)
     {
-        AttributeItemDT attributeItemDt = a_content.ReadContent<AttributeItemDT>();
-        AttributeTemplateDT attributeTemplateDt = a_content.ReadContent<AttributeTemplateDT>();
+        bool isItem;
+        using (XmlDictionaryReader reader = a_content.GetReaderAtContent())
+        {
+          reader.ReadStartElement();
+          isItem = new DataContractSerializer(typeof(AttributeItemDT)).IsStartObject(reader);
+        }
+        AttributeItemDT attributeItemDt = isItem ? a_content.ReadContent<AttributeItemDT>() : null;
+        AttributeTemplateDT attributeTemplateDt = isItem ? null : a_content.ReadContent<AttributeTemplateDT>();
         if (attributeItemDt != null)
         {
             return SaveAttributeItemVersion(attributeItemDt, a_operation);
@@ -518,7 +526,10 @@ namespace Attribute.ServiceLayer.Impl
 
     private static IEnumerable<SyndicationItem> SaveAttributeItemVersion(AttributeItemDT a_attributeItemDt, Operation a_operation)
     {
-        SaveAttributeTemplateVersion(a_attributeItemDt.Template, a_operation);
+        if (a_operation != Operation.Delete)
+        {
+            SaveAttributeTemplateVersion(a_attributeItemDt.Template, a_operation);
+        }
         var result = new List<SyndicationItem>();
         // Nie mozna zapisać zmian z importu jeżeli zasób nie istnieje w bazie
         // Oznacza to, że błąd w logice jeżeli doszlo do tego miejsca
