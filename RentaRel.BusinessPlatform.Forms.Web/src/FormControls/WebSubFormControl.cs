@@ -279,7 +279,7 @@ namespace RentaRel.BusinessPlatform.Forms.Web.FormControls
         this.m_ivSubFormDataSource = this.rcDefinition.DataSource.GetValue((IDynamicValueContext) this.ParentContainer);
         VersionId versionId1 = this.Form.DataSource.GetValue((IDynamicValueContext) this.ParentContainer);
         VersionId versionId2 = this.rcDefinition.DataSource.GetValue((IDynamicValueContext) this.ParentContainer);
-        if (this.FormDataSource.IsNullOrEmpty() && versionId1 != versionId2 && this.ParentSubForm == null)
+        if (this.FormDataSource.IsNullOrEmpty() && versionId1 != versionId2 && this.ParentContainer.ParentSubForm == null)
           throw new FormControlException(string.Format(FormsWeb.FormularzIPodformularzMuszaBycNaTakiejSamejStrukturzeDanych01, versionId1, versionId2), this);
         IDataElement embeddingElement;
         if (!string.IsNullOrEmpty(this.ComputedFormDataSource?.DataSource) && this.ComputedFormDataSource?.DataSource != ".")

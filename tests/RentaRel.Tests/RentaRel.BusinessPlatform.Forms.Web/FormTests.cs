@@ -230,6 +230,19 @@ namespace RentaRel.Tests.BusinessPlatformFormsWeb
     }
 
     [Fact]
+    public void SubFormOfAnotherDataStructureWithoutItsOwnDataSource_IsRefused()
+    {
+      var subForm = new FormDefinition { Name = "other", ActionPanelDefinition = new ActionDataPanelDefinition(), DataSource = new ConstantValue<VersionId>(new VersionId(Guid.NewGuid())) };
+      var subFormId = new VersionId(Guid.NewGuid());
+      m_versions.Save(new VersionInfo { Id = subFormId, Name = "other", Type = "form" }, subForm);
+      var form = new FormDefinition { Name = "person", ActionPanelDefinition = new ActionDataPanelDefinition(), DataSource = new ConstantValue<VersionId>(new VersionId(m_structure)) };
+      form.Controls.Add(new SubFormDefinition { Name = "other", FormId = new ConstantValue<VersionId>(subFormId) });
+      var formId = new VersionId(Guid.NewGuid());
+      m_versions.Save(new VersionInfo { Id = formId, Name = "person", Type = "form" }, form);
+      WithPerson("Jan", id => Assert.Throws<RentaRel.BusinessPlatform.Forms.Exceptions.FormControlException>(() => Shown(formId, id)));
+    }
+
+    [Fact]
     public void AnEmptyPercentField_IsShownEmpty_NotAsZero()
     {
       var form = new FormDefinition { Name = "rate", ActionPanelDefinition = new ActionDataPanelDefinition(), DataSource = new ConstantValue<VersionId>(new VersionId(m_structure)) };
