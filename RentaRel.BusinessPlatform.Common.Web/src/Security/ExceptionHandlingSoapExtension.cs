@@ -86,16 +86,16 @@ namespace RentaRel.BusinessPlatform.Common.Web.Security
 
                         if (sm_secutityConfig.SessionAbandonAfterException == ContextBoolean.ContextDependent)
                         {
-                            // Throws if DESIGN_MODE is missing from the session, because a null
-                            // value cannot be unboxed to bool.
-                            if (HttpContext.Current != null && (bool)HttpContext.Current.Session[DESIGN_MODE] == false)
+                            // A missing DESIGN_MODE entry means outside design mode; a method
+                            // without session enabled has no session to abandon.
+                            if (HttpContext.Current?.Session != null && (bool)(HttpContext.Current.Session[DESIGN_MODE] ?? false) == false)
                             {
                                 HttpContext.Current.Session.Abandon();
                             }
                         }
                         else if(sm_secutityConfig.SessionAbandonAfterException == ContextBoolean.True)
                         {
-                            HttpContext.Current.Session.Abandon();
+                            HttpContext.Current?.Session?.Abandon();
                         }
 
 

@@ -3,7 +3,9 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
+using System.Web;
 using System.Web.Services.Protocols;
+using System.Web.SessionState;
 using System.Xml;
 using Microsoft.Owin.Security.Cookies;
 using NLog;
@@ -92,6 +94,30 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWeb
       var reply = Reply(a_level, Fault, a_failed);
 
       Assert.Equal(Fault + Environment.NewLine, reply);
+    }
+
+    [Theory]
+    [InlineData(ContextBoolean.ContextDependent, true)]
+    [InlineData(ContextBoolean.ContextDependent, false)]
+    [InlineData(ContextBoolean.True, false)]
+    public void SoapExtension_AbandonsASessionOutsideDesignModeAndPassesTheFaultOn(ContextBoolean a_abandon, bool a_session)
+    {
+      TestSecurityConfiguration.Instance.SessionAbandonAfterException = a_abandon;
+      var context = new HttpContext(new HttpRequest("service.asmx", "http://localhost/service.asmx", ""), new HttpResponse(new StringWriter()));
+      var session = new HttpSessionStateContainer("s", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+      if (a_session)
+        SessionStateUtility.AddHttpSessionStateToContext(context, session);
+      HttpContext.Current = context;
+      try
+      {
+        Assert.Equal(Fault + Environment.NewLine, Reply(ErrorLevel.Detailed, Fault, true));
+        Assert.Equal(a_session, session.IsAbandoned);
+      }
+      finally
+      {
+        HttpContext.Current = null;
+        TestSecurityConfiguration.Instance.SessionAbandonAfterException = ContextBoolean.False;
+      }
     }
 
     [Fact]
