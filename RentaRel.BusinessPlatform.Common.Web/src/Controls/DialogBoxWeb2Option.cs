@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 
 namespace RentaRel.BusinessPlatform.Common.Web.Controls
@@ -52,13 +53,14 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls
         public Uri Url { get; set; }
 
         /// <summary>
-        /// Close and BeforeClose are strings and reach the client as text, not as function
-        /// references.
+        /// Close and BeforeClose reach the client as function references. The window runs its
+        /// close handler before closing, where preventing the event keeps it open, and its
+        /// deactivate handler once it has closed.
         /// </summary>
-        [JsonProperty("close")]
-        public string Close { get; set; }
+        [JsonProperty("deactivate")]
+        public JRaw Close { get; set; }
 
-        [JsonProperty("beforeclose")]
-        public string BeforeClose { get; set; }
+        [JsonProperty("close")]
+        public JRaw BeforeClose { get; set; }
     }
 }

@@ -2,6 +2,7 @@ using RentaRel.BusinessPlatform.Common.ControlInterfaces;
 using System.Web.UI.WebControls;
 using System;
 using System.Web.UI;
+using Newtonsoft.Json.Linq;
 
 namespace RentaRel.BusinessPlatform.Common.Web.Controls
 {
@@ -34,14 +35,14 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls
 
         /// <summary>
         /// Method that will be called before modal window will be closed
-        /// <para>Parameter is an HTML element which has been passed to show method</para>
-        /// <para>if pass "return;" in this method then you can stop closing window</para>
+        /// <para>Parameter is the window's close event</para>
+        /// <para>if this method returns false then the window stays open</para>
         /// </summary>
         public string ClientBeforeCloseEvent { get; set; }
 
         /// <summary>
         /// Method that will be called after modal window will be closed
-        /// <para>Parameter is an HTML element which has been passed to show method</para>
+        /// <para>Parameter is the window's deactivate event</para>
         /// </summary>
         public string ClientCloseEvent { get; set; }
 
@@ -81,8 +82,8 @@ namespace RentaRel.BusinessPlatform.Common.Web.Controls
                 Draggable = Draggable,
                 Resizable = Resizable,
                 Modal = Modal,
-                BeforeClose = ClientBeforeCloseEvent,
-                Close = ClientCloseEvent,
+                BeforeClose = ClientBeforeCloseEvent != null ? new JRaw("function(e){ if (" + ClientBeforeCloseEvent + "(e) === false) e.preventDefault(); }") : null,
+                Close = ClientCloseEvent != null ? new JRaw(ClientCloseEvent) : null,
                 Url = Url,
             };
             

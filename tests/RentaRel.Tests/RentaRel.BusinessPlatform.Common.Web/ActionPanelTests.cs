@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Web.UI;
 using RentaRel.BusinessPlatform.Common.ActionFramework;
 using RentaRel.BusinessPlatform.Common.DynamicValues;
 using RentaRel.BusinessPlatform.Common.Navigation;
 using RentaRel.BusinessPlatform.Common.Web.ActionFramework;
+using RentaRel.BusinessPlatform.Common.Web.Controls;
 using RentaRel.BusinessPlatform.Common.Web.ExecutionContext;
 using RentaRel.Framework;
 using RentaRel.Framework.Formula;
@@ -107,6 +109,17 @@ namespace RentaRel.Tests.RentaRelBusinessPlatformCommonWeb
       var script = RentaRel.BusinessPlatform.Common.Web.PopupHelper.GetRefreshFunction(RentaRel.BusinessPlatform.Common.Navigation.Interfaces.ObjectsToRefresh.Form, "ctl00$change");
 
       Assert.EndsWith("w.__doPostBack('ctl00$change', 'RO', { k: 'F' });", script);
+    }
+
+    [Fact]
+    public void ModalPanelGivesTheWindowItsCloseHandlersAsFunctions()
+    {
+      var panel = new ModalPanelControl { ID = "mpr", ClientBeforeCloseEvent = "rolesBeforeClose", ClientCloseEvent = "rolesClosed" };
+      var html = new StringWriter();
+      panel.RenderControl(new HtmlTextWriter(html));
+
+      Assert.Contains("\"close\":function(e){ if (rolesBeforeClose(e) === false) e.preventDefault(); }", html.ToString());
+      Assert.Contains("\"deactivate\":rolesClosed", html.ToString());
     }
 
     [Fact]
