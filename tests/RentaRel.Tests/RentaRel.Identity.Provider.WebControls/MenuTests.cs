@@ -41,6 +41,17 @@ namespace RentaRel.Tests.RentaRelIdentityProviderWebControls
     }
 
     [Fact]
+    public void TheRedirectOfAnItemKeepsItsOwnHandlerAddress()
+    {
+      var items = new Dictionary<string, Collection<WebMenuItem>>();
+      var redirects = new Dictionary<Guid, PageRedirectElement>();
+
+      new TextMenuProvider { Text = Menu.Replace("<Roles>", "<HandlerAddress>http://127.0.0.1/Kadry/VIP.SignOn</HandlerAddress><Roles>") }.LoadMenuItems(ref items, ref redirects);
+
+      Assert.Equal("http://127.0.0.1/Kadry/VIP.SignOn", redirects[Assert.Single(items["VIP"][0].ChildItems).Id].HandlerAddress);
+    }
+
+    [Fact]
     public void TopLevelItemWithoutChildrenIsKeptUnderItsText()
     {
       var items = new Dictionary<string, Collection<WebMenuItem>>();

@@ -172,9 +172,9 @@ namespace RentaRel.Identity.Provider.WebControls.Impl.Configuration.Providers.XM
         private void PopulateRedirectAddresses(Dictionary<Guid, PageRedirectElement> a_Addresses, WebMenuItem a_Item, string a_strAppName) {
             a_Item.ApplicationName = a_strAppName;
             if (a_Item.Url != null) {
-                // The handler address stored is the fixed "VIP.Menu", not the item's own
-                // HandlerAddress.
-                a_Addresses.Add(a_Item.Id, new PageRedirectElement(a_Item.Url, a_Item.ApplicationName, "VIP.Menu"));
+                // The handler address stored is the item's own HandlerAddress; null when the
+                // item gives none.
+                a_Addresses.Add(a_Item.Id, new PageRedirectElement(a_Item.Url, a_Item.ApplicationName, a_Item.HandlerAddress));
             }
 
             if (a_Item.ChildItems != null && a_Item.ChildItems.Count > 0) {
