@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Principal;
 using System.Text.RegularExpressions;
 using System.Web;
+using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.Tokens;
+using RentaRel.Framework.AuthorizationProviders.VipImpl.Web.UserCollector;
 using RentaRel.Tests.Account;
 using RentaRel.Tests.VipImpl;
 using Xunit;
@@ -94,6 +97,15 @@ namespace RentaRel.Tests.IdentityProviderSite
         SiteResponse response = m_browser.Get(page);
         Assert.True(response.Status == 200 && response.Body.Contains("_mainContentPlaceHolder_") && !response.Body.Contains("Exception"), page);
       }
+    }
+
+    [Fact]
+    public void TheHomePageTakesAUserWhoseTokenCarriesNoAccountDetails()
+    {
+      var user = new UserInfo(new GenericIdentity("admin"), new List<AttributeClaim>());
+      user.Init();
+
+      new UserIntegration.Web._Default().InitPage(user);
     }
 
     [Fact]

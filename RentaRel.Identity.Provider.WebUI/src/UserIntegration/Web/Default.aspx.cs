@@ -115,9 +115,7 @@ namespace UserIntegration.Web
         public void InitPage(UserInfo a_userInfo)
         {
             UserLogin = a_userInfo.AccountInfo?.Name;
-            // The name uses UserAccount without a null check even though later lines test it for
-            // null.
-            this.UserFullName = a_userInfo.AccountInfo != null ?
+            this.UserFullName = a_userInfo.AccountInfo != null && a_userInfo.AccountInfo.UserAccount != null ?
                 string.Format("{0} {1}", a_userInfo.AccountInfo.UserAccount.FirstName,
                                 a_userInfo.AccountInfo.UserAccount.Surname) : " ";
 
