@@ -109,6 +109,15 @@ namespace RentaRel.Tests.IdentityProviderSite
     }
 
     [Fact]
+    public void TheMasterPageTakesAUserWhoseTokenCarriesNoAccountDetails()
+    {
+      var user = new UserInfo(new GenericIdentity("admin"), new List<AttributeClaim>());
+      user.Init();
+
+      new UserIntegration.Web.Default().InitControl(user);
+    }
+
+    [Fact]
     public void CreatesAUserAccountAndRefusesAnInvalidLogin()
     {
       const string NAV = "m_navigator$ctl01$UserAccountEdit$";

@@ -117,7 +117,7 @@ namespace UserIntegration.Web
             VersionNumber = fileVersionInfo.ProductVersion;
 
             UserLogin = a_userInfo.AccountInfo?.Name;
-            this.UserFullName = a_userInfo.AccountInfo != null ?
+            this.UserFullName = a_userInfo.AccountInfo != null && a_userInfo.AccountInfo.UserAccount != null ?
                 string.Format("{0} {1}", a_userInfo.AccountInfo.UserAccount.FirstName,
                                 a_userInfo.AccountInfo.UserAccount.Surname) : "";
             // Shows when the UserInfo was created, as a short date in the current culture.
